@@ -1,0 +1,15 @@
+namespace EvdeMex.App.ReversiD.Common.Essentials
+{
+    ///<summary>
+    /// カードフラグ
+    ///</summary>
+    public enum CardFlag
+    {
+        /// <summary>
+        /// UNKNOWN is the first member, so a default value is unknown.
+        /// </summary>
+        UNKNOWN,
+        NEW,
+        PROTECTED
+    }
+}

@@ -1,0 +1,14 @@
+namespace EvdeMex.App.ReversiD.Common.Essentials
+{
+    public enum DeckMaster
+    {
+        /// <summary>
+        /// Deck master styles.
+        /// </summary>
+        UNKNOWN,
+        COMBINATION,
+        CONTROL,
+        BEATDOWN,
+        DECK,
+    };
+}

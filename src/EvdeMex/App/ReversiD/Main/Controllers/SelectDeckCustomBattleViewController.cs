@@ -1,0 +1,47 @@
+using pumpkin.display;
+using EvdeMex.App.ReversiD.Main.Helpers;
+using EvdeMex.App.ReversiD.Common.Essentials;
+
+namespace EvdeMex.App.ReversiD.Main.Controllers
+{
+    /// <summary>
+    /// Custom battle deck selection with normal decks.
+    /// </summary>
+    public class SelectDeckCustomBattleViewController : AbstractSelectPvPDeckViewController
+    {
+        public SelectDeckCustomBattleViewController(DisplayObjectContainer container) : base(container, DeckType.NORMAL)
+        {
+            this.ReadyType = PvPReadyType.CB;
+        }
+
+        public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
+        {
+            base.Appear(animated, destinationContent, navigationOptions);
+        }
+
+        public override void Disappear(bool animated)
+        {
+            base.Disappear(animated);
+        }
+
+        public override void Destroy()
+        {
+            base.Destroy();
+        }
+
+        /// <summary>
+        /// Called once a deck is chosen; it opens the custom battle search.
+        /// </summary>
+        protected override void Next()
+        {
+            PushSearchViewControoler();
+        }
+
+        void PushSearchViewControoler()
+        {
+            // The search screen shares this container.
+            SearchCustomBattleViewController searchViewController = new SearchCustomBattleViewController(mContainer_mc);
+            NavigationController.PushViewController(searchViewController);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using EvdeMex.App.ReversiD.Common.Models;
+using SimpleJSON;
+
+namespace EvdeMex.App.ReversiD.Main.Models {
+	/// <summary>
+	/// 自訂大会詳細クラス
+	/// </summary>
+	public class CustomBattleReportModel : AppModel {
+
+		/// <summary>
+		/// Holds only the area parsed from the same node.
+		/// </summary>
+		public CustomBattleReportModel( JSONNode node ) {
+			Parse( node );
+		}
+
+		/// <summary>自訂大会</summary>
+		public CustomBattleAreaModel BattleArea { get; private set; }
+
+		private void Parse( JSONNode node ) {
+			BattleArea = new CustomBattleAreaModel( node );
+		}
+	}
+}

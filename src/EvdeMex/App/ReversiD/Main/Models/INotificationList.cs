@@ -1,0 +1,12 @@
+using EvdeMex.App.ReversiD.Main.Dialogs;
+
+namespace EvdeMex.App.ReversiD.Main.Models
+{
+	public interface INotificationList
+	{
+		/// <summary>
+		/// Current usage against the notification limit.
+		/// </summary>
+		INotificationStatus Status{ get; }
+	}
+}

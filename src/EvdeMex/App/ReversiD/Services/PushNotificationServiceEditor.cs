@@ -1,0 +1,14 @@
+namespace EvdeMex.App.ReversiD.Services
+{
+
+public class PushNotificationServiceEditor : AbstractPushNotificationService
+{
+	//============================================================
+	// ctor
+	
+	public PushNotificationServiceEditor()
+	{
+	}
+}
+
+}

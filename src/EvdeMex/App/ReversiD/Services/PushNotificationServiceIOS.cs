@@ -1,0 +1,14 @@
+namespace EvdeMex.App.ReversiD.Services
+{
+
+public class PushNotificationServiceIOS  : AbstractPushNotificationService
+{
+	//============================================================
+	// ctor
+	
+	public PushNotificationServiceIOS()
+	{
+	}
+}
+
+}

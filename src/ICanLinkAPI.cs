@@ -1,0 +1,35 @@
+using SimpleJSON;
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Main.Models;
+using System;
+
+public class ICanLinkAPI : AppAPI {
+
+    private Action<AppAPI, ImmutableDeviceLinkModel> mSucceedCallback;
+
+    public ICanLinkAPI(ImmutableSessionModel session) : base(session) {
+        mPath = "/auth/icanlink";
+    }
+
+    public void RegisterCallback(Action<AppAPI, ImmutableDeviceLinkModel> succeedCallback, Action<AppAPI, APIError> failureCallback) {
+        mSucceedCallback = succeedCallback;
+        mFailureCallback = failureCallback;
+    }
+
+    public void Send(string accessToken, bool forceUpdate = true) {
+        mRequestData["ican_token"] = accessToken;
+        mRequestData["force_update"].AsBool = forceUpdate;
+        Send();
+    }
+
+    protected override void OnSucceed(JSONNode node) {
+        if (mSucceedCallback != null) {
+            ImmutableDeviceLinkModel deviceLink = new ImmutableDeviceLinkModel(node);
+            mSucceedCallback(this, deviceLink);
+        }
+    }
+
+    protected override void OnFailure(APIError error) {
+    }
+}
