@@ -13,7 +13,7 @@ public class APIError
     Parse(node);
   }
 
-  public APIError(APIStatus status, string message, AppAPI api)
+  public APIError(APIStatus status, string message, AppAPI api = null)
   {
     Status = status;
     if (message == null) {

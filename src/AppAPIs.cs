@@ -135,6 +135,11 @@ public abstract class AppAPI {
     protected string mPath;
     protected JSONClass mRequestData;
 
+    /// <summary>
+    /// The request's data object (mRequestData), for subclasses that fill it through base.
+    /// </summary>
+    protected JSONClass RequestData { get { return mRequestData; } }
+
     private WWW mWWWRequest;
     private string mResponseText;
     private JSONNode mParsedJSON;

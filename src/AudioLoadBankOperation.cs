@@ -1,3 +1,4 @@
+using EvdeMex.App.ReversiD.Assets;
 using UnityEngine;
 
 /// <summary>

@@ -1,3 +1,5 @@
+using EvdeMex.App.ReversiD.Assets;
+using AudioType = EvdeMex.App.ReversiD.Assets.AudioType;
 using UnityEngine;
 using System;
 

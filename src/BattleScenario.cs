@@ -11,7 +11,6 @@ using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Presentations;
-using EvdeMex.App.ReversiD.Battles.Core.Models.Rules;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
@@ -188,7 +187,7 @@ public static class BattleScenario
         // Lazy defers the card lookup until the routine runs, which is after the warmup and atlas
         // steps of SetUpSituation.
         return Routine2.Lazy(() => Routine2.Serial(
-            DevTools.CreateCharaAssetPool(gameMaster.Battle.WaveID, gameMaster.OpponentsDeck.AllCards.FirstOrDefault(card => card.Id == "e807b"), Region.BLACK, isFirstPlay: false, keepExisting: false, gameMaster:gameMaster)
+            DevTools.CreateCharaAssetPool(gameMaster.Battle.WaveID, gameMaster.OpponentsDeck.AllCards.FirstOrDefault(card => card.Id == "e807b"), Region.BLACK, isPlayersCard: false, reqSkillParticle: false, gameMaster:gameMaster)
         ));
     }
 
@@ -223,9 +222,9 @@ public static class BattleScenario
                     DevTools.SetPieceWithChara(gameMaster, Region.BLACK, ope804, 2, 0)
                     , DevTools.SetPieceWithChara(gameMaster, Region.BLACK, ope805, 5, 0)
                     , DevTools.SetPieceWithChara(gameMaster, Region.BLACK, ope807, 1, 4)
-                    , DevTools.SetPieceWithChara(gameMaster, Region.WHITE, ply804, 4, 0, isPlayer:true)
-                    , DevTools.SetPieceWithChara(gameMaster, Region.WHITE, ply805, 0, 1, isPlayer:true)
-                    , DevTools.SetPieceWithChara(gameMaster, Region.WHITE, ply812, 0, 5, isPlayer:true)
+                    , DevTools.SetPieceWithChara(gameMaster, Region.WHITE, ply804, 4, 0, reqDetailVeiw:true)
+                    , DevTools.SetPieceWithChara(gameMaster, Region.WHITE, ply805, 0, 1, reqDetailVeiw:true)
+                    , DevTools.SetPieceWithChara(gameMaster, Region.WHITE, ply812, 0, 5, reqDetailVeiw:true)
                 )
             );
         });

@@ -102,7 +102,7 @@ public static class DevTools
 			sm.AllSkills.Add(summonSkill);
 			TurnState.CreateLifeTimeSkillIfNeed(summonSkill, sm, visitor);
 
-			sm.Traverse(visitor);
+			sm.Traverse(visitor, null, null);
 		}
 		else if (mainSkillDef.Type == SkillType.CURSE)
 		{
@@ -137,7 +137,7 @@ public static class DevTools
 		else
 		{
 			sm.RegisterSkill(mainSkillDef);
-			sm.Traverse(visitor);
+			sm.Traverse(visitor, null, null);
 		}
 	}
 
@@ -229,7 +229,7 @@ public static class DevTools
 			new CurseExtractor(gm.TStateMachine, gm.PlayersDeck, gm.OpponentsDeck),
 		    null);
 
-		gm.TStateMachine.Traverse(visitor);
+		gm.TStateMachine.Traverse(visitor, null, null);
 
 		var boardView = GameBoardView.Instance;
 

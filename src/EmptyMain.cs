@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.PvPs;
-using EvdeMex.App.ReversiD.SpecialCalls;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

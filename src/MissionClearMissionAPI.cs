@@ -1,6 +1,5 @@
 using System;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.ModelValues;
 using EvdeMex.App.ReversiD.Main.Models;
 using SimpleJSON;
 

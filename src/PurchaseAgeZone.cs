@@ -8,4 +8,5 @@ public enum PurchaseAgeZone
     RANGE_2           = 16, //16歳以上
     RANGE_3           = 20, //20歳以上
     NOT_REGISTERED    = 999, //月間制限額不透明
+    NO_CHARGE         = RANGE_1,
 }

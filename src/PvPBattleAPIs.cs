@@ -4,7 +4,6 @@ using DG.Tweening;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Uikit;
 using SimpleJSON;
 
 /// <summary>
@@ -162,12 +161,12 @@ public class PvPBattleStartAPI : AppAPI
 			var newList = allBonusList.CreateNewList(newTime); // マッチを開始した時刻で有効なボーナスリスト
 			var SendBonusModelList = new List<IBonus>();
 
-			foreach (var bonus in oldList)
+			foreach (IBonus bonus in oldList)
 			{
 				SendBonusModelList.Add(bonus);
 			}
 
-			foreach (var bonus in newList)
+			foreach (IBonus bonus in newList)
 			{
 				// This skips bonuses already taken from the current list, so each bonus goes in
 				// once. Contains uses IBonus equality, so duplicates are only caught if both lists

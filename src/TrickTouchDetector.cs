@@ -1,4 +1,3 @@
-using CyreTro.Framework;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Debug = System.Diagnostics.Debug;

@@ -322,12 +322,12 @@ namespace EvdeMex.App.ReversiD.Alerts
         /// A null title adds nothing. Once a title exists, later calls return it unchanged and
         /// ignore the new text.
         /// </summary>
-        protected AlertTitle AddTitle(string title, int size = 53)
+        protected AlertTitle AddTitle(string title, int titleSize = 53)
         {
             if (title == null) return null;
             if (mTitle_mc != null) return mTitle_mc;
 
-            mTitle_mc = new AlertTitle(InnerWidth, title, size);
+            mTitle_mc = new AlertTitle(InnerWidth, title, titleSize);
             mBody_mc.addChild(mTitle_mc);
             mTitle_mc.x = InnerLeft;
             mTitle_mc.y = 160f;
@@ -338,13 +338,13 @@ namespace EvdeMex.App.ReversiD.Alerts
         /// <summary>
         /// Replaces any existing message instead of adding a second one.
         /// </summary>
-        protected AlertMessage AddMessage(string message, float toY = 305f)
+        protected AlertMessage AddMessage(string message, float textWidth = 305f)
         {
             RemoveMessage();
 
             mMessage_mc = new AlertMessage(InnerWidth, message);
             mBody_mc.addChild(mMessage_mc);
-            mMessage_mc.y = toY;
+            mMessage_mc.y = textWidth;
             mMessage_mc.x = InnerLeft;
 
             return mMessage_mc;

@@ -2,7 +2,6 @@ using pumpkin.display;
 using System;
 using System.Collections;
 using EvdeMex.App.ReversiD.Assets;
-using Base.Toast;
 using EvdeMex.App.ReversiD.UIControls;
 
 namespace EvdeMex.App.ReversiD.Alerts
@@ -79,7 +78,7 @@ namespace EvdeMex.App.ReversiD.Alerts
         /// <summary>
         /// Creates with specified message, 2-column-buttons (positive, negative)
         /// </summary>
-		public static Alert Create(DisplayObjectContainer parent_mc, string title, string message, string positiveLabel, string negativeLabel, Action<IAlert, int> callback = null, string se = "sfx_sys005")
+		public static Alert Create(DisplayObjectContainer parent_mc, string title, string message, string positiveLabel, string negativeLabel = NEGATIVE_LABEL, Action<IAlert, int> callback = null, string se = "sfx_sys005")
         {
             var r = new Alert(title: title, message: message, positiveLabel: positiveLabel, negativeLabel: negativeLabel, selectedCallback: callback);
             r.ShowAt(parent_mc, se);

@@ -19,12 +19,12 @@ namespace EvdeMex.App.ReversiD.Alerts
         /// When an asset is given it is used as the base, and AddBase then creates no styled clip
         /// of its own.
         /// </summary>
-        public AlertButton(int index, string labelName, Action<AlertButton, int> callback, AlertButtonStyle style, MovieClip asset = null)
+        public AlertButton(int index, string labelName, Action<AlertButton, int> callback, AlertButtonStyle style, MovieClip customAsset = null)
         {
             Index = index;
-            if (null != asset)
+            if (null != customAsset)
             {
-                AddAsset(asset);
+                AddAsset(customAsset);
             }
             LabelName = labelName;
             mCallback = callback;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using EvdeMex.Common;
 
 namespace EvdeMex.App.ReversiD.Alerts
 {

@@ -1,8 +1,6 @@
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Configs;
 using EvdeMex.App.ReversiD.Views;
-using pumpkin.layout;
 using pumpkin.swf;
 using pumpkin.text;
 using UnityEngine;

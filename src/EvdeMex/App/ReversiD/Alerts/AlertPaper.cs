@@ -1,9 +1,6 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Config;
-using EvdeMex.App.ReversiD.Configs;
 using EvdeMex.App.ReversiD.Views;
-using pumpkin.layout;
 using pumpkin.swf;
 using System.Collections.Generic;
 using pumpkin.display;

@@ -1555,7 +1555,7 @@ namespace EvdeMex.App.ReversiD.Alerts
             }
             else
             {
-                message = AlertDefinition.Message.CLEAR_CACHE_MANUALLY;
+                message = AlertDefinition.Message.CLEAR_CACHE;
             }
             return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.CLEAR_CACHE), ToMessage(message), callback: callback);
         }

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using pumpkin.display;
 using pumpkin.geom;
-using EvdeMex.App.ReversiD.Common.DataAccess;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Scene;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.swf;
@@ -82,7 +80,7 @@ namespace EvdeMex.App.ReversiD.Alerts
         {
             mIndicator_mc.x = mAssetSize.x * 0.5f;
             mIndicator_mc.y = mAssetSize.y * 0.5f;
-            coc.y = mAssetBg_mc.y + mAssetBg_mc.height + mCloseButtonOffset;
+            mFooter_mc.y = mAssetBg_mc.y + mAssetBg_mc.height + mCloseButtonOffset;
         }
 
         private void InitBody()

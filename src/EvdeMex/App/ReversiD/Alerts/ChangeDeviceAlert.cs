@@ -3,8 +3,6 @@ using pumpkin.display;
 using pumpkin.geom;
 using pumpkin.text;
 using pumpkin.swf;
-using EvdeMex.App.ReversiD.Common.DataAccess;
-using EvdeMex.App.ReversiD.Scene;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;

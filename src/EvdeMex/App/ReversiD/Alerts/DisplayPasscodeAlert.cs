@@ -4,7 +4,6 @@ using pumpkin.text;
 using pumpkin.swf;
 using System;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Scene;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Utils;
 

@@ -4,9 +4,7 @@ using pumpkin.text;
 using pumpkin.swf;
 using System;
 using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Common.DataAccess;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Scene;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Caches;
@@ -90,7 +88,7 @@ namespace EvdeMex.App.ReversiD.Alerts
             mNote_txt.x = InnerLeft;
             mNote_txt.width = InnerWidth;
             mNote_txt.text = "請遵循上列規則組建編組。";
-            coc.addChild(mNote_txt);
+            mFooter_mc.addChild(mNote_txt);
         }
 
         /// <summary>

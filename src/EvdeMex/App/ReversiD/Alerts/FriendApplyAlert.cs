@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Scene;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;

@@ -3,11 +3,9 @@ using pumpkin.geom;
 using pumpkin.text;
 using pumpkin.swf;
 using System;
-using EvdeMex.App.ReversiD.Common.DataAccess;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Scene;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Alerts

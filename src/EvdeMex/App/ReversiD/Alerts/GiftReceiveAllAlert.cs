@@ -4,8 +4,6 @@ using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Common.Managers;
-using jp.co.heroz.sakasho;
 
 namespace EvdeMex.App.ReversiD.Alerts
 {

@@ -66,7 +66,7 @@ namespace EvdeMex.App.ReversiD.Alerts
         mLinkButton.y = nextAssetY + 30;
         mLinkButton.Button.SetY(mLinkButton.y);
         nextAssetY = mLinkButton.y + mLinkButton.height;
-        coc.y = nextAssetY + 20;
+        mFooter_mc.y = nextAssetY + 20;
         return;
       }
       AlignFooter(mHLine_2_mc);

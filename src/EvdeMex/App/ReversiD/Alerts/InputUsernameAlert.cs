@@ -5,7 +5,6 @@ using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Common.Managers;
 
 namespace EvdeMex.App.ReversiD.Alerts
 {

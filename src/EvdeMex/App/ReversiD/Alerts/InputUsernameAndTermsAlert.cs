@@ -1,8 +1,6 @@
 using pumpkin.display;
-using pumpkin.tween;
 using System;
 
-using EvdeMex.App.ReversiD.Common.Managers;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;

@@ -4,7 +4,6 @@ using pumpkin.text;
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.UIControls;
-using EvdeMex.App.ReversiD.Common.Definitions;
 
 namespace EvdeMex.App.ReversiD.Alerts
 {

@@ -51,7 +51,7 @@ namespace EvdeMex.App.ReversiD.Alerts
             btn.Button.SetY(btn.y);
             nextAssetY = btn.y + btn.height;
           });
-        coc.y = nextAssetY + 25;
+        mFooter_mc.y = nextAssetY + 25;
       }
       else
       {

@@ -107,9 +107,9 @@ public class MaxBoxSlotAlert : AbstractAlert {
 									  AlertButtonStyle.DARK_BROWN_2,
 									  mBody_mc.AsMovieClip("sale_btn"));
 		mClose_btn   = AddCloseButton(style:AlertButtonStyle.LIGHT_BROWN_2,
-		                              movieClip:mBody_mc.AsMovieClip("close_btn"),
-		                              two:false,
-		                              closeLabel:CLOSE_LABEL);
+		                              asset:mBody_mc.AsMovieClip("close_btn"),
+		                              center:false,
+		                              label:CLOSE_LABEL);
 
 	}
 }

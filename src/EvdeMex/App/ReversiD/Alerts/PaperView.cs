@@ -3,7 +3,6 @@ using pumpkin.events;
 using pumpkin.text;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Assets.Models;
 using EvdeMex.App.ReversiD.Common.Views;
 
 namespace EvdeMex.App.ReversiD.Alerts {

@@ -89,7 +89,7 @@ public class PointAlert : AbstractAlert {
 		mSubMessage_txt.width = InnerWidth;
 		mSubMessage_txt.x     = InnerLeft;
 		mSubMessage_txt.y     = 0;
-		coc.addChild(mSubMessage_txt);
+		mFooter_mc.addChild(mSubMessage_txt);
 		// Null means the points constructor was used. The total is capped at the max, so 120 of
 		// 100 shows "100/100pt", and only the text after the prefix is coloured red.
 		if (mSubMessage == null) {
@@ -105,9 +105,9 @@ public class PointAlert : AbstractAlert {
 
 	private void AddButtons() {
 		var closeButton = AddCloseButton(style:AlertButtonStyle.LIGHT_BROWN_2,
-		                                 movieClip:null,
-		                                 two:true,
-		                                 closeLabel:CLOSE_LABEL);
+		                                 asset:null,
+		                                 center:true,
+		                                 label:CLOSE_LABEL);
 		// The close button goes 50 units below the sub-message. This reads its text height, so the
 		// text must be set first.
 		closeButton.y     = mSubMessage_txt.y + mSubMessage_txt.getTextContainer().height + 50f;

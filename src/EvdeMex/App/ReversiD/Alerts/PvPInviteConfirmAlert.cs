@@ -78,7 +78,7 @@ public class PvPInviteConfirmAlert : AbstractAlert {
 		mOpponent_mc   = new OpponentPreviewCell();
 		mOpponent_mc.x = 1f;
 		mOpponent_mc.y = 105f;
-		mOpponent_mc.Update(mOpponent, isInviting:true);
+		mOpponent_mc.Update(mOpponent, true);
 		mHeader_mc.addChild(mOpponent_mc);
 	}
 

@@ -94,7 +94,7 @@ public class RewardAlert : AbstractAlert {
 
 	private void AddReward() {
 		mReward_mc = new RewardCell();
-		mReward_mc.Update(mReward, numSize: 42, maxWidth: 430f);
+		mReward_mc.Update(mReward, 42, 430f);
 		mBody_mc.addChild(mReward_mc);
 		mReward_mc.x = 145f;
 	}

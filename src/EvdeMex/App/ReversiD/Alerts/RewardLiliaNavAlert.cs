@@ -102,7 +102,7 @@ public class RewardLiliaNavAlert : AbstractAlert {
 		//thumbnailHole
 		var thumbHole = LinkageSWF.CreateMovieClip(LinkageSWF.MAIN_ASSETS, "ThumbnailHole");
 		mReward_mc.addChild(thumbHole);
-		mThumb_mc     = new Main.Views.StarPieceThumbnail(isArrangeMark:false);
+		mThumb_mc     = new Main.Views.StarPieceThumbnail(false);
 		mThumb_mc.x   = thumbHole.x + 10f;
 		mThumb_mc.y   = thumbHole.y - 10f;
 		mReward_mc.addChild(mThumb_mc);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using pumpkin.display;
-using EvdeMex.App.ReversiD.Common.Definitions;
 
 namespace EvdeMex.App.ReversiD.Alerts
 {

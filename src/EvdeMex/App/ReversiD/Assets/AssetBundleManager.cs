@@ -534,7 +534,7 @@ namespace EvdeMex.App.ReversiD.Assets
 			SendWaitingRequests();
 		}
 
-		public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, System.Type type, LoadAssetType loadType, bool autoUnload, bool collectDependencies)
+		public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, System.Type type, LoadAssetType loadType = LoadAssetType.Asset, bool autoUnload = false, bool collectDependencies = true)
 		{
 			// Lower-cased before remapping, because the variant map keys come from manifest
 			// package names, which Unity stores in lower case.
@@ -552,7 +552,7 @@ namespace EvdeMex.App.ReversiD.Assets
 			return assetBundleLoadAssetOperation;
 		}
 
-		public static AssetBundleSearchAssetOperation SearchAssetAsync(string assetBundleName, string assetName, bool autoUnload, bool collectDependencies)
+		public static AssetBundleSearchAssetOperation SearchAssetAsync(string assetBundleName, string assetName, bool autoUnload = false, bool collectDependencies = true)
 		{
 			assetBundleName = assetBundleName.ToLower();
 			assetBundleName = RemapVariantName(assetBundleName);

@@ -18,7 +18,7 @@ namespace EvdeMex.App.ReversiD.Assets {
         /// コンストラクタ
         /// </summary>
         /// <param name="assetBundleNames">AssetBundle名リスト</param>
-        public AssetBundleSearchAssetsOperation(List<string> assetBundleNames, bool autoUnload, bool collectDependencies) : base(4) {
+        public AssetBundleSearchAssetsOperation(List<string> assetBundleNames, bool autoUnload = false, bool collectDependencies = true) : base(4) {
             m_AssetBundleNames = assetBundleNames;
             m_AutoUnload = autoUnload;
             m_CollectDependencies = collectDependencies;

@@ -1,4 +1,3 @@
-using ExtensionMethods;
 using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Assets

@@ -70,7 +70,7 @@ namespace EvdeMex.App.ReversiD.Battles
         public static readonly string BOSS_UID = "BOSS";
         void Awake()
         {
-			FPSManager.ChangeFPS (Presentations.FPS.LOW);
+			FPSManager.ChangeFPS (EvdeMex.App.ReversiD.Presentations.FPS.LOW);
 
             if (Application.platform != RuntimePlatform.IPhonePlayer)
             {

@@ -4,17 +4,13 @@ using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Helpers;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Deployment.Models;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.PvPs;
 using System;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Main.Helpers;
-using pumpkin.ui;
-using EvdeMex.App.ReversiD.Main.Extensions;
 using System.Collections.Generic;
 using System.Collections;
 

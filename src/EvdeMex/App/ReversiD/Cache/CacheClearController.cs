@@ -28,7 +28,7 @@ namespace EvdeMex.App.ReversiD.Cache
         /// Cancelling either one leaves the caches as they were. The stage is unlocked on every
         /// path.
         /// </summary>
-        public static IEnumerator StartClearAll(Stage container, bool initializeAudio)
+        public static IEnumerator StartClearAll(Stage container, bool initializeAudio = true)
         {
             bool doCacheClear = false;
             var isCacheClearAlertFinished = false;

@@ -27,6 +27,11 @@ namespace EvdeMex.App.ReversiD.Caches
             return ApplicationMain.PersistentDataPath + "/common/" + fileName;
         }
 
+        public static string Restore(string path)
+        {
+            return Restore(path, null);
+        }
+
         public static string Restore(string path, string defaultValue)
         {
             string result = null;

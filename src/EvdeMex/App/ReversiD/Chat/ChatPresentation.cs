@@ -11,7 +11,6 @@ using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.PvPs;
 using EvdeMex.App.ReversiD.Services;
-using EvdeMex.App.ReversiD.Sounds;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Views.Stamp;
@@ -88,7 +87,7 @@ namespace EvdeMex.App.ReversiD.Chat
             // 吹き出しを追加
             var enemyChatUI = ChatView.CreateEnemyChatView();
             enemyChatUI.x = Screen.width / 2;
-            enemyChatUI.y = EnemyUI.Instance.y;
+            enemyChatUI.y = ((DisplayObject)EnemyUI.Instance).y;
             EnemyChatAction.Initialize(enemyChatUI, EnemyUI.Instance, LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_ENEMY_UI, "enemyGuide"));
 
             // The player's palette, open button, tap area and network listener exist only in PvP.
@@ -207,8 +206,8 @@ namespace EvdeMex.App.ReversiD.Chat
 
             var playerChatUI = ChatView.CreatePlayersChatView();
             playerChatUI.x = Screen.width / 2;
-            playerChatUI.y = PlayerUI.Instance.y;
-            PlayerChatAction.Initialize(playerChatUI, PlayerUI.Instance, LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_PLAYER_UI, "playerGuide"));
+            playerChatUI.y = ((DisplayObject)PlayerUI.Instance).y;
+            PlayerChatAction.Initialize(playerChatUI, (PlayerUI)PlayerUI.Instance, LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_PLAYER_UI, "playerGuide"));
 
             playServer = PvP.Instance.PlayServer;
             if (playServer != null)

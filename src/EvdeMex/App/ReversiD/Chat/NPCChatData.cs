@@ -4,7 +4,6 @@ using System.Linq;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Services;
-using EvdeMex.App.ReversiD.Sounds;
 using SimpleJSON;
 using EvdeMex.App.ReversiD.Chat.NPC;
 

@@ -8,5 +8,7 @@ namespace EvdeMex.App.ReversiD.Common
         UNKNOWN,
         SKILL,
         COMBO,
+        STAFF,
+        PIECE,
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using pumpkin.display;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -221,6 +222,18 @@ namespace EvdeMex.App.ReversiD.Main
 			AddBackground();
 		}
 
+	}
+
+	/// <summary>
+	/// The front 2D stage's layers, bottom to top; each value is its child index.
+	/// </summary>
+	public enum MainLayer
+	{
+		BG,
+		UI,
+		MODAL,
+		PVP_READY,
+		ALERT,
 	}
 
 	/// <summary>

@@ -667,10 +667,15 @@ namespace EvdeMex.App.ReversiD.PvPs
             );
         }
 
-        public IEnumerator Game_TurnOwner(IPlaceCommand placeCmd, System.Action callback_allowInput, System.Func<IPlaceCommand> timeout,
-            System.Action callback_acceptPutPiece, System.Action callback_acceptTimeout)
+        /// <summary>
+        /// PlayersTurnState names the callbacks: onTimeoutOther allows input once the turn start is
+        /// synced, onTimeout gives the command on a timeout, onDisconnectOther and onDisconnect
+        /// run once the move or the timeout has been sent.
+        /// </summary>
+        public IEnumerator Game_TurnOwner(IPlaceCommand placeCmd, System.Action onTimeoutOther, System.Func<IPlaceCommand> onTimeout,
+            System.Action onDisconnectOther, System.Action onDisconnect)
         {
-            return PvPSequence.Instance.Game_TurnOwner(PlayServer, placeCmd, callback_allowInput, timeout, callback_acceptPutPiece, callback_acceptTimeout);
+            return PvPSequence.Instance.Game_TurnOwner(PlayServer, placeCmd, onTimeoutOther, onTimeout, onDisconnectOther, onDisconnect);
         }
 
         public IEnumerator Game_Opponent(IPlaceCommand placeCmd)

@@ -5,8 +5,6 @@ using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Services;
-using EvdeMex.App.ReversiD.UI.Dialog;
-using EvdeMex.App.ReversiD.UI.Dialog.PvP;
 using EvdeMex.App.ReversiD.Utils;
 using SimpleJSON;
 using System;

@@ -1,4 +1,3 @@
-using thelab.mvp;
 
 namespace EvdeMex.App.ReversiD.Services
 {

@@ -4,7 +4,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using System;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Models.Api;
 
 namespace EvdeMex.App.ReversiD.Services
 {

@@ -15,7 +15,7 @@ namespace EvdeMex.App.ReversiD.Utils
         // ここから戦闘用メソッド 切り取って良いよ
         #region AboutBattle
 
-        public static Region InvertRegion(Region region)
+        public static Region InvertRegion(this Region region)
         {
             // BOTH maps to itself and UNKNOWN is treated as BLACK and becomes WHITE.
             return region == Region.BLACK ? Region.WHITE : (region == Region.BOTH ? Region.BOTH : Region.BLACK);

@@ -1,9 +1,6 @@
 using UnityEngine;
 using pumpkin.events;
-using EvdeMex.App.ReversiD.Main.Dialogs;
 using EvdeMex.App.ReversiD.Main.Models;
-using thelab.core.localpush;
-using pumpkin.air;
 
 namespace EvdeMex.App.ReversiD.Utils
 {

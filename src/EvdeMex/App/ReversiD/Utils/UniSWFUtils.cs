@@ -1,6 +1,5 @@
 using pumpkin.display;
 using pumpkin.geom;
-using pumpkin.net;
 using pumpkin.swf;
 using pumpkin.text;
 using pumpkin.utils;
@@ -9,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using Sprite = pumpkin.display.Sprite;
 using EvdeMex.App.ReversiD.Assets;
 
 namespace EvdeMex.App.ReversiD.Utils
@@ -148,7 +148,7 @@ namespace EvdeMex.App.ReversiD.Utils
         #endregion
         #region Add
 
-        public static List<T> getAllChildren<T>(DisplayObjectContainer container) where T : DisplayObject
+        public static List<T> getAllChildren<T>(this DisplayObjectContainer container) where T : DisplayObject
         {
             List<T> ret = new List<T>();
             for (int i = 0; i < container.numChildren; i++)
@@ -240,7 +240,7 @@ namespace EvdeMex.App.ReversiD.Utils
         /// </summary>
         /// <param name="dObj"></param>
         /// <returns></returns>
-        public static DisplayObject AddToDisplayList(DisplayObject dObj, bool isFluid = false, Layer layer = Layer.CONTENT)
+        public static DisplayObject AddToDisplayList(this DisplayObject dObj, bool isFluid = false, Layer layer = Layer.CONTENT)
         {
             if (isFluid)
             {
@@ -263,7 +263,7 @@ namespace EvdeMex.App.ReversiD.Utils
             return dObj;
         }
 
-        public static void RemoveFromDisplayList(DisplayObject dObj)
+        public static void RemoveFromDisplayList(this DisplayObject dObj)
         {
             if (dObj == null) { return; }
 

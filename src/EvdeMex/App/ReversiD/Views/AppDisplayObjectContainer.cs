@@ -51,7 +51,7 @@ namespace EvdeMex.App.ReversiD.Views
         /// Locking turns off touch on the asset and all its children; a non-MovieClip asset is left
         /// untouched.
         /// </summary>
-        public virtual void Lock(bool isLock)
+        public virtual void Lock(bool isLock = true)
         {
             MovieClip asset_mc = this.mAsset_mc as MovieClip;
 
@@ -109,11 +109,11 @@ namespace EvdeMex.App.ReversiD.Views
         /// <returns>The in.</returns>
         /// <param name="target">Target.</param>
         /// <param name="time">Time.</param>
-        public TweenerObj FadeIn(DisplayObject target = null, float time = 0.3f, float delay = 0f, bool removedTweens = false, string transition = "linear")
+        public TweenerObj FadeIn(DisplayObject target = null, float time = 0.3f, float delay = 0f, bool highPriority = false, string ease = "linear")
 		{
             // Tweens are removed before the null target falls back to this, so with no target the
             // removal is called with null rather than this.
-            if (removedTweens)
+            if (highPriority)
             {
                 Tweener.removeTweens(target);
             }
@@ -131,7 +131,7 @@ namespace EvdeMex.App.ReversiD.Views
             args.Add("alpha", 1);
             args.Add("time", time);
             args.Add("delay", delay);
-            args.Add("transition", transition);
+            args.Add("transition", ease);
             return Tweener.addTween(target, args);
 		}
 
@@ -141,7 +141,7 @@ namespace EvdeMex.App.ReversiD.Views
 		/// <returns>The out.</returns>
 		/// <param name="target">Target.</param>
 		/// <param name="time">Time.</param>
-        public TweenerObj FadeOut(DisplayObject target = null, float time = 0.1f, float delay = 0f, bool removedTweens = false, string transition = "linear")
+        public TweenerObj FadeOut(DisplayObject target = null, float time = 0.1f, float delay = 0f, bool removedTweens = false, string easing = "linear")
 		{
             if (removedTweens)
             {
@@ -160,7 +160,7 @@ namespace EvdeMex.App.ReversiD.Views
             args.Add("alpha", 0f);
             args.Add("time", time);
             args.Add("delay", delay);
-            args.Add("transition", transition);
+            args.Add("transition", easing);
             return Tweener.addTween(target, args);
 		}
 
@@ -172,9 +172,9 @@ namespace EvdeMex.App.ReversiD.Views
         /// <param name="toX">To x.</param>
         /// <param name="toY">To y.</param>
         /// <param name="time">Time.</param>
-        public TweenerObj MoveTo(DisplayObject target, float toX, float toY, float time, float delay = 0f, bool removedTweens = false, string transition = "easeOutExpo")
+        public TweenerObj MoveTo(DisplayObject target, float toX, float toY, float time, float delay = 0f, bool clearVars = false, string easing = "easeOutExpo")
         {
-            if (removedTweens)
+            if (clearVars)
             {
                 Tweener.removeTweens(target);
             }
@@ -195,7 +195,7 @@ namespace EvdeMex.App.ReversiD.Views
             var args = new GenericCollection();
             args.Add("x", toX);
             args.Add("y", toY);
-            args.Add("transition", transition);
+            args.Add("transition", easing);
             args.Add("time", time);
             args.Add("delay", delay);
 
@@ -209,9 +209,9 @@ namespace EvdeMex.App.ReversiD.Views
         /// <param name="target">対象物.</param>
         /// <param name="toScale">掛け数.</param>
         /// <param name="time">Time.</param>
-        public TweenerObj ScaleTo(DisplayObject target, float toScale, float time, float delay = 0f, bool removedTweens = false, string transition = "easeInOutExpo")
+        public TweenerObj ScaleTo(DisplayObject target, float toScale, float time, float delay = 0f, bool highPriority = false, string ease = "easeInOutExpo")
         {
-            if (removedTweens)
+            if (highPriority)
             {
                 Tweener.removeTweens(target);
             }
@@ -219,7 +219,7 @@ namespace EvdeMex.App.ReversiD.Views
 			var args = new GenericCollection();
             args.Add("scaleX", toScale);
             args.Add("scaleY", toScale);
-            args.Add("transition", transition);
+            args.Add("transition", ease);
             args.Add("time", time);
             args.Add("delay", delay);
             return Tweener.addTween(target, args);

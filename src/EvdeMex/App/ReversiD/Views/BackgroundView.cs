@@ -27,15 +27,15 @@ namespace EvdeMex.App.ReversiD.Views
         /// <summary>
         /// 白を黒に変化させる背景を取得
         /// </summary>
-        /// <param name="toAlpha">背景透明度.</param>
-        public BackgroundView(float toAlpha, bool mouseEnabled = true)
+        /// <param name="alpha">背景透明度.</param>
+        public BackgroundView(float alpha, bool mouseEnabled = true)
         {
-            AddBase(EvdeMex.App.ReversiD.Views.BackgroundStyle.BLACK, toAlpha, mouseEnabled);
+            AddBase(EvdeMex.App.ReversiD.Views.BackgroundStyle.BLACK, alpha, mouseEnabled);
         }
 
-		public BackgroundView(BackgroundStyle style, float toAlpha = 1f, bool mouseEnabled = true)
+		public BackgroundView(BackgroundStyle style, float alpha = 1f, bool mouseEnabled = true)
         {
-            AddBase(style, toAlpha, mouseEnabled);
+            AddBase(style, alpha, mouseEnabled);
         }
 
 		public override void Destroy ()

@@ -4,7 +4,6 @@ using pumpkin.display;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Common.Services;
 using EvdeMex.App.ReversiD.Common.Essentials;
 
 namespace EvdeMex.App.ReversiD.Views

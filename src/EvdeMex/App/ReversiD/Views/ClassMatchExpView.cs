@@ -2,22 +2,15 @@ using System;
 using System.Collections;
 using Debug = UnityEngine.Debug;
 
-using Radical.Command;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Models.ClassMatch;
-using EvdeMex.App.ReversiD.Battles.Stages;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Constants;
 using EvdeMex.App.ReversiD.Presentations;
-using EvdeMex.App.ReversiD.Presentations.Commands;
 using EvdeMex.App.ReversiD.Services;
-using EvdeMex.App.ReversiD.Users.Models;
 using EvdeMex.App.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.events;
 using UnityEngine;
-using EvdeMex.App.ReversiD.Ids;
-using EvdeMex.App.ReversiD.Models.Ids;
 
 namespace EvdeMex.App.ReversiD.Views {
   public class ClassMatchExpView : ExpView {

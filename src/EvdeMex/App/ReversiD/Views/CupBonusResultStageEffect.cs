@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Assets.Scripts.Utils;
 using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Utils;

@@ -6,7 +6,6 @@ using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Meta;
-using EvdeMex.App.ReversiD.Meta.Db;
 using EvdeMex.App.ReversiD.Presentations;
 
 namespace EvdeMex.App.ReversiD.Views

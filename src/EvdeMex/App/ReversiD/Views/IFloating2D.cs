@@ -5,7 +5,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using pumpkin.utils;
 using pumpkin.text;
 using EvdeMex.App.ReversiD.UIControls;
-using pumpkin.air.display;
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Main.Utils;
 

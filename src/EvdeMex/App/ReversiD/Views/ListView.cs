@@ -203,7 +203,7 @@ namespace EvdeMex.App.ReversiD.Views
 			}
 		}
 
-		public void AddScrollViewChild(DisplayObject child, float paddingTop, float paddingBottom)
+		public void AddScrollViewChild(DisplayObject child, float paddingTop = 0f, float paddingBottom = 0f)
 		{
 			if (!(mTableView_mc == null))
 			{

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using EvdeMex.App.ReversiD.Common.Consts;
 using EvdeMex.App.ReversiD.Utils;
 
-using EvdeMex.App.ReversiD.Battles.Assets;
 using EvdeMex.App.ReversiD.Assets;
 using pumpkin.display;
 using System;
@@ -144,7 +142,7 @@ namespace EvdeMex.App.ReversiD.Views
 					AddToDisplayList(this);
 					visible = true;
 				})
-				.OnUpdate<float>(v =>
+				.OnUpdate(v =>
 				{
 					// If the icon was deactivated and hidden while fading in, the fade stops and
 					// it stays hidden.
@@ -188,7 +186,7 @@ namespace EvdeMex.App.ReversiD.Views
 
 		public void AdjustPosition()
 		{
-			var pos = guide.transform.position.WorldToScreen();
+			var pos = UnityUtils.WorldToScreen(guide.transform.position);
 			x = pos.x;
 			y = pos.y;
 		}

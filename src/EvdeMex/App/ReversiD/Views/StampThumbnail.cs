@@ -1,7 +1,6 @@
 using System;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Assets.Avatar;
 using EvdeMex.App.ReversiD.Main.Views;
 using UnityEngine;
 using pumpkin.display;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using pumpkin.display;
-using pumpkin.factory;
 using pumpkin.events;
 using EvdeMex.App.ReversiD;
 using EvdeMex.App.ReversiD.Alerts;
@@ -27,8 +26,6 @@ using EvdeMex.App.ReversiD.PvPs;
 using EvdeMex.App.ReversiD.Chat;
 using EvdeMex.App.ReversiD.Meta;
 using EvdeMex.App.ReversiD.Stages;
-using EvdeMex.App.ReversiD.Tutorial.Services;
-using EvdeMex.App.ReversiD.Tutorial.Presentations;
 using EvdeMex.App.ReversiD.Battles.BattleMeta.Models;
 using EvdeMex.App.ReversiD.Campaign;
 

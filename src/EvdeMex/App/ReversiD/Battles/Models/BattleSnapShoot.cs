@@ -16,8 +16,6 @@ using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Prefs;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.PvPs;
-using EvdeMex.App.ReversiD.Dispatchers;
-using EvdeMex.App.ReversiD.Common.SettingData;
 
 namespace EvdeMex.App.ReversiD.Battles.Models
 {

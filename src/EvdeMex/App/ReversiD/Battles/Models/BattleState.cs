@@ -18,19 +18,14 @@ using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Controlers;
 using EvdeMex.App.ReversiD.Controllers;
-using EvdeMex.App.ReversiD.Effects;
-using EvdeMex.App.ReversiD.EventTimeline.Models;
 using EvdeMex.App.ReversiD.Logger;
 using EvdeMex.App.ReversiD.Meta;
 using EvdeMex.App.ReversiD.PvPs;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Stages;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Battles.Presentations.BackstagePresentation;
+using static EvdeMex.App.ReversiD.Battles.Presentations.BackstagePresentation;
 using EvdeMex.App.ReversiD.Alerts;
-using EvdeMex.App.ReversiD.Inputs;
-using EvdeMex.App.ReversiD.Cameras;
-using EvdeMex.App.ReversiD.Battles.Exceptions;
 
 namespace EvdeMex.App.ReversiD.Battles.Models
 {
@@ -139,9 +134,11 @@ namespace EvdeMex.App.ReversiD.Battles.Models
 				BattleState.state = new BattleSetupState(_main, _snapshoot);
 				break;
 			case State.PLAYERS_TURN:
+			case State.PVP_PLAYERS_TURN:
 				BattleState.state = new PlayersTurnState(_main, _snapshoot);
 				break;
 			case State.OPPONENT_TURN:
+			case State.PVP_OPPONENTS_TURN:
 				BattleState.state = new OpponentsTurnState(_main, _snapshoot);
 				break;
 			case State.END:
@@ -224,7 +221,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
 			EnemyBalloon balloon = EnemyBalloon.Create();
 			// Each line runs its balloon text, boss action, reveal and tap wait in parallel, and
 			// the lines run one after another. Interaction is started before and stopped after.
-			return Routine2.Serial(new IEnumerator[3]
+			return Routine2.Serial(new IEnumerator[4]
 			{
 				Routine2.Func(delegate
 				{

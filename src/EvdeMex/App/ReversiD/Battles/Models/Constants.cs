@@ -41,7 +41,13 @@ namespace EvdeMex.App.ReversiD.Battles.Models
 		/// <summary>
 		/// 仮想対戦、ボット用
 		/// </summary>
-		SIMULATION
+		SIMULATION,
+
+		/// <summary>
+		/// A PvP match resumed at the player's or the opponent's turn.
+		/// </summary>
+		PVP_PLAYERS_TURN,
+		PVP_OPPONENTS_TURN
 	}
 
 	/// <summary>

@@ -6,7 +6,7 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Presentations;
-using EvdeMex.App.ReversiD.Battles.Presentations.BackstagePresentation;
+using static EvdeMex.App.ReversiD.Battles.Presentations.BackstagePresentation;
 using EvdeMex.App.ReversiD.Battles.Presentations.Pieces;
 using EvdeMex.App.ReversiD.Battles.Services;
 using EvdeMex.App.ReversiD.Battles.Views;

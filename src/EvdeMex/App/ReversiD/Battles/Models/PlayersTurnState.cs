@@ -32,7 +32,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
     /// PlayersTurnInteraction until a piece is placed, the turn is passed or times out, and then
     /// moves to OPPONENT_TURN or END.
     /// </summary>
-    public class PlayersTurnState : BattleState, BattleState.IBattleState, IColleague
+    public class PlayersTurnState : BattleState, IBattleState, IColleague
     {
         IPlaceCommand placeCommand;
         private bool canInteractionOnPvP;

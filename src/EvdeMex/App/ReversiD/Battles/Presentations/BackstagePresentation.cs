@@ -8,7 +8,6 @@ using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Models.MasterData;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Utils.Essentials;
 using pumpkin.display;
@@ -149,7 +148,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
                 CreateBackStagePiece(battle, region, card, _backStage.SelectedIndex),
 
                 // 裏に追加されたボードをアニメーション登場させる
-                BattleUI.ShowPieceByCardUqId(card.UqId, withAnim, 0.0f, playVoice: isPlayer, hasRichVoice: card.HasRichVoice)
+                BattleUI.ShowPieceByCardUqId(card.UqId, withAnim, 0.0f, withSE: isPlayer, withRichVoice: card.HasRichVoice)
             );
         }
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD.Bridge;
-using SakashoLibs.Utils.Routings;
 using SimpleJSON;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Utils;

@@ -6,7 +6,6 @@ using EvdeMex.App.ReversiD.Assets;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Utils;
-using SakashoLibs.Utils.Routings;
 
 namespace EvdeMex.App.ReversiD.Battles.Presentations
 {

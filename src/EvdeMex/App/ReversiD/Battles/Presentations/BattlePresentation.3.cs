@@ -403,7 +403,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                                     // undone.
                                     if (!mVisitor.FLines.Flips.Any(cell => cell.Location.Equals(avoid.Location))) // dont avoid pentrate by clock
                                     {
-                                        targetCell.Piece.SetTrapStatus(false, invalidate: true);
+                                        targetCell.Piece.SetTrapStatus(false, comboIconVisiblity: true);
                                         targetCell.Piece.SyncAtlasToThumb();
                                     }
                                 }),

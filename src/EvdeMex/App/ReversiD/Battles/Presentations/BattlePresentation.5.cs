@@ -7,13 +7,10 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
-using EvdeMex.App.ReversiD.Battles.Core.Movements;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Presentations;
-using EvdeMex.App.ReversiD.Presentations.UIAppearances;
-using EvdeMex.App.ReversiD.UI;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
 

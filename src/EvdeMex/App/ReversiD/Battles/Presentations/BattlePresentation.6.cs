@@ -1,14 +1,11 @@
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Battles.Core.Skills.Effects;
-using EvdeMex.App.ReversiD.Battles.Enhancements;
-using EvdeMex.App.ReversiD.Battles.Events;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Presentations;
-using EvdeMex.App.ReversiD.SceneCtrls.Presenters;
 using EvdeMex.App.ReversiD.Utils;
 using System;
 using System.Collections;

@@ -54,7 +54,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
             return Routine2.Serial(
                 auras.Except(backstage.IntroducedAuras)
                     .Select(aura => Routine2.Parallel(
-                        backstage.AddAuraEffect(aura),
+                        backstage.AddAuraEffect(aura, 0f),
                         Routine2.Then(0.2f, StatusIconPresentation.AddStatusIcon(aura, playerRegion, false))
                     ).EndTime(0.6f))
                     .Cast<IEnumerator>()

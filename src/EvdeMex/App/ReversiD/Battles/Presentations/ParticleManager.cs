@@ -7,7 +7,6 @@ using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
-using EvdeMex.App.ReversiD.Masters;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using System.Collections;

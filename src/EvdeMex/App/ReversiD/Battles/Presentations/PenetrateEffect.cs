@@ -4,7 +4,6 @@ using UnityEngine;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Presentations.Extensions;
 
 namespace EvdeMex.App.ReversiD.Battles.Presentations
 {

@@ -6,6 +6,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 	using Common.Essentials;
 	using System;
 	using Common.Models;
+	using Views;
 
     /// <summary>
     /// One mesh of piece quads sharing an atlas texture; every cell owns VSIZE vertices, laid out

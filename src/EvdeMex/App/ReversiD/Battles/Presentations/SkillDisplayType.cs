@@ -52,6 +52,8 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 		COUNTER_ATK,
 		COUNTER_SKILLDMG,
 		NO_SKILL,
-		UNKNOWN
+		UNKNOWN,
+		// The names the views and presentations use as well.
+		COUNTER_BOTH,
 	}
 }

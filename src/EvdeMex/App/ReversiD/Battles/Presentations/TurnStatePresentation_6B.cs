@@ -2,7 +2,6 @@ using System.Collections;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Utils;
 using System.Linq;
-using EvdeMex.App.ReversiD.Battles.Core.Skills.WithLimit;
 
 namespace EvdeMex.App.ReversiD.Battles.Presentations
 {

@@ -1,9 +1,6 @@
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
-using EvdeMex.App.ReversiD.Battles.Presenters;
-using EvdeMex.App.ReversiD.Battles.Utils;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Masters;
 using EvdeMex.App.ReversiD.Utils;
 using System.Collections;
 using System.Linq;

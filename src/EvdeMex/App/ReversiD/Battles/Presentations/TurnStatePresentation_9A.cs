@@ -1,4 +1,3 @@
-using EvdeMex.App.ReversiD.Battles.Utils;
 using EvdeMex.App.ReversiD.Utils;
 using System.Collections;
 using System.Linq;

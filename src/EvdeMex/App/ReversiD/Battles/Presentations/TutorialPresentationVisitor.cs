@@ -2,7 +2,6 @@ using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
-using EvdeMex.App.ReversiD.Battles.Light;
 using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Utils;

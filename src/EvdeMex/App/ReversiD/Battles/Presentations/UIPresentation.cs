@@ -49,7 +49,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 
         }
 
-		public static IEnumerator SlideOut(PlayerType type, bool totallyGone)
+		public static IEnumerator SlideOut(PlayerType type, bool totallyGone = false)
 		{
 			// The goal and the UI instances are resolved when the routine starts, so panels
 			// created later are included.
@@ -67,7 +67,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 			});
 		}
 
-		public static IEnumerator SlideIn(PlayerType type)
+		public static Routine2 SlideIn(PlayerType type)
 		{
 			return Routine2.Lazy(delegate
 			{

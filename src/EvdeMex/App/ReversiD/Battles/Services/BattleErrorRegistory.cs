@@ -35,7 +35,7 @@ namespace EvdeMex.App.ReversiD.Battles.Services {
 		/// </summary>
 		public static void RegisterAPIErrorStatus (APIStatus apiErrorStatus) {
 			if (_apiErrorStatus != null) {
-				Logger.Debug ("db dup register");
+				UnityEngine.Debug.Log ("db dup register");
 			}
 			_apiErrorStatus = apiErrorStatus;
 		}
@@ -54,7 +54,7 @@ namespace EvdeMex.App.ReversiD.Battles.Services {
 		/// </summary>
 		public static void RegisterError (Exception error) {
 			if (_error != null) {
-				Logger.Debug ("db dup register");
+				UnityEngine.Debug.Log ("db dup register");
 			}
 			_error = error;
 		}

@@ -243,7 +243,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 					disp.alpha = Mathf.Clamp01(v * 2);
 				},
 				BlinkType.SOFT,
-				start: -Mathf.PI / 2
+				startTime: -Mathf.PI / 2
 			);
 
 			Application.targetFrameRate = tmp;

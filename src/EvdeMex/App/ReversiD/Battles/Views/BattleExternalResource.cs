@@ -16,6 +16,19 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 		Cell_SAVOID,
 		Cell_QUESTION,
 		Cell_BLACKONLY,
-		Cell_WHITEONLY
+		Cell_WHITEONLY,
+		// The names the views and presentations use as well.
+		None,
+		CELL_REGION_BLACK,
+		CELL_REGION_WHITE,
+		CELL_SPECIAL_DMG_A,
+		CELL_SPECIAL_DMG_B,
+		CELL_SPECIAL_HEAL,
+		CELL_SPECIAL_QUESTION,
+		CELL_SPECIAL_SAVOID,
+		CELL_TRIBE_ALL,
+		CELL_TRIBE_DEMON,
+		CELL_TRIBE_DRAGON,
+		CELL_TRIBE_GOD,
 	}
 }

@@ -12,8 +12,6 @@ using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
 
 using pumpkin.display;
-using pumpkin.display.utils;
-using pumpkin.external;
 using pumpkin.events;
 using pumpkin.text;
 

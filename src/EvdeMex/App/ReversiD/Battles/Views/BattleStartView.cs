@@ -180,7 +180,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         {
             Loading = MainBattleBridge.CreateLoadingBar(null);
 
-            addChild(Loading);
+            addChild(Loading as DisplayObject);
             DisplayObject child = Loading as DisplayObject;
             // Loading is added before this check, so a non-DisplayObject bar stays in the list but
             // is never laid out and its progress is never reset.

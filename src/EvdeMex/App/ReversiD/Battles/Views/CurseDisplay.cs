@@ -7,7 +7,6 @@ using pumpkin.display;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Assets.Scripts.Utils;
 using EvdeMex.App.ReversiD.Common.Essentials;
 
 namespace EvdeMex.App.ReversiD.Battles.Views

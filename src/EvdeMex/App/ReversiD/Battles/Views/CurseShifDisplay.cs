@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Assets.Scripts.Battle.Data;
-using EvdeMex.App.ReversiD.Assets.Scripts.Utils;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
 using UnityEngine;

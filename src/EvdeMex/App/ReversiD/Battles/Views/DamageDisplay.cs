@@ -21,7 +21,7 @@ using EvdeMex.App.ReversiD.Battles.Core.ViewModels;
 
 namespace EvdeMex.App.ReversiD.Battles.Views
 {
-	public class DamageDisplay : FloatingObject2D, IDamageDisplay
+	public class DamageDisplay : FloatingObject2D, IDamageDisplay, ICalculatableDisplay
 	{
 		public BitmapFontDisplay		NumDisp					{ get; protected set; }
 		public HP_ModifierType			Type					{ get { return DmgVO.Type; } }

@@ -6,9 +6,7 @@ using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Presentations;
 using UnityEngine;
-using EvdeMex.App.ReversiD.Meta.Db;
 using EvdeMex.App.ReversiD.Meta;
-using EvdeMex.App.ReversiD.Meta.Master;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Views;
 

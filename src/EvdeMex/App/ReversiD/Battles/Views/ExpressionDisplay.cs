@@ -7,7 +7,6 @@ using EvdeMex.App.ReversiD.Utils.Essentials;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Presentations;
 using System.Collections.Generic;
-using EvdeMex.App.Common.DB;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Views;
 

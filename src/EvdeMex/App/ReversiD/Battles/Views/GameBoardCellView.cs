@@ -5,11 +5,9 @@ using UnityEngine;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Entities.Copies;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Utils.ThirdParties;
 
 namespace EvdeMex.App.ReversiD.Battles.Views
 {

@@ -6,10 +6,8 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Battles.Models;
-using EvdeMex.App.ReversiD.Battles.Presenters;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
-using EvdeMex.App.ReversiD.Battles.Scenes;
 
 namespace EvdeMex.App.ReversiD.Battles.Views {
 	public class GameBoardView : MonoBehaviour {

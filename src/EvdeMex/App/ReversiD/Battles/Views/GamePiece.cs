@@ -13,8 +13,8 @@ using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
-using LibUniSWF.Data;
 using UnityEngine;
+using DisplayObject = pumpkin.display.DisplayObject;
 using Easing = EvdeMex.App.ReversiD.Utils.Easing;
 
 namespace EvdeMex.App.ReversiD.Battles.Views
@@ -163,7 +163,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 				);
 		}
 
-		public IEnumerator RegisterChara(Material material, string assetId, string cardUqId, Tribe tribe, string skillID, int skillLv, bool hasRichVoice, string voiceId)
+		public IEnumerator RegisterChara(Material material, string assetId, string cardUqId, Tribe tribe, string skillID, int skillLv, bool hasRichVoice, string voiceId = null)
 		{
 			return Routine.Serial(
 				// build Thumbnail object

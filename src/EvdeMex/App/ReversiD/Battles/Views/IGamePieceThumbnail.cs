@@ -15,7 +15,11 @@ namespace EvdeMex.App.ReversiD.Battles.Views
     {
         WITHOUT_CAMERAZOOM,
         CAMERAZOOM,
-    }
+		// The names the views and presentations use as well.
+		DEFAULT,
+		NORMAL,
+		READY4C,
+	}
 
     /// <summary>
     /// A board piece image that battle views create, place, show and tear down.

@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Battles.Core.ViewModels;
-using EvdeMex.App.ReversiD.Battles.Effects;
 using EvdeMex.App.ReversiD.Common;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;

@@ -51,7 +51,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 							_container.scaleX = _container.scaleY = 0f;
 							visible = true;
 						})
-						.OnUpdate<float>(v =>
+						.OnUpdate(v =>
 						{
 							_container.alpha = v;
 							_container.scaleX = _container.scaleY = v;
@@ -59,7 +59,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 						.ToRoutine(),
 					Routine2.Wait(delay),
 					Tween.Create(1f, 0f, time_out, 0f, Easing.easeOutExpo)
-						.OnUpdate<float>(v =>
+						.OnUpdate(v =>
 						{
 							_container.alpha = v;
 							_container.scaleX = _container.scaleY = v;

@@ -6,7 +6,6 @@ using EvdeMex.App.ReversiD.Utils;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Assets;
 using UnityEngine;
-using EvdeMex.App.ReversiD.Battles.Assets;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Battles.Presentations;
@@ -81,7 +80,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
 			return Routine2.Parallel(
 				Tween.Create(0f, 1f, 0.2f, 0f, Easing.easeInOutExpo)
-					.OnUpdate<float>(v => icon.alpha = v)
+					.OnUpdate(v => icon.alpha = v)
 					.ToRoutine(),
 				CreateLight(icon),
 				AdjustIconPosition()
@@ -103,7 +102,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 				Routine2.Parallel(
 					CreateSmoke(icon),
 					Tween.Create(1f, 0f, 1f, 0f, Easing.easeOutExpo)
-						.OnUpdate<float>(v => icon.alpha = v)
+						.OnUpdate(v => icon.alpha = v)
 						.OnComplete(() => removeChild(icon))
 						.ToRoutine()
 				),
@@ -138,7 +137,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 			// it is built.
 			_adjustPos = Routine2.Lazy(() => Routine2.Parallel(icons.Values
 				.Select((icn, i) => Tween.Create(icn.x, GetX(i), 0.4f, 0.3f, Easing.easeInOutExpo)
-					.OnUpdate<float>(v => icn.x = v)
+					.OnUpdate(v => icn.x = v)
 					.ToRoutine())
 				.Cast<IEnumerator>()));
 
@@ -201,7 +200,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 						avoidIcon.visible = true;
 					}
 				})
-				.OnUpdate<float>(v => avoidIcon.alpha = v)
+				.OnUpdate(v => avoidIcon.alpha = v)
 				.OnComplete(() =>
 				{
 					if (targetAlpha == 0)

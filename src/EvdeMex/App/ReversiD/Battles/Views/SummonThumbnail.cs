@@ -2,11 +2,7 @@ using System.Collections;
 using pumpkin.geom;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Game.VO;
-using EvdeMex.App.ReversiD.Game;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Architecture;
-using EvdeMex.App.ReversiD.Activation;
 using EvdeMex.App.ReversiD.Common.Essentials;
 
 

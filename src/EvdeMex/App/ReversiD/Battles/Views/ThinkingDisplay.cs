@@ -3,7 +3,6 @@ using pumpkin.swf;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using System;
-using EvdeMex.App.ReversiD.Architecture;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Assets;

@@ -15,5 +15,11 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         STAGE_CLEAR,
         FINAL_BATTLE,
         EXTRA_BATTLE,
-    }
+		// The names the views and presentations use as well.
+		None,
+		Win,
+		Lose,
+		DeathPvP,
+		Clear,
+	}
 }

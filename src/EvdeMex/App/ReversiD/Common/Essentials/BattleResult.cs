@@ -10,6 +10,10 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         LOSE,
         CLEAR,
         GIVEUP,
-		NOGAME
+		NOGAME,
+		/// <summary>
+		/// Not decided yet (a battle under way).
+		/// </summary>
+		NONE
     }
 }

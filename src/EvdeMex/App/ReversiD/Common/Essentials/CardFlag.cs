@@ -10,6 +10,10 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         /// </summary>
         UNKNOWN,
         NEW,
-        PROTECTED
+        PROTECTED,
+        /// <summary>
+        /// No flag: the same value as UNKNOWN.
+        /// </summary>
+        NONE = UNKNOWN
     }
 }

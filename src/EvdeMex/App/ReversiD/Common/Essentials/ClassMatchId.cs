@@ -8,6 +8,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         /// so DI_0 is 21.
         /// </summary>
         UNKNOWN,
+        ALL = 1,
         BR_3 = 2,
         BR_2,
         BR_1,

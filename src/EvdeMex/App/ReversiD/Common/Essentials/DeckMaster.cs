@@ -10,5 +10,9 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         CONTROL,
         BEATDOWN,
         DECK,
+        NONE = UNKNOWN,
+        NULL = UNKNOWN,
+        Empty = UNKNOWN,
+        ALL = UNKNOWN,
     };
 }

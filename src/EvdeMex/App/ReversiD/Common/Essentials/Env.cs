@@ -10,5 +10,12 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         HELL,
         TITAN,
         EVENT,
+        /// <summary>
+        /// Day and night areas are the heaven and hell stages; Event is EVENT.
+        /// </summary>
+        DAY = HEAVEN,
+        NIGHT = HELL,
+        Event = EVENT,
+        NULL = UNKNOWN,
     }
 }

@@ -21,5 +21,6 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         GACHA = 8,
         REGIST_USER_NAME = 9,
         COMPLETED = 10,
+        COMPETE = COMPLETED,
     }
 }

@@ -19,5 +19,6 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
                 HEAL,
                 DRAIN,
                 CURSE,
+        NONE = UNKNOWN,
     };
 }

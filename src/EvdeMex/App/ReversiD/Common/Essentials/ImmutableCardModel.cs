@@ -241,9 +241,9 @@ namespace EvdeMex.App.ReversiD.Common.Essentials {
                 && other.ATK == ATK
                 && other.HP == HP
                 && other.SpecialEXP == SpecialEXP
-                && EvdeMex.App.ReversiD.Utils.ReversidUtils.IsEqualsDouble(other.GetTime, GetTime)
+                && EvdeMex.App.ReversiD.Common.Essentials.ReversidUtils.IsEqualsDouble(other.GetTime, GetTime)
                 && other.EXP == EXP
-                && EvdeMex.App.ReversiD.Utils.ReversidUtils.IsEqualsFloat(other.EXPProgress, EXPProgress)
+                && EvdeMex.App.ReversiD.Common.Essentials.ReversidUtils.IsEqualsFloat(other.EXPProgress, EXPProgress)
                 && other.CurrentLevelEXP == CurrentLevelEXP
                 && other.NextLevelEXP == NextLevelEXP
                 && other.IsBusy == IsBusy
@@ -252,8 +252,8 @@ namespace EvdeMex.App.ReversiD.Common.Essentials {
                 && (other.Skill_Primary == null ? (object)Skill_Primary == null : other.Skill_Primary.Equals(Skill_Primary))
                 && (other.Skill_Secondary == null ? (object)Skill_Secondary == null : other.Skill_Secondary.Equals(Skill_Secondary))
                 && other.EvolutionCards == EvolutionCards
-                && EvdeMex.App.ReversiD.Utils.ReversidUtils.IsEqualsFloat(other.BaseEXP, BaseEXP)
-                && EvdeMex.App.ReversiD.Utils.ReversidUtils.IsEqualsFloat(other.CoefficientNeedPowerUpGold, CoefficientNeedPowerUpGold)
+                && EvdeMex.App.ReversiD.Common.Essentials.ReversidUtils.IsEqualsFloat(other.BaseEXP, BaseEXP)
+                && EvdeMex.App.ReversiD.Common.Essentials.ReversidUtils.IsEqualsFloat(other.CoefficientNeedPowerUpGold, CoefficientNeedPowerUpGold)
                 && other.MaxLevel == MaxLevel
                 && other.CardType == CardType
                 && other.ReferenceNo == ReferenceNo

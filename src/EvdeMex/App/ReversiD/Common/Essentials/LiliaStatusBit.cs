@@ -12,5 +12,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         POWER_UP,//パワーアップ
         DAIRY_COLOSSEUM, //日替わりコロシアム
         CLASSMATCH,//クラスマッチ
+        INACTIVE = UNKNOWN,
+        NON_TAB = UNKNOWN,
     }
 }

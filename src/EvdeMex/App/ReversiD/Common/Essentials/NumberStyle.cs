@@ -126,5 +126,22 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         TOWER_GOLD164, //タワー
 
         CUSTOM_LIGHT_YELLOW100i,    // カスタムバトル用黄色
+        // Styles named by the views that have no art of their own yet.
+        CYAN,
+        DAMAGE,
+        ENERGY,
+        GOLD75,
+        GREEN,
+        NUMBER_SHADOW_PINK100,
+        None,
+        PURE_GREEN42,
+        PURE_ORANGE100,
+        PURE_PINK92,
+        PURE_YELLOW100,
+        PURE_YELLOW76,
+        PURPLE,
+        RED,
+        SUNRISE57,
+        WHITE,
     }
 }

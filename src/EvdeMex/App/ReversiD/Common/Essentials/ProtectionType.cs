@@ -13,6 +13,8 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         ATK,
         SKILL,
         BOTH,
-        DRAGON_SCALE
+        DRAGON_SCALE,
+        NONE = UNKNOWN,
+        ITEM = ATK,
     }
 }

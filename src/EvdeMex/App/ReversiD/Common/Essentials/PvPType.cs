@@ -13,5 +13,6 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         CUP,			//カップ戦
         BW,				//BW対戦        
         CB,
+        CHALLENGERS_BATTLE = CB,
     }
 }

@@ -13,6 +13,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
 	    A,
 	    A_plus,
 	    S,
-	    S_plus
+	    S_plus,
+        RR = A,
     }
 }

@@ -30,7 +30,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
             return ((float)width / (float)height) <= 0.5111313f;  // W / H
         }
         
-        public static bool IsEqualsFloat(float a, float b)
+        public static bool IsEqualsFloat(this float a, float b)
         {
             return Utils.Essentials.STMath.RoundToInt(a * 100) == Utils.Essentials.STMath.RoundToInt(b * 100);
         }

@@ -36,5 +36,6 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         DELAY,
         DRAGON_SCALE,
 	    PREDATOR,       // デバフカウンター
+        NONE,           // 種類なし（UNKNOWNとは別に、効果の種類が付いていないことを表す）
     }
 }

@@ -14,6 +14,8 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         DMG_B, //特殊ダメージマス
         SAVOID, //特殊回避マス
         QUESTION, //クエスチョンマス
-        TREASURE //宝箱マス
+        TREASURE, //宝箱マス
+        NONE = UNKNOWN,
+        None = UNKNOWN,
     }
 }

@@ -12,6 +12,9 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         DEMON,
         DRAGON,
         GIANT,
-        ALL
+        ALL,
+        NONE = UNKNOWN,
+        None = UNKNOWN,
+        Neutral = UNKNOWN,
     }
 }

@@ -23,6 +23,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         OTHELLONIAN_PVP_CAMPAIGN = 22,
         CHANGE_DEVICE_INCENTIVE,
         FAVORITE_NAVIGATION,
-        CLASSMATCH_DECK_ALERT
+        CLASSMATCH_DECK_ALERT,
+        NONE = UNKNOWN
     }
 }

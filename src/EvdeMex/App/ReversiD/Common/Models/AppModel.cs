@@ -175,6 +175,16 @@ namespace EvdeMex.App.ReversiD.Common.Models
             return (T)Convert.ChangeType(jsonNode[key].Value, typeof(T));
         }
 
+        public static string ParseJSONValue(JSONNode jsonNode, string key, string defaultValue)
+        {
+            return ParseJSONValue<string>(jsonNode, key, defaultValue);
+        }
+
+        public static T ParseJSONValue<T>(JSONNode jsonNode, string key)
+        {
+            return ParseJSONValue(jsonNode, key, default(T));
+        }
+
         public static T ParseEnum<T>(JSONNode jsonNode, string key, T defaultValue)
         {
             string value = ParseJSONValue(jsonNode, key, defaultValue.ToString());

@@ -216,7 +216,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
                         controller.Destroy();
                         controller = null;
                     });
-                    controller.Appear();
+                    controller.Appear(true);
                 },
                 (apiError) =>
                 {
@@ -470,7 +470,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
 
                     PresentChangeDeviceWebView();
                 });
-            modal.Appear();
+            modal.Appear(true);
         }
 
         private IEnumerator InitGooglePlay()
@@ -618,7 +618,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
 
                 if (closeCallback != null) closeCallback(param);
             });
-            controller.Appear();
+            controller.Appear(true);
         }
     }
 }

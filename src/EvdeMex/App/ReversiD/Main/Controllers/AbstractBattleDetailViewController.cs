@@ -5,8 +5,6 @@ using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Models.Apis;
-using EvdeMex.App.ReversiD.Models.Socket;
 using EvdeMex.App.ReversiD.Utils;
 using pumpkin.display;
 using System;
@@ -74,8 +72,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
 				return base.PreferredNavigationBarTitleIcon();
 			}
 			return (mArea.IsEvent) 
-				? NavigationBarTitleIcon.PURPLE_ONE_PIECE 
-				: NavigationBarTitleIcon.GREEN_ONE_PIECE; 
+				? NavigationBarTitleIcon.EVENT 
+				: NavigationBarTitleIcon.QUEST; 
 		}
 		
 		protected virtual void AddViews() {
@@ -151,7 +149,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
 			DisconnectPvP();
 
 			bool isTowerBattle = (area is TowerAreaModel);
-			DeckType deckType = isTowerBattle ? DeckType.TOWER_BATTLE : DeckType.QUEST;
+			DeckType deckType = isTowerBattle ? DeckType.TOWER : DeckType.NORMAL;
 			
 			SelectBattleDeckViewController vc = new SelectBattleDeckViewController(this.NavigationController.ContentView, true, deckType, area);
 			// デッキを決定した後
@@ -229,7 +227,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
 			
 			// The deck type is worked out again from the area, the same way as when the deck was
 			// chosen.
-			DeckType deckType = ((area is TowerAreaModel) ? DeckType.TOWER_BATTLE : DeckType.QUEST);
+			DeckType deckType = ((area is TowerAreaModel) ? DeckType.TOWER : DeckType.NORMAL);
 			api.Send(deck.No, deckType);
 		}
 

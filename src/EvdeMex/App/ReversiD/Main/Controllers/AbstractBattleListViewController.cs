@@ -6,13 +6,10 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
     using pumpkin.display;
 
     using EvdeMex.App.ReversiD.Views;
-    using EvdeMex.App.ReversiD.Models.Entity.Trophy;
-    using EvdeMex.App.ReversiD.Models.Entity.Quest;
     using EvdeMex.App.ReversiD.Common.Essentials;
     using EvdeMex.App.ReversiD.Controllers;
     using EvdeMex.App.ReversiD.Utils;
     using EvdeMex.App.ReversiD.Alerts;
-    using EvdeMex.App.ReversiD.Views.JoshinTutorial;
     using EvdeMex.App.ReversiD.Assets;
     using EvdeMex.App.ReversiD.Main.Views;
 
@@ -264,7 +261,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         protected int GetEventBattleTypeIndex(BattleEventType eventType)
         {
             var index = 0;
-            if (eventType == BattleEventType.NONE || mActiveBattleList == null)
+            if (eventType == BattleEventType.UNKNOWN || mActiveBattleList == null)
             {
                 return -1;
             }

@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Main.Controllers.Event.Listener;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
@@ -39,7 +38,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         private CardSortMenuViewController mSortViewController;
         private MultiFilterViewController mFilterViewController;
 
-        public AbstractCardBoxViewController(DisplayObjectContainer container, DeckType targetDecKType, DeckValidator deckValidator)
+        public AbstractCardBoxViewController(DisplayObjectContainer container, DeckType targetDecKType, DeckValidator deckValidator = null)
             : base(container)
         {
             mDeckValidator = deckValidator;

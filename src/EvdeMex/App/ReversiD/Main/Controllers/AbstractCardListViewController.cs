@@ -1,5 +1,4 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Main.Controllers.Event.Listener;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;

@@ -193,7 +193,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			}
 		}
 
-		protected void OnAPIError(APIError apiError, bool isPop, Action closeCallback = null)
+		protected void OnAPIError(APIError apiError, bool isPop = true, Action closeCallback = null)
 		{
 			StopAppearTask();
 			MainScene.Instance.Unlock();

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
+using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;

@@ -8,7 +8,6 @@ using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Backend;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Prefs;
 

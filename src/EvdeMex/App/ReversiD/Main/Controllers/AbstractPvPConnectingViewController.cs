@@ -5,7 +5,6 @@ using EvdeMex.App.ReversiD.Main.PvP;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Main.Requests.Controllers;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Common.Models;
 

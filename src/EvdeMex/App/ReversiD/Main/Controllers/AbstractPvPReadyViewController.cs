@@ -3,7 +3,6 @@ using pumpkin.events;
 
 using EvdeMex.App.ReversiD.Main.PvP;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Requests;
 using EvdeMex.App.ReversiD.Main.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers

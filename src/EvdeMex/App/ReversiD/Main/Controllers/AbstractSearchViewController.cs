@@ -184,7 +184,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
             } else {
                 // Invite returns whether the invitation could start; on false the player sees an
                 // alert and the preparation is cancelled.
-                mIsConnectingOpponent = Ready.Invite(ReadyType, opponent, GetBoaradId());
+                mIsConnectingOpponent = Ready.Invite(ReadyType, opponent, GetBoaradId(), null);
                 if (!mIsConnectingOpponent) {
                     Alert.Create(CameraHelper.AlertLayer, "戰鬥邀請", "無法進入戰鬥準備，請稍後再試", (alert, index) => {
                     }, "關閉", "sfx_sys005");

@@ -14,7 +14,6 @@ using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Prefs;
-using EvdeMex.App.ReversiD.Main.Taskers;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Views;
@@ -614,7 +613,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			} );
 		}
 
-		protected void PresentModalPurchaseController( bool closeOnPurchased, bool connectLiveServerOnDestroy, ImmutablePurchaseSaleModel saleProduct, Content destinationContent = Content.UNKNOWN, Action<bool, Content> closeCallback = null )
+		protected void PresentModalPurchaseController( bool closeOnPurchased = false, bool connectLiveServerOnDestroy = true, ImmutablePurchaseSaleModel saleProduct = null, Content destinationContent = Content.UNKNOWN, Action<bool, Content> closeCallback = null )
 		{
 			PurchaseNavigationController controller = null;
 			controller = new PurchaseNavigationController( CameraHelper.ModalLayer, closeOnPurchased, connectLiveServerOnDestroy, saleProduct, ( bool purchased, Content toContent ) => {

@@ -32,7 +32,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         protected void StartAppearTask()
         {
-            MainScene.Instance.Lock(updatingIndicator: true);
+            MainScene.Instance.Lock(true);
             // The bundle must finish loading before the step below builds views from its clips;
             // the two steps run in this order.
             RunAppearTask(new IEnumerator[2] {
@@ -85,7 +85,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             int battleStaminaNow = BattleAreaHelper.GetBattleStaminaNow(mArea);
             mFooter_mc = new BattleStartFooterView(delegate {
                 CheckCanPlayBattle();
-            }, mIsUsingCurrentTab: false);
+            }, isStaminaTextVisible: false);
             // The stamina shown is read once when the footer is built and changes only when the
             // views are rebuilt.
             mFooter_mc.Update(battleStaminaNow, 0);
@@ -167,7 +167,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         private void StartReady()
         {
-            ImmutableBattleAreaModel area = mBWMatchInfo.BattleArea;
+            BWMatchAreaModel area = mBWMatchInfo.BattleArea;
             BWMatchReadyInfoModel readyInfo = new BWMatchReadyInfoModel(area.Team, area);
             PvPReadyHelper.StartBWMatch(readyInfo);
         }

@@ -68,7 +68,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         {
             // The lock is released only on success; on error OnAPIError handles it, with retry
             // allowed.
-            MainScene.Instance.Lock(updatingIndicator: true);
+            MainScene.Instance.Lock(true);
             BWMatchFriendAPI apiObject = new BWMatchFriendAPI(UserManager.Instance.Session);
             apiObject.RegisterCallback(delegate (AppAPI sender, UserListModel<FriendModel> list)
             {
@@ -77,7 +77,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
                 AddListView();
             }, delegate (AppAPI sender, APIError apiError)
             {
-                OnAPIError(apiError, canRetry: true);
+                OnAPIError(apiError, isPop: true);
             });
             apiObject.Send(mBWMatchId, mBWMatchTeam);
         }

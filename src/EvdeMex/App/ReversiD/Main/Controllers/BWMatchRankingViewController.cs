@@ -93,7 +93,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // Clearing the list is required because RetrieveRanking skips the fetch while a list
             // is already held.
             mRankingList = null;
-            MainScene.Instance.Lock(updatingIndicator: true);
+            MainScene.Instance.Lock(true);
             RunAppearTask(new IEnumerator[2]
             {
                 RetrieveRanking(mBWMatchInfo.BattleArea.Id, GetNameByIndex(newIndex)),
@@ -107,7 +107,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         private void StartAppearTask()
         {
-            MainScene.Instance.Lock(updatingIndicator: true);
+            MainScene.Instance.Lock(true);
             RunAppearTask(
                 LoadSwfBundles(LinkageSWF.CLASSMATCH_RANKING),
                 RetrieveRanking(mBWMatchInfo.BattleArea.Id, GetNameByIndex(mDefaultTabIndex)),

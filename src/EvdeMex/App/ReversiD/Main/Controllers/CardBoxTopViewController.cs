@@ -228,7 +228,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
             // Pushes the top view below the bonus plate; with no plate the offset is 0.
             var offset = mBonusPlateView_mc == null ? 0f : mBonusPlateView_mc.BaseHeight;
-            mTopView_mc = new CardBoxTopView(offset, Utils.LayoutUtils.RECT_EXCLUDE_PROFILE_HEADER_NAV_BAR,
+            mTopView_mc = new CardBoxTopView(offset, EvdeMex.App.ReversiD.Utils.LayoutUtils.RECT_EXCLUDE_PROFILE_HEADER_NAV_BAR,
                 content =>
                 {
                     // Choosing a tile routes through ReadyToContent. Once loading is done this

@@ -413,7 +413,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         {
             CardBoxProtectAPI api = new CardBoxProtectAPI(UserManager.Instance.Session);
             api.RegisterCallback(delegate (AppAPI sender, string uqid, bool isProtected) {
-                mDisplayCard.Flag = isProtected ? CardFlag.PROTECT : CardFlag.NONE;
+                mDisplayCard.Flag = isProtected ? CardFlag.PROTECTED : CardFlag.NONE;
                 UnlockStage();
                 mDetailView_mc.Footer.UpdateProtect();
                 UserManager.Instance.UpdateCardIfRequired(mDisplayCard);

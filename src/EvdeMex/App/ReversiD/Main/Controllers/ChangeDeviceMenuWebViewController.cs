@@ -5,7 +5,6 @@ using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Models.Parsers;
 using EvdeMex.App.ReversiD.Common.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers {

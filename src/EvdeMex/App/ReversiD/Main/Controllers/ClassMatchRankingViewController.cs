@@ -82,7 +82,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
     {
       // Makes the method safe to call again when a tab reloads, without stacking two lists.
       this.RemoveRankingView();
-      this.mRankingList_mc = new ListView<RankingClassMatchCell>(LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_COMMON, "TextEmptyRanking"), (Func<RankingClassMatchCell>) (() => this.CreateRankingCell()), new Action<RankingClassMatchCell>(this.UpdateRankingCell), (Action<RankingClassMatchCell>) null, (Action<RankingClassMatchCell>) null);
+      this.mRankingList_mc = new ListView<RankingClassMatchCell>(LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_COMMON, "TextEmptyRanking"), (Func<RankingClassMatchCell>) (() => this.CreateRankingCell()), new Action<RankingClassMatchCell>(this.UpdateRankingCell), (Action) null, (Func<int, float>) null);
       this.mRankingList_mc.UpdateTableRect(this.RankingRect, 0.0f, 35f, 30f, 0.0f);
       // Sets the cell count once; a different count needs the view rebuilt.
       this.mRankingList_mc.UpdateCellCount(this.mRankingList.Count);

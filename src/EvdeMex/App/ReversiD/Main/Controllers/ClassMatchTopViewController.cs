@@ -56,7 +56,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
       if (this.NavigationController != null)
       {
         NavigationBarRightItemDetail barRightItemDetail = new NavigationBarRightItemDetail((Action) (() => this.PresentDetailWebViewController()));
-        this.NavigationController.NavigationBar.SetRightItem((INavigationBarItem) barRightItemDetail, 12f);
+        this.NavigationController.NavigationBar.SetRightItem((NavigationBarRightItem) barRightItemDetail, 12f);
       }
       // The appear task starts only after the tutorial panel has been shown or skipped.
       this.ShowLiliaNavPanelIfRequired(LiliaStatusBit.CLASSMATCH, (Action) (() => this.StartAppearTask()));
@@ -67,7 +67,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
       this.DestroySeasonReportMenuViewController();
       // The right item is cleared before base.Disappear, while NavigationController can still be
       // reached.
-      this.NavigationController.NavigationBar.SetRightItem((INavigationBarItem) null, 12f);
+      this.NavigationController.NavigationBar.SetRightItem((NavigationBarRightItem) null, 12f);
       this.RemoveViews();
       base.Disappear(animated);
     }
@@ -162,7 +162,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         // Views are torn down while the modal is open and rebuilt when it closes, picking up any
         // deck change.
         this.RemoveViews();
-        this.PresentEventDeckModalNavigationController(DeckType.CLASS_MATCH, targetDeckNo, PvPReadyType.CM, (ISelectMenuInfo) null, true, true, (Action<EventDeckModalNavigationController>) (sender => this.AddViews()));
+        this.PresentEventDeckModalNavigationController(DeckType.CLASS_MATCH, targetDeckNo, PvPReadyType.CM, (BattleAreaModel) null, true, true, (Action<EventDeckModalNavigationController>) (sender => this.AddViews()));
       }
     }
 

@@ -109,12 +109,12 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             {
                 ShowLiliaNavPanelIfRequired(
                     LiliaStatusBit.DAIRY_COLOSSEUM, () => {
-                        mColosseumView_mc.StartAnimation(didGetReward, true);
+                        mColosseumView_mc.StartAnimation(didGetReward, true, 0f);
                     });
             }
             else
             {
-                mColosseumView_mc.StartAnimation(didGetReward, true);
+                mColosseumView_mc.StartAnimation(didGetReward, true, 0f);
             }
 
         }

@@ -5,13 +5,9 @@ using pumpkin.text;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Controllers;
-using EvdeMex.App.ReversiD.Main.Effects;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Play.Naviations;
-using EvdeMex.App.ReversiD.Sounds;
-using EvdeMex.App.ReversiD.Texts;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers

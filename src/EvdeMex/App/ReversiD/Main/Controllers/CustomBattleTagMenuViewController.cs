@@ -8,7 +8,6 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Controllers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Texts;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers

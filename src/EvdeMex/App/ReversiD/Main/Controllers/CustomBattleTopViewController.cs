@@ -8,12 +8,8 @@ using pumpkin.display;
 
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Texts;
 using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Managers;
-using EvdeMex.App.ReversiD.Events;
 using EvdeMex.App.ReversiD.Views;
-using EvdeMex.App.ReversiD.NativePlugins;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Controllers;
 using EvdeMex.App.ReversiD.Main.Models;

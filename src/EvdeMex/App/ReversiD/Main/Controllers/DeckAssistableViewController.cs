@@ -212,7 +212,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
                         mSelectedAssistDeckMaster = mDeckAssistMenuViewController.ActiveDeckMaster;
                         // A custom assist is built when either a cost or a non-NORMAL deck master
                         // was chosen.
-                        if(mSelectedAssistDeckCost > 0 || mSelectedAssistDeckMaster != ReversiD.Common.Essentials.DeckMaster.NORMAL) {
+                        if(mSelectedAssistDeckCost > 0 || mSelectedAssistDeckMaster != ReversiD.Common.Essentials.DeckMaster.UNKNOWN) {
                             // コストが0の時は、デフォルトのコストを利用する
                             int cost = mSelectedAssistDeckCost <= 0 ? mActiveDeckAssist.AssistCost : mSelectedAssistDeckCost;
                             mActiveDeckAssist = new CustomDeckAssistModel(cost, mSelectedAssistDeckMaster);

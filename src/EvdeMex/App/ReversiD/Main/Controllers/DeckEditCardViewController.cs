@@ -63,7 +63,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				return;
 			}
 
-			if (thumb.DisableReason != DisableReason.UNKNOWN) {
+			if (thumb.DisableReason != CardDisableReason.OK) {
 				ShowDisableReasonAlert (thumb.DisableReason, thumb.Card);
 				return;
 			}

@@ -1,4 +1,3 @@
-using LibUniSWF;
 using pumpkin.display;
 using pumpkin.events;
 using System;

@@ -58,7 +58,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         protected override CardFilterInfoList CreateCardFilterInfoList()
         {
-            return CardFilterFactory.CreateEventNotification();
+            return CardFilterFactory.CreateEventNotification(null);
         }
 
         protected override List<ImmutableCardModel> GetAllCardList()

@@ -1,4 +1,5 @@
 using EvdeMex.App.ReversiD.Alerts;
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Events;
@@ -90,7 +91,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				// ガチャ開催中かどうか
 				if (!this.mGachaList.Status.IsMaintenance && this.mGachaList.IsEmpty)
 					{
-						Alert.Create(CameraHelper.AlertLayer, "\u8f49\u86cb", "現在ガチャが開催されていません。マスター設定を確認してください。", null, "關閉");
+						Alert.Create(CameraHelper.AlertLayer, "\u8f49\u86cb", "現在ガチャが開催されていません。マスター設定を確認してください。", (System.Action<IAlert, int>)null, "關閉");
 						return;
 					}
 					this.AddTopView();

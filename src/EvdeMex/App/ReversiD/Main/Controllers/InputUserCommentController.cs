@@ -1,6 +1,5 @@
 using pumpkin.display;
 using pumpkin.events;
-using EvdeMex.App.ReversiD.Main.Enums;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;

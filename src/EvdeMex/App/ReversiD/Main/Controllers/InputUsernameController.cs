@@ -2,7 +2,6 @@ using pumpkin.display;
 using pumpkin.events;
 
 using EvdeMex.App.ReversiD.Alerts;
-using EvdeMex.App.ReversiD.Main.Enums;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;

@@ -2,14 +2,11 @@ using System;
 
 using pumpkin.display;
 
-using EvdeMex.App.ReversiD.UI;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
-using EvdeMex.App.ReversiD.Main.Templates;
-using EvdeMex.App.ReversiD.Main.Transitions;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Utils;
@@ -132,7 +129,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		public void ShowWhenCompletedStatus(ImmutableLiliaRewardModel newReward)
 		{
 			// nullチェック
-			if (newReward == null || newReward.NewLiliaStatus == null || newReward.TargetBit == LiliaStatusBit.NONE)
+			if (newReward == null || newReward.NewLiliaStatus == null || newReward.TargetBit == LiliaStatusBit.UNKNOWN)
 			{
 				Close(Content.UNKNOWN);
 				return;
@@ -240,7 +237,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			{
 				// NONE means no step was chosen, so nothing is logged; the panel still closes,
 				// with the destination mapped from the bit.
-				if (selectedStatusBit != LiliaStatusBit.NONE)
+				if (selectedStatusBit != LiliaStatusBit.UNKNOWN)
 				{
 					LiliaLogAPI.Send(UserManager.Instance.Session, selectedStatusBit);
 				}

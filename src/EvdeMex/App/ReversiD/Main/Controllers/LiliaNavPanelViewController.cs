@@ -8,7 +8,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Controllers;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Transitions;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Views;

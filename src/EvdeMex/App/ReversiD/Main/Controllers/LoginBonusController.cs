@@ -15,7 +15,6 @@ using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Caches;
-using EvdeMex.App.ReversiD.UI;
 using EvdeMex.App.ReversiD.Views;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
@@ -429,7 +428,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				new DateTime(Now.Year, Now.Month, Now.Day, DateList[0].Hour, DateList[0].Minute, DateList[0].Second).AddDays(1);
 
 			// 次回の時刻が決まったのでUNIX時刻にして返す
-			return (nextDate.ToUtcUnixTime());
+			return (DateTimeUtils.ToUtcUnixTime(nextDate));
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Alerts;
-using EvdeMex.App.ReversiD.API.Friend;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Interfaces;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using EvdeMex.App.ReversiD.Alerts;
-using EvdeMex.App.ReversiD.App;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Helpers;
@@ -13,7 +12,6 @@ using EvdeMex.App.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.events;
 using UnityEngine;
-using Environment = EvdeMex.App.ReversiD.App.Environment;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {

@@ -51,6 +51,14 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             EnabledBackHardKey(true);
         }
 
+        /// <summary>
+        /// Shows the page animated, as callers that set a hash or context before showing do.
+        /// </summary>
+        public void Appear()
+        {
+            Appear(true);
+        }
+
         public override void Disappear(bool animated)
         {
             base.Disappear(animated);

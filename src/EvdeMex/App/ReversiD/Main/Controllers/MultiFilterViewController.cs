@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Common;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Printer;
-using EvdeMex.App.ReversiD.Common.Event;
-using EvdeMex.App.ReversiD.Main.Constants;
-using EvdeMex.App.ReversiD.Main.Managers;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Presenters;
 using EvdeMex.App.ReversiD.Main.Views;
-using Pumpkin.Display;
-using Pumpkin.Events;
+using pumpkin.display;
+using pumpkin.events;
 using SakashoAPI;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers

@@ -8,10 +8,8 @@ using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Controls;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.UIControls;
-using EvdeMex.App.ReversiD.Main.Deprecated;
 
 using System;
 using System.Collections;
@@ -78,7 +76,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
 
     private CustomBattleAreaInputModel mInput;
 
-    public CustomBattleEntryListViewController(DisplayObjectContainer container, BattleSearchType searchType, CustomBattleAreaInputModel input) : base(container) {
+    public CustomBattleEntryListViewController(DisplayObjectContainer container, BattleSearchType searchType, CustomBattleAreaInputModel input = null) : base(container) {
       Content = Content.CUSTOM_BATTLE_ENTRY_LIST;
 
       mSearchType = searchType;
@@ -369,7 +367,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
           });
         },
         () => {
-          Alert.Create(CameraHelper.AlertLayer, "戰鬥開始", $"現在大會還尚未開始。", null, "關閉");
+          Alert.Create(CameraHelper.AlertLayer, "戰鬥開始", $"現在大會還尚未開始。", (Action<IAlert, int>)null, "關閉");
         },
         false);
 
@@ -589,7 +587,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
 
       // 参加人数が規定数不足時(短縮開始できない場合)
       if (mBattleArea.IsShortUserNum) {
-        Alert.Create(CameraHelper.AlertLayer, alertTitle, "尚未達到最低參加人數。", null, "關閉");
+        Alert.Create(CameraHelper.AlertLayer, alertTitle, "尚未達到最低參加人數。", (Action<IAlert, int>)null, "關閉");
         return;
       }
 

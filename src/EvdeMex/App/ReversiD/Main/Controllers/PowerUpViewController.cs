@@ -381,7 +381,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // The character asset is preloaded before the animation starts; the lock stays on
             // until it is ready.
             var controllRoutine = Routine2.Serial(
-                AssetBundleUtils.PreloadCharas(assetIds, UnityUtils.IsTablet ? "Main" : "512"),
+                AssetBundleUtils.PreloadCharas(assetIds, UnityUtils.IsTablet ? "Main" : "512", true),
                 Routine2.Func(() =>
                 {
                     MainScene.Instance.Unlock();

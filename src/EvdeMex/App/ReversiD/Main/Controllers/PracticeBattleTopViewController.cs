@@ -9,7 +9,6 @@ using PracticeBattleTopView = EvdeMex.App.ReversiD.Main.Views.PracticeBattleTopV
 
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.NativePlugins;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Main.Helpers;
@@ -89,7 +88,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
           // A pending practice request carried in the navigation options is started once the views
           // exist. SINGLE means no request.
-          if (CurrentNavigationOptions.PvPReadyType != PvPReadyType.SINGLE) {
+          if (CurrentNavigationOptions.PvPReadyType != PvPReadyType.UNKNOWN) {
             MoveToPvPReady(CurrentNavigationOptions.PvPReadyType);
           }
         })

@@ -9,7 +9,6 @@ using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Main.Requests.Controllers;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers

@@ -11,7 +11,6 @@ using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Requests.Controllers;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {

@@ -6,7 +6,6 @@ using pumpkin.events;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Requests.Controllers;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {

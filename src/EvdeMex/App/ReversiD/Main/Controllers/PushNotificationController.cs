@@ -9,6 +9,7 @@ using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Notifications;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Utils;
+using EvdeMex.App.ReversiD.Main.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {

@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Alerts;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
@@ -244,7 +243,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			ResetViewController(readyInfo);
 
 			// Cup colosseum areas use the CUP_PVP deck type; other areas use COLOSSEUM.
-			var deckType = ReadyInfo.TargetBattleArea.IsCupColosseum ? DeckType.CUP_PVP : DeckType.COLOSSEUM;
+			var deckType = ReadyInfo.TargetBattleArea.IsCupColosseum ? DeckType.CUP : DeckType.NORMAL;
 			var viewController = new SelectDeckColosseumViewController(ContentView, deckType);
 			viewController.SetSeClickEnabled(ReadyInfo.TargetBattleArea.StageSelectClick);
             PushViewController(viewController);

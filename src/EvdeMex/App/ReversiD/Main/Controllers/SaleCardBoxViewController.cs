@@ -27,7 +27,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
     private SaleStatusView mStatus_mc;
 
     public SaleCardBoxViewController(DisplayObjectContainer container)
-      : base(container, DeckType.NORMAL, (CardSearchSortOptions) null)
+      : base(container, DeckType.NORMAL, (DeckValidator) null)
     {
       this.Content = Content.CARD_BOX_SALE;
       this.Title = "販售";
@@ -104,7 +104,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
     private void AddStatusView()
     {
       this.mStatus_mc = new SaleStatusView((Action<SaleStatusView>) (sender => this.ConfirmSale()), (Action<SaleStatusView>) (sender => this.ClearSaleCards()));
-      this.AddToBottomCenter((DisplayObject) this.mStatus_mc, 10f);
+      this.AddToBottomCenter(this.mStatus_mc, 10f);
     }
 
     private void RemoveStatusView()
@@ -154,7 +154,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
     private void PresentCardDetail(CardThumbnail thumb)
     {
-      this.PresentNavigatablePosessionCardDetail(thumb.Card as MutableCardModel, (INavigationOptions) null, true, this.mDeckValidator, (Action<Content, ImmutableCardModel>) ((toContent, targetCard) => { }), (Action<ImmutableCardModel>) (saledCard =>
+      this.PresentNavigatablePosessionCardDetail(thumb.Card as MutableCardModel, (CardSpecialInfo) null, true, this.mDeckValidator, (Action<Content, ImmutableCardModel>) ((toContent, targetCard) => { }), (Action<ImmutableCardModel>) (saledCard =>
       {
         // A non-null card means it was sold from the detail view, so it leaves both the selection
         // and the box.

@@ -123,7 +123,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             }
             else
             {
-                PushOpponentListIfRequired(ReadyType);
+                PushOpponentListIfRequired(ReadyType, null);
             }
         }
 

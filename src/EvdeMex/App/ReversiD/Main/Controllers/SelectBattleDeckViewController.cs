@@ -133,7 +133,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         public override NavigationBarTitleIcon PreferredNavigationBarTitleIcon()
         {
             return mBattleArea == null ? base.PreferredNavigationBarTitleIcon()
-                : mBattleArea.IsEvent ? NavigationBarTitleIcon.EVENT : NavigationBarTitleIcon.MY_DECK;
+                : mBattleArea.IsEvent ? NavigationBarTitleIcon.EVENT : NavigationBarTitleIcon.CARD_BOX;
         }
 
 		// MAIN METHOD
@@ -332,7 +332,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			var currentDeckType = mCurrentDeckList.Type;
 			// The button always offers the other list type: from trial it leads to COIN_REEL_DECK,
 			// from any other it leads to trial.
-			var switchDeckType = (currentDeckType == DeckType.TRIAL_DECK) ? DeckType.COIN_REEL_DECK : DeckType.TRIAL_DECK;
+			var switchDeckType = (currentDeckType == DeckType.TRIAL_DECK) ? DeckType.NORMAL : DeckType.TRIAL_DECK;
 			string linkageName = null;
 			switch (switchDeckType) {
 			case DeckType.TRIAL_DECK: linkageName = "SwitchTrialDeckButton"; break; // トライアルチケット

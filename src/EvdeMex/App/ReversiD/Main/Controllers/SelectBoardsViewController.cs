@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using pumpkin.display;
-using EvdeMex.App.ReversiD.Accessors;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Main.Helpers;

@@ -1,6 +1,7 @@
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Main.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {

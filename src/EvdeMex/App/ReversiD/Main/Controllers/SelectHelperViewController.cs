@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Assets;

@@ -6,7 +6,6 @@ using System.Linq;
 using pumpkin.display;
 using pumpkin.events;
 
-using LibUniSWF;
 
 using UnityEngine;
 using UnityEngine.Profiling;

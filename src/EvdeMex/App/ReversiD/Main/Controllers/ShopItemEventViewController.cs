@@ -2,7 +2,6 @@ using System.Collections;
 
 using pumpkin.display;
 
-using LibUniSWF;
 
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using HttpStatusCode = System.Net.HttpStatusCode;
 using pumpkin.display;
 using pumpkin.events;
 
-using LibUniSWF;
 
 using UnityEngine;
 using UnityEngine.Profiling;
@@ -14,6 +13,7 @@ using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Events;
+using EvdeMex.App.ReversiD.Main.Helpers;
 
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Utils;

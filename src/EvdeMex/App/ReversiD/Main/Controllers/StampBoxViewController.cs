@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Main.Helpers;
@@ -90,7 +91,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         //--------------------------------------
 		protected virtual void UpdateStampFilterInfoList()
 		{
-			mFilterInfoList = StampFilterFactory.Create(mStampSet);
+			mFilterInfoList = StampFilterFactory.Create(mStampSet, null);
 		}
 		
 		protected virtual void UpdateStampList()

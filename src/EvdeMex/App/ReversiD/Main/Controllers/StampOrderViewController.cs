@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
 using pumpkin.display;
-using pumpkin.net;
-using pumpkin.graphic;
 using System.Linq;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Common.Interfaces;

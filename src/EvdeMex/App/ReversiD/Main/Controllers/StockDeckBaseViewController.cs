@@ -7,14 +7,11 @@ using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Events;
 using System.Collections.Generic;
-using EvdeMex.App.ReversiD.TouchEvent;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using TouchScript;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Networks;
-using EvdeMex.App.ReversiD.Common.Modifiers;
 using EvdeMex.App.ReversiD.Assets;
 using UnityEngine;
 
@@ -226,7 +223,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		protected void RemoveStockDeck(StockDeckModel stockDeck, Action successCallback)
 		{
 			// Locked until the API replies; both the success and error paths unlock.
-			MainScene.Instance.Lock(prohibitSwipeDismiss: true);
+			MainScene.Instance.Lock(true);
 			ImmutableSessionModel session = UserManager.Instance.Session;
 
 			StockDeckRemoveAPI api = new StockDeckRemoveAPI(session);
@@ -299,7 +296,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
 		protected void SwitchFavoriteStockDeck(StockDeckModel stockDeck, Action successCallback)
 		{
-			MainScene.Instance.Lock(prohibitSwipeDismiss: true);
+			MainScene.Instance.Lock(true);
 			ImmutableSessionModel session = UserManager.Instance.Session;
 
 			StockDeckFavoriteAPI api = new StockDeckFavoriteAPI(session);
@@ -333,7 +330,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				return;
 			}
 
-			MainScene.Instance.Lock(prohibitSwipeDismiss: true);
+			MainScene.Instance.Lock(true);
 			StockDeckDetailAPI api = new StockDeckDetailAPI(UserManager.Instance.Session);
 			api.RegisterCallback((sender, stockDeckDetail) =>
 			{
@@ -354,7 +351,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		/// <param name="resultCallback">結果を通知する<see cref="Action"/>。</param>
 		private void ChangeDeckName(StockDeckModel deck, string newDeckName, Action<bool> resultCallback)
 		{
-			MainScene.Instance.Lock(prohibitSwipeDismiss: true);
+			MainScene.Instance.Lock(true);
 
 			StockDeckChangeNameAPI api = new StockDeckChangeNameAPI(UserManager.Instance.Session);
 			api.RegisterCallback((sender, stockDeck) =>
@@ -383,7 +380,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		/// <param name="resultCallback">結果を通知する<see cref="Action"/>。</param>
 		private void ChangeDeckComment(StockDeckModel deck, string newDeckComment, Action<bool> resultCallback)
 		{
-			MainScene.Instance.Lock(prohibitSwipeDismiss: true);
+			MainScene.Instance.Lock(true);
 
 			StockDeckChangeCommentAPI api = new StockDeckChangeCommentAPI(UserManager.Instance.Session);
 			api.RegisterCallback((sender, stockDeck) =>

@@ -7,14 +7,11 @@ using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Events;
 using System.Collections.Generic;
-using EvdeMex.App.ReversiD.TouchEvent;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using TouchScript;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Networks;
-using EvdeMex.App.ReversiD.Common.Modifiers;
 using EvdeMex.App.ReversiD.Assets;
 using UnityEngine;
 
@@ -120,7 +117,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		private void StartAppearTask()
 		{
 			// Released inside the final step of the task, or by OnAPIError on failure.
-			MainScene.Instance.Lock(prohibitSwipeDismiss: true);
+			MainScene.Instance.Lock(true);
 			this.StopAppearTask();
 
 			this.RunAppearTask(new IEnumerator[]

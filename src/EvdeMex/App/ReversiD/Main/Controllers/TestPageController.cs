@@ -1,9 +1,5 @@
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.EA;
-using EvdeMex.App.ReversiD.EA.Interfaces;
-using EvdeMex.App.ReversiD.EA.Views;
-using EvdeMex.App.ReversiD.Main.Compat;
 
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;

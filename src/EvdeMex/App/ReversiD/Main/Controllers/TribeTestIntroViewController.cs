@@ -6,6 +6,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
     using EvdeMex.App.ReversiD.Main.Views;
     using EvdeMex.App.ReversiD.Main.Helpers;
     using EvdeMex.App.ReversiD.Common.Essentials;
+    using EvdeMex.App.ReversiD.Main.Models;
 
     /// <summary>
     /// Opening screen of the personality quiz; its callback starts the questions.

@@ -92,7 +92,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         /// </summary>
         protected override FilterInfoList<BattleAreaModel> CreateFilterInfoList()
         {
-            return BattleFilterFactory.CreateFilterList<BattleAreaModel>();
+            return BattleFilterFactory.CreateFilterList<BattleAreaModel>(null);
         }
 
         /// <summary>

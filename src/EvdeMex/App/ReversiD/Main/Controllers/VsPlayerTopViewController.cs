@@ -10,7 +10,6 @@ using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Helpers;
 using EvdeMex.App.ReversiD.Main.Utils;
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Models;
@@ -325,25 +324,25 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		#region [ Push ]
 		private void PushClassMatchTopViewController()
 		{
-			AbstractBattleListViewController top = new ClassMatchTopViewController(mContainer_mc);
+			AppViewController top = new ClassMatchTopViewController(mContainer_mc);
             NavigationController.PushViewController(top, Content.UNKNOWN);
 		}
 
 		private void PushCustomBattleViewController (Content destinationContent)
 		{
-			AbstractBattleListViewController top = new CustomBattleTopViewController(mContainer_mc);
+			AppViewController top = new CustomBattleTopViewController(mContainer_mc);
 			NavigationController.PushViewController(top, destinationContent);
 		}
 
 		private void PushPracticeBattleTopViewController(INavigationOptions options = null)
 		{
-			AbstractBattleListViewController top = new PracticeBattleTopViewController(mContainer_mc, mVsPlayerModel);
+			AppViewController top = new PracticeBattleTopViewController(mContainer_mc, mVsPlayerModel);
 			NavigationController.PushViewController(top, Content.UNKNOWN, options);
 		}
 
 		private void PushColosseumViewController(BattleAreaModel area, INavigationOptions navigationOptions = null)
 		{
-			AbstractBattleListViewController top = new ColosseumViewController(mContainer_mc, mVsPlayerModel, area);
+			AppViewController top = new ColosseumViewController(mContainer_mc, mVsPlayerModel, area);
             NavigationController.PushViewController(top, Content.UNKNOWN, navigationOptions);
 		}
 

@@ -3,6 +3,7 @@ using System;
 using EvdeMex.App.ReversiD.Utils;
 using pumpkin.tweener;
 using EvdeMex.App.ReversiD.Main.Events;
+using EvdeMex.App.ReversiD.Main.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {

@@ -3,7 +3,6 @@ using System.Linq;
 
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Managers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Utils;

@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Controllers;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Services;
 
 namespace EvdeMex.App.ReversiD.Main.Helpers
 {

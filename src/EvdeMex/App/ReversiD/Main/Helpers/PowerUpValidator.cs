@@ -5,6 +5,7 @@ using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common;
 using EvdeMex.App.ReversiD.Common.Interfaces;
+using EvdeMex.App.ReversiD.Common.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Helpers
 {

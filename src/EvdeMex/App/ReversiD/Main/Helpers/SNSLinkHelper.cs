@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 using EvdeMex.App.ReversiD.Main;
-using EvdeMex.App.ReversiD.Main.Menus;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Alerts;
 

@@ -3,6 +3,7 @@ using EvdeMex.App.ReversiD.Alerts;
 using pumpkin.display;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Common.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Helpers
 {

@@ -5,7 +5,6 @@ using TouchScript.Gestures;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Controllers;
-using EvdeMex.App.ReversiD.Main.Essentials;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Assets;

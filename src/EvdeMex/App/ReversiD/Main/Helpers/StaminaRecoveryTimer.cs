@@ -4,7 +4,6 @@ using UnityEngine;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Modals;
 
 namespace EvdeMex.App.ReversiD.Main.Helpers
 {

@@ -2,7 +2,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Prefabs.Buttons;
 using SimpleJSON;
 using System;
 using System.Collections;
@@ -273,12 +272,17 @@ namespace EvdeMex.App.ReversiD.Main.Models
             return new ListEnumerator<ImmutableCardModel>(mList);
         }
 
+        IEnumerator<ImmutableCardModel> IEnumerable<ImmutableCardModel>.GetEnumerator()
+        {
+            return mList.GetEnumerator();
+        }
+
         public CardDeckModel()
         {
 
         }
 
-        public CardDeckModel(DeckType deckType, int deckNo, DeckTypeInfoModel typeInfo)
+        public CardDeckModel(DeckType deckType, int deckNo, DeckTypeInfoModel typeInfo = null)
         {
             No = deckNo;
             Type = deckType;
@@ -300,7 +304,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
             SetDeckName(null);
         }
 
-        public CardDeckModel(DeckType deckType, JSONNode node, ICardBox cardBox)
+        public CardDeckModel(DeckType deckType, JSONNode node, ICardBox cardBox = null)
         {
             Type = deckType;
             if (deckType == DeckType.TRIAL_DECK)

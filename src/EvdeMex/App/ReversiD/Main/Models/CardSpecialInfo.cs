@@ -23,6 +23,8 @@ namespace EvdeMex.App.ReversiD.Main.Models
             HP_UP,
 
             SKILL_UPDOWN,
+
+        HomeField,
         }
 
         /// <summary>

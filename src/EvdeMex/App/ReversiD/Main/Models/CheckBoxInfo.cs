@@ -1,6 +1,5 @@
 using pumpkin.display;
 using pumpkin.events;
-using pumpkin.ui;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Utils;
-using EvdeMex.App.ReversiD.Main.Modules;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

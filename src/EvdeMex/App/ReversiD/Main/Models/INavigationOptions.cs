@@ -7,7 +7,6 @@ using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.PvP;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Towers;
 using EvdeMex.App.ReversiD.Main.Utils;
 
 namespace EvdeMex.App.ReversiD.Main.Models

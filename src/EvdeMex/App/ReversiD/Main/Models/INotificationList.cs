@@ -1,4 +1,3 @@
-using EvdeMex.App.ReversiD.Main.Dialogs;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

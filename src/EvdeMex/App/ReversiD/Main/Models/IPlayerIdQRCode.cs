@@ -1,4 +1,3 @@
-using BestHTTP;
 using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Main.Models

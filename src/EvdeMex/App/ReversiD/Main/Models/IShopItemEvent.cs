@@ -1,4 +1,3 @@
-using EvdeMex.App.ReversiD.Main.Device;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 
 namespace EvdeMex.App.ReversiD.Main.Models

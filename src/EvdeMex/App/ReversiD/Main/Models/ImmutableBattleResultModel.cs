@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Battles.Models.ClassMatch;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Managers;
 using EvdeMex.App.ReversiD.Models;
 using SimpleJSON;
 using System;

@@ -142,7 +142,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 
             // Days from the first BATTLE term's FromTime to target, counted by the Japan calendar.
             // Negative counts clamp to 0, and no battle term gives 0.
-            return Mathf.Max(0, Utils.DateTimeUtils.GetViaDaysByJapan(firstBattleTerm.FromTime, target));
+            return Mathf.Max(0, EvdeMex.App.ReversiD.Utils.DateTimeUtils.GetViaDaysByJapan(firstBattleTerm.FromTime, target));
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Utils;
 using SimpleJSON;
 
 namespace EvdeMex.App.ReversiD.Main.Models {

@@ -64,7 +64,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 					var msg = new ImmutableMessageModel( i );
 					// Messages of an unknown type are dropped, so Count and indexes cover only
 					// known types and may be fewer than the server sent.
-					if(msg.MessageType == ReversiMessageType.UNKNOWN){
+					if(msg.MessageType == AppMessageType.UNKNOWN){
 						continue;
 					}
 					this.mMessages.Add( msg );

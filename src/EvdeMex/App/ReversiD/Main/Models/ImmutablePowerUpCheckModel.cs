@@ -188,7 +188,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 			{
 				// Counts rarity A or higher as long as the card type is not the reinforce card
 				// type.
-				if ((int)material.RarityType >= (int)JpRarity.A && material.CardType != StaticData.Instance.ReinforceCardType)
+				if ((int)material.RarityType >= (int)RarityType.A && material.CardType != StaticData.Instance.ReinforceCardType)
 				{
 					return true;
 				}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Utils;
 using SimpleJSON;
 
 namespace EvdeMex.App.ReversiD.Main.Models {

@@ -1,7 +1,6 @@
 using SimpleJSON;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Models;
-using EvdeMex.App.ReversiD.Common.Modules.DebugModule.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
 
 namespace EvdeMex.App.ReversiD.Main.Models

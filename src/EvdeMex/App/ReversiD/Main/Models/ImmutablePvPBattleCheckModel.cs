@@ -1,6 +1,5 @@
 using SimpleJSON;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Managers;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

@@ -1,6 +1,5 @@
 using SimpleJSON;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Modules.DebugModule.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

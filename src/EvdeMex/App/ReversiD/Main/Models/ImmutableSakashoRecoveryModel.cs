@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using SimpleJSON;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Modules.DebugModule.Models;
-using EvdeMex.App.ReversiD.Main.Managers;
 using System;
 
 namespace EvdeMex.App.ReversiD.Main.Models

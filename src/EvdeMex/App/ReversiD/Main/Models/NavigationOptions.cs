@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Helpers;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Utils;
 using EvdeMex.App.ReversiD.Main.Helpers;

@@ -1,17 +1,11 @@
 using UnityEngine;
-using EvdeMex.App.ReversiD.Main.Dialogs;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Loader;
-using EvdeMex.App.ReversiD.Main.Modules;
-using EvdeMex.App.ReversiD.Main.PvP.Models;
 using EvdeMex.App.ReversiD.Main.Utils;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Services;
-using EvdeMex.App.ReversiD.Common.Utils;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Devices;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

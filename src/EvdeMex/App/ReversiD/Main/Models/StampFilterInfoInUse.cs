@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using pumpkin.display;
 using pumpkin.events;
-using pumpkin.ui;
 
 using EvdeMex.App.ReversiD.Common.Essentials;
 

@@ -1,8 +1,6 @@
 using System;
-using EvdeMex.App.ReversiD.Common.Extensions;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Utils;
 using EvdeMex.App.ReversiD.Models;
 using SimpleJSON;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Common.Models.Interfaces;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;

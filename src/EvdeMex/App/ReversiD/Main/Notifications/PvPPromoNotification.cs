@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
-using Logger = EvdeMex.App.ReversiD.Common.Utils.Logger;
 
 namespace EvdeMex.App.ReversiD.Main.Notifications
 {

@@ -2,7 +2,6 @@ using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Common.Models;
 using OverallModels = EvdeMex.App.ReversiD.Main.Models;
 using System;
-using Logger = EvdeMex.App.ReversiD.Common.Utils.Logger;
 
 namespace EvdeMex.App.ReversiD.Main.Notifications
 {

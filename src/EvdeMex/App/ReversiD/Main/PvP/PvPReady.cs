@@ -1,4 +1,3 @@
-using EvdeMex.App.ReversiD.Core;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;

@@ -7,7 +7,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	using pumpkin.display;
 	using pumpkin.swf;
 	using pumpkin.text;
-	using Views;
+	using ReversiD.Views;
 
     public abstract class AbstractCustomBattleComponentView : AppDisplayObjectContainer
 	{

@@ -1,21 +1,18 @@
 namespace EvdeMex.App.ReversiD.Main.Views
 {
-	using Main.Data;
 	using Main.Helpers;
 	using Common.Essentials;
-	using Common.Master;
 	using Main.Interfaces;
 	using pumpkin.display;
 	using pumpkin.events;
 	using UnityEngine;
-	using Main.Managers;
 	using Main.Utils;
 	using Assets;
 	using UIControls;
 	using System;
-	using CustomBattle;
 	using Utils;
-	using Views;
+	using ReversiD.Utils;
+	using ReversiD.Views;
 
 	/// <summary>
 	/// Base for custom battle period views. Each part is built on demand from a named child clip of

@@ -5,7 +5,6 @@ using pumpkin.text;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Main.Common;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;

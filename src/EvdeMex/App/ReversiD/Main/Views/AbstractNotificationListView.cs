@@ -1,8 +1,6 @@
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Utils;
-using EvdeMex.App.ReversiD.Common.ValueObjects;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
@@ -20,7 +18,6 @@ using F = pumpkin.text.TextField;
 using B = pumpkin.display.SimpleButton;
 using R = pumpkin.swf.UnityTTFBitmapTextField;
 using S = pumpkin.swf.SWFLib;
-using C = EvdeMex.App.ReversiD.Utils.AssetUtils;
 
 using Const = EvdeMex.App.ReversiD.Common.Views.ReversidText;
 

@@ -1,7 +1,5 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Masters;
-using EvdeMex.App.ReversiD.Main.Event;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Utils;
 using EvdeMex.App.ReversiD.Services;

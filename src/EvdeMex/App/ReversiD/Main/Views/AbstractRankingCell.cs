@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Scenes.Battle.Main.Esssentials;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using System;

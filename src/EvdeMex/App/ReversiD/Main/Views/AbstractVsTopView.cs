@@ -1,7 +1,5 @@
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Events;
-using EvdeMex.App.ReversiD.Main.Core;
-using pumpkin.ui.text;
 using pumpkin.display;
 using pumpkin.events;
 using UnityEngine;

@@ -4,7 +4,6 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Utils;
-using EvdeMex.App.ReversiD.Main.Views.AdditionalProgram;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Interfaces;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Utils;

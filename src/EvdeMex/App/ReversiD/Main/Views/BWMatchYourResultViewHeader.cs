@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Utils;
-using EvdeMex.App.ReversiD.Main.Views.AdditionalProgram;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;

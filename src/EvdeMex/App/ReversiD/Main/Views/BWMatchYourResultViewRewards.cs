@@ -13,6 +13,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
     using System.Linq;
     using UnityEngine;
     using Utils;
+    using ReversiD.Utils;
 
     /// <summary>
     /// 白黒マッチの自分の結果の報酬表示

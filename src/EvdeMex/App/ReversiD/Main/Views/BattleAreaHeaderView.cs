@@ -1,6 +1,5 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Updater;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Utils;
 using pumpkin.display;

@@ -1,12 +1,9 @@
 using System;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Base;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Managers;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Updater;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Utils;

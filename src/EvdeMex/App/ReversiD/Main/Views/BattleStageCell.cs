@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using EvdeMex.App.ReversiD.Account.Views;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.UIControls;
-using LibUnity.Keisei.Sdk;
-using Pumpkin.Net.Models;
-using Pumpkin.Swf;
 using pumpkin.display;
 using pumpkin.swf;
 using pumpkin.text;

@@ -6,9 +6,7 @@ using UnityEngine;
 
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Common.Controllers;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Errors;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Utils;
 

@@ -8,7 +8,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Models.TitleResources;
 using EvdeMex.App.ReversiD.Main.Utils;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Utils;

@@ -31,7 +31,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		private const float CHARACTER_POSITION_Y = 161f;
 
 		// 詳細画面での利用目的
-		private CardDetailType mDetailType;
+		private Controllers.CardDetailType mDetailType;
 		// カード最大解放レベル表示
 		private bool mIsMaxDisplayMode;
 		// カードデータ
@@ -123,11 +123,11 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		/// <summary>
 		/// Show
 		/// </summary>
-		public void Show(CardDetailType detailType, ImmutableCardModel card, CardSpecialInfo specialInfo, bool editable, bool isSummmonedCard,
+		public void Show(Controllers.CardDetailType detailType, ImmutableCardModel card, CardSpecialInfo specialInfo, bool editable, bool isSummmonedCard,
 			Action protectCallback, Action closeCallback, Action loadCharacterCallback, Action voicePlayCallback, Action animatedCallback)
 		{
 			mDetailType = detailType;
-			mIsMaxDisplayMode = mDetailType == CardDetailType.REFERENCE;
+			mIsMaxDisplayMode = mDetailType == Controllers.CardDetailType.REFERENCE;
 			mCard = card;
 			mSpecialInfo = specialInfo;
 			mProtectCallback = protectCallback;
@@ -511,7 +511,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mBgContainer_mc.addEventListener(MouseEvent.MOUSE_UP, (e) =>
 			{
 				// 参照用はここでは変更なし
-				if (mDetailType == CardDetailType.REFERENCE)
+				if (mDetailType == Controllers.CardDetailType.REFERENCE)
 				{
 					return;
 				}

@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.TouchCallbacks;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;

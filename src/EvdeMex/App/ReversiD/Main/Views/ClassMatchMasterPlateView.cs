@@ -4,7 +4,6 @@ using U = UnityEngine;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Game.Models.Movie.Icon;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Battles.Models.ClassMatch;

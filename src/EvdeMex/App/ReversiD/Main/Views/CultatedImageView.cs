@@ -7,7 +7,6 @@ using pumpkin.utils;
 using MessagePack;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Main.Utils;
-using EvdeMex.App.ReversiD.Main.Dialogs;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Common.Essentials;

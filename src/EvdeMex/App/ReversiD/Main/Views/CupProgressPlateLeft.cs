@@ -9,8 +9,6 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	using EvdeMex.App.ReversiD.Assets;
 	using EvdeMex.App.ReversiD.Common;
 	using EvdeMex.App.ReversiD.Common.Essentials;
-	using EvdeMex.App.ReversiD.Foundation;
-	using EvdeMex.App.ReversiD.Main.Depends;
 	using EvdeMex.App.ReversiD.Main.Models;
 	using EvdeMex.App.ReversiD.Main.Utils;
 	using EvdeMex.App.ReversiD.Views;

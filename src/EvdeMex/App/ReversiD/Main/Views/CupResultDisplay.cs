@@ -14,7 +14,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	using UIControls;
 	using UnityEngine;
     using Utils;
-	using Views;
+    using ReversiD.Utils;
+	using ReversiD.Views;
 
 	/// <summary>
 	/// Ceremony screen showing the earned cup title, rank and points. Once Show runs it closes

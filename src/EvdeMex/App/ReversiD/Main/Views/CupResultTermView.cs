@@ -2,7 +2,6 @@ namespace EvdeMex.App.ReversiD.Main.Views
 {
 	using UnityEngine;
 	using Main.Models;
-	using Data;
 	using Main.Helpers;
     using Common.Essentials;
 	using pumpkin.display;
@@ -11,7 +10,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	using Main.Utils;
 	using UIControls;
 	using Utils;
-	using Views;
+	using ReversiD.Utils;
+	using ReversiD.Views;
 	using Assets;
 
 	/// <summary>

@@ -4,7 +4,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
     using pumpkin.display;
     using UnityEngine;
     using Assets;
-    using Views;
+    using ReversiD.Views;
 
         /// <summary>
         /// Tallying period of a cup. It adds nothing to the base except its own asset and margin.

@@ -3,7 +3,7 @@ using pumpkin.events;
 using pumpkin.text;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
-    using Essentials;
+    using ReversiD.Common.Essentials;
     using Common.Views;
     using Interfaces;
 

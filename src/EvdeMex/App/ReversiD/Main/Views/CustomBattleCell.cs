@@ -5,7 +5,6 @@ using DG.Tweening;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.geom;
-using pumpkin.media;
 using pumpkin.swf;
 using pumpkin.text;
 
@@ -14,8 +13,6 @@ using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Effects;
-using EvdeMex.App.ReversiD.Main.Caches;
 using EvdeMex.App.ReversiD.Main.Controllers;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Utils;

@@ -8,7 +8,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
     using pumpkin.text;
     using Assets;
     using UnityEngine;
-    using Views;
+    using ReversiD.Views;
 
     public class CustomBattleEntryTextView : AppDisplayObjectContainer
 	{

@@ -6,11 +6,12 @@ using UnityEngine;
 namespace EvdeMex.App.ReversiD.Main.Views {
     using Common.Essentials;
     using Common.Views;
-    using Essentials;
+    using ReversiD.Common.Essentials;
     using Assets;
     using EvdeMex.App.ReversiD.Views;
     using Interfaces;
     using Utils;
+    using ReversiD.Utils;
 
     /// <summary>
     /// Plate showing rank, points, win count and, from two wins in a row, a streak badge.

@@ -7,7 +7,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
     using Common.Essentials;
     using Common.Models;
     using Common.Views;
-    using Essentials;
+    using ReversiD.Common.Essentials;
     using Interfaces;
 
     /// <summary>

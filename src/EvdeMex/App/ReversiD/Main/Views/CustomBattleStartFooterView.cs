@@ -1,6 +1,5 @@
 using System;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Base;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;

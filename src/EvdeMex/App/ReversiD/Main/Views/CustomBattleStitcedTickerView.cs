@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
     using Common.Views;
-    using Views;
+    using ReversiD.Views;
     using Interfaces;
 
     /// <summary>

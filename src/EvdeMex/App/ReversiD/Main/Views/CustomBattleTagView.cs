@@ -4,7 +4,7 @@ using pumpkin.swf;
 using pumpkin.text;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
-    using Essentials;
+    using ReversiD.Common.Essentials;
     using Common.Models;
     using Common.Views;
     using Interfaces;

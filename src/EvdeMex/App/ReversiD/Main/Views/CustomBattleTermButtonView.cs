@@ -2,7 +2,7 @@ using pumpkin.display;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
     using pumpkin.events;
-    using Views;
+    using ReversiD.Views;
 
     /// <summary>
     /// Phase label with a countdown bar; the bar spans at most one hour and turns red under ten

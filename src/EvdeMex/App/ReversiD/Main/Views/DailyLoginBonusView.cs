@@ -12,7 +12,6 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Services;
-using EvdeMex.App.ReversiD.Test.Views;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Main.Managers;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Views;
 

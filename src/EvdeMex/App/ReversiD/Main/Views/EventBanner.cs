@@ -5,6 +5,7 @@ using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using System.Collections;
 using UnityEngine;
+using Sprite = pumpkin.display.Sprite;
 
 namespace EvdeMex.App.ReversiD.Main.Views
 {

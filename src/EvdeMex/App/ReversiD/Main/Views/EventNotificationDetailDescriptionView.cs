@@ -1,6 +1,5 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
-using EvdeMex.App.ReversiD.Common.ValueObjects;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
@@ -11,7 +10,6 @@ using I = pumpkin.display.DisplayObject;
 using O = pumpkin.display.DisplayObjectContainer;
 using F = pumpkin.text.TextField;
 
-using C = EvdeMex.App.ReversiD.Utils.AssetUtils;
 
 using Const = EvdeMex.App.ReversiD.Common.Views.ReversidText;
 

@@ -2,9 +2,7 @@ using System;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
-using EvdeMex.App.ReversiD.Common.ValueObjects;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Common.Utils;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
@@ -15,7 +13,6 @@ using I = pumpkin.display.DisplayObject;
 using O = pumpkin.display.DisplayObjectContainer;
 using F = pumpkin.text.TextField;
 
-using C = EvdeMex.App.ReversiD.Utils.AssetUtils;
 
 using Const = EvdeMex.App.ReversiD.Common.Views.ReversidText;
 

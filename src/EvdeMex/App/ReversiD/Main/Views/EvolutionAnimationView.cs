@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Helpers;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Utils;

@@ -1,5 +1,4 @@
 using System;
-using EvdeMex.App.ReversiD.Helpers;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Utils;

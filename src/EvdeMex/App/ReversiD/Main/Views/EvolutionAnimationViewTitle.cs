@@ -3,7 +3,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Common.Network;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.utils;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Main.Constants;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;

@@ -5,8 +5,6 @@ using System.Linq;
 using UnityEngine;
 
 using pumpkin.display;
-using pumpkin.events.dispatcher;
-using pumpkin.media;
 using pumpkin.text;
 
 using EvdeMex.App.ReversiD.Assets;
@@ -17,7 +15,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Views;
-using CharacterSortUtils = EvdeMex.App.ReversiD.Utils.CharacterSortUtils;
 
 namespace EvdeMex.App.ReversiD.Main.Views
 {

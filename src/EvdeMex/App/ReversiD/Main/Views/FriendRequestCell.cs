@@ -3,11 +3,11 @@ using System;
 using UnityEngine;
 
 using pumpkin.display;
-using pumpkin.events.dispatcher;
 
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Models;

@@ -1,6 +1,5 @@
 using pumpkin.display;
 using pumpkin.text;
-using pumpkin.tweens;
 using pumpkin.utils;
 
 using EvdeMex.App.ReversiD.Assets;

@@ -1,7 +1,6 @@
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.text;
-using pumpkin.tweens;
 using pumpkin.utils;
 
 using EvdeMex.App.ReversiD.Assets;

@@ -1,7 +1,5 @@
-using EvdeMex.App.ReversiD.Main.Constants;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Texts;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;

@@ -6,11 +6,9 @@ using pumpkin.events;
 
 using EvdeMex.App.ReversiD.Common;
 using EvdeMex.App.ReversiD.Common.Interfaces;
-using EvdeMex.App.ReversiD.Common.Errors;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Logger;
 
 namespace EvdeMex.App.ReversiD.Main.Views
 {

@@ -1,6 +1,5 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.DevelopmentKit.Rubys;
 using EvdeMex.App.ReversiD.Views;
 using System;
 

@@ -1,5 +1,4 @@
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.DevelopmentKit.Rubys;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Views;
 using System;

@@ -4,10 +4,7 @@ using EvdeMex.App.ReversiD.UIControls;
 using pumpkin.events;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using pumpkin.tweener;
-using pumpkin.air;
 using EvdeMex.App.ReversiD.Main.Interfaces;
-using EvdeMex.App.ReversiD.Main.Modules;
-using pumpkin.physics;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Main.Views

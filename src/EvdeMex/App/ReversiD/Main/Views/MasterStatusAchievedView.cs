@@ -1,7 +1,6 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
-using LibSWF.Display;
 using pumpkin.display;
 using pumpkin.tweener;
 using System;

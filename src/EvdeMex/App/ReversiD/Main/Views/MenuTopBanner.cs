@@ -2,7 +2,6 @@ namespace EvdeMex.App.ReversiD.Main.Views
 {
 using UnityEngine;
 using pumpkin.display;
-using EvdeMex.App.ReversiD.Core;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Views;

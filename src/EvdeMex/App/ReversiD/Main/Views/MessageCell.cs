@@ -1,6 +1,5 @@
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.DevelopmentKit.Rubys;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;

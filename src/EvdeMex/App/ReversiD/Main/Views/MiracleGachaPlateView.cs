@@ -5,7 +5,6 @@ using UnityEngine;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Net;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Views;
 

@@ -9,7 +9,6 @@ using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Events;
-using EvdeMex.App.ReversiD.Common.Actors;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.UIControls;

@@ -7,9 +7,7 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Utils;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Common.Managers;
 
 
 namespace EvdeMex.App.ReversiD.Main.Views

@@ -3,7 +3,6 @@ using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Common;
-using EvdeMex.App.ReversiD.Common.Logger;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using pumpkin.display;

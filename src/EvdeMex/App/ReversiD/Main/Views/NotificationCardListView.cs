@@ -4,8 +4,6 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
-using EvdeMex.App.ReversiD.Common.Utils;
-using EvdeMex.App.ReversiD.Common.ValueObjects;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Utils;
@@ -21,7 +19,6 @@ using F = pumpkin.text.TextField;
 using B = pumpkin.display.SimpleButton;
 using R = pumpkin.swf.BitmapTextField;
 using S = pumpkin.swf.SWFLib;
-using C = EvdeMex.App.ReversiD.Utils.AssetUtils;
 
 using Const = EvdeMex.App.ReversiD.Common.Views.ReversidText;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Views;
-using EvdeMex.App.ReversiD.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;

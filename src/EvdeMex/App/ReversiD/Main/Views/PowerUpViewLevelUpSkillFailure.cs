@@ -54,7 +54,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             MoveTo(mFailed_mc, mFailed_mc.x, targetY, duration, delay, easing: "easeOutBounce");
 
             // 少し時間を開けて、0.4秒下に移動しフェードアウトしてから終了する
-            Utils.Timer.SetTimeout(2300, () =>
+            ReversiD.Utils.Timer.SetTimeout(2300, () =>
             {
                 // Slides down 50 over 0.4 s while fading out in 0.15 s, so it is already invisible
                 // for most of the slide.

@@ -1,5 +1,4 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Map.Views;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.text;

@@ -3,7 +3,6 @@ using pumpkin.display;
 using pumpkin.events;
 using DG.Tweening;
 using UnityEngine;
-using EvdeMex.App.Chaos.Games.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Assets;

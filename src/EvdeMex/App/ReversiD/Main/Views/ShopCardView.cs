@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EvdeMex.App.ReversiD.Adapters;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Models;

@@ -6,7 +6,6 @@ using pumpkin.display;
 using pumpkin.swf;
 using System;
 using UnityEngine;
-using EvdeMex.App.ReversiD.Extensions;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.UIControls;

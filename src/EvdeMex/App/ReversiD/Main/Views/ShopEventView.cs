@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Adapters;
 using UnityEngine;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;

@@ -5,7 +5,6 @@ using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Views;
-using EvdeMex.APIClient.Description.utility;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Utils;

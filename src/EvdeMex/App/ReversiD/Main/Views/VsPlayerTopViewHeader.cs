@@ -5,11 +5,9 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Views;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
-using EvdeMex.App.ReversiD.Main.Models.Session;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Views;
-using EvdeMex.Masyumaro.Assets;
 using pumpkin.display;
 using UnityEngine;
 

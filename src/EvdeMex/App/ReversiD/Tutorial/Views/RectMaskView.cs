@@ -33,7 +33,7 @@ namespace EvdeMex.App.ReversiD.Tutorial.Views
                 // The object sits 0.4 in front of the camera so that it covers the camera's view.
                 obj.transform.position = camera.transform.forward * 0.4f + camera.transform.position;
                 obj.transform.rotation = Quaternion.LookRotation(camera.transform.position);
-                obj.SetLayer(layer);
+                UnityUtils.SetLayer(obj, layer);
                 mat = obj.GetComponent<Renderer>().material;
             }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace EvdeMex.App.ReversiD.Utils.Essentials
 {
-    public class STMath
+    public static class STMath
     {
         #region Constants
         public const float PI = 3.1415927F;
@@ -74,7 +74,7 @@ namespace EvdeMex.App.ReversiD.Utils.Essentials
             return (int)Math.Ceiling(v);
         }
 
-        public static int RoundToInt(float v)
+        public static int RoundToInt(this float v)
         {
             // Rounds half away from zero, so 2.5 gives 3 and -2.5 gives -3, unlike the default
             // banker's rounding, which gives 2.

@@ -403,7 +403,7 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
         
         private void BuildPromotionalMatchStartStageEffect()
         {
-            _promotionalMatchStartLogoEffect = new PromotionalMatchStartLogoEffect(this.Asset);
+            _promotionalMatchStartLogoEffect = new PromotionalMatchStartLogoEffect(this.AssetAsMovieClip);
             this.LayoutContentCenter(_promotionalMatchStartLogoEffect);
             // Enlarged to 1.2 times the scale left by the centring layout.
             _promotionalMatchStartLogoEffect.scaleX *= 1.2f;

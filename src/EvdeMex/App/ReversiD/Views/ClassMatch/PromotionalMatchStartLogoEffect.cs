@@ -1,6 +1,5 @@
 using System.Collections;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Battles.Models.Stage;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Main.Utils;
 using EvdeMex.App.ReversiD.Utils;

@@ -1,4 +1,3 @@
-using LibUniSWF;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,9 +7,7 @@ using EvdeMex.App.ReversiD.Battles.Models.ClassMatch;
 using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
-using EvdeMex.App.ReversiD.Managers;
 using EvdeMex.App.ReversiD.PvPs;
-using EvdeMex.App.ReversiD.RankMatches;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views.ClassMatch.Mediator;
 using pumpkin.display;

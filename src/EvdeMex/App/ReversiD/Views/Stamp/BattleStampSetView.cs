@@ -102,7 +102,7 @@ namespace EvdeMex.App.ReversiD.Views.Stamp
 			}
 
 			twn = Tween.Create(height, 0f, 0.4f, 0f, Easing.easeOutExpo)
-				.OnUpdate<float>(v => y = v)
+				.OnUpdate(v => y = v)
 				.OnComplete(() =>
 					{
 						// Others are told the palette is open only once the slide has finished.
@@ -119,7 +119,7 @@ namespace EvdeMex.App.ReversiD.Views.Stamp
 			}
 
 			twn = Tween.Create(0, height, 0.4f, 0, Easing.easeOutExpo)
-				.OnUpdate<float>(v => y += v)
+				.OnUpdate(v => y += v)
 				.OnComplete(() => visible = false);
 			return twn.ToRoutine();
 		}

@@ -3,7 +3,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using System.Collections.Generic;
 using UnityEngine;
-using ExtensionMethods;
 
 namespace EvdeMex.App.ReversiD.Battles.Core.Models
 {
@@ -108,7 +107,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
     /// <summary>
     /// バトル情報を保持する
     /// </summary>
-    public struct BattleRecordInfo
+    public class BattleRecordInfo
     {
         // ホスト側のバトルならTrue
         public bool IsHost;
@@ -142,25 +141,25 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
     public enum PiecePlacedCellType
     {
         /// <summary>
-        /// Most cell kinds come as a _self and _public pair; question has no pair.
+        /// Most cell kinds come as a You (the player's own) and Both pair; question has no pair.
         /// </summary>
         unknown,
-        charabuff_self,
-        charabuff_public,
-        god_self,
-        god_public,
-        demon_self,
-        demon_public,
-        dragon_self,
-        dragon_public,
-        dmga_self,
-        dmga_public,
-        dmgb_self,
-        dmgb_public,
-        heal_self,
-        heal_public,
-        savoid_self,
-        savoid_public,
+        allYou,
+        allBoth,
+        godYou,
+        godBoth,
+        demonYou,
+        demonBoth,
+        dragonYou,
+        dragonBoth,
+        lowAttackYou,
+        lowAttackBoth,
+        highAttackYou,
+        highAttackBoth,
+        healYou,
+        healBoth,
+        nullifyYou,
+        nullifyBoth,
         question,
     }
 

@@ -148,7 +148,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 					keyValuePair.Key.ToString(),
 					": ",
 					keyValuePair.Value,
-					Environment.NewLine
+					System.Environment.NewLine
 				});
 			}
 			return str;

@@ -58,7 +58,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 		public void RegisterHead (ICell head)
 		{
 			// A head with an unknown region is rejected so Head always belongs to a side.
-			if (head.Region == PlayerRegion.UNKNOWN) {
+			if (head.Region == Region.UNKNOWN) {
 				throw new Exception ("can't register the head since the region is unknown.");
 			}
 			Head = head;

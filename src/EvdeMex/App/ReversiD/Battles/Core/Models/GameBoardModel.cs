@@ -8,8 +8,6 @@ using EvdeMex.App.ReversiD.Battles.Interfaces;
 using Newtonsoft.Json;
 using SimpleJSON;
 using UnityEngine;
-using EvdeMex.App.ReversiD.Options.Services;
-using EvdeMex.App.ReversiD.Boot.Models;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Battles.Core.Models
@@ -719,9 +717,9 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         /// </summary>
         private IFlipLines Update(IFlipLines diff, Region region)
         {
-            foreach (var line in (FlipLineList)diff)
+            foreach (FlipLine line in (FlipLineList)diff)
             {
-                foreach (var cell in line)
+                foreach (ICell cell in line)
                 {
                     cell.Region = region;
                 }

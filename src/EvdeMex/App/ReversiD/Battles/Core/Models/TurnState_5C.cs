@@ -4,7 +4,6 @@ using System.Linq;
 
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Variables;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 
 namespace EvdeMex.App.ReversiD.Battles.Core.Models

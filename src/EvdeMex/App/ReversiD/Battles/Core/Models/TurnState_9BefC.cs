@@ -2,18 +2,11 @@ using System;
 using System.Linq;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
-using SceneSystem;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Common;
 using System.Collections.Generic;
-using EvdeMex.App.ReversiD.Battles.Utils;
-using EvdeMex.App.ReversiD.Battles.Core.Tactics;
-using EvdeMex.App.ReversiD.Calculators;
 using EvdeMex.App.ReversiD.Utils;
-using EvdeMex.App.ReversiD.Common.Enums;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Battles.Core.Models.Actions;
-using EvdeMex.App.ReversiD.MasterData.Structures;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 
 namespace EvdeMex.App.ReversiD.Battles.Core.Models

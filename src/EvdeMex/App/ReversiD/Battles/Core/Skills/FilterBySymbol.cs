@@ -3,6 +3,7 @@ using SimpleJSON;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Common.Interfaces;
+using EvdeMex.App.ReversiD.Common.Essentials;
 using Newtonsoft.Json;
 
 namespace EvdeMex.App.ReversiD.Battles.Core.Skills

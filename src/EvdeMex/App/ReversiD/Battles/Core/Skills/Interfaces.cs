@@ -32,7 +32,9 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
         UNKNOWN,
         LIFETIME,
         CLOCK_BOMB,
-    }
+		// The names the views and presentations use as well.
+		NONE,
+	}
 }
 
 namespace EvdeMex.App.ReversiD.Battles.Core.Skills
@@ -121,7 +123,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
     public enum AuraFilter
     {
         //オーラが必要かどうかを問わない
-        DoesntMatter,
+        IgnoreAura,
         //オーラを必要とする
         RequiredAura,
         //オーラが必要であってはならない
@@ -132,7 +134,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
     public enum ComboFilter
     {
         //コンボが必要かどうかを問わない
-        DoesntMatter,
+        IgnoreCombo,
         //コンボを必要とする
         RequiredCombo,
         //コンボが必要であってはならない

@@ -1,5 +1,4 @@
 using EvdeMex.App.ReversiD.Battles.Core.Models;
-using EvdeMex.App.ReversiD.Battles.Core.Utils;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using Newtonsoft.Json;
 using SimpleJSON;

@@ -2,7 +2,6 @@ using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using SimpleJSON;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using Jp.Utils.Debugging;
 using EvdeMex.App.ReversiD.Utils;
 using Newtonsoft.Json;
 

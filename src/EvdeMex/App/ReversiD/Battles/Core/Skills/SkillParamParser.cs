@@ -25,6 +25,14 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
             return (posteffect == null) ? origin : posteffect(origin);
         }
 
+        /// <summary>
+        /// Without a fallback, a missing or unreadable value gives the type's default.
+        /// </summary>
+        public static T Parse<T>(string key, SimpleJSON.JSONNode param)
+        {
+            return Parse<T>(key, param, default(T));
+        }
+
         private static T _Parse<T>(string key, SimpleJSON.JSONNode param, T fallThrow)
         {
             if (param == null)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
-using EvdeMex.App.ReversiD.Battles.Models.CardBoards;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using Newtonsoft.Json;

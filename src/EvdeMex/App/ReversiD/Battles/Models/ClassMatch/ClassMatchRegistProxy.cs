@@ -3,8 +3,6 @@ using Newtonsoft.Json;
 using SimpleJSON;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Enums;
-using MsgPack.Serialization;
 using Zenject;
 using EvdeMex.App.ReversiD.Common.Essentials.Battles;
 namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch

@@ -1,10 +1,8 @@
-using MsgPack.Serialization;
 using Newtonsoft.Json;
 using SimpleJSON;
 using System;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Enums;
 
 namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
 {

@@ -5,7 +5,6 @@ using EvdeMex.App.ReversiD.Battles.Event;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Chat;
-using EvdeMex.App.ReversiD.Battles.Databases;
 using UnityEngine;
 using TouchScript.Gestures;
 

@@ -6,7 +6,6 @@ using EvdeMex.App.ReversiD.Battles.Event;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using EvdeMex.App.ReversiD.Battles.Databases;
 using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Battles.Presentations.Pieces

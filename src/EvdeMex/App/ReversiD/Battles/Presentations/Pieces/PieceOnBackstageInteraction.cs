@@ -3,7 +3,6 @@ using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Battles.Event;
 using EvdeMex.App.ReversiD.Battles.Views;
-using EvdeMex.App.ReversiD.Common.Databases;
 using EvdeMex.App.ReversiD.Chat;
 using TouchScript.Gestures;
 using UnityEngine;

@@ -7,7 +7,6 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Utils.Essentials;
-using EvdeMex.App.ReversiD.Utils.Interfaces;
 using SimpleJSON;
 using Newtonsoft.Json;
 

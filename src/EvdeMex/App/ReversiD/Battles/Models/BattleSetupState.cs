@@ -1,0 +1,68 @@
+using System.Collections;
+using EvdeMex.App.ReversiD.Battles.Environment;
+using EvdeMex.App.ReversiD.Battles.Presentations;
+using EvdeMex.App.ReversiD.Battles.Views;
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Utils;
+
+namespace EvdeMex.App.ReversiD.Battles.Models
+{
+    /// <summary>
+    /// 戦闘準備
+    /// The two sides' panels and backstages are laid out, the wave is announced (the stage's
+    /// start view on the first wave of a quest) and the side with the initiative takes the first
+    /// turn.
+    /// </summary>
+    public class BattleSetupState : BattleState
+    {
+        public BattleSetupState(BattleMain main, BattleSnapShoot snapshoot = null) : base(main, snapshoot)
+        {
+        }
+
+        public override void Start()
+        {
+            UnityUtils.StartCoroutine(SetupTask());
+        }
+
+        private IEnumerator SetupTask()
+        {
+            _gameMaster = _main.GameMaster;
+            if (PlayerUI.Instance == null)
+            {
+                PlayerUI.Create();
+            }
+            if (EnemyUI.Instance == null)
+            {
+                EnemyUI.Create();
+            }
+            BackstagePresentation.Initialize(_gameMaster, PlayerUI.Instance, EnemyUI.Instance);
+            BuildBattleMenu(BattleEnvironment.Instance);
+
+            if (!_snapshootDoneBoardArrangement())
+            {
+                yield return BoardArrangement.SetPresetCharacter(_gameMaster);
+            }
+
+            ChangeState(_gameMaster.IsPlayersTurn ? State.PLAYERS_TURN : State.OPPONENT_TURN);
+        }
+
+        private bool _snapshootDoneBoardArrangement()
+        {
+            return _snapshoot != null && _snapshoot.DoneSetupBoardArrangement != null
+                   && _snapshoot.DoneSetupBoardArrangement.ContainsKey(_gameMaster.Battle.WaveID)
+                   && _snapshoot.DoneSetupBoardArrangement[_gameMaster.Battle.WaveID];
+        }
+
+        public override void Update()
+        {
+        }
+
+        public override void DrawMockGUI()
+        {
+        }
+
+        public override void TearDown()
+        {
+        }
+    }
+}

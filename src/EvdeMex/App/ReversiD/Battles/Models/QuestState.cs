@@ -1,0 +1,119 @@
+using System.Collections;
+using EvdeMex.App.ReversiD.Battles.Core.Models;
+using EvdeMex.App.ReversiD.Battles.Environment;
+using EvdeMex.App.ReversiD.Battles.Views;
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Utils;
+
+namespace EvdeMex.App.ReversiD.Battles.Models
+{
+    /// <summary>
+    /// クエスト開始
+    /// A wave of a quest starts: the game master takes both decks of the wave and the board, the
+    /// battle is recorded from here, and the board and its views are built.
+    /// </summary>
+    public class QuestState : BattleState
+    {
+        /// <summary>
+        /// The opponent's HP to start with when the wave is tried again (0: full).
+        /// </summary>
+        public static int OpponentHP { get; set; }
+
+        public QuestState(BattleMain main, BattleSnapShoot snapshoot = null) : base(main, snapshoot)
+        {
+        }
+
+        public override void Start()
+        {
+            UnityUtils.StartCoroutine(QuestTask());
+        }
+
+        private IEnumerator QuestTask()
+        {
+            if (!IsRecovering || _main.GameMaster == null)
+            {
+                _main.GameStart();
+            }
+            _gameMaster = _main.GameMaster;
+
+            if (OpponentHP > 0)
+            {
+                _gameMaster.OpponentsDeck.CurrentHP = OpponentHP;
+                OpponentHP = 0;
+            }
+
+            var env = BattleEnvironment.Instance;
+            if (_gameMaster.BattleRecords != null && _gameMaster.BattleRecords.Start == null)
+            {
+                _gameMaster.BattleRecords.InitializePvE(_gameMaster, new BattleRecordInfo
+                {
+                    IsHost = true,
+                    IsOpponentNPC = true,
+                    OpponentID = string.Empty,
+                    PlayerID = env.UserId.ToString(),
+                    WorldID = env.WorldID,
+                    AreaID = env.AreaID.ToString(),
+                    StageID = env.StageID,
+                    BattleID = _gameMaster.Battle.WaveID.ToString(),
+                }, env.GetEnvByWaveId(_gameMaster.Battle.WaveID).BoardId, env.HelperCard);
+                _gameMaster.BattleRecords.SetStartTime();
+            }
+
+            yield return CreateBasicViewAndController();
+            ChangeState(State.SETUP);
+        }
+
+        public override void Update()
+        {
+        }
+
+        public override void DrawMockGUI()
+        {
+        }
+
+        public override void TearDown()
+        {
+        }
+    }
+
+    /// <summary>
+    /// PvP開始
+    /// A PvP match starts the same way, both sides' moves coming from the socket afterwards.
+    /// </summary>
+    public class PvPState : BattleState
+    {
+        public PvPState(BattleMain main, BattleSnapShoot snapshoot = null) : base(main, snapshoot)
+        {
+        }
+
+        public override void Start()
+        {
+            UnityUtils.StartCoroutine(PvPTask());
+        }
+
+        private IEnumerator PvPTask()
+        {
+            if (!IsRecovering || _main.GameMaster == null)
+            {
+                _main.GameStart();
+            }
+            _gameMaster = _main.GameMaster;
+            SubscribePlayerDisconnect();
+            yield return CreateBasicViewAndController();
+            ChangeState(State.SETUP);
+        }
+
+        public override void Update()
+        {
+        }
+
+        public override void DrawMockGUI()
+        {
+        }
+
+        public override void TearDown()
+        {
+            UnSubscribePlayerDisconnect();
+        }
+    }
+}

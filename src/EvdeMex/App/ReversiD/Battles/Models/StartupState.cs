@@ -1,0 +1,45 @@
+using System.Collections;
+using EvdeMex.App.ReversiD.Battles.Environment;
+using EvdeMex.App.ReversiD.Battles.Presentations;
+using EvdeMex.App.ReversiD.Battles.Views;
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Utils;
+
+namespace EvdeMex.App.ReversiD.Battles.Models
+{
+    /// <summary>
+    /// 起動
+    /// The start of each wave: the battle's resources are made ready, then the battle starts as
+    /// a quest (against the computer) or as a PvP match.
+    /// </summary>
+    public class StartupState : BattleState
+    {
+        public StartupState(BattleMain main, BattleSnapShoot snapshoot = null) : base(main, snapshoot)
+        {
+        }
+
+        public override void Start()
+        {
+            UnityUtils.StartCoroutine(StartupTask());
+        }
+
+        private IEnumerator StartupTask()
+        {
+            BattleEmbededResourceLoader.Initialize();
+            yield return null;
+            ChangeState(ApplicationSettings.IsGameModePvP ? State.START_PvP : State.START_QUEST);
+        }
+
+        public override void Update()
+        {
+        }
+
+        public override void DrawMockGUI()
+        {
+        }
+
+        public override void TearDown()
+        {
+        }
+    }
+}

@@ -1,0 +1,236 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using EvdeMex.App.ReversiD.Battles.Core.Models;
+using EvdeMex.App.ReversiD.Battles.Core.Skills;
+using EvdeMex.App.ReversiD.Battles.Interfaces;
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Common.Interfaces;
+using EvdeMex.App.ReversiD.Utils;
+
+namespace EvdeMex.App.ReversiD.Battles.Presentations
+{
+    /// <summary>2A: the cards drawn come into the backstage.</summary>
+    public class TurnStatePresentation_2A : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            return BattlePresentation.UpdateBackStage(rVisitor, mVisitor, mVisitor.TurnRegion, mVisitor.PlayersRegion,
+                rVisitor.NewEntry_self ?? new List<IBattleCard>());
+        }
+    }
+
+    /// <summary>2B: the auras of the cards that came.</summary>
+    public class TurnStatePresentation_2B : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            var auras = mVisitor.EntriedAura;
+            if (auras == null || auras.Count == 0)
+            {
+                return Routine2.Empty();
+            }
+            return BattlePresentation.AuraEffect(auras, mVisitor.IsPlayersTurn ? PlayerType.PLAYER : PlayerType.OPPONENT, mVisitor.PlayersRegion);
+        }
+    }
+
+    /// <summary>2D, 2L, 2M: shown together with the other backstage effects at 2K.</summary>
+    public class TurnStatePresentation_2D : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            return Routine2.Empty();
+        }
+    }
+
+    public class TurnStatePresentation_2L : TurnStatePresentation_2D { }
+
+    public class TurnStatePresentation_2M : TurnStatePresentation_2D { }
+
+    /// <summary>2G: the heals at the start of the turn.</summary>
+    public class TurnStatePresentation_2G : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            if (rVisitor.Invoked_2G == null || rVisitor.Invoked_2G.Count == 0)
+            {
+                return Routine2.Empty();
+            }
+            return BattlePresentation.CreateHealSkillDisplay(mVisitor,
+                SkillDisplayPresentation.CreateSkillDisplays(rVisitor.Invoked_2G, mVisitor), new TimeKeeper(), true);
+        }
+    }
+
+    /// <summary>2K: the curses, buffs, debuffs, charges, locks and confusions of the backstages.</summary>
+    public class TurnStatePresentation_2K : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            return BattlePresentation.AllBackStageEffects(rVisitor, mVisitor, pVisitor);
+        }
+    }
+
+    /// <summary>3A: the piece comes onto the board.</summary>
+    public class TurnStatePresentation_3A : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            if (mVisitor.IsPassTraverse || mVisitor.Card == null)
+            {
+                return Routine2.Empty();
+            }
+            return BattlePresentation.PutPiece_Begin(mVisitor, pVisitor, mVisitor.Card);
+        }
+    }
+
+    /// <summary>3D: the camera comes close when the piece brings a skill.</summary>
+    public class TurnStatePresentation_3D : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            if (mVisitor.IsPassTraverse)
+            {
+                return Routine2.Empty();
+            }
+            return BattlePresentation.CameraZoom(pVisitor, mVisitor.PlacedSkill != null);
+        }
+    }
+
+    /// <summary>3H: the cell's bonus or effect.</summary>
+    public class TurnStatePresentation_3H : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            var reason = rVisitor.Invoke_3H_Reason;
+            if (reason == Reason.HAS_CELL_TRIBE || reason == Reason.HAS_CELL_CHARA_BUFF)
+            {
+                var tribe = reason == Reason.HAS_CELL_CHARA_BUFF ? Tribe.ALL : mVisitor.Card.Tribe;
+                var atk = (float)mVisitor.DmgRegistry.Value(DmgType.ATK_INIT) * (float)mVisitor.DmgRegistry.Value(DmgType.BUFF_DEBUFF);
+                return BattlePresentation.ShowTribeCellBonus(pVisitor, mVisitor.FLines.Head.Location, tribe, atk);
+            }
+            return BattlePresentation.ShowSpecialCellFX(pVisitor, mVisitor, reason);
+        }
+    }
+
+    /// <summary>3I, 4B, 4D, 4F, 4H, 4J, 5B: nothing of their own to show.</summary>
+    public class TurnStatePresentation_3I : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            return Routine2.Empty();
+        }
+    }
+
+    public class TurnStatePresentation_4B : TurnStatePresentation_3I { }
+    public class TurnStatePresentation_4D : TurnStatePresentation_3I { }
+    public class TurnStatePresentation_4F : TurnStatePresentation_3I { }
+    public class TurnStatePresentation_4H : TurnStatePresentation_3I { }
+    public class TurnStatePresentation_4J : TurnStatePresentation_3I { }
+    public class TurnStatePresentation_5B : TurnStatePresentation_3I { }
+
+    /// <summary>4A: the character of the piece appears.</summary>
+    public class TurnStatePresentation_4A : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            if (mVisitor.IsPassTraverse || mVisitor.Card == null)
+            {
+                return Routine2.Empty();
+            }
+            var atk = (float)mVisitor.DmgRegistry.Value(DmgType.ATK_INIT) * (float)mVisitor.DmgRegistry.Value(DmgType.BUFF_DEBUFF);
+            return BattlePresentation.Substance(pVisitor, mVisitor, mVisitor.PlacedSkill != null, atk);
+        }
+    }
+
+    /// <summary>4C: the piece's skill fires.</summary>
+    public class TurnStatePresentation_4C : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            var skill = rVisitor.Invoked_4C;
+            if (skill == null)
+            {
+                return Routine2.Empty();
+            }
+            var charId = mVisitor.Card == null ? string.Empty : mVisitor.Card.Id;
+            var voiceId = mVisitor.Card == null ? string.Empty : mVisitor.Card.CharacterVoice;
+            return Routine2.Serial(
+                BattlePresentation.SkillFX(pVisitor, mVisitor, skill, charId, voiceId),
+                BattlePresentation.RevertCamZoom(pVisitor, skill));
+        }
+    }
+
+    /// <summary>4E: a combo.</summary>
+    public class TurnStatePresentation_4E : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            var combo = rVisitor.Invoked_4E.LastOrDefault();
+            if (combo == null)
+            {
+                return Routine2.Empty();
+            }
+            pVisitor.ComboCount++;
+            return BattlePresentation.Combo(pVisitor, combo, mVisitor);
+        }
+    }
+
+    /// <summary>4G: the attack is set.</summary>
+    public class TurnStatePresentation_4G : TurnStatePresentation_3I { }
+
+    /// <summary>5A: the shot at the next piece, which flips.</summary>
+    public class TurnStatePresentation_5A : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            if (mVisitor.IsPassTraverse || rVisitor.Flipped.Count == 0)
+            {
+                return Routine2.Empty();
+            }
+            var cell = rVisitor.Flipped.Last();
+            var idx = rVisitor.Flipped.Count - 1;
+            var hasPieceCounter = rVisitor.PieceCounters != null && rVisitor.PieceCounters.Any(s => s.Location != null && s.Location.Equals(cell.Location));
+            return BattlePresentation.ShootAndFlip(pVisitor, mVisitor, rVisitor, cell, idx, hasPieceCounter, rVisitor.ShootEnd);
+        }
+    }
+
+    /// <summary>5C: the piece's own protection.</summary>
+    public class TurnStatePresentation_5C : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            var skill = rVisitor.Invoked_5C_PieceProtection;
+            return skill == null ? Routine2.Empty() : BattlePresentation.PieceProtection(pVisitor, mVisitor, skill);
+        }
+    }
+
+    /// <summary>5D: the protections and counters against the attack.</summary>
+    public class TurnStatePresentation_5D : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            (rVisitor.Invoked_5D_PieceCounters ?? new List<ISkill>()).ForEach(skill =>
+                BattlePresentation.PieceCounter(pVisitor, mVisitor, rVisitor, skill, ProtectionType.ATK));
+            (rVisitor.Invoked_5D_PieceCounterTraps ?? new List<ISkill>()).ForEach(skill =>
+                BattlePresentation.PieceCounter(pVisitor, mVisitor, rVisitor, skill, ProtectionType.ATK));
+            (rVisitor.Invoked_5D_CounterTraps ?? new List<ISkill>()).ForEach(skill =>
+                BattlePresentation.CounterTrap(pVisitor, mVisitor, skill, ProtectionType.ATK));
+            return Routine2.Parallel(
+                (rVisitor.Invoked_5D_Protections ?? new List<ISkill>()).Select(skill => BattlePresentation.Protection(pVisitor, mVisitor, skill)));
+        }
+    }
+
+    /// <summary>5F: the skill damage.</summary>
+    public class TurnStatePresentation_5F : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            if (rVisitor.Invoked_5F == null || rVisitor.Invoked_5F.Count == 0)
+            {
+                return Routine2.Empty();
+            }
+            return BattlePresentation.CreateSkillDisplay(mVisitor, pVisitor, rVisitor,
+                SkillDisplayPresentation.CreateSkillDisplays(rVisitor.Invoked_5F, mVisitor));
+        }
+    }
+}

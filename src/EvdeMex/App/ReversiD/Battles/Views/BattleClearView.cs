@@ -1,0 +1,127 @@
+namespace EvdeMex.App.ReversiD.Battles.Views
+{
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Linq;
+    using EvdeMex.App.ReversiD.Assets;
+    using EvdeMex.App.ReversiD.Battles.Event;
+    using EvdeMex.App.ReversiD.Common.Essentials;
+    using EvdeMex.App.ReversiD.Common.Interfaces;
+    using EvdeMex.App.ReversiD.Meta;
+    using EvdeMex.App.ReversiD.Utils;
+    using pumpkin.display;
+    using pumpkin.text;
+    using UnityEngine;
+
+    /// <summary>
+    /// バトル結果画面
+    /// The end of a quest battle: the result (win, clear, lose, give up), the stage, the rewards
+    /// (and those of a first clear), the rank up; a tap on it goes on.
+    /// </summary>
+    public class BattleClearView : DisplayObjectContainer, IDisplay, IColleague
+    {
+        private readonly MovieClip _asset;
+        private readonly TextField _result;
+        private readonly TextField _title;
+        private readonly TextField _rewards;
+
+        public static BattleClearView Create(BattleResult result, bool isRetryEnable, bool isEvent, List<Reward> rewards,
+                                             List<Reward> fstTmRewards, bool haveChanceFirstPlayReward, RankUpInfo rankUpInfo, string title)
+        {
+            var view = new BattleClearView(result, isRetryEnable, rewards, fstTmRewards, title);
+            UniSWFUtils.AddToDisplayList(view, true, Layer.OVERLAY);
+            return view;
+        }
+
+        private BattleClearView(BattleResult result, bool isRetryEnable, List<Reward> rewards, List<Reward> fstTmRewards, string title)
+        {
+            name = "battleClearView";
+            Result = result;
+            IsRetryEnable = isRetryEnable;
+            Rewards = rewards ?? new List<Reward>();
+            FstTmRewards = fstTmRewards ?? new List<Reward>();
+
+            _asset = LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_CLEAR, "battleClear");
+            _asset.name = "asset";
+            addChild(_asset);
+
+            _result = new TextField();
+            _result.name = "result";
+            _result.text = ResultText(result);
+            addChild(_result);
+
+            _title = new TextField();
+            _title.name = "title";
+            _title.text = title ?? string.Empty;
+            addChild(_title);
+
+            _rewards = new TextField();
+            _rewards.name = "rewards";
+            _rewards.text = string.Join("\n", Rewards.Concat(FstTmRewards).Select(r => r.ToString()).ToArray());
+            _rewards.y = 200;
+            addChild(_rewards);
+
+            visible = false;
+            Receivable = true;
+        }
+
+        private static string ResultText(BattleResult result)
+        {
+            switch (result)
+            {
+                case BattleResult.WIN: return "WIN";
+                case BattleResult.CLEAR: return "STAGE CLEAR";
+                case BattleResult.LOSE: return "LOSE";
+                case BattleResult.GIVEUP: return "GIVE UP";
+            }
+            return result.ToString();
+        }
+
+        public BattleResult Result { get; private set; }
+        public bool IsRetryEnable { get; private set; }
+        public List<Reward> Rewards { get; private set; }
+        public List<Reward> FstTmRewards { get; private set; }
+
+        /// <summary>
+        /// Where the label of the first clear's rewards is on the screen.
+        /// </summary>
+        public Vector2 FstTimeRewardLabelGlobalLoc
+        {
+            get { return localToGlobal(new Vector2(_rewards.x, _rewards.y)); }
+        }
+
+        public IEnumerator Show()
+        {
+            return Routine2.Func(() => visible = true);
+        }
+
+        public IEnumerator Hide()
+        {
+            return Routine2.Func(() => visible = false);
+        }
+
+        public void Destroy()
+        {
+            DestroyColleague();
+            UniSWFUtils.RemoveFromDisplayList(this);
+        }
+
+        #region IColleague
+        public void SendMessage(ITouchMessage message = null)
+        {
+            BattleEndTouchEventMediator.Instance.Listen(message);
+        }
+
+        public void Receive(ITouchMessage message)
+        {
+        }
+
+        public bool Receivable { get; private set; }
+
+        public void DestroyColleague()
+        {
+            Receivable = false;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace EvdeMex.App.ReversiD.Common.Interfaces
+{
+    public interface IMessage
+    {
+    }
+}

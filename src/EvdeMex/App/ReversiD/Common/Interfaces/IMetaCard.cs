@@ -1,0 +1,7 @@
+namespace EvdeMex.App.ReversiD.Common.Interfaces
+{
+    public interface IMetaCard
+    {
+        string Id { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using SimpleJSON;
+
+namespace EvdeMex.App.ReversiD.Common.Interfaces
+{
+    public interface ISummonedCardFactory
+    {
+        ICard Create(JSONNode summonJson);
+    }
+}

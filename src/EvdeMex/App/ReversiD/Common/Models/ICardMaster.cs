@@ -1,0 +1,6 @@
+namespace EvdeMex.App.ReversiD.Common.Models
+{
+    public interface ICardMaster
+    {
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using pumpkin.display;
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Main.Helpers;
+using EvdeMex.App.ReversiD.Main.Models;
+
+namespace EvdeMex.App.ReversiD.Main.Controllers
+{
+	/// <summary>
+	/// Root of the Main scene's screens: the home tabs (MainTabBarController, opened on
+	/// ApplicationSettings.StartedTabContent) on the UI layer, and the PvP ready navigation on its
+	/// own layer above the modals.
+	/// </summary>
+	public class RootViewController : AppViewController
+	{
+		private Action mAppearedCallback;
+
+		public PvPReadyNavigationController PvPReadyNavigationController { get; private set; }
+
+		/// <summary>
+		/// The tab shown by the tab bar.
+		/// </summary>
+		public TabContent SelectedTabContent
+		{
+			get { return TabBarController.SelectedTabContent; }
+		}
+
+		public RootViewController(DisplayObjectContainer container, Action appearedCallback)
+			: base(container)
+		{
+			mAppearedCallback = appearedCallback;
+			TabBarController = new MainTabBarController(mView_mc, ApplicationSettings.StartedTabContent);
+			PvPReadyNavigationController = new PvPReadyNavigationController(CameraHelper.PvPReadyLayer, TabBarController);
+		}
+
+		public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
+		{
+			base.Appear(animated, destinationContent, navigationOptions);
+			TabBarController.Appear(animated, destinationContent, navigationOptions);
+			if (mAppearedCallback != null) {
+				mAppearedCallback();
+				mAppearedCallback = null;
+			}
+		}
+
+		public override void Destroy()
+		{
+			mAppearedCallback = null;
+			PvPReadyNavigationController.Destroy();
+			PvPReadyNavigationController = null;
+			TabBarController.Destroy();
+			base.Destroy();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Main.Models;
+using SimpleJSON;
+
+namespace EvdeMex.App.ReversiD.Main.Interfaces
+{
+    public interface IClassmatchRanking : IRanking
+    {
+        string ClassRankId { get; }
+        IUser User { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using EvdeMex.App.ReversiD.Main.Models;
+using SimpleJSON;
+
+namespace EvdeMex.App.ReversiD.Main.Interfaces
+{
+    public interface ICustomBattleRanking : IRanking
+    {
+        long Point { get; }
+        IUser User { get; }
+    }
+}

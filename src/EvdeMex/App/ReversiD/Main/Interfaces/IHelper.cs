@@ -1,0 +1,11 @@
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Main.Models;
+
+namespace EvdeMex.App.ReversiD.Main.Interfaces
+{
+    public interface IHelper
+    {
+        ImmutableCardModel this[Tribe tribe] { get; }
+        bool IsExist(ImmutableCardModel card);
+    }
+}

@@ -1,0 +1,15 @@
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Main.Models;
+using SimpleJSON;
+
+namespace EvdeMex.App.ReversiD.Main.Interfaces
+{
+    public interface IPrize
+    {
+        bool IsDisabled { get; }
+        bool IsEmpty { get; }
+        int Level { get; }
+        int MaxLevel { get; }
+        double ResetTime { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvdeMex.App.ReversiD.Main.Models
+{
+    public interface IBattleRule
+    {
+        bool HasRule { get; }
+    }
+}

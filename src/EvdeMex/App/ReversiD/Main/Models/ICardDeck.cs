@@ -1,0 +1,42 @@
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Main.Helpers;
+using EvdeMex.App.ReversiD.Main.Interfaces;
+using SimpleJSON;
+using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
+using System;
+using UnityEngine;
+
+namespace EvdeMex.App.ReversiD.Main.Models
+{
+    public interface ICardDeck : IEnumerable<ImmutableCardModel>
+    {
+        ImmutableCardModel this[int index] { get; }
+        string DeckName { get; }
+        string Description { get; }
+        string DescriptionAssetBundleName { get; }
+        int GetCostTotal();
+        string GetDeckNameDescrption();
+        List<IncompleteDeckReason> GetIncompleteReasons();
+        ImmutableCardModel GetLeaderCard();
+        DeckTypeInfoModel Info { get; }
+        bool IsEmpty();
+        string LeaderCardUqId { get; }
+        int No { get; }
+        bool Removable();
+        CardDisableReason SelectableCard(ImmutableCardModel replacingCard, ImmutableCardModel newCard);
+        string TrialDeckId { get; }
+        DeckType Type { get; }
+        bool Usable();
+        bool ValidateMaxCost(ImmutableCardModel beforeCard, ImmutableCardModel afterCard);
+        bool ValidateMaxCost(ImmutableCardModel beforeCard, ImmutableCardModel afterCard, int maxCost);
+        List<ImmutableCardModel> ToList();
+        int Count { get; }
+        int GetAttackTotal();
+        int GetHPTotal();
+        int GetLeaderCardIndex();
+        int GetMaxCost();
+    }
+}

@@ -1,0 +1,6 @@
+namespace EvdeMex.App.ReversiD.Main.Models
+{
+    public interface ICardDetail
+    {
+    }
+}

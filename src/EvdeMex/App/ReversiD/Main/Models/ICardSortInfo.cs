@@ -1,0 +1,14 @@
+using EvdeMex.App.ReversiD.Caches;
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Common.Models;
+using System.Collections.Generic;
+
+namespace EvdeMex.App.ReversiD.Main.Models
+{
+    public interface ICardSortInfo
+    {
+        CardSort CardSort { get; set; }
+        void RestoreCardSort();
+        List<CardSort> List { get; }
+    }
+}

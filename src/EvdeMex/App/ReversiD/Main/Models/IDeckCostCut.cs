@@ -1,0 +1,14 @@
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Common.Models;
+using SimpleJSON;
+
+namespace EvdeMex.App.ReversiD.Main.Models
+{
+    public interface IDeckCostCut
+    {
+        ImmutableCardModel Card { get; }
+        int CostCut { get; }
+        Rarity Rarity { get; }
+        int Type { get; }
+    }
+}

@@ -1,0 +1,193 @@
+namespace EvdeMex.App.ReversiD.Presentations
+{
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Linq;
+    using EvdeMex.App.ReversiD.Battles.Core.Models;
+    using EvdeMex.App.ReversiD.Battles.Core.Skills;
+    using EvdeMex.App.ReversiD.Battles.Presentations;
+    using EvdeMex.App.ReversiD.Battles.Views;
+    using EvdeMex.App.ReversiD.Common.Essentials;
+    using EvdeMex.App.ReversiD.Common.Interfaces;
+    using EvdeMex.App.ReversiD.Common.Models;
+    using EvdeMex.App.ReversiD.Utils;
+
+    /// <summary>
+    /// A card's piece and character, made before the card is put so that putting it shows at
+    /// once.
+    /// </summary>
+    public class CharaAssetPool
+    {
+        public CharaAssetPool(GamePiece piece, GameChara chara)
+        {
+            Piece = piece;
+            Chara = chara;
+        }
+
+        public GamePiece Piece { get; private set; }
+        public GameChara Chara { get; private set; }
+    }
+
+    /// <summary>
+    /// バトルの事前準備
+    /// Makes ready what a battle shows before it is needed: the object pools, and for each card
+    /// that may be put, by wave, its piece and its character.
+    /// </summary>
+    public static class BattleWarmup
+    {
+        private static readonly Dictionary<int, Dictionary<string, CharaAssetPool>> _pools = new Dictionary<int, Dictionary<string, CharaAssetPool>>();
+        private static readonly HashSet<string> _fontCache = new HashSet<string>();
+
+        public static Dictionary<string, CharaAssetPool> GetPool(int waveId)
+        {
+            Dictionary<string, CharaAssetPool> pool;
+            if (!_pools.TryGetValue(waveId, out pool))
+            {
+                pool = new Dictionary<string, CharaAssetPool>();
+                _pools[waveId] = pool;
+            }
+            return pool;
+        }
+
+        /// <summary>
+        /// The object pools of the battle.
+        /// </summary>
+        public static IEnumerator WarmUp(bool isFirstPlay = false, bool isRecovery = false)
+        {
+            return BattleObjectPool.IsInitialized
+                ? Routine2.Empty()
+                : BattleObjectPool.Initialize(Battles.Environment.BattleEnvironment.Instance.Waves, !ApplicationSettings.IsGameModePvP);
+        }
+
+        public static IEnumerator WarmUp_BasicPaticles()
+        {
+            return Routine2.Empty();
+        }
+
+        public static IEnumerator WarmUpPrefabs_Skill(int waveId, string cardUqId, ISkillDef skill)
+        {
+            return Routine2.Empty();
+        }
+
+        public static IEnumerator AtlasTask(IEnumerator atlasInitialization)
+        {
+            return atlasInitialization ?? Routine2.Empty();
+        }
+
+        private static string SkillIdOf(ISkillDef def)
+        {
+            return def == null || def is NullSkillDef ? string.Empty : def.Id;
+        }
+
+        /// <summary>
+        /// The piece and the character of the card, for the wave.
+        /// </summary>
+        public static IEnumerator CreateCharaAssetPool(int waveId, IBattleCard card, Region region, bool isPlayersCard,
+                                                       SummonsRegistory summonsRegistory, bool reqDetailView = false,
+                                                       bool reqSkillParticle = false, GamePiece piece = null,
+                                                       bool isPreventedCharaComboSkill = false)
+        {
+            if (card == null)
+            {
+                return Routine2.Empty();
+            }
+            var pool = GetPool(waveId);
+            if (pool.ContainsKey(card.UqId))
+            {
+                return Routine2.Empty();
+            }
+            var newPiece = piece ?? GameBoardFactory.CreateGamePiece(card.UqId);
+            var chara = GameBoardFactory.CreateChara(card.Id);
+            pool[card.UqId] = new CharaAssetPool(newPiece, chara);
+            var skill = card.Skill_Primary;
+            return Routine2.Serial(
+                newPiece.RegisterChara(card.AssetId, card.UqId, isPlayersCard, card.Tribe,
+                    SkillIdOf(skill), skill == null ? 0 : skill.Level, card.HasRichVoice, card.CharacterVoice),
+                Routine2.Func(() =>
+                {
+                    if (reqDetailView)
+                    {
+                        BattlePresentation.CreateCharaDetail(newPiece, card, card.Id, summonsRegistory);
+                    }
+                }));
+        }
+
+        /// <summary>
+        /// The pool of the card; made on the spot when it was not made before.
+        /// </summary>
+        public static CharaAssetPool RetrieveCharaAssetPool(int waveId, string cardUqId)
+        {
+            var pool = GetPool(waveId);
+            CharaAssetPool assets;
+            if (!pool.TryGetValue(cardUqId, out assets))
+            {
+                assets = new CharaAssetPool(GameBoardFactory.CreateGamePiece(cardUqId), GameBoardFactory.CreateChara(cardUqId));
+                pool[cardUqId] = assets;
+            }
+            return assets;
+        }
+
+        public static void RemoveCharaAssetPool(int waveId, string cardUqId)
+        {
+            GetPool(waveId).Remove(cardUqId);
+        }
+
+        /// <summary>
+        /// The cards of a backstage, made ready before their turn.
+        /// </summary>
+        public static IEnumerator PreInstantiate(int waveId, IEnumerable<IBattleCard> entry, Region region, bool isPlayersCard,
+                                                 SummonsRegistory summonsRegistory, bool reqSkillParticle = false)
+        {
+            return Routine2.Parallel(entry.Select(card =>
+                CreateCharaAssetPool(waveId, card, region, isPlayersCard, summonsRegistory, false, reqSkillParticle)));
+        }
+
+        public static IEnumerator WarmupPlayersTurn(GameMaster gameMaster, bool reqSkillParticle)
+        {
+            return PreInstantiate(gameMaster.Battle.WaveID, gameMaster.PlayersDeck.BackStage.AllEntries,
+                gameMaster.PlayersRegion, true, gameMaster.SummonsRegistory, reqSkillParticle);
+        }
+
+        /// <summary>
+        /// The names and numbers of the battle's cards, made ready to be written.
+        /// </summary>
+        public static void CreateFontCache(GameMaster gameMaster)
+        {
+            var cards = gameMaster.PlayersDeck.AllCards.Concat(gameMaster.OpponentsDeck.AllCards);
+            foreach (var card in cards)
+            {
+                if (card.Name_JP != null)
+                {
+                    _fontCache.Add(card.Name_JP);
+                }
+            }
+        }
+
+        public static void DisableParticles(int waveId)
+        {
+        }
+
+        public static IEnumerator InitializeSwfBundles_OpeningBattle() { return Routine2.Empty(); }
+        public static IEnumerator InitializeSwfBundles_PreBattleCommon() { return Routine2.Empty(); }
+        public static IEnumerator InitializeSwfBundles_BattleCommon() { return Routine2.Empty(); }
+        public static IEnumerator InitializeSwfBundles_BattleEnd(bool isLose, bool isRetryEnable) { return Routine2.Empty(); }
+        public static IEnumerator InitializeSwfBundles_BattleGiveup() { return Routine2.Empty(); }
+        public static IEnumerator InitializeSwfBundles_PvPEnd() { return Routine2.Empty(); }
+
+        public static void ClearPoolByWaveId_forCharaAndParticles(int waveId)
+        {
+            _pools.Remove(waveId);
+        }
+
+        public static void ClearPool()
+        {
+            _pools.Clear();
+        }
+
+        public static void Destroy()
+        {
+            _pools.Clear();
+            _fontCache.Clear();
+        }
+    }
+}

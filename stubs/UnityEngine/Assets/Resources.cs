@@ -1,0 +1,165 @@
+// Stand-in for Unity's Resources (not Unity's code): assets are read from <data>/Resources
+// (Application.DataRoot): a TextAsset from <path>.txt/.json/.bytes/.csv/.xml/.html, a texture from
+// <path>.png/.jpg. A missing asset is given as a blank one: an empty TextAsset, a blank texture, a
+// blank prefab GameObject (with the asked component when a component type is asked), a new
+// ScriptableObject of the asked type. Untyped Load gives what the file is, or a blank prefab.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using SystemObject = System.Object;
+
+namespace UnityEngine
+{
+	public class ResourceRequest : AsyncOperation
+	{
+		internal Object m_Asset;
+		public Object asset { get { return m_Asset; } }
+	}
+
+	public sealed class Resources
+	{
+		static readonly string[] s_TextExt = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
+		static readonly string[] s_ImageExt = { ".png", ".jpg", ".jpeg" };
+		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+
+		public static string Folder { get { return Path.Combine(Application.DataRoot, "Resources"); } }
+
+		static string FindFile(string root, string path, string[] exts)
+		{
+			var baseName = Path.Combine(root, path.Replace('\\', '/'));
+			foreach (var e in exts) if (File.Exists(baseName + e)) return baseName + e;
+			return null;
+		}
+
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string key = systemTypeInstance.FullName + ":" + path;
+			Object cached;
+			if (s_Cache.TryGetValue(key, out cached) && cached) return cached;
+			var asset = Make(path, systemTypeInstance);
+			s_Cache[key] = asset;
+			return asset;
+		}
+
+		internal static Object Make(string path, Type type) { return Make(Folder, path, type); }
+		internal static Object Make(string root, string path, Type type)
+		{
+			string name = Path.GetFileName(path ?? "");
+			if (type == typeof(Object))
+			{
+				if (FindFile(root, path, s_TextExt) != null) type = typeof(TextAsset);
+				else if (FindFile(root, path, s_ImageExt) != null) type = typeof(Texture2D);
+				else type = typeof(GameObject);
+			}
+			Object asset;
+			if (type == typeof(TextAsset))
+			{
+				var f = FindFile(root, path, s_TextExt);
+				asset = f != null ? new TextAsset(File.ReadAllBytes(f)) : new TextAsset("");
+			}
+			else if (type == typeof(Texture2D) || type == typeof(Texture))
+			{
+				var t = new Texture2D(2, 2);
+				var f = FindFile(root, path, s_ImageExt);
+				if (f != null) t.LoadImage(File.ReadAllBytes(f));
+				asset = t;
+			}
+			else if (type == typeof(Sprite))
+			{
+				var t = (Texture2D)Make(root, path, typeof(Texture2D));
+				asset = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+			}
+			else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				var go = BlankPrefab(name);
+				asset = type == typeof(GameObject) ? (Object)go : go.GetComponent(type) ?? go.AddComponent(type);
+			}
+			else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+				asset = ScriptableObject.CreateInstance(type);
+			else if (type == typeof(Shader)) asset = Shader.Find(path);
+			else if (type == typeof(Material)) asset = new Material(Shader.Find(path));
+			else if (type == typeof(AudioClip)) asset = new AudioClip();
+			else if (type == typeof(Font)) asset = new Font(name);
+			else if (type == typeof(Mesh)) asset = new Mesh();
+			else if (type == typeof(RuntimeAnimatorController)) asset = new RuntimeAnimatorController();
+			else
+			{
+				try { asset = (Object)Activator.CreateInstance(type, true); }
+				catch (Exception) { asset = null; }
+			}
+			if (asset != null) asset.name = name;
+			return asset;
+		}
+
+		// A prefab: an asset GameObject, not in any scene, copied into the scene by Instantiate.
+		internal static GameObject BlankPrefab(string name)
+		{
+			bool prev = HostLoop.CreatingAssets;
+			HostLoop.CreatingAssets = true;
+			try { return new GameObject(name); }
+			finally { HostLoop.CreatingAssets = prev; }
+		}
+
+		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+		public static ResourceRequest LoadAsync(string path, Type type)
+		{
+			var r = new ResourceRequest { m_Asset = Load(path, type) };
+			r.Finish();
+			return r;
+		}
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			var list = new List<T>();
+			var dir = Path.Combine(Folder, path);
+			if (Directory.Exists(dir))
+				foreach (var f in Directory.GetFiles(dir))
+				{
+					var rel = Path.Combine(path, Path.GetFileNameWithoutExtension(f));
+					var a = Load(rel, typeof(T)) as T;
+					if (a != null) list.Add(a);
+				}
+			return list.ToArray();
+		}
+		public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
+		public static T GetBuiltinResource<T>(string path) where T : Object { return (T)GetBuiltinResource(typeof(T), path); }
+		public static Object GetBuiltinResource(Type type, string path) { return Make(path, type); }
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			var op = new AsyncOperation();
+			op.Finish();
+			return op;
+		}
+	}
+
+	public struct Hash128 : IEquatable<Hash128>
+	{
+		readonly ulong m_U0, m_U1;
+		public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3) { m_U0 = ((ulong)u32_1 << 32) | u32_0; m_U1 = ((ulong)u32_3 << 32) | u32_2; }
+		Hash128(ulong a, ulong b) { m_U0 = a; m_U1 = b; }
+		public bool isValid { get { return m_U0 != 0 || m_U1 != 0; } }
+		public static Hash128 Parse(string hashString)
+		{
+			hashString = (hashString ?? "").PadRight(32, '0');
+			ulong a = 0, b = 0;
+			for (int i = 0; i < 16; i++) a |= (ulong)Hex(hashString[i]) << (i * 4 ^ 4);
+			for (int i = 0; i < 16; i++) b |= (ulong)Hex(hashString[16 + i]) << (i * 4 ^ 4);
+			return new Hash128(a, b);
+		}
+		static int Hex(char c) { return c >= '0' && c <= '9' ? c - '0' : (c >= 'a' && c <= 'f' ? c - 'a' + 10 : (c >= 'A' && c <= 'F' ? c - 'A' + 10 : 0)); }
+		public override string ToString()
+		{
+			var sb = new System.Text.StringBuilder();
+			for (int i = 0; i < 16; i++) sb.Append("0123456789abcdef"[(int)((m_U0 >> (i * 4 ^ 4)) & 0xF)]);
+			for (int i = 0; i < 16; i++) sb.Append("0123456789abcdef"[(int)((m_U1 >> (i * 4 ^ 4)) & 0xF)]);
+			return sb.ToString();
+		}
+		public bool Equals(Hash128 o) { return m_U0 == o.m_U0 && m_U1 == o.m_U1; }
+		public override bool Equals(SystemObject o) { return o is Hash128 && Equals((Hash128)o); }
+		public override int GetHashCode() { return m_U0.GetHashCode() ^ m_U1.GetHashCode(); }
+		public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
+		public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
+	}
+}

@@ -1,0 +1,141 @@
+// Stand-in for uniSWF's Stage (not uniSWF's code): the root of a display list, one for each
+// MovieClipOverlayCameraBehaviour; the screen's size. Nothing is drawn. For the host (player/,
+// tests), which has no pointer: Stage.Find(name) gives the topmost visible object of that name
+// on a live stage, and Stage.Tap(name) taps it: MOUSE_DOWN, MOUSE_UP and CLICK dispatched on it
+// (they bubble to its parents), the pointer put at its centre first, and a touch ending there shown
+// to Unity's Input during the next frame (Input.SimulateTouch).
+using System;
+using System.Collections.Generic;
+using pumpkin.events;
+using UnityEngine;
+
+namespace pumpkin.display
+{
+	public class Stage : DisplayObjectContainer
+	{
+		private static readonly List<Stage> sStages = new List<Stage>();
+
+		/// <summary>Last pointer position, in stage coordinates.</summary>
+		internal static float pointerX;
+		internal static float pointerY;
+
+		private DisplayObject mFocus;
+
+		/// <summary>The object keyboard input goes to, or null. Changing it dispatches FOCUS_OUT on the
+		/// old one, then FOCUS_IN on the new one.</summary>
+		public DisplayObject focus
+		{
+			get { return mFocus; }
+			set
+			{
+				if (mFocus == value) { return; }
+				var old = mFocus;
+				mFocus = value;
+				if (old != null) { old.dispatchEvent(new FocusEvent(FocusEvent.FOCUS_OUT)); }
+				if (value != null && mFocus == value) { value.dispatchEvent(new FocusEvent(FocusEvent.FOCUS_IN)); }
+			}
+		}
+
+		/// <summary>False while the camera holding this stage takes no mouse or touch input.</summary>
+		internal Func<bool> acceptsInput;
+
+		public Stage()
+		{
+			sStages.Add(this);
+			FrameTicker.EnsureHooked();
+		}
+
+		public float stageWidth { get { return Screen.width; } }
+
+		public float screenWidth { get { return Screen.width; } }
+
+		public float screenHeight { get { return Screen.height; } }
+
+		public override float mouseX { get { return pointerX; } }
+
+		public override float mouseY { get { return pointerY; } }
+
+		internal void Close() { sStages.Remove(this); }
+
+		/// <summary>The stages now live, in the order they were made.</summary>
+		public static IList<Stage> all { get { return sStages.AsReadOnly(); } }
+
+		/// <summary>The topmost visible object of that name on a live stage whose input is on and that
+		/// no locked parent (mouseChildrenEnabled false) hides from the pointer; null if none.</summary>
+		public static DisplayObject Find(string name)
+		{
+			DisplayObject found = null;
+			foreach (var s in sStages)
+			{
+				if (s.acceptsInput != null && !s.acceptsInput()) { continue; }
+				var d = FindIn(s, name);
+				if (d != null) { found = d; }
+			}
+			return found;
+		}
+
+		private static DisplayObject FindIn(DisplayObjectContainer container, string name)
+		{
+			if (!container.visible || !container.mouseChildrenEnabled) { return null; }
+			for (int i = container.mChildren.Count - 1; i >= 0; i--)
+			{
+				var c = container.mChildren[i];
+				if (!c.visible) { continue; }
+				if (c.name == name && c.mouseEnabled) { return c; }
+				var cc = c as DisplayObjectContainer;
+				if (cc != null)
+				{
+					var d = FindIn(cc, name);
+					if (d != null) { return d; }
+				}
+			}
+			return null;
+		}
+
+		/// <summary>Names of the visible objects on the live stages, top first (for the host to list).</summary>
+		public static List<string> VisibleNames()
+		{
+			var names = new List<string>();
+			for (int i = sStages.Count - 1; i >= 0; i--) { Collect(sStages[i], names); }
+			return names;
+		}
+
+		private static void Collect(DisplayObjectContainer container, List<string> names)
+		{
+			if (!container.visible || !container.mouseChildrenEnabled) { return; }
+			for (int i = container.mChildren.Count - 1; i >= 0; i--)
+			{
+				var c = container.mChildren[i];
+				if (!c.visible) { continue; }
+				if (!string.IsNullOrEmpty(c.name) && c.mouseEnabled && !names.Contains(c.name)) { names.Add(c.name); }
+				var cc = c as DisplayObjectContainer;
+				if (cc != null) { Collect(cc, names); }
+			}
+		}
+
+		/// <summary>Taps the object Find(name) gives; returns it, or null if there is none.</summary>
+		public static DisplayObject Tap(string name)
+		{
+			var target = Find(name);
+			if (target == null) { return null; }
+			var r = target.getBounds(null);
+			pointerX = r.x + r.width / 2f;
+			pointerY = r.y + r.height / 2f;
+			foreach (var type in new[] { MouseEvent.MOUSE_DOWN, MouseEvent.MOUSE_UP, MouseEvent.CLICK })
+			{
+				try
+				{
+					target.dispatchEvent(new MouseEvent(type));
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+			// Buttons that follow the finger through Unity's Input (UIButton's tracker) see the touch
+			// end on the next frame, at the same point (Unity's screen y runs up).
+			Input.SimulateTouch(new Vector2(pointerX, Screen.height - pointerY), TouchPhase.Ended);
+			return target;
+		}
+	}
+}
