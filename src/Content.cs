@@ -261,6 +261,10 @@ public enum Content
     /// </summary>
     OTHERS, //その他
     
+    GIFT_LIST_MENU_CONTENT,    // メニューのギフト一覧の見出し（タップ不可）
+    BATTLE_EVENT_TOP,          // イベントバトル　トップ
+    EVENT_BATTLE_TERM,         // イベントバトルの期間画面
+    BASIC_BATTLE_TERM,         // 通常バトルの期間画面
     /// <summary>
     /// Not a screen. Its value equals the number of entries before it, so it can size arrays or
     /// bound loops. It shifts whenever an entry is added above it.

@@ -3,6 +3,7 @@
 /// </summary>
 public enum NavigationBarTitleIcon {
     UNKNOWN = 0,
+    NONE = 1,
     CARD_BOX = 2,
     GACHA,
     MENU,

@@ -337,6 +337,9 @@ namespace UnityEngine
 				return;
 			}
 			c.m_Stack.Clear();
+			// Those waiting on this coroutine go on at once, as in Unity.
+			foreach (var w in Snap(s_Coroutines))
+				if (!w.m_Done && w.m_Wait == (object)c && !w.m_Owner.m_Destroyed) Advance(w);
 		}
 
 		static bool IsReady(Coroutine c)

@@ -1,5 +1,5 @@
-// Stand-in for Unity's Debug and its logger (not Unity's code): messages go to the console (errors and
-// exceptions to standard error) and to Application.logMessageReceived.
+// Stand-in for Unity's Debug and its logger (not Unity's code): messages go to the console's standard
+// error (a player's log; standard output stays the host's) and to Application.logMessageReceived.
 using System;
 
 namespace UnityEngine
@@ -50,12 +50,8 @@ namespace UnityEngine
 		internal static void Write(LogType type, string msg, string stack)
 		{
 			var line = (type == LogType.Log ? "" : "[" + type + "] ") + msg;
-			if (type == LogType.Log) Console.WriteLine(line);
-			else
-			{
-				Console.Error.WriteLine(line);
-				if (type == LogType.Exception && stack.Length > 0) Console.Error.WriteLine(stack);
-			}
+			Console.Error.WriteLine(line);
+			if (type == LogType.Exception && stack.Length > 0) Console.Error.WriteLine(stack);
 			Application.RaiseLog(msg, stack, type);
 		}
 	}

@@ -13,7 +13,6 @@ using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Login.Controllers;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Presentations;
-using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD
@@ -39,17 +38,16 @@ namespace EvdeMex.App.ReversiD
 
 		void Awake()
 		{
-			// Loading the title scene again (Restart) builds a second copy; the kept one goes on.
+			// Loading the title scene again (Restart) builds a second copy of this object and the
+			// services under it; it goes at once, and the kept one goes on.
 			if (Instance != null) {
-				Destroy(gameObject);
+				DestroyImmediate(gameObject);
 				return;
 			}
 			Instance = this;
+			// The app-wide services (sound, asset operations, hard keys) sit on this object and
+			// under it, through every scene.
 			DontDestroyOnLoad(gameObject);
-			// The app-wide services live on this object, through every scene.
-			gameObject.AddComponent<AssetOperationManager>();
-			gameObject.AddComponent<AudioManager>();
-			gameObject.AddComponent<HardKeyInputService>();
 			AssetBundleManager.ActiveVariants = new string[] { UnityUtils.IsTablet ? "hd" : "sd" };
 		}
 

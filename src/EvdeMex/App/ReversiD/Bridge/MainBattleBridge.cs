@@ -222,18 +222,25 @@ namespace EvdeMex.App.ReversiD.Bridge
             BattleNavigationHelper.ResetBattleJustBefore();
         }
 
+        /// <summary>
+        /// A quest battle: the environment from the chosen area, stage, helper and bonuses, and
+        /// the chosen deck for the battle scene's start (QuestEntry.PlayersDeck).
+        /// </summary>
         public static void SetBattleInfo(ImmutableBattleModel battle)
         {
             ModelConvertor.ConvertBattleModel(battle);
+            EvdeMex.App.ReversiD.Battles.Models.QuestEntry.PlayersDeck = battle.SelectedDeck == null ? null : ModelConvertor.ConvertDeckModel(battle.SelectedDeck);
         }
 
         public static void SetFirstPlayInfo()
         {
+            EvdeMex.App.ReversiD.Battles.Models.QuestEntry.Clear();
             BattleEnvironment.Instance.Initialize(UserManager.Instance.User.UserId, null);
         }
 
         public static void SetHowToBattle(ICardDeck deck, Action callback)
         {
+            EvdeMex.App.ReversiD.Battles.Models.QuestEntry.Clear();
             BattleEnvironment.Instance.Initialize(UserManager.Instance.User.UserId, null);
             if (callback != null)
             {
@@ -332,15 +339,64 @@ namespace EvdeMex.App.ReversiD.Bridge
             return node == null || node[key] == null ? 0 : node[key].AsInt;
         }
 
-        public static int ContinuousWinCount() { return EventValue("continuous_win_cnt"); }
-        public static int ContinuousWinCountBonus() { return EventValue("continuous_win_bonus"); }
-        public static int RankDiffCountBonus() { return EventValue("rank_diff_bonus"); }
-        public static int TotalBonus() { return EventValue("total_bonus"); }
-        public static int OpponentRanking() { return EventValue("opponent_ranking"); }
+        /// <summary>
+        /// A point of the event's "point_detail" rows ({ "type": "win", "point": 10 }), read as
+        /// ClassMatchVO reads its own; 0 when absent.
+        /// </summary>
+        private static int PointDetail(PointDetailEnum type)
+        {
+            var node = EventNode;
+            if (node == null || node["point_detail"] == null)
+            {
+                return 0;
+            }
+            int point = 0;
+            foreach (JSONNode row in node["point_detail"].Childs)
+            {
+                if (row["type"] != null && row["type"].Value.ToUpper() == type.ToString() && row["point"] != null)
+                {
+                    point = row["point"].AsInt;
+                }
+            }
+            return point;
+        }
+
+        /// <summary>
+        /// The player's win streak: the result's "continuous_win_cnt", or the count exchanged at
+        /// the start of the match.
+        /// </summary>
+        public static int ContinuousWinCount()
+        {
+            var node = EventNode;
+            if (node != null && node["continuous_win_cnt"] != null)
+            {
+                return node["continuous_win_cnt"].AsInt;
+            }
+            var pvp = PvP.Instance;
+            return pvp.IsHost ? pvp.HostContinuousWinCount : pvp.GuestContinuousWinCount;
+        }
+
+        public static int OpponentRanking()
+        {
+            var pvp = PvP.Instance;
+            return pvp.IsHost ? pvp.GuestRanking : pvp.HostRanking;
+        }
+
+        public static int ContinuousWinCountBonus() { return PointDetail(PointDetailEnum.CONTINUOUS_WIN_CNT); }
+        public static int RankDiffCountBonus() { return PointDetail(PointDetailEnum.RANKING_DIFF); }
+        public static int TotalBonus()
+        {
+            int total = 0;
+            foreach (PointDetailEnum type in Enum.GetValues(typeof(PointDetailEnum)))
+            {
+                total += PointDetail(type);
+            }
+            return total;
+        }
         public static int EventWinCount() { return EventValue("win_cnt"); }
         public static bool IsLastEventBattle() { return EventValue("is_last") != 0; }
-        public static int CupBattleBonus(BattleResult result) { return EventValue("point"); }
-        public static int CustomBattleBonus(BattleResult result) { return EventValue("point"); }
+        public static int CupBattleBonus(BattleResult result) { return PointDetail(result == BattleResult.WIN ? PointDetailEnum.WIN : PointDetailEnum.LOSE); }
+        public static int CustomBattleBonus(BattleResult result) { return PointDetail(result == BattleResult.WIN ? PointDetailEnum.WIN : PointDetailEnum.LOSE); }
 
         //----------------------------------------------
         // Battle registration
@@ -522,6 +578,7 @@ namespace EvdeMex.App.ReversiD.Bridge
                 area == null ? 0 : area.Num,
                 readyInfo == null ? null : readyInfo.PvPGroup);
             BattleEnvironment.Instance.Initialize(user.UserId, CreateHelperAsOpponent(opponent));
+            EvdeMex.App.ReversiD.Battles.Models.QuestEntry.Clear();
         }
 
         /// <summary>

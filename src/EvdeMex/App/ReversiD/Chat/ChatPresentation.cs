@@ -88,7 +88,7 @@ namespace EvdeMex.App.ReversiD.Chat
             var enemyChatUI = ChatView.CreateEnemyChatView();
             enemyChatUI.x = Screen.width / 2;
             enemyChatUI.y = ((DisplayObject)EnemyUI.Instance).y;
-            EnemyChatAction.Initialize(enemyChatUI, EnemyUI.Instance, LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_ENEMY_UI, "enemyGuide"));
+            EnemyChatAction.Initialize(enemyChatUI, (EnemyUI)EnemyUI.Instance, LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_ENEMY_UI, "enemyGuide"));
 
             // The player's palette, open button, tap area and network listener exist only in PvP.
             // Outside PvP only the enemy bubble is set up.

@@ -26,7 +26,7 @@ namespace EvdeMex.App.ReversiD.Views
         private float mSize;
         private float mWidth;
 
-        public static BitmapFontDisplay Create(string[] pathAndSwfName, NumberStyle style, Align align, float stride = 1f)
+        public static BitmapFontDisplay Create(string[] pathAndSwfName, NumberStyle style, Align align = Align.LEFT, float stride = 1f)
         {
             return new BitmapFontDisplay(pathAndSwfName, style, align, stride);
         }

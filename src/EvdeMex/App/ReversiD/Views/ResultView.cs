@@ -56,6 +56,7 @@ namespace EvdeMex.App.ReversiD.Views {
 
 			// The whole screen takes the taps that move the steps on.
 			_touchArea = LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_CLEAR, "trans");
+			_touchArea.name = "resultHit";
 			_touchArea.mouseEnabled = true;
 			_touchArea.width = Screen.width;
 			_touchArea.height = Screen.height;

@@ -3,6 +3,7 @@ using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Battles.Models
@@ -36,7 +37,14 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 EnemyUI.Create();
             }
             BackstagePresentation.Initialize(_gameMaster, PlayerUI.Instance, EnemyUI.Instance);
+            ChargePresentation.Initialize(_gameMaster.ChargedValueRegistry);
             BuildBattleMenu(BattleEnvironment.Instance);
+
+            var waveId = _gameMaster.Battle.WaveID;
+            yield return BattleWarmup.PreInstantiate(waveId, _gameMaster.PlayersDeck.BackStage.AllEntries,
+                _gameMaster.PlayersRegion, true, _gameMaster.SummonsRegistory);
+            yield return BattleWarmup.PreInstantiate(waveId, _gameMaster.OpponentsDeck.BackStage.AllEntries,
+                _gameMaster.OpponentsRegion, false, _gameMaster.SummonsRegistory);
 
             if (!_snapshootDoneBoardArrangement())
             {

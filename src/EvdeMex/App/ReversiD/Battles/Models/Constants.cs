@@ -80,18 +80,4 @@ namespace EvdeMex.App.ReversiD.Battles.Models
 		NEXT_BATTLE_RECOVERING,
 		NOUSE_HISTORY
 	}
-
-	/// <summary>
-	/// AIによる攻防計算State
-	/// </summary>
-	public enum SimulatorState
-	{
-		/// <summary>
-		/// ERROR ends a calculation run just as FINISH does, but without a result.
-		/// </summary>
-		READY,
-		WORKING,
-		FINISH,
-		ERROR
-	}
 }

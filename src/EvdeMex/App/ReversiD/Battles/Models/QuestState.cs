@@ -35,6 +35,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 _main.GameStart();
             }
             _gameMaster = _main.GameMaster;
+            QuestEntry.ApplyBattleNo(_gameMaster.Battle);
 
             if (OpponentHP > 0)
             {

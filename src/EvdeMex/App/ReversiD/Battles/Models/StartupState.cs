@@ -26,7 +26,20 @@ namespace EvdeMex.App.ReversiD.Battles.Models
         private IEnumerator StartupTask()
         {
             BattleEmbededResourceLoader.Initialize();
-            yield return null;
+            yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.WarmUp(ApplicationSettings.IsGameModeFirstPlay, IsRecovering);
+
+            // A quest chosen in the main scene enters here: enemy decks, /battle/start and the
+            // decks of every wave (a recovered battle or a later wave has them already).
+            if (!ApplicationSettings.IsGameModePvP && !IsRecovering && QuestEntry.IsRequired)
+            {
+                string error = null;
+                yield return QuestEntry.Run(BattleEnvironment.Instance, message => error = message);
+                if (error != null)
+                {
+                    Disconnect(error);
+                    yield break;
+                }
+            }
             ChangeState(ApplicationSettings.IsGameModePvP ? State.START_PvP : State.START_QUEST);
         }
 

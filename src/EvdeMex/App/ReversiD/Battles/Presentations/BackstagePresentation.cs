@@ -159,7 +159,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
             var piece = BattleUI.AddBackStagePiece(region, card.AssetId, card.CharacterVoice, card.UqId, card.Tribe, card.IsLeader, card.IsHelper, card.IsMaxLevel ? 0 : card.Level,
                                  card.SkillID_Primary, card.SkillLevel_Primary, card.MaxSkillLevel_Primary, card.SKillUqId_Primary,
                                  card.SkillID_Secondary, card.SkillLevel_Secondary, card.MaxSkillLevel_Secondary,
-                                 card.ATK.RoundToInt(), 1.0f, 1.0f, emptySlotIndex);
+                                 card.ATK, 1.0f, 1.0f, emptySlotIndex);
             return piece.BuildTumbnail();
         }
 

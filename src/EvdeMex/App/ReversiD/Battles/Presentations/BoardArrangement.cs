@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Battles.Interfaces;

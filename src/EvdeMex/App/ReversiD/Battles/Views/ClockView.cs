@@ -1,6 +1,7 @@
 namespace EvdeMex.App.ReversiD.Battles.Views
 {
     using pumpkin.display;
+    using EvdeMex.App.ReversiD.Utils;
     using System;
     using System.Collections;
     using UnityEngine;

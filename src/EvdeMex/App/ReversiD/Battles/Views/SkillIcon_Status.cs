@@ -57,7 +57,8 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 			name += "_s";
 
 			var icon = LinkageSWF.CreateMovieClip(LinkageSWF.COMMON_SKILL_ICON, "skillStatus");
-			icon.gotoAndStop(idx);
+			// The icon id is a frame number or a frame label.
+			if (idx is string label) icon.gotoAndStop(label); else icon.gotoAndStop(System.Convert.ToInt32(idx));
 			// Frame 1 is treated as "no icon for this skill", and nothing is added.
 			if (icon.currentFrame == 1)
 			{

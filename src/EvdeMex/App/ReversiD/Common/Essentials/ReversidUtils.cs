@@ -15,12 +15,12 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
             TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All,
         };
 
-        public static string Serialize(object o)
+        public static string Serialize(this object o)
         {
             return Newtonsoft.Json.JsonConvert.SerializeObject(o, Newtonsoft.Json.Formatting.None, serializeSetting);
         }
 
-        public static T DeSerialize<T>(string serialized)
+        public static T DeSerialize<T>(this string serialized)
         {
             return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(serialized, deserializeSetting);
         }

@@ -21,6 +21,7 @@ namespace EvdeMex.App.ReversiD.Common.Views
         public static readonly Color COLOR_BROWN_DARK = ColorUtils.HexToColor(0x3C2A1E);
         public static readonly Color COLOR_BROWN_LIGHT = ColorUtils.HexToColor(0x8C6E50);
         public static readonly Color COLOR_BROWN_ULTRA_LIGHT = ColorUtils.HexToColor(0xF2E6CF);
+        public static readonly Color COLOR_BROWN_ULTRA_LIGHT2 = ColorUtils.HexToColor(0xE6D6B8);
         public static readonly Color COLOR_YELLOW = ColorUtils.HexToColor(0xFFE600);
         public static readonly Color COLOR_YELLOW_BASIC = ColorUtils.HexToColor(0xFFD84A);
         public static readonly Color COLOR_YELLOW_GRAY = ColorUtils.HexToColor(0xC8BE8C);
@@ -51,7 +52,7 @@ namespace EvdeMex.App.ReversiD.Common.Views
         public static readonly Color COLOR_CLASS_DIAMOND_LIGHT = ColorUtils.HexToColor(0xC8F0FF);
         public static readonly Color COLOR_CLASS_DIAMOND_DARK = ColorUtils.HexToColor(0x3C78B4);
 
-        public static TextFormat CreateFormat(string font, Color color, int size, int align, bool multiline = false, float lineMultiplier = 1.2f)
+        public static TextFormat CreateFormat(string font, Color color, int size, int align = TextFieldAlign.LEFT, bool multiline = false, float lineMultiplier = 1.2f)
         {
             var format = new TextFormat();
             format.font = font;

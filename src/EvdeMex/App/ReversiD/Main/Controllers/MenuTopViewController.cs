@@ -262,6 +262,14 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
                     PresentGiftBoxModalViewController();
                     break;
 
+                case Content.MISSION:
+                    PresentMissionModalViewController();
+                    break;
+
+                case Content.OTHELLOTO_TOP:
+                    NavigationController.PushViewController(new OthellotoTopViewController(NavigationController.ContentView));
+                    break;
+
                 case Content.REFERENCE:
                     PushReferenceViewController();
                     break;
@@ -500,6 +508,12 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         private void PresentGiftBoxModalViewController()
         {
             GiftBoxModalNavigationController.Create(null);
+        }
+
+        private void PresentMissionModalViewController()
+        {
+            // Opened through a link (Lilia's panel, a notice); the tab named by the options first.
+            MissionModalNavigationController.Create(false, CurrentNavigationOptions.MissionTabName, (selectedMission, newBadgeCount) => { });
         }
 
         private void OpenWiki()

@@ -465,8 +465,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
                 var panel = LiliaNavMainPanelViewController.Create(
                     CameraHelper.ModalLayer,
                     (toContent) => {
-                        // Content.SAME means staying on this feature, so the top view is rebuilt.
-                        if (toContent == Content.SAME)
+                        // A plain close (UNKNOWN) means staying on this feature, so the top view is rebuilt.
+                        if (toContent == Content.UNKNOWN)
                         {
                             BackTop();
                         }

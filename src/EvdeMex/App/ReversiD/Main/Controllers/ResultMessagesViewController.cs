@@ -61,6 +61,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				Complete(Content.UNKNOWN);
 				return;
 			}
+			// Callers show the messages inside a locked appear task; the alerts must take taps.
+			MainScene.Instance.Unlock();
 			ShowMessageAlert(mMessageList[mMessageIndex]);
 		}
 

@@ -1,5 +1,7 @@
 using System;
 using pumpkin.display;
+using EvdeMex.App.ReversiD.Bridge;
+using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
@@ -35,6 +37,23 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
 		public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
 		{
+			// Back from a battle, the battle tab opens on the screen the battle set to return to,
+			// told which area and stage were just played and whether the quest was won.
+			if (destinationContent == Content.UNKNOWN && BattleNavigationHelper.ToMain != Content.UNKNOWN
+				&& ApplicationSettings.StartedTabContent == TabContent.PVP_BATTLE)
+			{
+				destinationContent = BattleNavigationHelper.ToMain;
+				BattleNavigationHelper.ToMain = Content.UNKNOWN;
+				if (navigationOptions == null)
+				{
+					var options = new NavigationOptions();
+					options.BattleAreaJustBefore = BattleNavigationHelper.BattleAreaJustBefore;
+					options.BattleStageJustBefore = BattleNavigationHelper.BattleStageJustBefore;
+					options.WasQuestWinJustBefore = MainBattleBridge.QuestResult == BattleResult.WIN;
+					navigationOptions = options;
+				}
+			}
+
 			base.Appear(animated, destinationContent, navigationOptions);
 			TabBarController.Appear(animated, destinationContent, navigationOptions);
 			if (mAppearedCallback != null) {

@@ -1,11 +1,8 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Models;
 using SimpleJSON;
 using System.Collections.Generic;
-using System.Linq;
-using System;
 
 namespace EvdeMex.App.ReversiD.Main.Interfaces
 {

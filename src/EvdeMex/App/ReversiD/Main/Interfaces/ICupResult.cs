@@ -1,5 +1,3 @@
-using EvdeMex.App.ReversiD.Main.Models;
-
 namespace EvdeMex.App.ReversiD.Main.Interfaces
 {
     public interface ICupResult

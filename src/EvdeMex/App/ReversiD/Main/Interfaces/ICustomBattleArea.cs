@@ -1,7 +1,3 @@
-using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Models;
-using SimpleJSON;
 using System.Collections.Generic;
 
 namespace EvdeMex.App.ReversiD.Main.Interfaces

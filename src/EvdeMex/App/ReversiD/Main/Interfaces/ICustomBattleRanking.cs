@@ -1,6 +1,3 @@
-using EvdeMex.App.ReversiD.Main.Models;
-using SimpleJSON;
-
 namespace EvdeMex.App.ReversiD.Main.Interfaces
 {
     public interface ICustomBattleRanking : IRanking

@@ -1,8 +1,3 @@
-using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Models;
-using SimpleJSON;
-using System.Collections.Generic;
-
 namespace EvdeMex.App.ReversiD.Main.Interfaces
 {
     public interface IEventCoin
@@ -10,5 +5,6 @@ namespace EvdeMex.App.ReversiD.Main.Interfaces
         string CoinName { get; }
         long EventCoin { get; }
         string EventCoinId { get; }
+        double ToTime { get; }
     }
 }

@@ -1,5 +1,4 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Main.Models;
 
 namespace EvdeMex.App.ReversiD.Main.Interfaces
 {

@@ -1,5 +1,3 @@
-using SimpleJSON;
-
 namespace EvdeMex.App.ReversiD.Main.Models
 {
     public interface IBanner

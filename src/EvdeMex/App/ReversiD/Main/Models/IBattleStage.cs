@@ -1,8 +1,5 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Models;
-using SimpleJSON;
-using System.Collections.Generic;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

@@ -1,13 +1,5 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
-using EvdeMex.App.ReversiD.Main.Interfaces;
-using SimpleJSON;
 using System.Collections.Generic;
-using System.Collections;
-using System.Linq;
-using System;
-using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

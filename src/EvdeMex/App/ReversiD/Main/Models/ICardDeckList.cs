@@ -1,9 +1,5 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Models;
-using SimpleJSON;
-using System.Collections.Generic;
 using System.Collections;
-using System.Linq;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

@@ -1,6 +1,3 @@
-using EvdeMex.App.ReversiD.Caches;
-using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Models;
 using System.Collections.Generic;
 
 namespace EvdeMex.App.ReversiD.Main.Models

@@ -1,6 +1,4 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
 
 namespace EvdeMex.App.ReversiD.Main.Models
 {

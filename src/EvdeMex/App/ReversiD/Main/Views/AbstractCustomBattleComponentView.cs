@@ -2,7 +2,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 {
 	using System.Collections.Generic;
 	using Assets;
-	using Common.Views;
+	using ReversiD.Common.Views;
 	using Caches;
 	using pumpkin.display;
 	using pumpkin.swf;

@@ -1,7 +1,7 @@
 namespace EvdeMex.App.ReversiD.Main.Views
 {
 	using Main.Helpers;
-	using Common.Essentials;
+	using ReversiD.Common.Essentials;
 	using Main.Interfaces;
 	using pumpkin.display;
 	using pumpkin.events;

@@ -126,7 +126,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
         protected void AddCardThumb()
         {
             // Tapping the thumbnail acts as the row's positive action.
-            mCardThumb_mc = CardThumbnail.Create((CardThumbnail sender)=>{SelectPositive();}, isSwipeEnabled:false, isInfoButtonEnabled:false);
+            mCardThumb_mc = CardThumbnail.Create((CardThumbnail sender)=>{SelectPositive();}, false, false);
             mCardThumb_mc.x = 220;
             mCardThumb_mc.y = 5;
             mAsset_mc.addChild(mCardThumb_mc);

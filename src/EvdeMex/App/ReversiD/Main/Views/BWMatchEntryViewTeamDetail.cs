@@ -120,8 +120,8 @@ namespace EvdeMex.App.ReversiD.Main.Views {
         private void AddFriendButton() {
             var friendBtn_mc = AsMovieClip(mAsset_mc, "friend_btn");
 
-            var format = Common.Views.ReversidText.CreateFormat(Common.Views.ReversidText.FONT_GOTHIC, Common.Views.ColorUtils.HexToColor(0xCCCCCC), 28, pumpkin.text.TextFieldAlign.CENTER, false, 1.2f);
-            var text_txt = Common.Views.ReversidText.CreateField(format);
+            var format = ReversiD.Common.Views.ReversidText.CreateFormat(ReversiD.Common.Views.ReversidText.FONT_GOTHIC, ReversiD.Common.Views.ColorUtils.HexToColor(0xCCCCCC), 28, pumpkin.text.TextFieldAlign.CENTER, false, 1.2f);
+            var text_txt = ReversiD.Common.Views.ReversidText.CreateField(format);
             text_txt.text = string.Format("{0}位戰友參加中", mFriendCount);
 
             text_txt.width = friendBtn_mc.width;

@@ -35,15 +35,15 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			{
 				var format = new TextFormat();
 				format.size = 34f;
-				format.color = Common.Views.ReversidText.COLOR_GRAY_LIGHT;
-				format.font = Common.Views.ReversidText.FONT_MINCYO;
+				format.color = ReversiD.Common.Views.ReversidText.COLOR_GRAY_LIGHT;
+				format.font = ReversiD.Common.Views.ReversidText.FONT_MINCYO;
 				var label = new DropshadowTextView(format, 500f, format.size * 3f, 0, 4f);
 				label.x = 55f;
 				label.y = 4f;
 				mLabelCahcedQueue.Enqueue(label);
 			}
 			var ret = mLabelCahcedQueue.Dequeue();
-			ret.Label.textFormat.color = Common.Views.ReversidText.COLOR_GRAY_LIGHT;
+			ret.Label.textFormat.color = ReversiD.Common.Views.ReversidText.COLOR_GRAY_LIGHT;
 			return ret;
 		}
 
@@ -83,7 +83,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 				mIcon_mc.gotoAndStop(isHighlight ? 2 : 1);
 			}
 			var format = mLabel_mc.Label.textFormat;
-			format.color = isHighlight ? Common.Views.ReversidText.COLOR_YELLOW_BASIC : Common.Views.ReversidText.COLOR_GRAY_LIGHT;
+			format.color = isHighlight ? ReversiD.Common.Views.ReversidText.COLOR_YELLOW_BASIC : ReversiD.Common.Views.ReversidText.COLOR_GRAY_LIGHT;
 			mLabel_mc.Label.textFormat = format;
 		}
 

@@ -100,7 +100,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mStockDeckButton = CreateButton(deckBoxPlateParent_mc, "deckStorage_btn", Content.STOCK_DECK_LIST);
 			mProsessionCardBoxButton = CreateButton(deckBoxPlateParent_mc, "possessionCard_btn", Content.CARD_BOX_POSSESSION);
 			var deckBoxPlate_mc = AsMovieClip(deckBoxPlateParent_mc, "deckPlate_mc");
-			StitchedFrameView.AddStitchedFrameViewWithGuide("deckguideframe", deckBoxPlate_mc, Common.Views.ColorUtils.HexToColor(0xAF1919),
+			StitchedFrameView.AddStitchedFrameViewWithGuide("deckguideframe", deckBoxPlate_mc, ReversiD.Common.Views.ColorUtils.HexToColor(0xAF1919),
 				StitchedFrameView.WidthType.FULL, false);
 
 			var cardBoxOtherParent_mc = AsMovieClip(mContent_mc, "other_mc");
@@ -109,7 +109,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mStampButton = CreateButton(cardBoxOtherParent_mc, "stamp_btn", Content.STAMP_TOP);
 			mNotificationButton = CreateButton(cardBoxOtherParent_mc, "notification_btn", Content.CARD_BOX_EVENT_NOTIFICATION);
 			var notificationPlate_mc = AsMovieClip(cardBoxOtherParent_mc, "otherPlate_mc");
-			StitchedFrameView.AddStitchedFrameViewWithGuide("otherguideframe", notificationPlate_mc, Common.Views.ColorUtils.HexToColor(0x14487E),
+			StitchedFrameView.AddStitchedFrameViewWithGuide("otherguideframe", notificationPlate_mc, ReversiD.Common.Views.ColorUtils.HexToColor(0x14487E),
 				StitchedFrameView.WidthType.FULL, false);
 
 			if (Main.Helpers.LiliaNavHelper.RequiredLiliaIconAt(LiliaStatusBit.POWER_UP))
@@ -123,7 +123,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			float viewWidth = mContentRect.width;
 			float viewHeight = mContentRect.height;
 			// Zero padding means the default top margin is used.
-			float viewPaddingTop = (mPaddingTop == 0f ? Utils.LayoutUtils.CONTENT_TOP_MARGIN : mPaddingTop);
+			float viewPaddingTop = (mPaddingTop == 0f ? ReversiD.Utils.LayoutUtils.CONTENT_TOP_MARGIN : mPaddingTop);
 
 			mScrollView_mc = new ScrollView(viewWidth, viewHeight, viewPaddingTop);
 			mScrollView_mc.AddItem(mContent_mc);

@@ -43,7 +43,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		private int mMaxCol = 4;
 
 		// 拡大率(SP解像度)
-		private float mResizedScale = Utils.LayoutUtils.SCALE_X_EXCLUDE_TAB_NAV_BAR;
+		private float mResizedScale = ReversiD.Utils.LayoutUtils.SCALE_X_EXCLUDE_TAB_NAV_BAR;
 
 		private Rect mContentRect;
 		private CardBoxHeader mHeader_mc;
@@ -203,9 +203,9 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			this.addChild(mMessage_mc);
 			// The message is scaled, then placed centred horizontally and 20 scaled units above
 			// the bottom of the table area.
-			Scale(mMessage_mc, Utils.LayoutUtils.MIN_SCALE);
+			Scale(mMessage_mc, ReversiD.Utils.LayoutUtils.MIN_SCALE);
 			this.addChild(mMessage_mc);
-			mMessage_mc.x = Utils.LayoutUtils.STAGE_W * 0.50f;
+			mMessage_mc.x = ReversiD.Utils.LayoutUtils.STAGE_W * 0.50f;
 			var rect = this.GetTableRect();
 			float OFFSET = 20f * mMessage_mc.scaleX;
 			mMessage_mc.y = rect.yMax - mMessage_mc.height * 0.5f - OFFSET;
@@ -220,7 +220,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		protected override void Layout()
 		{
 			base.Layout();
-			Scale(mHeader_mc, Utils.LayoutUtils.SCALE_X); // SPサイズに合わせる
+			Scale(mHeader_mc, ReversiD.Utils.LayoutUtils.SCALE_X); // SPサイズに合わせる
 			mHeader_mc.y = mContentRect.y - 1; // 微調整
 		}
 
@@ -487,7 +487,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
 			mEmptyMessage_mc = LinkageSWF.CreateMovieClip(LinkageSWF.CARD_BOX, "EmptyCardText");
 			Scale(mEmptyMessage_mc, mResizedScale);
-			mEmptyMessage_mc.x = Utils.LayoutUtils.STAGE_W * 0.50f;
+			mEmptyMessage_mc.x = ReversiD.Utils.LayoutUtils.STAGE_W * 0.50f;
 			var rect = GetTableRect();
 			mEmptyMessage_mc.y = rect.center.y;
 			this.addChild(mEmptyMessage_mc);

@@ -292,7 +292,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
 		}
 
         void AddCardThumb() {
-            mCardThumb_mc = CardThumbnail.Create(null, isDynamic : false, isDeckBuild : false);
+            mCardThumb_mc = CardThumbnail.Create(null, false, false);
 			mPlate_mc.addChild(mCardThumb_mc);
 			Scale(mCardThumb_mc, 1.04f);
 			mCardThumb_mc.x = 58;

@@ -224,11 +224,11 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		/// </summary>
 		public void UpdateRightIconPosition()
 		{
-			LayoutUtils.LayoutVertical(new LayoutUtils.VerticalLayoutInfo(mRarityIcon_mc, margin_top:0, margin_bottom:0),
-									   new LayoutUtils.VerticalLayoutInfo(mEvolutionStateIcon_mc, margin_top:5, margin_bottom:5),
-									   new LayoutUtils.VerticalLayoutInfo(mCanEvolutionLabel_mc, margin_top:1, margin_bottom:-4),
-									   new LayoutUtils.VerticalLayoutInfo(mCanCombatLabel_mc, margin_top:-4, margin_bottom:1),
-                                       new LayoutUtils.VerticalLayoutInfo(mFlavorText_btn, margin_top: 5, margin_bottom:5)
+			LayoutUtils.LayoutVertical(new LayoutUtils.VerticalLayoutInfo(mRarityIcon_mc, marginTop:0, marginBottom:0),
+									   new LayoutUtils.VerticalLayoutInfo(mEvolutionStateIcon_mc, marginTop:5, marginBottom:5),
+									   new LayoutUtils.VerticalLayoutInfo(mCanEvolutionLabel_mc, marginTop:1, marginBottom:-4),
+									   new LayoutUtils.VerticalLayoutInfo(mCanCombatLabel_mc, marginTop:-4, marginBottom:1),
+                                       new LayoutUtils.VerticalLayoutInfo(mFlavorText_btn, marginTop: 5, marginBottom:5)
 			);
 		}
 	}

@@ -196,8 +196,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			// in.
 			mAsset_mc.y										= mDefaultPositionY + 60;
 
-			FadeIn(mAsset_mc, time: 0.1f, delay: 0.0f, clearVars:false, ease:"linear");
-			MoveTo(mAsset_mc, 0.0f, mDefaultPositionY, time: 0.3f, delay: 0.0f, clearVars: false, ease: "easeOutExpo");
+			FadeIn(mAsset_mc, time: 0.1f, delay: 0.0f, highPriority:false, ease:"linear");
+			MoveTo(mAsset_mc, 0.0f, mDefaultPositionY, time: 0.3f, delay: 0.0f, clearVars: false, easing: "easeOutExpo");
 		}
 	}
 }

@@ -57,7 +57,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             this.Init(selectedCallback, enabledFlag, enabledHole);
         }
 
-        public static CardThumbnail Create(Action<CardThumbnail> selectedCallback, bool enabledFlag, bool enabledHole = false)
+        public static CardThumbnail Create(Action<CardThumbnail> selectedCallback = null, bool enabledFlag = false, bool enabledHole = false)
         {
             CardThumbnail card = null;
             // Empty pool: a new instance is enqueued and immediately dequeued, so the pool is left

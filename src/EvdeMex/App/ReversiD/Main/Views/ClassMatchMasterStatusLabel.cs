@@ -166,10 +166,10 @@ namespace EvdeMex.App.ReversiD.Main.Views
             iconGlow_mc.x = -70;
             iconGlow_mc.y = 30;
             Scale(iconGlow_mc, 0.8f);
-            FadeIn(iconGlow_mc, 0.15f, easing: "linear").OnComplete(() =>
+            FadeIn(iconGlow_mc, 0.15f, ease: "linear").OnComplete(() =>
             {
                 FadeOut(iconGlow_mc, 0.3f, easing: "linear");
-                ScaleTo(iconGlow_mc, 0, 0.8f, easing: "easeInOutQuart");
+                ScaleTo(iconGlow_mc, 0, 0.8f, ease: "easeInOutQuart");
                 animating = false;
             });
 
@@ -178,7 +178,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             SetLabel(newCurrent, newTotal);
             // Alpha is reset so the new value fades in over 0.2 s instead of appearing at once.
             mCurrent_txt.alpha = 0;
-            FadeIn(mCurrent_txt, 0.2f, easing: "linear");
+            FadeIn(mCurrent_txt, 0.2f, ease: "linear");
 
             while (animating) yield return null;
         }

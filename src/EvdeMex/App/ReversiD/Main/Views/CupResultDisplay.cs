@@ -2,7 +2,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 {
 	using System;
 	using System.Collections;
-	using Common.Essentials;
+	using ReversiD.Common.Essentials;
 	using Main.Helpers;
 	using Main.Utils;
 	using Models;
@@ -269,7 +269,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             // Any previous particle object is destroyed before a new one is created, so there is
             // only ever one.
             RemoveEffect();
-            mEffect_go = ParticleFactory.CreateCardRarity(Common.Essentials.RarityType.A, CameraHelper.Front3DLayer, CameraHelper.Back3DLayer );
+            mEffect_go = ParticleFactory.CreateCardRarity(ReversiD.Common.Essentials.RarityType.A, CameraHelper.Front3DLayer, CameraHelper.Back3DLayer );
         }
 
         private void RemoveEffect()

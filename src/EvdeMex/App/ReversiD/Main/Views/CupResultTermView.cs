@@ -3,7 +3,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	using UnityEngine;
 	using Main.Models;
 	using Main.Helpers;
-    using Common.Essentials;
+    using ReversiD.Common.Essentials;
 	using pumpkin.display;
 	using pumpkin.events;
 	using pumpkin.tweener;

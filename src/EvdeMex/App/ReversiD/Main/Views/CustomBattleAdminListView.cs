@@ -4,7 +4,7 @@ using pumpkin.text;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
     using ReversiD.Common.Essentials;
-    using Common.Views;
+    using ReversiD.Common.Views;
     using Interfaces;
 
     /// <summary>
@@ -54,7 +54,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
             password.text = (mArea.ExistsPassword) ? mArea.Password : "設定なし";
 
             // 区切りグラフィック.
-            StitchedFrameView.AddStitchedFrameViewWithGuide("guideframe_mc", mAsset_mc, Common.Views.ColorUtils.HexToColor(0x222222), StitchedFrameView.WidthType.FULL, false);
+            StitchedFrameView.AddStitchedFrameViewWithGuide("guideframe_mc", mAsset_mc, ReversiD.Common.Views.ColorUtils.HexToColor(0x222222), StitchedFrameView.WidthType.FULL, false);
         }
     }
 }

@@ -135,7 +135,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
         /// <summary>
         /// デッキタイプの更新
         /// </summary>
-        public void UpdateDeckType(List<Common.Essentials.DeckMaster> deckMasterList)
+        public void UpdateDeckType(List<ReversiD.Common.Essentials.DeckMaster> deckMasterList)
         {
             // テキストの更新
             mDeckType_txt.text = (deckMasterList == null || deckMasterList.Count == 0) ? "不指定" : string.Empty;

@@ -1,7 +1,7 @@
 namespace EvdeMex.App.ReversiD.Main.Views
 {
 	using Caches;
-    using Common.Views;
+    using ReversiD.Common.Views;
 	using pumpkin.display;
     using pumpkin.events;
     using pumpkin.swf;

@@ -4,8 +4,8 @@ using pumpkin.events;
 using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
-    using Common.Essentials;
-    using Common.Views;
+    using ReversiD.Common.Essentials;
+    using ReversiD.Common.Views;
     using ReversiD.Common.Essentials;
     using Assets;
     using EvdeMex.App.ReversiD.Views;
@@ -71,14 +71,14 @@ namespace EvdeMex.App.ReversiD.Main.Views {
         // 順位.
         private void AddRanking() {
             Rect r = new Rect(30, 77, 466, 185);
-            mRank_mc = BitmapFontDisplayFactory.Create(mAsset_mc, Common.Essentials.NumberStyle.TOWER_GOLD164, mArea.Ranking.ToString() + "R", RANKING_SIZE, r);
+            mRank_mc = BitmapFontDisplayFactory.Create(mAsset_mc, ReversiD.Common.Essentials.NumberStyle.TOWER_GOLD164, mArea.Ranking.ToString() + "R", RANKING_SIZE, r);
             mAsset_mc.addChild(mRank_mc);
         }
 
         // ポイント.
         private void AddPoint() {
             Rect r = new Rect(600, 74, 340, 116);
-            mPoint_mc = BitmapFontDisplayFactory.Create(mAsset_mc, Common.Essentials.NumberStyle.TOWER_GOLD164, mArea.Point.ToString() + "P", POINT_SIZE, r);
+            mPoint_mc = BitmapFontDisplayFactory.Create(mAsset_mc, ReversiD.Common.Essentials.NumberStyle.TOWER_GOLD164, mArea.Point.ToString() + "P", POINT_SIZE, r);
             mAsset_mc.addChild(mPoint_mc);
         }
 

@@ -129,7 +129,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             mButton_mc.x = (viewBase_mc.width - mButton_mc.width) * 0.5f;
 
             mPrice_mc = BitmapFontDisplay.Create(LinkageSWF.MAIN_NUMBERS,
-                Common.Essentials.NumberStyle.WHITE100, Common.Essentials.Align.RIGHT);
+                ReversiD.Common.Essentials.NumberStyle.WHITE100, ReversiD.Common.Essentials.Align.RIGHT);
             mButton_mc.addChild(mPrice_mc);
             // The price is right-aligned, so x marks its right edge inside the button.
             mPrice_mc.x = 920f;

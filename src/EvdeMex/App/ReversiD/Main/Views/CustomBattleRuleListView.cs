@@ -4,9 +4,9 @@ using pumpkin.text;
 using System.Collections.Generic;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
-    using Common.Essentials;
-    using Common.Models;
-    using Common.Views;
+    using ReversiD.Common.Essentials;
+    using ReversiD.Common.Models;
+    using ReversiD.Common.Views;
     using ReversiD.Common.Essentials;
     using Interfaces;
 
@@ -96,7 +96,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
             // The frame is placed at half of the content height plus 75, the frame height 55 plus
             // a 20 gap.
             guideframe.y = (mContent_mc.height + STITCHED_FRAME_PADDING ) * 0.5f;
-            StitchedFrameView.AddStitchedFrameViewWithGuide("guideframe_mc", mAsset_mc, Common.Views.ColorUtils.HexToColor(0x222222), StitchedFrameView.WidthType.FULL, false);
+            StitchedFrameView.AddStitchedFrameViewWithGuide("guideframe_mc", mAsset_mc, ReversiD.Common.Views.ColorUtils.HexToColor(0x222222), StitchedFrameView.WidthType.FULL, false);
         }
 
         private void AddBoard(int no, string boardId) {

@@ -4,7 +4,7 @@ using pumpkin.events;
 using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
-    using Common.Views;
+    using ReversiD.Common.Views;
     using ReversiD.Views;
     using Interfaces;
 

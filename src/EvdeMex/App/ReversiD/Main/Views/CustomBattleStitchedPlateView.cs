@@ -3,7 +3,7 @@ using pumpkin.events;
 using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
-    using Common.Views;
+    using ReversiD.Common.Views;
     using ReversiD.Views;
     using Interfaces;
 
@@ -44,7 +44,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
             mAsset_mc.addChild(mPlate_mc);
 
             // 区切りグラフィック.
-            StitchedFrameView.AddStitchedFrameViewWithGuide("guideframe_mc", mAsset_mc, Common.Views.ColorUtils.HexToColor(0xA2730E), StitchedFrameView.WidthType.FULL, false);
+            StitchedFrameView.AddStitchedFrameViewWithGuide("guideframe_mc", mAsset_mc, ReversiD.Common.Views.ColorUtils.HexToColor(0xA2730E), StitchedFrameView.WidthType.FULL, false);
         }
     }
 }

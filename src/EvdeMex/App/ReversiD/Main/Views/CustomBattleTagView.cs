@@ -5,8 +5,8 @@ using pumpkin.text;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
     using ReversiD.Common.Essentials;
-    using Common.Models;
-    using Common.Views;
+    using ReversiD.Common.Models;
+    using ReversiD.Common.Views;
     using Interfaces;
 
     /// <summary>

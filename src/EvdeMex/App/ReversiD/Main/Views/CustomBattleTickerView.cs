@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Main.Views {
-    using Common.Views;
+    using ReversiD.Common.Views;
     using ReversiD.Views;
     using Interfaces;
     using EvdeMex.App.ReversiD.Utils;

@@ -183,13 +183,13 @@ namespace EvdeMex.App.ReversiD.Main.Views
         /// <summary>
         /// ボスを追加する
         /// </summary>
-        private void AddDeckMaster(Common.Essentials.DeckMaster deckMaster)
+        private void AddDeckMaster(ReversiD.Common.Essentials.DeckMaster deckMaster)
         {
             RemoveDeckMaster();
 
             mDeckMaster_mc = LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_COMMON, "DeckMasterRuleLabel");
             addChild(mDeckMaster_mc);
-            if (deckMaster == Common.Essentials.DeckMaster.NONE)
+            if (deckMaster == ReversiD.Common.Essentials.DeckMaster.NONE)
             {
                 mDeckMaster_mc.gotoAndStop(1);
             }
@@ -211,24 +211,24 @@ namespace EvdeMex.App.ReversiD.Main.Views
             RemoveNeedDeckMaster();
 
             // 特化レアを追加する
-            var deckMasters = new System.Collections.Generic.List<Common.Essentials.DeckMaster>();
+            var deckMasters = new System.Collections.Generic.List<ReversiD.Common.Essentials.DeckMaster>();
             // The order added here, combination then control then beatdown then deck, sets the
             // left-to-right icon order.
-            if (deckRule.IsNeedDeckMaster(Common.Essentials.DeckMaster.COMBINATION))
+            if (deckRule.IsNeedDeckMaster(ReversiD.Common.Essentials.DeckMaster.COMBINATION))
             {
-                deckMasters.Add(Common.Essentials.DeckMaster.COMBINATION);
+                deckMasters.Add(ReversiD.Common.Essentials.DeckMaster.COMBINATION);
             }
-            if (deckRule.IsNeedDeckMaster(Common.Essentials.DeckMaster.CONTROL))
+            if (deckRule.IsNeedDeckMaster(ReversiD.Common.Essentials.DeckMaster.CONTROL))
             {
-                deckMasters.Add(Common.Essentials.DeckMaster.CONTROL);
+                deckMasters.Add(ReversiD.Common.Essentials.DeckMaster.CONTROL);
             }
-            if (deckRule.IsNeedDeckMaster(Common.Essentials.DeckMaster.BEATDOWN))
+            if (deckRule.IsNeedDeckMaster(ReversiD.Common.Essentials.DeckMaster.BEATDOWN))
             {
-                deckMasters.Add(Common.Essentials.DeckMaster.BEATDOWN);
+                deckMasters.Add(ReversiD.Common.Essentials.DeckMaster.BEATDOWN);
             }
-            if (deckRule.IsNeedDeckMaster(Common.Essentials.DeckMaster.DECK))
+            if (deckRule.IsNeedDeckMaster(ReversiD.Common.Essentials.DeckMaster.DECK))
             {
-                deckMasters.Add(Common.Essentials.DeckMaster.DECK);
+                deckMasters.Add(ReversiD.Common.Essentials.DeckMaster.DECK);
             }
             if (deckMasters.Count == 0)
             {
@@ -265,7 +265,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             right_mc.x = body_mc.x + body_mc.width;
         }
 
-        private MovieClip CreateIcon(Common.Essentials.DeckMaster deckMaster)
+        private MovieClip CreateIcon(ReversiD.Common.Essentials.DeckMaster deckMaster)
         {
             return IconFactory.CreateDeckMaster(deckMaster, 26);
         }

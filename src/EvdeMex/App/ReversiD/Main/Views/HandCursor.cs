@@ -86,13 +86,13 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			{
 				UnityUtils.StartCoroutine(
 					Routine2.Serial(
-						Tween.Create(2, 0, duration: 0.5f, easing: Easing.easeInExpo)
+						Tween.Create(2, 0, time: 0.5f, easing: Easing.easeInExpo)
 							.OnUpdate((v) =>
 							{
 								mHand_mc.y = mHandBaseY + mOffset + v * 10 * mForce;
 							})
 							.ToRoutine(),
-						Tween.Create(0, 2, duration: 0.5f, easing: Easing.easeOutExpo)
+						Tween.Create(0, 2, time: 0.5f, easing: Easing.easeOutExpo)
 							.OnUpdate((v) =>
 							{
 								mHand_mc.y = mHandBaseY + mOffset + v * 10 * mForce;
@@ -121,13 +121,13 @@ namespace EvdeMex.App.ReversiD.Main.Views
 							mLights_mc.scaleX = mLights_mc.scaleY = 1;
 						}),
 						Routine2.Parallel(
-							Tween.Create(1f, 0f, duration: 0.8f, easing: Easing.easeOutQuad)
+							Tween.Create(1f, 0f, time: 0.8f, easing: Easing.easeOutQuad)
 								.OnUpdate((v) =>
 								{
 									mLights_mc.alpha = v;
 								})
 								.ToRoutine(),
-							Tween.Create(1f, 1.3f, duration: 0.4f, easing: Easing.easeOutQuad)
+							Tween.Create(1f, 1.3f, time: 0.4f, easing: Easing.easeOutQuad)
 								.OnUpdate((v) =>
 								{
 									mLights_mc.scaleX = mLights_mc.scaleY = v;

@@ -9,5 +9,6 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		END = 1,
 		ACTIVE = 2,
 		STILL = 3,
+		ACTIVE_MAX = 4,
 	}
 }

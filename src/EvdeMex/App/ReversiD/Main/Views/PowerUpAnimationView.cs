@@ -18,9 +18,9 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	// PowerUpAnimationView ==============================
 	public class PowerUpAnimationView : AppDisplayObjectContainer
   {
-    private Common.Essentials.ImmutableCardModel mBeforeCard;
+    private ReversiD.Common.Essentials.ImmutableCardModel mBeforeCard;
     private ImmutablePowerUpResultModel mPowerUpResult;
-    private List<Common.Essentials.ImmutableCardModel> mMaterials;
+    private List<ReversiD.Common.Essentials.ImmutableCardModel> mMaterials;
     private Action<PowerUpAnimationView> mCompleteCallback;
     private Routine mAnimationRoutine;
 
@@ -37,7 +37,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
     private MovieClip mMagicBg_mc;
     // == LifeCycle
 
-    public PowerUpAnimationView(Common.Essentials.ImmutableCardModel beforeCard, List<Common.Essentials.ImmutableCardModel> materials, ImmutablePowerUpResultModel result)
+    public PowerUpAnimationView(ReversiD.Common.Essentials.ImmutableCardModel beforeCard, List<ReversiD.Common.Essentials.ImmutableCardModel> materials, ImmutablePowerUpResultModel result)
     {
       this.mBeforeCard = beforeCard;
       this.mMaterials = materials;
@@ -596,7 +596,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
     private GameObject mParticle_go;
     // == LifeCycle
 
-    public PowerUpAnimationViewMaterial(Common.Essentials.ImmutableCardModel card)
+    public PowerUpAnimationViewMaterial(ReversiD.Common.Essentials.ImmutableCardModel card)
     {
       this.Card = card;
       // The material starts hidden and fades in over 0.3 s only when its delayed tween actually
@@ -649,7 +649,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
     }
     public CardThumbnail CardThumbnail { get; private set; }
 
-    public Common.Essentials.ImmutableCardModel Card { get; private set; }
+    public ReversiD.Common.Essentials.ImmutableCardModel Card { get; private set; }
 
     private void AddChildren()
     {
@@ -693,7 +693,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
   {
     private List<PowerUpAnimationViewMaterial> mMaterials;
     // == LifeCycle
-    public PowerUpAnimationViewMaterials(List<Common.Essentials.ImmutableCardModel> materials)
+    public PowerUpAnimationViewMaterials(List<ReversiD.Common.Essentials.ImmutableCardModel> materials)
     {
       this.AddChildren(materials);
       this.Layout();
@@ -743,7 +743,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
     }
 
     // == AddChildren
-    private void AddChildren(List<Common.Essentials.ImmutableCardModel> materials)
+    private void AddChildren(List<ReversiD.Common.Essentials.ImmutableCardModel> materials)
     {
       this.mAsset_mc= new AppDisplayObjectContainer();
       this.addChild(this.mAsset_mc);
@@ -807,7 +807,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
       this.mStatusBody_mc.ReloadThumb();
     }
 
-    public void Update(Common.Essentials.ImmutableCardModel powerUpTargetCard, long needGold, long obtainEXP, float expProgressAfter, int levelAfter, long nextLevelEXPAfter, double skillLevelUpRate, double comboSkillLevelUpRate, int hpPlus, int atkPlus)
+    public void Update(ReversiD.Common.Essentials.ImmutableCardModel powerUpTargetCard, long needGold, long obtainEXP, float expProgressAfter, int levelAfter, long nextLevelEXPAfter, double skillLevelUpRate, double comboSkillLevelUpRate, int hpPlus, int atkPlus)
     {
       this.SetBase(powerUpTargetCard.Tribe);
       this.mStatusBody_mc.Update(powerUpTargetCard, needGold, obtainEXP, expProgressAfter, levelAfter, nextLevelEXPAfter, skillLevelUpRate, comboSkillLevelUpRate, hpPlus, atkPlus);
@@ -836,7 +836,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
     // == Set
 
-    private void SetBase(Common.Essentials.Tribe tribe)
+    private void SetBase(ReversiD.Common.Essentials.Tribe tribe)
     {
       var baseMC = AppDisplayObjectContainer.AsMovieClip(this.mBoard_mc, "base");
       // Tribes not listed leave the base clip on whatever frame it last showed.

@@ -122,11 +122,11 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		/// <summary>
 		/// Locks the view once one is ready: nothing can be tapped any more.
 		/// </summary>
-		public void Lock()
+		public override void Lock(bool isLock = true)
 		{
-			Lock(true);
-			mCompleteButton.Enabled = false;
-			mChangeDeckButton.Enabled = false;
+			base.Lock(isLock);
+			mCompleteButton.Enabled = !isLock;
+			mChangeDeckButton.Enabled = !isLock;
 		}
 
 		protected override void Layout()

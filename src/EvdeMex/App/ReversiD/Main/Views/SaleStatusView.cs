@@ -51,13 +51,13 @@ namespace EvdeMex.App.ReversiD.Main.Views
         /// Every add or remove recomputes both totals from the full slot list rather than adjusting
         /// them by one card.
         /// </summary>
-        public void AddCard(Common.Essentials.ImmutableCardModel card)
+        public void AddCard(ReversiD.Common.Essentials.ImmutableCardModel card)
         {
             mCards_mc.AddCard(card);
             Update();
         }
 
-        public void RemoveCard(Common.Essentials.ImmutableCardModel card)
+        public void RemoveCard(ReversiD.Common.Essentials.ImmutableCardModel card)
         {
             mCards_mc.RemoveCard(card);
             Update();

@@ -120,7 +120,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			StitchedFrameView.AddStitchedFrameViewWithGuide(
 				"plate",
 				mAsset_mc,
-				Common.Views.ColorUtils.HexToColor(0x32205A),
+				ReversiD.Common.Views.ColorUtils.HexToColor(0x32205A),
 				StitchedFrameView.WidthType.FULL,
 				false);
 		}
@@ -145,8 +145,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		{
 			mCount_mc = ReversiD.Views.BitmapFontDisplay.Create(
 				Assets.LinkageSWF.MAIN_NUMBERS,
-				Common.Essentials.NumberStyle.WHITEPURPLE100,
-				Common.Essentials.Align.RIGHT,
+				ReversiD.Common.Essentials.NumberStyle.WHITEPURPLE100,
+				ReversiD.Common.Essentials.Align.RIGHT,
 				1);
 			mAsset_mc.addChild(mCount_mc);
 
@@ -195,9 +195,9 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		/// <param name="toTime"></param>
 		private void AddDuration(double toTime)
 		{
-			var textFormat = Common.Views.ReversidText.CreateFormat(
-				Common.Views.ReversidText.FONT_GOTHIC,
-				Common.Views.ReversidText.COLOR_BROWN_ULTRA_LIGHT,
+			var textFormat = ReversiD.Common.Views.ReversidText.CreateFormat(
+				ReversiD.Common.Views.ReversidText.FONT_GOTHIC,
+				ReversiD.Common.Views.ReversidText.COLOR_BROWN_ULTRA_LIGHT,
 				30,
 				TextFieldAlign.LEFT,
 				false,
@@ -207,7 +207,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mDuration_txt.x = 25;
 			mDuration_txt.y = 260;
 			mBannerPlate_mc.addChild(mDuration_txt);
-			mDuration_txt.text = Utils.DateTimeUtils.CreateDurationText(toTime, "開放時間");
+			mDuration_txt.text = ReversiD.Utils.DateTimeUtils.CreateDurationText(toTime, "開放時間");
 		}
 		/// <summary>
 		/// 残り時間.
@@ -215,9 +215,9 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		/// <param name="toTime"></param>
 		private void AddRestTime(double toTime)
 		{
-			var textFormat = Common.Views.ReversidText.CreateFormat(
-				Common.Views.ReversidText.FONT_GOTHIC,
-				Common.Views.ReversidText.COLOR_YELLOW_BASIC,
+			var textFormat = ReversiD.Common.Views.ReversidText.CreateFormat(
+				ReversiD.Common.Views.ReversidText.FONT_GOTHIC,
+				ReversiD.Common.Views.ReversidText.COLOR_YELLOW_BASIC,
 				30,
 				TextFieldAlign.RIGHT,
 				false,
@@ -227,7 +227,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mRestTime_txt.x = mBannerPlate_mc.width - 25 - mRestTime_txt.width;
 			mRestTime_txt.y = 260;
 			mBannerPlate_mc.addChild(mRestTime_txt);
-			mRestTime_txt.text = Utils.DateTimeUtils.RestTime(APIClock.Instance.Now, toTime, false);
+			mRestTime_txt.text = ReversiD.Utils.DateTimeUtils.RestTime(APIClock.Instance.Now, toTime, false);
 		}
 		#endregion
 	}

@@ -85,7 +85,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			StitchedFrameView.AddStitchedFrameViewWithGuide(
 				"plate",
 				mAsset_mc,
-				Common.Views.ColorUtils.HexToColor(0x2E457B),
+				ReversiD.Common.Views.ColorUtils.HexToColor(0x2E457B),
 				StitchedFrameView.WidthType.FULL,
 				false);
 

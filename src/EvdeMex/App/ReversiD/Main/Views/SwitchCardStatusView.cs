@@ -15,8 +15,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		public const float PSD_DECK_STATUS_HEADER_HEIGHT = 93f;
 
 		private UIControls.UIShiftDownButton mCompleteButton;
-		private Common.Essentials.ImmutableCardModel mOriginalCard;
-		private Common.Essentials.ImmutableCardModel mNewCard;
+		private ReversiD.Common.Essentials.ImmutableCardModel mOriginalCard;
+		private ReversiD.Common.Essentials.ImmutableCardModel mNewCard;
 		private CardThumbnailExtend mOriginalThumb_mc;
 		private CardThumbnailExtend mNewThumb_mc;
 		private DeckEditStatusLabelsView mLabels_mc;
@@ -42,7 +42,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		/// Passing null removes the current original thumbnail; a non-null card reuses an existing
 		/// thumbnail or creates one.
 		/// </summary>
-		public void SetOriginalCard(Common.Essentials.ImmutableCardModel card)
+		public void SetOriginalCard(ReversiD.Common.Essentials.ImmutableCardModel card)
 		{
 			mOriginalCard = card;
 			if (mOriginalThumb_mc == null)
@@ -63,7 +63,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		/// <summary>
 		/// Always rebuilds the new-card thumbnail; the totals are passed straight to the labels.
 		/// </summary>
-		public void Update(Common.Essentials.ImmutableCardModel newCard, int totalHP, int totalCost, int totalAtk,
+		public void Update(ReversiD.Common.Essentials.ImmutableCardModel newCard, int totalHP, int totalCost, int totalAtk,
 			int maxCost)
 		{
 			mNewCard = newCard;
@@ -182,8 +182,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		private BitmapFontDisplay mATKPlus_txt;
 
 		public CardThumbnailExtend() {
-			const Common.Essentials.NumberStyle STAT_STYLE = Common.Essentials.NumberStyle.CREAM100;
-			const Common.Essentials.NumberStyle STAT_PLUS_STYLE = Common.Essentials.NumberStyle.YELLOW100;
+			const ReversiD.Common.Essentials.NumberStyle STAT_STYLE = ReversiD.Common.Essentials.NumberStyle.CREAM100;
+			const ReversiD.Common.Essentials.NumberStyle STAT_PLUS_STYLE = ReversiD.Common.Essentials.NumberStyle.YELLOW100;
 			
 			const float LABEL_END_X = 481 ;
 			const float PLUS_LABEL_END_X = 475;
@@ -208,7 +208,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mCost_txt = AddLabel(STAT_STYLE, FONT_SIZE, PLUS_LABEL_END_X, HP_Y);
 		}
 
-		public void Update(Common.Essentials.ImmutableCardModel card) {
+		public void Update(ReversiD.Common.Essentials.ImmutableCardModel card) {
 			Thumb.Update(card, CardSort.GETTIME, 0);
 			
 			mHP_txt.String = string.Format("{0}", card.HP);
@@ -225,8 +225,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			LayoutPosition();
 		}
 		
-		private BitmapFontDisplay AddLabel(Common.Essentials.NumberStyle style, float fontSize, float toX, float toY) {
-			var label = BitmapFontDisplay.Create(LinkageSWF.MAIN_NUMBERS, style, Common.Essentials.Align.RIGHT, 1f);
+		private BitmapFontDisplay AddLabel(ReversiD.Common.Essentials.NumberStyle style, float fontSize, float toX, float toY) {
+			var label = BitmapFontDisplay.Create(LinkageSWF.MAIN_NUMBERS, style, ReversiD.Common.Essentials.Align.RIGHT, 1f);
 			label.Size= fontSize;
 			label.x = toX;
 			label.y = toY;

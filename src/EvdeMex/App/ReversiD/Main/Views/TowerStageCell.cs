@@ -102,7 +102,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             mRewardThumb_mc.Update(stage.Reward);
             // Only card rewards keep a tappable thumbnail. This check reads the reward back from
             // the thumbnail after its update, not from the stage.
-            if (mRewardThumb_mc.Reward.Type != Common.Essentials.RewardType.CARD)
+            if (mRewardThumb_mc.Reward.Type != ReversiD.Common.Essentials.RewardType.CARD)
             {
                 mRewardThumb_mc.ButtonEnabled = false;
             }

@@ -19,7 +19,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	/// </summary>
 	public class TribeTestView : AppDisplayObjectContainer
 	{
-		private List<Question> mQuestions;
+		private string[] mQuestions;
 		private Action<bool> mAnswerCallback;
 		private Action mSkipCallback;
 
@@ -29,7 +29,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		private UIShiftDownButton mNoButton;
 		private UIShiftDownButton mSkipButton;
 
-		public TribeTestView(List<Question> questions, Action<bool> answerCallback, Action skipCallback)
+		public TribeTestView(string[] questions, Action<bool> answerCallback, Action skipCallback)
 		{
 			mQuestions = questions;
 			mAnswerCallback = answerCallback;
@@ -56,7 +56,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		public void Question(int no)
 		{
 			int index = no - 1;
-			mQuestion_txt.text = (mQuestions != null && index >= 0 && index < mQuestions.Count) ? mQuestions[index].Text : string.Empty;
+			mQuestion_txt.text = (mQuestions != null && index >= 0 && index < mQuestions.Length) ? mQuestions[index] : string.Empty;
 			mNo_mc.Num = no;
 			FadeIn(mQuestion_txt, 0.2f, 0f, true);
 		}

@@ -1,5 +1,4 @@
 using EvdeMex.App.ReversiD.Common.Essentials;
-using EvdeMex.App.ReversiD.Common.Essentials.Battles;
 namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
 {
     public class ClassMatchRegistDTO

@@ -4,7 +4,6 @@ using SimpleJSON;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using Zenject;
-using EvdeMex.App.ReversiD.Common.Essentials.Battles;
 namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
 {
     public class ClassMatchRegistProxy
