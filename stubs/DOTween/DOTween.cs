@@ -35,7 +35,7 @@ namespace DG.Tweening
     public static class DOTween
     {
         // The ease a tween has when none is set.
-        public static Ease defaultEaseType = Ease.OutQuad;
+        internal const Ease defaultEaseType = Ease.OutQuad;
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
@@ -120,7 +120,6 @@ namespace DG.Tweening
         internal bool mRelative;
         internal bool mKilled;
         internal bool mStarted;
-        internal bool mPlaying = true;
         internal Sequence mSequence;
 
         private float mDelayElapsed;
@@ -128,15 +127,6 @@ namespace DG.Tweening
         private int mCompletedLoops;
 
         internal TweenCallback mOnStart, mOnUpdate, mOnComplete;
-
-        public bool IsActive() { return !mKilled; }
-
-        public bool IsPlaying() { return !mKilled && mPlaying; }
-
-        public float Duration(bool includeLoops = true)
-        {
-            return includeLoops && mLoops > 1 ? mDuration * mLoops : mDuration;
-        }
 
         public void Kill(bool complete = false)
         {
@@ -151,10 +141,6 @@ namespace DG.Tweening
             mKilled = true;
             TweenManager.Remove(this);
         }
-
-        public void Play() { mPlaying = true; }
-
-        public void Pause() { mPlaying = false; }
 
         // Reads the start values (first time the tween runs, after its delay).
         internal abstract void Startup();
@@ -171,7 +157,7 @@ namespace DG.Tweening
 
         internal void Advance(float dt)
         {
-            if (mKilled || !mPlaying) return;
+            if (mKilled) return;
             if (mDelayElapsed < mDelay)
             {
                 mDelayElapsed += dt;
@@ -527,12 +513,6 @@ namespace DG.Tweening
         public static Sequence Join(this Sequence s, Tween t)
         {
             s.JoinTween(t);
-            return s;
-        }
-
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
-        {
-            s.Insert(atPosition, t);
             return s;
         }
 

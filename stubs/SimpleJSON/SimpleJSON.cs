@@ -38,7 +38,6 @@ namespace SimpleJSON
         public virtual string Value
         {
             get { return ""; }
-            set { }
         }
 
         public virtual int Count { get { return 0; } }
@@ -49,9 +48,6 @@ namespace SimpleJSON
 
         public virtual JSONNode Remove(string aKey) { return null; }
 
-        public virtual JSONNode Remove(int aIndex) { return null; }
-
-        public virtual JSONNode Remove(JSONNode aNode) { return aNode; }
 
         public virtual IEnumerable<JSONNode> Childs { get { yield break; } }
 
@@ -66,19 +62,13 @@ namespace SimpleJSON
 
         public virtual int AsInt
         {
-            get { return (int)AsLong; }
-            set { SetValue(new JSONData(value)); }
-        }
-
-        public virtual long AsLong
-        {
             get
             {
                 string v = Value;
-                long l;
-                if (long.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out l)) return l;
+                int i;
+                if (int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) return i;
                 double d;
-                if (double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return (long)d;
+                if (double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return (int)d;
                 return 0;
             }
             set { SetValue(new JSONData(value)); }
@@ -171,11 +161,6 @@ namespace SimpleJSON
         // ---- operators ----
 
         public static implicit operator JSONNode(string s) { return s == null ? (JSONNode)new JSONNull() : new JSONData(s); }
-        public static implicit operator JSONNode(int n) { return new JSONData(n); }
-        public static implicit operator JSONNode(long n) { return new JSONData(n); }
-        public static implicit operator JSONNode(float n) { return new JSONData(n); }
-        public static implicit operator JSONNode(double n) { return new JSONData(n); }
-        public static implicit operator JSONNode(bool b) { return new JSONData(b); }
 
         public static implicit operator string(JSONNode d)
         {
@@ -385,32 +370,12 @@ namespace SimpleJSON
             }
         }
 
-        public override JSONNode this[string aKey]
-        {
-            get { return new JSONLazy(this, null, -1); }
-            set { Add(value); }
-        }
-
         public override int Count { get { return mList.Count; } }
 
         public override void Add(string aKey, JSONNode aItem)
         {
             mList.Add(ReferenceEquals(aItem, null) ? new JSONNull() : aItem);
             Attach();
-        }
-
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= mList.Count) return null;
-            JSONNode node = mList[aIndex];
-            mList.RemoveAt(aIndex);
-            return node;
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            mList.Remove(aNode);
-            return aNode;
         }
 
         public override IEnumerable<JSONNode> Childs { get { return mList.ToList(); } }
@@ -452,11 +417,6 @@ namespace SimpleJSON
                 if (aIndex < 0 || aIndex >= mKeys.Count) return new JSONLazy(this, null, -1);
                 return mDict[mKeys[aIndex]];
             }
-            set
-            {
-                if (aIndex < 0 || aIndex >= mKeys.Count) return;
-                mDict[mKeys[aIndex]] = ReferenceEquals(value, null) ? new JSONNull() : value;
-            }
         }
 
         public override int Count { get { return mKeys.Count; } }
@@ -477,21 +437,6 @@ namespace SimpleJSON
             mDict.Remove(aKey);
             mKeys.Remove(aKey);
             return node;
-        }
-
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= mKeys.Count) return null;
-            return Remove(mKeys[aIndex]);
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            foreach (string key in mKeys)
-            {
-                if (ReferenceEquals(mDict[key], aNode)) return Remove(key);
-            }
-            return null;
         }
 
         public override IEnumerable<JSONNode> Childs { get { return mKeys.Select(k => mDict[k]).ToList(); } }
@@ -527,7 +472,6 @@ namespace SimpleJSON
 
         public JSONData(string aData) { mData = aData ?? ""; mKind = Kind.String; }
         public JSONData(int aData) { mData = aData.ToString(CultureInfo.InvariantCulture); mKind = Kind.Number; }
-        public JSONData(long aData) { mData = aData.ToString(CultureInfo.InvariantCulture); mKind = Kind.Number; }
         public JSONData(float aData) { mData = aData.ToString("R", CultureInfo.InvariantCulture); mKind = Kind.Number; }
         public JSONData(double aData) { mData = aData.ToString("R", CultureInfo.InvariantCulture); mKind = Kind.Number; }
         public JSONData(bool aData) { mData = aData ? "true" : "false"; mKind = Kind.Bool; }
@@ -542,7 +486,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return mData; }
-            set { mData = value ?? ""; mKind = Kind.String; }
         }
 
         internal override void SetValue(JSONData aData)
@@ -616,7 +559,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return ""; }
-            set { Place(new JSONData(value)); }
         }
 
         public override void Add(string aKey, JSONNode aItem)

@@ -19,7 +19,6 @@ namespace Zenject
     public class ZenjectException : Exception
     {
         public ZenjectException(string message) : base(message) { }
-        public ZenjectException(string message, Exception inner) : base(message, inner) { }
     }
 
     public abstract class Installer
@@ -62,7 +61,7 @@ namespace Zenject
             return Bind<TContract>();
         }
 
-        public bool Unbind<TContract>()
+        private bool Unbind<TContract>()
         {
             return mBindings.Remove(typeof(TContract));
         }
@@ -71,11 +70,6 @@ namespace Zenject
         {
             mBindings.Clear();
             mSingles.Clear();
-        }
-
-        public bool HasBinding<TContract>()
-        {
-            return mBindings.ContainsKey(typeof(TContract));
         }
 
         public void Install<TInstaller>() where TInstaller : Installer
@@ -90,7 +84,7 @@ namespace Zenject
             return (TContract)Resolve(typeof(TContract));
         }
 
-        public object Resolve(Type contract)
+        private object Resolve(Type contract)
         {
             Binding binding;
             if (!mBindings.TryGetValue(contract, out binding))
@@ -126,12 +120,7 @@ namespace Zenject
             }
         }
 
-        public T Instantiate<T>()
-        {
-            return (T)Instantiate(typeof(T));
-        }
-
-        public object Instantiate(Type concrete)
+        private object Instantiate(Type concrete)
         {
             if (concrete.IsAbstract || concrete.IsInterface)
                 throw new ZenjectException("Cannot instantiate abstract type or interface '" + concrete.FullName + "'.");
@@ -162,7 +151,7 @@ namespace Zenject
         }
 
         // Fills the [Inject] fields and properties of an object, then calls its [Inject] methods.
-        public void Inject(object injectable)
+        private void Inject(object injectable)
         {
             if (injectable == null) return;
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

@@ -41,7 +41,17 @@ namespace pumpkin.display
 
 		internal DisplayObjectContainer mParent;
 
-		public DisplayObjectContainer parent { get { return mParent; } }
+		/// <summary>Setting it moves the object: out of its parent, into the new one (at the top).</summary>
+		public DisplayObjectContainer parent
+		{
+			get { return mParent; }
+			set
+			{
+				if (value == mParent) { return; }
+				if (mParent != null) { mParent.removeChild(this); }
+				if (value != null) { value.addChild(this); }
+			}
+		}
 
 		public Stage stage
 		{

@@ -6,12 +6,13 @@ using UnityEngine.SceneManagement;
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Assets;
-using EvdeMex.App.ReversiD.Cache;
 using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Login.Controllers;
+using EvdeMex.App.ReversiD.Main;
 using EvdeMex.App.ReversiD.Main.Helpers;
+using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
 
@@ -48,6 +49,7 @@ namespace EvdeMex.App.ReversiD
 			// The app-wide services (sound, asset operations, hard keys) sit on this object and
 			// under it, through every scene.
 			DontDestroyOnLoad(gameObject);
+			RegisterAPIEvents();
 			AssetBundleManager.ActiveVariants = new string[] { UnityUtils.IsTablet ? "hd" : "sd" };
 		}
 
@@ -59,14 +61,17 @@ namespace EvdeMex.App.ReversiD
 		}
 
 		/// <summary>
-		/// The bundles shipped with the app, the material cache and the sound, then the title's
-		/// sound bank and music.
+		/// The bundles shipped with the app and their common swfs, the material cache and the
+		/// sound, then the title's sound bank and music.
 		/// </summary>
 		private IEnumerator InitializeAssets()
 		{
 			var embed = AssetBundleManager.InitializeForEmbedAssets();
 			yield return embed;
 			if (embed.error != null) { Debug.LogError(embed.error); }
+			// The shipped swfs every screen draws from (the lock, alerts, the download bar), kept
+			// while the app runs.
+			yield return LinkageSWF.LoadSwfs(LinkageSWF.EMBED_ASSETS, LinkageSWF.EMBED_ALERT, LinkageSWF.EMBED_DOWNLOAD_HINT, LinkageSWF.EMBED_AUDIO_NOTICE);
 			MaterialManager.Initialize();
 			yield return AudioManager.Initialize(null);
 			AudioUtils.MuteSE(!DeviceSetting.EnabledSE);
@@ -110,8 +115,38 @@ namespace EvdeMex.App.ReversiD
 
 		public void ShowErrorReportAlert(string message, string mailBody)
 		{
-			var stage = MovieClipOverlayCameraBehaviour.instance.stage;
-			AlertsFactory.CreateErrorReport(stage, message, mailBody);
+			AlertsFactory.CreateErrorReport(AlertContainer, message, mailBody);
+		}
+
+		/// <summary>
+		/// The server's answers that stop the app: maintenance, a banned account, a session no
+		/// longer valid and a required update each show their alert, which quits.
+		/// </summary>
+		private void RegisterAPIEvents()
+		{
+			AppAPI.AppMaintenanceEvent += (sender, args) => {
+				AlertsFactory.CreateMaintenance(AlertContainer, args.APIError, (alert, index) => { Quit(); });
+			};
+			AppAPI.AccountBanEvent += (sender, args) => {
+				AlertsFactory.CreateAccountBan(AlertContainer, args.APIError, (alert, index) => {
+					if (alert.IsSelectPositive) { ApplicationUtils.OpenMailAppForContact(UserManager.Instance.Session.UserId, "ban"); }
+					Quit();
+				});
+			};
+			AppAPI.SessionInvalidEvent += (sender, args) => {
+				AlertsFactory.CreateSessionInvalid(AlertContainer, args.APIError, (alert, index) => { Quit(); });
+			};
+			AppAPI.AppUpdateEvent += (sender, args) => {
+				AlertsFactory.CreateAppUpdateForce(AlertContainer, args.IsFirstOfficialUpdate, (alert, index) => { Quit(); });
+			};
+		}
+
+		/// <summary>
+		/// The alert layer in the Main scene, the overlay camera's stage elsewhere.
+		/// </summary>
+		private static DisplayObjectContainer AlertContainer
+		{
+			get { return (MainScene.Instance != null) ? CameraHelper.AlertLayer : (DisplayObjectContainer)MovieClipOverlayCameraBehaviour.instance.stage; }
 		}
 
 		private IEnumerator ShowTitle()

@@ -17,7 +17,7 @@ namespace EvdeMex.App.ReversiD.Main
 	{
 		public static bool InitedRootController
 		{
-			get { return MainScene.Instance != null && MainScene.Instance.RootController != null; }
+			get { return MainScene.Instance != null && MainScene.Instance.RootController != null && MainScene.Instance.RootController.TabBarController != null; }
 		}
 
 		public static MainTabBarController TabBarController

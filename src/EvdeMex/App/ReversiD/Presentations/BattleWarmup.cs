@@ -11,6 +11,7 @@ namespace EvdeMex.App.ReversiD.Presentations
     using EvdeMex.App.ReversiD.Common.Interfaces;
     using EvdeMex.App.ReversiD.Common.Models;
     using EvdeMex.App.ReversiD.Utils;
+    using EvdeMex.App.ReversiD.Assets;
 
     /// <summary>
     /// A card's piece and character, made before the card is put so that putting it shows at
@@ -167,12 +168,65 @@ namespace EvdeMex.App.ReversiD.Presentations
         {
         }
 
-        public static IEnumerator InitializeSwfBundles_OpeningBattle() { return Routine2.Empty(); }
-        public static IEnumerator InitializeSwfBundles_PreBattleCommon() { return Routine2.Empty(); }
-        public static IEnumerator InitializeSwfBundles_BattleCommon() { return Routine2.Empty(); }
-        public static IEnumerator InitializeSwfBundles_BattleEnd(bool isLose, bool isRetryEnable) { return Routine2.Empty(); }
-        public static IEnumerator InitializeSwfBundles_BattleGiveup() { return Routine2.Empty(); }
-        public static IEnumerator InitializeSwfBundles_PvPEnd() { return Routine2.Empty(); }
+        /// <summary>
+        /// The swfs of the first-play (opening) battle: its movie and the PvP start.
+        /// </summary>
+        public static IEnumerator InitializeSwfBundles_OpeningBattle()
+        {
+            return LoadMissingSwfs(LinkageSWF.BATTLE_FIRSTPLAY, LinkageSWF.BATTLE_FIRSTPLAY_MOV, LinkageSWF.BATTLE_PVP_START);
+        }
+
+        /// <summary>
+        /// The common swfs the battle shares with the main scene: skill icons, numbers, icons,
+        /// skill names and the card detail.
+        /// </summary>
+        public static IEnumerator InitializeSwfBundles_PreBattleCommon()
+        {
+            return LoadMissingSwfs(LinkageSWF.COMMON_SKILL_ICON, LinkageSWF.COMMON_NUMBER, LinkageSWF.COMMON_ICON, LinkageSWF.COMMON_SKILL,
+                LinkageSWF.CARD_DETAIL, LinkageSWF.CARD_DETAIL_BG);
+        }
+
+        /// <summary>
+        /// The swfs of every battle: both sides' UI, the HP bars, the progress, the effects, the
+        /// start display and the chat.
+        /// </summary>
+        public static IEnumerator InitializeSwfBundles_BattleCommon()
+        {
+            return LoadMissingSwfs(LinkageSWF.BATTLE_EFFECT, LinkageSWF.BATTLE_UI_COMMON, LinkageSWF.BATTLE_UI, LinkageSWF.BATTLE_ENEMY_UI,
+                LinkageSWF.BATTLE_HP_BAR, LinkageSWF.BATTLE_PLAYER_UI, LinkageSWF.BATTLE_PROGRESS, LinkageSWF.BATTLE_START,
+                LinkageSWF.BATTLE_CHAT, LinkageSWF.BATTLE_CHAT_UI);
+        }
+
+        /// <summary>
+        /// The result swfs of a quest: the result, and the clear display when it was won.
+        /// </summary>
+        public static IEnumerator InitializeSwfBundles_BattleEnd(bool isLose, bool isRetryEnable)
+        {
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, isLose ? null : LinkageSWF.BATTLE_CLEAR);
+        }
+
+        public static IEnumerator InitializeSwfBundles_BattleGiveup()
+        {
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT);
+        }
+
+        public static IEnumerator InitializeSwfBundles_PvPEnd()
+        {
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_PVP);
+        }
+
+        /// <summary>
+        /// Loads the swfs that are not loaded yet (a loaded one is kept as it is).
+        /// </summary>
+        private static IEnumerator LoadMissingSwfs(params string[][] pathAndSwfNames)
+        {
+            var missing = pathAndSwfNames.Where(swf => swf != null && !LinkageSWF.IsLoadedSwf(swf)).ToArray();
+            if (missing.Length == 0)
+            {
+                return Routine2.Empty();
+            }
+            return LinkageSWF.LoadSwfs(missing);
+        }
 
         public static void ClearPoolByWaveId_forCharaAndParticles(int waveId)
         {

@@ -5,7 +5,7 @@ namespace EvdeMex.App.ReversiD.Utils
 {
     public class AESUtils
     {
-        private const string AESKEY = "YOUR_AES_KEY";
+        private static readonly string AESKEY = Environment.GetEnvironmentVariable("REVERSID_AES_KEY") ?? "YOUR_AES_KEY";
 
         public AESUtils() {
         }
@@ -29,7 +29,7 @@ namespace EvdeMex.App.ReversiD.Utils
         public static void ToDecodeAndUnzip(ref String data)
         {
             var encryptedBytes = Services.AES.FromHexString(data);
-            var compressedBytes = Services.AES.DecryptBytesFromBytes("", encryptedBytes);
+            var compressedBytes = Services.AES.DecryptBytesFromBytes(AESKEY, encryptedBytes);
             var outBuffer = new byte[0];
 
             var result = lzip.decompressBuffer(compressedBytes, ref outBuffer);

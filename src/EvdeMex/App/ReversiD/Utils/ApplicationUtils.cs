@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Models;
@@ -11,7 +12,7 @@ namespace EvdeMex.App.ReversiD.Utils
 {
 	/// <summary>
 	/// App-wide helpers: the stage lock (a StageLockView on top of a stage that takes every tap,
-	/// one per stage, with the progress footer), the loading indicator, the home BGM, the mail
+	/// one per stage; on the title with the progress footer), the loading indicator, the home BGM, the mail
 	/// app and the review-state switches.
 	/// </summary>
 	public static class ApplicationUtils
@@ -52,13 +53,17 @@ namespace EvdeMex.App.ReversiD.Utils
 			} else {
 				lock_mc = StageLockView.Create(visibleIndicator, visibleBackground);
 				mLocks.Add(stage, lock_mc);
-				mFooter_mc = new StageLockFooterView(UserPrefs.UserId, () => {
-					OpenMailAppForContact(UserPrefs.UserId, "lock");
-				}, () => {
-					UnityUtils.StartCoroutine(Cache.CacheClearController.StartClearUnusedAssets(stage));
-				});
-				lock_mc.addChild(mFooter_mc);
-				mFooter_mc.visible = visibleBackground;
+				// On the title (its loading) the lock shows the player's contact id, the cache
+				// clearing and the loading progress.
+				if (SceneManager.GetSceneByName(ApplicationMain.TITLE_SCENE).IsValid()) {
+					mFooter_mc = new StageLockFooterView(UserPrefs.UserId, () => {
+						OpenMailAppForContact(UserPrefs.UserId, "lock");
+					}, () => {
+						UnityUtils.StartCoroutine(Cache.CacheClearController.StartClearUnusedAssets(stage));
+					});
+					lock_mc.addChild(mFooter_mc);
+					mFooter_mc.visible = visibleBackground;
+				}
 			}
 			// Kept the topmost child, so it takes every tap.
 			stage.addChild(lock_mc);

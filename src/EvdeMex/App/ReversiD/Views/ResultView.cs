@@ -82,10 +82,10 @@ namespace EvdeMex.App.ReversiD.Views {
 			_contentScale = UnityUtils.IsTablet ? 0.8f : 1f;
 			_globalContentTop = new Vector2(Screen.width / 2f, header.localToGlobal(new Vector2(0f, header.height)).y);
 
-			// Nobody else puts the result screen on the display list.
-			if (UniSWFUtils.StageRef != null) {
-				UniSWFUtils.StageRef.addChild(this);
-			}
+			// Nobody else puts the result screen on the display list; it goes on the overlay layer,
+			// as the quest's clear view does.
+			name = "resultView";
+			UniSWFUtils.AddToDisplayList(this, true, Layer.OVERLAY);
 		}
 
 		public virtual BattleResult Result { get; protected set; }

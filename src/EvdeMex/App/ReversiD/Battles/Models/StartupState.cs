@@ -26,6 +26,10 @@ namespace EvdeMex.App.ReversiD.Battles.Models
         private IEnumerator StartupTask()
         {
             BattleEmbededResourceLoader.Initialize();
+            // The swfs are loaded at login already; a battle started without them (a test, a
+            // recovery straight into the battle) loads what is missing.
+            yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_PreBattleCommon();
+            yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_BattleCommon();
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.WarmUp(ApplicationSettings.IsGameModeFirstPlay, IsRecovering);
 
             // A quest chosen in the main scene enters here: enemy decks, /battle/start and the

@@ -66,9 +66,17 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
             if(Data == null)
             {
                 var json = Resources.Load("Jsons/animation") as TextAsset;
-                if(json == null) throw new System.Exception("animation json's not found.");
+                var table = json == null || string.IsNullOrEmpty(json.text) ? null : JSON.Parse(json.text);
+                if(table == null)
+                {
+                    // Without the timing table every presentation keeps its own length
+                    // (AttachEndTime leaves a routine whose "at" has no row unchanged).
+                    Debug.LogWarning("animation json's not found: the presentations run untimed.");
+                    Data = new Dictionary<string, AnimationData>();
+                    return;
+                }
 
-                Data = JSON.Parse(json.text).Childs
+                Data = table.Childs
                 .Select(node =>
                 {
                     var item = new AnimationData();

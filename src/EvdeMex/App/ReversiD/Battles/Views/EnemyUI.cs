@@ -210,8 +210,8 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 				MenuBtn.gotoAndStop ((int)value);
 				// The menu button's first child is fetched again after each frame change, because
 				// the child can differ between frames.
-				giveupChild = MenuBtn.getChildAt<MovieClip> (0);
-				giveupChild.gotoAndStop (1);
+				giveupChild = MenuBtn.numChildren > 0 ? MenuBtn.getChildAt<MovieClip> (0) : null;
+				if (giveupChild != null) giveupChild.gotoAndStop (1);
 				overlayEffect.Env = value;
 				backstageBgEffect.Env = value;
 				backstageOverlayEffect.Env = value;
@@ -454,12 +454,12 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 		// メニューボタン有効/無効=====================================================================
 		public void EnableMenu()
 		{
-			this.giveupChild.gotoAndStop (1);
+			if (this.giveupChild != null) this.giveupChild.gotoAndStop (1);
 			this.MenuBtn.mouseEnabled = true;
 		}
 		public void DisableMenu()
 		{
-			this.giveupChild.gotoAndStop (2);
+			if (this.giveupChild != null) this.giveupChild.gotoAndStop (2);
 			this.MenuBtn.mouseEnabled = false;
 		}
 

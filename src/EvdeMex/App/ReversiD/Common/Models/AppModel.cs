@@ -46,7 +46,8 @@ namespace EvdeMex.App.ReversiD.Common.Models
                     break;
 
                 default:
-                    APIMode = new APIMode(AppMode, "http://lb.reversi-server.example/reversi", "http://lb.reversi-server.example/reversi", true, true);
+                    string host = Environment.GetEnvironmentVariable("REVERSID_SERVER") ?? "http://lb.reversi-server.example/reversi";
+                    APIMode = new APIMode(AppMode, host, host, true, true);
                     break;
             }
         }

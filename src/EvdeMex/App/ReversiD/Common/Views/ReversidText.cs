@@ -102,6 +102,7 @@ namespace EvdeMex.App.ReversiD.Common.Views
         public static DisplayObjectContainer CreateShadowText(string font, int size, ReversidColor color, ReversidColor shadowColor, string text, int align, float shadowOffsetX, float letterSpacing, float shadowOffsetY)
         {
             var container = new DisplayObjectContainer();
+            text = text ?? string.Empty;
 
             var shadow = CreateTF(font, size, shadowColor, align, 1.2f, letterSpacing);
             shadow.width = size * (text.Length + 1);

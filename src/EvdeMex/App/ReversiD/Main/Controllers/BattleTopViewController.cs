@@ -350,6 +350,22 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					PushVsCpuTopViewController(destinationContent, navigationOptions);
 					return true;
 
+				// Back from a CPU battle: a quest returns to the quest list, an event to its own
+				// battle screen, which the single player top opens from the area's id.
+				case Content.BASIC_BATTLE_TERM:
+					PushVsCpuTopViewController(Content.QUEST_AREA, navigationOptions);
+					return true;
+
+				case Content.EVENT_BATTLE_TERM:
+				case Content.BATTLE_EVENT_TOP:
+					var options = navigationOptions as NavigationOptions;
+					if (options != null && options.BattleId == null && options.BattleAreaJustBefore != null)
+					{
+						options.BattleId = options.BattleAreaJustBefore.Id;
+					}
+					PushVsCpuTopViewController(Content.UNKNOWN, navigationOptions);
+					return true;
+
 				case Content.VS_PLAYER_TOP:
 				case Content.VS_PLAYER_TOP_FOCUS_DAIRY_COLOSSEUM:
 				case Content.CLASS_MATCH_TOP:

@@ -180,7 +180,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 						// the alert reloads the list from the server.
 						mReportList = null;
 						StartAppearTask();
-					}, Constants.ALERT_BUTTON_CLOSE, SoundAssets.SFX_SYS005
+					}, Constants.ALERT_BUTTON_CLOSE, SE.DIALOG
 				);
 			}
 

@@ -240,7 +240,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			// mInput is left unchanged.
 			if (string.IsNullOrEmpty(id))
 			{
-				Alert.Create(CameraHelper.AlertLayer, null, "未輸入大會ID。", null, Constants.ALERT_BUTTON_CLOSE, SoundAssets.SFX_SYS005);
+				Alert.Create(CameraHelper.AlertLayer, null, "未輸入大會ID。", null, Constants.ALERT_BUTTON_CLOSE, SE.DIALOG);
 				return;
 			}
 

@@ -18,9 +18,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
 		public BWMatchRewardLabel(ImmutableRewardModel reward, BWMatchTeam team)
 		{
-			var asset = LinkageSWF.CreateMovieClip(LinkageSWF.BWMATCH, "BWMatchRewardLabel");
-			asset.gotoAndStop(team == BWMatchTeam.W || team == BWMatchTeam.WHITE ? 2 : 1);
-			AddAsset(asset);
+			AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.BWMATCH, "BWMatchRewardLabel"));
+			AssetAsMovieClip.gotoAndStop(team == BWMatchTeam.W || team == BWMatchTeam.WHITE ? 2 : 1);
 
 			mReward_mc = new RewardThumbnail(true, false, false);
 			mReward_mc.Update(reward);

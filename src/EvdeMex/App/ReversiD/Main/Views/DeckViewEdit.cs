@@ -63,7 +63,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
         private void AddFooter()
         {
-            var footer_mc = LinkageSWF.CreateMovieClip(LinkageSWF.DECK, "DeckEditButtons");
+            var footer_mc = LinkageSWF.CreateMovieClip(LinkageSWF.DECK, "DeckEditButtons") ?? new MovieClip();
             // 編成BOXの下について追従するように
             footer_mc.y = 1052f;
             mAsset_mc.addChild(footer_mc);

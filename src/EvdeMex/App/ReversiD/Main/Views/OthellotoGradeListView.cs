@@ -78,7 +78,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
         private MovieClip CreatePlate(IOthellotoGrade grade, bool isCurrent)
         {
-            var plate_mc = LinkageSWF.CreateMovieClip(LinkageSWF.OTHELLOTO, "OthellotoGradePlate");
+            var plate_mc = LinkageSWF.CreateMovieClip(LinkageSWF.OTHELLOTO, "OthellotoGradePlate") ?? new MovieClip();
             AsMovieClip(plate_mc, "grade_mc").gotoAndStop((int)grade.Grade);
             AsMovieClip(plate_mc, "current_mc").visible = isCurrent;
 

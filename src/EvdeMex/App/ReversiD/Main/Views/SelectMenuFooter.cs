@@ -42,9 +42,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
         private void AddChildren()
         {
             // The footer's frames are its types: 1 close, 2 complete, 3 reset and complete.
-            var asset = LinkageSWF.CreateMovieClip(LinkageSWF.COMMON_SELECT_MENU, "SelectMenuFooter");
-            asset.gotoAndStop((int)mType + 1);
-            AddAsset(asset);
+            AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.COMMON_SELECT_MENU, "SelectMenuFooter"));
+            AssetAsMovieClip.gotoAndStop((int)mType + 1);
 
             switch (mType)
             {

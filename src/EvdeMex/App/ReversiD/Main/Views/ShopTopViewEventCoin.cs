@@ -1,4 +1,3 @@
-#if ENABLE_EVENT || ENABLE_RELIC
 
 using pumpkin.display;
 using pumpkin.events;
@@ -233,4 +232,3 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	}
 }
 
-#endif

@@ -28,9 +28,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
 			mBg_mc = new BackgroundView(BackgroundStyle.BLACK, 0.6f, true);
 			addChild(mBg_mc);
-			var asset = LinkageSWF.CreateMovieClip(LinkageSWF.TUTORIAL, "TutorialPanelView");
-			asset.gotoAndStop((int)mStatusBit);
-			AddAsset(asset);
+			AddAsset(LinkageSWF.CreateMovieClip(LinkageSWF.TUTORIAL, "TutorialPanelView"));
+			AssetAsMovieClip.gotoAndStop((int)mStatusBit);
 			mOkButton = new UIShiftDownButton(AsMovieClip(mAsset_mc, "ok_btn"), sender => {
 				if (mOkCallback != null) {
 					var callback = mOkCallback;

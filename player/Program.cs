@@ -1,0 +1,286 @@
+// The host's part (what Unity and the scene files would do, and no more): it registers each scene's
+// GameObjects that the game looks up, loads the title scene and runs frames through the Unity
+// stand-in's loop. A person drives it as a device: lines on standard input,
+//   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap)
+//   wait SECONDS   runs frames for that long
+//   names          lists the names that can be tapped
+//   quit           ends
+// and whenever a screen settles the texts it shows (the TextFields on the stages, and the game's
+// bitmap-font numbers) are printed.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
+using System.Threading;
+using EvdeMex.App.ReversiD;
+using EvdeMex.App.ReversiD.Assets;
+using EvdeMex.App.ReversiD.Services;
+using EvdeMex.App.ReversiD.Views;
+using EvdeMex.App.ReversiD.Battles;
+using EvdeMex.App.ReversiD.Main;
+using EvdeMex.App.ReversiD.Main.Utils;
+using pumpkin.display;
+using pumpkin.text;
+using TouchScript.Gestures;
+using TouchScript.Layers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public static class Program
+	{
+		/// <summary>A screen has settled when its texts stay the same this long.</summary>
+		private const float SETTLE_SECONDS = 0.5f;
+		private const int AUDIO_SOURCES = 8;
+		private const string FRONT_2D_CAMERA = "2D Camera Front";
+
+		private static string sShownTexts = string.Empty;
+		private static string sLastTexts = string.Empty;
+		private static double sUnchangedSince;
+		private static readonly Stopwatch sClock = Stopwatch.StartNew();
+
+		public static int Main(string[] args)
+		{
+			Setup();
+
+			// The game's server stand-in (issue 5) is started here, before the first scene.
+
+			SceneManager.LoadScene(ApplicationMain.TITLE_SCENE);
+
+			var input = new BlockingCollection<string>();
+			var reader = new Thread(() => {
+				string line;
+				while ((line = Console.ReadLine()) != null) { input.Add(line); }
+				input.CompleteAdding();
+			}) { IsBackground = true };
+			reader.Start();
+
+			while (!HostLoop.QuitRequested)
+			{
+				string line;
+				if (input.TryTake(out line))
+				{
+					if (!Run(line.Trim())) { break; }
+				}
+				else if (input.IsCompleted)
+				{
+					break;
+				}
+				else
+				{
+					Frame();
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// The device (the game's Android build), its installed StreamingAssets and the scenes;
+		/// the title scene is then loaded with SceneManager.LoadScene(ApplicationMain.TITLE_SCENE)
+		/// (tests do the same).
+		/// </summary>
+		public static void Setup()
+		{
+			if (Environment.GetEnvironmentVariable("UNITY_STANDIN_PLATFORM") == null)
+			{
+				Environment.SetEnvironmentVariable("UNITY_STANDIN_PLATFORM", "Android");
+			}
+			InstallStreamingAssets();
+			RegisterScenes();
+		}
+
+		/// <summary>
+		/// Each scene's objects as its scene file holds them: the 2D cameras with their uniSWF
+		/// stage (the one named "2D Camera" is MovieClipOverlayCameraBehaviour.instance), the
+		/// tagged cameras the code finds, and the scene's root component.
+		/// </summary>
+		public static void RegisterScenes()
+		{
+			// Every scene's front 2D camera has this name; it holds the stage that
+			// MovieClipOverlayCameraBehaviour.instance gives.
+			MovieClipOverlayCameraBehaviour.overlayCameraName = FRONT_2D_CAMERA;
+
+			SceneManager.RegisterScene(ApplicationMain.TITLE_SCENE, () => {
+				Overlay2DCamera(FRONT_2D_CAMERA, null);
+				var app = new GameObject("ApplicationMain");
+				app.AddComponent<ApplicationMain>();
+				app.AddComponent<AssetOperationManager>();
+				app.AddComponent<HardKeyInputService>();
+				// The sound: two music channels and a pool of AudioSources for the rest, as the
+				// scene's inspector sets them.
+				var audio = new GameObject("AudioManager");
+				audio.transform.SetParent(app.transform, false);
+				var sources = new List<AudioSource>();
+				for (int i = 0; i < AUDIO_SOURCES; i++) { sources.Add(audio.AddComponent<AudioSource>()); }
+				SetSerializedField(audio.AddComponent<AudioManager>(), "audioSources", sources);
+			});
+			SceneManager.RegisterScene("Main", () => {
+				Overlay2DCamera("2D Camera Foreground", "Main2DForegroundCamera");
+				Overlay2DCamera(FRONT_2D_CAMERA, "Main2DFrontCamera").AddComponent<SwipeRecognizer>();
+				Overlay2DCamera("2D Camera Back", "Main2DBackCamera");
+				Camera3D("3D Camera Front", "Main3DFrontCamera");
+				Camera3D("3D Camera Back", "Main3DBackCamera");
+				new GameObject("MainScene").AddComponent<MainScene>();
+			});
+			SceneManager.RegisterScene("BattleMain", () => {
+				Overlay2DCamera(FRONT_2D_CAMERA, null);
+				// CameraWork moves the battle camera, its first child.
+				var rig = new GameObject("CameraWork");
+				rig.AddComponent<CameraWork>();
+				Camera3D("BattleMainCam", null).transform.SetParent(rig.transform, false);
+				var otherCam = new GameObject("OtherCam");
+				Camera3D("Main3DBackCamera", null).transform.SetParent(otherCam.transform, false);
+				new GameObject("TouchScript").AddComponent<FullscreenLayer>();
+				new GameObject("chatHitArea").AddComponent<TapGesture>();
+				new GameObject("Battle").AddComponent<BattleMain>();
+			});
+		}
+
+		/// <summary>
+		/// What a scene file does for a [SerializeField]: the value is in place before Awake
+		/// (behaviours made while a scene is built wake once it is built).
+		/// </summary>
+		private static void SetSerializedField(object component, string name, object value)
+		{
+			component.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
+		}
+
+		private static GameObject Overlay2DCamera(string name, string tag)
+		{
+			var go = Camera3D(name, tag);
+			go.AddComponent<MovieClipOverlayCameraBehaviour>();
+			return go;
+		}
+
+		private static GameObject Camera3D(string name, string tag)
+		{
+			var go = new GameObject(name);
+			if (tag != null) { go.tag = tag; }
+			go.AddComponent<Camera>();
+			return go;
+		}
+
+		/// <summary>
+		/// What the app's package ships in StreamingAssets (player/StreamingAssets): the settings
+		/// naming the bundles shipped with it. Art is missing, so each of those bundles is a blank
+		/// file.
+		/// </summary>
+		public static void InstallStreamingAssets()
+		{
+			var source = AppContext.BaseDirectory;
+			while (source != null && !Directory.Exists(Path.Combine(source, "StreamingAssets")))
+			{
+				source = Path.GetDirectoryName(source.TrimEnd(Path.DirectorySeparatorChar));
+			}
+			if (source == null) { return; }
+			source = Path.Combine(source, "StreamingAssets");
+			var target = Application.streamingAssetsPath;
+			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				var copy = Path.Combine(target, Path.GetRelativePath(source, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy, true);
+				if (Path.GetFileName(file) != "embedsettings.txt") { continue; }
+				using (var settings = JsonDocument.Parse(File.ReadAllText(file)))
+				{
+					foreach (var name in settings.RootElement.GetProperty("AssetBundleNames").EnumerateArray())
+					{
+						var bundle = Path.Combine(Path.GetDirectoryName(copy), name.GetString());
+						Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+						if (!File.Exists(bundle)) { File.WriteAllBytes(bundle, new byte[0]); }
+					}
+				}
+			}
+		}
+
+		/// <returns>false to end.</returns>
+		private static bool Run(string line)
+		{
+			if (line.Length == 0) { return true; }
+			var space = line.IndexOf(' ');
+			var command = (space < 0) ? line : line.Substring(0, space);
+			var arg = (space < 0) ? string.Empty : line.Substring(space + 1).Trim();
+			switch (command)
+			{
+				case "tap":
+					if (Stage.Tap(arg) == null) { Console.WriteLine("> no visible object named '" + arg + "'"); }
+					else { Console.WriteLine("> tapped " + arg); }
+					Frame();
+					return true;
+				case "wait":
+					float seconds;
+					if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) { seconds = 1f; }
+					var end = sClock.Elapsed.TotalSeconds + seconds;
+					while (sClock.Elapsed.TotalSeconds < end && !HostLoop.QuitRequested) { Frame(); }
+					return true;
+				case "names":
+					Console.WriteLine("> " + string.Join(", ", Stage.VisibleNames()));
+					return true;
+				case "quit":
+					return false;
+				default:
+					Console.WriteLine("> commands: tap NAME, wait SECONDS, names, quit");
+					return true;
+			}
+		}
+
+		/// <summary>
+		/// One frame at the app's frame rate, in real time (the HTTP answers come in real time);
+		/// then, once the texts shown have stayed the same a while, they are printed if new.
+		/// </summary>
+		private static void Frame()
+		{
+			var watch = Stopwatch.StartNew();
+			int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
+			float delta = 1f / fps;
+			HostLoop.RunFrame(delta);
+
+			var texts = ShownTexts();
+			if (texts != sLastTexts)
+			{
+				sLastTexts = texts;
+				sUnchangedSince = sClock.Elapsed.TotalSeconds;
+			}
+			else if (texts != sShownTexts && sClock.Elapsed.TotalSeconds - sUnchangedSince >= SETTLE_SECONDS)
+			{
+				sShownTexts = texts;
+				Console.WriteLine("---- screen ----");
+				Console.WriteLine(texts);
+				Console.WriteLine("----------------");
+			}
+
+			var rest = (int)(delta * 1000) - (int)watch.ElapsedMilliseconds;
+			if (rest > 0) { Thread.Sleep(rest); }
+		}
+
+		/// <summary>
+		/// The texts on the live stages now, one a line, back to front.
+		/// </summary>
+		public static string ShownTexts()
+		{
+			var lines = new List<string>();
+			foreach (var stage in Stage.all) { CollectTexts(stage, lines); }
+			return string.Join("\n", lines);
+		}
+
+		private static void CollectTexts(DisplayObjectContainer container, List<string> lines)
+		{
+			for (int i = 0; i < container.numChildren; i++)
+			{
+				var child = container.getChildAt(i);
+				if (!child.visible || child.alpha <= 0f) { continue; }
+				var field = child as TextField;
+				if (field != null && !string.IsNullOrEmpty(field.text)) { lines.Add(field.text); }
+				// The game's own bitmap-font numbers.
+				var number = child as BitmapFontDisplay;
+				if (number != null && !string.IsNullOrEmpty(number.String)) { lines.Add(number.String); continue; }
+				var children = child as DisplayObjectContainer;
+				if (children != null) { CollectTexts(children, lines); }
+			}
+		}
+	}
+}
