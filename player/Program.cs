@@ -1,6 +1,7 @@
 // The host's part (what Unity and the scene files would do, and no more): it registers each scene's
-// GameObjects that the game looks up, loads the title scene and runs frames through the Unity
-// stand-in's loop. A person drives it as a device: lines on standard input,
+// GameObjects that the game looks up, starts the game's server stand-in (stubs/GameServer), loads
+// the title scene and runs frames through the Unity stand-in's loop. A person drives it as a device:
+// lines on standard input,
 //   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap)
 //   wait SECONDS   runs frames for that long
 //   names          lists the names that can be tapped
@@ -47,7 +48,17 @@ namespace Player
 		{
 			Setup();
 
-			// The game's server stand-in (issue 5) is started here, before the first scene.
+			// The game's server stand-in (issue 5), on a free port, with the protocol's key shared
+			// through the settings the game reads; both may be given from outside instead.
+			if (Environment.GetEnvironmentVariable("REVERSID_AES_KEY") == null)
+			{
+				Environment.SetEnvironmentVariable("REVERSID_AES_KEY", Guid.NewGuid().ToString("N"));
+			}
+			if (Environment.GetEnvironmentVariable("REVERSID_SERVER") == null)
+			{
+				var server = GameServer.Server.Start(0, Path.Combine(Application.streamingAssetsPath, "Jsons/Dev/_DummyAPI"));
+				Environment.SetEnvironmentVariable("REVERSID_SERVER", server.Url);
+			}
 
 			SceneManager.LoadScene(ApplicationMain.TITLE_SCENE);
 
@@ -95,8 +106,7 @@ namespace Player
 
 		/// <summary>
 		/// Each scene's objects as its scene file holds them: the 2D cameras with their uniSWF
-		/// stage (the one named "2D Camera" is MovieClipOverlayCameraBehaviour.instance), the
-		/// tagged cameras the code finds, and the scene's root component.
+		/// stage, the tagged cameras the code finds, and the scene's root component.
 		/// </summary>
 		public static void RegisterScenes()
 		{
@@ -110,6 +120,7 @@ namespace Player
 				app.AddComponent<ApplicationMain>();
 				app.AddComponent<AssetOperationManager>();
 				app.AddComponent<HardKeyInputService>();
+				app.AddComponent<ImageStore>();
 				// The sound: two music channels and a pool of AudioSources for the rest, as the
 				// scene's inspector sets them.
 				var audio = new GameObject("AudioManager");
@@ -171,13 +182,8 @@ namespace Player
 		/// </summary>
 		public static void InstallStreamingAssets()
 		{
-			var source = AppContext.BaseDirectory;
-			while (source != null && !Directory.Exists(Path.Combine(source, "StreamingAssets")))
-			{
-				source = Path.GetDirectoryName(source.TrimEnd(Path.DirectorySeparatorChar));
-			}
+			var source = FindStreamingAssets(AppContext.BaseDirectory) ?? FindStreamingAssets(Path.Combine(Environment.CurrentDirectory, "player"));
 			if (source == null) { return; }
-			source = Path.Combine(source, "StreamingAssets");
 			var target = Application.streamingAssetsPath;
 			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
 			{
@@ -195,6 +201,18 @@ namespace Player
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// The StreamingAssets folder in the folder given or the nearest one above it, or null.
+		/// </summary>
+		private static string FindStreamingAssets(string folder)
+		{
+			while (folder != null && !Directory.Exists(Path.Combine(folder, "StreamingAssets")))
+			{
+				folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
+			}
+			return (folder == null) ? null : Path.Combine(folder, "StreamingAssets");
 		}
 
 		/// <returns>false to end.</returns>

@@ -2,9 +2,9 @@
 // answers each API path (POST /api<path>, form body data=<hex>) with the data file of that path,
 // <dataDir><path>.txt, the same files AppAPI.LoadDebugJSON reads in WITHOUT_ACCOUNT mode. Requests
 // and replies go through the project's own AESUtils (zip + AES with the REVERSID_AES_KEY key).
-// In a data file, a string value "@request.NAME" is replaced by the request data's field NAME
-// (so a saved deck, a new name or a received gift comes back as posted), "@now" or "@now+MS" /
-// "@now-MS" by the server's time in Unix milliseconds (plus/minus MS), and "time" is set to now.
+// A data file's top-level "echo" array names request data fields copied into the reply's data (so a
+// saved deck, a new name or a received gift comes back as posted); a string "@ws/play" or "@ws/live"
+// becomes the PvP socket servers' URL (Relay); "time" is set to now (Unix milliseconds).
 using System;
 using System.IO;
 using System.Net;
@@ -18,8 +18,8 @@ namespace GameServer
     public class Server : IDisposable
     {
         private const string API_ROOT = "/api";
-        private const string REQUEST_MARK = "@request.";
-        private const string NOW_MARK = "@now";
+        private const string ECHO_KEY = "echo";
+        private const string SOCKET_MARK = "@ws";
 
         private readonly HttpListener mListener;
         private readonly string mDataDir;
@@ -35,6 +35,7 @@ namespace GameServer
             mListener = new HttpListener();
             mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             mListener.Start();
+            PvP = Relay.Start(0);
             mThread = new Thread(Loop) { IsBackground = true, Name = "GameServer" };
             mThread.Start();
         }
@@ -45,19 +46,25 @@ namespace GameServer
         /// </summary>
         public static Server Start(int port, string dataDir)
         {
-            if (port == 0)
-            {
-                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            return new Server(port, dataDir);
+            return new Server(port == 0 ? FreePort() : port, dataDir);
+        }
+
+        /// <summary>The PvP socket servers (Relay), started with the HTTP server.</summary>
+        public Relay PvP { get; private set; }
+
+        internal static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         public void Dispose()
         {
             try { mListener.Stop(); mListener.Close(); } catch (Exception) { }
+            PvP.Dispose();
         }
 
         private void Loop()
@@ -110,13 +117,23 @@ namespace GameServer
                 Console.Error.WriteLine("[GameServer] no data file for " + path + " (" + file + ")");
                 return Encode(ErrorReply("errors.api.notfound"));
             }
+            Console.Error.WriteLine("[GameServer] " + path);
             JSONNode reply = JSON.Parse(File.ReadAllText(file, Encoding.UTF8));
             reply["time"] = new JSONData(Now());
             JSONNode data = reply["data"];
             if (data != null)
             {
-                reply["data"] = Fill(data, requestData ?? new JSONClass());
+                data = Fill(data, PvP.Url);
+                if (requestData != null)
+                {
+                    foreach (JSONNode field in reply[ECHO_KEY].Childs)
+                    {
+                        if (requestData[field.Value] != null) { data[field.Value] = requestData[field.Value]; }
+                    }
+                }
+                reply["data"] = data;
             }
+            reply.Remove(ECHO_KEY);
             return Encode(reply);
         }
 
@@ -147,15 +164,15 @@ namespace GameServer
             return JSON.Parse(value);
         }
 
-        /// <summary>Replaces each "@request.NAME" string of the data file by the request's NAME.</summary>
-        private static JSONNode Fill(JSONNode node, JSONNode requestData)
+        /// <summary>Replaces each "@ws..." string of the data file by the socket servers' URL.</summary>
+        private static JSONNode Fill(JSONNode node, string socketUrl)
         {
             if (node is JSONClass)
             {
                 var result = new JSONClass();
                 foreach (var key in node.Keys)
                 {
-                    result[key] = Fill(node[key], requestData);
+                    result[key] = Fill(node[key], socketUrl);
                 }
                 return result;
             }
@@ -164,24 +181,14 @@ namespace GameServer
                 var result = new JSONArray();
                 foreach (JSONNode child in node.Childs)
                 {
-                    result.Add(Fill(child, requestData));
+                    result.Add(Fill(child, socketUrl));
                 }
                 return result;
             }
             string text = node.Value;
-            if (text != null && text.StartsWith(REQUEST_MARK, StringComparison.Ordinal))
+            if (text != null && text.StartsWith(SOCKET_MARK, StringComparison.Ordinal))
             {
-                JSONNode posted = requestData[text.Substring(REQUEST_MARK.Length)];
-                return posted ?? new JSONData(string.Empty);
-            }
-            if (text != null && text.StartsWith(NOW_MARK, StringComparison.Ordinal))
-            {
-                double offset = 0;
-                if (text.Length > NOW_MARK.Length)
-                {
-                    offset = double.Parse(text.Substring(NOW_MARK.Length), System.Globalization.CultureInfo.InvariantCulture);
-                }
-                return new JSONData(Now() + offset);
+                return new JSONData(socketUrl + text.Substring(SOCKET_MARK.Length));
             }
             return node;
         }

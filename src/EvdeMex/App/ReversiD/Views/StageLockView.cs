@@ -47,7 +47,7 @@ namespace EvdeMex.App.ReversiD.Views
         public override void Destroy()
         {
             mBase_mc.Destroy();
-            mIndicator_mc.Destroy();
+            mIndicator_mc?.Destroy();
             base.Destroy();
         }
 

@@ -51,7 +51,9 @@ namespace EvdeMex.App.ReversiD.Battles.Models
 		{
 			_main = main;
 			_gameMaster = _main.GameMaster;
-			_snapshoot = snapshoot;
+			// A battle started from the beginning records its own snapshots (for the recovery of
+			// an interrupted battle) from the first state on.
+			_snapshoot = snapshoot ?? new BattleSnapShoot(ApplicationSettings.GameMode);
 		}
 
 		/// <summary>

@@ -1,0 +1,244 @@
+// Stand-in for the game's PvP socket servers (not the real servers' code): a WebSocket server on
+// 127.0.0.1 (the WebSocketSharp-netstandard package's WebSocketServer) with two services, /play
+// (rooms: auth, ping, create, enter, game, leave, as Services/PvPPlayConnection sends them) and
+// /live (auth, set; a room created for a rival sends that rival's live socket "invited", as
+// Services/PvPLiveConnection reads it). Each message is the hex AES text of the project's own
+// Services.AES with the REVERSID_AES_KEY key: in, { "memid": ..., "data": { "action": ... } };
+// out, { "success": true, "data": { "action": ..., ... } }. Game commands are relayed to the other
+// member of the room.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using EvdeMex.App.ReversiD.Services;
+using SimpleJSON;
+using WebSocketSharp;
+using WebSocketSharp.Server;
+
+namespace GameServer
+{
+    public class Relay : IDisposable
+    {
+        private class Room
+        {
+            public string Id;
+            public string Owner;
+            public string Client;
+        }
+
+        private class Member : WebSocketBehavior
+        {
+            private readonly Relay mRelay;
+            private readonly bool mLive;
+            public string UserId { get; private set; }
+
+            public Member(Relay relay, bool live)
+            {
+                mRelay = relay;
+                mLive = live;
+            }
+
+            public void Post(JSONClass data)
+            {
+                var envelope = new JSONClass();
+                envelope["success"].AsBool = true;
+                envelope["data"] = data;
+                try { Send(AES.EncryptStringToBytes(Key(), envelope.ToString())); }
+                catch (Exception) { }
+            }
+
+            protected override void OnMessage(MessageEventArgs e)
+            {
+                JSONNode message;
+                try { message = JSON.Parse(AES.DecryptStringFromBytes(Key(), e.Data)); }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("[GameServer] PvP: unreadable message: " + ex.Message);
+                    return;
+                }
+                UserId = message["memid"].Value;
+                lock (mRelay)
+                {
+                    mRelay.Handle(this, mLive, message["data"]);
+                }
+            }
+
+            protected override void OnClose(CloseEventArgs e)
+            {
+                lock (mRelay)
+                {
+                    mRelay.Closed(this, mLive);
+                }
+            }
+        }
+
+        private readonly WebSocketServer mServer;
+        private readonly Dictionary<string, Member> mPlay = new Dictionary<string, Member>();
+        private readonly Dictionary<string, Member> mLive = new Dictionary<string, Member>();
+        private readonly Dictionary<string, Room> mRooms = new Dictionary<string, Room>();
+        private int mLastRoomId;
+
+        public int Port { get; private set; }
+        /// <summary>ws://127.0.0.1:PORT; the services are Url + "/play" and Url + "/live".</summary>
+        public string Url { get { return "ws://127.0.0.1:" + Port; } }
+
+        private Relay(int port)
+        {
+            Port = port;
+            mServer = new WebSocketServer(IPAddress.Loopback, port);
+            mServer.AddWebSocketService<Member>("/play", () => new Member(this, false));
+            mServer.AddWebSocketService<Member>("/live", () => new Member(this, true));
+            mServer.Start();
+        }
+
+        /// <summary>Starts the socket servers on 127.0.0.1:PORT (0: a free port). Dispose() stops them.</summary>
+        public static Relay Start(int port)
+        {
+            return new Relay(port == 0 ? Server.FreePort() : port);
+        }
+
+        public void Dispose()
+        {
+            try { mServer.Stop(); } catch (Exception) { }
+        }
+
+        private static string Key()
+        {
+            return Environment.GetEnvironmentVariable("REVERSID_AES_KEY") ?? string.Empty;
+        }
+
+        private static JSONClass Reply(string action)
+        {
+            var data = new JSONClass();
+            data["action"] = action;
+            return data;
+        }
+
+        private void Handle(Member from, bool live, JSONNode data)
+        {
+            string action = data["action"].Value;
+            Console.Error.WriteLine("[GameServer] PvP " + (live ? "live" : "play") + " " + from.UserId + ": " + action);
+            switch (action)
+            {
+                case "auth":
+                    (live ? mLive : mPlay)[from.UserId] = from;
+                    from.Post(Reply("auth"));
+                    break;
+                case "ping":
+                    from.Post(Reply("pong"));
+                    break;
+                case "set":
+                    from.Post(Reply("set"));
+                    break;
+                case "create":
+                    {
+                        var room = new Room { Id = (++mLastRoomId).ToString(), Owner = from.UserId };
+                        mRooms[room.Id] = room;
+                        var created = Reply("create");
+                        created["roomid"] = room.Id;
+                        from.Post(created);
+                        Member rival;
+                        if (!string.IsNullOrEmpty(data["rival"].Value) && mLive.TryGetValue(data["rival"].Value, out rival))
+                        {
+                            var invited = Reply("invited");
+                            invited["roomid"] = room.Id;
+                            invited["server"] = Url + "/play";
+                            invited["owner"] = from.UserId;
+                            invited["pvp_type"] = data["pvp_type"].Value;
+                            invited["board_type_id"] = data["board_type_id"].Value;
+                            invited["pvp_group"] = data["pvp_group"].Value;
+                            rival.Post(invited);
+                        }
+                    }
+                    break;
+                case "enter":
+                    {
+                        Room room;
+                        if (!mRooms.TryGetValue(data["roomid"].Value, out room))
+                        {
+                            var missing = Reply("enter");
+                            missing["message"] = "no such room";
+                            from.Post(missing);
+                            break;
+                        }
+                        room.Client = from.UserId;
+                        var entered = Reply("enter");
+                        entered["roomid"] = room.Id;
+                        entered["owner"] = room.Owner;
+                        entered["client"] = room.Client;
+                        from.Post(entered);
+                        var comein = Reply("comein");
+                        comein["roomid"] = room.Id;
+                        comein["owner"] = room.Owner;
+                        comein["client"] = room.Client;
+                        Post(room.Owner, comein);
+                    }
+                    break;
+                case "game":
+                    {
+                        var game = Reply("game");
+                        game["content"] = data["content"];
+                        Post(Other(data["roomid"].Value, from.UserId), game);
+                    }
+                    break;
+                case "leave":
+                    {
+                        Post(Other(data["roomid"].Value, from.UserId), Reply("leave"));
+                        from.Post(Reply("exit"));
+                        mRooms.Remove(data["roomid"].Value);
+                    }
+                    break;
+                default:
+                    {
+                        var unknown = Reply(action);
+                        unknown["message"] = "unknown action";
+                        from.Post(unknown);
+                    }
+                    break;
+            }
+        }
+
+        private void Closed(Member member, bool live)
+        {
+            if (member.UserId == null) { return; }
+            var sessions = live ? mLive : mPlay;
+            Member current;
+            if (sessions.TryGetValue(member.UserId, out current) && current == member)
+            {
+                sessions.Remove(member.UserId);
+            }
+            if (live) { return; }
+            foreach (var room in mRooms.Values)
+            {
+                if (room.Owner == member.UserId || room.Client == member.UserId)
+                {
+                    Post(room.Owner == member.UserId ? room.Client : room.Owner, Reply("disconnect"));
+                }
+            }
+        }
+
+        /// <summary>The other member of the room (the one "game" is without a roomid: the user's room).</summary>
+        private string Other(string roomId, string userId)
+        {
+            Room room;
+            if (string.IsNullOrEmpty(roomId) || !mRooms.TryGetValue(roomId, out room))
+            {
+                room = null;
+                foreach (var r in mRooms.Values)
+                {
+                    if (r.Owner == userId || r.Client == userId) { room = r; }
+                }
+            }
+            if (room == null) { return null; }
+            return room.Owner == userId ? room.Client : room.Owner;
+        }
+
+        private void Post(string userId, JSONClass data)
+        {
+            Member member;
+            if (userId != null && mPlay.TryGetValue(userId, out member))
+            {
+                member.Post(data);
+            }
+        }
+    }
+}

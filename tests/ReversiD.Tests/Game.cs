@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using EvdeMex.App.ReversiD;
+using pumpkin.display;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ReversiD.Tests
+{
+    /// <summary>
+    /// The game as player/ starts it, once for the test run: the server stand-in, the title scene, then
+    /// frames; a test taps by name as a person does and waits for what the screens show.
+    /// </summary>
+    public static class Game
+    {
+        private static bool sStarted;
+
+        public static string DataDir { get { return Path.Combine(Application.streamingAssetsPath, "Jsons/Dev/_DummyAPI"); } }
+
+        public static void Start()
+        {
+            if (sStarted) { return; }
+            sStarted = true;
+            Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(Path.GetTempPath(), "reversid-tests-" + Guid.NewGuid().ToString("N")));
+            Environment.SetEnvironmentVariable("REVERSID_AES_KEY", Guid.NewGuid().ToString("N"));
+            Player.Program.Setup();
+            Environment.SetEnvironmentVariable("REVERSID_SERVER", GameServer.Server.Start(0, DataDir).Url);
+            SceneManager.LoadScene(ApplicationMain.TITLE_SCENE);
+        }
+
+        /// <summary>The game started and logged in (job 1), on the Main scene.</summary>
+        public static void StartAtHome()
+        {
+            Start();
+            if (SceneManager.GetSceneByName("Main").IsValid()) { return; }
+            Assert.True(RunUntil(() => Stage.VisibleNames().Contains("start_btn")), "the title screen shows no start button");
+            Tap("start_btn");
+            Assert.True(RunUntil(() => SceneManager.GetSceneByName("Main").IsValid(), 60), "no Main scene after login:\n" + Texts);
+            RunFor(3);
+        }
+
+        /// <summary>Runs frames until done() or the time (real seconds) is over; HTTP answers come in real time.</summary>
+        public static bool RunUntil(Func<bool> done, double seconds = 30)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) { return false; }
+                HostLoop.RunFrame(1f / 30);
+                Thread.Sleep(2);
+            }
+            return true;
+        }
+
+        public static void RunFor(double seconds)
+        {
+            RunUntil(() => false, seconds);
+        }
+
+        /// <summary>Taps the visible display object of that name, then lets the screen settle a little.</summary>
+        public static void Tap(string name)
+        {
+            Assert.True(Stage.Tap(name) != null, "no visible '" + name + "' among: " + string.Join(", ", Stage.VisibleNames()));
+            RunFor(0.5);
+        }
+
+        public static bool Shows(string text)
+        {
+            return Texts.Contains(text);
+        }
+
+        public static string Texts { get { return Player.Program.ShownTexts(); } }
+
+        /// <summary>The data of a path's reply as the server stand-in's file holds it.</summary>
+        public static JSONNode ServerData(string path)
+        {
+            return JSON.Parse(File.ReadAllText(Path.Combine(DataDir, path.TrimStart('/') + ".txt")))["data"];
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using EvdeMex.App.ReversiD.Main.Models;
+using Xunit;
+
+namespace ReversiD.Tests
+{
+    // Job 1: the title screen, a session and the user's data from the server, then the Main scene.
+    public class StartAndLoginTests
+    {
+        [Fact]
+        public void StartLogsInAndLoadsTheUsersData()
+        {
+            Game.StartAtHome();
+            Assert.True(UserManager.Instance.HaveValidSession);
+            Assert.Equal(Game.ServerData("/auth/session")["session"].Value, UserManager.Instance.Session.Session);
+            Assert.Equal(Game.ServerData("/member/getuserdata")["user_name"].Value, UserManager.Instance.User.Username);
+        }
+    }
+}
