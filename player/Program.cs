@@ -137,16 +137,21 @@ namespace Player
 				Camera3D("3D Camera Back", "Main3DBackCamera");
 				new GameObject("MainScene").AddComponent<MainScene>();
 			});
+			// The gacha machine's scene, loaded additively over Main for a draw.
+			SceneManager.RegisterScene("GachaMachine", () => {
+				new GameObject("GachaMachine").AddComponent<GachaMachineMain>();
+			});
 			SceneManager.RegisterScene("BattleMain", () => {
 				Overlay2DCamera(FRONT_2D_CAMERA, null);
 				// CameraWork moves the battle camera, its first child.
 				var rig = new GameObject("CameraWork");
 				rig.AddComponent<CameraWork>();
-				Camera3D("BattleMainCam", null).transform.SetParent(rig.transform, false);
+				Camera3D("BattleMainCam", "MainCamera").transform.SetParent(rig.transform, false);
 				var otherCam = new GameObject("OtherCam");
 				Camera3D("Main3DBackCamera", null).transform.SetParent(otherCam.transform, false);
 				new GameObject("TouchScript").AddComponent<FullscreenLayer>();
 				new GameObject("chatHitArea").AddComponent<TapGesture>();
+				new GameObject("menuHitArea").AddComponent<TapGesture>();
 				new GameObject("Battle").AddComponent<BattleMain>();
 			});
 		}

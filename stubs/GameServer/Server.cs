@@ -3,9 +3,13 @@
 // <dataDir><path>.txt, the same files AppAPI.LoadDebugJSON reads in WITHOUT_ACCOUNT mode. Requests
 // and replies go through the project's own AESUtils (zip + AES with the REVERSID_AES_KEY key).
 // A data file's top-level "echo" array names request data fields copied into the reply's data (so a
-// saved deck, a new name or a received gift comes back as posted); a string "@ws/play" or "@ws/live"
-// becomes the PvP socket servers' URL (Relay); "time" is set to now (Unix milliseconds).
+// saved deck, a new name or a received gift comes back as posted); a string "@request.NAME" becomes
+// the request's field NAME, "@now", "@now+MS" or "@now-MS" the server's time in Unix milliseconds
+// (plus/minus MS), "@ws/play" or "@ws/live" the PvP socket servers' URL (Relay); "time" is set to now.
+// ("echo" and plain times keep a file readable as it stands, as the WITHOUT_ACCOUNT mode reads it.) A few paths
+// depend on the request (see ByRequest): a user id per new device, quick-search pairing, gacha draws.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -19,11 +23,18 @@ namespace GameServer
     {
         private const string API_ROOT = "/api";
         private const string ECHO_KEY = "echo";
+        private const string REQUEST_MARK = "@request.";
+        private const string NOW_MARK = "@now";
         private const string SOCKET_MARK = "@ws";
 
         private readonly HttpListener mListener;
         private readonly string mDataDir;
         private readonly Thread mThread;
+        private const string UUID_PREFIX = "uuid-";
+        private const string SESSION_PREFIX = "sess-";
+        private readonly List<string> mUsers = new List<string>();
+        private readonly Dictionary<string, string> mMatched = new Dictionary<string, string>();
+        private string mWaiting;
 
         public int Port { get; private set; }
         public string Url { get { return "http://127.0.0.1:" + Port; } }
@@ -123,7 +134,7 @@ namespace GameServer
             JSONNode data = reply["data"];
             if (data != null)
             {
-                data = Fill(data, PvP.Url);
+                data = Fill(data, requestData ?? new JSONClass(), PvP.Url);
                 if (requestData != null)
                 {
                     foreach (JSONNode field in reply[ECHO_KEY].Childs)
@@ -131,10 +142,97 @@ namespace GameServer
                         if (requestData[field.Value] != null) { data[field.Value] = requestData[field.Value]; }
                     }
                 }
+                ByRequest(path, requestNode, data);
                 reply["data"] = data;
             }
             reply.Remove(ECHO_KEY);
             return Encode(reply);
+        }
+
+        /// <summary>
+        /// The few answers that depend on who asks: each new device (/auth/uuid) gets its own user
+        /// id, its session (/auth/session) and user data (/member/getuserdata) carry that id, and
+        /// /pvpbattle/quicksearch pairs two searching users (the first gets a ticket and no
+        /// opponent until a second one searches); a gacha draw gives as many cards as asked for.
+        /// </summary>
+        private void ByRequest(string path, JSONNode requestNode, JSONNode data)
+        {
+            lock (mUsers)
+            {
+                string session = requestNode != null ? requestNode["session"].Value : null;
+                string me = null;
+                if (!string.IsNullOrEmpty(session) && session.StartsWith(SESSION_PREFIX, StringComparison.Ordinal))
+                {
+                    me = session.Substring(SESSION_PREFIX.Length);
+                }
+                switch (path)
+                {
+                    case "/auth/uuid":
+                        {
+                            string id = (data["user_id"].AsInt + mUsers.Count).ToString();
+                            mUsers.Add(id);
+                            data["user_id"] = new JSONData(long.Parse(id));
+                            data["uuid"] = UUID_PREFIX + id;
+                        }
+                        break;
+                    case "/auth/session":
+                        {
+                            string uuid = data["uuid"].Value;
+                            if (uuid != null && uuid.StartsWith(UUID_PREFIX, StringComparison.Ordinal))
+                            {
+                                string id = uuid.Substring(UUID_PREFIX.Length);
+                                data["user_id"] = new JSONData(long.Parse(id));
+                                data["session"] = SESSION_PREFIX + id;
+                            }
+                        }
+                        break;
+                    case "/member/getuserdata":
+                        if (me != null) { data["user_id"] = me; }
+                        break;
+                    case "/gacha/gold":
+                    case "/gacha/eventcoin":
+                        {
+                            // As many cards as asked for, taken in turn from the file's cards.
+                            int times = requestNode != null ? requestNode["data"]["times"].AsInt : 0;
+                            JSONNode cards = data["card"];
+                            if (times > 0 && cards != null && cards.Count > 0)
+                            {
+                                var drawn = new JSONArray();
+                                for (int i = 0; i < times; i++) { drawn.Add(JSON.Parse(cards[i % cards.Count].ToString())); }
+                                data["card"] = drawn;
+                            }
+                        }
+                        break;
+                    case "/pvpbattle/quicksearch":
+                        {
+                            string opponent;
+                            if (me != null && mMatched.TryGetValue(me, out opponent))
+                            {
+                                mMatched.Remove(me);
+                            }
+                            else if (mWaiting != null && mWaiting != me)
+                            {
+                                opponent = mWaiting;
+                                mMatched[mWaiting] = me;
+                                mWaiting = null;
+                            }
+                            else
+                            {
+                                mWaiting = me;
+                                opponent = null;
+                            }
+                            if (opponent == null)
+                            {
+                                data.Remove("user_id");
+                            }
+                            else
+                            {
+                                data["user_id"] = opponent;
+                            }
+                        }
+                        break;
+                }
+            }
         }
 
         /// <summary>The form's data=<hex> (or plain JSON), decoded with the project's AESUtils.</summary>
@@ -164,15 +262,15 @@ namespace GameServer
             return JSON.Parse(value);
         }
 
-        /// <summary>Replaces each "@ws..." string of the data file by the socket servers' URL.</summary>
-        private static JSONNode Fill(JSONNode node, string socketUrl)
+        /// <summary>Replaces the "@request.", "@now" and "@ws" strings of the data file.</summary>
+        private static JSONNode Fill(JSONNode node, JSONNode requestData, string socketUrl)
         {
             if (node is JSONClass)
             {
                 var result = new JSONClass();
                 foreach (var key in node.Keys)
                 {
-                    result[key] = Fill(node[key], socketUrl);
+                    result[key] = Fill(node[key], requestData, socketUrl);
                 }
                 return result;
             }
@@ -181,7 +279,7 @@ namespace GameServer
                 var result = new JSONArray();
                 foreach (JSONNode child in node.Childs)
                 {
-                    result.Add(Fill(child, socketUrl));
+                    result.Add(Fill(child, requestData, socketUrl));
                 }
                 return result;
             }
@@ -189,6 +287,20 @@ namespace GameServer
             if (text != null && text.StartsWith(SOCKET_MARK, StringComparison.Ordinal))
             {
                 return new JSONData(socketUrl + text.Substring(SOCKET_MARK.Length));
+            }
+            if (text != null && text.StartsWith(REQUEST_MARK, StringComparison.Ordinal))
+            {
+                JSONNode posted = requestData[text.Substring(REQUEST_MARK.Length)];
+                return posted ?? new JSONData(string.Empty);
+            }
+            if (text != null && text.StartsWith(NOW_MARK, StringComparison.Ordinal))
+            {
+                double offset = 0;
+                if (text.Length > NOW_MARK.Length)
+                {
+                    double.TryParse(text.Substring(NOW_MARK.Length), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out offset);
+                }
+                return new JSONData(Now() + offset);
             }
             return node;
         }

@@ -11,7 +11,7 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             Assert.True(UserManager.Instance.HaveValidSession);
-            Assert.Equal(Game.ServerData("/auth/session")["session"].Value, UserManager.Instance.Session.Session);
+            Assert.StartsWith("sess-", UserManager.Instance.Session.Session);
             Assert.Equal(Game.ServerData("/member/getuserdata")["user_name"].Value, UserManager.Instance.User.Username);
         }
     }

@@ -3,6 +3,8 @@
 // <path>.png/.jpg. A missing asset is given as a blank one: an empty TextAsset, a blank texture, a
 // blank prefab GameObject (with the asked component when a component type is asked), a new
 // ScriptableObject of the asked type. Untyped Load gives what the file is, or a blank prefab.
+// The copies of a blank prefab give the components and children asked of them (GameObject.GetComponent,
+// Transform.Find), as the missing art's objects would have them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,7 +100,7 @@ namespace UnityEngine
 		{
 			bool prev = HostLoop.CreatingAssets;
 			HostLoop.CreatingAssets = true;
-			try { return new GameObject(name); }
+			try { return new GameObject(name) { m_Blank = true }; }
 			finally { HostLoop.CreatingAssets = prev; }
 		}
 

@@ -16,6 +16,10 @@ namespace UnityEngine
 		bool m_ActiveSelf = true;
 		internal int m_SceneHandle;
 		internal bool m_IsAsset;
+		// A blank placeholder (art is missing): the copies of a blank prefab, and the children made for
+		// them, give the component asked of them (GetComponent adds a missing concrete component)
+		// and the child asked of them (Transform.Find makes a missing blank child).
+		internal bool m_Blank;
 		string m_Tag = "Untagged";
 
 		public int layer { get; set; }
@@ -115,10 +119,18 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(Type type)
+		Component FindOwn(Type type)
 		{
 			foreach (var c in m_Components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public Component GetComponent(Type type)
+		{
+			var found = FindOwn(type);
+			if (found != null) return found;
+			if (m_Blank && !m_IsAsset && !m_Destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+				return AddComponent(type);
 			return null;
 		}
 		public Component GetComponent(string type)
@@ -157,7 +169,7 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) return null;
-			var c = GetComponent(type);
+			var c = FindOwn(type);
 			if (c != null) return c;
 			foreach (var child in m_Transform.m_Children.ToArray())
 			{
@@ -195,7 +207,7 @@ namespace UnityEngine
 			for (var t = m_Transform; t != null; t = t.m_Parent)
 			{
 				if (!t.m_GameObject.activeInHierarchy) continue;
-				var c = t.m_GameObject.GetComponent(type);
+				var c = t.m_GameObject.FindOwn(type);
 				if (c != null) return c;
 			}
 			return null;
@@ -293,6 +305,7 @@ namespace UnityEngine
 			go.m_Tag = src.m_Tag;
 			go.layer = src.layer;
 			go.m_Pending = true;
+			go.m_Blank = src.m_Blank;
 			map[src] = go;
 			map[src.m_Transform] = tr;
 			foreach (var c in src.m_Components)

@@ -152,6 +152,14 @@ namespace UnityEngine
 				if (part.Length == 0) continue;
 				Transform next = null;
 				foreach (var c in t.m_Children) if (c.m_GameObject.name == part) { next = c; break; }
+				if (next == null && t.m_GameObject.m_Blank && !t.m_GameObject.m_IsAsset)
+				{
+					// a blank placeholder makes the child asked of it
+					var child = new GameObject(part);
+					child.m_Blank = true;
+					child.transform.SetParent(t, false);
+					next = child.transform;
+				}
 				if (next == null) return null;
 				t = next;
 			}

@@ -17,6 +17,10 @@ namespace pumpkin.display
 		/// named child asked of it that it doesn't hold is made blank and kept.</summary>
 		internal bool isPlaceholder;
 
+		/// <summary>The SWF symbol a clip was made from ("TAB_SHOP" of "x.swf:TAB_SHOP"), or null; the
+		/// host's Stage.Find/Tap also take it as the name of an unnamed clip.</summary>
+		internal string symbolName;
+
 		public int numChildren { get { return mChildren.Count; } }
 
 		public DisplayObject addChild(DisplayObject child)

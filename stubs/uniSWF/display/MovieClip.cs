@@ -23,9 +23,15 @@ namespace pumpkin.display
 
 		public MovieClip() { }
 
+		/// <summary>The size of a symbol's missing art: a blank box, so that layouts that divide by a clip's
+		/// size (tiling, fitting) stay finite.</summary>
+		public const float PLACEHOLDER_SIZE = 100f;
+
 		public MovieClip(string symbolPath)
 		{
 			isPlaceholder = true;
+			ExtendContent(0f, 0f, PLACEHOLDER_SIZE, PLACEHOLDER_SIZE);
+			symbolName = symbolPath == null ? null : symbolPath.Substring(symbolPath.LastIndexOf(':') + 1);
 		}
 
 		public MovieClip(string swf, string symbolName) : this(swf + ":" + symbolName) { }

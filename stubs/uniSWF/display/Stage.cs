@@ -3,7 +3,9 @@
 // tests), which has no pointer: Stage.Find(name) gives the topmost visible object of that name
 // on a live stage, and Stage.Tap(name) taps it: MOUSE_DOWN, MOUSE_UP and CLICK dispatched on it
 // (they bubble to its parents), the pointer put at its centre first, and a touch ending there shown
-// to Unity's Input during the next frame (Input.SimulateTouch).
+// to Unity's Input during the next frame (Input.SimulateTouch). An unnamed clip made from an SWF
+// symbol that listens for taps (itself, a part or a parent) is found, listed and tapped by its symbol's name
+// (a tab: "TAB_SHOP"); the tap goes to the part that listens.
 using System;
 using System.Collections.Generic;
 using pumpkin.events;
@@ -81,13 +83,51 @@ namespace pumpkin.display
 			{
 				var c = container.mChildren[i];
 				if (!c.visible) { continue; }
-				if (c.name == name && c.mouseEnabled) { return c; }
+				if (NameOf(c) == name && c.mouseEnabled) { return c; }
 				var cc = c as DisplayObjectContainer;
 				if (cc != null)
 				{
 					var d = FindIn(cc, name);
 					if (d != null) { return d; }
 				}
+			}
+			return null;
+		}
+
+		/// <summary>The name the host finds an object by: its own name, or else, for a clip made from an
+		/// SWF symbol that listens for taps itself, in a part (a tab's "base_mc") or in a parent it
+		/// bubbles to, the symbol's name (e.g. "TAB_SHOP").</summary>
+		private static string NameOf(DisplayObject d)
+		{
+			if (!string.IsNullOrEmpty(d.name)) { return d.name; }
+			var c = d as DisplayObjectContainer;
+			if (c == null || c.symbolName == null) { return null; }
+			if (Listener(c) != null) { return c.symbolName; }
+			// A tap on it bubbles to a parent that listens (a popup closed by a tap anywhere).
+			for (var p = c.parent; p != null && !(p is Stage); p = p.parent)
+			{
+				if (Listens(p)) { return c.symbolName; }
+			}
+			return null;
+		}
+
+		private static bool Listens(DisplayObject d)
+		{
+			return d.hasEventListener(MouseEvent.MOUSE_DOWN) || d.hasEventListener(MouseEvent.MOUSE_UP) || d.hasEventListener(MouseEvent.CLICK);
+		}
+
+		/// <summary>The object itself if it listens for taps, else its topmost visible part that does.</summary>
+		private static DisplayObject Listener(DisplayObject d)
+		{
+			if (Listens(d)) { return d; }
+			var c = d as DisplayObjectContainer;
+			if (c == null || !c.mouseChildrenEnabled) { return null; }
+			for (int i = c.mChildren.Count - 1; i >= 0; i--)
+			{
+				var child = c.mChildren[i];
+				if (!child.visible || !child.mouseEnabled) { continue; }
+				var l = Listener(child);
+				if (l != null) { return l; }
 			}
 			return null;
 		}
@@ -107,7 +147,8 @@ namespace pumpkin.display
 			{
 				var c = container.mChildren[i];
 				if (!c.visible) { continue; }
-				if (!string.IsNullOrEmpty(c.name) && c.mouseEnabled && !names.Contains(c.name)) { names.Add(c.name); }
+				var n = NameOf(c);
+				if (!string.IsNullOrEmpty(n) && c.mouseEnabled && !names.Contains(n)) { names.Add(n); }
 				var cc = c as DisplayObjectContainer;
 				if (cc != null) { Collect(cc, names); }
 			}
@@ -118,6 +159,8 @@ namespace pumpkin.display
 		{
 			var target = Find(name);
 			if (target == null) { return null; }
+			// Found by its symbol's name: the tap goes to the part that listens.
+			if (string.IsNullOrEmpty(target.name)) { target = Listener(target) ?? target; }
 			var r = target.getBounds(null);
 			pointerX = r.x + r.width / 2f;
 			pointerY = r.y + r.height / 2f;

@@ -49,6 +49,8 @@ namespace EvdeMex.App.ReversiD
 			// The app-wide services (sound, asset operations, hard keys) sit on this object and
 			// under it, through every scene.
 			DontDestroyOnLoad(gameObject);
+			LayoutUtils.InitScreenResolution();
+			LayoutUtils.SetUp();
 			RegisterAPIEvents();
 			AssetBundleManager.ActiveVariants = new string[] { UnityUtils.IsTablet ? "hd" : "sd" };
 		}

@@ -13,6 +13,8 @@ public abstract class PvPConnection
 {
     protected WebSocket _webSocket;
 
+    private static readonly string PlayServerKey = Environment.GetEnvironmentVariable("REVERSID_AES_KEY") ?? "YOUR_PLAY_SERVER_KEY";
+
     private volatile bool isSendSucceed = false;
 
     private volatile bool haserror;
@@ -145,7 +147,9 @@ public abstract class PvPConnection
             State = PvPConnectionState.DISCONNECTED;
         };
 
-        _webSocket.ConnectAsync();
+        // websocket-sharp's *Async forms run through delegate BeginInvoke, which .NET (Core) does not support.
+        var connecting = _webSocket;
+        System.Threading.Tasks.Task.Run(() => connecting.Connect());
 
         while (!IsOpend)
         {
@@ -233,7 +237,8 @@ public abstract class PvPConnection
 
         StopErrorWatch();
 
-        this._webSocket.CloseAsync();
+        var closing = this._webSocket;
+        System.Threading.Tasks.Task.Run(() => closing.Close());
         this._webSocket = null;
 
         State = PvPConnectionState.DISCONNECTED;
@@ -272,13 +277,14 @@ public abstract class PvPConnection
             AddInputHistory("Snd", jsonObject.ToString());
         }
 
-        string encData = AES.EncryptStringToBytes("YOUR_PLAY_SERVER_KEY", jsonObject.ToString());
+        string encData = AES.EncryptStringToBytes(PlayServerKey, jsonObject.ToString());
 
         this.errorCallBack = error;
-        _webSocket.SendAsync(encData, sent =>
+        var sending = _webSocket;
+        System.Threading.Tasks.Task.Run(() => sending.Send(encData)).ContinueWith(task =>
         {
-            this.isSendSucceed = sent;
-            this.haserror = !sent;
+            this.isSendSucceed = !task.IsFaulted;
+            this.haserror = task.IsFaulted;
         });
 
         if (success != null)
@@ -308,7 +314,7 @@ public abstract class PvPConnection
 
     protected void Receive(string receivedData)
     {
-        receivedData = AES.DecryptStringFromBytes("", receivedData);
+        receivedData = AES.DecryptStringFromBytes(PlayServerKey, receivedData);
         JSONNode jsonNode = JSONNode.Parse(receivedData);
         bool success = jsonNode[Key.success].AsBool;
         JSONNode data = jsonNode[Key.data];
@@ -380,7 +386,8 @@ public abstract class PvPConnection
 
         if (this._webSocket != null)
         {
-            this._webSocket.CloseAsync();
+            var closing = this._webSocket;
+            System.Threading.Tasks.Task.Run(() => closing.Close());
         }
     }
 

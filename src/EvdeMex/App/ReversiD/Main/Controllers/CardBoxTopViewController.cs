@@ -42,7 +42,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // DECK_FORMATION is the parameter's default, so it is read as "no explicit
             // destination" and this controller's own top content is shown instead of the deck
             // list.
-            ReadyToContent(destinationContent == Content.DECK_FORMATION ? Content : destinationContent);
+            ReadyToContent(destinationContent == Content.DECK_FORMATION || destinationContent == Content.UNKNOWN ? Content : destinationContent);
         }
 
         public override void Disappear(bool animated)

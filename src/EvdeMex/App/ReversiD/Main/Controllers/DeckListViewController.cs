@@ -102,7 +102,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // The lock taken here is released both in this completion step and again inside
             // AddDeckView; the fetch error path also unlocks, so the screen is not left locked if
             // the list cannot be retrieved.
-            RunAppearTask(RetrieveDeckList(), Routine.Func(() => {
+            RunAppearTask(LoadSwfBundles(LinkageSWF.DECK), RetrieveDeckList(), Routine.Func(() => {
                 MainScene.Instance.Unlock();
                 AddChildren();
             }));

@@ -23,7 +23,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		public override void Appear(bool animated, global::Content destinationContent = global::Content.UNKNOWN, INavigationOptions navigationOptions = null)
 		{
 			base.Appear(animated, destinationContent, navigationOptions);
-			AddFriendSearchView();
+			RunAppearTask(LoadSwfBundles(EvdeMex.App.ReversiD.Assets.LinkageSWF.FRIEND), EvdeMex.App.ReversiD.Utils.Routine.Func(AddFriendSearchView));
 		}
 
 		public override void Disappear(bool animated)
