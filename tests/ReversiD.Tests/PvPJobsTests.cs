@@ -1,4 +1,5 @@
 using System;
+using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
@@ -146,6 +147,22 @@ namespace ReversiD.Tests
                 api.Send();
             });
             Assert.Equal(Game.ServerData("/battle/firstplaylist")["area_count"].AsInt, areas.MaxAreaCount);
+        }
+            [Fact]
+        public void Job17_StampsOfTheBattleStartAreTheOnesOfferedInBattle()
+        {
+            Game.StartAtHome();
+            // The stamp set as the host sends it to the guest at the start of a PvP battle
+            // (PvP.StartBattle -> BattleInfo message -> SetAvailableStamp).
+            var stampSet = JSON.Parse("{\"owner\":[{\"set_no\":1,\"stamp\":[{\"stamp_id\":\"s01\",\"behaviour\":\"none\"},{\"stamp_id\":\"s02\"}]}]," +
+                "\"opponent\":[{\"set_no\":1,\"stamp\":[{\"stamp_id\":\"s02\"},{\"stamp_id\":\"s07\"}]}]}");
+            BattleEnvironment.Destroy();
+            BattleEnvironment.Instance.SetAvailableStamp(stampSet, false);
+            var stamps = BattleEnvironment.Instance.StampProxy;
+            Assert.Equal(new[] { "s02", "s07" }, stamps.OwnerStampList.ConvertAll(s => s.Id).ToArray());
+            Assert.Equal(new[] { "s01", "s02", "s07" }, stamps.AvailableStampList.ConvertAll(s => s.Id).ToArray());
+            Assert.Equal(new[] { 0, 1 }, stamps.GetStamp("S07").SetIndex);
+            BattleEnvironment.Destroy();
         }
     }
 }

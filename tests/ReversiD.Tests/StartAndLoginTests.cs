@@ -12,7 +12,8 @@ namespace ReversiD.Tests
             Game.StartAtHome();
             Assert.True(UserManager.Instance.HaveValidSession);
             Assert.StartsWith("sess-", UserManager.Instance.Session.Session);
-            Assert.Equal(Game.ServerData("/member/getuserdata")["user_name"].Value, UserManager.Instance.User.Username);
+            Assert.Equal(UserManager.Instance.Session.UserId, UserManager.Instance.User.UserId);
+            Assert.Equal(Game.ServerData("/member/getuserdata")["rank"].AsInt, UserManager.Instance.User.Rank);
         }
     }
 }

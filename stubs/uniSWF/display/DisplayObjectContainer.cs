@@ -113,6 +113,7 @@ namespace pumpkin.display
 			if (typeof(T).IsAssignableFrom(typeof(MovieClip)))
 			{
 				blank = new MovieClip();
+				blank.ExtendContent(0f, 0f, MovieClip.PLACEHOLDER_SIZE, MovieClip.PLACEHOLDER_SIZE);
 			}
 			else if (!typeof(T).IsAbstract && typeof(T).GetConstructor(Type.EmptyTypes) != null)
 			{

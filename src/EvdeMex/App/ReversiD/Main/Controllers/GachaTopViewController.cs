@@ -131,6 +131,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			this.CheckNews(LiliaNavHelper.IsCompletedAt(LiliaStatusBit.LILIA_GACHA)),
 				this.LoadSwfBundles (
 					LinkageSWF.GACHA,
+					LinkageSWF.SHOP,
 					FirstPlayHelper.RequiredFirstGacha ? LinkageSWF.FIRST_PLAY : null
 				),
 				Routine.Func (() =>

@@ -179,7 +179,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
             RunAppearTask(
                 Routine.Wait(0.1f),
-                LoadSwfBundles(LinkageSWF.CARD_BOX),
+                LoadSwfBundles(LinkageSWF.CARD_BOX, LinkageSWF.BATTLE_COMMON),
                 RetrieveVsData(),
                 Routine.Func(CompleteAppearTask)
             );

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using pumpkin.display;
 using EvdeMex.App.ReversiD.Alerts;
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Views;
@@ -236,7 +237,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			// The steps run in order: status first, then data, then completion. RetrievePvPStatus
 			// must finish before CompleteAppearTask so that maintenance can clear the destination
 			// before the switch reads it.
-			RunAppearTask (RetrievePvPStatus (), RetrieveVsData (), Routine.Func (CompleteAppearTask));
+			RunAppearTask (LoadSwfBundles (LinkageSWF.BATTLE_COMMON), RetrievePvPStatus (), RetrieveVsData (), Routine.Func (CompleteAppearTask));
 		}
 
 		private IEnumerator RetrievePvPStatus ()
