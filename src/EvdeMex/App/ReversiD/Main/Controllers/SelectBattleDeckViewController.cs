@@ -201,6 +201,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			StopAppearTask();
 			MainScene.Instance.Lock(true);
 			RunAppearTask(
+				LoadSwfBundles(LinkageSWF.DECK),
 				RetrieveDeckList(),
 				Routine.Func(() => {
 					MainScene.Instance.Unlock();
