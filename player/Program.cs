@@ -101,6 +101,7 @@ namespace Player
 				Environment.SetEnvironmentVariable("UNITY_STANDIN_PLATFORM", "Android");
 			}
 			InstallStreamingAssets();
+			InstallResources();
 			RegisterScenes();
 		}
 
@@ -187,7 +188,7 @@ namespace Player
 		/// </summary>
 		public static void InstallStreamingAssets()
 		{
-			var source = FindStreamingAssets(AppContext.BaseDirectory) ?? FindStreamingAssets(Path.Combine(Environment.CurrentDirectory, "player"));
+			var source = FindFolder(AppContext.BaseDirectory, "StreamingAssets") ?? FindFolder(Path.Combine(Environment.CurrentDirectory, "player"), "StreamingAssets");
 			if (source == null) { return; }
 			var target = Application.streamingAssetsPath;
 			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
@@ -209,15 +210,30 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The StreamingAssets folder in the folder given or the nearest one above it, or null.
+		/// The files of the project's Resources folders (Resources.Load reads them from the data folder).
 		/// </summary>
-		private static string FindStreamingAssets(string folder)
+		public static void InstallResources()
 		{
-			while (folder != null && !Directory.Exists(Path.Combine(folder, "StreamingAssets")))
+			var source = FindFolder(AppContext.BaseDirectory, "Resources") ?? FindFolder(Path.Combine(Environment.CurrentDirectory, "player"), "Resources");
+			if (source == null) { return; }
+			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				var copy = Path.Combine(Resources.Folder, Path.GetRelativePath(source, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy, true);
+			}
+		}
+
+		/// <summary>
+		/// The folder of that name in the folder given or the nearest one above it, or null.
+		/// </summary>
+		private static string FindFolder(string folder, string name)
+		{
+			while (folder != null && !Directory.Exists(Path.Combine(folder, name)))
 			{
 				folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
 			}
-			return (folder == null) ? null : Path.Combine(folder, "StreamingAssets");
+			return (folder == null) ? null : Path.Combine(folder, name);
 		}
 
 		/// <returns>false to end.</returns>

@@ -7,13 +7,15 @@
 // the request's field NAME, "@now", "@now+MS" or "@now-MS" the server's time in Unix milliseconds
 // (plus/minus MS), "@ws/play" or "@ws/live" the PvP socket servers' URL (Relay); "time" is set to now.
 // ("echo" and plain times keep a file readable as it stands, as the WITHOUT_ACCOUNT mode reads it.) A few paths
-// depend on the request (see ByRequest): a user id per new device, quick-search pairing, gacha draws.
+// depend on the request (see ByRequest): a user id per new device, quick-search pairing, gacha draws,
+// and a new player's first-play progress (REVERSID_NEW_PLAYER=1: a new device is a new member).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Utils;
 using SimpleJSON;
 
@@ -26,6 +28,8 @@ namespace GameServer
         private const string REQUEST_MARK = "@request.";
         private const string NOW_MARK = "@now";
         private const string SOCKET_MARK = "@ws";
+        private const string NEW_PLAYER_SETTING = "REVERSID_NEW_PLAYER";
+        private const string FIRST_PLAY_KEY = "firstplay_status";
 
         private readonly HttpListener mListener;
         private readonly string mDataDir;
@@ -35,6 +39,7 @@ namespace GameServer
         private readonly List<string> mUsers = new List<string>();
         private readonly Dictionary<string, string> mMatched = new Dictionary<string, string>();
         private string mWaiting;
+        private readonly Dictionary<string, FirstPlayStatus> mFirstPlay = new Dictionary<string, FirstPlayStatus>();
 
         public int Port { get; private set; }
         public string Url { get { return "http://127.0.0.1:" + Port; } }
@@ -154,6 +159,9 @@ namespace GameServer
         /// id, its session (/auth/session) and user data (/member/getuserdata) carry that id, and
         /// /pvpbattle/quicksearch pairs two searching users (the first gets a ticket and no
         /// opponent until a second one searches); a gacha draw gives as many cards as asked for.
+        /// A device made while REVERSID_NEW_PLAYER=1 is a new member (is_new_member) whose first
+        /// play starts at INTRO; its steps advance it (see FirstPlayStep) and each reply of such a
+        /// user carries its firstplay_status, as AppAPI reads it from any reply.
         /// </summary>
         private void ByRequest(string path, JSONNode requestNode, JSONNode data)
         {
@@ -173,6 +181,14 @@ namespace GameServer
                             mUsers.Add(id);
                             data["user_id"] = new JSONData(long.Parse(id));
                             data["uuid"] = UUID_PREFIX + id;
+                            if (Environment.GetEnvironmentVariable(NEW_PLAYER_SETTING) == "1")
+                            {
+                                data["is_new_member"] = new JSONData(true);
+                            }
+                            if (data["is_new_member"].AsBool)
+                            {
+                                mFirstPlay[id] = FirstPlayStatus.INTRO;
+                            }
                         }
                         break;
                     case "/auth/session":
@@ -191,6 +207,7 @@ namespace GameServer
                         break;
                     case "/gacha/gold":
                     case "/gacha/eventcoin":
+                    case "/gacha/vc":
                         {
                             // As many cards as asked for, taken in turn from the file's cards.
                             int times = requestNode != null ? requestNode["data"]["times"].AsInt : 0;
@@ -232,7 +249,48 @@ namespace GameServer
                         }
                         break;
                 }
+                FirstPlayStatus status;
+                if (me != null && mFirstPlay.TryGetValue(me, out status))
+                {
+                    FirstPlayStatus next = FirstPlayStep(path, requestNode != null ? requestNode["data"] : null, status);
+                    if (next > status) { mFirstPlay[me] = status = next; }
+                    data[FIRST_PLAY_KEY] = new JSONData((int)status);
+                }
             }
+        }
+
+        /// <summary>
+        /// The status a first-play step leads to: each FirstPlayLogId that ends a step moves to the
+        /// next FirstPlayStatus (the intro, its battle, the tribe test, the first battles one by
+        /// one, the whole first play); the first gacha's draw leads to the name, the name to the end.
+        /// </summary>
+        private static FirstPlayStatus FirstPlayStep(string path, JSONNode requestData, FirstPlayStatus status)
+        {
+            switch (path)
+            {
+                case "/member/firstplaylog":
+                    switch ((FirstPlayLogId)requestData["log_id"].AsInt)
+                    {
+                        case FirstPlayLogId.INTRO_END:
+                        case FirstPlayLogId.OPENING_SKIP: return FirstPlayStatus.INTRO_BATTLE;
+                        case FirstPlayLogId.INTRO_BATTLE_END: return FirstPlayStatus.TRIBE_TEST;
+                        case FirstPlayLogId.TRIBE_TEST_END: return FirstPlayStatus.FIRST_BATTLE_START;
+                        case FirstPlayLogId.FIRST_BATTLE_START: return FirstPlayStatus.FIRST_BATTLE_1;
+                        case FirstPlayLogId.FIRST_BATTLE_1: return FirstPlayStatus.FIRST_BATTLE_2;
+                        case FirstPlayLogId.FIRST_BATTLE_2: return FirstPlayStatus.FIRST_BATTLE_3;
+                        case FirstPlayLogId.FIRST_BATTLE_3: return FirstPlayStatus.FIRST_BATTLE_4;
+                        case FirstPlayLogId.FIRST_BATTLE_4: return FirstPlayStatus.GACHA;
+                        case FirstPlayLogId.FIRST_PLAY_END: return FirstPlayStatus.COMPLETED;
+                    }
+                    break;
+                case "/gacha/vc":
+                    if (status == FirstPlayStatus.GACHA) { return FirstPlayStatus.REGIST_USER_NAME; }
+                    break;
+                case "/member/changename":
+                    if (status == FirstPlayStatus.REGIST_USER_NAME) { return FirstPlayStatus.COMPLETED; }
+                    break;
+            }
+            return status;
         }
 
         /// <summary>The form's data=<hex> (or plain JSON), decoded with the project's AESUtils.</summary>

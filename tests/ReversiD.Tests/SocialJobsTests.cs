@@ -129,6 +129,28 @@ namespace ReversiD.Tests
             Close("back_btn");
         }
 
+        // Job 13: the class match ranking (PvP, class match, ranking) lists the server's ranked players,
+        // each with its place and class points.
+        [Fact]
+        public void ClassMatchRankingShowsTheServersRanking()
+        {
+            Home();
+            Game.Tap("vs_player_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("classMatch_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+            Game.Tap("classMatch_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("ranking_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+            Game.Tap("ranking_btn");
+            var ranking = Game.ServerData("classmatch/ranking")["ranking"].AsArray;
+            Assert.True(Game.RunUntil(() => Game.Shows(ranking[0]["user_name"].Value), 15), Game.Texts);
+            foreach (SimpleJSON.JSONNode r in ranking)
+            {
+                Assert.True(Game.Shows(r["user_name"].Value), Game.Texts);
+                Assert.True(Game.Shows(r["ranking"].AsInt.ToString()), Game.Texts);
+                Assert.True(Game.Shows(r["class_point"].AsInt + "P"), Game.Texts);
+            }
+            Close("TAB_PVP_BATTLE");
+        }
+
         // Job 14: the profile (menu, player info) takes a new name typed in its dialog; the server's answer is shown.
         [Fact]
         public void ProfileNameChangeShowsTheTypedName()

@@ -5,7 +5,9 @@
 // (they bubble to its parents), the pointer put at its centre first, and a touch ending there shown
 // to Unity's Input during the next frame (Input.SimulateTouch). An unnamed clip made from an SWF
 // symbol that listens for taps (itself, a part or a parent) is found, listed and tapped by its symbol's name
-// (a tab: "TAB_SHOP"); the tap goes to the part that listens.
+// (a tab: "TAB_SHOP"); the tap goes to the part that listens. A name no object has is taken as a text
+// shown: the topmost visible TextField showing it is found, and a tap goes to what it lies in that listens
+// (a list's row, which has no name of its own: "tap 草原").
 using System;
 using System.Collections.Generic;
 using pumpkin.events;
@@ -73,7 +75,53 @@ namespace pumpkin.display
 				var d = FindIn(s, name);
 				if (d != null) { found = d; }
 			}
+			if (found != null || string.IsNullOrEmpty(name)) { return found; }
+			foreach (var s in sStages)
+			{
+				if (s.acceptsInput != null && !s.acceptsInput()) { continue; }
+				var d = FindText(s, name);
+				if (d != null) { found = d; }
+			}
 			return found;
+		}
+
+		/// <summary>The topmost visible TextField showing that text (a locked parent takes its taps).</summary>
+		private static DisplayObject FindText(DisplayObjectContainer container, string text)
+		{
+			if (!container.visible) { return null; }
+			for (int i = container.mChildren.Count - 1; i >= 0; i--)
+			{
+				var c = container.mChildren[i];
+				if (!c.visible) { continue; }
+				var field = c as pumpkin.text.TextField;
+				if (field != null && field.text == text) { return c; }
+				var cc = c as DisplayObjectContainer;
+				if (cc != null)
+				{
+					var d = FindText(cc, text);
+					if (d != null) { return d; }
+				}
+			}
+			return null;
+		}
+
+		/// <summary>What a tap on a text goes to: what the pointer hits there (the text, or the outermost
+		/// parent that keeps its children from the pointer) if it or a parent listens (it bubbles there),
+		/// else the nearest part beside it that listens (a row's hit area or button).</summary>
+		private static DisplayObject TextTarget(DisplayObject field)
+		{
+			DisplayObject hit = field;
+			for (var a = field.parent; a != null && !(a is Stage); a = a.parent)
+			{
+				if (!a.mouseChildrenEnabled) { hit = a; }
+			}
+			for (DisplayObject p = hit; p != null && !(p is Stage); p = p.parent)
+			{
+				if (Listens(p)) { return hit; }
+				var l = Listener(p);
+				if (l != null) { return l; }
+			}
+			return hit;
 		}
 
 		private static DisplayObject FindIn(DisplayObjectContainer container, string name)
@@ -159,8 +207,9 @@ namespace pumpkin.display
 		{
 			var target = Find(name);
 			if (target == null) { return null; }
-			// Found by its symbol's name: the tap goes to the part that listens.
-			if (string.IsNullOrEmpty(target.name)) { target = Listener(target) ?? target; }
+			// Found by its symbol's name: the tap goes to the part that listens; by its text: to what it lies in.
+			if (target is pumpkin.text.TextField && target.name != name) { target = TextTarget(target); }
+			else if (string.IsNullOrEmpty(target.name)) { target = Listener(target) ?? target; }
 			var r = target.getBounds(null);
 			pointerX = r.x + r.width / 2f;
 			pointerY = r.y + r.height / 2f;

@@ -680,7 +680,7 @@ namespace EvdeMex.App.ReversiD.Alerts
 
         public static Alert CreatePowerUpStateCheck(pumpkin.display.DisplayObjectContainer parent_mc, string message, Action<IAlert, int> callback = null)
         {
-            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.POWER_UP), string.Format(ToMessage(AlertDefinition.Message.CONFIRM_POWER_UP_STATE_CHECK), message), callback: callback);
+            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.POWER_UP), string.Format(ToMessage(AlertDefinition.Message.CONFIRM_POWER_UP_STATE_CHECK), message), AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         /// <summary>
@@ -701,7 +701,7 @@ namespace EvdeMex.App.ReversiD.Alerts
             {
                 message += "\n※用其他的屬性進行鬥化的話、將會從協力角色指定移除。";
             }
-            return Alert.Create(parent_mc, title, message, callback: callback);
+            return Alert.Create(parent_mc, title, message, AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateCannotEvolutionCard(pumpkin.display.DisplayObjectContainer parent_mc, Action<IAlert, int> callback = null)
@@ -746,7 +746,7 @@ namespace EvdeMex.App.ReversiD.Alerts
 
         public static Alert CreateEvolutionStateCheck(pumpkin.display.DisplayObjectContainer parent_mc, string message, string typeName, Action<IAlert, int> callback = null)
         {
-            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.EVOLUTION), string.Format(ToMessage(AlertDefinition.Message.EVOLUTION_STATE_CHECK), message, typeName), callback: callback);
+            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.EVOLUTION), string.Format(ToMessage(AlertDefinition.Message.EVOLUTION_STATE_CHECK), message, typeName), AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateCantSaleForTooMany(pumpkin.display.DisplayObjectContainer parent_mc, int maxNum, Action<IAlert, int> callback = null)
@@ -848,7 +848,7 @@ namespace EvdeMex.App.ReversiD.Alerts
 
         public static Alert CreateSaleCardStateCheck(pumpkin.display.DisplayObjectContainer parent_mc, string confirmMessages, Action<IAlert, int> callback = null)
         {
-            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.SELL), string.Format(ToMessage(AlertDefinition.Message.SALE_CARD_STATE_CHECK), confirmMessages), callback: callback);
+            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.SELL), string.Format(ToMessage(AlertDefinition.Message.SALE_CARD_STATE_CHECK), confirmMessages), AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateEventNotificationRegister(pumpkin.display.DisplayObjectContainer parent_mc, int limitCount, Action<IAlert, int> callback = null)
@@ -881,7 +881,7 @@ namespace EvdeMex.App.ReversiD.Alerts
 
         public static Alert CreateRemoveDeckConfirm(pumpkin.display.DisplayObjectContainer parent_mc, string deckName, Action<IAlert, int> callback = null)
         {
-            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.DECK_EDIT), string.Format(ToMessage(AlertDefinition.Message.REMOVE_DECK_CONFIRM), deckName), callback: callback);
+            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.DECK_EDIT), string.Format(ToMessage(AlertDefinition.Message.REMOVE_DECK_CONFIRM), deckName), AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateInvalidDeckNo(pumpkin.display.DisplayObjectContainer parent_mc, int no, Action<IAlert, int> callback = null)
@@ -1135,28 +1135,28 @@ namespace EvdeMex.App.ReversiD.Alerts
         {
             string title = ToTitle(AlertDefinition.Title.GACHA_CONFIRM);
             string message = isLiliaGacha ? ToMessage(AlertDefinition.Message.LILIA_GACHA_CONFIRM) : string.Format(ToMessage(AlertDefinition.Message.PREMIUM_GACHA_CONFIRM), requireStarPieces);
-            return Alert.Create(parent_mc, title, message, callback: callback);
+            return Alert.Create(parent_mc, title, message, AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateConfirmEventCoinGacha(pumpkin.display.DisplayObjectContainer parent_mc, string eventCoinName, int requireEventCoin, Action<IAlert, int> callback = null)
         {
             string title = ToTitle(AlertDefinition.Title.GACHA_CONFIRM);
             string message = string.Format(ToMessage(AlertDefinition.Message.EVENTCOIN_GACHA_CONFIRM), eventCoinName, requireEventCoin);
-            return Alert.Create(parent_mc, title, message, callback: callback);
+            return Alert.Create(parent_mc, title, message, AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateConfirmGoldGacha(pumpkin.display.DisplayObjectContainer parent_mc, int requireGold, Action<IAlert, int> callback = null)
         {
             string title = ToTitle(AlertDefinition.Title.GACHA_CONFIRM);
             string message = string.Format(ToMessage(AlertDefinition.Message.GOLD_GACHA_CONFIRM), requireGold);
-            return Alert.Create(parent_mc, title, message, callback: callback);
+            return Alert.Create(parent_mc, title, message, AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateConfirmOthellotoGacha(pumpkin.display.DisplayObjectContainer parent_mc, int price, Action<IAlert, int> callback = null)
         {
             string title = ToTitle(AlertDefinition.Title.GACHA_CONFIRM);
             string message = string.Format(ToMessage(AlertDefinition.Message.OTHELLOTO_GACHA_CONFIRM), price);
-            return Alert.Create(parent_mc, title, message, callback: callback);
+            return Alert.Create(parent_mc, title, message, AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static Alert CreateGachaLimitError(pumpkin.display.DisplayObjectContainer parent_mc, string resetTime)
@@ -1247,7 +1247,7 @@ namespace EvdeMex.App.ReversiD.Alerts
         public static IAlert CreateConfirmSNSLink(pumpkin.display.DisplayObjectContainer parent_mc, SNSType snsType, Action<IAlert, int> callback = null)
         {
             string snsName = SNSLinkHelper.GetSNSName(snsType);
-            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.CHANGE_DEVICE), string.Format(ToMessage(AlertDefinition.Message.CONFIRM_SNS_LINK), snsName), callback: callback);
+            return Alert.Create(parent_mc, ToTitle(AlertDefinition.Title.CHANGE_DEVICE), string.Format(ToMessage(AlertDefinition.Message.CONFIRM_SNS_LINK), snsName), AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static IAlert CreateSNSLinkCompleted(pumpkin.display.DisplayObjectContainer parent_mc, SNSType snsType, Action<IAlert, int> callback = null)
@@ -1265,7 +1265,7 @@ namespace EvdeMex.App.ReversiD.Alerts
         public static IAlert CreateConfirmSNSUnlink(pumpkin.display.DisplayObjectContainer parent_mc, SNSType snsType, Action<IAlert, int> callback = null)
         {
             string snsName = SNSLinkHelper.GetSNSName(snsType);
-            return Alert.Create(parent_mc, string.Format(ToTitle(AlertDefinition.Title.SNS_UNLINK), snsName), ToMessage(AlertDefinition.Message.CONFIRM_SNS_UNLINK), callback: callback);
+            return Alert.Create(parent_mc, string.Format(ToTitle(AlertDefinition.Title.SNS_UNLINK), snsName), ToMessage(AlertDefinition.Message.CONFIRM_SNS_UNLINK), AbstractAlert.POSITIVE_LABEL, callback: callback);
         }
 
         public static IAlert CreateSNSUnlinkCompleted(pumpkin.display.DisplayObjectContainer parent_mc, SNSType snsType, Action<IAlert, int> callback = null)

@@ -228,6 +228,7 @@ namespace EvdeMex.App.ReversiD.Bridge
         /// </summary>
         public static void SetBattleInfo(ImmutableBattleModel battle)
         {
+            ApplicationSettings.GameMode = GameMode.QUEST;
             ModelConvertor.ConvertBattleModel(battle);
             EvdeMex.App.ReversiD.Battles.Models.QuestEntry.PlayersDeck = battle.SelectedDeck == null ? null : ModelConvertor.ConvertDeckModel(battle.SelectedDeck);
         }
@@ -542,6 +543,7 @@ namespace EvdeMex.App.ReversiD.Bridge
             bool isHost, string boardId, double matchingTimeSeconds, PvPBattleOpponentModel opponent, IBattleArea targetArea,
             PvPReadyType readyType, IPvPReadyInfoModel readyInfo)
         {
+            ApplicationSettings.GameMode = GameMode.PVP;
             var user = UserManager.Instance.User;
             var area = readyInfo == null ? null : readyInfo.TargetBattleArea;
             bool isCupLastDay = false;
@@ -578,6 +580,7 @@ namespace EvdeMex.App.ReversiD.Bridge
                 area == null ? 0 : area.Num,
                 readyInfo == null ? null : readyInfo.PvPGroup);
             BattleEnvironment.Instance.Initialize(user.UserId, CreateHelperAsOpponent(opponent));
+            BattleEnvironment.Instance.RegisterBoardInfo(string.Empty, boardId);
             EvdeMex.App.ReversiD.Battles.Models.QuestEntry.Clear();
         }
 
@@ -617,7 +620,8 @@ namespace EvdeMex.App.ReversiD.Bridge
         }
 
         /// <summary>
-        /// Loads the board definitions (BattleBoardJSON) when the server has newer ones.
+        /// Loads the board definitions (BattleBoardJSON) when the server has newer ones, and gives
+        /// them to the battle's boards (GameBoardModel).
         /// </summary>
         public static IEnumerator GetGameBoardDef(Stage stage)
         {
@@ -627,6 +631,7 @@ namespace EvdeMex.App.ReversiD.Bridge
             {
                 yield return null;
             }
+            GameBoardModel.InitializeBoardsWithJSON(BattleBoardJSON.JSON);
         }
 
         //----------------------------------------------

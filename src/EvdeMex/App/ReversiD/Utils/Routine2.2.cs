@@ -521,6 +521,7 @@ namespace EvdeMex.App.ReversiD.Utils
             }
             catch (Exception e)
             {
+                UnityEngine.Debug.LogException(e); // TEMP pvp
                 ErrorHandler?.Invoke(e);
             }
 

@@ -3,6 +3,7 @@ using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.PvPs;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Battles.Models
@@ -99,6 +100,17 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 _main.GameStart();
             }
             _gameMaster = _main.GameMaster;
+            // The battle's number and the exchange with the opponent (PvPEntry).
+            if (!IsRecovering)
+            {
+                string error = null;
+                yield return PvPEntry.Start(_gameMaster, _snapshoot, message => error = message);
+                if (error != null)
+                {
+                    Disconnect(error);
+                    yield break;
+                }
+            }
             SubscribePlayerDisconnect();
             yield return CreateBasicViewAndController();
             ChangeState(State.SETUP);

@@ -3,6 +3,7 @@ using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Models;
+using EvdeMex.App.ReversiD.PvPs;
 using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Battles.Models
@@ -31,6 +32,10 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_PreBattleCommon();
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_BattleCommon();
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.WarmUp(ApplicationSettings.IsGameModeFirstPlay, IsRecovering);
+            // The boards' layouts (/common/getboard, loaded by the main scene) for this battle.
+            yield return EvdeMex.App.ReversiD.Bridge.MainBattleBridge.GetGameBoardDef(null);
+            // The special cells' art (owner, tribe and effect marks on the board).
+            yield return SpecialCellLoader.InitializeExternalResources();
 
             // A quest chosen in the main scene enters here: enemy decks, /battle/start and the
             // decks of every wave (a recovered battle or a later wave has them already).
@@ -38,6 +43,18 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             {
                 string error = null;
                 yield return QuestEntry.Run(BattleEnvironment.Instance, message => error = message);
+                if (error != null)
+                {
+                    Disconnect(error);
+                    yield break;
+                }
+            }
+            // A PvP match handed over by the main scene enters here: both decks, and the host's
+            // /pvpbattle/start (PvPEntry, the PvP counterpart of QuestEntry).
+            if (ApplicationSettings.IsGameModePvP && !IsRecovering && PvPEntry.IsRequired)
+            {
+                string error = null;
+                yield return PvPEntry.Run(BattleEnvironment.Instance, message => error = message);
                 if (error != null)
                 {
                     Disconnect(error);

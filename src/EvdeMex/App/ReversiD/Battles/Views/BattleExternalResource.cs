@@ -18,7 +18,6 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 		Cell_BLACKONLY,
 		Cell_WHITEONLY,
 		// The names the views and presentations use as well.
-		None,
 		CELL_REGION_BLACK,
 		CELL_REGION_WHITE,
 		CELL_SPECIAL_DMG_A,

@@ -21,7 +21,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 			foreach (BattleExternalResource id in externalIds)
 			{
 				// None has no asset, so it is skipped here and Instantiate returns null for it.
-				if (id == BattleExternalResource.None)
+				if (id == BattleExternalResource.NONE)
 				{
 					continue;
 				}
@@ -46,7 +46,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
 		public static T Instantiate<T>(BattleExternalResource assetId) where T : UnityEngine.Object
 		{
-			if (assetId == BattleExternalResource.None)
+			if (assetId == BattleExternalResource.NONE)
 			{
 				return null;
 			}

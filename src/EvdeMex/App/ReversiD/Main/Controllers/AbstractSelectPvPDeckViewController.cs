@@ -1,6 +1,7 @@
 using System.Collections;
 using System;
 using EvdeMex.App.ReversiD.Alerts;
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
@@ -101,6 +102,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
             // The scene stays locked until the deck list is loaded and the views are added.
             MainScene.Instance.Lock(true);
             RunAppearTask(
+                LoadSwfBundles(LinkageSWF.DECK, LinkageSWF.PVP_READY),
                 RetrieveDeckList(),
                 CompleteAppearTask(),
                 Routine.Func(() => {

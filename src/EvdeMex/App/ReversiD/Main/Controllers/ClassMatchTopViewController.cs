@@ -84,7 +84,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
       MainScene.Instance.Lock(true);
       // Steps run in order: assets, league info, result messages (which need the info), tutorial
       // completion, then views.
-      this.RunAppearTask(this.LoadSwfBundles(LinkageSWF.CLASSMATCH, LinkageSWF.CLASSMATCH_INFO_PLATE, LinkageSWF.COMMON_CLASSMATCH_PLATE), this.RetrieveClassMatchInfo(), this.PresentResultMessages(), this.CompleteLiliaNav(), Routine.Func((Action) (() =>
+      this.RunAppearTask(this.LoadSwfBundles(LinkageSWF.CLASSMATCH, LinkageSWF.CLASSMATCH_INFO_PLATE, LinkageSWF.COMMON_CLASSMATCH_PLATE, LinkageSWF.PVP_READY), this.RetrieveClassMatchInfo(), this.PresentResultMessages(), this.CompleteLiliaNav(), Routine.Func((Action) (() =>
       {
         MainScene.Instance.Unlock();
         this.AddViews();

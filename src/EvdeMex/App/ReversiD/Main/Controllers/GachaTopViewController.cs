@@ -132,6 +132,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				this.LoadSwfBundles (
 					LinkageSWF.GACHA,
 					LinkageSWF.SHOP,
+					LinkageSWF.CHARACTER,
 					FirstPlayHelper.RequiredFirstGacha ? LinkageSWF.FIRST_PLAY : null
 				),
 				Routine.Func (() =>

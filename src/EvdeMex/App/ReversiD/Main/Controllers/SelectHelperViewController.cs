@@ -81,7 +81,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
             RunAppearTask
             (
-              LoadSwfBundles(LinkageSWF.HELPER, LinkageSWF.CARD_TRIBE_CELL)
+              LoadSwfBundles(LinkageSWF.HELPER, LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.COMMON_SKILL_ICON)
             , RetrieveHelpers()
             , Routine.Func(() =>
             {

@@ -237,7 +237,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			// The steps run in order: status first, then data, then completion. RetrievePvPStatus
 			// must finish before CompleteAppearTask so that maintenance can clear the destination
 			// before the switch reads it.
-			RunAppearTask (LoadSwfBundles (LinkageSWF.BATTLE_COMMON), RetrievePvPStatus (), RetrieveVsData (), Routine.Func (CompleteAppearTask));
+			RunAppearTask (LoadSwfBundles (LinkageSWF.BATTLE_COMMON, LinkageSWF.PVP_READY), RetrievePvPStatus (), RetrieveVsData (), Routine.Func (CompleteAppearTask));
 		}
 
 		private IEnumerator RetrievePvPStatus ()
