@@ -21,6 +21,7 @@ using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Services;
 using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Battles;
+using EvdeMex.App.ReversiD.Battles.Presentations.Pieces;
 using EvdeMex.App.ReversiD.Main;
 using EvdeMex.App.ReversiD.Main.Utils;
 using pumpkin.display;
@@ -143,7 +144,8 @@ namespace Player
 				new GameObject("GachaMachine").AddComponent<GachaMachineMain>();
 			});
 			SceneManager.RegisterScene("BattleMain", () => {
-				Overlay2DCamera(FRONT_2D_CAMERA, null);
+				Overlay2DCamera(FRONT_2D_CAMERA, null).AddComponent<global::Overlay2DCamera>();
+				Camera3D("OverlayParticlesCamera", null).AddComponent<EvdeMex.App.ReversiD.Presentations.OverlayParticlesCamera>();
 				// CameraWork moves the battle camera, its first child.
 				var rig = new GameObject("CameraWork");
 				rig.AddComponent<CameraWork>();
@@ -153,6 +155,17 @@ namespace Player
 				new GameObject("TouchScript").AddComponent<FullscreenLayer>();
 				new GameObject("chatHitArea").AddComponent<TapGesture>();
 				new GameObject("menuHitArea").AddComponent<TapGesture>();
+				// The backstage's four touch areas, slot i showing the bench's card i.
+				for (int i = 0; i < 4; i++)
+				{
+					var slot = new GameObject("BackStagePiece" + i);
+					slot.AddComponent<LongPressGesture>();
+					slot.AddComponent<MetaGesture>();
+					slot.AddComponent<PanGesture>();
+					slot.AddComponent<TapGesture>();
+					var touch = slot.AddComponent<PieceOnBackstageInteraction>();
+					typeof(PieceInteraction).GetField("index", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(touch, i);
+				}
 				new GameObject("Battle").AddComponent<BattleMain>();
 			});
 		}
@@ -246,8 +259,21 @@ namespace Player
 			switch (command)
 			{
 				case "tap":
-					if (Stage.Tap(arg) == null) { Console.WriteLine("> no visible object named '" + arg + "'"); }
-					else { Console.WriteLine("> tapped " + arg); }
+					var target = GameObject.Find(arg);
+					if (Stage.Tap(arg) != null) { Console.WriteLine("> tapped " + arg); }
+					else if (target != null && Camera.main != null)
+					{
+						// A 3D object (a board cell): a finger on its point of the screen.
+						Input.SimulateTouch(Camera.main.WorldToScreenPoint(target.transform.position), TouchPhase.Began);
+						Console.WriteLine("> touched " + arg);
+					}
+					else { Console.WriteLine("> no visible object named '" + arg + "'"); }
+					Frame();
+					return true;
+				case "touch":
+					var touched = GameObject.Find(arg);
+					if (touched == null) { Console.WriteLine("> no object named '" + arg + "'"); }
+					else { TouchScript.TouchManager.Tap(touched); Console.WriteLine("> touched " + arg); }
 					Frame();
 					return true;
 				case "wait":
@@ -262,7 +288,7 @@ namespace Player
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("> commands: tap NAME, wait SECONDS, names, quit");
+					Console.WriteLine("> commands: tap NAME, touch NAME, wait SECONDS, names, quit");
 					return true;
 			}
 		}

@@ -40,10 +40,12 @@ public class GachaMachineMain : MonoBehaviour
 		if (BlackMask == null)
 		{
 			BlackMask = CreateChild("BlackMask").AddComponent<MeshRenderer>();
+			BlackMask.sharedMaterial = new Material((Shader)null) { color = Color.black };
 		}
 		if (WhiteMask == null)
 		{
 			WhiteMask = CreateChild("WhiteMask").AddComponent<MeshRenderer>();
+			WhiteMask.sharedMaterial = new Material((Shader)null) { color = Color.white };
 		}
 		SetBlackMask(false);
 		SetWhiteMask(false);

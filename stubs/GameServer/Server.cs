@@ -3,12 +3,16 @@
 // <dataDir><path>.txt, the same files AppAPI.LoadDebugJSON reads in WITHOUT_ACCOUNT mode. Requests
 // and replies go through the project's own AESUtils (zip + AES with the REVERSID_AES_KEY key).
 // A data file's top-level "echo" array names request data fields copied into the reply's data (so a
-// saved deck, a new name or a received gift comes back as posted); a string "@request.NAME" becomes
+// saved deck, a new name or a received gift comes back as posted); a top-level "by": {"field": F,
+// "cases": {VALUE: {...}}} merges the case whose key is the request's field F over data; a string "@request.NAME" becomes
 // the request's field NAME, "@now", "@now+MS" or "@now-MS" the server's time in Unix milliseconds
 // (plus/minus MS), "@ws/play" or "@ws/live" the PvP socket servers' URL (Relay); "time" is set to now.
 // ("echo" and plain times keep a file readable as it stands, as the WITHOUT_ACCOUNT mode reads it.) A few paths
 // depend on the request (see ByRequest): a user id per new device, quick-search pairing, gacha draws,
-// and a new player's first-play progress (REVERSID_NEW_PLAYER=1: a new device is a new member).
+// a card's detail, power-up and sale from the card box of deck/list, coin-shop cards bought from the
+// shop's card list, and a new player's first-play
+// progress (REVERSID_NEW_PLAYER=1: a new device is a new member). GET /assets/<platform>/... is the
+// asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +28,9 @@ namespace GameServer
     public class Server : IDisposable
     {
         private const string API_ROOT = "/api";
+        private const string ASSET_ROOT = "/assets";
         private const string ECHO_KEY = "echo";
+        private const string BY_KEY = "by";
         private const string REQUEST_MARK = "@request.";
         private const string NOW_MARK = "@now";
         private const string SOCKET_MARK = "@ws";
@@ -37,8 +43,8 @@ namespace GameServer
         private const string UUID_PREFIX = "uuid-";
         private const string SESSION_PREFIX = "sess-";
         private readonly List<string> mUsers = new List<string>();
-        private readonly Dictionary<string, string> mMatched = new Dictionary<string, string>();
-        private string mWaiting;
+        private readonly HashSet<string> mMatched = new HashSet<string>();
+        private readonly Dictionary<string, string> mWaiting = new Dictionary<string, string>();
         private readonly Dictionary<string, FirstPlayStatus> mFirstPlay = new Dictionary<string, FirstPlayStatus>();
 
         public int Port { get; private set; }
@@ -120,6 +126,18 @@ namespace GameServer
         private string Reply(HttpListenerRequest request)
         {
             string path = request.Url.AbsolutePath;
+            if (path.StartsWith(ASSET_ROOT + "/", StringComparison.Ordinal))
+            {
+                // The asset server: the manifest's hash, the manifest bundle (its list of bundles, a
+                // line each, from the data folder's assets/manifest.txt) and each other bundle as a
+                // blank placeholder (the art is missing; the Unity stand-in gives blank assets from it).
+                Console.Error.WriteLine("[GameServer] asset " + path);
+                string[] parts = path.Split('/');
+                string manifest = Path.Combine(mDataDir, "assets", "manifest.txt");
+                if (path.EndsWith("/manifesthash", StringComparison.Ordinal)) { return "1"; }
+                if (parts.Length == 4 && parts[2] == parts[3] && File.Exists(manifest)) { return File.ReadAllText(manifest, Encoding.UTF8); }
+                return path;
+            }
             if (path.StartsWith(API_ROOT + "/", StringComparison.Ordinal))
             {
                 path = path.Substring(API_ROOT.Length);
@@ -146,19 +164,25 @@ namespace GameServer
                     {
                         if (requestData[field.Value] != null) { data[field.Value] = requestData[field.Value]; }
                     }
+                    JSONClass chosen = reply[BY_KEY]["cases"][requestData[reply[BY_KEY]["field"].Value].Value] as JSONClass;
+                    if (chosen != null)
+                    {
+                        foreach (var key in chosen.Keys) { data[key] = Fill(chosen[key], requestData, PvP.Url); }
+                    }
                 }
                 ByRequest(path, requestNode, data);
                 reply["data"] = data;
             }
             reply.Remove(ECHO_KEY);
+            reply.Remove(BY_KEY);
             return Encode(reply);
         }
 
         /// <summary>
         /// The few answers that depend on who asks: each new device (/auth/uuid) gets its own user
         /// id, its session (/auth/session) and user data (/member/getuserdata) carry that id, and
-        /// /pvpbattle/quicksearch pairs two searching users (the first gets a ticket and no
-        /// opponent until a second one searches); a gacha draw gives as many cards as asked for.
+        /// /pvpbattle/quicksearch (and each other matching) pairs two searching users (the first gets
+        /// a ticket and no opponent until a second one searches); a gacha draw gives as many cards as asked for.
         /// A device made while REVERSID_NEW_PLAYER=1 is a new member (is_new_member) whose first
         /// play starts at INTRO; its steps advance it (see FirstPlayStep) and each reply of such a
         /// user carries its firstplay_status, as AppAPI reads it from any reply.
@@ -220,22 +244,103 @@ namespace GameServer
                             }
                         }
                         break;
-                    case "/pvpbattle/quicksearch":
+                    case "/cardbox/detail":
                         {
-                            string opponent;
-                            if (me != null && mMatched.TryGetValue(me, out opponent))
+                            // The card's skills as the box holds them.
+                            JSONNode card = BoxCard(requestNode["data"]["card_uqid"].Value);
+                            if (card != null)
                             {
-                                mMatched.Remove(me);
+                                if (card["skill1"] != null) { data["skill1"] = card["skill1"]; }
+                                if (card["skill2"] != null) { data["skill2"] = card["skill2"]; }
                             }
-                            else if (mWaiting != null && mWaiting != me)
+                        }
+                        break;
+                    case "/cardbox/powerup":
+                        {
+                            // The base card of the box with the exp and plus values the materials give.
+                            JSONNode request = requestNode["data"];
+                            JSONNode card = BoxCard(request["base_card_uqid"].Value);
+                            if (card != null)
                             {
-                                opponent = mWaiting;
-                                mMatched[mWaiting] = me;
-                                mWaiting = null;
+                                data["exp_before"].AsInt = card["exp"].AsInt;
+                                card["exp"].AsInt += request["exp"].AsInt;
+                                data["exp_after"].AsInt = card["exp"].AsInt;
+                                data["hp_plus_before"].AsInt = card["hp_plus"].AsInt;
+                                card["hp_plus"].AsInt += request["add_hp_plus"].AsInt;
+                                data["hp_plus_after"].AsInt = card["hp_plus"].AsInt;
+                                data["attack_plus_before"].AsInt = card["attack_plus"].AsInt;
+                                card["attack_plus"].AsInt += request["add_attack_plus"].AsInt;
+                                data["attack_plus_after"].AsInt = card["attack_plus"].AsInt;
+                                data["card_after"] = card;
+                                data["base_card_uqid"] = request["base_card_uqid"].Value;
+                            }
+                            data["gold_after"].AsDouble = data["gold_before"].AsDouble - request["gold"].AsDouble;
+                        }
+                        break;
+                    case "/cardbox/sale":
+                        {
+                            // The gold of the cards sold, at their sale prices in the box.
+                            JSONNode sold = requestNode["data"]["card_uqid"];
+                            double gold = data["gold_before"].AsDouble;
+                            foreach (JSONNode uqid in sold.Count > 0 ? sold.Childs : new[] { sold })
+                            {
+                                JSONNode card = BoxCard(uqid.Value);
+                                if (card != null) { gold += card["sale_price"].AsDouble; }
+                            }
+                            data["gold_after"].AsDouble = gold;
+                        }
+                        break;
+                    case "/battlecoinshop/buycard":
+                    case "/reversecoinshop/buycard":
+                        {
+                            // The goods asked of the shop's card list, each as many times as asked, for their price.
+                            string shop = path.Substring(1, path.IndexOf('/', 1) - 1);
+                            string coin = shop == "battlecoinshop" ? "battle_coin" : "reverse_coin";
+                            var bought = new JSONArray();
+                            double price = 0;
+                            foreach (JSONNode asked in requestNode["data"]["card"].Childs)
+                            {
+                                foreach (JSONNode goods in DataFile(shop + "/cardlist")["card"].Childs)
+                                {
+                                    if (goods["goods_id"].Value != asked["goods_id"].Value) { continue; }
+                                    for (int i = 0; i < asked["buy_count"].AsInt; i++)
+                                    {
+                                        JSONNode card = JSON.Parse(goods.ToString());
+                                        card["card_uqid"] = "b" + goods["goods_id"].Value + "-" + i;
+                                        bought.Add(card);
+                                    }
+                                    price += goods["price"].AsDouble * asked["buy_count"].AsInt;
+                                }
+                            }
+                            data["card"] = bought;
+                            data[coin + "_after"].AsDouble = data[coin + "_before"].AsDouble - price;
+                        }
+                        break;
+                    case "/pvpbattle/quicksearch":
+                    case "/pvpbattle/custombattle":
+                    case "/pvpbattle/classmatch":
+                    case "/pvpbattle/colosseum":
+                    case "/pvpbattle/cup":
+                    case "/pvpbattle/bwmatch":
+                        {
+                            // Each matching pairs its own searchers.
+                            string opponent;
+                            string waiting;
+                            mWaiting.TryGetValue(path, out waiting);
+                            if (me != null && mMatched.Remove(path + " " + me))
+                            {
+                                // The waiting one is reached by the other's invitation, not by its poll.
+                                opponent = null;
+                            }
+                            else if (waiting != null && waiting != me)
+                            {
+                                opponent = waiting;
+                                mMatched.Add(path + " " + waiting);
+                                mWaiting.Remove(path);
                             }
                             else
                             {
-                                mWaiting = me;
+                                mWaiting[path] = me;
                                 opponent = null;
                             }
                             if (opponent == null)
@@ -248,6 +353,17 @@ namespace GameServer
                             }
                         }
                         break;
+                }
+                if (path == "/member/firstplaylog" && requestNode != null && requestNode["data"]["log_id"].AsInt == (int)FirstPlayLogId.TRIBE_TEST_END)
+                {
+                    // The first deck, made for the tribe chosen: the player's deck 1 as deck/list holds it.
+                    var deck = new JSONArray();
+                    foreach (JSONNode uqid in DataFile("deck/list")["deck"]["list"][0]["card_uqid"].Childs)
+                    {
+                        JSONNode card = BoxCard(uqid.Value);
+                        if (card != null) { deck.Add(card); }
+                    }
+                    data["card"] = deck;
                 }
                 FirstPlayStatus status;
                 if (me != null && mFirstPlay.TryGetValue(me, out status))
@@ -291,6 +407,27 @@ namespace GameServer
                     break;
             }
             return status;
+        }
+
+        /// <summary>
+        /// A copy of the card of the player's card box (the box of deck/list's data file, the one
+        /// the client shows) with that card_uqid, or null.
+        /// </summary>
+        private JSONNode BoxCard(string uqid)
+        {
+            if (string.IsNullOrEmpty(uqid)) { return null; }
+            foreach (JSONNode card in DataFile("deck/list")["card_box"]["card"].Childs)
+            {
+                if (card["card_uqid"].Value == uqid) { return JSON.Parse(card.ToString()); }
+            }
+            return null;
+        }
+
+        /// <summary>The data of a path's data file as it stands (an empty object without the file).</summary>
+        private JSONNode DataFile(string path)
+        {
+            string file = Path.Combine(mDataDir, path + ".txt");
+            return File.Exists(file) ? JSON.Parse(File.ReadAllText(file, Encoding.UTF8))["data"] : new JSONClass();
         }
 
         /// <summary>The form's data=<hex> (or plain JSON), decoded with the project's AESUtils.</summary>

@@ -1,5 +1,15 @@
 using System.Collections.Generic;
+using System.Linq;
+using EvdeMex.App.ReversiD;
 using EvdeMex.App.ReversiD.AI;
+using EvdeMex.App.ReversiD.Battles;
+using EvdeMex.App.ReversiD.Battles.Models;
+using EvdeMex.App.ReversiD.Battles.Presentations.Pieces;
+using EvdeMex.App.ReversiD.Battles.Views;
+using pumpkin.display;
+using TouchScript;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Common.Essentials;
@@ -95,6 +105,97 @@ namespace ReversiD.Tests
             var strongDamage = PlayTurn(strong, out strongFlips);
             Assert.Equal(flips, strongFlips);
             Assert.Equal(damage * 3, strongDamage);
+        }
+    }
+
+    /// <summary>
+    /// Job 3 in the started game: home -> VS CPU -> quest -> area -> stage -> deck -> helper -> the
+    /// Battle scene; each of the player's moves is a tap on a backstage card (its TouchScript touch
+    /// area) and a finger on a board cell (Camera.main's ray), the computer answers with its own;
+    /// the result screen shows the result the two sides' HP give, /battle/progress and
+    /// /battle/regist are sent, and its button leads back to Main, then home.
+    /// </summary>
+    public class QuestBattleTests
+    {
+        private static GameMaster CurrentGame()
+        {
+            var main = UnityEngine.Object.FindObjectOfType<BattleMain>();
+            return main == null ? null : main.GameMaster;
+        }
+
+        [Fact]
+        public void AQuestBattlePlayedByTapsEndsOnItsResultAndGoesBackHome()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.RunUntil(() => {
+                var pop = Stage.VisibleNames().FirstOrDefault(n => n == "DailyLoginBonusView" || n.StartsWith("AlertButton_"));
+                if (pop != null) { Stage.Tap(pop); Game.RunFor(0.5); }
+                return Stage.VisibleNames().Contains("vs_cpu_btn");
+            }, 30);
+            foreach (var name in new[] { "vs_cpu_btn", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
+            {
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
+                Game.Tap(name);
+            }
+            Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
+
+            try
+            {
+                // The player's turns: a card of the backstage and a cell it may go to (the game's own
+                // AI chooses for the player), both touched as a finger does.
+                GameMaster game = null;
+                var moves = 0;
+                var lastTurn = -1;
+                var tries = 0;
+                Assert.True(Game.RunUntil(() => {
+                    game = CurrentGame() ?? game;
+                    if (BattleState.CurrentState is BattleEndState) { return true; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
+                    var choice = new PlaceRsvCommand();
+                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    var card = PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId);
+                    Assert.True(card != null, "no touch area holds the backstage card " + choice.UqId);
+                    TouchManager.Tap(card.gameObject);
+                    Game.RunFor(0.2);
+                    var cell = GameBoardView.Instance[choice.Col, choice.Row];
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(cell.transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; moves++; tries = 0; }
+                    return false;
+                }, 400), "the battle did not end: " + moves + " moves");
+                Assert.True(moves > 0);
+
+                // The result screen: what the HP left on both sides give.
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("battleClearView"), 60), "no result screen:\n" + Game.Texts);
+                var result = game.Battle.Result;
+                var won = game.PlayersDeck.CurrentHP > game.OpponentsDeck.CurrentHP;
+                Assert.Equal(won ? BattleResult.CLEAR : BattleResult.LOSE, result);
+                Assert.True(Game.Shows(won ? "STAGE CLEAR" : "LOSE"), Game.Texts);
+
+                // Its button (won: back to the top; lost with a retry allowed: give up), then Main.
+                var button = Stage.VisibleNames().Contains("btn_top") ? "btn_top" : "btn_giveup";
+                Assert.True(Game.RunUntil(() => {
+                    Stage.Tap(button);
+                    Game.RunFor(1);
+                    return SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid();
+                }, 60), "not back on Main:\n" + Game.Texts);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30), "no tab bar:\n" + string.Join(", ", Stage.VisibleNames()));
+            }
+            finally
+            {
+                // A test that stops inside the battle leaves the shared game on Main for the next.
+                if (SceneManager.GetSceneByName("BattleMain").IsValid())
+                {
+                    BattleSnapShoot.DeleteQuestSnapShoot();
+                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                    Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
+                }
+            }
+            Game.Tap("TAB_PVP_BATTLE");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("vs_cpu_btn"), 20), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
         }
     }
 }

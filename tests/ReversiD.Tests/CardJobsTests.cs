@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD.Main;
+using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.Views;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using pumpkin.display;
+using SimpleJSON;
 using Xunit;
 
 namespace ReversiD.Tests
@@ -27,33 +30,52 @@ namespace ReversiD.Tests
         /// <summary>The card thumbnails now on the screen.</summary>
         private static List<CardThumbnail> Thumbnails()
         {
-            var found = new List<CardThumbnail>();
+            return Shown<CardThumbnail>().Where(t => t.Card != null).ToList();
+        }
+
+        /// <summary>The visible display objects of that class now on the screen.</summary>
+        private static List<T> Shown<T>() where T : DisplayObject
+        {
+            var found = new List<T>();
             foreach (var stage in Stage.all) { Collect(stage, found); }
             return found;
         }
 
-        private static void Collect(DisplayObjectContainer container, List<CardThumbnail> found)
+        private static void Collect<T>(DisplayObjectContainer container, List<T> found) where T : DisplayObject
         {
             if (!container.visible) { return; }
             for (int i = 0; i < container.numChildren; i++)
             {
-                var child = container.getChildAt(i) as DisplayObjectContainer;
-                if (child == null) { continue; }
-                var thumb = child as CardThumbnail;
-                if (thumb != null && thumb.visible && thumb.Card != null) { found.Add(thumb); }
-                else { Collect(child, found); }
+                var child = container.getChildAt(i);
+                if (!child.visible) { continue; }
+                if (child is T) { found.Add((T)child); }
+                else if (child is DisplayObjectContainer) { Collect((DisplayObjectContainer)child, found); }
             }
         }
 
-        /// <summary>Taps a card thumbnail as the player does: its part that takes taps, found by a name given for the tap.</summary>
+        /// <summary>Taps a card thumbnail as the player does: its part that takes taps.</summary>
         private static void TapCard(CardThumbnail thumb)
         {
-            var target = Listening(thumb);
+            TapObject(Listening(thumb), "card-" + thumb.Card.UqId);
+        }
+
+        /// <summary>Taps an object that has no name of its own, through a name given for the tap.</summary>
+        private static void TapObject(DisplayObject target, string tapName)
+        {
             Assert.NotNull(target);
             var name = target.name;
-            target.name = "card-" + thumb.Card.UqId;
-            Game.Tap(target.name);
+            target.name = tapName;
+            Game.Tap(tapName);
             target.name = name;
+        }
+
+        /// <summary>Closes the card detail by a tap on its background, as the player does.</summary>
+        private static void CloseCardDetail()
+        {
+            var view = Shown<CardDetailView>().Last();
+            var bg = Enumerable.Range(0, view.Asset.numChildren).Select(i => view.Asset.getChildAt(i))
+                .First(c => string.IsNullOrEmpty(c.name) && c.hasEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN));
+            TapObject(bg, "card-detail-background");
         }
 
         private static DisplayObject Listening(DisplayObject d)
@@ -132,6 +154,176 @@ namespace ReversiD.Tests
             BackHome();
         }
 
+        // Job 6: the deck menu's rename: the player types a new name for deck 01 and saves it;
+        // /deck/changename is sent and the deck list shows the name typed.
+        [Fact]
+        public void DeckRenameShowsTheTypedName()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.CARD_BOX);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
+            Game.Tap("deck_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("menu_btn"), 20), "no deck list:\n" + Game.Texts);
+            Game.Tap("menu_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows("編組名稱編輯"), 10), "no deck menu:\n" + Game.Texts);
+            Game.Tap("編組名稱編輯");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc"), 10), "no name input:\n" + Game.Texts);
+
+            // Typing: a tap on the field opens the device keyboard; the player types and closes it.
+            const string typed = "火龍速攻";
+            Game.Tap("input_mc");
+            var input = Shown<InputTextView>().Last();
+            var keyboard = (UnityEngine.TouchScreenKeyboard)typeof(InputTextView).GetField("mKeyboard", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(input);
+            Assert.NotNull(keyboard);
+            keyboard.text = typed;
+            keyboard.active = false;
+            Assert.True(Game.RunUntil(() => input.Text == typed, 5), "typed name not in the field");
+            Game.Tap("complete_btn");
+            Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("input_mc") && Game.Shows(typed), 10), "new name not shown:\n" + Game.Texts);
+            BackHome();
+        }
+
+        // Job 6: the deck menu's "load from the deck storage": the player picks a stored deck and loads it
+        // into deck 01; /stockdeck/load is sent and the deck list shows deck 01 holding the stored
+        // deck's cards, its HP summed from them.
+        [Fact]
+        public void StoredDeckLoadsIntoTheDeck()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.CARD_BOX);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
+            Game.Tap("deck_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("menu_btn"), 20), "no deck list:\n" + Game.Texts);
+            Game.Tap("menu_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows("編組名稱編輯"), 10), "no deck menu:\n" + Game.Texts);
+            // The player swipes the menu up to its last rows.
+            var menu = Shown<ScrollView>().Last();
+            for (int step = 1; step <= 6 && !Game.Shows("從編組倉庫讀取"); step++)
+            {
+                menu.ScrollY = menu.MinScrollY * step / 6;
+                Game.RunFor(0.5);
+            }
+            Assert.True(Game.Shows("從編組倉庫讀取"), "no load row in the deck menu:\n" + Game.Texts);
+            Game.Tap("從編組倉庫讀取");
+
+            // The second stored deck: the server answers by the deck_id asked for.
+            var stored = Game.ServerData("/stockdeck/list")["stock_deck_list"][1];
+            Assert.True(Game.RunUntil(() => Game.Shows(stored["name"].Value), 20), "no deck storage:\n" + Game.Texts);
+            Game.Tap(stored["name"].Value);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("load_btn"), 20), "no stored deck detail:\n" + Game.Texts);
+            Game.Tap("load_btn");
+            // The game asks before the stored deck overwrites deck 01.
+            Assert.True(Game.RunUntil(() => Game.Shows("讀取編組") && Game.Shows("是"), 10), "no load confirmation:\n" + Game.Texts);
+            Game.Tap("是");
+
+            var cards = Game.ServerData("/deck/list")["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value);
+            var loadFile = SimpleJSON.JSON.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Game.DataDir, "stockdeck/load.txt")));
+            var loaded = loadFile["by"]["cases"][stored["deck_id"].Value]["card_uqid"].Childs.Select(u => u.Value).ToList();
+            var hp = loaded.Sum(u => cards[u]["hp"].AsInt);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("editCards_btn") && Game.Shows(hp.ToString()), 20), "loaded deck not shown (hp " + hp + "):\n" + Game.Texts);
+            Assert.Equal(loaded.OrderBy(u => u), Thumbnails().Select(t => t.Card.UqId).Distinct().OrderBy(u => u));
+            BackHome();
+        }
+
+        // Job 7: power-up: the player picks a base card and a reinforce card as material, and runs it;
+        // /cardbox/powerup gives the base card the exp its material is worth (the game's own
+        // reckoning from the server's power-up check), and the material leaves the card box.
+        [Fact]
+        public void PowerUpGivesTheChosenCardTheExp()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.CARD_BOX);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("powerUp_btn"), 20), "no card box top:\n" + Game.Texts);
+            Game.Tap("powerUp_btn");
+            Assert.True(Game.RunUntil(() => Thumbnails().Any(t => t.Card.CardType != 1), 20), "no base card box:\n" + Game.Texts);
+            var chosen = Thumbnails().Last(t => t.Card.CardType != 1 && t.Card.Tribe != Tribe.UNKNOWN && t.Card.Level < t.Card.MaxLevel);
+            var baseCard = chosen.Card;
+            TapCard(chosen);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("reinforce_btn"), 20), "no power-up top:\n" + Game.Texts);
+            Game.Tap("reinforce_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Any(t => t.Card.CardType == 1), 20), "no material box:\n" + Game.Texts);
+            var material = Thumbnails().First(t => t.Card.CardType == 1);
+            var materialCard = material.Card;
+            TapCard(material);
+            Assert.True(Game.RunUntil(() => material.Checked, 5), "material not checked:\n" + Game.Texts);
+            Game.Tap("complete_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("exec_btn"), 20), "no power-up button:\n" + Game.Texts);
+
+            var check = new ImmutablePowerUpCheckModel(baseCard.Id, Game.ServerData("/cardbox/powerupcheck"));
+            long expAfter = baseCard.EXP + check.CalculateObtainEXPAfter(baseCard, new List<ImmutableCardModel> { materialCard });
+            Game.Tap("exec_btn");
+            // The result: the card detail of the card after; closing it goes back to the power-up top with that card.
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView"), 60), "no power-up result:\n" + Game.Texts);
+            Game.RunFor(1);
+            CloseCardDetail();
+            Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("CardDetailView") && Stage.VisibleNames().Contains("reinforce_btn"), 20), "not back at the power-up top:\n" + Game.Texts);
+            var after = Thumbnails().First(t => t.Card.UqId == baseCard.UqId).Card;
+            Assert.Equal(expAfter, after.EXP);
+            Game.Tap("reinforce_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn"), 20), "no material box:\n" + Game.Texts);
+            Game.RunFor(1);
+            Assert.DoesNotContain(materialCard.UqId, Thumbnails().Select(t => t.Card.UqId));
+            BackHome();
+        }
+
+        // Job 7: evolution: the player picks the card that can evolve and evolves it; /cardbox/evolution
+        // turns that card (its uqid) into the evolution card chosen, which the card box then holds.
+        [Fact]
+        public void EvolutionTurnsTheChosenCardIntoItsEvolution()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.CARD_BOX);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("evolution_btn"), 20), "no card box top:\n" + Game.Texts);
+            Game.Tap("evolution_btn");
+            Assert.True(Game.RunUntil(() => Thumbnails().Any(t => t.Enabled), 20), "no evolution card box:\n" + Game.Texts);
+            var chosen = Thumbnails().First(t => t.Enabled);
+            var evolution = Game.ServerData("/cardbox/evolutioncheck")["evolution_card"][0];
+            TapCard(chosen);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("exec_btn"), 20), "no evolution screen:\n" + Game.Texts);
+            Game.Tap("exec_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows("是"), 10), "no evolution confirmation:\n" + Game.Texts);
+            Game.Tap("是");
+            // The animation, then the result: the card detail of the card the reply made, the evolution chosen.
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView") && Game.Shows(evolution["name"].Value) && !Stage.VisibleNames().Contains("exec_btn"), 60), "no evolution result:\n" + Game.Texts);
+            Game.RunFor(1);
+            CloseCardDetail();
+            Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("CardDetailView"), 10), "result detail not closed:\n" + Game.Texts);
+            BackHome();
+        }
+
+        // Job 7: sale: the player checks two cards that no deck uses and sells them; /cardbox/sale pays
+        // their sale prices, the completion alert tells the count and the gold, and the cards leave the box.
+        [Fact]
+        public void SaleSellsTheChosenCardsForTheirPrices()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.CARD_BOX);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sale_btn"), 20), "no card box top:\n" + Game.Texts);
+            Game.Tap("sale_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Any(t => t.DisableReason == CardDisableReason.OK), 20), "no sale box:\n" + Game.Texts);
+
+            var prices = Game.ServerData("/deck/list")["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value, c => c["sale_price"].AsInt);
+            var chosen = Thumbnails().Where(t => t.DisableReason == CardDisableReason.OK).Take(2).ToList();
+            Assert.Equal(2, chosen.Count);
+            var sold = chosen.Select(t => t.Card.UqId).ToList();
+            foreach (var thumb in chosen)
+            {
+                TapCard(thumb);
+                Assert.True(Game.RunUntil(() => thumb.Checked, 5), "card not checked:\n" + Game.Texts);
+            }
+            Game.Tap("complete_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows("販賣"), 10), "no sale confirmation:\n" + Game.Texts);
+            Game.Tap("販賣");
+            int gold = sold.Sum(u => prices[u]);
+            Assert.True(Game.RunUntil(() => Game.Shows("販售完畢"), 20), "no sale result:\n" + Game.Texts);
+            Assert.Contains(sold.Count + "名、以合計" , Game.Texts);
+            Assert.Contains(gold.ToString(), Game.Texts);
+            Game.Tap("關閉");
+            Game.RunFor(1);
+            Assert.Empty(Thumbnails().Select(t => t.Card.UqId).Intersect(sold));
+            BackHome();
+        }
+
         // Job 7: the card box top shows the power-up bonus the server has on now.
         [Fact]
         public void CardBoxTopShowsThePowerUpBonus()
@@ -185,6 +377,32 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("card_btn") && Stage.VisibleNames().Contains("evoItem_btn"), 20), "no shop top view:\n" + Game.Texts);
             var slot = Game.ServerData("/shop/status")["item"].Childs.First(i => i["item_id"].Value == "addcardboxslot");
             Assert.True(Game.Shows(slot["price"].Value), Game.Texts);
+            BackHome();
+        }
+
+        // Job 9: the battle-coin card shop: the player exchanges coins for a card; /battlecoinshop/buycard
+        // takes that card's price from the player's battle coins and the completion names the card.
+        [Fact]
+        public void BattleCoinShopBuysTheChosenCardForItsPrice()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.SHOP);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("card_btn"), 20), "no shop top view:\n" + Game.Texts);
+            Game.Tap("card_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("purchase_btn"), 20), "no card shop:\n" + Game.Texts);
+            Game.Tap("purchase_btn");
+            var goods = Game.ServerData("/battlecoinshop/cardlist")["card"].Childs.ToList();
+            Assert.True(Game.RunUntil(() => Game.Shows("交換") && goods.Any(g => Game.Shows(g["name"].Value)), 10), "no exchange confirmation:\n" + Game.Texts);
+            Game.Tap("交換");
+            // The completion tells the card exchanged and the price the shop lists for it.
+            System.Func<JSONNode, string> done = g => "以" + g["price"].Value + "對戰幣交換了" + g["name"].Value + "1名。";
+            Assert.True(Game.RunUntil(() => goods.Any(g => Game.Shows(done(g))), 20), "no exchange result:\n" + Game.Texts);
+            var bought = goods.First(g => Game.Shows(done(g)));
+            // The server took that price from the coins it holds.
+            long coinsAfter = Game.ServerData("/battlecoinshop/buycard")["battle_coin_before"].AsInt - bought["price"].AsInt;
+            Assert.True(Game.RunUntil(() => UserManager.Instance.User.BattleCoin == coinsAfter, 5), "battle coins " + UserManager.Instance.User.BattleCoin + ", expected " + coinsAfter);
+            Game.RunFor(1);
+            if (Game.Shows("關閉")) { Game.Tap("關閉"); }
             BackHome();
         }
 

@@ -7,11 +7,12 @@ using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Models;
 using EvdeMex.App.ReversiD.Services;
 using SimpleJSON;
+using UnityEngine;
 using Xunit;
 
 namespace ReversiD.Tests
 {
-    // Jobs 4, 5 and 15: player-against-player battles, custom battle rooms, first play and tutorials.
+    // Jobs 4 and 5: player-against-player battles, custom battle rooms (jobs 15 and 17: FirstPlayAndChatTests).
     // The PvP tab's screens (VsPlayerTopViewHeader) wait on the uniSWF stand-in's blank clip sizes
     // (StitchedFrameView), so these tests go through the classes those screens call.
     public class PvPJobsTests
@@ -58,39 +59,50 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             var me = UserManager.Instance.Session;
+            string uuid = PlayerPrefs.GetString(ImmutableSessionModel.UUID_KEY, null);
+            string salt = PlayerPrefs.GetString(ImmutableSessionModel.SALT_KEY, null);
             var rival = SignUpAnotherPlayer();
+            // The rival's sign-up saved its device; this device keeps its own account.
+            if (uuid != null)
+            {
+                PlayerPrefs.SetString(ImmutableSessionModel.UUID_KEY, uuid);
+                PlayerPrefs.SetString(ImmutableSessionModel.SALT_KEY, salt);
+                PlayerPrefs.Save();
+            }
             Assert.NotEqual(me.UserId, rival.UserId);
 
-            // Both search; each is given the other, and the socket server to play on.
+            // The first searcher waits; the second is given the first, and the socket server to
+            // play on, and hosts; the first is reached by the host's invitation, not by its search.
             var first = QuickSearch(me, null);
             Assert.Null(first.Item1);
             var rivalFound = QuickSearch(rival, null).Item1;
-            var meFound = QuickSearch(me, first.Item2).Item1;
             Assert.Equal(me.UserId, rivalFound.UserId);
-            Assert.Equal(rival.UserId, meFound.UserId);
-            Assert.StartsWith("ws://127.0.0.1", meFound.PlayServer);
+            Assert.StartsWith("ws://127.0.0.1", rivalFound.PlayServer);
+            Assert.Null(QuickSearch(me, first.Item2).Item1);
 
             // The host makes the room, the guest enters it, and a placed piece goes across.
             var host = new PvPPlayConnection("HOST");
             var guest = new PvPPlayConnection("GUEST");
-            host.Connect(meFound.PlayServer, me.Session, me.UserId);
-            guest.Connect(rivalFound.PlayServer, rival.Session, rival.UserId);
-            Assert.True(Game.RunUntil(() => host.AuthSucceed && guest.AuthSucceed, 20), "auth: " + host.DebugMessage + " / " + guest.DebugMessage + " " + meFound.PlayServer);
-            host.CreateRoom(rival.UserId.ToString(), PvPReadyType.QU.ToString(), "1", null);
+            host.Connect(rivalFound.PlayServer, rival.Session, rival.UserId);
+            guest.Connect(rivalFound.PlayServer, me.Session, me.UserId);
+            Assert.True(Game.RunUntil(() => host.AuthSucceed && guest.AuthSucceed, 20), "auth: " + host.DebugMessage + " / " + guest.DebugMessage + " " + rivalFound.PlayServer);
+            host.CreateRoom(me.UserId.ToString(), PvPReadyType.QU.ToString(), "1", null);
             Assert.True(Game.RunUntil(() => host.EnteredRoomAsHost, 20), "no room: " + host.State);
             guest.EnterRoom(host.RoomId);
             Assert.True(Game.RunUntil(() => guest.EnteredRoomAsGuest, 20), "not entered: " + guest.State);
-            Assert.Equal(me.UserId, guest.OpponentId);
+            Assert.Equal(rival.UserId, guest.OpponentId);
 
             JSONNode received = null;
             guest.ListenOneShot(CommandType.PLACED_PIECE, node => received = node);
             var move = new JSONClass();
-            move["x"].AsInt = 3;
-            move["y"].AsInt = 5;
+            move["col"].AsInt = 3;
+            move["row"].AsInt = 5;
+            move["uqid"] = "u007";
             host.Game(CommandType.PLACED_PIECE, move);
             Assert.True(Game.RunUntil(() => received != null, 20), "the move never arrived");
-            Assert.Equal(3, received["x"].AsInt);
-            Assert.Equal(5, received["y"].AsInt);
+            Assert.Equal(3, received["col"].AsInt);
+            Assert.Equal(5, received["row"].AsInt);
+            Assert.Equal("u007", received["uqid"].Value);
             host.Destroy();
             guest.Destroy();
         }
@@ -127,42 +139,6 @@ namespace ReversiD.Tests
             int rows = 0;
             foreach (CustomBattleRankingModel r in ranking) { rows++; }
             Assert.Equal(Game.ServerData("/custombattle/ranking")["ranking"].Count, rows);
-        }
-
-        [Fact]
-        public void Job15_FirstPlayStepsAndTutorialProgressAreRecorded()
-        {
-            Game.StartAtHome();
-            var logged = Call<JSONNode>((ok, ng) => FirstPlayHelper.Log(FirstPlayLogId.INTRO_END, ok, ng));
-            Assert.Equal((int)FirstPlayLogId.INTRO_END, logged["log_id"].AsInt);
-
-            var progress = Call<ImmutableTutorialProgressModel>((ok, ng) =>
-                UserManager.Instance.ProgressTutorialStatus(TutorialStatusBit.DECK_AUTO, "1", ok, ng));
-            Assert.Equal(progress.TutorialStatus, UserManager.Instance.User.TutorialStatus);
-
-            var areas = Call<BattleAreaListModel>((ok, ng) =>
-            {
-                var api = new FirstPlayListAPI(UserManager.Instance.Session);
-                api.RegisterCallback((s, m) => ok(m), (s, e) => ng(e));
-                api.Send();
-            });
-            Assert.Equal(Game.ServerData("/battle/firstplaylist")["area_count"].AsInt, areas.MaxAreaCount);
-        }
-            [Fact]
-        public void Job17_StampsOfTheBattleStartAreTheOnesOfferedInBattle()
-        {
-            Game.StartAtHome();
-            // The stamp set as the host sends it to the guest at the start of a PvP battle
-            // (PvP.StartBattle -> BattleInfo message -> SetAvailableStamp).
-            var stampSet = JSON.Parse("{\"owner\":[{\"set_no\":1,\"stamp\":[{\"stamp_id\":\"s01\",\"behaviour\":\"none\"},{\"stamp_id\":\"s02\"}]}]," +
-                "\"opponent\":[{\"set_no\":1,\"stamp\":[{\"stamp_id\":\"s02\"},{\"stamp_id\":\"s07\"}]}]}");
-            BattleEnvironment.Destroy();
-            BattleEnvironment.Instance.SetAvailableStamp(stampSet, false);
-            var stamps = BattleEnvironment.Instance.StampProxy;
-            Assert.Equal(new[] { "s02", "s07" }, stamps.OwnerStampList.ConvertAll(s => s.Id).ToArray());
-            Assert.Equal(new[] { "s01", "s02", "s07" }, stamps.AvailableStampList.ConvertAll(s => s.Id).ToArray());
-            Assert.Equal(new[] { 0, 1 }, stamps.GetStamp("S07").SetIndex);
-            BattleEnvironment.Destroy();
         }
     }
 }

@@ -107,9 +107,9 @@ namespace ReversiD.Tests
         {
             Home();
             Game.Tap("friend_btn");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc"), 15), string.Join(", ", Stage.VisibleNames()));
             var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
-            var search = Find<FriendSearchView>(root, v => true);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc") && Find<FriendSearchView>(root, v => v.stage != null) != null, 15), string.Join(", ", Stage.VisibleNames()));
+            var search = Find<FriendSearchView>(root, v => v.stage != null);
             search.FriendId = "1234 5678 9012";
             Game.RunFor(0.5);
             Game.Tap("search_btn");
@@ -117,10 +117,8 @@ namespace ReversiD.Tests
             // The player found is the one the typed id (its digits) asked the server for.
             var found = Game.ServerData("friend/confirm");
             Assert.True(Game.Shows(found["user_name"].Value), Game.Texts);
-            var tbc = MainScene.Instance.RootController.TabBarController;
-            var nav = Field(tbc, "mActiveNavigationController");
-            var apply = nav.GetType().GetProperty("CurrentViewController").GetValue(nav);
-            var friend = (EvdeMex.App.ReversiD.Main.Models.FriendModel)Field(apply, "mFriend");
+            var confirm = Find<FriendConfirmView>(root, v => v.stage != null);
+            var friend = (EvdeMex.App.ReversiD.Main.Interfaces.IFriend)Field(confirm, "mFriend");
             Assert.Equal(123456789012UL, friend.UserId);
             Game.Tap("apply_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2"), 15), string.Join(", ", Stage.VisibleNames()));
@@ -149,6 +147,33 @@ namespace ReversiD.Tests
                 Assert.True(Game.Shows(r["class_point"].AsInt + "P"), Game.Texts);
             }
             Close("TAB_PVP_BATTLE");
+        }
+
+        // Job 16: the Othelloto lottery from home: its confirmation asks the current grade's price, the
+        // spin is made and the prize shown is the card of the spin's reply.
+        [Fact]
+        public void OthellotoSpinShowsThePrizeOfTheReply()
+        {
+            Home();
+            Game.Tap("othelloto_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("spin_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+            var list = Game.ServerData("othelloto/list");
+            var grade = list["grade_list"].Childs.First(g => g["grade"].Value == list["gacha"]["grade"].Value);
+            Game.Tap("spin_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows(grade["price"].AsInt + "抽"), 10), Game.Texts);
+            Game.Tap("AlertButton_DARK_BROWN_2"); // 是
+            var prize = Game.ServerData("othelloto/spin")["card"][0];
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView") && Game.Shows(prize["name"].Value), 60), Game.Texts);
+            Assert.True(Game.Shows("No." + prize["card_reference_no"].AsInt), Game.Texts);
+            Assert.True(Game.Shows(prize["hp"].AsInt.ToString()) && Game.Shows(prize["attack"].AsInt.ToString()), Game.Texts);
+            Game.RunFor(2);
+            for (int i = 0; i < 3 && !Stage.VisibleNames().Contains("spin_btn"); i++)
+            {
+                Game.Tap("back_btn"); // the prize's detail, then the draw's screen
+                Game.RunUntil(() => Stage.VisibleNames().Contains("spin_btn"), 8);
+            }
+            Assert.True(Stage.VisibleNames().Contains("spin_btn"), string.Join(", ", Stage.VisibleNames()));
+            Close("back_btn");
         }
 
         // Job 14: the profile (menu, player info) takes a new name typed in its dialog; the server's answer is shown.

@@ -1,6 +1,7 @@
 // Stand-in for Unity's AssetBundle, AssetBundleRequest and AssetBundleManifest (not Unity's code).
 // Unity's bundle format is not read: a bundle stands for a folder <data>/AssetBundles/<bundle name>,
-// and its assets are read from there as Resources reads its folder (a missing asset is blank).
+// and its assets are read from there as Resources reads its folder (a missing asset is blank; a bundle
+// with no files gives one blank asset of the type asked for all of its assets).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,18 +21,20 @@ namespace UnityEngine
 
 		public static string Folder { get { return Path.Combine(Application.DataRoot, "AssetBundles"); } }
 		string Root { get { return Path.Combine(Folder, name); } }
+		// The bytes the bundle came from (a downloaded manifest bundle lists the bundles, see AssetBundleManifest).
+		byte[] m_Data;
 
 		internal static AssetBundle FromBytes(byte[] data, string source)
 		{
 			string n = source ?? "";
 			int q = n.IndexOf('?');
 			if (q >= 0) n = n.Substring(0, q);
-			var b = new AssetBundle { name = Path.GetFileName(n) };
+			var b = new AssetBundle { name = Path.GetFileName(n), m_Data = data };
 			s_Loaded.Add(b);
 			return b;
 		}
 
-		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? FromBytes(null, path) : null; }
+		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? FromBytes(File.ReadAllBytes(path), path) : null; }
 		public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path); }
 		public static AssetBundle LoadFromFile(string path, uint crc, ulong offset) { return LoadFromFile(path); }
 
@@ -47,7 +50,7 @@ namespace UnityEngine
 		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type)
 		{
-			if (type == typeof(AssetBundleManifest)) return new AssetBundleManifest { name = name };
+			if (type == typeof(AssetBundleManifest)) return new AssetBundleManifest { name = name, m_Listed = m_Data };
 			return Resources.Make(Root, Path.GetFileNameWithoutExtension(name ?? ""), type);
 		}
 		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
@@ -67,13 +70,16 @@ namespace UnityEngine
 		public T[] LoadAllAssets<T>() where T : Object
 		{
 			var list = new List<T>();
-			foreach (var n in GetAllAssetNames()) { var a = LoadAsset(n, typeof(T)) as T; if (a != null) list.Add(a); }
+			foreach (var a in LoadAllAssets(typeof(T))) { var t = a as T; if (t != null) list.Add(t); }
 			return list.ToArray();
 		}
 		public Object[] LoadAllAssets(Type type)
 		{
 			var list = new List<Object>();
-			foreach (var n in GetAllAssetNames()) { var a = LoadAsset(n, type); if (a != null) list.Add(a); }
+			var names = GetAllAssetNames();
+			// The bundle's art is missing: it holds one blank asset, named after the bundle.
+			if (names.Length == 0) names = new[] { Path.GetFileNameWithoutExtension(name ?? "") };
+			foreach (var n in names) { var a = LoadAsset(n, type); if (a != null) list.Add(a); }
 			return list.ToArray();
 		}
 		public AssetBundleRequest LoadAllAssetsAsync() { return LoadAllAssetsAsync(typeof(Object)); }
@@ -88,11 +94,13 @@ namespace UnityEngine
 		public void Unload(bool unloadAllLoadedObjects) { s_Loaded.Remove(this); }
 	}
 
-	// The list of bundles and their dependencies; read from <data>/AssetBundles/manifest.txt when it
-	// exists (a line a bundle: "name [hash] [dependency ...]"), else empty.
+	// The list of bundles and their dependencies, a line a bundle: "name [hash] [dependency ...]"; read
+	// from <data>/AssetBundles/manifest.txt when it exists, and from the text of the manifest bundle it
+	// was loaded from (as a server hands it out), else empty.
 	public class AssetBundleManifest : Object
 	{
 		class Entry { public string hash = ""; public string[] deps = new string[0]; }
+		internal byte[] m_Listed;
 		Dictionary<string, Entry> m_Entries;
 		Dictionary<string, Entry> Entries
 		{
@@ -102,16 +110,18 @@ namespace UnityEngine
 				{
 					m_Entries = new Dictionary<string, Entry>();
 					var f = Path.Combine(AssetBundle.Folder, "manifest.txt");
-					if (File.Exists(f))
-						foreach (var line in File.ReadAllLines(f))
-						{
-							var parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-							if (parts.Length == 0) continue;
-							var e = new Entry();
-							if (parts.Length > 1) e.hash = parts[1];
-							if (parts.Length > 2) { e.deps = new string[parts.Length - 2]; Array.Copy(parts, 2, e.deps, 0, e.deps.Length); }
-							m_Entries[parts[0]] = e;
-						}
+					var lines = new List<string>();
+					if (File.Exists(f)) lines.AddRange(File.ReadAllLines(f));
+					if (m_Listed != null && m_Listed.Length > 0) lines.AddRange(System.Text.Encoding.UTF8.GetString(m_Listed).Split('\n'));
+					foreach (var line in lines)
+					{
+						var parts = line.Split(new[] { ' ', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+						if (parts.Length == 0) continue;
+						var e = new Entry();
+						if (parts.Length > 1) e.hash = parts[1];
+						if (parts.Length > 2) { e.deps = new string[parts.Length - 2]; Array.Copy(parts, 2, e.deps, 0, e.deps.Length); }
+						m_Entries[parts[0]] = e;
+					}
 				}
 				return m_Entries;
 			}

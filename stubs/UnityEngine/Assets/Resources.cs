@@ -4,7 +4,10 @@
 // blank prefab GameObject (with the asked component when a component type is asked), a new
 // ScriptableObject of the asked type. Untyped Load gives what the file is, or a blank prefab.
 // The copies of a blank prefab give the components and children asked of them (GameObject.GetComponent,
-// Transform.Find), as the missing art's objects would have them.
+// Transform.Find), as the missing art's objects would have them. What a prefab must hold that nothing
+// asks for (a collider a ray is to hit) is read from <path>.prefab beside it: a line a component,
+// "Type name=value ..." (a value: a number, "x,y[,z]" for a vector, true/false, or text), e.g.
+// "BoxCollider center=0,0,0 size=3.16,0.2,3.16".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +25,7 @@ namespace UnityEngine
 	{
 		static readonly string[] s_TextExt = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
 		static readonly string[] s_ImageExt = { ".png", ".jpg", ".jpeg" };
+		static readonly string[] s_PrefabExt = { ".prefab" };
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
 
 		public static string Folder { get { return Path.Combine(Application.DataRoot, "Resources"); } }
@@ -76,6 +80,8 @@ namespace UnityEngine
 			else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				var go = BlankPrefab(name);
+				var described = FindFile(root, path, s_PrefabExt);
+				if (described != null) AddDescribed(go, File.ReadAllLines(described));
 				asset = type == typeof(GameObject) ? (Object)go : go.GetComponent(type) ?? go.AddComponent(type);
 			}
 			else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
@@ -93,6 +99,38 @@ namespace UnityEngine
 			}
 			if (asset != null) asset.name = name;
 			return asset;
+		}
+
+		// The components a .prefab file lists, with their values, put on the prefab.
+		static void AddDescribed(GameObject go, string[] lines)
+		{
+			foreach (var line in lines)
+			{
+				var parts = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (parts.Length == 0 || parts[0].StartsWith("#")) continue;
+				Type type = null;
+				foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					type = a.GetType(parts[0]) ?? a.GetType("UnityEngine." + parts[0]);
+					if (type != null) break;
+				}
+				if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("prefab: no component type " + parts[0]);
+				var c = go.GetComponent(type) ?? go.AddComponent(type);
+				for (int i = 1; i < parts.Length; i++)
+				{
+					int eq = parts[i].IndexOf('=');
+					var prop = type.GetProperty(parts[i].Substring(0, eq));
+					var text = parts[i].Substring(eq + 1);
+					var inv = System.Globalization.CultureInfo.InvariantCulture;
+					var n = Array.ConvertAll(text.Split(','), x => { float f; return float.TryParse(x, System.Globalization.NumberStyles.Float, inv, out f) ? f : float.NaN; });
+					object value;
+					if (prop.PropertyType == typeof(Vector3)) value = new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
+					else if (prop.PropertyType == typeof(Vector2)) value = new Vector2(n[0], n[1]);
+					else if (prop.PropertyType == typeof(string)) value = text;
+					else value = Convert.ChangeType(text, prop.PropertyType, inv);
+					prop.SetValue(c, value);
+				}
+			}
 		}
 
 		// A prefab: an asset GameObject, not in any scene, copied into the scene by Instantiate.

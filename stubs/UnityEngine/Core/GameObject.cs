@@ -97,9 +97,23 @@ namespace UnityEngine
 			}
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
+			if (c is MonoBehaviour) FillSerializedLists(c);
 			m_Components.Add(c);
 			HostLoop.OnComponentAdded(c);
 			return c;
+		}
+
+		// Unity's serializer never leaves a script's serialized list null (public or [SerializeField]
+		// List<T> fields): an empty one is there before Awake.
+		static void FillSerializedLists(Component c)
+		{
+			for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsNotSerialized || !f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) continue;
+					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+					if (f.GetValue(c) == null) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+				}
 		}
 
 		void ReplaceTransform(Transform rt)
@@ -130,13 +144,24 @@ namespace UnityEngine
 			var found = FindOwn(type);
 			if (found != null) return found;
 			if (m_Blank && !m_IsAsset && !m_Destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
-				return AddComponent(type);
+			{
+				var added = AddComponent(type);
+				// The missing art's effect is taken as a one-shot of 1 s (Unity's new-component default loops for 5 s).
+				var ps = added as ParticleSystem;
+				if (ps != null) { ps.m_Settings.loop = false; ps.m_Settings.duration = 1f; }
+				return added;
+			}
 			return null;
 		}
+		/// <summary>The first component of that class or of a class derived from it ("MonoBehaviour" gives a script).</summary>
 		public Component GetComponent(string type)
 		{
 			foreach (var c in m_Components)
-				if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
+			{
+				if (c.m_Destroyed) continue;
+				for (var t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+					if (t.Name == type || t.FullName == type) return c;
+			}
 			return null;
 		}
 		public bool TryGetComponent<T>(out T component)

@@ -180,11 +180,16 @@ namespace pumpkin.display
 			return null;
 		}
 
-		/// <summary>Names of the visible objects on the live stages, top first (for the host to list).</summary>
+		/// <summary>Names of the visible objects on the live stages whose input is on, top first (for the host
+		/// to list: what Find can find).</summary>
 		public static List<string> VisibleNames()
 		{
 			var names = new List<string>();
-			for (int i = sStages.Count - 1; i >= 0; i--) { Collect(sStages[i], names); }
+			for (int i = sStages.Count - 1; i >= 0; i--)
+			{
+				if (sStages[i].acceptsInput != null && !sStages[i].acceptsInput()) { continue; }
+				Collect(sStages[i], names);
+			}
 			return names;
 		}
 
@@ -210,6 +215,13 @@ namespace pumpkin.display
 			// Found by its symbol's name: the tap goes to the part that listens; by its text: to what it lies in.
 			if (target is pumpkin.text.TextField && target.name != name) { target = TextTarget(target); }
 			else if (string.IsNullOrEmpty(target.name)) { target = Listener(target) ?? target; }
+			return Tap(target);
+		}
+
+		/// <summary>Taps that very object (for a test holding it, where several share a name): the pointer
+		/// at its centre, MOUSE_DOWN, MOUSE_UP and CLICK on it, and the touch ending there next frame.</summary>
+		public static DisplayObject Tap(DisplayObject target)
+		{
 			var r = target.getBounds(null);
 			pointerX = r.x + r.width / 2f;
 			pointerY = r.y + r.height / 2f;

@@ -71,6 +71,13 @@ namespace EvdeMex.App.ReversiD
 			var embed = AssetBundleManager.InitializeForEmbedAssets();
 			yield return embed;
 			if (embed.error != null) { Debug.LogError(embed.error); }
+			// The downloadable bundles' manifest, from the asset server beside the API host: the
+			// sound banks (AudioManager's bank table) and the other bundles are named in it.
+			if (ApplicationSettings.APIMode == null) { ApplicationSettings.UpdateAPIModeInstance(); }
+			AssetBundleManager.SetAssetBundleManifestInfo(ApplicationSettings.APIMode.Host + "/assets", null);
+			var manifests = AssetBundleManager.Initialize(null);
+			yield return manifests;
+			if (manifests.error != null) { Debug.LogError(manifests.error); }
 			// The shipped swfs every screen draws from (the lock, alerts, the download bar), kept
 			// while the app runs.
 			yield return LinkageSWF.LoadSwfs(LinkageSWF.EMBED_ASSETS, LinkageSWF.EMBED_ALERT, LinkageSWF.EMBED_DOWNLOAD_HINT, LinkageSWF.EMBED_AUDIO_NOTICE);

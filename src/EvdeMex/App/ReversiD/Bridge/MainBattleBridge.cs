@@ -51,9 +51,14 @@ namespace EvdeMex.App.ReversiD.Bridge
         /// </summary>
         private static ImmutableBattleResultModel mResultModel;
 
+        /// <summary>
+        /// The battle's dialogs go on the front overlay stage (Overlay2DCamera), whose input stays
+        /// on while the battle's own stage is stopped during play (the pass dialog); elsewhere on
+        /// the stage UniSWFUtils gives.
+        /// </summary>
         private static DisplayObjectContainer DialogLayer
         {
-            get { return UniSWFUtils.StageRef; }
+            get { return (DisplayObjectContainer)global::Overlay2DCamera.Stage ?? UniSWFUtils.StageRef; }
         }
 
         //----------------------------------------------
@@ -236,7 +241,9 @@ namespace EvdeMex.App.ReversiD.Bridge
         public static void SetFirstPlayInfo()
         {
             EvdeMex.App.ReversiD.Battles.Models.QuestEntry.Clear();
-            BattleEnvironment.Instance.Initialize(UserManager.Instance.User.UserId, null);
+            // A battle against the computer of one wave (the enemy moves first, as in a night area), with no area or stage of the quests, on the first board.
+            BattleEnvironment.Instance.Initialize(UserManager.Instance.User.UserId, null, 0, Env.HELL, Tribe.UNKNOWN, string.Empty, string.Empty, string.Empty, 1, 1, null);
+            BattleEnvironment.Instance.RegisterBoardInfo(string.Empty, "1");
         }
 
         public static void SetHowToBattle(ICardDeck deck, Action callback)
@@ -280,16 +287,15 @@ namespace EvdeMex.App.ReversiD.Bridge
             }
         }
 
-        public static IEnumerator CallPvPCheckAPI(string battleNo, Action success, Action failure)
+        /// <summary>
+        /// Confirms the PvP battle with the server (/pvpbattle/check); success or failure runs when
+        /// it answers (PvP.StartBattle waits on them).
+        /// </summary>
+        public static void CallPvPCheckAPI(string battleNo, Action success, Action failure)
         {
-            bool waiting = true;
             APIProxy.CallPvPCheckAPI(battleNo,
-                (api, model) => { waiting = false; if (success != null) success(); },
-                (api, error) => { waiting = false; if (failure != null) failure(); });
-            while (waiting)
-            {
-                yield return null;
-            }
+                (api, model) => { if (success != null) success(); },
+                (api, error) => { if (failure != null) failure(); });
         }
 
         /// <summary>

@@ -194,15 +194,16 @@ namespace EvdeMex.App.ReversiD.Presentations
         {
             return LoadMissingSwfs(LinkageSWF.BATTLE_EFFECT, LinkageSWF.BATTLE_UI_COMMON, LinkageSWF.BATTLE_UI, LinkageSWF.BATTLE_ENEMY_UI,
                 LinkageSWF.BATTLE_HP_BAR, LinkageSWF.BATTLE_PLAYER_UI, LinkageSWF.BATTLE_PROGRESS, LinkageSWF.BATTLE_START,
-                LinkageSWF.BATTLE_CHAT, LinkageSWF.BATTLE_CHAT_UI);
+                LinkageSWF.BATTLE_CHAT, LinkageSWF.BATTLE_CHAT_UI, LinkageSWF.COMMON_STAMP_UI);
         }
 
         /// <summary>
-        /// The result swfs of a quest: the result, and the clear display when it was won.
+        /// The result swfs of a quest: the result, and the clear display (BattleClearView's
+        /// "battleClear", won or lost).
         /// </summary>
         public static IEnumerator InitializeSwfBundles_BattleEnd(bool isLose, bool isRetryEnable)
         {
-            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, isLose ? null : LinkageSWF.BATTLE_CLEAR);
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR);
         }
 
         public static IEnumerator InitializeSwfBundles_BattleGiveup()
@@ -212,7 +213,9 @@ namespace EvdeMex.App.ReversiD.Presentations
 
         public static IEnumerator InitializeSwfBundles_PvPEnd()
         {
-            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_PVP);
+            // The PvP result views (ClassMatchResultView, RankingMatchResultView...) draw from
+            // battle_clear's "cont".
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR, LinkageSWF.BATTLE_PVP);
         }
 
         /// <summary>

@@ -36,11 +36,10 @@ namespace EvdeMex.App.ReversiD.Stages
             World.SetActive(false);
             Scene = BattleEmbededResourceLoader.Instantiate<GameObject>(BattleEmbededResource.WorldScene);
             Scene.name = "WorldScene";
-            // Looked up by name across the whole scene after instantiation. Each is null if no
-            // object with that name is active.
-            AreaBlocks = GameObject.Find("AreaBlocks");
-            Lights = GameObject.Find("Lights");
-            Wall = GameObject.Find("WorldWall");
+            // The world scene's own parts, looked up by name in the instance just made.
+            AreaBlocks = Scene.transform.Find("AreaBlocks").gameObject;
+            Lights = Scene.transform.Find("Lights").gameObject;
+            Wall = Scene.transform.Find("WorldWall").gameObject;
             // The scene stays inactive until Show, which also turns on all direct children of the
             // scene.
             Scene.SetActive(false);

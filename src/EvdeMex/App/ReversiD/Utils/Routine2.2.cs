@@ -521,7 +521,6 @@ namespace EvdeMex.App.ReversiD.Utils
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.LogException(e); // TEMP pvp
                 ErrorHandler?.Invoke(e);
             }
 

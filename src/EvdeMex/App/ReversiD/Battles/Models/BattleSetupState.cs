@@ -28,6 +28,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
         private IEnumerator SetupTask()
         {
             _gameMaster = _main.GameMaster;
+            // The board's world (made hidden by CreateBasicViewAndController) comes into view.
+            EvdeMex.App.ReversiD.Stages.WorldScene.Show();
             if (PlayerUI.Instance == null)
             {
                 PlayerUI.Create();
@@ -37,8 +39,13 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 EnemyUI.Create();
             }
             BackstagePresentation.Initialize(_gameMaster, PlayerUI.Instance, EnemyUI.Instance);
+            // The touches on the pieces and the screen reach the battle through the mediator,
+            // which hands each message this wave's game master.
+            EvdeMex.App.ReversiD.Battles.Event.TouchEventMediator.Instance.Initialize(_gameMaster);
             ChargePresentation.Initialize(_gameMaster.ChargedValueRegistry);
             BuildBattleMenu(BattleEnvironment.Instance);
+            // The stamps of the battle (the opponent's bubble; in PvP the player's palette).
+            EvdeMex.App.ReversiD.Chat.ChatPresentation.Instance.Initialize(_gameMaster);
 
             var waveId = _gameMaster.Battle.WaveID;
             yield return BattleWarmup.PreInstantiate(waveId, _gameMaster.PlayersDeck.BackStage.AllEntries,

@@ -49,6 +49,13 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                     yield break;
                 }
             }
+            // The first play's decks are the game's own (BattleScenario's resources), for its one wave.
+            if (ApplicationSettings.IsGameModeFirstPlay && !IsRecovering)
+            {
+                var rgen = new EvdeMex.App.ReversiD.Battles.Core.Models.StandardRandomSeedGenFactory().Create();
+                EvdeMex.App.ReversiD.Battles.Core.Models.DeckRegistry.Instance.RegisterEnemyDecks(BattleScenario.BuildEnemyDeck(), false, rgen);
+                EvdeMex.App.ReversiD.Battles.Core.Models.DeckRegistry.Instance.RegisterPlayersDecks(1, BattleScenario.BuildFirstPlayDeck(), false, rgen);
+            }
             // A PvP match handed over by the main scene enters here: both decks, and the host's
             // /pvpbattle/start (PvPEntry, the PvP counterpart of QuestEntry).
             if (ApplicationSettings.IsGameModePvP && !IsRecovering && PvPEntry.IsRequired)

@@ -48,6 +48,20 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         }
 
         /// <summary>
+        /// A pool of the wave banners; each plays its clip on an Animator (WaveDisplay times it).
+        /// </summary>
+        private static ObjectPool<GameObject> WaveDisplayPoolOf(string label)
+        {
+            return new ObjectPool<GameObject>(1, label, i =>
+                {
+                    var go = NewObject(label + i);
+                    go.AddComponent<Animator>();
+                    return go;
+                },
+                go => go.SetActive(false), go => go.SetActive(false), go => Object.Destroy(go));
+        }
+
+        /// <summary>
         /// Makes the pools; waves is the number of waves of the battle, withWaveDisplays whether
         /// the wave banners of a quest are needed.
         /// </summary>
@@ -80,12 +94,12 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                 HPPoisonPool = ObjectPoolOf("HPPoisonPool");
                 FBPool = new ObjectPool<FireBall>(8, "FBPool", i => NewObject("fireball" + i).AddComponent<FireBall>(),
                     f => f.gameObject.SetActive(false), null, f => Object.Destroy(f.gameObject));
-                WaveDispWinPool = ObjectPoolOf("WaveDispWinPool", 1);
-                WaveDispLosePool = ObjectPoolOf("WaveDispLosePool", 1);
-                WaveDispGameOverPool = ObjectPoolOf("WaveDispGameOverPool", 1);
-                WaveDispStageClearPool = ObjectPoolOf("WaveDispStageClearPool", 1);
-                WaveDispExtraBattlePool = ObjectPoolOf("WaveDispExtraBattlePool", 1);
-                WaveDispFinalBattlePool = ObjectPoolOf("WaveDispFinalBattlePool", 1);
+                WaveDispWinPool = WaveDisplayPoolOf("WaveDispWinPool");
+                WaveDispLosePool = WaveDisplayPoolOf("WaveDispLosePool");
+                WaveDispGameOverPool = WaveDisplayPoolOf("WaveDispGameOverPool");
+                WaveDispStageClearPool = WaveDisplayPoolOf("WaveDispStageClearPool");
+                WaveDispExtraBattlePool = WaveDisplayPoolOf("WaveDispExtraBattlePool");
+                WaveDispFinalBattlePool = WaveDisplayPoolOf("WaveDispFinalBattlePool");
                 IsInitialized = true;
             });
         }

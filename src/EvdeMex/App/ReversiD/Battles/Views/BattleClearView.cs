@@ -61,8 +61,24 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             _rewards.y = 200;
             addChild(_rewards);
 
+            // The screen's buttons (BattleEndState goes on by their names): back to the top, or,
+            // after a loss that may be tried again, retry and give up.
+            var canRetry = isRetryEnable && result == BattleResult.LOSE;
+            ShowButton("btn_top", !canRetry);
+            ShowButton("btn_retry", canRetry);
+            ShowButton("btn_giveup", canRetry);
+
             visible = false;
             Receivable = true;
+        }
+
+        private void ShowButton(string buttonName, bool show)
+        {
+            var button = _asset.getChildByName(buttonName);
+            if (button != null)
+            {
+                button.visible = show;
+            }
         }
 
         private static string ResultText(BattleResult result)

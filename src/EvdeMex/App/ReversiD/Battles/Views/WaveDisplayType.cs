@@ -15,11 +15,12 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         STAGE_CLEAR,
         FINAL_BATTLE,
         EXTRA_BATTLE,
-		// The names the views and presentations use as well.
-		None,
-		Win,
-		Lose,
-		DeathPvP,
-		Clear,
+		// The names the views and presentations use as well (BattleMenu's end banner): the same
+		// banners. A lost quest is over; a lost PvP match is lost.
+		None = UNKNOWN,
+		Win = YOU_WIN,
+		Lose = GAME_OVER,
+		DeathPvP = YOU_LOSE,
+		Clear = STAGE_CLEAR,
 	}
 }

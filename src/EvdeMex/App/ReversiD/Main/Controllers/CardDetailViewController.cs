@@ -226,6 +226,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         {
             LockStage();
             RunAppearTask(new IEnumerator[] {
+                LoadSwfBundles(LinkageSWF.CARD_DETAIL, LinkageSWF.CARD_DETAIL_BG, LinkageSWF.COMMON_SKILL_ICON),
                 RetrieveDetail(),
                 Routine.Func(() => {
                     UnlockStage();

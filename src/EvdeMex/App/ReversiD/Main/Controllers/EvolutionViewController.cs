@@ -100,7 +100,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
             // callback unlocks it instead.
             MainScene.Instance.Lock(true);
             RunAppearTask(
-                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL),
+                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.COMMON_SKILL_ICON, LinkageSWF.CHARACTER, LinkageSWF.CARD_DETAIL),
                 RetrieveEvolutionCheck(),
                 Routine.Func(() => {
                     MainScene.Instance.Unlock();

@@ -33,7 +33,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
       base.Appear(animated, destinationContent, navigationOptions);
       // Fetched on each appearance, so a friend removed elsewhere never lingers in a reused
       // controller.
-      RetrieveFriendList();
+      RunAppearTask(LoadSwfBundles(LinkageSWF.FRIEND), Routine.Func(RetrieveFriendList));
     }
 
     public override void Disappear(bool animated)

@@ -29,7 +29,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		public override void Appear(bool animated, global::Content destinationContent = global::Content.UNKNOWN, INavigationOptions navigationOptions = null)
 		{
 			base.Appear(animated, destinationContent, navigationOptions);
-			RetrieveFriendRequestList();
+			RunAppearTask(LoadSwfBundles(LinkageSWF.FRIEND), Routine.Func(RetrieveFriendRequestList));
 		}
 
 		public override void Disappear(bool animated)

@@ -67,7 +67,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // starts.
             StopAppearTask();
             RunAppearTask(
-                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL),
+                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.DECK),
                 RetrieveDeckList(),
                 Routine.Func(() =>
                 {

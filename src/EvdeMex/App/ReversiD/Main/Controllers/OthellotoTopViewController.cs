@@ -87,7 +87,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			// A previous load still in flight is cancelled so two loads never both build views.
 			StopAppearTask();
 			RunAppearTask(
-				LoadSwfBundles(LinkageSWF.OTHELLOTO, LinkageSWF.GACHA, LinkageSWF.BATTLE_COMMON, LinkageSWF.CHARACTER, LinkageSWF.CARD_DETAIL),
+				LoadSwfBundles(LinkageSWF.OTHELLOTO, LinkageSWF.GACHA, LinkageSWF.BATTLE_COMMON, LinkageSWF.CHARACTER, LinkageSWF.CARD_DETAIL, LinkageSWF.CARD_DETAIL_BG, LinkageSWF.COMMON_SKILL_ICON),
 				RetrieveOthellotoList(),
 				Routine.Func(() =>
 				{

@@ -75,7 +75,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // failed step that reaches neither leaves the screen locked.
             MainScene.Instance.Lock(true);
             RunAppearTask(
-                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL),
+                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.CHARACTER),
                 RetrievePowerUpCheck(),
                 Routine.Func(() =>
                 {

@@ -122,6 +122,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
 			this.RunAppearTask(new IEnumerator[]
 			{
+				this.LoadSwfBundles(LinkageSWF.DECK),
 				this.RetrieveStockDeckDetail(),
 				Routine.Func(()=>
 				{

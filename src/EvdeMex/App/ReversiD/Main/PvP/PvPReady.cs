@@ -135,12 +135,10 @@ namespace EvdeMex.App.ReversiD.Main.PvP {
 		/// </summary>
 		public bool Invite (PvPReadyType pvpType, PvPBattleOpponentModel opponent, string boardId, string pvpGroup) {
 			if (mDestroy || !PvPReadyHelper.ConnectablePlay) {
-				UnityEngine.Debug.Log("TEMP pvp Invite refused: destroy=" + mDestroy + " play=" + PvPReadyHelper.ConnectablePlay);
 				return false;
 			}
 			bool result = mPlayer.StartInviteAsHost (opponent, pvpType, pvpGroup);
 			if (!result) {
-				UnityEngine.Debug.Log("TEMP pvp Invite refused: PlayServer=" + mPlayer.PlayServer);
 				return false;
 			}
 			RunningReadyProccess = true;

@@ -74,7 +74,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		{
 			mTarget_mc = target_mc;
 			// This runs even when not opening, so the audio notice is null in that case.
-			mTarget_mc.addChild(mAudioNotice);
+			if (mAudioNotice != null) { mTarget_mc.addChild(mAudioNotice); }
 			mTarget_mc.addChild(this);
 			// Layout leaves the view one asset height below its spot; this tween moves it up to y
 			// 0.

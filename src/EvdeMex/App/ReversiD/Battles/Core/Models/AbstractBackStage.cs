@@ -35,6 +35,10 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 
         [JsonProperty] public bool IsLocked { get; set; }
 
+        /// <summary>
+        /// True once a card has left the bench (put or removed): the next draw then fills that one
+        /// slot (BackstagePresentation.UpdateBackstage); the first fill lays out every slot.
+        /// </summary>
         [JsonProperty] public bool IsModified { get; protected set; }
 
         [JsonProperty] public int SelectedIndex { get; set; }
@@ -77,7 +81,6 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
                 {
                     _slots[i] = card;
                     LastAdded = card;
-                    IsModified = true;
                     return card;
                 }
             }
@@ -143,7 +146,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         public void RemoveAll()
         {
             _slots = new IBattleCard[ENTRY_SIZE];
-            IsModified = true;
+            IsModified = false;
         }
 
         public abstract IBackStage Clone();

@@ -444,7 +444,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
                 }
             }
 
-            var result = playerWins ? (isLastWave ? BattleResult.CLEAR : BattleResult.WIN) : BattleResult.LOSE;
+            // A PvP battle has no stage to clear: its win is a WIN (all /pvpbattle/regist takes).
+            var result = playerWins ? (isLastWave && !BattleEnvironment.Instance.IsPvP ? BattleResult.CLEAR : BattleResult.WIN) : BattleResult.LOSE;
             Battle.SetResult(result, PlayersDeck.CurrentHP, OpponentsDeck.CurrentHP, TurnCount);
             return true;
         }
