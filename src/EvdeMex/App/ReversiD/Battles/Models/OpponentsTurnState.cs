@@ -315,7 +315,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 			mEnemyUI.EnableMenu();
 
 			// ハンバーガーエリアタップ
-			if (mEnemyUI.MenuHitArea != null) mEnemyUI.MenuHitArea.Tapped += new EventHandler<EventArgs>(OnTapMenuButtonHandler);
+			mEnemyUI.MenuHitArea.Tapped += new EventHandler<EventArgs>(OnTapMenuButtonHandler);
 		}
 
 		/// <summary>
@@ -329,7 +329,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 			mEnemyUI.DisableMenu();
 
 			// ハンバーガーエリアタップ
-			if (mEnemyUI.MenuHitArea != null) mEnemyUI.MenuHitArea.Tapped -= new EventHandler<EventArgs>(OnTapMenuButtonHandler);
+			mEnemyUI.MenuHitArea.Tapped -= new EventHandler<EventArgs>(OnTapMenuButtonHandler);
 		}
 
 		/// <summary>
@@ -531,7 +531,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 			TouchEventMediator.Instance.RemoveColleague(this);
 			EnemyUI mEnemyUI = EnemyUI.Instance as EnemyUI;
 			if (mEnemyUI == null) return;
-			if (mEnemyUI.MenuHitArea != null) mEnemyUI.MenuHitArea.Tapped -= new EventHandler<EventArgs>(OnTapMenuButtonHandler);
+			mEnemyUI.MenuHitArea.Tapped -= new EventHandler<EventArgs>(OnTapMenuButtonHandler);
 		}
 		#endregion
 	}

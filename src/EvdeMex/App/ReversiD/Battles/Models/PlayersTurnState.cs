@@ -145,7 +145,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 // DisableMenu removes this handler again, so EnableMenu must stay paired with it;
                 // otherwise repeated StartInteraction calls would stack handlers and one tap would
                 // open the menu several times.
-                if (enemyUI.MenuHitArea != null) enemyUI.MenuHitArea.Tapped += OnTapMenuButtonHandler;
+                enemyUI.MenuHitArea.Tapped += OnTapMenuButtonHandler;
             }
         }
 
@@ -154,7 +154,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             var enemyUI = EnemyUI.Instance as EnemyUI;
             if (enemyUI == null) return;
             enemyUI.DisableMenu();
-            if (enemyUI.MenuHitArea != null) enemyUI.MenuHitArea.Tapped -= OnTapMenuButtonHandler;
+            enemyUI.MenuHitArea.Tapped -= OnTapMenuButtonHandler;
         }
 
         private Routine2 QuestTask(bool isFirstTurn)
@@ -617,11 +617,10 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                         : Routine2.Empty()
                 ), uqid);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any failure returns false, but _sendTurnSemaphore may already be set, and then
                 // later calls are rejected for the rest of the turn.
-                Debug.LogException(e);
                 return false;
             }
 
