@@ -21,6 +21,24 @@ namespace ReversiD.Tests
             Game.Tap("TAB_" + tab);
         }
 
+        /// <summary>Home -> card box tab -> the deck list.</summary>
+        private static void OpenDeckList()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.CARD_BOX);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
+            Game.Tap("deck_btn");
+        }
+
+        /// <summary>The deck list's menu of deck 01.</summary>
+        private static void OpenDeckMenu()
+        {
+            OpenDeckList();
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("menu_btn"), 20), "no deck list:\n" + Game.Texts);
+            Game.Tap("menu_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows("編組名稱編輯"), 10), "no deck menu:\n" + Game.Texts);
+        }
+
         private static void BackHome()
         {
             TapTab(TabContent.PVP_BATTLE);
@@ -95,10 +113,7 @@ namespace ReversiD.Tests
         [Fact]
         public void DeckListShowsTheDeckSummedFromItsCards()
         {
-            Game.StartAtHome();
-            TapTab(TabContent.CARD_BOX);
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
-            Game.Tap("deck_btn");
+            OpenDeckList();
 
             var data = Game.ServerData("/deck/list");
             var deck = data["deck"]["list"][0];
@@ -117,10 +132,7 @@ namespace ReversiD.Tests
         [Fact]
         public void DeckEditSavesTheCardsChosen()
         {
-            Game.StartAtHome();
-            TapTab(TabContent.CARD_BOX);
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
-            Game.Tap("deck_btn");
+            OpenDeckList();
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("editCards_btn"), 20), "no deck list:\n" + Game.Texts);
             Game.Tap("editCards_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Count(t => t.Checked) > 0, 20), "no deck edit:\n" + Game.Texts);
@@ -159,13 +171,7 @@ namespace ReversiD.Tests
         [Fact]
         public void DeckRenameShowsTheTypedName()
         {
-            Game.StartAtHome();
-            TapTab(TabContent.CARD_BOX);
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
-            Game.Tap("deck_btn");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("menu_btn"), 20), "no deck list:\n" + Game.Texts);
-            Game.Tap("menu_btn");
-            Assert.True(Game.RunUntil(() => Game.Shows("編組名稱編輯"), 10), "no deck menu:\n" + Game.Texts);
+            OpenDeckMenu();
             Game.Tap("編組名稱編輯");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc"), 10), "no name input:\n" + Game.Texts);
 
@@ -189,13 +195,7 @@ namespace ReversiD.Tests
         [Fact]
         public void StoredDeckLoadsIntoTheDeck()
         {
-            Game.StartAtHome();
-            TapTab(TabContent.CARD_BOX);
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
-            Game.Tap("deck_btn");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("menu_btn"), 20), "no deck list:\n" + Game.Texts);
-            Game.Tap("menu_btn");
-            Assert.True(Game.RunUntil(() => Game.Shows("編組名稱編輯"), 10), "no deck menu:\n" + Game.Texts);
+            OpenDeckMenu();
             // The player swipes the menu up to its last rows.
             var menu = Shown<ScrollView>().Last();
             for (int step = 1; step <= 6 && !Game.Shows("從編組倉庫讀取"); step++)
