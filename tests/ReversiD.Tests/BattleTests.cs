@@ -128,11 +128,7 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
-            Game.RunUntil(() => {
-                var pop = Stage.VisibleNames().FirstOrDefault(n => n == "DailyLoginBonusView" || n.StartsWith("AlertButton_"));
-                if (pop != null) { Stage.Tap(pop); Game.RunFor(0.5); }
-                return Stage.VisibleNames().Contains("vs_cpu_btn");
-            }, 30);
+            Game.ClosePopupsUntil("vs_cpu_btn");
             foreach (var name in new[] { "vs_cpu_btn", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
             {
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);

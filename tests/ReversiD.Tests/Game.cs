@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using EvdeMex.App.ReversiD;
 using pumpkin.display;
@@ -68,6 +69,16 @@ namespace ReversiD.Tests
         {
             Assert.True(Stage.Tap(name) != null, "no visible '" + name + "' among: " + string.Join(", ", Stage.VisibleNames()));
             RunFor(0.5);
+        }
+
+        /// <summary>Closes the popups login leaves (login bonus, notices) as a person would, until name shows.</summary>
+        public static void ClosePopupsUntil(string name)
+        {
+            RunUntil(() => {
+                var pop = Stage.VisibleNames().FirstOrDefault(n => n == "DailyLoginBonusView" || n.StartsWith("AlertButton_"));
+                if (pop != null) { Stage.Tap(pop); RunFor(0.5); }
+                return Stage.VisibleNames().Contains(name);
+            });
         }
 
         public static bool Shows(string text)

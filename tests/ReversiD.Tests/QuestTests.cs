@@ -23,11 +23,7 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             // Popups left by login (login bonus, notices) are closed as a person would.
-            Game.RunUntil(() => {
-                var pop = Stage.VisibleNames().FirstOrDefault(n => n == "DailyLoginBonusView" || n.StartsWith("AlertButton_"));
-                if (pop != null) { Stage.Tap(pop); Game.RunFor(0.5); }
-                return Stage.VisibleNames().Contains("vs_cpu_btn");
-            }, 30);
+            Game.ClosePopupsUntil("vs_cpu_btn");
             try
             {
                 Game.Tap("vs_cpu_btn");
