@@ -44,6 +44,8 @@ namespace Player
 		private static string sLastTexts = string.Empty;
 		private static double sUnchangedSince;
 		private static readonly Stopwatch sClock = Stopwatch.StartNew();
+		// REVERSID_UNPACED=1: frames follow each other at once instead of at the app's frame rate (a second device in a test).
+		private static readonly bool sUnpaced = Environment.GetEnvironmentVariable("REVERSID_UNPACED") == "1";
 
 		public static int Main(string[] args)
 		{
@@ -276,6 +278,22 @@ namespace Player
 					else { TouchScript.TouchManager.Tap(touched); Console.WriteLine("> touched " + arg); }
 					Frame();
 					return true;
+				case "scroll":
+					// The topmost visible list moves DY pixels toward its end (a negative DY toward its start).
+					var lists = new List<ScrollView>();
+					foreach (var stage in Stage.all) { CollectLists(stage, lists); }
+					float dy;
+					if (lists.Count == 0 || !float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dy)) { Console.WriteLine("> no list to scroll"); return true; }
+					var list = lists[lists.Count - 1];
+					list.ScrollY = Mathf.Clamp(list.ScrollY - dy, list.MinScrollY, list.MaxScrollY);
+					Frame();
+					return true;
+				case "page":
+					// What a tap on the shown web page's link sends to the game (the stand-in web view runs no page).
+					if (WebViewObject.Shown == null) { Console.WriteLine("> no web page shown"); }
+					else { WebViewObject.Shown.CallFromPage(arg); Console.WriteLine("> page sent " + arg); }
+					Frame();
+					return true;
 				case "wait":
 					float seconds;
 					if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) { seconds = 1f; }
@@ -288,7 +306,7 @@ namespace Player
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("> commands: tap NAME, touch NAME, wait SECONDS, names, quit");
+					Console.WriteLine("> commands: tap NAME, touch NAME, scroll DY, page MESSAGE, wait SECONDS, names, quit");
 					return true;
 			}
 		}
@@ -319,7 +337,7 @@ namespace Player
 			}
 
 			var rest = (int)(delta * 1000) - (int)watch.ElapsedMilliseconds;
-			if (rest > 0) { Thread.Sleep(rest); }
+			if (rest > 0 && !sUnpaced) { Thread.Sleep(rest); }
 		}
 
 		/// <summary>
@@ -345,6 +363,17 @@ namespace Player
 				if (number != null && !string.IsNullOrEmpty(number.String)) { lines.Add(number.String); continue; }
 				var children = child as DisplayObjectContainer;
 				if (children != null) { CollectTexts(children, lines); }
+			}
+		}
+
+		private static void CollectLists(DisplayObjectContainer container, List<ScrollView> lists)
+		{
+			for (int i = 0; i < container.numChildren; i++)
+			{
+				var child = container.getChildAt(i) as DisplayObjectContainer;
+				if (child == null || !child.visible) { continue; }
+				if (child is ScrollView) { lists.Add((ScrollView)child); }
+				CollectLists(child, lists);
 			}
 		}
 	}

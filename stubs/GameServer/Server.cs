@@ -6,12 +6,16 @@
 // saved deck, a new name or a received gift comes back as posted); a top-level "by": {"field": F,
 // "cases": {VALUE: {...}}} merges the case whose key is the request's field F over data; a string "@request.NAME" becomes
 // the request's field NAME, "@now", "@now+MS" or "@now-MS" the server's time in Unix milliseconds
-// (plus/minus MS), "@ws/play" or "@ws/live" the PvP socket servers' URL (Relay); "time" is set to now.
+// (plus/minus MS), "@today" the game's day (yyyyMMdd), "@ws/play" or "@ws/live" the PvP socket servers' URL (Relay),
+// "@server/..." this server's URL; "time" is set to now.
 // ("echo" and plain times keep a file readable as it stands, as the WITHOUT_ACCOUNT mode reads it.) A few paths
 // depend on the request (see ByRequest): a user id per new device, quick-search pairing, gacha draws,
 // a card's detail, power-up and sale from the card box of deck/list, coin-shop cards bought from the
-// shop's card list, and a new player's first-play
-// progress (REVERSID_NEW_PLAYER=1: a new device is a new member). GET /assets/<platform>/... is the
+// shop's card list, a mission's reward, and a new player's first-play
+// progress (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
+// each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
+// given, gifts received, missions, the device-change code, PvP battle numbers and results, custom battle
+// rooms (Server.CustomBattle.cs) and stored decks (Server.StockDeck.cs). GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles.
 using System;
 using System.Collections.Generic;
@@ -25,7 +29,7 @@ using SimpleJSON;
 
 namespace GameServer
 {
-    public class Server : IDisposable
+    public partial class Server : IDisposable
     {
         private const string API_ROOT = "/api";
         private const string ASSET_ROOT = "/assets";
@@ -34,6 +38,8 @@ namespace GameServer
         private const string REQUEST_MARK = "@request.";
         private const string NOW_MARK = "@now";
         private const string SOCKET_MARK = "@ws";
+        private const string SERVER_MARK = "@server";
+        private const string TODAY_MARK = "@today";
         private const string NEW_PLAYER_SETTING = "REVERSID_NEW_PLAYER";
         private const string FIRST_PLAY_KEY = "firstplay_status";
 
@@ -42,10 +48,27 @@ namespace GameServer
         private readonly Thread mThread;
         private const string UUID_PREFIX = "uuid-";
         private const string SESSION_PREFIX = "sess-";
+        private const string ACTIVATE_PREFIX = "activate-";
+        private const int PASSCODE_LENGTH = 8;
         private readonly List<string> mUsers = new List<string>();
         private readonly HashSet<string> mMatched = new HashSet<string>();
         private readonly Dictionary<string, string> mWaiting = new Dictionary<string, string>();
         private readonly Dictionary<string, FirstPlayStatus> mFirstPlay = new Dictionary<string, FirstPlayStatus>();
+        private const string BATTLE_NO_PREFIX = "pvp-";
+        private const int MISSION_ACHIEVED = 2;
+        private const int MISSION_REWARDED = 3;
+        // Each user's state, keyed by the user id (with " " and the item's id where one user has many).
+        private readonly Dictionary<string, JSONNode> mReceived = new Dictionary<string, JSONNode>();
+        private readonly Dictionary<string, string> mPasscodes = new Dictionary<string, string>();
+        private readonly Dictionary<string, JSONClass> mProfiles = new Dictionary<string, JSONClass>();
+        private readonly Dictionary<string, string> mTutorials = new Dictionary<string, string>();
+        private readonly Dictionary<string, int> mMissions = new Dictionary<string, int>();
+        private readonly Dictionary<string, double> mGiftsReceived = new Dictionary<string, double>();
+        private readonly HashSet<string> mProtected = new HashSet<string>();
+        private readonly HashSet<string> mUnprotected = new HashSet<string>();
+        private readonly Dictionary<string, string> mPvPResults = new Dictionary<string, string>();
+        private int mPvPBattles;
+        private readonly Random mRandom = new Random();
 
         public int Port { get; private set; }
         public string Url { get { return "http://127.0.0.1:" + Port; } }
@@ -73,6 +96,15 @@ namespace GameServer
 
         /// <summary>The PvP socket servers (Relay), started with the HTTP server.</summary>
         public Relay PvP { get; private set; }
+
+        /// <summary>
+        /// Raised for each API request, before its answer is made: the path (without /api) and the
+        /// request's data (an empty object when it has none). Raised on the server's threads.
+        /// </summary>
+        public static event Action<string, JSONNode> Requested;
+
+        /// <summary>Raised for each API answer with data: the path (without /api) and the reply's data as sent.</summary>
+        public static event Action<string, JSONNode> Replied;
 
         internal static int FreePort()
         {
@@ -144,6 +176,8 @@ namespace GameServer
             }
             JSONNode requestNode = ReadRequest(request);
             JSONNode requestData = requestNode != null ? requestNode["data"] : null;
+            var requested = Requested;
+            if (requested != null) { requested(path, requestData ?? new JSONClass()); }
 
             string file = Path.Combine(mDataDir, path.TrimStart('/') + ".txt");
             if (!File.Exists(file))
@@ -170,8 +204,11 @@ namespace GameServer
                         foreach (var key in chosen.Keys) { data[key] = Fill(chosen[key], requestData, PvP.Url); }
                     }
                 }
-                ByRequest(path, requestNode, data);
+                string error = ByRequest(path, requestNode, data);
+                if (error != null) { return Encode(ErrorReply(error)); }
                 reply["data"] = data;
+                var replied = Replied;
+                if (replied != null) { replied(path, data); }
             }
             reply.Remove(ECHO_KEY);
             reply.Remove(BY_KEY);
@@ -185,9 +222,10 @@ namespace GameServer
         /// a ticket and no opponent until a second one searches); a gacha draw gives as many cards as asked for.
         /// A device made while REVERSID_NEW_PLAYER=1 is a new member (is_new_member) whose first
         /// play starts at INTRO; its steps advance it (see FirstPlayStep) and each reply of such a
-        /// user carries its firstplay_status, as AppAPI reads it from any reply.
+        /// user carries its firstplay_status, as AppAPI reads it from any reply. Gives the error status
+        /// the server answers instead (e.g. "errors.custombattle.nosuchid"), or null.
         /// </summary>
-        private void ByRequest(string path, JSONNode requestNode, JSONNode data)
+        private string ByRequest(string path, JSONNode requestNode, JSONNode data)
         {
             lock (mUsers)
             {
@@ -196,6 +234,16 @@ namespace GameServer
                 if (!string.IsNullOrEmpty(session) && session.StartsWith(SESSION_PREFIX, StringComparison.Ordinal))
                 {
                     me = session.Substring(SESSION_PREFIX.Length);
+                }
+                if (path.StartsWith(CUSTOM_BATTLE_ROOT, StringComparison.Ordinal))
+                {
+                    string error = CustomBattle(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                    if (error != null) { return error; }
+                }
+                if (path.StartsWith(STOCK_DECK_ROOT, StringComparison.Ordinal) || path == "/deck/list")
+                {
+                    string error = Decks(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                    if (error != null) { return error; }
                 }
                 switch (path)
                 {
@@ -212,6 +260,7 @@ namespace GameServer
                             if (data["is_new_member"].AsBool)
                             {
                                 mFirstPlay[id] = FirstPlayStatus.INTRO;
+                                mTutorials[id] = string.Empty;
                             }
                         }
                         break;
@@ -228,6 +277,217 @@ namespace GameServer
                         break;
                     case "/member/getuserdata":
                         if (me != null) { data["user_id"] = me; }
+                        Profile(me, data);
+                        if (me != null && mTutorials.ContainsKey(me)) { data["tutorial_status"] = mTutorials[me]; }
+                        break;
+                    case "/member/tutorialprogress":
+                        {
+                            // The user's flag of that tutorial (tutorial_no n: the n-th character) set to the value sent.
+                            string flags;
+                            if (!mTutorials.TryGetValue(me ?? string.Empty, out flags)) { flags = DataFile("member/getuserdata")["tutorial_status"].Value; }
+                            int index = requestNode["data"]["tutorial_no"].AsInt - 1;
+                            string value = requestNode["data"]["value"].Value;
+                            if (index >= 0 && value.Length > 0)
+                            {
+                                flags = flags.PadRight(index + 1, '0');
+                                flags = flags.Substring(0, index) + value[0] + flags.Substring(index + 1);
+                            }
+                            mTutorials[me ?? string.Empty] = flags;
+                            data["tutorial_status"] = flags;
+                        }
+                        break;
+                    case "/member/changename":
+                    case "/member/changecomment":
+                        {
+                            // The name or comment kept for the user's data from now on.
+                            string field = path == "/member/changename" ? "user_name" : "user_comment";
+                            var profile = new JSONClass();
+                            Profile(me, profile);
+                            profile[field] = requestNode["data"][field].Value;
+                            mProfiles[me ?? string.Empty] = profile;
+                        }
+                        break;
+                    case "/mission/list":
+                        foreach (var type in ((JSONClass)data).Keys)
+                        {
+                            foreach (JSONNode mission in data[type]["mission"].Childs) { MissionState(me, type, mission); }
+                        }
+                        break;
+                    case "/mission/clearmission":
+                        {
+                            // The mission asked (a page it links to was opened) is achieved, for this user from now on.
+                            JSONNode mission = Mission(requestNode["data"]);
+                            if (mission == null) { return "errors.mission.invalidmissionid"; }
+                            mMissions[me + " " + requestNode["data"]["type"].Value + " " + mission["id"].Value] = MISSION_ACHIEVED;
+                            MissionState(me, requestNode["data"]["type"].Value, mission);
+                            data["mission"] = mission;
+                        }
+                        break;
+                    case "/mission/receivereward":
+                        {
+                            // The asked mission's reward (mission/list's) added to what the user had; an achieved mission only, once.
+                            JSONNode request = requestNode["data"];
+                            JSONNode mission = Mission(request);
+                            if (mission == null) { return "errors.mission.invalidmissionid"; }
+                            MissionState(me, request["type"].Value, mission);
+                            if (mission["status"].AsInt != MISSION_ACHIEVED) { return "errors.mission.invalidstatus"; }
+                            mMissions[me + " " + request["type"].Value + " " + mission["id"].Value] = MISSION_REWARDED;
+                            var keys = new List<string>(((JSONClass)data).Keys);
+                            foreach (string key in keys)
+                            {
+                                if (key.EndsWith("_before", StringComparison.Ordinal)) { data[key.Substring(0, key.Length - "_before".Length) + "_after"] = JSON.Parse(data[key].ToString()); }
+                            }
+                            string reward = mission["reward"]["reward_type"].Value.ToLower();
+                            if (data[reward + "_before"] == null && DataFile("member/getuserdata")[reward] != null)
+                            {
+                                data[reward + "_before"] = DataFile("member/getuserdata")[reward];
+                            }
+                            if (data[reward + "_before"] != null)
+                            {
+                                data[reward + "_after"].AsDouble = data[reward + "_before"].AsDouble + mission["reward"]["amount"].AsDouble;
+                            }
+                        }
+                        break;
+                    case "/cardbox/protect":
+                        {
+                            // Kept for the user: the box gives the card the flag "protect" until it is switched off.
+                            string key = me + " " + requestNode["data"]["card_uqid"].Value;
+                            if (requestNode["data"]["switch"].Value == "true") { mProtected.Add(key); } else { mProtected.Remove(key); mUnprotected.Add(key); }
+                        }
+                        break;
+                    case "/deck/list":
+                    case "/cardbox/list":
+                        foreach (JSONNode card in (path == "/deck/list" ? data["card_box"]["card"] : data["card"]).Childs)
+                        {
+                            string key = me + " " + card["card_uqid"].Value;
+                            if (mProtected.Contains(key)) { card["flag"] = "protect"; }
+                            else if (mUnprotected.Contains(key) && card["flag"].Value == "protect") { card["flag"] = string.Empty; }
+                        }
+                        break;
+                    case "/giftbox/list":
+                        {
+                            // The gifts the user has not received yet.
+                            var left = new JSONArray();
+                            foreach (JSONNode gift in data["gift_box"].Childs)
+                            {
+                                if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { left.Add(gift); }
+                            }
+                            data["gift_box"] = left;
+                            data["total_count"].AsInt = left.Count;
+                        }
+                        break;
+                    case "/giftbox/histlist":
+                        {
+                            // The gifts the user received here, latest first, then the file's history.
+                            var received = new List<JSONNode>();
+                            foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs)
+                            {
+                                double time;
+                                if (mGiftsReceived.TryGetValue(me + " " + gift["gift_id"].Value, out time))
+                                {
+                                    JSONNode opened = Fill(gift, new JSONClass(), PvP.Url);
+                                    opened.Remove("expire_time");
+                                    opened["is_new"].AsBool = false;
+                                    opened["open_time"] = new JSONData(time);
+                                    received.Add(opened);
+                                }
+                            }
+                            received.Sort((a, b) => b["open_time"].AsDouble.CompareTo(a["open_time"].AsDouble));
+                            var history = new JSONArray();
+                            foreach (JSONNode gift in received) { history.Add(gift); }
+                            foreach (JSONNode gift in data["gift_box"].Childs) { history.Add(gift); }
+                            data["gift_box"] = history;
+                            data["total_count"].AsInt = history.Count;
+                        }
+                        break;
+                    case "/giftbox/receive":
+                    case "/giftbox/receiveall":
+                        {
+                            // The gifts asked for (one, or all but the excluded kind) leave the box; their rewards are added.
+                            JSONNode request = requestNode["data"];
+                            var taken = new List<JSONNode>();
+                            foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs)
+                            {
+                                if (mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { continue; }
+                                if (path == "/giftbox/receive" ? gift["gift_id"].Value == request["gift_id"].Value : gift["reward_type"].Value != request["exclude"].Value) { taken.Add(gift); }
+                            }
+                            if (path == "/giftbox/receive" && taken.Count == 0) { return "errors.receivegift.nosuchgiftid"; }
+                            var keys = new List<string>(((JSONClass)data).Keys);
+                            foreach (string key in keys)
+                            {
+                                if (key.EndsWith("_before", StringComparison.Ordinal)) { data[key.Substring(0, key.Length - "_before".Length) + "_after"] = JSON.Parse(data[key].ToString()); }
+                            }
+                            var cards = new JSONArray();
+                            foreach (JSONNode gift in taken)
+                            {
+                                mGiftsReceived[me + " " + gift["gift_id"].Value] = Now();
+                                string reward = gift["reward_type"].Value.ToLower();
+                                if (reward == "card")
+                                {
+                                    foreach (JSONNode card in DataFile("common/getcarddata")["card_master"].Childs)
+                                    {
+                                        if (card["card_id"].Value != gift["id"].Value) { continue; }
+                                        for (int i = 0; i < gift["amount"].AsInt; i++)
+                                        {
+                                            JSONNode copy = JSON.Parse(card.ToString());
+                                            copy["card_uqid"] = "gift" + gift["gift_id"].Value + "-" + i;
+                                            cards.Add(copy);
+                                        }
+                                    }
+                                    continue;
+                                }
+                                if (data[reward + "_before"] == null && DataFile("member/getuserdata")[reward] != null)
+                                {
+                                    data[reward + "_before"] = DataFile("member/getuserdata")[reward];
+                                    data[reward + "_after"] = DataFile("member/getuserdata")[reward];
+                                }
+                                if (data[reward + "_after"] != null) { data[reward + "_after"].AsDouble += gift["amount"].AsDouble; }
+                            }
+                            if (cards.Count > 0)
+                            {
+                                data["card"] = cards;
+                                Receive(me, cards);
+                            }
+                        }
+                        break;
+                    case "/auth/passcode":
+                        {
+                            // A new code for the asker's account; a device that gives it (/auth/adddevice) takes the account over.
+                            const string letters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+                            var code = new StringBuilder();
+                            for (int i = 0; i < PASSCODE_LENGTH; i++) { code.Append(letters[mRandom.Next(letters.Length)]); }
+                            if (me != null) { data["user_id"] = me; }
+                            data["passcode"] = code.ToString();
+                            mPasscodes[me ?? string.Empty] = code.ToString();
+                        }
+                        break;
+                    case "/auth/adddevice":
+                        {
+                            JSONNode request = requestNode["data"];
+                            if (request["passcode"] != null)
+                            {
+                                string issued;
+                                if (!mPasscodes.TryGetValue(request["user_id"].Value, out issued) || issued != request["passcode"].Value)
+                                {
+                                    return "errors.adddevice.invalidpasscode";
+                                }
+                                mPasscodes.Remove(request["user_id"].Value);
+                                data["activate_token"] = ACTIVATE_PREFIX + request["user_id"].Value;
+                            }
+                        }
+                        break;
+                    case "/auth/activatedevice":
+                        {
+                            // The device given an account's token becomes that account's device.
+                            string token = requestNode["data"]["activate_token"].Value;
+                            if (token.StartsWith(ACTIVATE_PREFIX, StringComparison.Ordinal))
+                            {
+                                string id = token.Substring(ACTIVATE_PREFIX.Length);
+                                data["user_id"] = new JSONData(long.Parse(id));
+                                data["uuid"] = UUID_PREFIX + id;
+                                data["session"] = SESSION_PREFIX + id;
+                            }
+                        }
                         break;
                     case "/gacha/gold":
                     case "/gacha/eventcoin":
@@ -242,12 +502,13 @@ namespace GameServer
                                 for (int i = 0; i < times; i++) { drawn.Add(JSON.Parse(cards[i % cards.Count].ToString())); }
                                 data["card"] = drawn;
                             }
+                            Receive(me, data["card"]);
                         }
                         break;
                     case "/cardbox/detail":
                         {
                             // The card's skills as the box holds them.
-                            JSONNode card = BoxCard(requestNode["data"]["card_uqid"].Value);
+                            JSONNode card = BoxCard(requestNode["data"]["card_uqid"].Value, me);
                             if (card != null)
                             {
                                 if (card["skill1"] != null) { data["skill1"] = card["skill1"]; }
@@ -259,7 +520,7 @@ namespace GameServer
                         {
                             // The base card of the box with the exp and plus values the materials give.
                             JSONNode request = requestNode["data"];
-                            JSONNode card = BoxCard(request["base_card_uqid"].Value);
+                            JSONNode card = BoxCard(request["base_card_uqid"].Value, me);
                             if (card != null)
                             {
                                 data["exp_before"].AsInt = card["exp"].AsInt;
@@ -279,12 +540,16 @@ namespace GameServer
                         break;
                     case "/cardbox/sale":
                         {
-                            // The gold of the cards sold, at their sale prices in the box.
+                            // The gold of the cards sold, at their sale prices in the box; a protected card is not sold.
                             JSONNode sold = requestNode["data"]["card_uqid"];
                             double gold = data["gold_before"].AsDouble;
                             foreach (JSONNode uqid in sold.Count > 0 ? sold.Childs : new[] { sold })
                             {
-                                JSONNode card = BoxCard(uqid.Value);
+                                if (mProtected.Contains(me + " " + uqid.Value)) { return "errors.salecard.includeprotected"; }
+                            }
+                            foreach (JSONNode uqid in sold.Count > 0 ? sold.Childs : new[] { sold })
+                            {
+                                JSONNode card = BoxCard(uqid.Value, me);
                                 if (card != null) { gold += card["sale_price"].AsDouble; }
                             }
                             data["gold_after"].AsDouble = gold;
@@ -313,7 +578,125 @@ namespace GameServer
                                 }
                             }
                             data["card"] = bought;
+                            Receive(me, bought);
                             data[coin + "_after"].AsDouble = data[coin + "_before"].AsDouble - price;
+                        }
+                        break;
+                    case "/reversecoinshop/buyevoitem":
+                        {
+                            // The evolution items asked of the shop's list, each count raised by the number bought, for their price.
+                            var bought = new JSONArray();
+                            double price = 0;
+                            foreach (JSONNode asked in requestNode["data"]["evoitem"].Childs)
+                            {
+                                foreach (JSONNode goods in DataFile("reversecoinshop/evoitemlist")["evoitem"].Childs)
+                                {
+                                    if (goods["goods_id"].Value != asked["goods_id"].Value) { continue; }
+                                    JSONNode item = JSON.Parse(goods.ToString());
+                                    item["count_before"].AsInt = goods["count"].AsInt;
+                                    item["count_after"].AsInt = goods["count"].AsInt + asked["buy_count"].AsInt;
+                                    bought.Add(item);
+                                    price += goods["price"].AsDouble * asked["buy_count"].AsInt;
+                                }
+                            }
+                            data["evoitem"] = bought;
+                            data["reverse_coin_after"].AsDouble = data["reverse_coin_before"].AsDouble - price;
+                        }
+                        break;
+                    case "/eventcoinshop/buygoods":
+                        {
+                            // The goods asked of the event's shop list (cards: a copy each), for their price.
+                            var bought = new JSONArray();
+                            double price = 0;
+                            foreach (JSONNode asked in requestNode["data"]["goods"].Childs)
+                            {
+                                foreach (JSONNode goods in DataFile("eventcoinshop/goodslist")["goods"].Childs)
+                                {
+                                    if (goods["goods_id"].Value != asked["goods_id"].Value) { continue; }
+                                    for (int i = 0; goods["goods_type"].Value == "card" && i < asked["buy_count"].AsInt; i++)
+                                    {
+                                        JSONNode card = JSON.Parse(goods.ToString());
+                                        card["card_uqid"] = "e" + goods["goods_id"].Value + "-" + i;
+                                        bought.Add(card);
+                                    }
+                                    price += goods["price"].AsDouble * asked["buy_count"].AsInt;
+                                }
+                            }
+                            if (bought.Count > 0)
+                            {
+                                data["card"] = bought;
+                                Receive(me, bought);
+                            }
+                            data["event_coin_after"].AsDouble = data["event_coin_before"].AsDouble - price;
+                        }
+                        break;
+                    case "/evoitembox/sale":
+                        {
+                            // The evolution items sold, each count lowered by the number sold, for their sale prices.
+                            var sold = new JSONArray();
+                            double gold = data["gold_before"].AsDouble;
+                            foreach (JSONNode asked in requestNode["data"]["evoitem"].Childs)
+                            {
+                                foreach (JSONNode item in DataFile("evoitembox/list")["evoitem"].Childs)
+                                {
+                                    if (item["evoitem_id"].Value != asked["evoitem_id"].Value) { continue; }
+                                    int count = asked["sale_count"].AsInt;
+                                    if (count > item["count"].AsInt) { return "errors.saleevoitem.shortcount"; }
+                                    JSONNode after = JSON.Parse(item.ToString());
+                                    after["count_before"].AsInt = item["count"].AsInt;
+                                    after["count_after"].AsInt = item["count"].AsInt - count;
+                                    sold.Add(after);
+                                    gold += item["sale_price"].AsDouble * count;
+                                }
+                            }
+                            data["evoitem"] = sold;
+                            data["gold_after"].AsDouble = gold;
+                        }
+                        break;
+                    case "/reversecoinshop/buyevent":
+                        {
+                            // The event asked of the shop's list, for its price.
+                            foreach (JSONNode goods in DataFile("reversecoinshop/eventlist")["event"].Childs)
+                            {
+                                if (goods["goods_id"].Value == requestNode["data"]["event_goods_id"].Value)
+                                {
+                                    data["reverse_coin_after"].AsDouble = data["reverse_coin_before"].AsDouble - goods["price"].AsDouble;
+                                }
+                            }
+                        }
+                        break;
+                    case "/pvpbattle/start":
+                        // Each battle its own number (the host starts it; the guest learns it over the socket).
+                        data["pvp_battle_no"] = BATTLE_NO_PREFIX + (++mPvPBattles);
+                        break;
+                    case "/pvpbattle/regist":
+                        {
+                            // The result the player sends, once a side: the second side must send the other result.
+                            string battle = requestNode["data"]["pvp_battle_no"].Value;
+                            string result = requestNode["data"]["result"].Value;
+                            string first;
+                            if (mPvPResults.TryGetValue(battle, out first) && first != me + " " + result && first.EndsWith(" " + result, StringComparison.Ordinal))
+                            {
+                                return "errors.regist.conflictresult";
+                            }
+                            mPvPResults[battle] = me + " " + result;
+                            data["pvp_battle_no"] = battle;
+                        }
+                        break;
+                    case "/pvpbattle/quicksearchleave":
+                    case "/pvpbattle/custombattleleave":
+                    case "/pvpbattle/classmatchleave":
+                    case "/pvpbattle/colosseumleave":
+                    case "/pvpbattle/cupleave":
+                    case "/pvpbattle/bwmatchleave":
+                        {
+                            // The asker stops searching (or was matched and has left the search): no longer waiting nor matched there.
+                            string kind = path.Substring(0, path.Length - "leave".Length) + " ";
+                            mMatched.RemoveWhere(mark => mark.StartsWith(kind, StringComparison.Ordinal) && mark.EndsWith(" " + me, StringComparison.Ordinal));
+                            foreach (var entry in new List<KeyValuePair<string, string>>(mWaiting))
+                            {
+                                if (entry.Key.StartsWith(kind, StringComparison.Ordinal) && entry.Value == me) { mWaiting.Remove(entry.Key); }
+                            }
                         }
                         break;
                     case "/pvpbattle/quicksearch":
@@ -323,11 +706,17 @@ namespace GameServer
                     case "/pvpbattle/cup":
                     case "/pvpbattle/bwmatch":
                         {
-                            // Each matching pairs its own searchers.
+                            // Each matching pairs its own searchers (a custom battle's, those of its room). A search
+                            // without a ticket is a new one: the asker's earlier match of that kind is over.
+                            string match = path + " " + (requestNode != null ? requestNode["data"]["custom_battle_id"].Value : string.Empty);
                             string opponent;
                             string waiting;
-                            mWaiting.TryGetValue(path, out waiting);
-                            if (me != null && mMatched.Remove(path + " " + me))
+                            mWaiting.TryGetValue(match, out waiting);
+                            if (requestNode == null || requestNode["data"]["ticket"] == null)
+                            {
+                                mMatched.Remove(match + " " + me);
+                            }
+                            if (me != null && mMatched.Contains(match + " " + me))
                             {
                                 // The waiting one is reached by the other's invitation, not by its poll.
                                 opponent = null;
@@ -335,12 +724,12 @@ namespace GameServer
                             else if (waiting != null && waiting != me)
                             {
                                 opponent = waiting;
-                                mMatched.Add(path + " " + waiting);
-                                mWaiting.Remove(path);
+                                mMatched.Add(match + " " + waiting);
+                                mWaiting.Remove(match);
                             }
                             else
                             {
-                                mWaiting[path] = me;
+                                mWaiting[match] = me;
                                 opponent = null;
                             }
                             if (opponent == null)
@@ -360,10 +749,18 @@ namespace GameServer
                     var deck = new JSONArray();
                     foreach (JSONNode uqid in DataFile("deck/list")["deck"]["list"][0]["card_uqid"].Childs)
                     {
-                        JSONNode card = BoxCard(uqid.Value);
+                        JSONNode card = BoxCard(uqid.Value, me);
                         if (card != null) { deck.Add(card); }
                     }
                     data["card"] = deck;
+                }
+                // Each reply that tells the user's tutorial flags tells the ones kept for the user.
+                if (data["tutorial_status"] != null || data["user"]["tutorial_status"] != null)
+                {
+                    string tutorials;
+                    if (!mTutorials.TryGetValue(me ?? string.Empty, out tutorials)) { tutorials = DataFile("member/getuserdata")["tutorial_status"].Value; }
+                    if (data["tutorial_status"] != null) { data["tutorial_status"] = tutorials; }
+                    if (data["user"]["tutorial_status"] != null) { data["user"]["tutorial_status"] = tutorials; }
                 }
                 FirstPlayStatus status;
                 if (me != null && mFirstPlay.TryGetValue(me, out status))
@@ -372,6 +769,7 @@ namespace GameServer
                     if (next > status) { mFirstPlay[me] = status = next; }
                     data[FIRST_PLAY_KEY] = new JSONData((int)status);
                 }
+                return null;
             }
         }
 
@@ -411,16 +809,55 @@ namespace GameServer
 
         /// <summary>
         /// A copy of the card of the player's card box (the box of deck/list's data file, the one
-        /// the client shows) with that card_uqid, or null.
+        /// the client shows, and the cards the user has drawn or bought since) with that card_uqid, or null.
         /// </summary>
-        private JSONNode BoxCard(string uqid)
+        private JSONNode BoxCard(string uqid, string user)
         {
             if (string.IsNullOrEmpty(uqid)) { return null; }
             foreach (JSONNode card in DataFile("deck/list")["card_box"]["card"].Childs)
             {
                 if (card["card_uqid"].Value == uqid) { return JSON.Parse(card.ToString()); }
             }
+            JSONNode received;
+            return mReceived.TryGetValue(user + " " + uqid, out received) ? JSON.Parse(received.ToString()) : null;
+        }
+
+        /// <summary>Puts the name and comment the user has given over a user node.</summary>
+        private void Profile(string user, JSONNode node)
+        {
+            JSONClass profile;
+            if (!mProfiles.TryGetValue(user ?? string.Empty, out profile)) { return; }
+            foreach (var key in profile.Keys) { node[key] = profile[key].Value; }
+        }
+
+        /// <summary>The mission of mission/list with the request's type and id (a copy), or null.</summary>
+        private JSONNode Mission(JSONNode request)
+        {
+            foreach (JSONNode listed in DataFile("mission/list")[request["type"].Value]["mission"].Childs)
+            {
+                if (listed["id"].Value == request["id"].Value) { return listed; }
+            }
             return null;
+        }
+
+        /// <summary>Puts the user's progress of a mission over it: achieved (count reached) or its reward received.</summary>
+        private void MissionState(string user, string type, JSONNode mission)
+        {
+            int state;
+            if (mMissions.TryGetValue(user + " " + type + " " + mission["id"].Value, out state))
+            {
+                mission["status"].AsInt = state;
+                mission["cnt"].AsInt = mission["clear_cnt"].AsInt;
+            }
+        }
+
+        /// <summary>Keeps the cards a user has drawn or bought, as their box now holds them.</summary>
+        private void Receive(string user, JSONNode cards)
+        {
+            foreach (JSONNode card in cards.Childs)
+            {
+                mReceived[user + " " + card["card_uqid"].Value] = JSON.Parse(card.ToString());
+            }
         }
 
         /// <summary>The data of a path's data file as it stands (an empty object without the file).</summary>
@@ -457,8 +894,8 @@ namespace GameServer
             return JSON.Parse(value);
         }
 
-        /// <summary>Replaces the "@request.", "@now" and "@ws" strings of the data file.</summary>
-        private static JSONNode Fill(JSONNode node, JSONNode requestData, string socketUrl)
+        /// <summary>Replaces the "@request.", "@now", "@today", "@ws" and "@server" strings of the data file.</summary>
+        private JSONNode Fill(JSONNode node, JSONNode requestData, string socketUrl)
         {
             if (node is JSONClass)
             {
@@ -479,6 +916,15 @@ namespace GameServer
                 return result;
             }
             string text = node.Value;
+            if (text == TODAY_MARK)
+            {
+                // The game's day ("yyyyMMdd"), as the client's own clock reckons it.
+                return new JSONData(DateTimeUtils.ToJapaneaseDateTime(Now()).ToString("yyyyMMdd"));
+            }
+            if (text != null && text.StartsWith(SERVER_MARK, StringComparison.Ordinal))
+            {
+                return new JSONData(Url + text.Substring(SERVER_MARK.Length));
+            }
             if (text != null && text.StartsWith(SOCKET_MARK, StringComparison.Ordinal))
             {
                 return new JSONData(socketUrl + text.Substring(SOCKET_MARK.Length));

@@ -147,6 +147,8 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => {
                     game = CurrentGame() ?? game;
                     if (BattleState.CurrentState is BattleEndState) { return true; }
+                    // A side that can't move: the game's pass dialog, closed as the player does.
+                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
                     Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
@@ -191,6 +193,7 @@ namespace ReversiD.Tests
                 }
             }
             Game.Tap("TAB_PVP_BATTLE");
+            Game.ClosePopupsUntil("vs_cpu_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("vs_cpu_btn"), 20), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
         }
     }

@@ -96,6 +96,19 @@ namespace ReversiD.Tests
             TapObject(bg, "card-detail-background");
         }
 
+        /// <summary>The child of that name under the container, at any depth.</summary>
+        private static DisplayObject Named(DisplayObjectContainer container, string name)
+        {
+            for (int i = 0; i < container.numChildren; i++)
+            {
+                var child = container.getChildAt(i);
+                if (child.name == name) { return child; }
+                var inner = child is DisplayObjectContainer ? Named((DisplayObjectContainer)child, name) : null;
+                if (inner != null) { return inner; }
+            }
+            return null;
+        }
+
         private static DisplayObject Listening(DisplayObject d)
         {
             if (d.hasEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN)) { return d; }
@@ -225,6 +238,67 @@ namespace ReversiD.Tests
             BackHome();
         }
 
+        // Job 6: the deck menu's "save to the deck storage": the player types a comment and saves deck 01;
+        // /stockdeck/save stores it, and the deck storage lists one deck more: deck 01's name with
+        // the comment typed, holding deck 01's cards.
+        [Fact]
+        public void DeckSaveStoresTheDeckWithTheTypedComment()
+        {
+            OpenDeckMenu();
+            try
+            {
+                var deckName = Game.ServerData("/deck/list")["deck"]["list"][0]["name"].Value;
+                int stored = Game.ServerData("/stockdeck/list")["stock_deck_list"].Count;
+                var menu = Shown<ScrollView>().Last();
+                for (int step = 1; step <= 6 && !Game.Shows("保存到編組倉庫"); step++)
+                {
+                    menu.ScrollY = menu.MinScrollY * step / 6;
+                    Game.RunFor(0.5);
+                }
+                Game.Tap("保存到編組倉庫");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc") && Game.Shows("保存"), 10), "no comment input:\n" + Game.Texts);
+
+                // Typing: a tap on the field opens the device keyboard; the player types and closes it.
+                const string typed = "速攻用";
+                Game.Tap("input_mc");
+                var input = Shown<InputTextView>().Last();
+                var keyboard = (UnityEngine.TouchScreenKeyboard)typeof(InputTextView).GetField("mKeyboard", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(input);
+                keyboard.text = typed;
+                keyboard.active = false;
+                Assert.True(Game.RunUntil(() => input.Text == typed, 5), "typed comment not in the field");
+                Game.Tap("保存");
+                Assert.True(Game.RunUntil(() => Game.Shows("已將此編組保存至編組倉庫。"), 10), "not saved:\n" + Game.Texts);
+                Game.Tap("關閉");
+
+                // The storage, from the deck menu's load row: one deck more, the one saved with its comment.
+                Game.Tap("menu_btn");
+                menu = Shown<ScrollView>().Last();
+                for (int step = 1; step <= 6 && !Game.Shows("從編組倉庫讀取"); step++)
+                {
+                    menu.ScrollY = menu.MinScrollY * step / 6;
+                    Game.RunFor(0.5);
+                }
+                Game.Tap("從編組倉庫讀取");
+                Assert.True(Game.RunUntil(() => Game.Shows(typed) && Game.Shows((stored + 1) + "/100"), 20), "saved deck not in the storage:\n" + Game.Texts);
+                // The new row: the deck's name over the comment typed.
+                var texts = Game.Texts.Split('\n').ToList();
+                Assert.Equal(deckName, texts[texts.IndexOf(typed) - 1]);
+                // Its detail holds the cards of deck 01.
+                Game.Tap(typed);
+                Assert.True(Game.RunUntil(() => Shown<StockDeckView>().Any(), 20), "no stored deck detail:\n" + Game.Texts);
+                Game.RunFor(1);
+                var inDetail = new List<CardThumbnail>();
+                Collect(Shown<StockDeckView>().Last(), inDetail);
+                var deck = Game.ServerData("/deck/list")["deck"]["list"][0]["card_uqid"].Childs.Select(u => u.Value).OrderBy(u => u);
+                Assert.Equal(deck, inDetail.Where(t => t.Card != null).Select(t => t.Card.UqId).Distinct().OrderBy(u => u));
+            }
+            finally
+            {
+                if (Stage.VisibleNames().Contains("close_btn")) { Game.Tap("close_btn"); Game.RunFor(1); }
+                BackHome();
+            }
+        }
+
         // Job 7: power-up: the player picks a base card and a reinforce card as material, and runs it;
         // /cardbox/powerup gives the base card the exp its material is worth (the game's own
         // reckoning from the server's power-up check), and the material leaves the card box.
@@ -324,6 +398,217 @@ namespace ReversiD.Tests
             BackHome();
         }
 
+        // Job 7: protect and favourite: the player protects one card in its detail (/cardbox/protect) and
+        // picks another as a favourite from the menu (/cardbox/setfavorite); the sale box then refuses
+        // both, the first as protected, the second as a favourite.
+        [Fact]
+        public void ProtectedAndFavouriteCardsAreKeptFromSale()
+        {
+            Game.StartAtHome();
+            var favourites = UserManager.Instance.User.Favorite.ToList();
+            string protectedId = null;
+            try
+            {
+                // Two cards the sale box would take now.
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sale_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("sale_btn");
+                Assert.True(Game.RunUntil(() => Thumbnails().Count(t => t.DisableReason == CardDisableReason.OK) >= 2, 20), "no sale box:\n" + Game.Texts);
+                var chosen = Thumbnails().Where(t => t.DisableReason == CardDisableReason.OK).Select(t => t.Card.UqId).Distinct().Take(2).ToList();
+                string toProtect = chosen[0], toFavour = chosen[1];
+
+                // Protect: the card's detail from the possession box, its protect button.
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("possessionCard_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("possessionCard_btn");
+                Assert.True(Game.RunUntil(() => Thumbnails().Any(t => t.Card.UqId == toProtect), 20), "no possession box:\n" + Game.Texts);
+                TapCard(Thumbnails().First(t => t.Card.UqId == toProtect));
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("protect_btn"), 20), "no card detail:\n" + Game.Texts);
+                Game.RunFor(1);
+                Game.Tap("protect_btn");
+                protectedId = toProtect;
+                Assert.True(Game.RunUntil(() => Thumbnails().Any(t => t.Card.UqId == toProtect && t.Card.IsProtect), 10), "card not protected");
+                CloseCardDetail();
+
+                // Favourite: the menu's favourite selection.
+                TapTab(TabContent.MENU);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_Favorite"), 20), "no menu:\n" + Game.Texts);
+                Game.Tap("MenuCellLabel_Favorite");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("decision_btn") && Thumbnails().Any(t => t.Card.UqId == toFavour), 20), "no favourite selection:\n" + Game.Texts);
+                var favour = Thumbnails().First(t => t.Card.UqId == toFavour);
+                TapCard(favour);
+                Assert.True(Game.RunUntil(() => favour.Checked, 5), "favourite not checked");
+                Game.Tap("decision_btn");
+                Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("decision_btn"), 10), "favourites not saved:\n" + Game.Texts);
+
+                // The sale box now refuses both.
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sale_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("sale_btn");
+                Assert.True(Game.RunUntil(() => Thumbnails().Any(t => t.Card.UqId == toFavour), 20), "no sale box:\n" + Game.Texts);
+                Game.RunFor(1);
+                Assert.Equal(CardDisableReason.PROTECTED, Thumbnails().First(t => t.Card.UqId == toProtect).DisableReason);
+                Assert.Equal(CardDisableReason.FAVORITE, Thumbnails().First(t => t.Card.UqId == toFavour).DisableReason);
+            }
+            finally
+            {
+                // Leave the box as it was for the tests after this one.
+                if (protectedId != null)
+                {
+                    var unprotect = new CardBoxProtectAPI(UserManager.Instance.Session);
+                    bool done = false;
+                    unprotect.RegisterCallback((api, uqid, on) => done = true, (api, error) => done = true);
+                    unprotect.Send(protectedId, false);
+                    Game.RunUntil(() => done, 10);
+                }
+                UserManager.Instance.ChangeFavorites(favourites);
+                if (Stage.VisibleNames().Contains("close_btn")) { Game.Tap("close_btn"); }
+                BackHome();
+            }
+        }
+
+        // Job 7: the helper card: the player picks another card of the god tribe as the helper shown to
+        // friends; /cardbox/sethelper is sent and the helper list shows the card chosen.
+        [Fact]
+        public void HelperCardSetShowsTheChosenCard()
+        {
+            Game.StartAtHome();
+            var before = UserManager.Instance.User.Helper[Tribe.GOD];
+            try
+            {
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("helper_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("helper_btn");
+                // The first row is the god tribe's; its button changes the helper.
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("btn_mc"), 20), "no helper list:\n" + Game.Texts);
+                Game.Tap("btn_mc");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Any(), 20), "no helper card box:\n" + Game.Texts);
+                var chosen = Thumbnails().First(t => before == null || t.Card.UqId != before.UqId);
+                var card = chosen.Card;
+                TapCard(chosen);
+                Assert.True(Game.RunUntil(() => chosen.Checked, 5), "card not chosen");
+                Game.Tap("complete_btn");
+                Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("complete_btn") && Game.Shows(card.Name_JP) && Game.Shows(card.HP.ToString()), 20), "chosen helper not shown:\n" + Game.Texts);
+                Assert.Equal(card.UqId, UserManager.Instance.User.Helper[Tribe.GOD].UqId);
+            }
+            finally
+            {
+                BackHome();
+            }
+        }
+
+        // Job 7: sorting the card box: the player picks "HP順" in the possession box's sort menu; the box
+        // then shows its cards highest HP first.
+        [Fact]
+        public void CardBoxSortsByTheChosenOrder()
+        {
+            Game.StartAtHome();
+            try
+            {
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("possessionCard_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("possessionCard_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sort_btn") && Thumbnails().Count > 1, 20), "no possession box:\n" + Game.Texts);
+                ChooseSort("HP順");
+                Assert.True(Game.RunUntil(() => Game.Shows("HP順") && !Stage.VisibleNames().Contains("complete_btn"), 10), "sort not chosen:\n" + Game.Texts);
+                Game.RunFor(1);
+                var hps = Thumbnails().GroupBy(t => t.Index).OrderBy(g => g.Key).Select(g => g.First().Card.HP).ToList();
+                Assert.True(hps.Count > 1, "no cards shown");
+                Assert.Equal(hps.OrderByDescending(h => h), hps);
+            }
+            finally
+            {
+                // Back to the order the other tests start from.
+                if (Stage.VisibleNames().Contains("sort_btn") && !Game.Shows("取得順")) { ChooseSort("取得順"); }
+                BackHome();
+            }
+        }
+
+        // Job 7: filtering the card box: the player checks the god tribe in the possession box's filter
+        // menu; the box then shows the god cards only, all of them.
+        [Fact]
+        public void CardBoxFiltersByTheChosenTribe()
+        {
+            Game.StartAtHome();
+            bool filtered = false;
+            try
+            {
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("possessionCard_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("possessionCard_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("filter_btn") && Thumbnails().Count > 1, 20), "no possession box:\n" + Game.Texts);
+                Game.RunFor(1);
+                var gods = Thumbnails().Where(t => t.Card.Tribe == Tribe.GOD).Select(t => t.Card.UqId).Distinct().OrderBy(u => u).ToList();
+                Game.Tap("filter_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("屬性"), 10), "no filter menu:\n" + Game.Texts);
+                Game.Tap("屬性");
+                Assert.True(Game.RunUntil(() => Game.Shows("神屬性"), 10), "no tribe filter:\n" + Game.Texts);
+                Game.Tap("神屬性");
+                Game.Tap("complete_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("屬性") && Stage.VisibleNames().Contains("reset_btn"), 10), "not back at the filter menu:\n" + Game.Texts);
+                Game.Tap("complete_btn");
+                filtered = true;
+                Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("complete_btn"), 10), "filter not closed:\n" + Game.Texts);
+                Game.RunFor(1);
+                Assert.Equal(gods, Thumbnails().Select(t => t.Card.UqId).Distinct().OrderBy(u => u));
+            }
+            finally
+            {
+                // Back to the whole box for the tests after this one.
+                if (filtered && Stage.VisibleNames().Contains("filter_btn"))
+                {
+                    Game.Tap("filter_btn");
+                    if (Game.RunUntil(() => Stage.VisibleNames().Contains("reset_btn"), 10)) { Game.Tap("reset_btn"); Game.Tap("complete_btn"); }
+                }
+                BackHome();
+            }
+        }
+
+        /// <summary>The box header's sort menu: the player swipes its rows to the sort and picks it.</summary>
+        private static void ChooseSort(string label)
+        {
+            Game.Tap("sort_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn"), 10), "no sort menu:\n" + Game.Texts);
+            var menu = Shown<ScrollView>().Last();
+            for (int step = 0; step <= 10 && !Game.Shows(label); step++)
+            {
+                menu.ScrollY = menu.MinScrollY * step / 10;
+                Game.RunFor(0.3);
+            }
+            Game.Tap(label);
+            Game.Tap("complete_btn");
+        }
+
+        // Job 7: the evolution-item box: the player sells one of an item; /evoitembox/sale pays its sale
+        // price, and the completion tells the item and the gold.
+        [Fact]
+        public void EvoItemSaleGivesTheItemsPrice()
+        {
+            Game.StartAtHome();
+            try
+            {
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("evolutionBox_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("evolutionBox_btn");
+                var items = Game.ServerData("/evoitembox/list")["evoitem"].Childs.ToList();
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sale_btn") && items.All(i => Game.Shows(i["evoitem_name"].Value)), 20), "no evolution items:\n" + Game.Texts);
+                Game.Tap("sale_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("販賣") && Game.Shows("進化道具販售"), 10), "no sale dialog:\n" + Game.Texts);
+                Game.Tap("販賣");
+                System.Func<JSONNode, string> done = i => i["evoitem_name"].Value + "1個、以合計" + i["sale_price"].Value + "金幣賣出了。";
+                Assert.True(Game.RunUntil(() => items.Any(i => Game.Shows(done(i))), 20), "no sale result:\n" + Game.Texts);
+                var sold = items.First(i => Game.Shows(done(i)));
+                // The server added that price to the gold it holds.
+                long goldBefore = Game.ServerData("/evoitembox/sale")["gold_before"].AsInt;
+                Assert.True(Game.RunUntil(() => UserManager.Instance.User.Gold == goldBefore + sold["sale_price"].AsInt, 5), "gold " + UserManager.Instance.User.Gold + ", expected " + (goldBefore + sold["sale_price"].AsInt));
+                Game.Tap("關閉");
+            }
+            finally
+            {
+                BackHome();
+            }
+        }
+
         // Job 7: the card box top shows the power-up bonus the server has on now.
         [Fact]
         public void CardBoxTopShowsThePowerUpBonus()
@@ -336,35 +621,35 @@ namespace ReversiD.Tests
             BackHome();
         }
 
-        // Job 8: on the gacha tab, a draw of the gacha chosen from the server's list, as many times as
-        // asked, comes back with as many cards, the ones the server drew.
+        // Job 8: on the gacha tab, the player draws the gold gacha once and confirms; /gacha/gold is sent,
+        // the capsule machine plays, and the result shows the detail of the card the server drew.
         [Fact]
-        public void GachaDrawReturnsTheDrawnCards()
+        public void GachaDrawShowsTheDrawnCard()
         {
             Game.StartAtHome();
-            TapTab(TabContent.GACHA);
-            var gold = Game.ServerData("/gacha/list")["gacha"].Childs.First(g => g["type"].Value == "gold");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GachaTopViewGold") && Game.Shows("x " + gold["price"].Value), 20), "no gacha top view:\n" + Game.Texts);
+            try
+            {
+                TapTab(TabContent.GACHA);
+                var gold = Game.ServerData("/gacha/list")["gacha"].Childs.First(g => g["type"].Value == "gold");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GachaTopViewGold") && Game.Shows("x " + gold["price"].Value), 20), "no gacha top view:\n" + Game.Texts);
+                // The gold gacha's own one-draw button (every gacha plate has one of that name).
+                var plate = Shown<GoldGachaPlateView>().Last();
+                TapObject(Named(plate, "exec_1_btn"), "gold-exec_1_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("確定使用" + gold["price"].Value + "金幣") && Game.Shows("是"), 10), "no draw confirmation:\n" + Game.Texts);
+                Game.Tap("是");
 
-            MutableGachaListModel list = null;
-            var listApi = new GachaListAPI(UserManager.Instance.Session);
-            listApi.RegisterCallback((api, model) => list = model, (api, error) => Assert.Fail(error.ToString()));
-            listApi.Send();
-            Assert.True(Game.RunUntil(() => list != null, 20), "no gacha list");
-
-            var chosen = list[0];
-            ImmutableGachaResultModel result = null;
-            var draw = new GachaGoldAPI(UserManager.Instance.Session);
-            draw.RegisterCallback((api, model) => result = model, (api, error) => Assert.Fail(error.ToString()));
-            const int times = 2;
-            draw.Send(chosen, times);
-            Assert.True(Game.RunUntil(() => result != null, 20), "no gacha result");
-
-            Assert.Equal(chosen.Id, result.Gacha.Id);
-            var served = Game.ServerData("/gacha/gold")["card"].Childs.Select(c => c["card_uqid"].Value).ToList();
-            var drawn = Enumerable.Range(0, times).Select(i => served[i % served.Count]).ToList();
-            Assert.Equal(drawn, result.Cards.Select(c => c.UqId).ToList());
-            BackHome();
+                // One draw: the server gives the first card of its list.
+                var drawn = Game.ServerData("/gacha/gold")["card"][0];
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView") && Game.Shows(drawn["name"].Value) && Game.Shows("No." + drawn["card_reference_no"].Value), 90), "no drawn card's detail:\n" + Game.Texts);
+                Assert.Contains("轉蛋 結果", Game.Texts);
+                Game.RunFor(1);
+                CloseCardDetail();
+                Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("CardDetailView") && Stage.VisibleNames().Contains("exec_1_btn"), 20), "not back at the gacha top:\n" + Game.Texts);
+            }
+            finally
+            {
+                BackHome();
+            }
         }
 
         // Job 9: the shop tab shows the shop built from the server's shop status.
@@ -404,6 +689,45 @@ namespace ReversiD.Tests
             Game.RunFor(1);
             if (Game.Shows("關閉")) { Game.Tap("關閉"); }
             BackHome();
+        }
+
+        // Job 9: the evolution-item shop: the player exchanges reverse coins for two of an item, typing
+        // the count; /reversecoinshop/buyevoitem takes twice the item's price, and the completion tells
+        // the item, the count and the total.
+        [Fact]
+        public void EvoItemShopExchangesTheCountTyped()
+        {
+            Game.StartAtHome();
+            try
+            {
+                TapTab(TabContent.SHOP);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("evoItem_btn"), 20), "no shop top view:\n" + Game.Texts);
+                Game.Tap("evoItem_btn");
+                var goods = Game.ServerData("/reversecoinshop/evoitemlist")["evoitem"].Childs.ToList();
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("purchase_btn") && goods.All(g => Game.Shows(g["evoitem_name"].Value)), 20), "no evolution items:\n" + Game.Texts);
+                Game.Tap("purchase_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("交換") && Stage.VisibleNames().Contains("input_mc"), 10), "no exchange dialog:\n" + Game.Texts);
+
+                // The count, typed on the device keyboard.
+                Game.Tap("input_mc");
+                var input = Shown<InputTextView>().Last();
+                var keyboard = (UnityEngine.TouchScreenKeyboard)typeof(InputTextView).GetField("mKeyboard", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(input);
+                keyboard.text = "2";
+                keyboard.active = false;
+                Assert.True(Game.RunUntil(() => input.Text == "2", 5), "count not typed");
+                Game.Tap("交換");
+
+                System.Func<JSONNode, string> done = g => "以合計" + (g["price"].AsInt * 2) + "逆転幣交換了" + g["evoitem_name"].Value + "2個。";
+                Assert.True(Game.RunUntil(() => goods.Any(g => Game.Shows(done(g))), 20), "no exchange result:\n" + Game.Texts);
+                var bought = goods.First(g => Game.Shows(done(g)));
+                long coinsAfter = Game.ServerData("/reversecoinshop/buyevoitem")["reverse_coin_before"].AsInt - bought["price"].AsInt * 2;
+                Assert.True(Game.RunUntil(() => UserManager.Instance.User.ReverseCoin == coinsAfter, 5), "reverse coins " + UserManager.Instance.User.ReverseCoin + ", expected " + coinsAfter);
+                Game.Tap("關閉");
+            }
+            finally
+            {
+                BackHome();
+            }
         }
 
         // Job 9: a purchase with money goes through the payment stand-in, which answers unpaid: the

@@ -44,10 +44,11 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// Job 15: a new device (the server's new member) starts the first play at its intro; the
-        /// intro read to its end is recorded (/member/firstplaylog), which moves the player to the
-        /// intro battle, kept by the server (/member/getuserdata), and the battle scene starts in the
-        /// first-play mode. The old account is then used again, back at home.
+        /// Job 15: a new device (the server's new member) starts the first play at its intro; each
+        /// step's end is recorded (/member/firstplaylog) and moves the player to the next, kept by
+        /// the server (/member/getuserdata): the intro read to its end, the first-play battle
+        /// played by taps to its win, the tribe test, then the how-to battle with the deck the
+        /// tribe's record gave. The old account is then used again, back at home.
         /// </summary>
         [Fact]
         public void Job15_ANewPlayerStartsAtTheIntroAndEachStepIsRecorded()
@@ -88,14 +89,49 @@ namespace ReversiD.Tests
                 Assert.Equal(game.OpponentsRegion, game.Board[move(1)["col"].AsInt, move(1)["row"].AsInt].Region);
                 var first = game.Board[move(1)["col"].AsInt, move(1)["row"].AsInt];
                 Assert.True(first.HasCard && game.OpponentsDeck.AllCards.Any(c => c.UqId == first.Card.UqId), "the enemy's first move holds no card of its deck");
-                // The player's move by taps is not made here: in FIRST_PLAY the backstage's touch
-                // areas get no card (BackstagePresentation.InitializeBackStagePieces skips them).
+                // The player's moves: the first play chooses the card (the backstage's third), the
+                // player's finger goes on the cell its scenario names.
+                var lastTurn = -1;
+                var tries = 0;
+                Assert.True(Game.RunUntil(() => {
+                    game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster ?? game;
+                    if (BattleState.CurrentState is BattleEndState || FirstPlayHelper.Status != FirstPlayStatus.INTRO_BATTLE) { return true; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
+                    var chosen = game.PlayersDeck.BackStage.AllEntries[2].UqId;
+                    int col = move(game.TurnCount)["col"].AsInt, row = move(game.TurnCount)["row"].AsInt;
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[col, row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (turn.EnableInteraction) { return false; }
+                    Assert.Equal(chosen, game.Board[col, row].Card?.UqId);
+                    lastTurn = game.TurnCount;
+                    tries = 0;
+                    return false;
+                }, 120), "the first-play battle did not end at turn " + game.TurnCount);
+                // Won once the enemy's HP ran out, its end recorded (/member/firstplaylog INTRO_BATTLE_END).
+                Assert.Equal(BattleResult.CLEAR, game.Battle.Result);
+                Assert.True(game.OpponentsDeck.CurrentHP <= 0);
+                Assert.True(Game.RunUntil(() => FirstPlayHelper.Status == FirstPlayStatus.TRIBE_TEST, 60), "the battle's end was not recorded: " + FirstPlayHelper.Status);
 
                 // The server keeps the step: the user's data gives it back.
                 bool answered = false;
                 UserManager.Instance.RetrieveUserData(error => answered = true, true);
                 Assert.True(Game.RunUntil(() => answered, 15), "no user data");
-                Assert.Equal(FirstPlayStatus.INTRO_BATTLE, FirstPlayHelper.Status);
+                Assert.Equal(FirstPlayStatus.TRIBE_TEST, FirstPlayHelper.Status);
+
+                // The tribe test (questions skipped), a tribe chosen and confirmed: its end is
+                // recorded with the first deck the server gives, and the how-to battle starts with
+                // that deck.
+                foreach (var name in new[] { "start_btn", "skip_btn", "g713", "ok_btn", "是" })
+                {
+                    Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name) || Game.Shows(name), 60), "no " + name + ": " + string.Join(", ", Stage.VisibleNames()));
+                    Game.Tap(name);
+                }
+                Assert.True(Game.RunUntil(() => FirstPlayHelper.Status == FirstPlayStatus.FIRST_BATTLE_START, 30), "the tribe test's end was not recorded: " + FirstPlayHelper.Status);
+                Assert.True(Game.RunUntil(() => ApplicationSettings.GameMode == GameMode.HOW_TO_BATTLE && (game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster) != null && game.PlayersDeck != null, 60), "no how-to battle");
+                var firstDeck = Game.ServerData("deck/list")["deck"]["list"][0]["card_uqid"].Childs.Select(c => c.Value).OrderBy(id => id).ToArray();
+                Assert.Equal(firstDeck, game.PlayersDeck.AllCards.Select(c => c.UqId).OrderBy(id => id).ToArray());
             }
             finally
             {

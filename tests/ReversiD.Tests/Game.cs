@@ -24,6 +24,16 @@ namespace ReversiD.Tests
 
         public static string DataDir { get { return Path.Combine(Application.streamingAssetsPath, "Jsons/Dev/_DummyAPI"); } }
 
+        /// <summary>
+        /// The game starts before any test runs: a test of the game's classes alone would otherwise make
+        /// AppModel read the server's address before the server stand-in is up.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void StartFirst()
+        {
+            Start();
+        }
+
         public static void Start()
         {
             if (sStarted) { return; }

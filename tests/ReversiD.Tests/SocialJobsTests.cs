@@ -43,26 +43,37 @@ namespace ReversiD.Tests
             return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
+        /// <summary>The home screen with nothing over it (the mission list's rows have mission_btn buttons too).</summary>
+        private static bool AtHome()
+        {
+            var names = Stage.VisibleNames();
+            return names.Contains("BattleTopView") && names.Contains("mission_btn") && !names.Contains("ModalCloseButtonBackable")
+                && !names.Contains("NavigationBar") && !names.Contains("WebViewFooter") && !names.Any(n => n.StartsWith("AlertButton_"));
+        }
+
         /// <summary>Starts the game (once) and waits for the home screen's buttons, past the login bonus.</summary>
         private static void Home()
         {
             Game.StartAtHome();
-            for (int i = 0; i < 30 && !Stage.VisibleNames().Contains("mission_btn"); i++)
+            for (int i = 0; i < 30 && !AtHome(); i++)
             {
                 var names = Stage.VisibleNames();
                 var alertButton = names.FirstOrDefault(n => n.StartsWith("AlertButton_"));
                 if (alertButton != null) { Game.Tap(alertButton); }
                 else if (names.Contains("DailyLoginBonusView")) { Game.Tap("DailyLoginBonusView"); }
-                else if (i > 10 && names.Contains("TAB_PVP_BATTLE")) { Game.Tap("TAB_PVP_BATTLE"); }
+                else if (i > 10) { StepTowardHome(); }
                 Game.RunFor(1);
             }
-            Assert.True(Stage.VisibleNames().Contains("mission_btn"), "no home screen: " + string.Join(", ", Stage.VisibleNames()) + "\n" + Game.Texts);
+            Assert.True(AtHome(), "no home screen: " + string.Join(", ", Stage.VisibleNames()) + "\n" + Game.Texts);
         }
 
         private static void Close(string button)
         {
             Game.Tap(button);
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("mission_btn"), 10), "not back home");
+            if (!Game.RunUntil(() => AtHome(), 10))
+            {
+                GoHome(); // a tap made while the screen was still busy
+            }
         }
 
         // Job 12: the mission list opens from home with each mission of the server's list and its progress.
@@ -86,7 +97,7 @@ namespace ReversiD.Tests
             Close("close_btn");
         }
 
-        // Job 11: the gift box opens from home with the server's gifts.
+        // Job 11: the gift box opens from home with the server's gifts; one received moves to the history.
         [Fact]
         public void GiftBoxListsTheServersGifts()
         {
@@ -98,7 +109,25 @@ namespace ReversiD.Tests
             {
                 Assert.True(Game.Shows(g["title"].Value), Game.Texts);
             }
-            Close("close_btn");
+            // Job 11's history: the gift received leaves the list and shows in the history tab.
+            try
+            {
+                Game.Tap("receive_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Any(n => n.StartsWith("AlertButton_")), 15), Game.Texts);
+                Game.Tap(Stage.VisibleNames().First(n => n.StartsWith("AlertButton_")));
+                Assert.True(Game.RunUntil(() => gifts.Childs.Count(g => !Game.Shows(g["title"].Value)) == 1, 10), Game.Texts);
+                var received = gifts.Childs.First(g => !Game.Shows(g["title"].Value))["title"].Value;
+                for (int i = 0; i < 3 && !Game.Shows(received); i++)
+                {
+                    if (Stage.VisibleNames().Contains("tab_2_btn")) { Game.Tap("tab_2_btn"); } // the history tab (a tap while the list reloads is ignored)
+                    Game.RunUntil(() => Game.Shows(received), 5);
+                }
+                Assert.True(Game.Shows(received), received + "\n" + Game.Texts);
+            }
+            finally
+            {
+                GoHome();
+            }
         }
 
         // Job 10: the friend search from home looks up the typed player id and shows who it found.
@@ -149,6 +178,70 @@ namespace ReversiD.Tests
             Close("TAB_PVP_BATTLE");
         }
 
+        // Job 13: the season report (PvP, class match, season report): the season chosen from the server's list is
+        // shown with each battle record's count, wins and the win rate worked out from them.
+        [Fact]
+        public void SeasonReportShowsTheChosenSeasonsWinRates()
+        {
+            Home();
+            try
+            {
+                Game.Tap("vs_player_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("classMatch_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("classMatch_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("SeasonReportButton"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("SeasonReportButton");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("SelectButtonCell"), 15), string.Join(", ", Stage.VisibleNames()));
+                var season = Game.ServerData("classmatch/report")["season_list"][0]["season"].Value;
+                Game.Tap("SelectButtonCell"); // the first season of the list
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("SeasonReportDetailView"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.RunFor(1);
+                Assert.True(Game.Shows(season.Substring(0, 4) + "." + season.Substring(4)), Game.Texts);
+                foreach (SimpleJSON.JSONNode record in Game.ServerData("classmatch/reportdetail")["battle_record"].Childs)
+                {
+                    int count = record["battle_count"].AsInt, won = record["battle_won_count"].AsInt;
+                    Assert.True(Game.Shows(count.ToString()) && Game.Shows(won.ToString()), Game.Texts);
+                    Assert.True(Game.Shows((100.0 * won / count).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture)), Game.Texts);
+                }
+            }
+            finally
+            {
+                GoHome();
+            }
+        }
+
+        // Job 13: the BW match (PvP list, its event cell): the battle term shows both teams' leaders and win totals of
+        // /bwmatch/info, and its ranking (/bwmatch/ranking) each ranked player with place and wins.
+        [Fact]
+        public void BWMatchRankingShowsTheServersRanking()
+        {
+            Home();
+            try
+            {
+                Game.Tap("vs_player_btn");
+                var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
+                System.Func<BattleAreaCell> cell = () => Find<BattleAreaCell>(root, c => c.stage != null && c.TargetArea is EvdeMex.App.ReversiD.Main.Models.BWMatchAreaModel);
+                Assert.True(Game.RunUntil(() => cell() != null, 15), string.Join(", ", Stage.VisibleNames()));
+                Stage.Tap(cell());
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("ranking_btn") && Stage.VisibleNames().Contains("gauge"), 15), string.Join(", ", Stage.VisibleNames()));
+                var info = Game.ServerData("bwmatch/info");
+                Assert.True(Game.RunUntil(() => Game.Shows(info["w_win_cnt"].AsInt + "W") && Game.Shows(info["b_win_cnt"].AsInt + "W"), 5), Game.Texts);
+                Assert.True(Game.Shows(info["w_leader"]["user_name"].Value) && Game.Shows(info["b_leader"]["user_name"].Value), Game.Texts);
+                Game.Tap("ranking_btn");
+                var ranking = Game.ServerData("bwmatch/ranking")["ranking"].AsArray;
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("BWMatchRankingCell") && Game.Shows(ranking[0]["user_name"].Value), 15), Game.Texts);
+                foreach (SimpleJSON.JSONNode r in ranking)
+                {
+                    Assert.True(Game.Shows(r["user_name"].Value) && Game.Shows(r["ranking"].AsInt.ToString()), Game.Texts);
+                    Assert.True(Game.Shows(r["win_cnt"].AsInt + "W"), Game.Texts);
+                }
+            }
+            finally
+            {
+                GoHome();
+            }
+        }
+
         // Job 16: the Othelloto lottery from home: its confirmation asks the current grade's price, the
         // spin is made and the prize shown is the card of the spin's reply.
         [Fact]
@@ -174,6 +267,129 @@ namespace ReversiD.Tests
             }
             Assert.True(Stage.VisibleNames().Contains("spin_btn"), string.Join(", ", Stage.VisibleNames()));
             Close("back_btn");
+        }
+
+        /// <summary>Opens the missions from home and taps the "go" button of the mission whose link is the given one.</summary>
+        private static void TapMissionLinkingTo(string link)
+        {
+            Game.Tap("mission_btn");
+            var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
+            System.Func<MissionCell> cell = () => Find<MissionCell>(root, c => c.stage != null && c.Mission != null && c.Mission.Link == link);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MissionView"), 15), string.Join(", ", Stage.VisibleNames()));
+            for (int i = 1; i <= 4 && cell() == null; i++)
+            {
+                if (Stage.VisibleNames().Contains("tab_" + i + "_btn")) { Game.Tap("tab_" + i + "_btn"); }
+                Game.RunUntil(() => cell() != null, 3);
+            }
+            Assert.True(cell() != null, Game.Texts);
+            Stage.Tap(Find<DisplayObject>(cell(), b => b.name == "mission_btn"));
+        }
+
+        // Job 12: a mission to read a web page: its button opens the page and the server clears the mission
+        // (/mission/clearmission); the list then shows that mission achieved, its count at its goal.
+        [Fact]
+        public void MissionLinkingToAPageIsClearedWhenOpened()
+        {
+            Home();
+            try
+            {
+                var mission = Game.ServerData("mission/list")["total"]["mission"].Childs.First(m => m["link"].Value.StartsWith("link_to:"));
+                TapMissionLinkingTo(mission["link"].Value);
+                var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
+                System.Func<MissionCell> cell = () => Find<MissionCell>(root, c => c.stage != null && c.Mission != null && c.Mission.Id == mission["id"].AsInt);
+                Assert.True(Game.RunUntil(() => cell() != null && cell().Mission.Status == MissionStatus.ACHIEVE, 15), Game.Texts);
+                Assert.Equal(mission["clear_cnt"].AsInt, cell().Mission.Count);
+                Assert.True(Game.Shows(mission["clear_cnt"].AsInt + "/" + mission["clear_cnt"].AsInt), Game.Texts);
+                Assert.True(Game.Shows(mission["desc"].Value), Game.Texts);
+            }
+            finally
+            {
+                GoHome();
+            }
+        }
+
+        // Job 14: the event barcode (QR code) screen, reached by a mission's link, shows the player's own id and the
+        // expiry of the barcode the server issued (/member/playeridqrcode).
+        [Fact]
+        public void QRCodeScreenShowsThePlayersIdAndTheIssuedCodesExpiry()
+        {
+            Home();
+            try
+            {
+                TapMissionLinkingTo("QR_CODE");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("qrcode_base_mc") && Game.Shows(":"), 15), Game.Texts + string.Join(", ", Stage.VisibleNames()));
+                var user = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.User;
+                Assert.True(Game.Shows(user.DisplayUserUqId.Replace("  ", " ")), Game.Texts);
+                // The reply's expire_time is the server's time + 10 minutes.
+                var expected = EvdeMex.App.ReversiD.Utils.DateTimeUtils.Format24LongFromUnixTime(APIClock.Instance.Now + 600000);
+                var shown = Game.Texts.Split('\n').First(l => l.Length == expected.Length && l.Substring(0, 11) == expected.Substring(0, 11));
+                var apart = System.DateTime.Parse(shown) - System.DateTime.Parse(expected);
+                Assert.True(System.Math.Abs(apart.TotalSeconds) < 30, shown + " vs " + expected);
+            }
+            finally
+            {
+                GoHome();
+            }
+        }
+
+        // Job 14: the device-change code: the change-device page (a mission's link) asks for a code; the code the
+        // server issued (/auth/passcode) is shown with the player's id.
+        [Fact]
+        public void DeviceChangeCodeIsIssuedForThePlayer()
+        {
+            Home();
+            string issued = null;
+            System.Action<string, SimpleJSON.JSONNode> replied = (path, data) => { if (path == "/auth/passcode") { issued = data["passcode"].Value; } };
+            GameServer.Server.Replied += replied;
+            try
+            {
+                TapMissionLinkingTo("WEBVIEW_CHANGE_DEVICE_MENU");
+                Assert.True(Game.RunUntil(() => WebViewObject.Shown != null && Stage.VisibleNames().Contains("WebViewFooter"), 15), string.Join(", ", Stage.VisibleNames()));
+                var page = WebViewObject.Shown;
+                page.CallFromPage("changeDevicePublishPasscord"); // the page's "issue a code" button
+                Assert.True(Game.RunUntil(() => issued != null && Game.Shows(issued), 15), issued + "\n" + Game.Texts);
+                Assert.True(Game.Shows(EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.User.UserId.ToString()), Game.Texts);
+                // Valid for a day from the server's time (passcode_expire).
+                var expires = EvdeMex.App.ReversiD.Utils.DateTimeUtils.Format24LongFromUnixTime(APIClock.Instance.Now + 86400000);
+                Assert.True(Game.Shows(expires.Substring(0, 13)), expires + "\n" + Game.Texts);
+                var alert = Stage.all.Select(st => Find<EvdeMex.App.ReversiD.Alerts.DisplayPasscodeAlert>(st, a => a.stage != null)).First(a => a != null);
+                Stage.Tap(Find<DisplayObject>(alert, b => b.name == "close_btn"));
+                Assert.True(Game.RunUntil(() => !Game.Shows(issued), 10), Game.Texts);
+                // The page's "disconnect Facebook": asked first, then /auth/facebookunlink and its completed alert.
+                page.CallFromPage("hideIndicator"); // the reloaded page's "loaded"
+                Assert.True(Game.RunUntil(() => WebViewObject.Shown == page, 10), "the page is not shown again");
+                page.CallFromPage("changeDeviceDisconnectFacebook");
+                Assert.True(Game.RunUntil(() => Game.Shows("確定解除連動？"), 10), Game.Texts);
+                Stage.Tap(EvdeMex.App.ReversiD.Alerts.AbstractAlert.POSITIVE_LABEL);
+                Assert.True(Game.RunUntil(() => Game.Shows("解除玩家資料與Facebook的連動。"), 10), Game.Texts);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= replied;
+                GoHome();
+            }
+        }
+
+        /// <summary>Back to home from a screen, a modal web view or a pushed menu screen.</summary>
+        private static void GoHome()
+        {
+            for (int i = 0; i < 6 && !AtHome(); i++)
+            {
+                StepTowardHome();
+                Game.RunUntil(() => AtHome(), 3);
+            }
+            Assert.True(AtHome(), "not back home: " + string.Join(", ", Stage.VisibleNames()));
+        }
+
+        /// <summary>One tap toward home: an alert's button, a modal's close button, a screen's back button, the home tab.</summary>
+        private static void StepTowardHome()
+        {
+            var names = Stage.VisibleNames();
+            var alertButton = names.FirstOrDefault(n => n.StartsWith("AlertButton_"));
+            if (alertButton != null) { Stage.Tap(alertButton); }
+            else if (names.Contains("WebViewFooter") || names.Contains("ModalCloseButtonBackable")) { Stage.Tap("close_btn"); }
+            else if (names.Contains("NavigationBar") && names.Contains("back_btn")) { Stage.Tap("back_btn"); }
+            else if (names.Contains("TAB_PVP_BATTLE")) { Stage.Tap("TAB_PVP_BATTLE"); }
         }
 
         // Job 14: the profile (menu, player info) takes a new name typed in its dialog; the server's answer is shown.
@@ -206,7 +422,7 @@ namespace ReversiD.Tests
             Assert.Equal(typed, EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.User.Username);
             Game.Tap("back_btn");
             Game.Tap("TAB_PVP_BATTLE");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("mission_btn"), 10), "not back home");
+            Assert.True(Game.RunUntil(() => AtHome(), 10), "not back home");
         }
     }
 }

@@ -1,6 +1,7 @@
 // Part of the uniSWF stand-in (not uniSWF's code): runs once a frame of the Unity stand-in's loop
-// (HostLoop.FrameUpdate): playing clips move a frame, ENTER_FRAME goes to its listeners, tweens
-// advance by Time.deltaTime.
+// (HostLoop.FrameUpdate): playing clips move a frame, ENTER_FRAME goes to its listeners that are on
+// a live stage (the stage's update drives its display list: an object off the list, or left on the
+// stage of an unloaded scene, gets none), tweens advance by Time.deltaTime.
 using System;
 using System.Collections.Generic;
 using pumpkin.events;
@@ -47,6 +48,8 @@ namespace pumpkin.display
 			foreach (var d in sEnterFrame.ToArray())
 			{
 				if (!sEnterFrame.Contains(d)) { continue; }
+				var shown = d as DisplayObject;
+				if (shown != null && !Stage.IsLive(shown.stage)) { continue; }
 				try
 				{
 					d.dispatchEvent(new CEvent(CEvent.ENTER_FRAME, false));

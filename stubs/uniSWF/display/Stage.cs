@@ -61,6 +61,9 @@ namespace pumpkin.display
 
 		internal void Close() { sStages.Remove(this); }
 
+		/// <summary>True for a stage not closed (its camera not destroyed).</summary>
+		internal static bool IsLive(Stage stage) { return stage != null && sStages.Contains(stage); }
+
 		/// <summary>The stages now live, in the order they were made.</summary>
 		public static IList<Stage> all { get { return sStages.AsReadOnly(); } }
 
@@ -219,9 +222,11 @@ namespace pumpkin.display
 		}
 
 		/// <summary>Taps that very object (for a test holding it, where several share a name): the pointer
-		/// at its centre, MOUSE_DOWN, MOUSE_UP and CLICK on it, and the touch ending there next frame.</summary>
+		/// at its centre, MOUSE_DOWN, MOUSE_UP and CLICK on it (on its topmost part that listens if it doesn't
+		/// itself, as a finger there would hit that part first), and the touch ending there next frame.</summary>
 		public static DisplayObject Tap(DisplayObject target)
 		{
+			if (!Listens(target)) { target = Listener(target) ?? target; }
 			var r = target.getBounds(null);
 			pointerX = r.x + r.width / 2f;
 			pointerY = r.y + r.height / 2f;

@@ -249,11 +249,18 @@ namespace EvdeMex.App.ReversiD.Bridge
         public static void SetHowToBattle(ICardDeck deck, Action callback)
         {
             EvdeMex.App.ReversiD.Battles.Models.QuestEntry.Clear();
-            BattleEnvironment.Instance.Initialize(UserManager.Instance.User.UserId, null);
-            if (callback != null)
+            // The how-to battle is the first stage of the first-play list (/battle/firstplaylist), played with the deck handed over.
+            var api = new FirstPlayListAPI(UserManager.Instance.Session);
+            api.RegisterCallback((sender, list) =>
             {
-                callback();
-            }
+                ModelConvertor.ConvertBattleModel(ImmutableBattleModel.Create(list[0], list[0].GetStageAt(0), deck, null, list[0].BonusList.List));
+                EvdeMex.App.ReversiD.Battles.Models.QuestEntry.PlayersDeck = deck == null ? null : ModelConvertor.ConvertDeckModel(deck);
+                if (callback != null)
+                {
+                    callback();
+                }
+            }, null);
+            api.Send();
         }
 
         public static IEnumerator BackToTitle()

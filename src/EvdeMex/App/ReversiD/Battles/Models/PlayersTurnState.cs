@@ -284,7 +284,11 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                     ComboablePresentation.Initialize(_gameMaster, Showed == null ? _gameMaster.PlayersDeck.BackStage.Entries : new List<IBattleCard>() { Showed });
 
                     if (Showed != null)
+                    {
                         ComboablePresentation.UpdateCellColor(Showed);
+                        // The first play's card is chosen for the player (its touch areas hold none).
+                        BackstagePresentation.PlayerBS.SelectGameFigure(2);
+                    }
                 })
             );
         }

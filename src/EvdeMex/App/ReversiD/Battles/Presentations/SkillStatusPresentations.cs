@@ -187,15 +187,20 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 
         public static string RouletteCardUqId { get; private set; }
 
+        private static ConfusionRegistry _confusion;
+
         public static void Update(IBattleCard card)
         {
             Update(card == null ? null : card.UqId);
         }
 
+        /// <summary>
+        /// The card chosen: the roulette spins only for a confused one (an unconfused card stops it).
+        /// </summary>
         public static void Update(string cardUqId)
         {
-            RouletteCardUqId = cardUqId;
-            IsDoingRoulette = cardUqId != null;
+            IsDoingRoulette = cardUqId != null && _confusion != null && _confusion.IsConfusing(cardUqId);
+            RouletteCardUqId = IsDoingRoulette ? cardUqId : null;
         }
 
         /// <summary>
@@ -240,6 +245,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         {
             return Routine2.Func(() =>
             {
+                _confusion = mVisitor.ConfusionRegistry;
                 if (mVisitor.ConfusionRegistry == null || RouletteCardUqId == null)
                 {
                     return;

@@ -50,9 +50,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         protected override void AddViews()
         {
-            // The footer is added before the base views because the scroll area height is read
-            // from the footer's height.
-            AddFooter();
+            // The base first removes this screen's views (the footer too); the footer is added
+            // where the scroll area height is read from it (GetScrollAreaHeight).
             base.AddViews();
         }
 
@@ -65,8 +64,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         protected override float GetScrollAreaHeight()
         {
-            // Depends on AddFooter having run; with no footer this would throw on a null
-            // reference.
+            AddFooter();
             return mContentRect.height - mFooter_mc.BaseHeight;
         }
 

@@ -4,6 +4,7 @@ using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
+using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {
@@ -32,7 +33,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         public override void Appear(bool animated, Content destinationContent = Content.UNKNOWN, INavigationOptions navigationOptions = null)
         {
             base.Appear(animated, destinationContent, navigationOptions);
-            RetrieveList();
+            RunAppearTask(LoadSwfBundles(LinkageSWF.FRIEND), Routine.Func(RetrieveList));
         }
 
         public override NavigationBarTitleIcon PreferredNavigationBarTitleIcon()

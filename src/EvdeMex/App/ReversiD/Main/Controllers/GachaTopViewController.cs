@@ -133,6 +133,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					LinkageSWF.GACHA,
 					LinkageSWF.SHOP,
 					LinkageSWF.CHARACTER,
+					LinkageSWF.GACHA_BINGO,
 					FirstPlayHelper.RequiredFirstGacha ? LinkageSWF.FIRST_PLAY : null
 				),
 				Routine.Func (() =>

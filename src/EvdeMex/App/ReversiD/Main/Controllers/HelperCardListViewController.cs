@@ -67,7 +67,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // starts.
             StopAppearTask();
             RunAppearTask(
-                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.DECK),
+                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.DECK, LinkageSWF.COMMON_SKILL_ICON),
                 RetrieveDeckList(),
                 Routine.Func(() =>
                 {

@@ -1,4 +1,5 @@
 using EvdeMex.App.ReversiD.Alerts;
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Helpers;
@@ -6,6 +7,7 @@ using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.PvP;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Services;
+using EvdeMex.App.ReversiD.Utils;
 using pumpkin.display;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
@@ -39,7 +41,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         {
             base.Appear(animated, destinationContent, navigationOptions);
 
-            AddOpponentListView();
+            RunAppearTask(LoadSwfBundles(LinkageSWF.FRIEND), Routine.Func(AddOpponentListView));
 
             HardKeyInputService.Instance.RegisterBackEvent(OnBackEvent);
         }

@@ -1,4 +1,6 @@
 using pumpkin.display;
+using EvdeMex.App.ReversiD.Assets;
+using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;
@@ -31,7 +33,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
             // The list is fetched again each time the screen appears, so it reflects the floor's
             // current state.
-            RetrieveList();
+            RunAppearTask(LoadSwfBundles(LinkageSWF.FRIEND), Routine.Func(RetrieveList));
         }
 
         public override NavigationBarTitleIcon PreferredNavigationBarTitleIcon()

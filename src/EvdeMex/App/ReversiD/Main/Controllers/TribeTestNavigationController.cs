@@ -176,7 +176,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
                 }
                 else
                 {
-                    CompleteAll();
+                    CompleteAll(deck);
                 }
             });
             PushViewController(mSelectTribeViewController);
@@ -188,12 +188,11 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             }
         }
 
-        private void CompleteAll()
+        private void CompleteAll(ICardDeck deck)
         {
             if (mCompleteCallback != null)
             {
-                // The deck is not forwarded; null is always passed to the completion callback.
-                mCompleteCallback(null);
+                mCompleteCallback(deck);
             }
         }
 

@@ -9,7 +9,7 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
 {
     /// <summary>
     /// Maps SNSType to display names and dispatches link and unlink requests. The per-service
-    /// methods have empty bodies, so no callback is ever invoked.
+    /// link methods have empty bodies, so their callbacks are never invoked; an unlink asks the server and calls back with its error or null.
     /// </summary>
     public static class SNSLinkHelper
     {
@@ -82,14 +82,23 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
 
         private static void UnlinkFacebook(Action<APIError> callback)
         {
+            FacebookUnlinkAPI api = new FacebookUnlinkAPI(UserManager.Instance.Session);
+            api.RegisterCallback((sender) => callback(null), (sender, error) => callback(error));
+            api.Send();
         }
 
         private static void UnlinkTwitter(Action<APIError> callback)
         {
+            TwitterUnlinkAPI api = new TwitterUnlinkAPI(UserManager.Instance.Session);
+            api.RegisterCallback((sender) => callback(null), (sender, error) => callback(error));
+            api.Send();
         }
 
         private static void UnlinkLINE(Action<APIError> callback)
         {
+            LineUnlinkAPI api = new LineUnlinkAPI(UserManager.Instance.Session);
+            api.RegisterCallback((sender) => callback(null), (sender, error) => callback(error));
+            api.Send();
         }
 
         #endregion

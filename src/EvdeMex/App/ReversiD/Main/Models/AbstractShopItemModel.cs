@@ -85,8 +85,9 @@ namespace EvdeMex.App.ReversiD.Main.Models
 		/// </summary>
 		public bool ExistClassRestricted
 		{
-			// ALL and BR_3 both count as no class restriction.
-			get { return NeedClassId != ClassMatchId.ALL && NeedClassId != ClassMatchId.BR_3; }
+			// ALL and BR_3 both count as no class restriction, as does no class given (goods that
+			// carry none, e.g. evolution items).
+			get { return NeedClassId != ClassMatchId.UNKNOWN && NeedClassId != ClassMatchId.ALL && NeedClassId != ClassMatchId.BR_3; }
 		}
 
 		/// <summary>

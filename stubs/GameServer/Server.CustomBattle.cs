@@ -1,0 +1,239 @@
+// Stand-in for the game's server (not the real server's code), its custom battle rooms: a room is
+// made by /custombattle/create from the request (the creator is its promoter and first member),
+// found by /custombattle/searchid, /searchdetail (with the request's conditions) and /recommend,
+// joined by /custombattle/join, and started by its promoter (/custombattle/start ends its entry
+// term). /custombattle/info answers the asker's own room (or none), /infoupdate and /member its
+// members. The replies keep the data files' other fields; the rooms live in memory.
+using System;
+using System.Collections.Generic;
+using SimpleJSON;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        private const string CUSTOM_BATTLE_ROOT = "/custombattle/";
+        private const string ROOM_PREFIX = "cb";
+        private const int FIRST_ROOM = 2001;
+        private const double FAR_FUTURE = 4102444800000;
+        private const int NEED_USER_NUM = 2;
+
+        /// <summary>A room: its fields as the client reads them, its password and its members.</summary>
+        private class Room
+        {
+            public JSONClass Area;
+            public string Password;
+            public readonly List<string> Members = new List<string>();
+        }
+
+        private readonly List<Room> mRooms = new List<Room>();
+        private readonly Dictionary<string, Room> mRoomOf = new Dictionary<string, Room>();
+        private int mRoomsMade;
+
+        /// <summary>
+        /// The custom battle paths that depend on the rooms (called under the users' lock);
+        /// gives an error status, or null when the data is answered.
+        /// </summary>
+        private string CustomBattle(string path, string me, JSONNode request, JSONNode data)
+        {
+            Room mine = null;
+            if (me != null) { mRoomOf.TryGetValue(me, out mine); }
+            Room asked = FindRoom(request["custom_battle_id"].Value);
+            switch (path)
+            {
+                case "/custombattle/create":
+                    {
+                        if (mine != null) { return "errors.custombattle.alreadyjoin"; }
+                        double now = Now();
+                        double entryEnd = request["entry_duration_min"].AsInt > 0 ? now + request["entry_duration_min"].AsInt * 60000.0 : FAR_FUTURE;
+                        var area = new JSONClass();
+                        string id = ROOM_PREFIX + (FIRST_ROOM + mRoomsMade++);
+                        area["custom_battle_id"] = id;
+                        area["area_id"] = id;
+                        area["custom_battle_name"] = request["custom_battle_name"].Value;
+                        area["area_name"] = request["custom_battle_name"].Value;
+                        area["from_time"] = new JSONData(now - 1000);
+                        area["to_time"] = new JSONData(FAR_FUTURE);
+                        area["schedule"] = Schedule(now - 1000, entryEnd);
+                        area["promoter_user"] = UserNode(me);
+                        area["bet_battle_coin"].AsInt = request["bet_battle_coin"].AsInt;
+                        area["exists_password"].AsBool = !string.IsNullOrEmpty(request["password"].Value);
+                        area["tag"] = request["tag"].Value;
+                        area["capacity_user_num"].AsInt = request["capacity_user_num"].AsInt;
+                        area["need_user_num"].AsInt = NEED_USER_NUM;
+                        area["deck_cost"].AsInt = request["deck_cost"].AsInt;
+                        area["board_id_list"] = request["board_id_list"];
+                        foreach (string type in new[] { "beatdown", "combination", "control", "deck" })
+                        {
+                            area["need_deck_type_" + type].AsBool = request["need_deck_type_" + type].AsBool;
+                        }
+                        var room = new Room { Area = area, Password = request["password"].Value };
+                        mRooms.Add(room);
+                        Enter(room, me);
+                        data["battle_coin_after"].AsDouble = data["battle_coin_before"].AsDouble - area["bet_battle_coin"].AsInt;
+                    }
+                    break;
+                case "/custombattle/join":
+                    if (asked == null) { return "errors.custombattle.nosuchid"; }
+                    if (mine != null) { return "errors.custombattle.alreadyjoin"; }
+                    if (asked.Members.Count >= asked.Area["capacity_user_num"].AsInt) { return "errors.custombattle.alreadyfull"; }
+                    if (!string.IsNullOrEmpty(asked.Password) && asked.Password != request["password"].Value) { return "errors.custombattle.invalidpassword"; }
+                    Enter(asked, me);
+                    data["battle_coin_after"].AsDouble = data["battle_coin_before"].AsDouble - asked.Area["bet_battle_coin"].AsInt;
+                    break;
+                case "/custombattle/info":
+                    if (mine != null)
+                    {
+                        Put(mine.Area, data);
+                        if (mine.Members[0] == me && !string.IsNullOrEmpty(mine.Password)) { data["password"] = mine.Password; }
+                    }
+                    else
+                    {
+                        // No room: the top offers to make or look for one.
+                        foreach (string key in new[] { "custom_battle_id", "area_id", "custom_battle_name", "area_name" }) { data[key] = string.Empty; }
+                        data.Remove("schedule");
+                    }
+                    break;
+                case "/custombattle/searchid":
+                    if (mRooms.Count > 0)
+                    {
+                        var found = new JSONArray();
+                        if (asked != null) { found.Add(Listed(asked, data["custom_battle"][0])); }
+                        data["custom_battle"] = found;
+                    }
+                    break;
+                case "/custombattle/searchdetail":
+                case "/custombattle/recommend":
+                    {
+                        // The rooms made (not full, not the asker's), then the file's; a search keeps those meeting its conditions.
+                        var list = new JSONArray();
+                        foreach (Room room in mRooms)
+                        {
+                            if (room == mine || room.Members.Count >= room.Area["capacity_user_num"].AsInt) { continue; }
+                            JSONNode listed = Listed(room, data["custom_battle"][0]);
+                            if (path == "/custombattle/recommend" || Meets(listed, request)) { list.Add(listed); }
+                        }
+                        foreach (JSONNode listed in data["custom_battle"].Childs)
+                        {
+                            if (path == "/custombattle/recommend" || Meets(listed, request)) { list.Add(listed); }
+                        }
+                        data["custom_battle"] = list;
+                    }
+                    break;
+                case "/custombattle/infoupdate":
+                    if (asked == null) { return "errors.custombattle.nosuchid"; }
+                    data["current_user_num"].AsInt = asked.Members.Count;
+                    break;
+                case "/custombattle/member":
+                    if (asked != null)
+                    {
+                        var members = new JSONArray();
+                        foreach (string member in asked.Members) { members.Add(UserNode(member)); }
+                        data["member"] = members;
+                    }
+                    break;
+                case "/custombattle/start":
+                    if (asked == null) { return "errors.custombattle.nosuchid"; }
+                    if (asked.Members[0] != me) { return "errors.custombattle.notpromoter"; }
+                    if (asked.Members.Count < asked.Area["need_user_num"].AsInt) { return "errors.custombattle.shortmember"; }
+                    {
+                        // The entry term ends now: the room is in its battle term.
+                        double now = Now() - 1;
+                        asked.Area["schedule"] = Schedule(asked.Area["schedule"][0]["from_time"].AsDouble, now);
+                    }
+                    break;
+                case "/custombattle/cancel":
+                    if (asked == null) { return "errors.custombattle.nosuchid"; }
+                    if (!asked.Members.Contains(me)) { return "errors.custombattle.notjoin"; }
+                    if (asked.Members[0] == me)
+                    {
+                        // The promoter's cancel ends the room for all.
+                        foreach (string member in asked.Members) { mRoomOf.Remove(member); }
+                        mRooms.Remove(asked);
+                    }
+                    else
+                    {
+                        asked.Members.Remove(me);
+                        mRoomOf.Remove(me);
+                        asked.Area["current_user_num"].AsInt = asked.Members.Count;
+                    }
+                    break;
+            }
+            return null;
+        }
+
+        private Room FindRoom(string id)
+        {
+            foreach (Room room in mRooms)
+            {
+                if (room.Area["custom_battle_id"].Value == id) { return room; }
+            }
+            return null;
+        }
+
+        private void Enter(Room room, string user)
+        {
+            room.Members.Add(user);
+            mRoomOf[user] = room;
+            room.Area["current_user_num"].AsInt = room.Members.Count;
+        }
+
+        /// <summary>A room as a search lists it: a listed room of the file with the room's fields over it.</summary>
+        private static JSONNode Listed(Room room, JSONNode template)
+        {
+            JSONNode listed = template is JSONClass ? JSON.Parse(template.ToString()) : new JSONClass();
+            Put(room.Area, listed);
+            return listed;
+        }
+
+        private static void Put(JSONClass area, JSONNode into)
+        {
+            foreach (var key in area.Keys) { into[key] = JSON.Parse(area[key].ToString()); }
+        }
+
+        /// <summary>Whether a listed room meets a detailed search's conditions (those the request gives).</summary>
+        private static bool Meets(JSONNode room, JSONNode request)
+        {
+            if (request["name"] != null && room["custom_battle_name"].Value.IndexOf(request["name"].Value, StringComparison.Ordinal) < 0) { return false; }
+            if (request["bet_battle_coin"] != null && request["bet_battle_coin"].AsBool != room["bet_battle_coin"].AsInt > 0) { return false; }
+            if (request["tag"] != null && request["tag"].Value != room["tag"].Value) { return false; }
+            if (request["is_bonus"].AsBool && !room["is_bonus"].AsBool) { return false; }
+            int capacity = room["capacity_user_num"].AsInt;
+            if (request["capacity_user_num_max"].AsInt > 0 && (capacity < request["capacity_user_num_min"].AsInt || capacity > request["capacity_user_num_max"].AsInt)) { return false; }
+            int cost = room["deck_cost"].AsInt;
+            if (request["deck_cost_max"].AsInt > 0 && (cost < request["deck_cost_min"].AsInt || cost > request["deck_cost_max"].AsInt)) { return false; }
+            return true;
+        }
+
+        /// <summary>The entry term from its start to entryEnd, then the battle term.</summary>
+        private static JSONArray Schedule(double from, double entryEnd)
+        {
+            var schedule = new JSONArray();
+            var entry = new JSONClass();
+            entry["term"] = "entry";
+            entry["from_time"] = new JSONData(from);
+            entry["to_time"] = new JSONData(entryEnd);
+            schedule.Add(entry);
+            var battle = new JSONClass();
+            battle["term"] = "battle";
+            battle["from_time"] = new JSONData(entryEnd);
+            battle["to_time"] = new JSONData(FAR_FUTURE);
+            schedule.Add(battle);
+            return schedule;
+        }
+
+        /// <summary>A user as a list of users shows one: the user data of member/getuserdata with the user's id.</summary>
+        private JSONNode UserNode(string user)
+        {
+            JSONNode data = DataFile("member/getuserdata");
+            var node = new JSONClass();
+            foreach (string key in new[] { "user_id", "user_uqid", "user_name", "user_comment", "rank", "leader_card" })
+            {
+                if (data[key] != null) { node[key] = data[key]; }
+            }
+            if (user != null) { node["user_id"] = user; }
+            Profile(user, node);
+            return node;
+        }
+    }
+}
