@@ -357,6 +357,9 @@ public static class BattleScenario
                 backstage.Add(addition);
             }
         }
+        // AllEntries is a copy of the backstage's slots: the order made above goes back into them, a card past the last slot to the rest.
+        deck.BackStage.RemoveAll();
+        backstage.ForEach(card => { if (deck.BackStage.Add(card) == null) deck.RestCards.Add(card); });
         
         DeckRegistry.Instance.Replace(PlayerType.PLAYER, waveId, deck);
     }

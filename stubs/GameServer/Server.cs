@@ -9,7 +9,7 @@
 // (plus/minus MS), "@today" the game's day (yyyyMMdd), "@ws/play" or "@ws/live" the PvP socket servers' URL (Relay),
 // "@server/..." this server's URL; "time" is set to now.
 // ("echo" and plain times keep a file readable as it stands, as the WITHOUT_ACCOUNT mode reads it.) A few paths
-// depend on the request (see ByRequest): a user id per new device, quick-search pairing, gacha draws,
+// depend on the request (see ByRequest): a user id per new device, quick-search pairing, near-battle searchers within a kilometre, gacha draws,
 // a card's detail, power-up and sale from the card box of deck/list, coin-shop cards bought from the
 // shop's card list, a mission's reward, and a new player's first-play
 // progress (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
@@ -67,6 +67,12 @@ namespace GameServer
         private readonly HashSet<string> mProtected = new HashSet<string>();
         private readonly HashSet<string> mUnprotected = new HashSet<string>();
         private readonly Dictionary<string, string> mPvPResults = new Dictionary<string, string>();
+        // Who searches near battles: the user's last /pvpbattle/nearsearch (lat, lon, pvp_group) and its time.
+        // A new player's first deck (the tribe test's), its deck 1.
+        private readonly Dictionary<string, JSONNode> mFirstDecks = new Dictionary<string, JSONNode>();
+        private readonly Dictionary<string, JSONNode> mNear = new Dictionary<string, JSONNode>();
+        private const double NEAR_METRES = 1000;
+        private const double NEAR_KEEP_MS = 60000;
         private int mPvPBattles;
         private readonly Random mRandom = new Random();
 
@@ -683,6 +689,31 @@ namespace GameServer
                             data["pvp_battle_no"] = battle;
                         }
                         break;
+                    case "/pvpbattle/nearsearchleave":
+                        mNear.Remove(me ?? string.Empty);
+                        break;
+                    case "/pvpbattle/nearsearch":
+                        {
+                            // The asker searches at its place until it leaves (or polls no more for a minute); it
+                            // finds the others searching within a kilometre in its group, each as the file's opponent.
+                            JSONNode asked = JSON.Parse(requestNode["data"].ToString());
+                            asked["time"] = new JSONData(Now());
+                            mNear[me ?? string.Empty] = asked;
+                            var found = new JSONArray();
+                            foreach (var entry in mNear)
+                            {
+                                double metres = Metres(asked, entry.Value);
+                                if (entry.Key == (me ?? string.Empty) || Now() - entry.Value["time"].AsDouble > NEAR_KEEP_MS || metres > NEAR_METRES || entry.Value["pvp_group"].Value != asked["pvp_group"].Value) { continue; }
+                                JSONNode opponent = JSON.Parse(data["opponent"][0].ToString());
+                                opponent["user_id"] = entry.Key;
+                                opponent["user_name"] = DataFile("member/getuserdata")["user_name"].Value;
+                                opponent["distance"] = new JSONData((int)Math.Round(metres));
+                                Profile(entry.Key, opponent);
+                                found.Add(opponent);
+                            }
+                            data["opponent"] = found;
+                        }
+                        break;
                     case "/pvpbattle/quicksearchleave":
                     case "/pvpbattle/custombattleleave":
                     case "/pvpbattle/classmatchleave":
@@ -745,14 +776,28 @@ namespace GameServer
                 }
                 if (path == "/member/firstplaylog" && requestNode != null && requestNode["data"]["log_id"].AsInt == (int)FirstPlayLogId.TRIBE_TEST_END)
                 {
-                    // The first deck, made for the tribe chosen: the player's deck 1 as deck/list holds it.
-                    var deck = new JSONArray();
-                    foreach (JSONNode uqid in DataFile("deck/list")["deck"]["list"][0]["card_uqid"].Childs)
+                    if (data["card"].Count == 0)
                     {
-                        JSONNode card = BoxCard(uqid.Value, me);
-                        if (card != null) { deck.Add(card); }
+                        // The first deck, made for the tribe chosen (the data file's, else the player's deck 1 as deck/list holds it).
+                        var deck = new JSONArray();
+                        foreach (JSONNode uqid in DataFile("deck/list")["deck"]["list"][0]["card_uqid"].Childs)
+                        {
+                            JSONNode card = BoxCard(uqid.Value, me);
+                            if (card != null) { deck.Add(card); }
+                        }
+                        data["card"] = deck;
                     }
-                    data["card"] = deck;
+                    // A new player keeps it as deck 1, its cards in the box: the home asks for it again (how-to battle after a restart).
+                    if (me != null && mFirstPlay.ContainsKey(me))
+                    {
+                        mFirstDecks[me] = JSON.Parse(data["card"].ToString());
+                        Receive(me, data["card"]);
+                    }
+                }
+                JSONNode firstDeck;
+                if (me != null && mFirstDecks.TryGetValue(me, out firstDeck))
+                {
+                    FirstDeck(path, requestNode["data"], data, firstDeck);
                 }
                 // Each reply that tells the user's tutorial flags tells the ones kept for the user.
                 if (data["tutorial_status"] != null || data["user"]["tutorial_status"] != null)
@@ -776,7 +821,8 @@ namespace GameServer
         /// <summary>
         /// The status a first-play step leads to: each FirstPlayLogId that ends a step moves to the
         /// next FirstPlayStatus (the intro, its battle, the tribe test, the first battles one by
-        /// one, the whole first play); the first gacha's draw leads to the name, the name to the end.
+        /// one, the whole first play); the how-to battle's clear (/battle/regist) leads to the first
+        /// gacha, its draw to the name, the name to the end.
         /// </summary>
         private static FirstPlayStatus FirstPlayStep(string path, JSONNode requestData, FirstPlayStatus status)
         {
@@ -797,6 +843,10 @@ namespace GameServer
                         case FirstPlayLogId.FIRST_PLAY_END: return FirstPlayStatus.COMPLETED;
                     }
                     break;
+                case "/battle/regist":
+                    // The how-to battle (the first battles) ends with its clear; a loss leaves it to be played again.
+                    if (status >= FirstPlayStatus.FIRST_BATTLE_START && status < FirstPlayStatus.GACHA && requestData["result"].Value == "clear") { return FirstPlayStatus.GACHA; }
+                    break;
                 case "/gacha/vc":
                     if (status == FirstPlayStatus.GACHA) { return FirstPlayStatus.REGIST_USER_NAME; }
                     break;
@@ -805,6 +855,33 @@ namespace GameServer
                     break;
             }
             return status;
+        }
+
+        /// <summary>
+        /// A user's first deck as its deck 1: /battle/deck of deck 1 (a normal deck) gives it, /deck/list lists it
+        /// as deck 1 and its cards in the box. Its last card leads, as the client made it (CardDeckModel.CreateFirstPlay).
+        /// </summary>
+        private static void FirstDeck(string path, JSONNode request, JSONNode data, JSONNode cards)
+        {
+            var uqids = new JSONArray();
+            foreach (JSONNode card in cards.Childs) { uqids.Add(card["card_uqid"].Value); }
+            string leader = cards[cards.Count - 1]["card_uqid"].Value;
+            if (path == "/battle/deck" && request["deck_no"].Value == "1" && request["deck_type"] == null)
+            {
+                data["leader_card_uqid"] = leader;
+                data["card_uqid"] = uqids;
+                data["card"] = JSON.Parse(cards.ToString());
+            }
+            else if (path == "/deck/list")
+            {
+                foreach (JSONNode deck in data["deck"]["list"].Childs)
+                {
+                    if (deck["deck_no"].Value != "1") { continue; }
+                    deck["leader_card_uqid"] = leader;
+                    deck["card_uqid"] = JSON.Parse(uqids.ToString());
+                }
+                foreach (JSONNode card in cards.Childs) { data["card_box"]["card"].Add(JSON.Parse(card.ToString())); }
+            }
         }
 
         /// <summary>
@@ -964,6 +1041,16 @@ namespace GameServer
             string text = reply.ToString();
             AESUtils.ToZipAndEncode(ref text);
             return text;
+        }
+
+        /// <summary>The distance in metres between two requests' places (lat, lon in degrees), over the earth's surface.</summary>
+        private static double Metres(JSONNode a, JSONNode b)
+        {
+            double rad = Math.PI / 180;
+            double dLat = (b["lat"].AsDouble - a["lat"].AsDouble) * rad;
+            double dLon = (b["lon"].AsDouble - a["lon"].AsDouble) * rad;
+            double h = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(a["lat"].AsDouble * rad) * Math.Cos(b["lat"].AsDouble * rad) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+            return 2 * 6371000 * Math.Asin(Math.Min(1, Math.Sqrt(h)));
         }
 
         private static double Now()

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using EvdeMex.App.ReversiD;
+using EvdeMex.App.ReversiD.AI;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles;
 using EvdeMex.App.ReversiD.Battles.Models;
@@ -16,6 +17,8 @@ using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
+using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using SimpleJSON;
 using UnityEngine;
@@ -43,12 +46,34 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(arrived, seconds), "not arrived: " + string.Join(", ", Stage.VisibleNames()) + "\n" + Game.Texts);
         }
 
+        /// <summary>The shown display objects of that type, on every stage.</summary>
+        private static System.Collections.Generic.List<T> Shown<T>() where T : DisplayObject
+        {
+            var found = new System.Collections.Generic.List<T>();
+            foreach (var stage in Stage.all) { Collect(stage, found); }
+            return found;
+        }
+
+        private static void Collect<T>(DisplayObjectContainer container, System.Collections.Generic.List<T> found) where T : DisplayObject
+        {
+            if (!container.visible) { return; }
+            for (int i = 0; i < container.numChildren; i++)
+            {
+                var child = container.getChildAt(i);
+                if (!child.visible) { continue; }
+                if (child is T) { found.Add((T)child); }
+                else if (child is DisplayObjectContainer) { Collect((DisplayObjectContainer)child, found); }
+            }
+        }
+
         /// <summary>
         /// Job 15: a new device (the server's new member) starts the first play at its intro; each
-        /// step's end is recorded (/member/firstplaylog) and moves the player to the next, kept by
-        /// the server (/member/getuserdata): the intro read to its end, the first-play battle
-        /// played by taps to its win, the tribe test, then the how-to battle with the deck the
-        /// tribe's record gave. The old account is then used again, back at home.
+        /// step's end is recorded and moves the player to the next, kept by the server
+        /// (/member/getuserdata): the intro read to its end, the first-play battle played by taps
+        /// to its win, the tribe test, the how-to battle with the deck the tribe's record gave
+        /// played by taps to its clear (/battle/regist), the first gacha's draw (/gacha/vc), the
+        /// name typed (/member/changename): completed, at home. The old account is then used
+        /// again, back at home.
         /// </summary>
         [Fact]
         public void Job15_ANewPlayerStartsAtTheIntroAndEachStepIsRecorded()
@@ -58,6 +83,10 @@ namespace ReversiD.Tests
             string uuid = UserManager.Instance.Session.UUID;
             string salt = UserManager.Instance.Session.Salt;
             ulong oldUser = UserManager.Instance.User.UserId;
+            // The server's replies, in order: each carries the new player's first-play status.
+            var replies = new System.Collections.Concurrent.ConcurrentQueue<System.Collections.Generic.KeyValuePair<string, JSONNode>>();
+            Action<string, JSONNode> replied = (path, data) => replies.Enqueue(new System.Collections.Generic.KeyValuePair<string, JSONNode>(path, data));
+            GameServer.Server.Replied += replied;
             try
             {
                 Environment.SetEnvironmentVariable(NEW_PLAYER_SETTING, "1");
@@ -130,11 +159,78 @@ namespace ReversiD.Tests
                 }
                 Assert.True(Game.RunUntil(() => FirstPlayHelper.Status == FirstPlayStatus.FIRST_BATTLE_START, 30), "the tribe test's end was not recorded: " + FirstPlayHelper.Status);
                 Assert.True(Game.RunUntil(() => ApplicationSettings.GameMode == GameMode.HOW_TO_BATTLE && (game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster) != null && game.PlayersDeck != null, 60), "no how-to battle");
-                var firstDeck = Game.ServerData("deck/list")["deck"]["list"][0]["card_uqid"].Childs.Select(c => c.Value).OrderBy(id => id).ToArray();
-                Assert.Equal(firstDeck, game.PlayersDeck.AllCards.Select(c => c.UqId).OrderBy(id => id).ToArray());
+                var firstDeck = replies.Last(r => r.Key == "/member/firstplaylog" && r.Value["card"].Count > 0).Value["card"];
+                Assert.Equal(firstDeck.Childs.Select(c => c["card_uqid"].Value).OrderBy(id => id).ToArray(), game.PlayersDeck.AllCards.Select(c => c.UqId).OrderBy(id => id).ToArray());
+                // Its lesson set up (BattleScenario): the leader is the character chosen, the enemy's HP the lesson's.
+                Assert.Equal("g713", game.PlayersDeck.Leader.Id);
+                Assert.Equal(1000, game.OpponentsDeck.TotalHP);
+
+                // The how-to battle played by taps: its first turns as its scenario says (the
+                // backstage's first card on the scenario's cell), then as the game's AI would.
+                var lessons = JSON.Parse(Resources.Load<TextAsset>("Jsons/senario").text)["tutorial"]["battle"];
+                lastTurn = -1;
+                tries = 0;
+                Assert.True(Game.RunUntil(() => {
+                    game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster ?? game;
+                    if (BattleState.CurrentState is BattleEndState) { return true; }
+                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
+                    var choice = new PlaceRsvCommand();
+                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    var step = game.TurnCount < 6 ? lessons.Childs.FirstOrDefault(b => b["id"].AsInt == game.Battle.WaveID)?["scenario"].Childs.FirstOrDefault(m => m["turn"].AsInt == game.TurnCount) : null;
+                    string uqid = step != null ? game.PlayersDeck.BackStage.Entries[0].UqId : choice.UqId;
+                    int col = step != null ? step["col"].AsInt : choice.Col, row = step != null ? step["row"].AsInt : choice.Row;
+                    TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(uqid).gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[col, row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; tries = 0; }
+                    return false;
+                }, 300), "the how-to battle did not end at turn " + game.TurnCount);
+                Assert.Equal(BattleResult.CLEAR, game.Battle.Result);
+                Assert.True(Game.RunUntil(() => FirstPlayHelper.Status == FirstPlayStatus.GACHA, 60), "the how-to battle's clear was not recorded: " + FirstPlayHelper.Status);
+
+                // Back on Main, the gacha tab draws the first card by itself (/gacha/vc, one card) and shows it.
+                Assert.True(Game.RunUntil(() => FirstPlayHelper.Status == FirstPlayStatus.REGIST_USER_NAME && Stage.VisibleNames().Contains("FirstPlayGachaView"), 90), "the first gacha was not drawn: " + FirstPlayHelper.Status + "\n" + Game.Texts);
+                var drawn = replies.Last(r => r.Key == "/gacha/vc").Value["card"];
+                Assert.Equal(1, drawn.Count);
+                Assert.True(Game.Shows(drawn[0]["name"].Value), "the drawn card is not shown: " + Game.Texts);
+                Game.Tap("ok_btn");
+                var detail = Shown<CardDetailView>().Last();
+                Stage.Tap(Enumerable.Range(0, detail.Asset.numChildren).Select(i => detail.Asset.getChildAt(i)).First(c => string.IsNullOrEmpty(c.name) && c.hasEventListener(pumpkin.events.MouseEvent.MOUSE_DOWN)));
+
+                // The name: typed, the terms agreed, confirmed; its registration completes the first play.
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc") && Stage.VisibleNames().Contains("check_btn"), 30), "no name input: " + string.Join(", ", Stage.VisibleNames()));
+                const string typed = "新手玩家";
+                Game.Tap("input_mc");
+                var input = Shown<InputTextView>().Last();
+                var keyboard = (TouchScreenKeyboard)typeof(InputTextView).GetField("mKeyboard", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(input);
+                keyboard.text = typed;
+                keyboard.active = false;
+                Assert.True(Game.RunUntil(() => input.Text == typed, 5), "typed name not in the field");
+                Game.Tap("check_btn");
+                Game.Tap("ok_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("是"), 10), "no confirmation: " + Game.Texts);
+                Game.Tap("是");
+                Assert.True(Game.RunUntil(() => FirstPlayHelper.Completed && Stage.VisibleNames().Contains("TAB_PVP_BATTLE") && Game.Shows(typed), 30), "not completed at home: " + FirstPlayHelper.Status + "\n" + Game.Texts);
+                Assert.Equal(typed, replies.Last(r => r.Key == "/member/changename").Value["user_name"].Value);
+
+                // Each step, in order, recorded by the request that ended the one before.
+                var steps = new System.Collections.Generic.List<string>();
+                var last = FirstPlayStatus.INTRO;
+                foreach (var reply in replies.Where(r => r.Value["firstplay_status"] != null && r.Value["firstplay_status"].AsInt > (int)FirstPlayStatus.INTRO))
+                {
+                    var status = (FirstPlayStatus)reply.Value["firstplay_status"].AsInt;
+                    if (status > last) { steps.Add(status + " " + reply.Key); last = status; }
+                }
+                Assert.Equal(new[] { "INTRO_BATTLE /member/firstplaylog", "TRIBE_TEST /member/firstplaylog", "FIRST_BATTLE_START /member/firstplaylog",
+                    "GACHA /battle/regist", "REGIST_USER_NAME /gacha/vc", "COMPLETED /member/changename" }, steps.ToArray());
             }
             finally
             {
+                GameServer.Server.Replied -= replied;
                 Environment.SetEnvironmentVariable(NEW_PLAYER_SETTING, null);
                 PlayerPrefs.SetString(ImmutableSessionModel.UUID_KEY, uuid);
                 PlayerPrefs.SetString(ImmutableSessionModel.SALT_KEY, salt);

@@ -227,22 +227,25 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// The event matches of the PvP tab (colosseum, BW match): each area's cell (found by the time
-        /// left it shows) opens its screen, whose start and deck select send that area's search
-        /// (/pvpbattle/colosseum with its colosseum_id, /pvpbattle/bwmatch with its bwmatch_id);
-        /// cancelling the search leaves it (/pvpbattle/...leave).
+        /// The event matches of the PvP tab (colosseum, BW match, cup): each area's cell (found by the
+        /// time left it shows) opens its screen, whose start and deck select send that area's search
+        /// (/pvpbattle/colosseum with its colosseum_id, /pvpbattle/bwmatch with its bwmatch_id,
+        /// /pvpbattle/cup with its cup_id); the class match's button, its start and the deck swiped to
+        /// send /pvpbattle/classmatch with that deck and /classmatch/info's season; cancelling a
+        /// search leaves it (/pvpbattle/...leave).
         /// </summary>
         [Fact]
         public void Job4_EventMatchesAreSearchedFromTheirAreasByTaps()
         {
             Game.StartAtHome();
+            Game.ClosePopupsUntil("vs_player_btn");
             var sent = new List<Tuple<string, JSONNode>>();
             Action<string, JSONNode> watch = (path, data) => { lock (sent) { sent.Add(Tuple.Create(path, data)); } };
             GameServer.Server.Requested += watch;
             BackHome();
             try
             {
-                foreach (var kind in new[] { Tuple.Create("colosseum_id", "/pvpbattle/colosseum"), Tuple.Create("bwmatch_id", "/pvpbattle/bwmatch") })
+                foreach (var kind in new[] { Tuple.Create("colosseum_id", "/pvpbattle/colosseum"), Tuple.Create("bwmatch_id", "/pvpbattle/bwmatch"), Tuple.Create("cup_id", "/pvpbattle/cup") })
                 {
                     var area = Game.ServerData("/battle/vsplayer")["event"].Childs.Single(e => e[kind.Item1] != null);
                     // The time its battle term has left ("@now+MS"), in whole days, as its cell shows it.
@@ -267,10 +270,66 @@ namespace ReversiD.Tests
                     }, 10);
                     WaitAndTap("TAB_PVP_BATTLE");
                 }
+                BackHome();
+                WaitAndTap("vs_player_btn");
+                WaitAndTap("classMatch_btn");
+                WaitAndTap("start_btn");
+                WaitAndTap("ArrowRight");
+                Game.RunFor(1);
+                lock (sent) { sent.Clear(); }
+                WaitAndTap("select_btn");
+                Assert.True(Game.RunUntil(() => { lock (sent) { return sent.Any(r => r.Item1 == "/pvpbattle/classmatch"); } }, 20), "no /pvpbattle/classmatch:\n" + Game.Texts);
+                lock (sent)
+                {
+                    var search = sent.First(r => r.Item1 == "/pvpbattle/classmatch").Item2;
+                    Assert.Equal(2, search["deck_no"].AsInt);
+                    Assert.Equal(Game.ServerData("/classmatch/info")["season"].Value, search["class_match_season"].Value);
+                }
+                WaitAndTap("cancel_btn");
+                Assert.True(Game.RunUntil(() => { lock (sent) { return sent.Any(r => r.Item1 == "/pvpbattle/classmatchleave"); } }, 20), "no /pvpbattle/classmatchleave");
             }
             finally
             {
                 GameServer.Server.Requested -= watch;
+                BackHome();
+            }
+        }
+
+        /// <summary>
+        /// Near battle (practice -> near): with the device at a place (the device stand-in's
+        /// REVERSID_LOCATION), the search sends that place (/pvpbattle/nearsearch lat/lon);
+        /// cancelling it leaves it (/pvpbattle/nearsearchleave).
+        /// </summary>
+        [Fact]
+        public void Job4_NearBattleIsSearchedAtTheDevicesLocation()
+        {
+            Game.StartAtHome();
+            Game.ClosePopupsUntil("vs_player_btn");
+            var sent = new List<Tuple<string, JSONNode>>();
+            Action<string, JSONNode> watch = (path, data) => { lock (sent) { sent.Add(Tuple.Create(path, data)); } };
+            string location = Environment.GetEnvironmentVariable(LocationService.SETTING);
+            Environment.SetEnvironmentVariable(LocationService.SETTING, "25.0330,121.5654");
+            GameServer.Server.Requested += watch;
+            try
+            {
+                BackHome();
+                WaitAndTap("vs_player_btn");
+                WaitAndTap("practice_btn");
+                WaitAndTap("near_btn");
+                Assert.True(Game.RunUntil(() => { lock (sent) { return sent.Any(r => r.Item1 == "/pvpbattle/nearsearch"); } }, 20), "no /pvpbattle/nearsearch:\n" + Game.Texts);
+                lock (sent)
+                {
+                    var search = sent.First(r => r.Item1 == "/pvpbattle/nearsearch").Item2;
+                    Assert.Equal(25.0330, search["lat"].AsDouble, 4);
+                    Assert.Equal(121.5654, search["lon"].AsDouble, 4);
+                }
+                WaitAndTap("cancel_btn");
+                Assert.True(Game.RunUntil(() => { lock (sent) { return sent.Any(r => r.Item1 == "/pvpbattle/nearsearchleave"); } }, 20), "no /pvpbattle/nearsearchleave");
+            }
+            finally
+            {
+                GameServer.Server.Requested -= watch;
+                Environment.SetEnvironmentVariable(LocationService.SETTING, location);
                 BackHome();
             }
         }
@@ -329,6 +388,7 @@ namespace ReversiD.Tests
                 lock (mLog)
                 {
                     if (output && line.StartsWith("> ") && line.Contains(", ")) { mNames = ", " + line.Substring(2) + ", "; }
+                    if (!line.StartsWith("> ") && !line.Contains("ping")) { Console.Error.WriteLine("[O] " + DateTime.UtcNow.ToString("mm:ss.f") + " " + line); } // TMP-T
                     mLog.Add((output ? "" : "E ") + line);
                     if (mLog.Count > 4000) { mLog.RemoveAt(0); }
                 }
@@ -393,11 +453,26 @@ namespace ReversiD.Tests
             return main == null ? null : main.GameMaster;
         }
 
+        /// <summary>
+        /// Whether this device waits for the opponent's placed piece: the opponent has started its
+        /// turn's input (PvPSequence's TURN_START_SYNC came) and not moved yet.
+        /// </summary>
+        private static bool WaitsForTheOpponentsMove()
+        {
+            var play = PvP.Instance.PlayServer;
+            if (play == null) { return false; }
+            var listening = (System.Collections.IDictionary)typeof(PvPPlayConnection).GetField("listeningCmd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(play);
+            return listening.Contains(CommandType.PLACED_PIECE);
+        }
+
         /// <summary>A move the game's own AI chooses for a side: the card's uqid, its column and row.</summary>
         private static PlaceRsvCommand Choose(GameMaster game, Region region)
         {
             var choice = new PlaceRsvCommand();
+            var tmpW = Stopwatch.StartNew(); // TMP-T
             new LegacyAIWorker(game.Clone(), region, choice, false).DoWork();
+            Console.Error.WriteLine("[T] choose " + tmpW.ElapsedMilliseconds + " ms"); // TMP-T
+            if (Environment.GetEnvironmentVariable("PVPB_RANDOM") == "1") { var cells = game.Board.PuttableCells(region); var c = cells[new System.Random().Next(cells.Count)]; var r = new PlaceRsvCommand(); r.Place(c.Col, c.Row, choice.UqId); return r; } // TMP-T
             return choice;
         }
 
@@ -414,10 +489,11 @@ namespace ReversiD.Tests
             return Enumerable.Range(0, slots.Count).OrderBy(i => Math.Abs(slots[i] - piece.x)).First();
         }
 
-        [Fact(Skip = "Passes run alone (2m45s on board 1, 1m40s on the 4x4 board 2) but not yet after the other PvP tests in the same game (the guest got no board id [5G], or the other device's moves were not taken): cause not found; over the suite's time budget too.")]
+        [Fact]
         public void Job4_QuickMatchPlayedByTwoDevicesEndsWithEachSidesResult()
         {
             Game.StartAtHome();
+            var tmpClock = Stopwatch.StartNew(); Action<string> T = m => Console.Error.WriteLine("[T] " + DateTime.UtcNow.ToString("mm:ss.f") + " " + tmpClock.Elapsed.TotalSeconds.ToString("F1") + " " + m); // TMP-T
             var regists = new List<JSONNode>();
             Action<string, JSONNode> watch = (path, data) => { if (path == "/pvpbattle/regist") { lock (regists) { regists.Add(data); } } };
             GameServer.Server.Requested += watch;
@@ -435,6 +511,7 @@ namespace ReversiD.Tests
                     return other.Shows("vs_player_btn");
                 }, 90), "the other device is not home:\n" + other.Log);
 
+                T("other home"); // TMP-T
                 Game.ClosePopupsUntil("vs_player_btn");
                 foreach (var name in new[] { "vs_player_btn", "practice_btn", "random_btn", "select_btn" })
                 {
@@ -447,6 +524,7 @@ namespace ReversiD.Tests
                 }
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
                 var isHost = PvP.Instance.IsHost;
+                T("battle scene, host " + isHost); // TMP-T
 
                 // A stamp of the other device (job 17): its palette's 4th stamp of the first page,
                 // from its own set (the host's "owner" set of /pvpbattle/start, the guest's "opponent").
@@ -457,23 +535,27 @@ namespace ReversiD.Tests
                     return other.Shows("btn_3");
                 }, 40), "the other device's stamp palette never opened:\n" + other.Log);
                 other.Tap("btn_3");
+                T("stamp sent"); // TMP-T
 
                 // Each side's moves: this device's by a touch on its backstage card and a finger on
                 // the cell; the other's the same way through its input, the move its own AI would
                 // choose, worked out on this device's copy of the shared board.
                 GameMaster game = null;
-                int tries = 0, moves = 0;
-                var asked = DateTime.MinValue;
+                int tries = 0, moves = 0, sentTurn = -1;
+                DateTime asked = DateTime.MinValue, sentAt = DateTime.MinValue;
+                object tmpState = null; // TMP-T
                 Assert.True(Game.RunUntil(() => {
                     game = CurrentGame() ?? game;
+                    if (BattleState.CurrentState != tmpState) { tmpState = BattleState.CurrentState; T("state " + tmpState + " turn " + (game == null ? -1 : game.TurnCount)); } // TMP-T
                     if (BattleState.CurrentState is BattleEndState) { return true; }
                     if (game == null) { return false; }
                     var mine = BattleState.CurrentState as PlayersTurnState;
+                    var theirs = BattleState.CurrentState as OpponentsTurnState;
                     var pass = Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_"));
-                    if (mine != null && pass != null)
+                    if ((mine != null || theirs != null) && pass != null)
                     {
-                        // No cell to go to: the turn's pass dialog.
-                        Stage.Tap(pass);
+                        // A side with no cell to go to: the turn's pass dialog, on either side's turn.
+                        Stage.Tap(pass); T("my pass dialog " + pass + " turn " + game.TurnCount); // TMP-T
                         Game.RunFor(0.5);
                     }
                     else if (mine != null && mine.EnableInteraction)
@@ -486,36 +568,46 @@ namespace ReversiD.Tests
                         Game.RunFor(0.2);
                         Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
                         Game.RunFor(0.5);
-                        if (!mine.EnableInteraction) { moves++; tries = 0; }
+                        if (!mine.EnableInteraction) { moves++; tries = 0; T("my move, turn " + game.TurnCount); } // TMP-T
                     }
-                    else if (BattleState.CurrentState is OpponentsTurnState && (DateTime.UtcNow - asked).TotalSeconds > 1)
+                    else if (theirs != null)
                     {
-                        // The other device's turn: its card slot and the cell (the same board both sides).
-                        Assert.True(++tries <= 40, "the other device made no move at turn " + game.TurnCount + ":\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
-                        asked = DateTime.UtcNow;
-                        // Its pass dialog (no cell to go to, as its own board has it): tapped away.
-                        var button = other.ShownStartingWith("AlertButton_");
-                        if (button != null)
+                        // The other device's turn. Its pass dialog (no cell to go to, as its own
+                        // board has it) is tapped away.
+                        if ((DateTime.UtcNow - asked).TotalSeconds > 1)
                         {
                             asked = DateTime.UtcNow;
-                            other.Send("tap " + button);
-                            other.Forget();
-                            return false;
+                            var button = other.ShownStartingWith("AlertButton_");
+                            if (button != null)
+                            {
+                                other.Send("tap " + button); T("other's dialog " + button + " turn " + game.TurnCount); // TMP-T
+                                other.Forget();
+                                return false;
+                            }
                         }
-                        if (!game.Board.HasPuttableCell(game.OpponentsRegion)) { return false; }
+                        // Its move (its card slot and the cell: the same board both sides) once it
+                        // may move, i.e. this device waits for its placed piece; again when none
+                        // came in 2 s.
+                        if (!WaitsForTheOpponentsMove() || (sentTurn == game.TurnCount && (DateTime.UtcNow - sentAt).TotalSeconds < 2)) { return false; }
+                        Assert.True(++tries <= 10, "the other device made no move at turn " + game.TurnCount + ":\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
                         var choice = Choose(game, game.OpponentsRegion);
-                        if (choice.Col < 0 || choice.Row < 0 || string.IsNullOrEmpty(choice.UqId)) { return false; } // no move: the game passes
+                        Assert.True(choice.Col >= 0 && choice.Row >= 0 && !string.IsNullOrEmpty(choice.UqId), "no move for the other device at turn " + game.TurnCount);
+                        other.Send("wait 0.1");
                         other.Send("touch BackStagePiece" + OpponentsSlot(choice.UqId, tries));
                         other.Send("wait 0.2");
                         other.Send("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
+                        T("other's move sent, turn " + game.TurnCount + " try " + tries); // TMP-T
                         other.Forget();
+                        sentTurn = game.TurnCount;
+                        sentAt = DateTime.UtcNow;
                     }
-                    else if (!(BattleState.CurrentState is OpponentsTurnState))
+                    else
                     {
                         tries = 0;
                     }
                     return false;
                 }, 150), "the battle did not end: " + moves + " moves of this device, turn " + (game == null ? -1 : game.TurnCount) + " " + BattleState.CurrentState + "\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()) + "\nOTHER:\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
+                T("battle end"); // TMP-T
                 Assert.Contains(game.BattleRecords.BattleStamps, r => r.StampId == stamps[3]["stamp_id"].Value);
 
                 // This side's result is what the HP left give; each side registers its own, the
@@ -523,8 +615,10 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => { lock (regists) { return regists.Select(r => r["result"].Value).Distinct().Count() == 2; } }, 60), "regists: " + regists.Count + "\n" + other.Log);
                 List<JSONNode> sent;
                 lock (regists) { sent = regists.ToList(); }
+                T("regists"); // TMP-T
                 // Both screens show the result.
                 Assert.True(Game.RunUntil(() => Game.Shows("對戰結果") && other.All.Any(l => l.Contains("對戰結果")), 30), "no result screen:\n" + Game.Texts + "\n" + other.Log);
+                T("result screens"); // TMP-T
                 var won = game.PlayersDeck.CurrentHP > game.OpponentsDeck.CurrentHP;
                 if (game.PlayersDeck.CurrentHP != game.OpponentsDeck.CurrentHP)
                 {
@@ -563,6 +657,7 @@ namespace ReversiD.Tests
             }
             Game.Tap("TAB_PVP_BATTLE");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("vs_cpu_btn"), 20), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
+            T("home"); // TMP-T
         }
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for Unity's Input, Touch, TouchScreenKeyboard and LocationService (not Unity's code).
-// There is no device: no keys, location off. The host (or the uniSWF stand-in's tap) shows a touch
-// with Input.SimulateTouch(position, phase): during the next HostLoop.RunFrame, touchCount is 1 and
-// GetTouch(0) gives it (mousePosition follows it); it is cleared after
-// that frame.
+// There is no device: no keys; location off unless REVERSID_LOCATION gives one (see LocationService).
+// The host (or the uniSWF stand-in's tap) shows a touch with Input.SimulateTouch(position, phase):
+// during the next HostLoop.RunFrame, touchCount is 1 and GetTouch(0) gives it (mousePosition follows
+// it); it is cleared after that frame.
 using System;
 using System.Collections.Generic;
 
@@ -32,12 +32,27 @@ namespace UnityEngine
 		public double timestamp { get; internal set; }
 	}
 
+	// The device's location: off, unless the setting REVERSID_LOCATION="lat,lon" (degrees, e.g.
+	// "25.03,121.56") gives one; then the service is enabled, Start makes it Running and lastData is
+	// that place.
 	public class LocationService
 	{
-		public bool isEnabledByUser { get { return false; } }
+		public const string SETTING = "REVERSID_LOCATION";
+		static LocationInfo? Given()
+		{
+			string value = Environment.GetEnvironmentVariable(SETTING);
+			if (string.IsNullOrEmpty(value)) return null;
+			string[] parts = value.Split(',');
+			float lat, lon;
+			if (parts.Length != 2
+				|| !float.TryParse(parts[0].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat)
+				|| !float.TryParse(parts[1].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lon)) return null;
+			return new LocationInfo { latitude = lat, longitude = lon, timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 };
+		}
+		public bool isEnabledByUser { get { return Given().HasValue; } }
 		public LocationServiceStatus status { get; private set; } = LocationServiceStatus.Stopped;
-		public LocationInfo lastData { get { return new LocationInfo(); } }
-		public void Start() { status = LocationServiceStatus.Failed; }
+		public LocationInfo lastData { get { return status == LocationServiceStatus.Running ? Given() ?? new LocationInfo() : new LocationInfo(); } }
+		public void Start() { status = Given().HasValue ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
 		public void Start(float desiredAccuracyInMeters) { Start(); }
 		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { Start(); }
 		public void Stop() { status = LocationServiceStatus.Stopped; }

@@ -76,7 +76,7 @@ namespace EvdeMex.App.ReversiD.Views {
 			_reportBtn.visible = false;
 			_reportBtn.addEventListener(MouseEvent.CLICK, OnTapReport);
 
-			_backBtn = AsMovieClip(Asset, "back_btn");
+			_backBtn = AsMovieClip(Asset, "btn_top");
 			_backBtn.visible = false;
 
 			_contentScale = UnityUtils.IsTablet ? 0.8f : 1f;

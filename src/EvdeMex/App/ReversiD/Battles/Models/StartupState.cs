@@ -48,6 +48,13 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                     Disconnect(error);
                     yield break;
                 }
+                // The how-to battle's waves as its lessons need them (BattleScenario): the cards each wave plays, the enemy's HP.
+                var registry = EvdeMex.App.ReversiD.Battles.Core.Models.DeckRegistry.Instance;
+                foreach (var waveId in ApplicationSettings.IsGameModeHowToBattle ? new System.Collections.Generic.List<int>(registry.EnemysDecks.Keys) : new System.Collections.Generic.List<int>())
+                {
+                    BattleScenario.SetUpHowToBattleSituation_PlayersDeck(registry.PlayersDecks[waveId], waveId);
+                    BattleScenario.SetUpHowToBattleSituation_EnemysDeck(registry.EnemysDecks[waveId], waveId);
+                }
             }
             // The first play's decks are the game's own (BattleScenario's resources), for its one wave.
             if (ApplicationSettings.IsGameModeFirstPlay && !IsRecovering)

@@ -31,6 +31,9 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // Clear any leftover ticket before starting a new nearby search.
             LeaveMatchingTicket();
 
+            // Reachable by the invite of a player it finds (its list invites), as the direct search.
+            ConnectPvP();
+
             AddSearchView();
             Search();
         }

@@ -14,7 +14,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
     /// </summary>
     public abstract class AbstractBackStage : IBackStage
     {
-        public const int ENTRY_SIZE = 3;
+        public const int ENTRY_SIZE = 4;
 
         [JsonProperty] protected IBattleCard[] _slots = new IBattleCard[ENTRY_SIZE];
 
