@@ -294,6 +294,13 @@ namespace Player
 					else { WebViewObject.Shown.CallFromPage(arg); Console.WriteLine("> page sent " + arg); }
 					Frame();
 					return true;
+				case "type":
+					// The open keyboard gets TEXT and is closed as done (tap the text field first).
+					var keyboard = TouchScreenKeyboard.Shown;
+					if (keyboard == null || !keyboard.active) { Console.WriteLine("> no keyboard open"); }
+					else { keyboard.text = arg; keyboard.status = TouchScreenKeyboard.Status.Done; keyboard.active = false; Console.WriteLine("> typed " + arg); }
+					Frame();
+					return true;
 				case "wait":
 					float seconds;
 					if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) { seconds = 1f; }
@@ -306,7 +313,7 @@ namespace Player
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("> commands: tap NAME, touch NAME, scroll DY, page MESSAGE, wait SECONDS, names, quit");
+					Console.WriteLine("> commands: tap NAME, touch NAME, scroll DY, page MESSAGE, type TEXT, wait SECONDS, names, quit");
 					return true;
 			}
 		}

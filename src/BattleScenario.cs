@@ -357,8 +357,10 @@ public static class BattleScenario
                 backstage.Add(addition);
             }
         }
-        // AllEntries is a copy of the backstage's slots: the order made above goes back into them, a card past the last slot to the rest.
+        // AllEntries is a copy of the backstage's slots: the order made above goes back into them (each card once: wave 1 leaves a card
+        // placed here in the rest too), a card past the last slot to the rest.
         deck.BackStage.RemoveAll();
+        deck.RestCards.RemoveAll(card => backstage.Contains(card));
         backstage.ForEach(card => { if (deck.BackStage.Add(card) == null) deck.RestCards.Add(card); });
         
         DeckRegistry.Instance.Replace(PlayerType.PLAYER, waveId, deck);

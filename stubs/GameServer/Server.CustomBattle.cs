@@ -231,7 +231,7 @@ namespace GameServer
             {
                 if (data[key] != null) { node[key] = data[key]; }
             }
-            if (user != null) { node["user_id"] = user; }
+            if (user != null) { node["user_id"] = user; node["user_uqid"] = UserUqid(user); }
             Profile(user, node);
             return node;
         }

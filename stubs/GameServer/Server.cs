@@ -12,10 +12,10 @@
 // depend on the request (see ByRequest): a user id per new device, quick-search pairing, near-battle searchers within a kilometre, gacha draws,
 // a card's detail, power-up and sale from the card box of deck/list, coin-shop cards bought from the
 // shop's card list, a mission's reward, and a new player's first-play
-// progress (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
+// progress and first deck (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
 // each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
 // given, gifts received, missions, the device-change code, PvP battle numbers and results, custom battle
-// rooms (Server.CustomBattle.cs) and stored decks (Server.StockDeck.cs). GET /assets/<platform>/... is the
+// rooms (Server.CustomBattle.cs), stored decks (Server.StockDeck.cs) and friendships (Server.Friends.cs). GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles.
 using System;
 using System.Collections.Generic;
@@ -251,6 +251,7 @@ namespace GameServer
                     string error = Decks(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                     if (error != null) { return error; }
                 }
+                Friends(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 switch (path)
                 {
                     case "/auth/uuid":

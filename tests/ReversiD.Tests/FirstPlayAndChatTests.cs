@@ -72,8 +72,9 @@ namespace ReversiD.Tests
         /// (/member/getuserdata): the intro read to its end, the first-play battle played by taps
         /// to its win, the tribe test, the how-to battle with the deck the tribe's record gave
         /// played by taps to its clear (/battle/regist), the first gacha's draw (/gacha/vc), the
-        /// name typed (/member/changename): completed, at home. The old account is then used
-        /// again, back at home.
+        /// name typed (/member/changename): completed, at home; then the deck list's tutorial,
+        /// tapped through (/member/tutorialprogress). The old account is then used again, back at
+        /// home.
         /// </summary>
         [Fact]
         public void Job15_ANewPlayerStartsAtTheIntroAndEachStepIsRecorded()
@@ -164,6 +165,7 @@ namespace ReversiD.Tests
                 // Its lesson set up (BattleScenario): the leader is the character chosen, the enemy's HP the lesson's.
                 Assert.Equal("g713", game.PlayersDeck.Leader.Id);
                 Assert.Equal(1000, game.OpponentsDeck.TotalHP);
+                Assert.Empty(game.PlayersDeck.BackStage.AllEntries.Select(c => c.UqId).Intersect(game.PlayersDeck.RestCards.Select(c => c.UqId)));
 
                 // The how-to battle played by taps: its first turns as its scenario says (the
                 // backstage's first card on the scenario's cell), then as the game's AI would.
@@ -216,6 +218,18 @@ namespace ReversiD.Tests
                 Game.Tap("是");
                 Assert.True(Game.RunUntil(() => FirstPlayHelper.Completed && Stage.VisibleNames().Contains("TAB_PVP_BATTLE") && Game.Shows(typed), 30), "not completed at home: " + FirstPlayHelper.Status + "\n" + Game.Texts);
                 Assert.Equal(typed, replies.Last(r => r.Key == "/member/changename").Value["user_name"].Value);
+
+                // The new player's tutorials come as it reaches them: the deck list's (leader, deck),
+                // tapped through, its end recorded (/member/tutorialprogress) in the user's flags.
+                Game.ClosePopupsUntil("vs_cpu_btn");
+                Game.Tap("TAB_CARD_BOX");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("deck_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("hand_mc"), 20), "no deck tutorial: " + string.Join(", ", Stage.VisibleNames()));
+                Assert.True(TutorialHelper.RequiredDeckLeader);
+                for (int i = 0; i < 4 && Stage.VisibleNames().Contains("hand_mc"); i++) { Game.Tap("BlackRectangle"); }
+                Assert.True(Game.RunUntil(() => !TutorialHelper.RequiredDeckLeader && !Stage.VisibleNames().Contains("hand_mc"), 20), "the deck tutorial's end was not recorded");
+                Assert.Equal('1', replies.Last(r => r.Key == "/member/tutorialprogress").Value["tutorial_status"].Value[(int)TutorialStatusBit.DECK_LEADER - 1]);
 
                 // Each step, in order, recorded by the request that ended the one before.
                 var steps = new System.Collections.Generic.List<string>();

@@ -361,6 +361,9 @@ namespace ReversiD.Tests
             private readonly List<string> mLog = new List<string>();
             private string mNames = string.Empty;
             private DateTime mAsked = DateTime.MinValue;
+            // Lists asked for and not answered yet, and how many of those answers come from before a tap.
+            private int mUnanswered, mStale;
+            private static readonly string[] Echoes = { "> tapped ", "> touched ", "> typed ", "> no ", "> page sent ", "> commands:" };
             public string[] All { get { lock (mLog) { return mLog.ToArray(); } } }
 
             public OtherDevice()
@@ -387,8 +390,13 @@ namespace ReversiD.Tests
                 if (line == null) { return; }
                 lock (mLog)
                 {
-                    if (output && line.StartsWith("> ") && line.Contains(", ")) { mNames = ", " + line.Substring(2) + ", "; }
-                    if (!line.StartsWith("> ") && !line.Contains("ping")) { Console.Error.WriteLine("[O] " + DateTime.UtcNow.ToString("mm:ss.f") + " " + line); } // TMP-T
+                    if (output && line.StartsWith("> ") && !Echoes.Any(line.StartsWith))
+                    {
+                        // A list of names: one asked before the last tap tells what showed before it.
+                        mUnanswered = Math.Max(0, mUnanswered - 1);
+                        if (mStale > 0) { mStale--; }
+                        else { mNames = ", " + line.Substring(2) + ", "; }
+                    }
                     mLog.Add((output ? "" : "E ") + line);
                     if (mLog.Count > 4000) { mLog.RemoveAt(0); }
                 }
@@ -408,6 +416,7 @@ namespace ReversiD.Tests
                 if ((DateTime.UtcNow - mAsked).TotalSeconds > 0.5)
                 {
                     mAsked = DateTime.UtcNow;
+                    lock (mLog) { mUnanswered++; }
                     Send("names");
                 }
                 lock (mLog) { return mNames.Contains(", " + name + ", "); }
@@ -416,7 +425,7 @@ namespace ReversiD.Tests
             /// <summary>Forgets the last list of names (a tap changes what shows).</summary>
             public void Forget()
             {
-                lock (mLog) { mNames = string.Empty; }
+                lock (mLog) { mNames = string.Empty; mStale = mUnanswered; }
             }
 
             /// <summary>The first name of its last list that starts so, or null.</summary>
@@ -431,7 +440,7 @@ namespace ReversiD.Tests
             {
                 Assert.True(Game.RunUntil(() => Shows(name), seconds), "the other device shows no " + name + ":\n" + Log);
                 Send("tap " + name);
-                lock (mLog) { mNames = string.Empty; }
+                Forget();
                 Game.RunFor(0.5);
             }
 
@@ -469,10 +478,7 @@ namespace ReversiD.Tests
         private static PlaceRsvCommand Choose(GameMaster game, Region region)
         {
             var choice = new PlaceRsvCommand();
-            var tmpW = Stopwatch.StartNew(); // TMP-T
             new LegacyAIWorker(game.Clone(), region, choice, false).DoWork();
-            Console.Error.WriteLine("[T] choose " + tmpW.ElapsedMilliseconds + " ms"); // TMP-T
-            if (Environment.GetEnvironmentVariable("PVPB_RANDOM") == "1") { var cells = game.Board.PuttableCells(region); var c = cells[new System.Random().Next(cells.Count)]; var r = new PlaceRsvCommand(); r.Place(c.Col, c.Row, choice.UqId); return r; } // TMP-T
             return choice;
         }
 
@@ -493,7 +499,6 @@ namespace ReversiD.Tests
         public void Job4_QuickMatchPlayedByTwoDevicesEndsWithEachSidesResult()
         {
             Game.StartAtHome();
-            var tmpClock = Stopwatch.StartNew(); Action<string> T = m => Console.Error.WriteLine("[T] " + DateTime.UtcNow.ToString("mm:ss.f") + " " + tmpClock.Elapsed.TotalSeconds.ToString("F1") + " " + m); // TMP-T
             var regists = new List<JSONNode>();
             Action<string, JSONNode> watch = (path, data) => { if (path == "/pvpbattle/regist") { lock (regists) { regists.Add(data); } } };
             GameServer.Server.Requested += watch;
@@ -511,7 +516,6 @@ namespace ReversiD.Tests
                     return other.Shows("vs_player_btn");
                 }, 90), "the other device is not home:\n" + other.Log);
 
-                T("other home"); // TMP-T
                 Game.ClosePopupsUntil("vs_player_btn");
                 foreach (var name in new[] { "vs_player_btn", "practice_btn", "random_btn", "select_btn" })
                 {
@@ -524,7 +528,6 @@ namespace ReversiD.Tests
                 }
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
                 var isHost = PvP.Instance.IsHost;
-                T("battle scene, host " + isHost); // TMP-T
 
                 // A stamp of the other device (job 17): its palette's 4th stamp of the first page,
                 // from its own set (the host's "owner" set of /pvpbattle/start, the guest's "opponent").
@@ -535,7 +538,6 @@ namespace ReversiD.Tests
                     return other.Shows("btn_3");
                 }, 40), "the other device's stamp palette never opened:\n" + other.Log);
                 other.Tap("btn_3");
-                T("stamp sent"); // TMP-T
 
                 // Each side's moves: this device's by a touch on its backstage card and a finger on
                 // the cell; the other's the same way through its input, the move its own AI would
@@ -543,10 +545,8 @@ namespace ReversiD.Tests
                 GameMaster game = null;
                 int tries = 0, moves = 0, sentTurn = -1;
                 DateTime asked = DateTime.MinValue, sentAt = DateTime.MinValue;
-                object tmpState = null; // TMP-T
                 Assert.True(Game.RunUntil(() => {
                     game = CurrentGame() ?? game;
-                    if (BattleState.CurrentState != tmpState) { tmpState = BattleState.CurrentState; T("state " + tmpState + " turn " + (game == null ? -1 : game.TurnCount)); } // TMP-T
                     if (BattleState.CurrentState is BattleEndState) { return true; }
                     if (game == null) { return false; }
                     var mine = BattleState.CurrentState as PlayersTurnState;
@@ -555,7 +555,7 @@ namespace ReversiD.Tests
                     if ((mine != null || theirs != null) && pass != null)
                     {
                         // A side with no cell to go to: the turn's pass dialog, on either side's turn.
-                        Stage.Tap(pass); T("my pass dialog " + pass + " turn " + game.TurnCount); // TMP-T
+                        Stage.Tap(pass);
                         Game.RunFor(0.5);
                     }
                     else if (mine != null && mine.EnableInteraction)
@@ -568,7 +568,7 @@ namespace ReversiD.Tests
                         Game.RunFor(0.2);
                         Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
                         Game.RunFor(0.5);
-                        if (!mine.EnableInteraction) { moves++; tries = 0; T("my move, turn " + game.TurnCount); } // TMP-T
+                        if (!mine.EnableInteraction) { moves++; tries = 0; }
                     }
                     else if (theirs != null)
                     {
@@ -580,7 +580,7 @@ namespace ReversiD.Tests
                             var button = other.ShownStartingWith("AlertButton_");
                             if (button != null)
                             {
-                                other.Send("tap " + button); T("other's dialog " + button + " turn " + game.TurnCount); // TMP-T
+                                other.Send("tap " + button);
                                 other.Forget();
                                 return false;
                             }
@@ -596,7 +596,6 @@ namespace ReversiD.Tests
                         other.Send("touch BackStagePiece" + OpponentsSlot(choice.UqId, tries));
                         other.Send("wait 0.2");
                         other.Send("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
-                        T("other's move sent, turn " + game.TurnCount + " try " + tries); // TMP-T
                         other.Forget();
                         sentTurn = game.TurnCount;
                         sentAt = DateTime.UtcNow;
@@ -607,7 +606,6 @@ namespace ReversiD.Tests
                     }
                     return false;
                 }, 150), "the battle did not end: " + moves + " moves of this device, turn " + (game == null ? -1 : game.TurnCount) + " " + BattleState.CurrentState + "\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()) + "\nOTHER:\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
-                T("battle end"); // TMP-T
                 Assert.Contains(game.BattleRecords.BattleStamps, r => r.StampId == stamps[3]["stamp_id"].Value);
 
                 // This side's result is what the HP left give; each side registers its own, the
@@ -615,10 +613,8 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => { lock (regists) { return regists.Select(r => r["result"].Value).Distinct().Count() == 2; } }, 60), "regists: " + regists.Count + "\n" + other.Log);
                 List<JSONNode> sent;
                 lock (regists) { sent = regists.ToList(); }
-                T("regists"); // TMP-T
                 // Both screens show the result.
                 Assert.True(Game.RunUntil(() => Game.Shows("對戰結果") && other.All.Any(l => l.Contains("對戰結果")), 30), "no result screen:\n" + Game.Texts + "\n" + other.Log);
-                T("result screens"); // TMP-T
                 var won = game.PlayersDeck.CurrentHP > game.OpponentsDeck.CurrentHP;
                 if (game.PlayersDeck.CurrentHP != game.OpponentsDeck.CurrentHP)
                 {
@@ -635,6 +631,11 @@ namespace ReversiD.Tests
                 var mineSent = sent.Last(r => r["result"].Value == (game.Battle.Result == BattleResult.WIN ? "win" : "lose"));
                 Assert.Equal(Math.Max(0, game.PlayersDeck.CurrentHP), mineSent[isHost ? "owner_hp_remain" : "opponent_hp_remain"].AsInt);
                 Assert.Equal(Math.Max(0, game.OpponentsDeck.CurrentHP), mineSent[isHost ? "opponent_hp_remain" : "owner_hp_remain"].AsInt);
+
+                // The result screen's button leaves the battle.
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("btn_top"), 20), "no btn_top on the result screen:\n" + string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("btn_top");
+                Assert.True(Game.RunUntil(() => !SceneManager.GetSceneByName("BattleMain").IsValid(), 20), "the result screen was not left");
             }
             finally
             {
@@ -651,13 +652,13 @@ namespace ReversiD.Tests
                 if (SceneManager.GetSceneByName("BattleMain").IsValid())
                 {
                     BattleSnapShoot.DeletePvPSnapShoot();
+                    PvP.Instance.Destroy();
                     ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
                 }
                 Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
             }
             Game.Tap("TAB_PVP_BATTLE");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("vs_cpu_btn"), 20), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
-            T("home"); // TMP-T
         }
     }
 }

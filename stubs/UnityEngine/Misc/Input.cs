@@ -116,7 +116,9 @@ namespace UnityEngine
 		public static Rect area { get { return new Rect(0, 0, 0, 0); } }
 
 		public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default); }
-		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return new TouchScreenKeyboard { text = text ?? "", type = keyboardType, active = true, status = Status.Visible }; }
+		// The keyboard opened last: the host types into it (player's `type TEXT`).
+		public static TouchScreenKeyboard Shown { get; private set; }
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return Shown = new TouchScreenKeyboard { text = text ?? "", type = keyboardType, active = true, status = Status.Visible }; }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection) { return Open(text, keyboardType); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline) { return Open(text, keyboardType); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure) { return Open(text, keyboardType); }

@@ -95,13 +95,15 @@ namespace EvdeMex.App.ReversiD.Services
                     break;
 
                 case Key.invited:
-                    State = PvPConnectionState.INVITED_FROM_HOST;
                     RoomId = (string)data[Key.roomid];
                     PlayServer = (string)data[Key.server];
                     OpponentId = ulong.Parse((string)data[Key.owner]);
                     PvPType = (string)data[Key.pvp_type];
                     BoardId = (string)data[Key.board_type_id];
                     PvPGroup = (string)data[Key.pvp_group];
+                    // Set last: this runs on the socket's thread, and the guest's wait
+                    // (PvPReadyPlayer.WaitInviteAsGuest) reads the invitation once it sees the state.
+                    State = PvPConnectionState.INVITED_FROM_HOST;
                     break;
 
                 default:

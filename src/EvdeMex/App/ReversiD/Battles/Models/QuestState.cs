@@ -45,7 +45,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             }
 
             var env = BattleEnvironment.Instance;
-            if (_gameMaster.BattleRecords != null && _gameMaster.BattleRecords.Start == null)
+            // Each wave (and try) records its own game, of the decks GameStart just gave it; a recovered one keeps its record.
+            if (_gameMaster.BattleRecords != null && (!IsRecovering || _gameMaster.BattleRecords.Start == null))
             {
                 _gameMaster.BattleRecords.InitializePvE(_gameMaster, new BattleRecordInfo
                 {

@@ -1,0 +1,152 @@
+// Stand-in for the game's server (not the real server's code), its friendships: each device has a
+// player id (user_uqid: its user id three times, 12 digits; the data file's own user keeps the
+// file's); /friend/confirm and /pvpbattle/opponent find a user by it (or by its user id),
+// /friend/apply keeps a request to that user, /friend/requestlist lists the requests to the asker,
+// /friend/agree makes both friends, /friend/disagree drops the request and /friend/delete the
+// friendship; /friend/list and /pvpbattle/friend list the asker's friends. Each user is answered in
+// the shape of the path's own data file; a user with no friend or request kept gets the data files'
+// answers as they stand. The friendships live in memory.
+using System.Collections.Generic;
+using SimpleJSON;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        private const string FRIEND_REQUEST_PREFIX = "fr";
+
+        // Friendships as "user friend", both ways; requests by their number: {from, to, time}.
+        private readonly HashSet<string> mFriends = new HashSet<string>();
+        private readonly Dictionary<string, string[]> mFriendRequests = new Dictionary<string, string[]>();
+        private int mFriendRequestsMade;
+
+        /// <summary>The paths that depend on the users' friendships (called under the users' lock).</summary>
+        private void Friends(string path, string me, JSONNode request, JSONNode data)
+        {
+            switch (path)
+            {
+                case "/member/getuserdata":
+                    if (me != null) { data["user_uqid"] = UserUqid(me); }
+                    if (FriendsOf(me).Count > 0) { data["curr_friend"].AsInt = FriendsOf(me).Count; }
+                    break;
+                case "/friend/confirm":
+                case "/pvpbattle/opponent":
+                    {
+                        string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value);
+                        if (other != null) { AsUser(data, other, me); }
+                    }
+                    break;
+                case "/friend/apply":
+                    {
+                        string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value);
+                        if (other == null || me == null) { break; }
+                        mFriendRequests[FRIEND_REQUEST_PREFIX + (++mFriendRequestsMade)] = new[] { me, other, Now().ToString() };
+                        AsUser(data, other, me);
+                    }
+                    break;
+                case "/friend/requestlist":
+                    {
+                        var requests = new JSONArray();
+                        foreach (var kept in mFriendRequests)
+                        {
+                            if (kept.Value[1] != me) { continue; }
+                            JSONNode entry = Copy(data["request"][0]);
+                            AsUser(entry, kept.Value[0], me);
+                            entry["friend_request_no"] = kept.Key;
+                            entry["regist_time"] = new JSONData(double.Parse(kept.Value[2]));
+                            requests.Add(entry);
+                        }
+                        if (requests.Count > 0) { data["request"] = requests; }
+                    }
+                    break;
+                case "/friend/agree":
+                case "/friend/disagree":
+                    {
+                        string[] kept;
+                        if (!mFriendRequests.TryGetValue(request["friend_request_no"].Value, out kept) || kept[1] != me) { break; }
+                        mFriendRequests.Remove(request["friend_request_no"].Value);
+                        int before = FriendsOf(me).Count;
+                        if (path == "/friend/agree")
+                        {
+                            mFriends.Add(me + " " + kept[0]);
+                            mFriends.Add(kept[0] + " " + me);
+                            data["curr_friend_before"].AsInt = before;
+                            data["curr_friend_after"].AsInt = before + 1;
+                        }
+                        AsUser(data, kept[0], me);
+                    }
+                    break;
+                case "/friend/delete":
+                    {
+                        string other = request["user_id"].Value;
+                        if (me == null || !mFriends.Contains(me + " " + other)) { break; }
+                        int before = FriendsOf(me).Count;
+                        mFriends.Remove(me + " " + other);
+                        mFriends.Remove(other + " " + me);
+                        data["curr_friend_before"].AsInt = before;
+                        data["curr_friend_after"].AsInt = before - 1;
+                    }
+                    break;
+                case "/friend/list":
+                case "/pvpbattle/friend":
+                    {
+                        string key = path == "/friend/list" ? "friend" : "opponent";
+                        List<string> friends = FriendsOf(me);
+                        if (friends.Count == 0) { break; }
+                        var list = new JSONArray();
+                        foreach (string friend in friends)
+                        {
+                            JSONNode entry = Copy(data[key][0]);
+                            AsUser(entry, friend, me);
+                            list.Add(entry);
+                        }
+                        data[key] = list;
+                        if (path == "/friend/list") { data["curr_friend"].AsInt = friends.Count; }
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>A user's player id: the data file's for its own user, else the user id three times (12 digits).</summary>
+        private string UserUqid(string user)
+        {
+            JSONNode file = DataFile("member/getuserdata");
+            return user == file["user_id"].Value ? file["user_uqid"].Value : user + user + user;
+        }
+
+        /// <summary>The device's user with that player id or user id, or null.</summary>
+        private string KnownUser(string id)
+        {
+            if (string.IsNullOrEmpty(id)) { return null; }
+            foreach (string user in mUsers)
+            {
+                if (user == id || UserUqid(user) == id) { return user; }
+            }
+            return null;
+        }
+
+        /// <summary>The user's friends.</summary>
+        private List<string> FriendsOf(string user)
+        {
+            var friends = new List<string>();
+            foreach (string pair in mFriends)
+            {
+                if (user != null && pair.StartsWith(user + " ", System.StringComparison.Ordinal)) { friends.Add(pair.Substring(user.Length + 1)); }
+            }
+            return friends;
+        }
+
+        /// <summary>Puts that user (as UserNode gives it) over a file's user entry, and whether it is the asker's friend.</summary>
+        private void AsUser(JSONNode entry, string user, string me)
+        {
+            JSONNode node = UserNode(user);
+            foreach (var key in ((JSONClass)node).Keys) { entry[key] = node[key]; }
+            entry["is_friend"].AsBool = me != null && mFriends.Contains(me + " " + user);
+        }
+
+        private static JSONNode Copy(JSONNode node)
+        {
+            return node is JSONClass ? JSON.Parse(node.ToString()) : new JSONClass();
+        }
+    }
+}
