@@ -144,6 +144,7 @@ namespace ReversiD.Tests
                 var moves = 0;
                 var lastTurn = -1;
                 var tries = 0;
+                PlaceRsvCommand put = null;
                 Assert.True(Game.RunUntil(() => {
                     game = CurrentGame() ?? game;
                     if (BattleState.CurrentState is BattleEndState) { return true; }
@@ -151,6 +152,8 @@ namespace ReversiD.Tests
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    // The piece put on the last turn stands on the board's view.
+                    Assert.True(put == null || GameBoardView.Instance[put.Col, put.Row].HasPiece, "the piece put at " + put?.Col + "," + put?.Row + " is not on the board");
                     Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
                     var choice = new PlaceRsvCommand();
                     new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
@@ -161,7 +164,7 @@ namespace ReversiD.Tests
                     var cell = GameBoardView.Instance[choice.Col, choice.Row];
                     Input.SimulateTouch(Camera.main.WorldToScreenPoint(cell.transform.position), TouchPhase.Began);
                     Game.RunFor(0.5);
-                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; moves++; tries = 0; }
+                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; moves++; tries = 0; put = choice; }
                     return false;
                 }, 400), "the battle did not end: " + moves + " moves");
                 Assert.True(moves > 0);

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using EvdeMex.App.ReversiD;
 using EvdeMex.App.ReversiD.AI;
@@ -350,112 +348,6 @@ namespace ReversiD.Tests
             }, 30), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
         }
 
-        /// <summary>
-        /// The other device of a match: a `player` process on this test run's server stand-in (the
-        /// server and protocol key the started game was given), played through its standard input as
-        /// a person does (tap NAME, touch NAME); what it shows is read from its `names` answers.
-        /// </summary>
-        private sealed class OtherDevice : IDisposable
-        {
-            private readonly Process mProcess;
-            private readonly List<string> mLog = new List<string>();
-            private string mNames = string.Empty;
-            private DateTime mAsked = DateTime.MinValue;
-            // Lists asked for and not answered yet, and how many of those answers come from before a tap.
-            private int mUnanswered, mStale;
-            private static readonly string[] Echoes = { "> tapped ", "> touched ", "> typed ", "> no ", "> page sent ", "> commands:" };
-            public string[] All { get { lock (mLog) { return mLog.ToArray(); } } }
-
-            public OtherDevice()
-            {
-                var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "player.dll") + "\"")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                };
-                info.Environment["UNITY_STANDIN_DATA"] = Path.Combine(Path.GetTempPath(), "reversid-other-" + Guid.NewGuid().ToString("N"));
-                // Its frames unpaced, as this test's own game runs them.
-                info.Environment["REVERSID_UNPACED"] = "1";
-                mProcess = Process.Start(info);
-                mProcess.OutputDataReceived += (s, e) => Keep(e.Data, true);
-                mProcess.ErrorDataReceived += (s, e) => Keep(e.Data, false);
-                mProcess.BeginOutputReadLine();
-                mProcess.BeginErrorReadLine();
-            }
-
-            private void Keep(string line, bool output)
-            {
-                if (line == null) { return; }
-                lock (mLog)
-                {
-                    if (output && line.StartsWith("> ") && !Echoes.Any(line.StartsWith))
-                    {
-                        // A list of names: one asked before the last tap tells what showed before it.
-                        mUnanswered = Math.Max(0, mUnanswered - 1);
-                        if (mStale > 0) { mStale--; }
-                        else { mNames = ", " + line.Substring(2) + ", "; }
-                    }
-                    mLog.Add((output ? "" : "E ") + line);
-                    if (mLog.Count > 4000) { mLog.RemoveAt(0); }
-                }
-            }
-
-            public string Log { get { lock (mLog) { return string.Join("\n", mLog.Skip(Math.Max(0, mLog.Count - 40))); } } }
-
-            public void Send(string line)
-            {
-                mProcess.StandardInput.WriteLine(line);
-                mProcess.StandardInput.Flush();
-            }
-
-            /// <summary>Whether its last list of tappable names (asked again every half second) holds name.</summary>
-            public bool Shows(string name)
-            {
-                if ((DateTime.UtcNow - mAsked).TotalSeconds > 0.5)
-                {
-                    mAsked = DateTime.UtcNow;
-                    lock (mLog) { mUnanswered++; }
-                    Send("names");
-                }
-                lock (mLog) { return mNames.Contains(", " + name + ", "); }
-            }
-
-            /// <summary>Forgets the last list of names (a tap changes what shows).</summary>
-            public void Forget()
-            {
-                lock (mLog) { mNames = string.Empty; mStale = mUnanswered; }
-            }
-
-            /// <summary>The first name of its last list that starts so, or null.</summary>
-            public string ShownStartingWith(string prefix)
-            {
-                Shows(prefix);
-                lock (mLog) { return mNames.Split(", ").FirstOrDefault(n => n.StartsWith(prefix)); }
-            }
-
-            /// <summary>Taps name once it shows; this game's frames run meanwhile.</summary>
-            public void Tap(string name, double seconds = 60)
-            {
-                Assert.True(Game.RunUntil(() => Shows(name), seconds), "the other device shows no " + name + ":\n" + Log);
-                Send("tap " + name);
-                Forget();
-                Game.RunFor(0.5);
-            }
-
-            public void Dispose()
-            {
-                try
-                {
-                    Send("quit");
-                    if (!mProcess.WaitForExit(5000)) { mProcess.Kill(); }
-                }
-                catch (Exception) { }
-                mProcess.Dispose();
-            }
-        }
-
         private static GameMaster CurrentGame()
         {
             var main = UnityEngine.Object.FindObjectOfType<BattleMain>();
@@ -502,7 +394,7 @@ namespace ReversiD.Tests
             var regists = new List<JSONNode>();
             Action<string, JSONNode> watch = (path, data) => { if (path == "/pvpbattle/regist") { lock (regists) { regists.Add(data); } } };
             GameServer.Server.Requested += watch;
-            var other = new OtherDevice();
+            var other = new OtherDevice(false);
             try
             {
                 // The other device logs in and opens the quick match; this one searches first and
@@ -652,7 +544,6 @@ namespace ReversiD.Tests
                 if (SceneManager.GetSceneByName("BattleMain").IsValid())
                 {
                     BattleSnapShoot.DeletePvPSnapShoot();
-                    PvP.Instance.Destroy();
                     ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
                 }
                 Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);

@@ -145,7 +145,7 @@ namespace EvdeMex.App.ReversiD.Presentations
 
         public static IEnumerator WarmupPlayersTurn(GameMaster gameMaster, bool reqSkillParticle)
         {
-            return PreInstantiate(gameMaster.Battle.WaveID, gameMaster.PlayersDeck.BackStage.AllEntries,
+            return PreInstantiate(gameMaster.Battle.WaveID, gameMaster.PlayersDeck.BackStage.AllEntries.Concat(gameMaster.PlayersDeck.RestCards.Take(1)),
                 gameMaster.PlayersRegion, true, gameMaster.SummonsRegistory, reqSkillParticle);
         }
 

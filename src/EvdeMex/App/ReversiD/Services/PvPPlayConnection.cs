@@ -460,14 +460,14 @@ namespace EvdeMex.App.ReversiD.Services
         protected override void OnDisconnectMessage()
         {
             // The opponent is declared gone only after 15 seconds; a "comein" in that window
-            // aborts the thread and cancels it. State is then set from this background thread.
+            // interrupts the thread and cancels it. State is then set from this background thread.
             this.disconnectedDelayedThread = new Thread(obj =>
             {
                 try
                 {
                     System.Threading.Thread.Sleep(15000);
                 }
-                catch (ThreadAbortException)
+                catch (ThreadInterruptedException)
                 {
                     return;
                 }
@@ -497,7 +497,7 @@ namespace EvdeMex.App.ReversiD.Services
                         case "comein":
                             if (this.disconnectedDelayedThread != null)
                             {
-                                this.disconnectedDelayedThread.Abort();
+                                this.disconnectedDelayedThread.Interrupt();
                                 this.disconnectedDelayedThread = null;
                             }
                             lock (this)

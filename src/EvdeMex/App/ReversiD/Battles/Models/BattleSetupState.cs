@@ -43,6 +43,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             // which hands each message this wave's game master.
             EvdeMex.App.ReversiD.Battles.Event.TouchEventMediator.Instance.Initialize(_gameMaster);
             ChargePresentation.Initialize(_gameMaster.ChargedValueRegistry);
+            SelectedCellPresentation.Initialize();
             BuildBattleMenu(BattleEnvironment.Instance);
             // The stamps of the battle (the opponent's bubble; in PvP the player's palette).
             EvdeMex.App.ReversiD.Chat.ChatPresentation.Instance.Initialize(_gameMaster);

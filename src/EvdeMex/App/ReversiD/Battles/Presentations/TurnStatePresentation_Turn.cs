@@ -83,7 +83,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         }
     }
 
-    /// <summary>3D: the camera comes close when the piece brings a skill.</summary>
+    /// <summary>3D: the piece goes onto the board; the camera comes close when it brings a skill.</summary>
     public class TurnStatePresentation_3D : AbstractTurnStatePresentation
     {
         public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
@@ -92,7 +92,10 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
             {
                 return Routine2.Empty();
             }
-            return BattlePresentation.CameraZoom(pVisitor, mVisitor.PlacedSkill != null);
+            // The piece 3A made ready goes onto the board, then the camera comes close.
+            return Routine2.Serial(
+                mVisitor.Card == null ? Routine2.Empty() : BattlePresentation.PutPiece_End(pVisitor, mVisitor, mVisitor.PlacedSkill),
+                BattlePresentation.CameraZoom(pVisitor, mVisitor.PlacedSkill != null));
         }
     }
 

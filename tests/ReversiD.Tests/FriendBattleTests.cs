@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EvdeMex.App.ReversiD;
+using EvdeMex.App.ReversiD.Battles.Models;
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Main;
+using EvdeMex.App.ReversiD.Main.Helpers;
+using EvdeMex.App.ReversiD.Main.Models;
+using EvdeMex.App.ReversiD.PvPs;
+using EvdeMex.App.ReversiD.Views;
+using pumpkin.display;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace ReversiD.Tests
+{
+    // Job 4's friend battle between two devices: this game's player and a second `player` process on
+    // the same server stand-in become friends by the friend screens (search by player id, apply, the
+    // other agrees), then this player invites the friend from the friend battle list and the friend
+    // accepts; both enter the same battle.
+    public class FriendBattleTests
+    {
+        [Fact]
+        public void FriendMadeByTheFriendScreensIsInvitedFromTheFriendBattleListAndBothEnterOneBattle()
+        {
+            Game.StartAtHome();
+            var me = UserManager.Instance.Session.UserId.ToString();
+            var requests = new List<Tuple<string, JSONNode>>();
+            var replies = new List<Tuple<string, JSONNode>>();
+            Action<string, JSONNode> asked = (path, data) => { lock (requests) { requests.Add(Tuple.Create(path, data)); } };
+            Action<string, JSONNode> answered = (path, data) => { lock (replies) { replies.Add(Tuple.Create(path, data)); } };
+            GameServer.Server.Requested += asked;
+            GameServer.Server.Replied += answered;
+            var other = new OtherDevice(true);
+            string friend = null;
+            try
+            {
+                // The other device logs in; its player id is the one its user data gives it.
+                other.Tap("start_btn");
+                Assert.True(Game.RunUntil(() => {
+                    foreach (var popup in new[] { "DailyLoginBonusView", "AlertButton_LIGHT_BROWN_2" })
+                    {
+                        if (other.Shows(popup)) { other.Tap(popup, 5); }
+                    }
+                    return other.Shows("vs_player_btn");
+                }, 60), "the other device is not home:\n" + other.Log);
+                var user = Reply(replies, "/member/getuserdata", r => r["user_id"].Value != me);
+                friend = user["user_id"].Value;
+                var playerId = user["user_uqid"].Value;
+                Assert.Equal(InputUserIdView.VALID_USER_ID_COUNT, playerId.Length);
+
+                // This player searches it by its player id and applies.
+                Game.ClosePopupsUntil("friend_btn");
+                WaitAndTap("friend_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc"), 15), "no friend search:\n" + Game.Texts);
+                Assert.True(Stage.Tap("input_mc") != null);
+                Game.RunFor(0.5);
+                var keyboard = TouchScreenKeyboard.Shown;
+                Assert.True(keyboard != null && keyboard.active, "no keyboard opened by the player id field");
+                keyboard.text = playerId;
+                keyboard.status = TouchScreenKeyboard.Status.Done;
+                keyboard.active = false;
+                WaitAndTap("search_btn");
+                WaitAndTap("apply_btn");
+                WaitAndTap("AlertButton_LIGHT_BROWN_2"); // 已送出戰友申請。
+                Assert.Equal(playerId, Request(requests, "/friend/apply", r => true)["user_uqid"].Value);
+                WaitAndTap("back_btn");
+
+                // The other device agrees to the request in its menu's friend requests.
+                other.Tap("TAB_MENU");
+                other.Send("scroll 400");
+                other.Tap("MenuCellLabel_FriendRequests");
+                other.Tap("yes_btn");
+                Assert.Equal(me, Reply(replies, "/friend/agree", r => true)["user_id"].Value);
+                other.Tap("AlertButton_LIGHT_BROWN_2"); // 與...成為戰友了。
+                // It opens its own friend battle list (the battle check that lets it be invited),
+                // which lists this player, and goes back to wait on the practice screen.
+                foreach (var name in new[] { "TAB_PVP_BATTLE", "vs_player_btn", "practice_btn", "friend_btn", "cancel_btn" })
+                {
+                    other.Tap(name);
+                }
+                Assert.Contains(me, Reply(replies, "/pvpbattle/friend", r => r["opponent"].Childs.Any(o => o["user_id"].Value == me))["opponent"].Childs.Select(o => o["user_id"].Value));
+
+                // This player's friend battle list holds the friend made; its row invites it.
+                foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn" })
+                {
+                    WaitAndTap(name);
+                }
+                var listed = Reply(replies, "/pvpbattle/friend", r => r["opponent"].Childs.Any(o => o["user_id"].Value == friend));
+                Assert.Equal(new[] { friend }, listed["opponent"].Childs.Select(o => o["user_id"].Value).ToArray());
+                // From the invitation on, this game's frames run in real time as the other device's do
+                // (OtherDevice paced): each side's countdown (the invitation's 30 s here, 15 s there,
+                // the 40 s for the other's deck) counts alike; unpaced, this side's 30 s would pass in
+                // ~2 real seconds and a slow answer there would come after the invitation was dropped.
+                WaitAndTap("btn", other);
+                other.Tap("yes_btn", 30);
+                WaitAndTap("complete_btn", other);
+                other.Tap("complete_btn", 30);
+
+                // Both in the battle: this host starts it against the friend, the friend checks the same battle.
+                Assert.True(other.Wait(() => SceneManager.GetSceneByName("BattleMain").IsValid(), 60), "no battle here:\n" + Game.Texts);
+                Assert.True(other.Wait(() => other.Shows("enemyUI"), 60), "no battle on the other device:\n" + other.Log);
+                var start = Request(requests, "/pvpbattle/start", r => true);
+                Assert.Equal("FL", start["pvp_type"].Value);
+                Assert.Equal(friend, start["opponent_user_id"].Value);
+                Assert.True(PvP.Instance.IsHost);
+                Assert.Equal(friend, PvP.Instance.OpponentID);
+                var battle = Reply(replies, "/pvpbattle/start", r => true)["pvp_battle_no"].Value;
+                Assert.Equal(battle, Request(requests, "/pvpbattle/check", r => true)["pvp_battle_no"].Value);
+            }
+            finally
+            {
+                GameServer.Server.Requested -= asked;
+                GameServer.Server.Replied -= answered;
+                other.Dispose();
+                // Out of the battle, and this player's friends as the data files give them again.
+                if (SceneManager.GetSceneByName("BattleMain").IsValid())
+                {
+                    BattleSnapShoot.DeletePvPSnapShoot();
+                    PvP.Instance.Destroy();
+                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                }
+                if (friend != null)
+                {
+                    bool deleted = false;
+                    var api = new FriendDeleteAPI(UserManager.Instance.Session);
+                    api.RegisterCallback((s, id, count) => deleted = true, (s, e) => deleted = true);
+                    api.Send(ulong.Parse(friend));
+                    Game.RunUntil(() => deleted, 10);
+                }
+                // Home, with no invitation, deck choice or failed preparation ("對戰準備 失敗": close_btn) left open.
+                Game.RunUntil(() => {
+                    var names = Stage.VisibleNames();
+                    var step = names.FirstOrDefault(n => n.StartsWith("AlertButton_")) ?? new[] { "close_btn", "cancel_btn", "back_btn" }.FirstOrDefault(names.Contains);
+                    if (step == null && names.Contains("vs_cpu_btn"))
+                    {
+                        // A preparation still waiting for the gone device's deck: left as a pause leaves it.
+                        if (MainSceneHelper.RunningReadyProccess) { PvPReadyHelper.ActivatePvPLive(false); PvPReadyHelper.ActivatePvPLive(true); }
+                        return true;
+                    }
+                    step = step ?? "TAB_PVP_BATTLE";
+                    Stage.Tap(step);
+                    Game.RunFor(1);
+                    return false;
+                }, 30);
+            }
+            Assert.True(Stage.VisibleNames().Contains("vs_cpu_btn"), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
+        }
+
+        private static JSONNode Request(List<Tuple<string, JSONNode>> sent, string path, Func<JSONNode, bool> which)
+        {
+            JSONNode found = null;
+            Assert.True(Game.RunUntil(() => { lock (sent) { found = sent.LastOrDefault(r => r.Item1 == path && which(r.Item2))?.Item2; } return found != null; }, 20), "no " + path);
+            return found;
+        }
+
+        private static JSONNode Reply(List<Tuple<string, JSONNode>> replies, string path, Func<JSONNode, bool> which)
+        {
+            return Request(replies, path, which);
+        }
+
+        /// <summary>Taps name here once it shows; with the other device given, this game's frames run as its Wait runs them.</summary>
+        private static void WaitAndTap(string name, OtherDevice inStepWith = null)
+        {
+            Func<Func<bool>, double, bool> wait = inStepWith == null ? (Func<Func<bool>, double, bool>)Game.RunUntil : inStepWith.Wait;
+            Assert.True(wait(() => Stage.VisibleNames().Contains(name), 30), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Stage.Tap(name) != null, "no visible '" + name + "'");
+            wait(() => false, 0.5);
+        }
+    }
+}
