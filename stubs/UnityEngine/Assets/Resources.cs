@@ -6,7 +6,8 @@
 // The copies of a blank prefab give the components and children asked of them (GameObject.GetComponent,
 // Transform.Find), as the missing art's objects would have them. What a prefab must hold that nothing
 // asks for (a collider a ray is to hit) is read from <path>.prefab beside it: a line a component,
-// "Type name=value ..." (a value: a number, "x,y[,z]" for a vector, true/false, or text), e.g.
+// "Type name=value ..." (a value: a number, "x,y[,z]" for a vector, true/false, or text; for a mesh
+// its vertex count, a blank mesh of that many vertices; for a material its shader's name), e.g.
 // "BoxCollider center=0,0,0 size=3.16,0.2,3.16".
 using System;
 using System.Collections.Generic;
@@ -127,6 +128,8 @@ namespace UnityEngine
 					if (prop.PropertyType == typeof(Vector3)) value = new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
 					else if (prop.PropertyType == typeof(Vector2)) value = new Vector2(n[0], n[1]);
 					else if (prop.PropertyType == typeof(string)) value = text;
+					else if (prop.PropertyType == typeof(Mesh)) value = new Mesh { vertices = new Vector3[(int)n[0]] };
+					else if (prop.PropertyType == typeof(Material)) value = new Material(Shader.Find(text));
 					else value = Convert.ChangeType(text, prop.PropertyType, inv);
 					prop.SetValue(c, value);
 				}

@@ -130,7 +130,8 @@ namespace EvdeMex.App.ReversiD.Presentations
 
         public static void RemoveCharaAssetPool(int waveId, string cardUqId)
         {
-            GetPool(waveId).Remove(cardUqId);
+            // A board's starting pieces hold no card (KillFlippedChara passes them too).
+            if (cardUqId != null) GetPool(waveId).Remove(cardUqId);
         }
 
         /// <summary>

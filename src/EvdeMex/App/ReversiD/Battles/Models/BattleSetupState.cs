@@ -2,6 +2,7 @@ using System.Collections;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Battles.Views;
+using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
@@ -49,6 +50,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             EvdeMex.App.ReversiD.Chat.ChatPresentation.Instance.Initialize(_gameMaster);
 
             var waveId = _gameMaster.Battle.WaveID;
+            yield return BattleWarmup.AtlasTask(PieceAtlasTable.Instance.InitializeAtlasMap(PlayerType.PLAYER, _gameMaster.PlayersDeck.AllCards, false, ApplicationSettings.IsGameModePvP));
+            yield return BattleWarmup.AtlasTask(PieceAtlasTable.Instance.InitializeAtlasMap(PlayerType.OPPONENT, _gameMaster.OpponentsDeck.AllCards, false, ApplicationSettings.IsGameModePvP));
             yield return BattleWarmup.PreInstantiate(waveId, _gameMaster.PlayersDeck.BackStage.AllEntries,
                 _gameMaster.PlayersRegion, true, _gameMaster.SummonsRegistory);
             yield return BattleWarmup.PreInstantiate(waveId, _gameMaster.OpponentsDeck.BackStage.AllEntries,

@@ -5,6 +5,7 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Utils;
 using Newtonsoft.Json;
+using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Battles.Presentations
 {
@@ -55,6 +56,12 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 
         public IEnumerator InitializeAtlasMap(PlayerType playerType, List<IBattleCard> cards, bool updateAtlas, bool isFirstPlay)
         {
+            if (!PieceAtlas.IsPrepared)
+            {
+                // The atlases start blank: each card's image is baked into its cell when its piece is made.
+                var size = PieceAtlasGenerator.CELL_SIZE * PieceAtlasGenerator.CELLS_PER_ROW;
+                PieceAtlas.InitializeAtlases(new Texture2D(size, size), new Texture2D(size, size), new Texture2D(size, size), this);
+            }
             var atlas = playerType == PlayerType.PLAYER ? AtlasName.ATLAS_1 : AtlasName.ATLAS_2;
             foreach (var card in cards)
             {
