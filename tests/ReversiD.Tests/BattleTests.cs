@@ -117,7 +117,7 @@ namespace ReversiD.Tests
     /// </summary>
     public class QuestBattleTests
     {
-        private static GameMaster CurrentGame()
+        internal static GameMaster CurrentGame()
         {
             var main = UnityEngine.Object.FindObjectOfType<BattleMain>();
             return main == null ? null : main.GameMaster;

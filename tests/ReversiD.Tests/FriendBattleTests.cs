@@ -39,14 +39,7 @@ namespace ReversiD.Tests
             try
             {
                 // The other device logs in; its player id is the one its user data gives it.
-                other.Tap("start_btn");
-                Assert.True(Game.RunUntil(() => {
-                    foreach (var popup in new[] { "DailyLoginBonusView", "AlertButton_LIGHT_BROWN_2" })
-                    {
-                        if (other.Shows(popup)) { other.Tap(popup, 5); }
-                    }
-                    return other.Shows("vs_player_btn");
-                }, 60), "the other device is not home:\n" + other.Log);
+                other.LogIn(60);
                 var user = Reply(replies, "/member/getuserdata", r => r["user_id"].Value != me);
                 friend = user["user_id"].Value;
                 var playerId = user["user_uqid"].Value;

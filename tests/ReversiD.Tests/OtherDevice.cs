@@ -125,6 +125,19 @@ namespace ReversiD.Tests
             Wait(() => false, 0.5);
         }
 
+        /// <summary>Logs in and closes the login's popups until the home screen shows.</summary>
+        public void LogIn(double seconds)
+        {
+            Tap("start_btn");
+            Assert.True(Game.RunUntil(() => {
+                foreach (var popup in new[] { "DailyLoginBonusView", "AlertButton_LIGHT_BROWN_2" })
+                {
+                    if (Shows(popup)) { Tap(popup, 5); }
+                }
+                return Shows("vs_player_btn");
+            }, seconds), "the other device is not home:\n" + Log);
+        }
+
         public void Dispose()
         {
             try

@@ -348,12 +348,6 @@ namespace ReversiD.Tests
             }, 30), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
         }
 
-        private static GameMaster CurrentGame()
-        {
-            var main = UnityEngine.Object.FindObjectOfType<BattleMain>();
-            return main == null ? null : main.GameMaster;
-        }
-
         /// <summary>
         /// Whether this device waits for the opponent's placed piece: the opponent has started its
         /// turn's input (PvPSequence's TURN_START_SYNC came) and not moved yet.
@@ -399,14 +393,7 @@ namespace ReversiD.Tests
             {
                 // The other device logs in and opens the quick match; this one searches first and
                 // waits, the other finds it and hosts.
-                other.Tap("start_btn");
-                Assert.True(Game.RunUntil(() => {
-                    foreach (var popup in new[] { "DailyLoginBonusView", "AlertButton_LIGHT_BROWN_2" })
-                    {
-                        if (other.Shows(popup)) { other.Tap(popup, 5); }
-                    }
-                    return other.Shows("vs_player_btn");
-                }, 90), "the other device is not home:\n" + other.Log);
+                other.LogIn(90);
 
                 Game.ClosePopupsUntil("vs_player_btn");
                 foreach (var name in new[] { "vs_player_btn", "practice_btn", "random_btn", "select_btn" })
@@ -418,7 +405,7 @@ namespace ReversiD.Tests
                 {
                     other.Tap(name);
                 }
-                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
                 var isHost = PvP.Instance.IsHost;
 
                 // A stamp of the other device (job 17): its palette's 4th stamp of the first page,
@@ -438,7 +425,7 @@ namespace ReversiD.Tests
                 int tries = 0, moves = 0, sentTurn = -1;
                 DateTime asked = DateTime.MinValue, sentAt = DateTime.MinValue;
                 Assert.True(Game.RunUntil(() => {
-                    game = CurrentGame() ?? game;
+                    game = QuestBattleTests.CurrentGame() ?? game;
                     if (BattleState.CurrentState is BattleEndState) { return true; }
                     if (game == null) { return false; }
                     var mine = BattleState.CurrentState as PlayersTurnState;

@@ -20,12 +20,6 @@ namespace ReversiD.Tests
     // Job 3: a quest stage of two waves (two enemy decks), played by taps through both waves.
     public class WaveTests
     {
-        private static GameMaster CurrentGame()
-        {
-            var main = UnityEngine.Object.FindObjectOfType<BattleMain>();
-            return main == null ? null : main.GameMaster;
-        }
-
         [Fact]
         public void ATwoWaveQuestIsPlayedByTapsThroughBothWaves()
         {
@@ -54,7 +48,7 @@ namespace ReversiD.Tests
                     Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
                     Game.Tap(name);
                 }
-                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
 
                 // Each player's turn: the move the game's AI picks, made by touching the bench card's
                 // touch area and then the cell.
@@ -63,7 +57,7 @@ namespace ReversiD.Tests
                 var lastTurn = -1;
                 var tries = 0;
                 Assert.True(Game.RunUntil(() => {
-                    game = CurrentGame() ?? game;
+                    game = QuestBattleTests.CurrentGame() ?? game;
                     if (Stage.VisibleNames().Contains("battleClearView")) { return true; }
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
