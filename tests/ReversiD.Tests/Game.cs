@@ -81,6 +81,12 @@ namespace ReversiD.Tests
             RunFor(0.5);
         }
 
+        /// <summary>Taps the N-th visible object of that name, in the order Stage.VisibleNames lists them.</summary>
+        public static void Tap(string name, int n)
+        {
+            Tap(n == 1 ? name : name + " " + n);
+        }
+
         /// <summary>Closes the popups login leaves (login bonus, notices) as a person would, until name shows.</summary>
         public static void ClosePopupsUntil(string name)
         {

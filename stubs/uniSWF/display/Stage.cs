@@ -1,9 +1,14 @@
 // Stand-in for uniSWF's Stage (not uniSWF's code): the root of a display list, one for each
 // MovieClipOverlayCameraBehaviour; the screen's size. Nothing is drawn. For the host (player/,
 // tests), which has no pointer: Stage.Find(name) gives the topmost visible object of that name
-// on a live stage, and Stage.Tap(name) taps it: MOUSE_DOWN, MOUSE_UP and CLICK dispatched on it
-// (they bubble to its parents), the pointer put at its centre first, and a touch ending there shown
-// to Unity's Input during the next frame (Input.SimulateTouch). An unnamed clip made from an SWF
+// on a live stage, and Stage.Tap(name) taps it as a finger at its centre would: the tap reaches the
+// topmost object there that takes touches (MOUSE_DOWN, MOUSE_UP and CLICK dispatched on it; they bubble
+// to its parents), the pointer put at that point first, and a touch ending there shown to Unity's Input
+// during the next frame (Input.SimulateTouch). Art is missing, so blank parts have no place of their own:
+// what lies over the object is what code lays there, an unnamed part that its parent puts over it and that
+// listens (an input field's button) or a mouse-enabled cover of the whole screen (a modal's background).
+// "NAME N" (N a number) is the N-th of several objects of that name, in the order VisibleNames lists them
+// (a repeat listed as "NAME N"). An unnamed clip made from an SWF
 // symbol that listens for taps (itself, a part or a parent) is found, listed and tapped by its symbol's name
 // (a tab: "TAB_SHOP"); the tap goes to the part that listens. A name no object has is taken as a text
 // shown: the topmost visible TextField showing it is found, and a tap goes to what it lies in that listens
@@ -68,44 +73,47 @@ namespace pumpkin.display
 		public static IList<Stage> all { get { return sStages.AsReadOnly(); } }
 
 		/// <summary>The topmost visible object of that name on a live stage whose input is on and that
-		/// no locked parent (mouseChildrenEnabled false) hides from the pointer; null if none.</summary>
+		/// no locked parent (mouseChildrenEnabled false) hides from the pointer, else the topmost visible
+		/// TextField showing that text; "NAME N": the N-th of them; null if none.</summary>
 		public static DisplayObject Find(string name)
 		{
-			DisplayObject found = null;
-			foreach (var s in sStages)
+			var all = FindAll(name, FindIn);
+			if (all.Count == 0 && !string.IsNullOrEmpty(name)) { all = FindAll(name, FindText); }
+			if (all.Count > 0) { return all[0]; }
+			int n;
+			var space = (name ?? string.Empty).LastIndexOf(' ');
+			if (space <= 0 || !int.TryParse(name.Substring(space + 1), out n) || n < 1) { return null; }
+			name = name.Substring(0, space);
+			all = FindAll(name, FindIn);
+			if (all.Count == 0) { all = FindAll(name, FindText); }
+			return n <= all.Count ? all[n - 1] : null;
+		}
+
+		/// <summary>Every match on the live stages whose input is on, top first (the topmost stage first).</summary>
+		private static List<DisplayObject> FindAll(string name, Action<DisplayObjectContainer, string, List<DisplayObject>> find)
+		{
+			var found = new List<DisplayObject>();
+			for (int i = sStages.Count - 1; i >= 0; i--)
 			{
-				if (s.acceptsInput != null && !s.acceptsInput()) { continue; }
-				var d = FindIn(s, name);
-				if (d != null) { found = d; }
-			}
-			if (found != null || string.IsNullOrEmpty(name)) { return found; }
-			foreach (var s in sStages)
-			{
-				if (s.acceptsInput != null && !s.acceptsInput()) { continue; }
-				var d = FindText(s, name);
-				if (d != null) { found = d; }
+				if (sStages[i].acceptsInput != null && !sStages[i].acceptsInput()) { continue; }
+				find(sStages[i], name, found);
 			}
 			return found;
 		}
 
-		/// <summary>The topmost visible TextField showing that text (a locked parent takes its taps).</summary>
-		private static DisplayObject FindText(DisplayObjectContainer container, string text)
+		/// <summary>The visible TextFields showing that text, top first (a locked parent takes their taps).</summary>
+		private static void FindText(DisplayObjectContainer container, string text, List<DisplayObject> found)
 		{
-			if (!container.visible) { return null; }
+			if (!container.visible) { return; }
 			for (int i = container.mChildren.Count - 1; i >= 0; i--)
 			{
 				var c = container.mChildren[i];
 				if (!c.visible) { continue; }
 				var field = c as pumpkin.text.TextField;
-				if (field != null && field.text == text) { return c; }
+				if (field != null && field.text == text) { found.Add(c); }
 				var cc = c as DisplayObjectContainer;
-				if (cc != null)
-				{
-					var d = FindText(cc, text);
-					if (d != null) { return d; }
-				}
+				if (cc != null) { FindText(cc, text, found); }
 			}
-			return null;
 		}
 
 		/// <summary>What a tap on a text goes to: what the pointer hits there (the text, or the outermost
@@ -127,22 +135,17 @@ namespace pumpkin.display
 			return hit;
 		}
 
-		private static DisplayObject FindIn(DisplayObjectContainer container, string name)
+		private static void FindIn(DisplayObjectContainer container, string name, List<DisplayObject> found)
 		{
-			if (!container.visible || !container.mouseChildrenEnabled) { return null; }
+			if (!container.visible || !container.mouseChildrenEnabled) { return; }
 			for (int i = container.mChildren.Count - 1; i >= 0; i--)
 			{
 				var c = container.mChildren[i];
 				if (!c.visible) { continue; }
-				if (NameOf(c) == name && c.mouseEnabled) { return c; }
+				if (NameOf(c) == name && c.mouseEnabled) { found.Add(c); }
 				var cc = c as DisplayObjectContainer;
-				if (cc != null)
-				{
-					var d = FindIn(cc, name);
-					if (d != null) { return d; }
-				}
+				if (cc != null) { FindIn(cc, name, found); }
 			}
-			return null;
 		}
 
 		/// <summary>The name the host finds an object by: its own name, or else, for a clip made from an
@@ -184,19 +187,20 @@ namespace pumpkin.display
 		}
 
 		/// <summary>Names of the visible objects on the live stages whose input is on, top first (for the host
-		/// to list: what Find can find).</summary>
+		/// to list: what Find can find); the N-th object of a name (N from 2) as "NAME N".</summary>
 		public static List<string> VisibleNames()
 		{
 			var names = new List<string>();
+			var counts = new Dictionary<string, int>();
 			for (int i = sStages.Count - 1; i >= 0; i--)
 			{
 				if (sStages[i].acceptsInput != null && !sStages[i].acceptsInput()) { continue; }
-				Collect(sStages[i], names);
+				Collect(sStages[i], names, counts);
 			}
 			return names;
 		}
 
-		private static void Collect(DisplayObjectContainer container, List<string> names)
+		private static void Collect(DisplayObjectContainer container, List<string> names, Dictionary<string, int> counts)
 		{
 			if (!container.visible || !container.mouseChildrenEnabled) { return; }
 			for (int i = container.mChildren.Count - 1; i >= 0; i--)
@@ -204,32 +208,49 @@ namespace pumpkin.display
 				var c = container.mChildren[i];
 				if (!c.visible) { continue; }
 				var n = NameOf(c);
-				if (!string.IsNullOrEmpty(n) && c.mouseEnabled && !names.Contains(n)) { names.Add(n); }
+				if (!string.IsNullOrEmpty(n) && c.mouseEnabled)
+				{
+					int seen;
+					counts.TryGetValue(n, out seen);
+					counts[n] = ++seen;
+					names.Add(seen == 1 ? n : n + " " + seen);
+				}
 				var cc = c as DisplayObjectContainer;
-				if (cc != null) { Collect(cc, names); }
+				if (cc != null) { Collect(cc, names, counts); }
 			}
 		}
 
-		/// <summary>Taps the object Find(name) gives; returns it, or null if there is none.</summary>
+		/// <summary>Taps the object Find(name) gives; returns what the tap reached, or null if there is none.</summary>
 		public static DisplayObject Tap(string name)
 		{
 			var target = Find(name);
 			if (target == null) { return null; }
 			// Found by its symbol's name: the tap goes to the part that listens; by its text: to what it lies in.
-			if (target is pumpkin.text.TextField && target.name != name) { target = TextTarget(target); }
+			var own = NameOf(target);
+			if (target is pumpkin.text.TextField && (own == null || own != name && !name.StartsWith(own + " "))) { target = TextTarget(target); }
 			else if (string.IsNullOrEmpty(target.name)) { target = Listener(target) ?? target; }
 			return Tap(target);
 		}
 
-		/// <summary>Taps that very object (for a test holding it, where several share a name): the pointer
-		/// at its centre, MOUSE_DOWN, MOUSE_UP and CLICK on it (on its topmost part that listens if it doesn't
-		/// itself, as a finger there would hit that part first), and the touch ending there next frame.</summary>
+		/// <summary>Taps that very object (for a test holding it, where several share a name) as a finger at
+		/// its centre: MOUSE_DOWN, MOUSE_UP and CLICK on what lies over it there and takes touches (see Over),
+		/// else on it (on its topmost part that listens if it doesn't itself, as a finger there would hit that
+		/// part first), and the touch ending there next frame; returns what the tap reached.</summary>
 		public static DisplayObject Tap(DisplayObject target)
 		{
-			if (!Listens(target)) { target = Listener(target) ?? target; }
 			var r = target.getBounds(null);
 			pointerX = r.x + r.width / 2f;
 			pointerY = r.y + r.height / 2f;
+			bool reached = false;
+			var over = target.stage == null ? null : Over(target.stage, target, true, ref reached);
+			if (over != null) { target = over; }
+			else if (!Listens(target))
+			{
+				target = Listener(target) ?? target;
+				r = target.getBounds(null);
+				pointerX = r.x + r.width / 2f;
+				pointerY = r.y + r.height / 2f;
+			}
 			foreach (var type in new[] { MouseEvent.MOUSE_DOWN, MouseEvent.MOUSE_UP, MouseEvent.CLICK })
 			{
 				try
@@ -245,6 +266,39 @@ namespace pumpkin.display
 			// end on the next frame, at the same point (Unity's screen y runs up).
 			Input.SimulateTouch(new Vector2(pointerX, Screen.height - pointerY), TouchPhase.Ended);
 			return target;
+		}
+
+		/// <summary>What a finger at the pointer touches above the target, top first, before reaching it; null
+		/// if nothing. Art is missing, so blank parts have no place of their own; what takes touches there is
+		/// what code lays over the target: an unnamed part that listens, which the target's parent puts over
+		/// it (an input field's button), or a cover of the whole screen (a modal's background).</summary>
+		private static DisplayObject Over(DisplayObjectContainer container, DisplayObject target, bool touchable, ref bool reached)
+		{
+			for (int i = container.mChildren.Count - 1; i >= 0; i--)
+			{
+				var c = container.mChildren[i];
+				if (c == target) { reached = true; return null; }
+				if (!c.visible) { continue; }
+				var cc = c as DisplayObjectContainer;
+				if (cc != null)
+				{
+					var d = Over(cc, target, touchable && cc.mouseChildrenEnabled, ref reached);
+					if (d != null || reached) { return d; }
+				}
+				if (!touchable || !c.mouseEnabled) { continue; }
+				if (c.mParent == target.mParent && string.IsNullOrEmpty(c.name) && Listens(c) && c.hitTestMousePoint(false)) { return c; }
+				if (c.hasContent && CoversScreen(c)) { return c; }
+			}
+			return null;
+		}
+
+		/// <summary>Whether what the object itself draws covers the whole screen.</summary>
+		private static bool CoversScreen(DisplayObject d)
+		{
+			var m = d.getFullMatrix();
+			var a = m.transformPoint(new Vector2(d.contentXMin, d.contentYMin));
+			var b = m.transformPoint(new Vector2(d.contentXMax, d.contentYMax));
+			return Math.Min(a.x, b.x) <= 0f && Math.Min(a.y, b.y) <= 0f && Math.Max(a.x, b.x) >= Screen.width && Math.Max(a.y, b.y) >= Screen.height;
 		}
 	}
 }

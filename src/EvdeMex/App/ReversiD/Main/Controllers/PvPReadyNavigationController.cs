@@ -52,6 +52,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			Ready.ReadyCompleteEvent += OnReadyCompleteEvent;
 
 			AddBackground();
+			// Hidden, background and all, until Appear (an invitation or a PvP start) shows it.
+			mView_mc.visible = false;
 		}
 
 		public bool Appeared
