@@ -1,9 +1,11 @@
 // Stand-in for unity-webview's WebViewObject (not its code): a native browser view laid over the screen. There is
 // no browser here: the view keeps its URL, margins and visibility, reports each page loaded to its callback, and
-// runs no JavaScript. The page's part is played by the host: Shown is the view shown now (made visible or given a
-// page, until hidden or destroyed), and CallFromPage(message) delivers what a tap on the page would send to Init's
-// callback.
+// runs no JavaScript but the page's reload ("reload()"), reported as a load. The page's part is played by the host:
+// Shown is the view the player reaches now (the last made visible that still is, else the last given a page, whose
+// script runs while the game keeps it hidden, as a reloading page does, until destroyed), and CallFromPage(message)
+// delivers what a tap on the page, or its script, would send to Init's callback.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
@@ -15,8 +17,27 @@ public class WebViewObject : MonoBehaviour
     private bool mVisible;
     private int mLeft, mTop, mRight, mBottom;
 
-    /// <summary>The web view shown now, or null.</summary>
-    public static WebViewObject Shown { get; private set; }
+    // The live views with a page, the last loaded or made visible last.
+    private static readonly List<WebViewObject> sPages = new List<WebViewObject>();
+
+    /// <summary>The web view the player reaches now, or null.</summary>
+    public static WebViewObject Shown
+    {
+        get
+        {
+            for (int i = sPages.Count - 1; i >= 0; i--)
+            {
+                if (sPages[i].mVisible) return sPages[i];
+            }
+            return sPages.Count > 0 ? sPages[sPages.Count - 1] : null;
+        }
+    }
+
+    private void Latest()
+    {
+        sPages.Remove(this);
+        sPages.Add(this);
+    }
 
     /// <summary>A message from the page (what its JavaScript would send), given to Init's callback.</summary>
     public void CallFromPage(string message)
@@ -35,7 +56,7 @@ public class WebViewObject : MonoBehaviour
     public void LoadURL(string url)
     {
         mUrl = url;
-        Shown = this;
+        Latest();
         if (mOnLoaded != null) mOnLoaded(url);
     }
 
@@ -50,16 +71,17 @@ public class WebViewObject : MonoBehaviour
     public void SetVisibility(bool v)
     {
         mVisible = v;
-        if (v) Shown = this;
-        else if (Shown == this) Shown = null;
+        if (v && mUrl != null) Latest();
     }
 
     void OnDestroy()
     {
-        if (Shown == this) Shown = null;
+        sPages.Remove(this);
     }
 
+    /// <summary>The page's own reload ("reload()") loads its URL again; other scripts run nowhere.</summary>
     public void EvaluateJS(string js)
     {
+        if (js == "reload()" && mUrl != null) LoadURL(mUrl);
     }
 }

@@ -45,8 +45,9 @@ namespace ReversiD.Tests
             SceneManager.LoadScene(ApplicationMain.TITLE_SCENE);
         }
 
-        /// <summary>The game started and logged in (job 1), on the Main scene.</summary>
-        public static void StartAtHome()
+        /// <summary>The game started and logged in (job 1), on the Main scene; login's popups (login bonus,
+        /// notices) closed as a person would, unless the test looks at them (a tap can't reach what they cover).</summary>
+        public static void StartAtHome(bool closePopups = true)
         {
             Start();
             if (SceneManager.GetSceneByName("Main").IsValid()) { return; }
@@ -54,6 +55,18 @@ namespace ReversiD.Tests
             Tap("start_btn");
             Assert.True(RunUntil(() => SceneManager.GetSceneByName("Main").IsValid(), 60), "no Main scene after login:\n" + Texts);
             RunFor(3);
+            if (!closePopups) { return; }
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < 30 && RunUntil(() => Popup() != null, 3))
+            {
+                Stage.Tap(Popup());
+                RunFor(0.5);
+            }
+        }
+
+        private static string Popup()
+        {
+            return Stage.VisibleNames().FirstOrDefault(n => n == "DailyLoginBonusView" || n.StartsWith("AlertButton_"));
         }
 
         /// <summary>Runs frames until done() or the time (real seconds) is over; HTTP answers come in real time.</summary>
@@ -91,7 +104,7 @@ namespace ReversiD.Tests
         public static void ClosePopupsUntil(string name)
         {
             RunUntil(() => {
-                var pop = Stage.VisibleNames().FirstOrDefault(n => n == "DailyLoginBonusView" || n.StartsWith("AlertButton_"));
+                var pop = Popup();
                 if (pop != null) { Stage.Tap(pop); RunFor(0.5); }
                 return Stage.VisibleNames().Contains(name);
             });

@@ -11,7 +11,7 @@ namespace ReversiD.Tests
         [Fact]
         public void HomeShowsTheLoginBonusFromTheServerAndTheNewsModal()
         {
-            Game.StartAtHome();
+            Game.StartAtHome(false);
             var bonus = Game.ServerData("/member/loginbonus");
             var daily = bonus["daily_login_bonus"];
             var continuous = bonus["continuous_login_bonus"];

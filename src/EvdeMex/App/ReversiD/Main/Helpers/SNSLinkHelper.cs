@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
+using Facebook.Unity;
+using TwitterKit.Unity;
+using Line.LineSDK;
 
 using EvdeMex.App.ReversiD.Main;
 using EvdeMex.App.ReversiD.Main.Models;
@@ -8,8 +12,10 @@ using EvdeMex.App.ReversiD.Alerts;
 namespace EvdeMex.App.ReversiD.Main.Helpers
 {
     /// <summary>
-    /// Maps SNSType to display names and dispatches link and unlink requests. The per-service
-    /// link methods have empty bodies, so their callbacks are never invoked; an unlink asks the server and calls back with its error or null.
+    /// Maps SNSType to display names and dispatches link and unlink requests. A link signs in with
+    /// the service's SDK (after a logout when forceLogout) and sends its token to the server; it
+    /// calls back with the linked result, or with the sign-in's or the server's error. An unlink
+    /// asks the server and calls back with its error or null.
     /// </summary>
     public static class SNSLinkHelper
     {
@@ -66,14 +72,51 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
 
         private static void LinkFacebook(bool forceLogout, bool forceUpdate, Action<ImmutableDeviceLinkModel, APIError> callback)
         {
+            FB.Init(() => {
+                if (forceLogout && FB.IsLoggedIn)
+                {
+                    FB.LogOut();
+                }
+                FB.LogInWithReadPermissions(new List<string> { "public_profile" }, (ILoginResult result) => {
+                    if (result.Error != null || result.Cancelled || result.AccessToken == null)
+                    {
+                        callback(null, new APIError(APIStatus.FACEBOOK_LOGIN_ERROR, null));
+                        return;
+                    }
+                    FacebookLinkAPI api = new FacebookLinkAPI(UserManager.Instance.Session);
+                    api.RegisterCallback((sender, model) => callback(model, null), (sender, error) => callback(null, error));
+                    api.Send(result.AccessToken.TokenString, forceUpdate);
+                });
+            });
         }
 
         private static void LinkTwitter(bool forceLogout, bool forceUpdate, Action<ImmutableDeviceLinkModel, APIError> callback)
         {
+            Twitter.Init();
+            if (forceLogout)
+            {
+                Twitter.LogOut();
+            }
+            Twitter.LogIn((TwitterSession session) => {
+                TwitterLinkAPI api = new TwitterLinkAPI(UserManager.Instance.Session);
+                api.RegisterCallback((sender, model) => callback(model, null), (sender, error) => callback(null, error));
+                api.Send(session.authToken.token, session.authToken.secret, forceUpdate);
+            }, (ApiError error) => callback(null, new APIError(APIStatus.TWITTER_LOGIN_ERROR, null)));
         }
 
         private static void LinkLINE(bool forceLogout, bool forceUpdate, Action<ImmutableDeviceLinkModel, APIError> callback)
         {
+            Action login = () => LineSDK.Instance.Login(new[] { "profile" }, result => result.Match((LoginResult value) => {
+                LineLinkAPI api = new LineLinkAPI(UserManager.Instance.Session);
+                api.RegisterCallback((sender, model) => callback(model, null), (sender, error) => callback(null, error));
+                api.Send(value.AccessToken.Value, forceUpdate);
+            }, (Error error) => callback(null, new APIError(APIStatus.LINE_LOGIN_ERROR, null))));
+            if (forceLogout)
+            {
+                LineSDK.Instance.Logout(result => login());
+                return;
+            }
+            login();
         }
 
         #endregion
