@@ -2,7 +2,8 @@
 // GameObjects that the game looks up, starts the game's server stand-in (stubs/GameServer), loads
 // the title scene and runs frames through the Unity stand-in's loop. A person drives it as a device:
 // lines on standard input,
-//   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap)
+//   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap), else
+//                  clicks the active uGUI Button of that GameObject name
 //   wait SECONDS   runs frames for that long
 //   names          lists the names that can be tapped
 //   quit           ends
@@ -13,6 +14,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Threading;
@@ -263,6 +265,7 @@ namespace Player
 				case "tap":
 					var target = GameObject.Find(arg);
 					if (Stage.Tap(arg) != null) { Console.WriteLine("> tapped " + arg); }
+					else if (ClickButton(arg)) { Console.WriteLine("> clicked " + arg); }
 					else if (target != null && Camera.main != null)
 					{
 						// A 3D object (a board cell): a finger on its point of the screen.
@@ -308,7 +311,7 @@ namespace Player
 					while (sClock.Elapsed.TotalSeconds < end && !HostLoop.QuitRequested) { Frame(); }
 					return true;
 				case "names":
-					Console.WriteLine("> " + string.Join(", ", Stage.VisibleNames()));
+					Console.WriteLine("> " + string.Join(", ", Stage.VisibleNames().Concat(ButtonNames())));
 					return true;
 				case "quit":
 					return false;
@@ -316,6 +319,34 @@ namespace Player
 					Console.WriteLine("> commands: tap NAME, touch NAME, scroll DY, page MESSAGE, type TEXT, wait SECONDS, names, quit");
 					return true;
 			}
+		}
+
+		/// <summary>
+		/// The active uGUI Buttons a finger reaches: their canvas takes raycasts.
+		/// </summary>
+		private static IEnumerable<UnityEngine.UI.Button> Buttons()
+		{
+			return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.IsActive() && b.IsInteractable()
+				&& (b.GetComponentInParent<UnityEngine.UI.GraphicRaycaster>() == null || b.GetComponentInParent<UnityEngine.UI.GraphicRaycaster>().enabled));
+		}
+
+		public static IEnumerable<string> ButtonNames()
+		{
+			return Buttons().Select(b => b.gameObject.name);
+		}
+
+		/// <summary>
+		/// A finger's press, release and click on the active uGUI Button of that GameObject name.
+		/// </summary>
+		public static bool ClickButton(string name)
+		{
+			var button = Buttons().FirstOrDefault(b => b.gameObject.name == name);
+			if (button == null) { return false; }
+			var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
+			UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			return true;
 		}
 
 		/// <summary>

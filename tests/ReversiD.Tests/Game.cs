@@ -74,10 +74,10 @@ namespace ReversiD.Tests
             RunUntil(() => false, seconds);
         }
 
-        /// <summary>Taps the visible display object of that name, then lets the screen settle a little.</summary>
+        /// <summary>Taps the visible display object (else clicks the active uGUI Button) of that name, then lets the screen settle a little.</summary>
         public static void Tap(string name)
         {
-            Assert.True(Stage.Tap(name) != null, "no visible '" + name + "' among: " + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Stage.Tap(name) != null || Player.Program.ClickButton(name), "no visible '" + name + "' among: " + string.Join(", ", Stage.VisibleNames().Concat(Player.Program.ButtonNames())));
             RunFor(0.5);
         }
 
