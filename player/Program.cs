@@ -147,6 +147,27 @@ namespace Player
 			SceneManager.RegisterScene("GachaMachine", () => {
 				new GameObject("GachaMachine").AddComponent<GachaMachineMain>();
 			});
+			// The battle top's scene (the home's uGUI views over Main, and the 3D behind them), loaded additively.
+			SceneManager.RegisterScene("BattleTop", () => {
+				var top = new GameObject("BattleTop");
+				var canvas = new GameObject("Canvas");
+				canvas.transform.SetParent(top.transform, false);
+				canvas.AddComponent<Canvas>();
+				var raycaster = canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
+				var scene = top.AddComponent<EvdeMex.App.ReversiD.Main.Views.BattleTopScene>();
+				scene.CenterArea = new GameObject("CenterArea").AddComponent<RectTransform>();
+				scene.CenterArea.SetParent(canvas.transform, false);
+				scene.Content2D = new GameObject("Content2D").transform;
+				scene.Content2D.SetParent(canvas.transform, false);
+				scene.Camera2D = Camera3D("BattleTop2DCamera", null).GetComponent<Camera>();
+				scene.Camera2D.transform.SetParent(top.transform, false);
+				scene.Camera3D = Camera3D("BattleTop3DCamera", null).GetComponent<Camera>();
+				scene.Camera3D.gameObject.AddComponent<Animator>();
+				scene.Camera3D.transform.SetParent(top.transform, false);
+				scene.Content3D = new GameObject("Content3D").transform;
+				scene.Content3D.SetParent(top.transform, false);
+				SetSerializedField(scene, "m_GraphicRaycaster", raycaster);
+			});
 			SceneManager.RegisterScene("BattleMain", () => {
 				Overlay2DCamera(FRONT_2D_CAMERA, null).AddComponent<global::Overlay2DCamera>();
 				Camera3D("OverlayParticlesCamera", null).AddComponent<EvdeMex.App.ReversiD.Presentations.OverlayParticlesCamera>();
@@ -227,17 +248,23 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The files of the project's Resources folders (Resources.Load reads them from the data folder).
+		/// The files of the project's Resources folders (Resources.Load reads them from the data folder),
+		/// and what the bundles' prefabs hold (player/AssetBundles, read as the stand-in reads a bundle).
 		/// </summary>
 		public static void InstallResources()
 		{
-			var source = FindFolder(AppContext.BaseDirectory, "Resources") ?? FindFolder(Path.Combine(Environment.CurrentDirectory, "player"), "Resources");
-			if (source == null) { return; }
-			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			foreach (var folder in new[] { "Resources", "AssetBundles" })
 			{
-				var copy = Path.Combine(Resources.Folder, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy, true);
+				// player/AssetBundles is read where it is, in the project's folder above the program.
+				var source = folder == "Resources" ? FindFolder(AppContext.BaseDirectory, folder) ?? FindFolder(Path.Combine(Environment.CurrentDirectory, "player"), folder)
+					: FindFolder(AppContext.BaseDirectory, "player/" + folder) ?? FindFolder(Environment.CurrentDirectory, "player/" + folder);
+				if (source == null) { continue; }
+				foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+				{
+					var copy = Path.Combine(folder == "Resources" ? Resources.Folder : AssetBundle.Folder, Path.GetRelativePath(source, file));
+					Directory.CreateDirectory(Path.GetDirectoryName(copy));
+					File.Copy(file, copy, true);
+				}
 			}
 		}
 
@@ -385,6 +412,8 @@ namespace Player
 		{
 			var lines = new List<string>();
 			foreach (var stage in Stage.all) { CollectTexts(stage, lines); }
+			// The uGUI views' texts.
+			foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>()) { if (text.isActiveAndEnabled && text.text.Length > 0) { lines.Add(text.text); } }
 			return string.Join("\n", lines);
 		}
 

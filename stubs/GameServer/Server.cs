@@ -383,6 +383,17 @@ namespace GameServer
                             data["total_count"].AsInt = left.Count;
                         }
                         break;
+                    case "/top/info":
+                        {
+                            // The home's gift badge: the gifts the user has not received yet.
+                            int waiting = 0;
+                            foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs)
+                            {
+                                if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { waiting++; }
+                            }
+                            data["gift_box"]["badge"].AsInt = waiting;
+                        }
+                        break;
                     case "/giftbox/histlist":
                         {
                             // The gifts the user received here, latest first, then the file's history.

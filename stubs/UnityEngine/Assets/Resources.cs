@@ -8,7 +8,8 @@
 // asks for (a collider a ray is to hit) is read from <path>.prefab beside it: a line a component,
 // "Type name=value ..." (a value: a number, "x,y[,z]" for a vector, true/false, or text; for a mesh
 // its vertex count, a blank mesh of that many vertices; for a material its shader's name), e.g.
-// "BoxCollider center=0,0,0 size=3.16,0.2,3.16".
+// "BoxCollider center=0,0,0 size=3.16,0.2,3.16"; a line may first name a child (see AddDescribed), as a
+// uGUI view's asset holds its buttons.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,7 +83,7 @@ namespace UnityEngine
 			{
 				var go = BlankPrefab(name);
 				var described = FindFile(root, path, s_PrefabExt);
-				if (described != null) AddDescribed(go, File.ReadAllLines(described));
+				if (described != null) AddDescribed(root, go, File.ReadAllLines(described));
 				asset = type == typeof(GameObject) ? (Object)go : go.GetComponent(type) ?? go.AddComponent(type);
 			}
 			else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
@@ -102,38 +103,78 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// The components a .prefab file lists, with their values, put on the prefab.
-		static void AddDescribed(GameObject go, string[] lines)
+		// The components a .prefab file lists, with their values, put on the prefab. A line whose first
+		// word names no component type names a child (a path, made blank; "inactive" after it leaves it
+		// inactive) and may go on with a component for that child. A serialized field may be set as a
+		// property is; a GameObject[] value lists child paths, a GameObject value names a prefab beside it.
+		static void AddDescribed(string root, GameObject go, string[] lines)
 		{
 			foreach (var line in lines)
 			{
 				var parts = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				if (parts.Length == 0 || parts[0].StartsWith("#")) continue;
-				Type type = null;
-				foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+				var target = go;
+				if (FindType(parts[0]) == null)
 				{
-					type = a.GetType(parts[0]) ?? a.GetType("UnityEngine." + parts[0]);
-					if (type != null) break;
+					target = DescribedChild(go, parts[0]);
+					if (parts.Length > 1 && parts[1] == "inactive") target.SetActive(false);
+					parts = parts.Length > 1 && parts[1] != "inactive" ? parts[1..] : new string[0];
+					if (parts.Length == 0) continue;
 				}
+				Type type = FindType(parts[0]);
 				if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("prefab: no component type " + parts[0]);
-				var c = go.GetComponent(type) ?? go.AddComponent(type);
+				var c = target.GetComponent(type) ?? target.AddComponent(type);
 				for (int i = 1; i < parts.Length; i++)
 				{
 					int eq = parts[i].IndexOf('=');
 					var prop = type.GetProperty(parts[i].Substring(0, eq));
+					var field = prop == null ? type.GetField(parts[i].Substring(0, eq), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) : null;
+					var valueType = prop != null ? prop.PropertyType : field.FieldType;
 					var text = parts[i].Substring(eq + 1);
 					var inv = System.Globalization.CultureInfo.InvariantCulture;
 					var n = Array.ConvertAll(text.Split(','), x => { float f; return float.TryParse(x, System.Globalization.NumberStyles.Float, inv, out f) ? f : float.NaN; });
 					object value;
-					if (prop.PropertyType == typeof(Vector3)) value = new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
-					else if (prop.PropertyType == typeof(Vector2)) value = new Vector2(n[0], n[1]);
-					else if (prop.PropertyType == typeof(string)) value = text;
-					else if (prop.PropertyType == typeof(Mesh)) value = new Mesh { vertices = new Vector3[(int)n[0]] };
-					else if (prop.PropertyType == typeof(Material)) value = new Material(Shader.Find(text));
-					else value = Convert.ChangeType(text, prop.PropertyType, inv);
-					prop.SetValue(c, value);
+					if (valueType == typeof(Vector3)) value = new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
+					else if (valueType == typeof(Vector2)) value = new Vector2(n[0], n[1]);
+					else if (valueType == typeof(string)) value = text;
+					else if (valueType == typeof(Mesh)) value = new Mesh { vertices = new Vector3[(int)n[0]] };
+					else if (valueType == typeof(Material)) value = new Material(Shader.Find(text));
+					else if (valueType == typeof(GameObject[])) value = Array.ConvertAll(text.Split(','), x => DescribedChild(go, x));
+					else if (valueType == typeof(GameObject)) value = Make(root, text, typeof(GameObject));
+					else value = Convert.ChangeType(text, valueType, inv);
+					if (prop != null) prop.SetValue(c, value); else field.SetValue(c, value);
 				}
 			}
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				var type = a.GetType(name) ?? a.GetType("UnityEngine." + name);
+				if (type != null) return type;
+			}
+			return null;
+		}
+
+		// The prefab's child at that path, made blank (as a prefab's part) where missing.
+		static GameObject DescribedChild(GameObject go, string path)
+		{
+			var t = go.transform;
+			foreach (var part in path.Split('/'))
+			{
+				var next = t.Find(part);
+				if (next == null)
+				{
+					bool prev = HostLoop.CreatingAssets;
+					HostLoop.CreatingAssets = true;
+					try { next = new GameObject(part) { m_Blank = true }.transform; }
+					finally { HostLoop.CreatingAssets = prev; }
+					next.SetParent(t, false);
+				}
+				t = next;
+			}
+			return t.gameObject;
 		}
 
 		// A prefab: an asset GameObject, not in any scene, copied into the scene by Instantiate.

@@ -113,6 +113,10 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsInitOnly && f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+					var array = f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) ? f.GetValue(target) as Object[] : null;
+					// An array of the copied hierarchy's objects (a script's list of its children) points at the copies.
+					for (int i = 0; array != null && i < array.Length; i++)
+						if (!ReferenceEquals(array[i], null) && map.TryGetValue(array[i], out var copy)) array[i] = copy;
 					if (!typeof(Object).IsAssignableFrom(f.FieldType)) continue;
 					var v = f.GetValue(target) as Object;
 					Object to;

@@ -8,19 +8,25 @@ using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Notifications;
-using EvdeMex.App.ReversiD.UIControls;
+using EvdeMex.App.ReversiD.Main.Events;
+using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.UGUI;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {
 	/// <summary>
 	/// Root of the battle tab and the home of the game: on each Appear it checks the assets, the
 	/// login bonus, the top information (/top/info) with its result messages, the news, the
-	/// player's messages and the push notices, then shows the menu: news, gift box and missions with their badges,
-	/// playing alone (quests and CPU events), playing against players, the friend battle, the
-	/// Othelloto lottery when a ticket is held, and Lilia's navigation. A destination content given
-	/// on Appear goes straight on to the screen that holds it.
+	/// player's messages and the push notices, then shows the battle top's scene (BATTLE_TOP_SCENE)
+	/// with its uGUI views: the menu (news, gift box and missions with their badges, playing alone,
+	/// playing against players, the Othelloto lottery when a ticket is held, Lilia's navigation), the
+	/// banners of the top info, the PvP cool time that BattleStatusHelper knows, and the gift box
+	/// button with its badge. A destination content given on Appear goes straight on to the screen
+	/// that holds it.
 	/// </summary>
 	public class BattleTopViewController : AppViewController
 	{
@@ -28,15 +34,16 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		private TopInfoAPICache mTopInfoCache;
 		private MessagesController mMessagesController;
 
-		private MovieClip mTopView_mc;
-		private UIShiftDownButton mVsCpu_btn;
-		private UIShiftDownButton mVsPlayer_btn;
-		private UIShiftDownButton mFriend_btn;
-		private UIShiftDownButton mNews_btn;
-		private UIShiftDownButton mGiftBox_btn;
-		private UIShiftDownButton mMission_btn;
-		private UIShiftDownButton mOthelloto_btn;
-		private UIShiftDownButton mLiliaNav_btn;
+		private const string BATTLE_TOP_SCENE = "BattleTop";
+		private const string UGUI_DIRECTORY = "BattleTop";
+
+		private BattleTopScene mScene;
+		private BattleTopMenuView mMenuView;
+		private BattleTopBannerView mBannerView;
+		private BattleTopPenaltyView mPenaltyView;
+		private GiftBoxButton mGiftBox_btn;
+		private bool mLiliaNavActivated;
+		private bool mOthellotoActivated;
 
 		public BattleTopViewController(DisplayObjectContainer container) : base(container)
 		{
@@ -55,6 +62,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		{
 			StopAppearTask();
 			RemoveViews();
+			EnableScene(false);
 			DestroyMessagesController();
 			base.Disappear(animated);
 		}
@@ -64,6 +72,15 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			RemoveViews();
 			DestroyMessagesController();
 			DestroyTopInfoCache();
+			if (mBannerView != null)
+			{
+				mBannerView.Destroy();
+			}
+			if (mScene != null)
+			{
+				mScene = null;
+				AssetOperationManager.UnloadSceneAsync(BATTLE_TOP_SCENE);
+			}
 			base.Destroy();
 		}
 
@@ -88,7 +105,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			bool isHome = FirstPlayHelper.Completed && !IsOtherScreen(destinationContent);
 
 			RunAppearTask(
-				LoadSwfBundles(LinkageSWF.VS_TOP, LinkageSWF.MAIN_ASSETS),
+				LoadSwfBundles(LinkageSWF.MAIN_ASSETS),
+				LoadUGUIBundles(UGUI_DIRECTORY),
 				isHome ? CheckAssetLastModified() : Routine.Empty(),
 				isHome ? CheckLoginBonus() : Routine.Empty(),
 				RetrieveTopInfo(),
@@ -96,6 +114,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				isHome ? CheckNews() : Routine.Empty(),
 				isHome ? CheckMessages() : Routine.Empty(),
 				isHome ? CheckPushNotifications() : Routine.Empty(),
+				LoadBattleTop(),
 				Routine.Func(() =>
 				{
 					MainScene.Instance.Unlock();
@@ -105,7 +124,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					}
 					if (!NavigateIfRequired(destinationContent, navigationOptions))
 					{
-						AddViews(destinationContent == Content.BATTLE_TOP_WITH_FRIEND_FOCUS);
+						AddViews();
 						PresentMissionIfNotified();
 					}
 				}));
@@ -377,12 +396,12 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					return true;
 
 				case Content.MISSION:
-					AddViews(false);
+					AddViews();
 					PresentMission(false, navigationOptions.MissionTabName);
 					return true;
 
 				case Content.GIFTBOX:
-					AddViews(false);
+					AddViews();
 					PresentGiftBox();
 					return true;
 
@@ -393,68 +412,175 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			return false;
 		}
 
-		private void AddViews(bool focusFriend)
+		/// <summary>
+		/// The battle top's scene, loaded once over Main, and its menu and banner views made from
+		/// their uGUI assets; they stay hidden until AddViews.
+		/// </summary>
+		private IEnumerator LoadBattleTop()
+		{
+			if (mScene != null)
+			{
+				yield break;
+			}
+			var loading = AssetOperationManager.LoadSceneAsync(BATTLE_TOP_SCENE, LoadSceneMode.Additive);
+			while (loading.keepWaiting)
+			{
+				yield return null;
+			}
+			mScene = SceneManager.GetSceneByName(BATTLE_TOP_SCENE).GetRootGameObjects()[0].GetComponent<BattleTopScene>();
+			EnableScene(false);
+
+			var menu = UGUIView.Create(UGUI_DIRECTORY, "BattleTopMenuView", mScene.Content2D);
+			while (menu.keepWaiting)
+			{
+				yield return null;
+			}
+			mMenuView = menu.GetView<BattleTopMenuView>();
+			mMenuView.Setup(
+				() => PresentModal((close) => PresentModalWebViewController(CameraHelper.ModalLayer, Content.WEBVIEW_NEWS, null, (param) => close())),
+				null,
+				PresentGiftBox,
+				() => PresentMission(false, null),
+				() => PushVsCpuTopViewController(Content.UNKNOWN, null),
+				() => PushVsPlayerTopViewController(Content.UNKNOWN, null));
+
+			var banner = UGUIView.Create(UGUI_DIRECTORY, "BattleTopBannerView", mScene.Content2D);
+			while (banner.keepWaiting)
+			{
+				yield return null;
+			}
+			mBannerView = banner.GetView<BattleTopBannerView>();
+			mBannerView.Setup(SelectBanner);
+		}
+
+		/// <summary>
+		/// The scene's cameras and its input, on while the home is the screen shown.
+		/// </summary>
+		private void EnableScene(bool enabled)
+		{
+			if (mScene != null)
+			{
+				mScene.EnableCameras(enabled);
+				mScene.RaycastEnabled = enabled;
+			}
+		}
+
+		/// <summary>
+		/// A modal screen over the home takes the input from the battle top's scene until it closes.
+		/// </summary>
+		private void PresentModal(Action<Action> present)
+		{
+			if (mScene != null)
+			{
+				mScene.RaycastEnabled = false;
+			}
+			present(() =>
+			{
+				if (mScene != null && mView_mc.visible)
+				{
+					mScene.RaycastEnabled = true;
+				}
+			});
+		}
+
+		private void AddViews()
 		{
 			RemoveViews();
-
-			mTopView_mc = LinkageSWF.CreateMovieClip(LinkageSWF.VS_TOP, "BattleTopView");
-			mView_mc.addChild(mTopView_mc);
-			LayoutUtils.FitToStageWidth(mTopView_mc);
-			mTopView_mc.y = LayoutUtils.NAV_BAR_H + LayoutUtils.PROFILE_HEADER_H;
-
-			mVsCpu_btn = new UIShiftDownButton(mTopView_mc.AsMovieClip("vs_cpu_btn"), (sender) =>
-			{
-				PushVsCpuTopViewController(Content.UNKNOWN, null);
-			});
-			mVsPlayer_btn = new UIShiftDownButton(mTopView_mc.AsMovieClip("vs_player_btn"), (sender) =>
-			{
-				PushVsPlayerTopViewController(Content.UNKNOWN, null);
-			});
-			mFriend_btn = new UIShiftDownButton(mTopView_mc.AsMovieClip("friend_btn"), (sender) =>
-			{
-				PushFriendSearchViewController();
-			});
-			mNews_btn = new UIShiftDownButton(mTopView_mc.AsMovieClip("news_btn"), (sender) =>
-			{
-				PresentModalWebViewController(CameraHelper.ModalLayer, Content.WEBVIEW_NEWS, null, null);
-			});
-			mGiftBox_btn = new UIShiftDownButton(mTopView_mc.AsMovieClip("giftbox_btn"), (sender) =>
-			{
-				PresentGiftBox();
-			});
-			mMission_btn = new UIShiftDownButton(mTopView_mc.AsMovieClip("mission_btn"), (sender) =>
-			{
-				PresentMission(false, null);
-			});
-
-			// Opened for the friend battle, a focus mark points the player at its button.
-			mTopView_mc.AsMovieClip("friend_focus_mc").visible = focusFriend;
+			EnableScene(true);
 
 			// Lilia's navigation stands in for the missions until all its steps are done.
-			bool liliaNavRequired = FirstPlayHelper.Completed && !LiliaNavHelper.IsAllCompleted;
-			MovieClip liliaNav_mc = mTopView_mc.AsMovieClip("lilia_nav_btn");
-			liliaNav_mc.visible = liliaNavRequired;
-			mTopView_mc.AsMovieClip("mission_btn").visible = !liliaNavRequired;
-			if (liliaNavRequired)
+			if (FirstPlayHelper.Completed && !LiliaNavHelper.IsAllCompleted && !mLiliaNavActivated)
 			{
-				mLiliaNav_btn = new UIShiftDownButton(liliaNav_mc, (sender) =>
-				{
-					PresentLiliaNavPanel();
-				});
+				mLiliaNavActivated = true;
+				mMenuView.ActivateLiliaNavButton(PresentLiliaNavPanel);
 			}
 
 			var othelloto = mTopInfoModel == null ? null : mTopInfoModel.OthellotoTicketInfo;
-			MovieClip othelloto_mc = mTopView_mc.AsMovieClip("othelloto_btn");
-			othelloto_mc.visible = othelloto != null && othelloto.Ticket > 0;
-			if (othelloto_mc.visible)
+			if (othelloto != null && othelloto.Ticket > 0)
 			{
-				mOthelloto_btn = new UIShiftDownButton(othelloto_mc, (sender) =>
-				{
-					PushOthellotoTopViewController();
-				});
+				mMenuView.UpdateOthellotoButton(othelloto, APIClock.Instance.Now, mOthellotoActivated ? null : (UnityEngine.Events.UnityAction)PushOthellotoTopViewController);
+				mOthellotoActivated = true;
+			}
+
+			if (mTopInfoModel != null)
+			{
+				mBannerView.UpdateBanners(mTopInfoModel.GetBannerList(APIClock.Instance.Now));
+			}
+
+			mGiftBox_btn = new GiftBoxButton(PresentGiftBox);
+			mView_mc.addChild(mGiftBox_btn);
+			mGiftBox_btn.y = LayoutUtils.NAV_BAR_H + LayoutUtils.PROFILE_HEADER_H;
+
+			// The cool time of a PvP battle left unfinished, once the battle status is known.
+			if (FirstPlayHelper.Completed)
+			{
+				BattleStatusHelper.RegisterEvent(OnBattleStatus);
+				BattleStatusHelper.StartPollingUntilNewStatus((status) => { });
 			}
 
 			UpdateIcons();
+		}
+
+		/// <summary>
+		/// Shows the penalty view while a PvP cool time runs (counted down to the battle's estimated
+		/// end) or its result waits to be received.
+		/// </summary>
+		private void OnBattleStatus(object sender, BattleStatusEventArgs e)
+		{
+			if (mPenaltyView != null && BattleStatusHelper.StatusToPvP)
+			{
+				mPenaltyView.EndPanalty();
+			}
+			if (mPenaltyView != null || mScene == null || !(BattleStatusHelper.IsPvPPenalty || BattleStatusHelper.StatusToPvP))
+			{
+				return;
+			}
+			UnityUtils.StartCoroutine(AddPenaltyView());
+		}
+
+		private IEnumerator AddPenaltyView()
+		{
+			var penalty = UGUIView.Create(UGUI_DIRECTORY, "BattleTopPenaltyView", mScene.Content2D);
+			while (penalty.keepWaiting)
+			{
+				yield return null;
+			}
+			mPenaltyView = penalty.GetView<BattleTopPenaltyView>();
+			var restTime = (int)Math.Max(0, BattleStatusHelper.BattleEndTime - APIClock.Instance.Now);
+			mPenaltyView.Setup(BattleStatusHelper.IsPvPPenalty, restTime, () =>
+			{
+				BattleNavigationHelper.ResumePvPBattle();
+			}, () =>
+			{
+				AlertsFactory.CreatePvPPenaltyNow(CameraHelper.AlertLayer);
+			});
+		}
+
+		/// <summary>
+		/// A banner opens what its data names: a web page in the game or the browser, or the screen
+		/// it leads to (the gacha, or the player battles of a cup).
+		/// </summary>
+		private void SelectBanner(ITopBanner banner)
+		{
+			switch (banner.TransitionType)
+			{
+				case TopBannerTransitionType.WEBVIEW:
+					PresentModal((close) => PresentModalWebViewController(CameraHelper.ModalLayer, Content.WEBVIEW, banner.ContentUrl, (param) => close()));
+					break;
+				case TopBannerTransitionType.BROWSER:
+					Application.OpenURL(banner.ContentUrl);
+					break;
+				case TopBannerTransitionType.TRANSITION:
+					if (banner.Type == TopBannerType.CUP)
+					{
+						PushVsPlayerTopViewController(Content.UNKNOWN, null);
+					}
+					else
+					{
+						MainSceneHelper.SelectTab(TabContent.GACHA, Content.GACHA_TOP);
+					}
+					break;
+			}
 		}
 
 		/// <summary>
@@ -462,51 +588,30 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		/// </summary>
 		private void UpdateIcons()
 		{
-			if (mTopView_mc == null || mTopInfoModel == null)
+			if (mMenuView == null || mTopInfoModel == null)
 			{
 				return;
 			}
-			var summary = UserManager.Instance.User.Summary;
-			mTopView_mc.AsMovieClip("news_btn").AsMovieClip("new_mc").visible = summary.NewsUpdate;
-			UpdateBadge(mTopView_mc.AsMovieClip("giftbox_btn"), mTopInfoModel.GiftBoxInfo.IsNew, mTopInfoModel.GiftBoxInfo.Badge);
-			UpdateBadge(mTopView_mc.AsMovieClip("mission_btn"), mTopInfoModel.MissionInfo.IsNew, mTopInfoModel.MissionInfo.Badge);
-		}
-
-		private static void UpdateBadge(MovieClip button_mc, bool isNew, int count)
-		{
-			button_mc.AsMovieClip("new_mc").visible = isNew;
-			MovieClip badge_mc = button_mc.AsMovieClip("badge_mc");
-			badge_mc.visible = count > 0;
-			var count_txt = badge_mc.AsTextField("count_txt");
-			if (count_txt != null)
+			mMenuView.UpdateIcons(mTopInfoModel);
+			if (mGiftBox_btn != null)
 			{
-				count_txt.text = count.ToString();
+				mGiftBox_btn.Update(mTopInfoModel.GiftBoxInfo);
 			}
 		}
 
 		private void RemoveViews()
 		{
-			DestroyButton(ref mVsCpu_btn);
-			DestroyButton(ref mVsPlayer_btn);
-			DestroyButton(ref mFriend_btn);
-			DestroyButton(ref mNews_btn);
-			DestroyButton(ref mGiftBox_btn);
-			DestroyButton(ref mMission_btn);
-			DestroyButton(ref mOthelloto_btn);
-			DestroyButton(ref mLiliaNav_btn);
-			if (mTopView_mc != null)
+			BattleStatusHelper.UnregisterEvent(OnBattleStatus);
+			if (mGiftBox_btn != null)
 			{
-				mView_mc.removeChild(mTopView_mc);
-				mTopView_mc = null;
+				mView_mc.removeChild(mGiftBox_btn);
+				mGiftBox_btn.Destroy();
+				mGiftBox_btn = null;
 			}
-		}
-
-		private static void DestroyButton(ref UIShiftDownButton button)
-		{
-			if (button != null)
+			if (mPenaltyView != null)
 			{
-				button.Destroy();
-				button = null;
+				UnityEngine.Object.Destroy(mPenaltyView.gameObject);
+				mPenaltyView = null;
 			}
 		}
 
@@ -545,15 +650,16 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			{
 				return;
 			}
-			MissionModalNavigationController.Create(force, firstMissionTabName, (selectedMission, newBadgeCount) =>
+			PresentModal((close) => MissionModalNavigationController.Create(force, firstMissionTabName, (selectedMission, newBadgeCount) =>
 			{
+				close();
 				if (mTopInfoModel != null)
 				{
 					mTopInfoModel.MissionInfo.ChangeBadge(newBadgeCount);
 					mTopInfoModel.MissionInfo.ChangeNew(false);
 				}
 				UpdateIcons();
-			});
+			}));
 		}
 
 		private void PresentGiftBox()
@@ -562,15 +668,16 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			{
 				return;
 			}
-			GiftBoxModalNavigationController.Create((newBadgeCount) =>
+			PresentModal((close) => GiftBoxModalNavigationController.Create((newBadgeCount) =>
 			{
+				close();
 				if (mTopInfoModel != null)
 				{
 					mTopInfoModel.GiftBoxInfo.ChangeBadge(newBadgeCount);
 					mTopInfoModel.GiftBoxInfo.ChangeNew(false);
 				}
 				UpdateIcons();
-			});
+			}));
 		}
 
 		private void PresentLiliaNavPanel()
@@ -593,12 +700,6 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		{
 			var controller = new VsPlayerTopViewController(NavigationController.ContentView, mTopInfoModel);
 			NavigationController.PushViewController(controller, destinationContent, navigationOptions);
-		}
-
-		private void PushFriendSearchViewController()
-		{
-			var controller = new FriendSearchViewController(NavigationController.ContentView);
-			NavigationController.PushViewController(controller);
 		}
 
 		private void PushOthellotoTopViewController()
