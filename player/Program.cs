@@ -281,7 +281,7 @@ namespace Player
 		}
 
 		/// <returns>false to end.</returns>
-		private static bool Run(string line)
+		public static bool Run(string line)
 		{
 			if (line.Length == 0) { return true; }
 			var space = line.IndexOf(' ');

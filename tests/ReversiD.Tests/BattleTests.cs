@@ -128,10 +128,10 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
-            Game.ClosePopupsUntil("vs_cpu_btn");
-            foreach (var name in new[] { "vs_cpu_btn", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
+            Game.ClosePopupsUntil("VSCPUButton");
+            foreach (var name in new[] { "VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
             {
-                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
+                Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
                 Game.Tap(name);
             }
             Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
@@ -196,8 +196,8 @@ namespace ReversiD.Tests
                 }
             }
             Game.Tap("TAB_PVP_BATTLE");
-            Game.ClosePopupsUntil("vs_cpu_btn");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("vs_cpu_btn"), 20), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
+            Game.ClosePopupsUntil("VSCPUButton");
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
         }
     }
 }

@@ -221,7 +221,7 @@ namespace ReversiD.Tests
 
                 // The new player's tutorials come as it reaches them: the deck list's (leader, deck),
                 // tapped through, its end recorded (/member/tutorialprogress) in the user's flags.
-                Game.ClosePopupsUntil("vs_cpu_btn");
+                Game.ClosePopupsUntil("VSCPUButton");
                 Game.Tap("TAB_CARD_BOX");
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("deck_btn"), 20), "no card box top:\n" + Game.Texts);
                 Game.Tap("deck_btn");

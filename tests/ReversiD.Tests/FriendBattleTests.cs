@@ -46,8 +46,10 @@ namespace ReversiD.Tests
                 Assert.Equal(InputUserIdView.VALID_USER_ID_COUNT, playerId.Length);
 
                 // This player searches it by its player id and applies.
-                Game.ClosePopupsUntil("friend_btn");
-                WaitAndTap("friend_btn");
+                Game.ClosePopupsUntil("VSCPUButton");
+                WaitAndTap("TAB_MENU");
+                Player.Program.Run("scroll 400");
+                WaitAndTap("MenuCellLabel_FriendApply");
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc"), 15), "no friend search:\n" + Game.Texts);
                 Assert.True(Stage.Tap("input_mc") != null);
                 Game.RunFor(0.5);
@@ -71,14 +73,14 @@ namespace ReversiD.Tests
                 other.Tap("AlertButton_LIGHT_BROWN_2"); // 與...成為戰友了。
                 // It opens its own friend battle list (the battle check that lets it be invited),
                 // which lists this player, and goes back to wait on the practice screen.
-                foreach (var name in new[] { "TAB_PVP_BATTLE", "vs_player_btn", "practice_btn", "friend_btn", "cancel_btn" })
+                foreach (var name in new[] { "TAB_PVP_BATTLE", "VSPlayerButton", "practice_btn", "friend_btn", "cancel_btn" })
                 {
                     other.Tap(name);
                 }
                 Assert.Contains(me, Reply(replies, "/pvpbattle/friend", r => r["opponent"].Childs.Any(o => o["user_id"].Value == me))["opponent"].Childs.Select(o => o["user_id"].Value));
 
                 // This player's friend battle list holds the friend made; its row invites it.
-                foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn" })
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn" })
                 {
                     WaitAndTap(name);
                 }
@@ -126,9 +128,9 @@ namespace ReversiD.Tests
                 }
                 // Home, with no invitation, deck choice or failed preparation ("對戰準備 失敗": close_btn) left open.
                 Game.RunUntil(() => {
-                    var names = Stage.VisibleNames();
+                    var names = Game.Names();
                     var step = names.FirstOrDefault(n => n.StartsWith("AlertButton_")) ?? new[] { "close_btn", "cancel_btn", "back_btn" }.FirstOrDefault(names.Contains);
-                    if (step == null && names.Contains("vs_cpu_btn"))
+                    if (step == null && names.Contains("VSCPUButton"))
                     {
                         // A preparation still waiting for the gone device's deck: left as a pause leaves it.
                         if (MainSceneHelper.RunningReadyProccess) { PvPReadyHelper.ActivatePvPLive(false); PvPReadyHelper.ActivatePvPLive(true); }
@@ -140,7 +142,7 @@ namespace ReversiD.Tests
                     return false;
                 }, 30);
             }
-            Assert.True(Stage.VisibleNames().Contains("vs_cpu_btn"), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Game.Names().Contains("VSCPUButton"), "not back home:\n" + string.Join(", ", Game.Names()));
         }
 
         private static JSONNode Request(List<Tuple<string, JSONNode>> sent, string path, Func<JSONNode, bool> which)
@@ -159,8 +161,8 @@ namespace ReversiD.Tests
         private static void WaitAndTap(string name, OtherDevice inStepWith = null)
         {
             Func<Func<bool>, double, bool> wait = inStepWith == null ? (Func<Func<bool>, double, bool>)Game.RunUntil : inStepWith.Wait;
-            Assert.True(wait(() => Stage.VisibleNames().Contains(name), 30), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
-            Assert.True(Stage.Tap(name) != null, "no visible '" + name + "'");
+            Assert.True(wait(() => Game.Names().Contains(name), 30), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Game.Names()));
+            Assert.True(Stage.Tap(name) != null || Player.Program.ClickButton(name), "no visible '" + name + "'");
             wait(() => false, 0.5);
         }
     }

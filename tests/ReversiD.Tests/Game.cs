@@ -77,8 +77,14 @@ namespace ReversiD.Tests
         /// <summary>Taps the visible display object (else clicks the active uGUI Button) of that name, then lets the screen settle a little.</summary>
         public static void Tap(string name)
         {
-            Assert.True(Stage.Tap(name) != null || Player.Program.ClickButton(name), "no visible '" + name + "' among: " + string.Join(", ", Stage.VisibleNames().Concat(Player.Program.ButtonNames())));
+            Assert.True(Stage.Tap(name) != null || Player.Program.ClickButton(name), "no visible '" + name + "' among: " + string.Join(", ", Names()));
             RunFor(0.5);
+        }
+
+        /// <summary>What can be tapped: the visible display objects' names, then the active uGUI Buttons' (the home's menu).</summary>
+        public static System.Collections.Generic.List<string> Names()
+        {
+            return Stage.VisibleNames().Concat(Player.Program.ButtonNames()).ToList();
         }
 
         /// <summary>Closes the popups login leaves (login bonus, notices) as a person would, until name shows.</summary>
@@ -87,7 +93,7 @@ namespace ReversiD.Tests
             RunUntil(() => {
                 var pop = Stage.VisibleNames().FirstOrDefault(n => n == "DailyLoginBonusView" || n.StartsWith("AlertButton_"));
                 if (pop != null) { Stage.Tap(pop); RunFor(0.5); }
-                return Stage.VisibleNames().Contains(name);
+                return Names().Contains(name);
             });
         }
 

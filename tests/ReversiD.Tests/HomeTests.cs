@@ -1,11 +1,20 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using EvdeMex.App.ReversiD.Main.Models;
+using EvdeMex.App.ReversiD.Main.Views;
 using pumpkin.display;
+using SimpleJSON;
+using TMPro;
 using Xunit;
 
 namespace ReversiD.Tests
 {
     // Job 2: the home screen shows the login bonus from /member/loginbonus (the popup with the
-    // continuous-login count, then the reward given), and its news modal opens and closes.
+    // continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
+    // opens the news, the gift box and vs CPU by taps, its gift badge counts the gifts the server
+    // keeps waiting, and a banner of /top/info opens what its data names.
     public class HomeTests
     {
         [Fact]
@@ -34,13 +43,73 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => !Game.Shows(title), 10));
             }
 
-            // The news modal (a web page from /common/getnews) opens and closes back to home.
-            Assert.True(Game.RunUntil(() => Stage.Find("news_btn") != null, 10), "no home view:\n" + Game.Texts);
-            Game.Tap("news_btn");
+            // The menu's news button opens the news modal (a web page from /common/getnews); the menu
+            // takes no tap while it is up, and again once it is closed.
+            Game.ClosePopupsUntil("NewsButton");
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("NewsButton"), 10), "no home view:\n" + Game.Texts);
+            Game.Tap("NewsButton");
             Assert.True(Game.RunUntil(() => Stage.Find("close_btn") != null, 10), "no news modal");
+            Assert.DoesNotContain("VSCPUButton", Game.Names());
             Game.Tap("close_btn");
-            Assert.True(Game.RunUntil(() => Stage.Find("close_btn") == null && Stage.Find("news_btn") != null, 10), "not back at home");
+            Assert.True(Game.RunUntil(() => Stage.Find("close_btn") == null && Game.Names().Contains("NewsButton"), 10), "not back at home");
             Game.RunFor(2);
+        }
+
+        [Fact]
+        public void MenuGiftBadgeCountsTheWaitingGiftsAndABannerOpensWhatItNames()
+        {
+            Game.StartAtHome();
+            var replies = new List<Tuple<string, JSONNode>>();
+            Action<string, JSONNode> answered = (path, data) => { lock (replies) { replies.Add(Tuple.Create(path, data)); } };
+            GameServer.Server.Replied += answered;
+            try
+            {
+                // Vs CPU is pushed over the home; back home, /top/info is asked again.
+                Game.ClosePopupsUntil("VSCPUButton");
+                Game.Tap("VSCPUButton");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("back_btn") && !Game.Names().Contains("VSCPUButton"), 15), "no vs CPU screen: " + string.Join(", ", Game.Names()));
+                Game.Tap("back_btn");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("GiftboxButton") && Reply(replies, "/top/info") != null, 15), "not back home: " + string.Join(", ", Game.Names()));
+                var badge = Reply(replies, "/top/info")["gift_box"]["badge"].AsInt;
+
+                // The menu's gift badge shows that count, the count of the gifts the gift box then lists.
+                var menu = UnityEngine.Object.FindObjectOfType<BattleTopMenuView>();
+                var badgeView = menu.transform.Find("GiftboxButton/Badge");
+                Assert.Equal(badge > 0, badgeView.gameObject.activeSelf);
+                if (badge > 0) { Assert.Equal(badge.ToString(), badgeView.GetComponentInChildren<TextMeshProUGUI>(true).text); }
+                Game.Tap("GiftboxButton");
+                Assert.True(Game.RunUntil(() => Reply(replies, "/giftbox/list") != null, 15), "no gift box");
+                Assert.Equal(Reply(replies, "/giftbox/list")["gift_box"].Count, badge);
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("ModalCloseButtonBackable"), 10));
+                Game.Tap("close_btn");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("Item0"), 10), "not back home: " + string.Join(", ", Game.Names()));
+
+                // The banner an item shows opens what its data names: a notice's page, or the gacha.
+                var item = UnityEngine.Object.FindObjectsOfType<BattleTopBannerItemView>().First(i => i.name == "Item0");
+                var banner = (ITopBanner)typeof(BattleTopBannerItemView).GetField("mBanner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
+                Assert.Contains(banner.Type, new[] { TopBannerType.NOTICE, TopBannerType.GACHA });
+                Game.Tap("Item0");
+                if (banner.TransitionType == TopBannerTransitionType.WEBVIEW)
+                {
+                    Assert.True(Game.RunUntil(() => Game.Names().Contains("WebViewFooter"), 10), "no banner page: " + string.Join(", ", Game.Names()));
+                    Game.Tap("close_btn");
+                }
+                else
+                {
+                    Assert.True(Game.RunUntil(() => Game.Names().Contains("GachaTopViewPremium"), 15), "no gacha: " + string.Join(", ", Game.Names()));
+                    Game.Tap("TAB_PVP_BATTLE");
+                }
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 15), "not back home: " + string.Join(", ", Game.Names()));
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+            }
+        }
+
+        private static JSONNode Reply(List<Tuple<string, JSONNode>> replies, string path)
+        {
+            lock (replies) { return replies.Where(r => r.Item1 == path).Select(r => r.Item2).LastOrDefault(); }
         }
     }
 }

@@ -134,7 +134,7 @@ namespace ReversiD.Tests
                 {
                     if (Shows(popup)) { Tap(popup, 5); }
                 }
-                return Shows("vs_player_btn");
+                return Shows("VSPlayerButton");
             }, seconds), "the other device is not home:\n" + Log);
         }
 

@@ -149,7 +149,7 @@ namespace ReversiD.Tests
 
         private static void WaitAndTap(string name, double seconds = 20)
         {
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), seconds), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Game.RunUntil(() => Game.Names().Contains(name), seconds), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Game.Names()));
             Game.Tap(name);
         }
 
@@ -173,10 +173,10 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             var me = UserManager.Instance.Session;
-            Game.ClosePopupsUntil("vs_player_btn");
+            Game.ClosePopupsUntil("VSPlayerButton");
             try
             {
-                foreach (var name in new[] { "vs_player_btn", "customBattle_btn", "create_battle_btn" })
+                foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "create_battle_btn" })
                 {
                     WaitAndTap(name);
                 }
@@ -236,7 +236,7 @@ namespace ReversiD.Tests
         public void Job4_EventMatchesAreSearchedFromTheirAreasByTaps()
         {
             Game.StartAtHome();
-            Game.ClosePopupsUntil("vs_player_btn");
+            Game.ClosePopupsUntil("VSPlayerButton");
             var sent = new List<Tuple<string, JSONNode>>();
             Action<string, JSONNode> watch = (path, data) => { lock (sent) { sent.Add(Tuple.Create(path, data)); } };
             GameServer.Server.Requested += watch;
@@ -250,7 +250,7 @@ namespace ReversiD.Tests
                     var term = area["schedule"].Childs.First(t => t["term"].Value == "battle");
                     var left = "剩餘" + (long.Parse(term["to_time"].Value.Substring("@now+".Length)) / 86400000) + "天以上";
                     BackHome();
-                    WaitAndTap("vs_player_btn");
+                    WaitAndTap("VSPlayerButton");
                     Assert.True(Game.RunUntil(() => Game.Shows(left), 20), "no " + left + ":\n" + Game.Texts);
                     Game.Tap(left);
                     WaitAndTap("start_btn");
@@ -269,7 +269,7 @@ namespace ReversiD.Tests
                     WaitAndTap("TAB_PVP_BATTLE");
                 }
                 BackHome();
-                WaitAndTap("vs_player_btn");
+                WaitAndTap("VSPlayerButton");
                 WaitAndTap("classMatch_btn");
                 WaitAndTap("start_btn");
                 WaitAndTap("ArrowRight");
@@ -302,7 +302,7 @@ namespace ReversiD.Tests
         public void Job4_NearBattleIsSearchedAtTheDevicesLocation()
         {
             Game.StartAtHome();
-            Game.ClosePopupsUntil("vs_player_btn");
+            Game.ClosePopupsUntil("VSPlayerButton");
             var sent = new List<Tuple<string, JSONNode>>();
             Action<string, JSONNode> watch = (path, data) => { lock (sent) { sent.Add(Tuple.Create(path, data)); } };
             string location = Environment.GetEnvironmentVariable(LocationService.SETTING);
@@ -311,7 +311,7 @@ namespace ReversiD.Tests
             try
             {
                 BackHome();
-                WaitAndTap("vs_player_btn");
+                WaitAndTap("VSPlayerButton");
                 WaitAndTap("practice_btn");
                 WaitAndTap("near_btn");
                 Assert.True(Game.RunUntil(() => { lock (sent) { return sent.Any(r => r.Item1 == "/pvpbattle/nearsearch"); } }, 20), "no /pvpbattle/nearsearch:\n" + Game.Texts);
@@ -339,8 +339,8 @@ namespace ReversiD.Tests
         private static void BackHome()
         {
             Assert.True(Game.RunUntil(() => {
-                var names = Stage.VisibleNames();
-                if (names.Contains("vs_cpu_btn") && !names.Contains("SelectDeckViewFooter") && !names.Contains("back_btn")) { return true; }
+                var names = Game.Names();
+                if (names.Contains("VSCPUButton") && !names.Contains("SelectDeckViewFooter") && !names.Contains("back_btn")) { return true; }
                 var step = names.FirstOrDefault(n => n.StartsWith("AlertButton_")) ?? (names.Contains("cancel_btn") ? "cancel_btn" : names.Contains("back_btn") ? "back_btn" : "TAB_PVP_BATTLE");
                 Stage.Tap(step);
                 Game.RunFor(1);
@@ -395,13 +395,13 @@ namespace ReversiD.Tests
                 // waits, the other finds it and hosts.
                 other.LogIn(90);
 
-                Game.ClosePopupsUntil("vs_player_btn");
-                foreach (var name in new[] { "vs_player_btn", "practice_btn", "random_btn", "select_btn" })
+                Game.ClosePopupsUntil("VSPlayerButton");
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "random_btn", "select_btn" })
                 {
-                    Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
+                    Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
                     Game.Tap(name);
                 }
-                foreach (var name in new[] { "vs_player_btn", "practice_btn", "random_btn", "select_btn" })
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "random_btn", "select_btn" })
                 {
                     other.Tap(name);
                 }
@@ -536,7 +536,7 @@ namespace ReversiD.Tests
                 Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
             }
             Game.Tap("TAB_PVP_BATTLE");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("vs_cpu_btn"), 20), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
         }
     }
 }

@@ -23,10 +23,10 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             // Popups left by login (login bonus, notices) are closed as a person would.
-            Game.ClosePopupsUntil("vs_cpu_btn");
+            Game.ClosePopupsUntil("VSCPUButton");
             try
             {
-                Game.Tap("vs_cpu_btn");
+                Game.Tap("VSCPUButton");
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("quest_btn"), 20), "no quest button on the VS CPU screen:\n" + Game.Texts);
 
                 Game.Tap("quest_btn");
@@ -63,7 +63,7 @@ namespace ReversiD.Tests
             {
                 GoHome();
             }
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("vs_cpu_btn"), 20), "not back home:\n" + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
         }
 
         /// <summary>

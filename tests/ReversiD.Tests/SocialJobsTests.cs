@@ -46,8 +46,8 @@ namespace ReversiD.Tests
         /// <summary>The home screen with nothing over it (the mission list's rows have mission_btn buttons too).</summary>
         private static bool AtHome()
         {
-            var names = Stage.VisibleNames();
-            return names.Contains("BattleTopView") && names.Contains("mission_btn") && !names.Contains("ModalCloseButtonBackable")
+            var names = Game.Names();
+            return names.Contains("GiftBoxButton_S") && names.Contains("MissionButton") && !names.Contains("ModalCloseButtonBackable")
                 && !names.Contains("NavigationBar") && !names.Contains("WebViewFooter") && !names.Any(n => n.StartsWith("AlertButton_"));
         }
 
@@ -57,7 +57,7 @@ namespace ReversiD.Tests
             Game.StartAtHome();
             for (int i = 0; i < 30 && !AtHome(); i++)
             {
-                var names = Stage.VisibleNames();
+                var names = Game.Names();
                 var alertButton = names.FirstOrDefault(n => n.StartsWith("AlertButton_"));
                 if (alertButton != null) { Game.Tap(alertButton); }
                 else if (names.Contains("DailyLoginBonusView")) { Game.Tap("DailyLoginBonusView"); }
@@ -81,7 +81,7 @@ namespace ReversiD.Tests
         public void MissionListShowsTheServersMissionsAndProgress()
         {
             Home();
-            Game.Tap("mission_btn");
+            Game.Tap("MissionButton");
             var daily = Game.ServerData("mission/list")["daily"]["mission"].AsArray;
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MissionView"), 15), string.Join(", ", Stage.VisibleNames()));
             if (Stage.VisibleNames().Contains("tab_2_btn"))
@@ -102,7 +102,7 @@ namespace ReversiD.Tests
         public void GiftBoxListsTheServersGifts()
         {
             Home();
-            Game.Tap("giftbox_btn");
+            Game.Tap("GiftboxButton");
             var gifts = Game.ServerData("giftbox/list")["gift_box"].AsArray;
             Assert.True(Game.RunUntil(() => Game.Shows(gifts[0]["title"].Value), 15), Game.Texts);
             foreach (SimpleJSON.JSONNode g in gifts)
@@ -130,12 +130,14 @@ namespace ReversiD.Tests
             }
         }
 
-        // Job 10: the friend search from home looks up the typed player id and shows who it found.
+        // Job 10: the friend search from the menu looks up the typed player id and shows who it found.
         [Fact]
         public void FriendSearchLooksUpTheTypedId()
         {
             Home();
-            Game.Tap("friend_btn");
+            Game.Tap("TAB_MENU");
+            Player.Program.Run("scroll 400");
+            Game.Tap("MenuCellLabel_FriendApply");
             var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc") && Find<FriendSearchView>(root, v => v.stage != null) != null, 15), string.Join(", ", Stage.VisibleNames()));
             var search = Find<FriendSearchView>(root, v => v.stage != null);
@@ -162,7 +164,7 @@ namespace ReversiD.Tests
         public void ClassMatchRankingShowsTheServersRanking()
         {
             Home();
-            Game.Tap("vs_player_btn");
+            Game.Tap("VSPlayerButton");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("classMatch_btn"), 15), string.Join(", ", Stage.VisibleNames()));
             Game.Tap("classMatch_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("ranking_btn"), 15), string.Join(", ", Stage.VisibleNames()));
@@ -186,7 +188,7 @@ namespace ReversiD.Tests
             Home();
             try
             {
-                Game.Tap("vs_player_btn");
+                Game.Tap("VSPlayerButton");
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("classMatch_btn"), 15), string.Join(", ", Stage.VisibleNames()));
                 Game.Tap("classMatch_btn");
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("SeasonReportButton"), 15), string.Join(", ", Stage.VisibleNames()));
@@ -218,7 +220,7 @@ namespace ReversiD.Tests
             Home();
             try
             {
-                Game.Tap("vs_player_btn");
+                Game.Tap("VSPlayerButton");
                 var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
                 System.Func<BattleAreaCell> cell = () => Find<BattleAreaCell>(root, c => c.stage != null && c.TargetArea is EvdeMex.App.ReversiD.Main.Models.BWMatchAreaModel);
                 Assert.True(Game.RunUntil(() => cell() != null, 15), string.Join(", ", Stage.VisibleNames()));
@@ -248,7 +250,7 @@ namespace ReversiD.Tests
         public void OthellotoSpinShowsThePrizeOfTheReply()
         {
             Home();
-            Game.Tap("othelloto_btn");
+            Game.Tap("OthellotoButton");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("spin_btn"), 15), string.Join(", ", Stage.VisibleNames()));
             var list = Game.ServerData("othelloto/list");
             var grade = list["grade_list"].Childs.First(g => g["grade"].Value == list["gacha"]["grade"].Value);
@@ -272,7 +274,7 @@ namespace ReversiD.Tests
         /// <summary>Opens the missions from home and taps the "go" button of the mission whose link is the given one.</summary>
         private static void TapMissionLinkingTo(string link)
         {
-            Game.Tap("mission_btn");
+            Game.Tap("MissionButton");
             var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
             System.Func<MissionCell> cell = () => Find<MissionCell>(root, c => c.stage != null && c.Mission != null && c.Mission.Link == link);
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MissionView"), 15), string.Join(", ", Stage.VisibleNames()));
@@ -384,7 +386,7 @@ namespace ReversiD.Tests
         /// <summary>One tap toward home: an alert's button, a modal's close button, a screen's back button, the home tab.</summary>
         private static void StepTowardHome()
         {
-            var names = Stage.VisibleNames();
+            var names = Game.Names();
             var alertButton = names.FirstOrDefault(n => n.StartsWith("AlertButton_"));
             if (alertButton != null) { Stage.Tap(alertButton); }
             else if (names.Contains("WebViewFooter") || names.Contains("ModalCloseButtonBackable")) { Stage.Tap("close_btn"); }
