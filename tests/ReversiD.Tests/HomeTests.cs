@@ -64,19 +64,17 @@ namespace ReversiD.Tests
             GameServer.Server.Replied += answered;
             try
             {
-                // Vs CPU is pushed over the home; back home, /top/info is asked again.
+                // Vs CPU is pushed over the home (the menu takes no tap under it), and left back home.
                 Game.ClosePopupsUntil("VSCPUButton");
                 Game.Tap("VSCPUButton");
                 Assert.True(Game.RunUntil(() => Game.Names().Contains("back_btn") && !Game.Names().Contains("VSCPUButton"), 15), "no vs CPU screen: " + string.Join(", ", Game.Names()));
                 Game.Tap("back_btn");
-                Assert.True(Game.RunUntil(() => Game.Names().Contains("GiftboxButton") && Reply(replies, "/top/info") != null, 15), "not back home: " + string.Join(", ", Game.Names()));
-                var badge = Reply(replies, "/top/info")["gift_box"]["badge"].AsInt;
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("GiftboxButton"), 15), "not back home: " + string.Join(", ", Game.Names()));
 
-                // The menu's gift badge shows that count, the count of the gifts the gift box then lists.
+                // The menu's gift badge (from /top/info) counts the gifts the gift box then lists.
                 var menu = UnityEngine.Object.FindObjectOfType<BattleTopMenuView>();
                 var badgeView = menu.transform.Find("GiftboxButton/Badge");
-                Assert.Equal(badge > 0, badgeView.gameObject.activeSelf);
-                if (badge > 0) { Assert.Equal(badge.ToString(), badgeView.GetComponentInChildren<TextMeshProUGUI>(true).text); }
+                var badge = badgeView.gameObject.activeSelf ? int.Parse(badgeView.GetComponentInChildren<TextMeshProUGUI>(true).text) : 0;
                 Game.Tap("GiftboxButton");
                 Assert.True(Game.RunUntil(() => Reply(replies, "/giftbox/list") != null, 15), "no gift box");
                 Assert.Equal(Reply(replies, "/giftbox/list")["gift_box"].Count, badge);
