@@ -2,7 +2,8 @@
 // GameObjects that the game looks up, starts the game's server stand-in (stubs/GameServer), loads
 // the title scene and runs frames through the Unity stand-in's loop. A person drives it as a device:
 // lines on standard input,
-//   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap)
+//   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap), else
+//                  clicks the active uGUI Button of that GameObject name
 //   wait SECONDS   runs frames for that long
 //   names          lists the names that can be tapped
 //   quit           ends
@@ -13,6 +14,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Threading;
@@ -145,6 +147,27 @@ namespace Player
 			SceneManager.RegisterScene("GachaMachine", () => {
 				new GameObject("GachaMachine").AddComponent<GachaMachineMain>();
 			});
+			// The battle top's scene (the home's uGUI views over Main, and the 3D behind them), loaded additively.
+			SceneManager.RegisterScene("BattleTop", () => {
+				var top = new GameObject("BattleTop");
+				var canvas = new GameObject("Canvas");
+				canvas.transform.SetParent(top.transform, false);
+				canvas.AddComponent<Canvas>();
+				var raycaster = canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
+				var scene = top.AddComponent<EvdeMex.App.ReversiD.Main.Views.BattleTopScene>();
+				scene.CenterArea = new GameObject("CenterArea").AddComponent<RectTransform>();
+				scene.CenterArea.SetParent(canvas.transform, false);
+				scene.Content2D = new GameObject("Content2D").transform;
+				scene.Content2D.SetParent(canvas.transform, false);
+				scene.Camera2D = Camera3D("BattleTop2DCamera", null).GetComponent<Camera>();
+				scene.Camera2D.transform.SetParent(top.transform, false);
+				scene.Camera3D = Camera3D("BattleTop3DCamera", null).GetComponent<Camera>();
+				scene.Camera3D.gameObject.AddComponent<Animator>();
+				scene.Camera3D.transform.SetParent(top.transform, false);
+				scene.Content3D = new GameObject("Content3D").transform;
+				scene.Content3D.SetParent(top.transform, false);
+				SetSerializedField(scene, "m_GraphicRaycaster", raycaster);
+			});
 			SceneManager.RegisterScene("BattleMain", () => {
 				Overlay2DCamera(FRONT_2D_CAMERA, null).AddComponent<global::Overlay2DCamera>();
 				Camera3D("OverlayParticlesCamera", null).AddComponent<EvdeMex.App.ReversiD.Presentations.OverlayParticlesCamera>();
@@ -225,17 +248,23 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The files of the project's Resources folders (Resources.Load reads them from the data folder).
+		/// The files of the project's Resources folders (Resources.Load reads them from the data folder),
+		/// and what the bundles' prefabs hold (player/AssetBundles, read as the stand-in reads a bundle).
 		/// </summary>
 		public static void InstallResources()
 		{
-			var source = FindFolder(AppContext.BaseDirectory, "Resources") ?? FindFolder(Path.Combine(Environment.CurrentDirectory, "player"), "Resources");
-			if (source == null) { return; }
-			foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			foreach (var folder in new[] { "Resources", "AssetBundles" })
 			{
-				var copy = Path.Combine(Resources.Folder, Path.GetRelativePath(source, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy, true);
+				// player/AssetBundles is read where it is, in the project's folder above the program.
+				var source = folder == "Resources" ? FindFolder(AppContext.BaseDirectory, folder) ?? FindFolder(Path.Combine(Environment.CurrentDirectory, "player"), folder)
+					: FindFolder(AppContext.BaseDirectory, "player/" + folder) ?? FindFolder(Environment.CurrentDirectory, "player/" + folder);
+				if (source == null) { continue; }
+				foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+				{
+					var copy = Path.Combine(folder == "Resources" ? Resources.Folder : AssetBundle.Folder, Path.GetRelativePath(source, file));
+					Directory.CreateDirectory(Path.GetDirectoryName(copy));
+					File.Copy(file, copy, true);
+				}
 			}
 		}
 
@@ -252,7 +281,7 @@ namespace Player
 		}
 
 		/// <returns>false to end.</returns>
-		private static bool Run(string line)
+		public static bool Run(string line)
 		{
 			if (line.Length == 0) { return true; }
 			var space = line.IndexOf(' ');
@@ -263,6 +292,7 @@ namespace Player
 				case "tap":
 					var target = GameObject.Find(arg);
 					if (Stage.Tap(arg) != null) { Console.WriteLine("> tapped " + arg); }
+					else if (ClickButton(arg)) { Console.WriteLine("> clicked " + arg); }
 					else if (target != null && Camera.main != null)
 					{
 						// A 3D object (a board cell): a finger on its point of the screen.
@@ -308,7 +338,7 @@ namespace Player
 					while (sClock.Elapsed.TotalSeconds < end && !HostLoop.QuitRequested) { Frame(); }
 					return true;
 				case "names":
-					Console.WriteLine("> " + string.Join(", ", Stage.VisibleNames()));
+					Console.WriteLine("> " + string.Join(", ", Stage.VisibleNames().Concat(ButtonNames())));
 					return true;
 				case "quit":
 					return false;
@@ -316,6 +346,34 @@ namespace Player
 					Console.WriteLine("> commands: tap NAME, touch NAME, scroll DY, page MESSAGE, type TEXT, wait SECONDS, names, quit");
 					return true;
 			}
+		}
+
+		/// <summary>
+		/// The active uGUI Buttons a finger reaches: their canvas takes raycasts.
+		/// </summary>
+		private static IEnumerable<UnityEngine.UI.Button> Buttons()
+		{
+			return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.IsActive() && b.IsInteractable()
+				&& (b.GetComponentInParent<UnityEngine.UI.GraphicRaycaster>() == null || b.GetComponentInParent<UnityEngine.UI.GraphicRaycaster>().enabled));
+		}
+
+		public static IEnumerable<string> ButtonNames()
+		{
+			return Buttons().Select(b => b.gameObject.name);
+		}
+
+		/// <summary>
+		/// A finger's press, release and click on the active uGUI Button of that GameObject name.
+		/// </summary>
+		public static bool ClickButton(string name)
+		{
+			var button = Buttons().FirstOrDefault(b => b.gameObject.name == name);
+			if (button == null) { return false; }
+			var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
+			UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+			UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			return true;
 		}
 
 		/// <summary>
@@ -354,6 +412,8 @@ namespace Player
 		{
 			var lines = new List<string>();
 			foreach (var stage in Stage.all) { CollectTexts(stage, lines); }
+			// The uGUI views' texts.
+			foreach (var text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>()) { if (text.isActiveAndEnabled && text.text.Length > 0) { lines.Add(text.text); } }
 			return string.Join("\n", lines);
 		}
 

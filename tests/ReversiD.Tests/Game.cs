@@ -87,10 +87,10 @@ namespace ReversiD.Tests
             RunUntil(() => false, seconds);
         }
 
-        /// <summary>Taps the visible display object of that name, then lets the screen settle a little.</summary>
+        /// <summary>Taps the visible display object (else clicks the active uGUI Button) of that name, then lets the screen settle a little.</summary>
         public static void Tap(string name)
         {
-            Assert.True(Stage.Tap(name) != null, "no visible '" + name + "' among: " + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Stage.Tap(name) != null || Player.Program.ClickButton(name), "no visible '" + name + "' among: " + string.Join(", ", Names()));
             RunFor(0.5);
         }
 
@@ -100,13 +100,19 @@ namespace ReversiD.Tests
             Tap(n == 1 ? name : name + " " + n);
         }
 
+        /// <summary>What can be tapped: the visible display objects' names, then the active uGUI Buttons' (the home's menu).</summary>
+        public static System.Collections.Generic.List<string> Names()
+        {
+            return Stage.VisibleNames().Concat(Player.Program.ButtonNames()).ToList();
+        }
+
         /// <summary>Closes the popups login leaves (login bonus, notices) as a person would, until name shows.</summary>
         public static void ClosePopupsUntil(string name)
         {
             RunUntil(() => {
                 var pop = Popup();
                 if (pop != null) { Stage.Tap(pop); RunFor(0.5); }
-                return Stage.VisibleNames().Contains(name);
+                return Names().Contains(name);
             });
         }
 
