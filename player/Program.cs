@@ -59,7 +59,9 @@ namespace Player
 			}
 			if (Environment.GetEnvironmentVariable("REVERSID_SERVER") == null)
 			{
-				var server = GameServer.Server.Start(0, Path.Combine(Application.streamingAssetsPath, "Jsons/Dev/_DummyAPI"));
+				// The users' state kept by the server in REVERSID_SERVER_STATE, by default beside the player's data.
+				var server = GameServer.Server.Start(0, Path.Combine(Application.streamingAssetsPath, "Jsons/Dev/_DummyAPI"),
+					Environment.GetEnvironmentVariable("REVERSID_SERVER_STATE") ?? Path.Combine(Application.DataRoot, "GameServer"));
 				Environment.SetEnvironmentVariable("REVERSID_SERVER", server.Url);
 			}
 

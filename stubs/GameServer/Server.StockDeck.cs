@@ -1,8 +1,9 @@
-// Stand-in for the game's server (not the real server's code), each user's deck storage: the decks a
-// user saves (/stockdeck/save: the user's deck of that number as /deck/list gives it), listed,
+// Stand-in for the game's server (not the real server's code), each user's decks and deck storage: the
+// decks set and renamed (/deck/setdeck, /deck/changename; /deck/list and /battle/deck give them), the
+// decks a user saves (/stockdeck/save: the user's deck of that number as /deck/list gives it), listed,
 // renamed, commented, marked favourite, removed, shown and loaded back into a deck (/stockdeck/*), and the storage's status (oldest non-favourite deck, count) in each reply that
 // carries one. A user's storage starts as stockdeck/list holds it (each stored deck's cards as
-// stockdeck/load's case of its deck_id gives them).
+// stockdeck/load's case of its deck_id gives them, its totals from them).
 using System;
 using System.Collections.Generic;
 using SimpleJSON;
@@ -24,6 +25,8 @@ namespace GameServer
         }
 
         private readonly Dictionary<string, List<StockDeck>> mStock = new Dictionary<string, List<StockDeck>>();
+        // Each user's decks set or renamed, by "user deck_type deck_no": {deck_no, name, leader_card_uqid, card_uqid}.
+        private readonly Dictionary<string, JSONNode> mDecks = new Dictionary<string, JSONNode>();
 
         /// <summary>
         /// The deck and deck storage paths (called under the users' lock); gives an error status,
@@ -43,10 +46,49 @@ namespace GameServer
             {
                 return "errors.stockdeck.nosuchdeckid";
             }
+            string deckKey = me + " " + deckType + " " + request["deck_no"].Value;
             switch (path)
             {
                 case "/deck/list":
                     data["stock_deck"] = StockStatus(stock);
+                    foreach (var kept in mDecks)
+                    {
+                        // The user's decks over the file's (a kept deck of a number not listed: added).
+                        string[] parts = kept.Key.Split(' ');
+                        if (parts[0] != me) { continue; }
+                        JSONNode decks = data[parts[1] == NORMAL_DECK ? "deck" : parts[1] + "_deck"]["list"];
+                        JSONNode listed = null;
+                        foreach (JSONNode deck in decks.Childs) { if (deck["deck_no"].Value == parts[2]) { listed = deck; } }
+                        if (listed == null) { decks.Add(listed = new JSONClass()); }
+                        foreach (var key in ((JSONClass)kept.Value).Keys) { listed[key] = JSON.Parse(kept.Value[key].ToString()); }
+                    }
+                    break;
+                case "/deck/setdeck":
+                case "/deck/changename":
+                    {
+                        JSONNode deck = Deck(me, deckType, request["deck_no"].Value);
+                        if (path == "/deck/setdeck")
+                        {
+                            deck["leader_card_uqid"] = request["leader_card_uqid"].Value;
+                            deck["card_uqid"] = JSON.Parse(request["card_uqid"].ToString());
+                        }
+                        if (request["name"] != null) { deck["name"] = request["name"].Value; }
+                        mDecks[deckKey] = deck;
+                    }
+                    break;
+                case "/battle/deck":
+                    if (mDecks.ContainsKey(deckKey))
+                    {
+                        JSONNode deck = mDecks[deckKey];
+                        var cards = new JSONArray();
+                        foreach (JSONNode uqid in deck["card_uqid"].Childs)
+                        {
+                            JSONNode card = BoxCard(uqid.Value, me);
+                            if (card != null) { cards.Add(card); }
+                        }
+                        foreach (var key in ((JSONClass)deck).Keys) { data[key] = JSON.Parse(deck[key].ToString()); }
+                        data["card"] = cards;
+                    }
                     break;
                 case "/stockdeck/list":
                     {
@@ -58,7 +100,7 @@ namespace GameServer
                 case "/stockdeck/save":
                     {
                         // The user's deck of that number, stored under a new id; a full storage gives up its oldest non-favourite.
-                        JSONNode deck = Deck(request["deck_no"].Value);
+                        JSONNode deck = Deck(me, deckType, request["deck_no"].Value);
                         if (deck["card_uqid"].Count == 0) { return "errors.stockdeck.nosuchdeckno"; }
                         if (stock.Count >= STOCK_DECK_LIMIT)
                         {
@@ -78,20 +120,7 @@ namespace GameServer
                         JSONNode leader = BoxCard(saved.Leader, me);
                         if (leader != null) { saved.Entry["leader_card"] = leader; }
                         saved.Entry["deck_master"] = "unknown";
-                        int cost = 0, hp = 0, attack = 0;
-                        foreach (JSONNode uqid in saved.Cards.Childs)
-                        {
-                            JSONNode card = BoxCard(uqid.Value, me);
-                            if (card == null) { continue; }
-                            cost += card["cost"].AsInt;
-                            hp += card["hp"].AsInt;
-                            // The deck's attack is its gods', demons' and dragons'.
-                            string tribe = card["tribe"].Value;
-                            if (tribe == "GOD" || tribe == "DEMON" || tribe == "DRAGON") { attack += card["attack"].AsInt; }
-                        }
-                        saved.Entry["deck_cost"].AsInt = cost;
-                        saved.Entry["total_hp"].AsInt = hp;
-                        saved.Entry["total_attack"].AsInt = attack;
+                        Totals(saved, me);
                         stock.Add(saved);
                         data["deck_id"] = saved.Entry["deck_id"].Value;
                     }
@@ -126,8 +155,15 @@ namespace GameServer
                     break;
                 case "/stockdeck/load":
                     {
+                        // The stored deck becomes the user's deck of that number, under its name.
                         data["leader_card_uqid"] = asked.Leader;
                         data["card_uqid"] = JSON.Parse(asked.Cards.ToString());
+                        data["name"] = asked.Entry["name"].Value;
+                        JSONNode deck = Deck(me, deckType, request["deck_no"].Value);
+                        deck["leader_card_uqid"] = asked.Leader;
+                        deck["card_uqid"] = JSON.Parse(asked.Cards.ToString());
+                        deck["name"] = asked.Entry["name"].Value;
+                        mDecks[deckKey] = deck;
                     }
                     break;
             }
@@ -146,21 +182,52 @@ namespace GameServer
             foreach (JSONNode entry in DataFile("stockdeck/list")["stock_deck_list"].Childs)
             {
                 JSONNode loaded = cases[entry["deck_id"].Value];
-                stock.Add(new StockDeck
+                var deck = new StockDeck
                 {
                     Entry = (JSONClass)JSON.Parse(entry.ToString()),
                     Leader = loaded["leader_card_uqid"].Value,
                     Cards = loaded["card_uqid"] as JSONArray ?? new JSONArray(),
-                });
+                };
+                Totals(deck, user);
+                stock.Add(deck);
             }
             mStock[user] = stock;
             return stock;
         }
 
-        /// <summary>The user's deck of that number as /deck/list gives it (a copy; the decks are the data file's).</summary>
-        private JSONNode Deck(string deckNo)
+        /// <summary>A stored deck's totals from its cards: cost, HP, and the attack of its gods, demons and dragons.</summary>
+        private void Totals(StockDeck deck, string user)
         {
-            foreach (JSONNode listed in DataFile("deck/list")["deck"]["list"].Childs)
+            int cost = 0, hp = 0, attack = 0;
+            foreach (JSONNode uqid in deck.Cards.Childs)
+            {
+                JSONNode card = BoxCard(uqid.Value, user);
+                if (card == null) { continue; }
+                cost += card["cost"].AsInt;
+                hp += card["hp"].AsInt;
+                string tribe = card["tribe"].Value;
+                if (tribe == "GOD" || tribe == "DEMON" || tribe == "DRAGON") { attack += card["attack"].AsInt; }
+            }
+            deck.Entry["deck_cost"].AsInt = cost;
+            deck.Entry["total_hp"].AsInt = hp;
+            deck.Entry["total_attack"].AsInt = attack;
+        }
+
+        /// <summary>The user's deck of that type and number as /deck/list gives it (a copy): the one the user set, else a new player's first deck as deck 1, else the data file's.</summary>
+        private JSONNode Deck(string user, string deckType, string deckNo)
+        {
+            JSONNode kept;
+            if (mDecks.TryGetValue(user + " " + deckType + " " + deckNo, out kept)) { return JSON.Parse(kept.ToString()); }
+            if (deckType == NORMAL_DECK && deckNo == "1" && mFirstDecks.TryGetValue(user, out kept))
+            {
+                var first = (JSONClass)JSON.Parse(DataFile("deck/list")["deck"]["list"][0].ToString());
+                var uqids = new JSONArray();
+                foreach (JSONNode card in kept.Childs) { uqids.Add(card["card_uqid"].Value); }
+                first["leader_card_uqid"] = kept[kept.Count - 1]["card_uqid"].Value;
+                first["card_uqid"] = uqids;
+                return first;
+            }
+            foreach (JSONNode listed in DataFile("deck/list")[deckType == NORMAL_DECK ? "deck" : deckType + "_deck"]["list"].Childs)
             {
                 if (listed["deck_no"].Value == deckNo) { return JSON.Parse(listed.ToString()); }
             }

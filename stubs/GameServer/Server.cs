@@ -79,10 +79,11 @@ namespace GameServer
         public int Port { get; private set; }
         public string Url { get { return "http://127.0.0.1:" + Port; } }
 
-        private Server(int port, string dataDir)
+        private Server(int port, string dataDir, string stateDir)
         {
             Port = port;
             mDataDir = dataDir;
+            LoadState(stateDir);
             mListener = new HttpListener();
             mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             mListener.Start();
@@ -93,11 +94,12 @@ namespace GameServer
 
         /// <summary>
         /// Starts answering on http://127.0.0.1:PORT/ from the data files of dataDir
-        /// (the _DummyAPI folder); port 0 takes a free port (see Url). Dispose() stops it.
+        /// (the _DummyAPI folder); port 0 takes a free port (see Url). Dispose() stops it. The users'
+        /// state is kept in the folder stateDir across restarts (null: in memory only).
         /// </summary>
-        public static Server Start(int port, string dataDir)
+        public static Server Start(int port, string dataDir, string stateDir = null)
         {
-            return new Server(port == 0 ? FreePort() : port, dataDir);
+            return new Server(port == 0 ? FreePort() : port, dataDir, stateDir);
         }
 
         /// <summary>The PvP socket servers (Relay), started with the HTTP server.</summary>
@@ -211,6 +213,7 @@ namespace GameServer
                     }
                 }
                 string error = ByRequest(path, requestNode, data);
+                lock (mUsers) { SaveState(); }
                 if (error != null) { return Encode(ErrorReply(error)); }
                 reply["data"] = data;
                 var replied = Replied;
@@ -241,12 +244,13 @@ namespace GameServer
                 {
                     me = session.Substring(SESSION_PREFIX.Length);
                 }
+                CurrenciesBefore(me, data);
                 if (path.StartsWith(CUSTOM_BATTLE_ROOT, StringComparison.Ordinal))
                 {
                     string error = CustomBattle(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                     if (error != null) { return error; }
                 }
-                if (path.StartsWith(STOCK_DECK_ROOT, StringComparison.Ordinal) || path == "/deck/list")
+                if (path.StartsWith(STOCK_DECK_ROOT, StringComparison.Ordinal) || path.StartsWith("/deck/", StringComparison.Ordinal) || path == "/battle/deck")
                 {
                     string error = Decks(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                     if (error != null) { return error; }
@@ -347,7 +351,7 @@ namespace GameServer
                             string reward = mission["reward"]["reward_type"].Value.ToLower();
                             if (data[reward + "_before"] == null && DataFile("member/getuserdata")[reward] != null)
                             {
-                                data[reward + "_before"] = DataFile("member/getuserdata")[reward];
+                                data[reward + "_before"].AsDouble = Has(me, reward);
                             }
                             if (data[reward + "_before"] != null)
                             {
@@ -364,6 +368,22 @@ namespace GameServer
                         break;
                     case "/deck/list":
                     case "/cardbox/list":
+                        {
+                            // The box as the user has it: the cards received (drawn, bought, given, evolved) over the file's, then the others.
+                            JSONNode box = path == "/deck/list" ? data["card_box"]["card"] : data["card"];
+                            var listed = new HashSet<string>();
+                            foreach (JSONNode card in box.Childs)
+                            {
+                                JSONNode received;
+                                listed.Add(card["card_uqid"].Value);
+                                if (!mReceived.TryGetValue(me + " " + card["card_uqid"].Value, out received)) { continue; }
+                                foreach (var key in ((JSONClass)received).Keys) { card[key] = JSON.Parse(received[key].ToString()); }
+                            }
+                            foreach (var received in mReceived)
+                            {
+                                if (received.Key.StartsWith(me + " ", StringComparison.Ordinal) && !listed.Contains(received.Value["card_uqid"].Value)) { box.Add(JSON.Parse(received.Value.ToString())); }
+                            }
+                        }
                         foreach (JSONNode card in (path == "/deck/list" ? data["card_box"]["card"] : data["card"]).Childs)
                         {
                             string key = me + " " + card["card_uqid"].Value;
@@ -445,8 +465,8 @@ namespace GameServer
                                 }
                                 if (data[reward + "_before"] == null && DataFile("member/getuserdata")[reward] != null)
                                 {
-                                    data[reward + "_before"] = DataFile("member/getuserdata")[reward];
-                                    data[reward + "_after"] = DataFile("member/getuserdata")[reward];
+                                    data[reward + "_before"].AsDouble = Has(me, reward);
+                                    data[reward + "_after"].AsDouble = Has(me, reward);
                                 }
                                 if (data[reward + "_after"] != null) { data[reward + "_after"].AsDouble += gift["amount"].AsDouble; }
                             }
@@ -500,7 +520,7 @@ namespace GameServer
                     case "/gacha/eventcoin":
                     case "/gacha/vc":
                         {
-                            // As many cards as asked for, taken in turn from the file's cards.
+                            // As many cards as asked for, taken in turn from the file's cards, for the gacha's price (gacha/list's, VC: as asked) a draw.
                             int times = requestNode != null ? requestNode["data"]["times"].AsInt : 0;
                             JSONNode cards = data["card"];
                             if (times > 0 && cards != null && cards.Count > 0)
@@ -509,7 +529,88 @@ namespace GameServer
                                 for (int i = 0; i < times; i++) { drawn.Add(JSON.Parse(cards[i % cards.Count].ToString())); }
                                 data["card"] = drawn;
                             }
+                            string coin = path == "/gacha/gold" ? "gold" : path == "/gacha/vc" ? "vc" : "event_coin";
+                            double price = coin == "vc" ? requestNode["data"]["vc_count"].AsDouble : 0;
+                            foreach (JSONNode gacha in DataFile("gacha/list")["gacha"].Childs)
+                            {
+                                if (coin != "vc" && gacha["gacha_id"].Value == requestNode["data"]["gacha_id"].Value) { price = gacha["price"].AsDouble * Math.Max(times, 1); }
+                            }
+                            if (price > Has(me, coin)) { return Short(path, coin); }
+                            data[coin + "_before"].AsDouble = Has(me, coin);
+                            data[coin + "_after"].AsDouble = Has(me, coin) - price;
+                            if (coin == "event_coin") { data["event_coin_id"] = requestNode["data"]["event_coin_id"].Value; }
+                            data["curr_normal_card_before"].AsDouble = Has(me, "curr_normal_card");
+                            data["curr_normal_card_after"].AsDouble = Has(me, "curr_normal_card") + data["card"].Count;
                             Receive(me, data["card"]);
+                        }
+                        break;
+                    case "/cardbox/evolutioncheck":
+                        foreach (JSONNode evolved in data["evolution_card"].Childs)
+                        {
+                            foreach (JSONNode item in evolved["need_item"].Childs) { item["count"].AsInt = EvoItems(me, item["evoitem_id"].Value); }
+                        }
+                        break;
+                    case "/cardbox/evolution":
+                        {
+                            // The evolved card takes the base card's place in the user's box; the evolution's items (evolutioncheck's) are used up.
+                            JSONNode request = requestNode["data"];
+                            foreach (JSONNode evolved in DataFile("cardbox/evolutioncheck")["evolution_card"].Childs)
+                            {
+                                if (evolved["card_id"].Value != request["evolution_card_id"].Value) { continue; }
+                                foreach (JSONNode item in evolved["need_item"].Childs)
+                                {
+                                    if (EvoItems(me, item["evoitem_id"].Value) < item["need_count"].AsInt) { return "errors.evolutioncard.shortevoitem"; }
+                                }
+                                foreach (JSONNode item in evolved["need_item"].Childs)
+                                {
+                                    mEvoItems[me + " " + item["evoitem_id"].Value] = EvoItems(me, item["evoitem_id"].Value) - item["need_count"].AsInt;
+                                }
+                            }
+                            mReceived[me + " " + request["base_card_uqid"].Value] = JSON.Parse(data.ToString());
+                        }
+                        break;
+                    case "/evoitembox/list":
+                        {
+                            // The items the user has, as many as they have.
+                            var items = new JSONArray();
+                            foreach (JSONNode item in data["evoitem"].Childs)
+                            {
+                                item["count"].AsInt = EvoItems(me, item["evoitem_id"].Value);
+                                if (item["count"].AsInt > 0) { items.Add(item); }
+                            }
+                            data["evoitem"] = items;
+                        }
+                        break;
+                    case "/eventcoinshop/goodslist":
+                        foreach (JSONNode goods in data["goods"].Childs)
+                        {
+                            int had;
+                            if (goods["remain_count"].AsInt > 0 && mGoodsBought.TryGetValue(me + " " + goods["goods_id"].Value, out had)) { goods["remain_count"].AsInt -= had; }
+                        }
+                        break;
+                    case "/othelloto/spin":
+                        {
+                            // One of the current grade's cards (the spin file's, the grade's added and raised ones) for the grade's price in tickets, put in the box.
+                            JSONNode list = DataFile("othelloto/list");
+                            var cards = new List<JSONNode>(data["card"].Childs);
+                            double price = 0;
+                            foreach (JSONNode grade in list["grade_list"].Childs)
+                            {
+                                if (grade["grade"].Value != list["gacha"]["grade"].Value) { continue; }
+                                price = grade["price"].AsDouble;
+                                cards.AddRange(grade["add_card"].Childs);
+                                cards.AddRange(grade["up_card"].Childs);
+                            }
+                            if (price > Has(me, "othelloto_ticket")) { return Short(path, "othelloto_ticket"); }
+                            var drawn = new JSONArray();
+                            drawn.Add(JSON.Parse(cards[mRandom.Next(cards.Count)].ToString()));
+                            data["card"] = drawn;
+                            data["othelloto_ticket_before"].AsDouble = Has(me, "othelloto_ticket");
+                            data["othelloto_ticket_after"].AsDouble = Has(me, "othelloto_ticket") - price;
+                            data["othelloto_ticket"].AsDouble = Has(me, "othelloto_ticket") - price;
+                            data["curr_normal_card_before"].AsDouble = Has(me, "curr_normal_card");
+                            data["curr_normal_card_after"].AsDouble = Has(me, "curr_normal_card") + 1;
+                            Receive(me, drawn);
                         }
                         break;
                     case "/cardbox/detail":
@@ -527,6 +628,7 @@ namespace GameServer
                         {
                             // The base card of the box with the exp and plus values the materials give.
                             JSONNode request = requestNode["data"];
+                            if (request["gold"].AsDouble > data["gold_before"].AsDouble) { return Short(path, "gold"); }
                             JSONNode card = BoxCard(request["base_card_uqid"].Value, me);
                             if (card != null)
                             {
@@ -541,6 +643,7 @@ namespace GameServer
                                 data["attack_plus_after"].AsInt = card["attack_plus"].AsInt;
                                 data["card_after"] = card;
                                 data["base_card_uqid"] = request["base_card_uqid"].Value;
+                                mReceived[me + " " + request["base_card_uqid"].Value] = JSON.Parse(card.ToString());
                             }
                             data["gold_after"].AsDouble = data["gold_before"].AsDouble - request["gold"].AsDouble;
                         }
@@ -584,6 +687,7 @@ namespace GameServer
                                     price += goods["price"].AsDouble * asked["buy_count"].AsInt;
                                 }
                             }
+                            if (price > data[coin + "_before"].AsDouble) { return Short(path, coin); }
                             data["card"] = bought;
                             Receive(me, bought);
                             data[coin + "_after"].AsDouble = data[coin + "_before"].AsDouble - price;
@@ -600,19 +704,21 @@ namespace GameServer
                                 {
                                     if (goods["goods_id"].Value != asked["goods_id"].Value) { continue; }
                                     JSONNode item = JSON.Parse(goods.ToString());
-                                    item["count_before"].AsInt = goods["count"].AsInt;
-                                    item["count_after"].AsInt = goods["count"].AsInt + asked["buy_count"].AsInt;
+                                    item["count_before"].AsInt = EvoItems(me, goods["evoitem_id"].Value);
+                                    item["count_after"].AsInt = EvoItems(me, goods["evoitem_id"].Value) + asked["buy_count"].AsInt;
                                     bought.Add(item);
                                     price += goods["price"].AsDouble * asked["buy_count"].AsInt;
                                 }
                             }
+                            if (price > data["reverse_coin_before"].AsDouble) { return Short(path, "reverse_coin"); }
+                            foreach (JSONNode item in bought.Childs) { mEvoItems[me + " " + item["evoitem_id"].Value] = item["count_after"].AsInt; }
                             data["evoitem"] = bought;
                             data["reverse_coin_after"].AsDouble = data["reverse_coin_before"].AsDouble - price;
                         }
                         break;
                     case "/eventcoinshop/buygoods":
                         {
-                            // The goods asked of the event's shop list (cards: a copy each), for their price.
+                            // The goods asked of the event's shop list (cards: a copy each), for their price; a good with a remain count no more than that.
                             var bought = new JSONArray();
                             double price = 0;
                             foreach (JSONNode asked in requestNode["data"]["goods"].Childs)
@@ -620,6 +726,10 @@ namespace GameServer
                                 foreach (JSONNode goods in DataFile("eventcoinshop/goodslist")["goods"].Childs)
                                 {
                                     if (goods["goods_id"].Value != asked["goods_id"].Value) { continue; }
+                                    string key = me + " " + goods["goods_id"].Value;
+                                    int had;
+                                    mGoodsBought.TryGetValue(key, out had);
+                                    if (goods["remain_count"].AsInt >= 0 && had + asked["buy_count"].AsInt > goods["remain_count"].AsInt) { return "errors.eventcoin.buygoods.reachlimitcount"; }
                                     for (int i = 0; goods["goods_type"].Value == "card" && i < asked["buy_count"].AsInt; i++)
                                     {
                                         JSONNode card = JSON.Parse(goods.ToString());
@@ -628,6 +738,13 @@ namespace GameServer
                                     }
                                     price += goods["price"].AsDouble * asked["buy_count"].AsInt;
                                 }
+                            }
+                            if (price > data["event_coin_before"].AsDouble) { return Short(path, "event_coin"); }
+                            foreach (JSONNode asked in requestNode["data"]["goods"].Childs)
+                            {
+                                int had;
+                                mGoodsBought.TryGetValue(me + " " + asked["goods_id"].Value, out had);
+                                mGoodsBought[me + " " + asked["goods_id"].Value] = had + asked["buy_count"].AsInt;
                             }
                             if (bought.Count > 0)
                             {
@@ -648,14 +765,15 @@ namespace GameServer
                                 {
                                     if (item["evoitem_id"].Value != asked["evoitem_id"].Value) { continue; }
                                     int count = asked["sale_count"].AsInt;
-                                    if (count > item["count"].AsInt) { return "errors.saleevoitem.shortcount"; }
+                                    if (count > EvoItems(me, item["evoitem_id"].Value)) { return "errors.saleevoitem.shortcount"; }
                                     JSONNode after = JSON.Parse(item.ToString());
-                                    after["count_before"].AsInt = item["count"].AsInt;
-                                    after["count_after"].AsInt = item["count"].AsInt - count;
+                                    after["count_before"].AsInt = EvoItems(me, item["evoitem_id"].Value);
+                                    after["count_after"].AsInt = EvoItems(me, item["evoitem_id"].Value) - count;
                                     sold.Add(after);
                                     gold += item["sale_price"].AsDouble * count;
                                 }
                             }
+                            foreach (JSONNode item in sold.Childs) { mEvoItems[me + " " + item["evoitem_id"].Value] = item["count_after"].AsInt; }
                             data["evoitem"] = sold;
                             data["gold_after"].AsDouble = gold;
                         }
@@ -796,7 +914,7 @@ namespace GameServer
                     }
                 }
                 JSONNode firstDeck;
-                if (me != null && mFirstDecks.TryGetValue(me, out firstDeck))
+                if (me != null && mFirstDecks.TryGetValue(me, out firstDeck) && !mDecks.ContainsKey(me + " " + NORMAL_DECK + " 1"))
                 {
                     FirstDeck(path, requestNode["data"], data, firstDeck);
                 }
@@ -815,7 +933,7 @@ namespace GameServer
                     if (next > status) { mFirstPlay[me] = status = next; }
                     data[FIRST_PLAY_KEY] = new JSONData((int)status);
                 }
-                return null;
+                return CurrenciesAfter(path, me, data);
             }
         }
 
@@ -860,7 +978,7 @@ namespace GameServer
 
         /// <summary>
         /// A user's first deck as its deck 1: /battle/deck of deck 1 (a normal deck) gives it, /deck/list lists it
-        /// as deck 1 and its cards in the box. Its last card leads, as the client made it (CardDeckModel.CreateFirstPlay).
+        /// as deck 1 (its cards are in the box as received). Its last card leads, as the client made it (CardDeckModel.CreateFirstPlay).
         /// </summary>
         private static void FirstDeck(string path, JSONNode request, JSONNode data, JSONNode cards)
         {
@@ -881,23 +999,23 @@ namespace GameServer
                     deck["leader_card_uqid"] = leader;
                     deck["card_uqid"] = JSON.Parse(uqids.ToString());
                 }
-                foreach (JSONNode card in cards.Childs) { data["card_box"]["card"].Add(JSON.Parse(card.ToString())); }
             }
         }
 
         /// <summary>
-        /// A copy of the card of the player's card box (the box of deck/list's data file, the one
-        /// the client shows, and the cards the user has drawn or bought since) with that card_uqid, or null.
+        /// A copy of the card of the player's card box (the cards the user has drawn, bought or evolved,
+        /// then the box of deck/list's data file, the one the client shows) with that card_uqid, or null.
         /// </summary>
         private JSONNode BoxCard(string uqid, string user)
         {
             if (string.IsNullOrEmpty(uqid)) { return null; }
+            JSONNode received;
+            if (mReceived.TryGetValue(user + " " + uqid, out received)) { return JSON.Parse(received.ToString()); }
             foreach (JSONNode card in DataFile("deck/list")["card_box"]["card"].Childs)
             {
                 if (card["card_uqid"].Value == uqid) { return JSON.Parse(card.ToString()); }
             }
-            JSONNode received;
-            return mReceived.TryGetValue(user + " " + uqid, out received) ? JSON.Parse(received.ToString()) : null;
+            return null;
         }
 
         /// <summary>Puts the name and comment the user has given over a user node.</summary>
@@ -929,13 +1047,28 @@ namespace GameServer
             }
         }
 
-        /// <summary>Keeps the cards a user has drawn or bought, as their box now holds them.</summary>
+        /// <summary>Keeps the cards a user has drawn or bought, as their box now holds them (a card_uqid the user has already: one of its own).</summary>
         private void Receive(string user, JSONNode cards)
         {
             foreach (JSONNode card in cards.Childs)
             {
-                mReceived[user + " " + card["card_uqid"].Value] = JSON.Parse(card.ToString());
+                string uqid = card["card_uqid"].Value;
+                for (int n = 2; mReceived.ContainsKey(user + " " + uqid); n++) { uqid = card["card_uqid"].Value + "-" + n; }
+                card["card_uqid"] = uqid;
+                mReceived[user + " " + uqid] = JSON.Parse(card.ToString());
             }
+        }
+
+        /// <summary>How many of an evolution item the user has (first: evoitembox/list's count).</summary>
+        private int EvoItems(string user, string id)
+        {
+            int count;
+            if (mEvoItems.TryGetValue(user + " " + id, out count)) { return count; }
+            foreach (JSONNode item in DataFile("evoitembox/list")["evoitem"].Childs)
+            {
+                if (item["evoitem_id"].Value == id) { return item["count"].AsInt; }
+            }
+            return 0;
         }
 
         /// <summary>The data of a path's data file as it stands (an empty object without the file).</summary>
