@@ -79,7 +79,7 @@ namespace GameServer
             foreach (var kept in Kept()) { state[kept.Key] = ToNode(kept.Value); }
             state["pvpBattles"].AsInt = mPvPBattles;
             state["friendRequestsMade"].AsInt = mFriendRequestsMade;
-            File.WriteAllText(mStateFile + ".new", state.ToString(), Encoding.UTF8);
+            File.WriteAllText(mStateFile + ".new", state.ToString());
             File.Move(mStateFile + ".new", mStateFile, true);
         }
 

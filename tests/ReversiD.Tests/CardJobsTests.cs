@@ -128,7 +128,7 @@ namespace ReversiD.Tests
         {
             OpenDeckList();
 
-            var data = Game.ServerData("/deck/list");
+            var data = Game.Ask("/deck/list")["data"];
             var deck = data["deck"]["list"][0];
             var cards = data["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value);
             var inDeck = deck["card_uqid"].Childs.Select(u => cards[u.Value]).ToList();
@@ -150,7 +150,7 @@ namespace ReversiD.Tests
             Game.Tap("editCards_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Count(t => t.Checked) > 0, 20), "no deck edit:\n" + Game.Texts);
 
-            var data = Game.ServerData("/deck/list");
+            var data = Game.Ask("/deck/list")["data"];
             var cards = data["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value);
             var deck = data["deck"]["list"][0];
             var inDeck = deck["card_uqid"].Childs.Select(u => u.Value).ToList();
@@ -229,7 +229,7 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => Game.Shows("讀取編組") && Game.Shows("是"), 10), "no load confirmation:\n" + Game.Texts);
             Game.Tap("是");
 
-            var cards = Game.ServerData("/deck/list")["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value);
+            var cards = Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value);
             var loadFile = SimpleJSON.JSON.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Game.DataDir, "stockdeck/load.txt")));
             var loaded = loadFile["by"]["cases"][stored["deck_id"].Value]["card_uqid"].Childs.Select(u => u.Value).ToList();
             var hp = loaded.Sum(u => cards[u]["hp"].AsInt);
@@ -247,8 +247,8 @@ namespace ReversiD.Tests
             OpenDeckMenu();
             try
             {
-                var deckName = Game.ServerData("/deck/list")["deck"]["list"][0]["name"].Value;
-                int stored = Game.ServerData("/stockdeck/list")["stock_deck_list"].Count;
+                var deckName = Game.Ask("/deck/list")["data"]["deck"]["list"][0]["name"].Value;
+                int stored = Game.Ask("/stockdeck/list")["data"]["stock_deck_list"].Count;
                 var menu = Shown<ScrollView>().Last();
                 for (int step = 1; step <= 6 && !Game.Shows("保存到編組倉庫"); step++)
                 {
@@ -289,7 +289,7 @@ namespace ReversiD.Tests
                 Game.RunFor(1);
                 var inDetail = new List<CardThumbnail>();
                 Collect(Shown<StockDeckView>().Last(), inDetail);
-                var deck = Game.ServerData("/deck/list")["deck"]["list"][0]["card_uqid"].Childs.Select(u => u.Value).OrderBy(u => u);
+                var deck = Game.Ask("/deck/list")["data"]["deck"]["list"][0]["card_uqid"].Childs.Select(u => u.Value).OrderBy(u => u);
                 Assert.Equal(deck, inDetail.Where(t => t.Card != null).Select(t => t.Card.UqId).Distinct().OrderBy(u => u));
             }
             finally
@@ -376,7 +376,7 @@ namespace ReversiD.Tests
             Game.Tap("sale_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Any(t => t.DisableReason == CardDisableReason.OK), 20), "no sale box:\n" + Game.Texts);
 
-            var prices = Game.ServerData("/deck/list")["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value, c => c["sale_price"].AsInt);
+            var prices = Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value, c => c["sale_price"].AsInt);
             var chosen = Thumbnails().Where(t => t.DisableReason == CardDisableReason.OK).Take(2).ToList();
             Assert.Equal(2, chosen.Count);
             var sold = chosen.Select(t => t.Card.UqId).ToList();
@@ -592,6 +592,7 @@ namespace ReversiD.Tests
                 Game.Tap("evolutionBox_btn");
                 var items = Game.ServerData("/evoitembox/list")["evoitem"].Childs.ToList();
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sale_btn") && items.All(i => Game.Shows(i["evoitem_name"].Value)), 20), "no evolution items:\n" + Game.Texts);
+                long goldBefore = UserManager.Instance.User.Gold;
                 Game.Tap("sale_btn");
                 Assert.True(Game.RunUntil(() => Game.Shows("販賣") && Game.Shows("進化道具販售"), 10), "no sale dialog:\n" + Game.Texts);
                 Game.Tap("販賣");
@@ -599,7 +600,6 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => items.Any(i => Game.Shows(done(i))), 20), "no sale result:\n" + Game.Texts);
                 var sold = items.First(i => Game.Shows(done(i)));
                 // The server added that price to the gold it holds.
-                long goldBefore = Game.ServerData("/evoitembox/sale")["gold_before"].AsInt;
                 Assert.True(Game.RunUntil(() => UserManager.Instance.User.Gold == goldBefore + sold["sale_price"].AsInt, 5), "gold " + UserManager.Instance.User.Gold + ", expected " + (goldBefore + sold["sale_price"].AsInt));
                 Game.Tap("關閉");
             }
@@ -675,6 +675,7 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("card_btn"), 20), "no shop top view:\n" + Game.Texts);
             Game.Tap("card_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("purchase_btn"), 20), "no card shop:\n" + Game.Texts);
+            long coinsBefore = UserManager.Instance.User.BattleCoin;
             Game.Tap("purchase_btn");
             var goods = Game.ServerData("/battlecoinshop/cardlist")["card"].Childs.ToList();
             Assert.True(Game.RunUntil(() => Game.Shows("交換") && goods.Any(g => Game.Shows(g["name"].Value)), 10), "no exchange confirmation:\n" + Game.Texts);
@@ -684,7 +685,7 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => goods.Any(g => Game.Shows(done(g))), 20), "no exchange result:\n" + Game.Texts);
             var bought = goods.First(g => Game.Shows(done(g)));
             // The server took that price from the coins it holds.
-            long coinsAfter = Game.ServerData("/battlecoinshop/buycard")["battle_coin_before"].AsInt - bought["price"].AsInt;
+            long coinsAfter = coinsBefore - bought["price"].AsInt;
             Assert.True(Game.RunUntil(() => UserManager.Instance.User.BattleCoin == coinsAfter, 5), "battle coins " + UserManager.Instance.User.BattleCoin + ", expected " + coinsAfter);
             Game.RunFor(1);
             if (Game.Shows("關閉")) { Game.Tap("關閉"); }
@@ -703,6 +704,7 @@ namespace ReversiD.Tests
                 TapTab(TabContent.SHOP);
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("evoItem_btn"), 20), "no shop top view:\n" + Game.Texts);
                 Game.Tap("evoItem_btn");
+                long coinsBefore = UserManager.Instance.User.ReverseCoin;
                 var goods = Game.ServerData("/reversecoinshop/evoitemlist")["evoitem"].Childs.ToList();
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("purchase_btn") && goods.All(g => Game.Shows(g["evoitem_name"].Value)), 20), "no evolution items:\n" + Game.Texts);
                 Game.Tap("purchase_btn");
@@ -720,7 +722,7 @@ namespace ReversiD.Tests
                 System.Func<JSONNode, string> done = g => "以合計" + (g["price"].AsInt * 2) + "逆転幣交換了" + g["evoitem_name"].Value + "2個。";
                 Assert.True(Game.RunUntil(() => goods.Any(g => Game.Shows(done(g))), 20), "no exchange result:\n" + Game.Texts);
                 var bought = goods.First(g => Game.Shows(done(g)));
-                long coinsAfter = Game.ServerData("/reversecoinshop/buyevoitem")["reverse_coin_before"].AsInt - bought["price"].AsInt * 2;
+                long coinsAfter = coinsBefore - bought["price"].AsInt * 2;
                 Assert.True(Game.RunUntil(() => UserManager.Instance.User.ReverseCoin == coinsAfter, 5), "reverse coins " + UserManager.Instance.User.ReverseCoin + ", expected " + coinsAfter);
                 Game.Tap("關閉");
             }

@@ -24,6 +24,9 @@ namespace ReversiD.Tests
 
         public static string DataDir { get { return Path.Combine(Application.streamingAssetsPath, "Jsons/Dev/_DummyAPI"); } }
 
+        /// <summary>The folder where the server stand-in keeps the users' state (a new Server on it finds them as left).</summary>
+        public static readonly string StateDir = Path.Combine(Path.GetTempPath(), "reversid-tests-state-" + Guid.NewGuid().ToString("N"));
+
         /// <summary>
         /// The game starts before any test runs: a test of the game's classes alone would otherwise make
         /// AppModel read the server's address before the server stand-in is up.
@@ -41,7 +44,7 @@ namespace ReversiD.Tests
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(Path.GetTempPath(), "reversid-tests-" + Guid.NewGuid().ToString("N")));
             Environment.SetEnvironmentVariable("REVERSID_AES_KEY", Guid.NewGuid().ToString("N"));
             Player.Program.Setup();
-            Environment.SetEnvironmentVariable("REVERSID_SERVER", GameServer.Server.Start(0, DataDir).Url);
+            Environment.SetEnvironmentVariable("REVERSID_SERVER", GameServer.Server.Start(0, DataDir, StateDir).Url);
             SceneManager.LoadScene(ApplicationMain.TITLE_SCENE);
         }
 
@@ -97,6 +100,21 @@ namespace ReversiD.Tests
         }
 
         public static string Texts { get { return Player.Program.ShownTexts(); } }
+
+        /// <summary>The reply of the server stand-in (the running one, or the one at url) to a path asked as the logged-in user.</summary>
+        public static JSONNode Ask(string path, JSONNode data = null, string url = null)
+        {
+            var request = new JSONClass();
+            request["session"] = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.Session;
+            request["data"] = data ?? new JSONClass();
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var body = new System.Net.Http.StringContent("data=" + request.ToString());
+                string reply = http.PostAsync((url ?? Environment.GetEnvironmentVariable("REVERSID_SERVER")) + "/api" + path, body).Result.Content.ReadAsStringAsync().Result;
+                EvdeMex.App.ReversiD.Utils.AESUtils.ToDecodeAndUnzip(ref reply);
+                return JSON.Parse(reply);
+            }
+        }
 
         /// <summary>The data of a path's reply as the server stand-in's file holds it.</summary>
         public static JSONNode ServerData(string path)

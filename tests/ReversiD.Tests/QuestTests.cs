@@ -38,8 +38,8 @@ namespace ReversiD.Tests
 
                 // The deck the select screen shows, and its cost summed from its cards in the box.
                 Game.Tap("QuestStageCell");
-                var decks = Game.ServerData("/deck/list")["deck"];
-                var box = Game.ServerData("/deck/list")["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value);
+                var decks = Game.Ask("/deck/list")["data"]["deck"];
+                var box = Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value);
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("DeckSelectButton"), 20), "no usable deck to select:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
                 var deck = decks["list"].Childs.First(d => Game.Shows(d["name"].Value));
                 var uqids = deck["card_uqid"].Childs.Select(u => u.Value).ToList();

@@ -5,6 +5,7 @@ using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using pumpkin.events;
+using SimpleJSON;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -254,8 +255,12 @@ namespace ReversiD.Tests
             var grade = list["grade_list"].Childs.First(g => g["grade"].Value == list["gacha"]["grade"].Value);
             Game.Tap("spin_btn");
             Assert.True(Game.RunUntil(() => Game.Shows(grade["price"].AsInt + "抽"), 10), Game.Texts);
+            JSONNode prize = null;
+            System.Action<string, JSONNode> replied = (path, data) => { if (path == "/othelloto/spin") { prize = data["card"][0]; } };
+            GameServer.Server.Replied += replied;
             Game.Tap("AlertButton_DARK_BROWN_2"); // 是
-            var prize = Game.ServerData("othelloto/spin")["card"][0];
+            Assert.True(Game.RunUntil(() => prize != null, 10), "no spin");
+            GameServer.Server.Replied -= replied;
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView") && Game.Shows(prize["name"].Value), 60), Game.Texts);
             Assert.True(Game.Shows("No." + prize["card_reference_no"].AsInt), Game.Texts);
             Assert.True(Game.Shows(prize["hp"].AsInt.ToString()) && Game.Shows(prize["attack"].AsInt.ToString()), Game.Texts);
