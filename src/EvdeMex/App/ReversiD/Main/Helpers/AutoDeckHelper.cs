@@ -4,6 +4,7 @@ using EvdeMex.App.ReversiD.Main.Models;
 namespace EvdeMex.App.ReversiD.Main.Helpers
 {
     using System.Collections.Generic;
+    using System.Linq;
 
     using ReversiD.Alerts;
     using ReversiD.Models;
@@ -375,6 +376,157 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
         {
             var a = y.count[targetTribe] - x.count[targetTribe];
             return a * (isUp ? 1 : -1);
+        }
+    }
+
+    /// <summary>
+    /// Fills the rest of a deck from the card box with the blocks above: the cards the deck can take
+    /// (UsableCardData), the deck master's tribes first (TribeCounter), each card by its strength per
+    /// cost within the assist's cost, then the two weakest chosen cards give way to the strongest pair
+    /// left out that the cost allows (PairData), a tribe deck's pairs of its tribe first.
+    /// </summary>
+    public static class AutoDeckHelper
+    {
+        /// <summary>
+        /// A card's strength: HP plus ATK.
+        /// </summary>
+        public static int GetStrength(ImmutableCardModel card)
+        {
+            return card.HP + card.ATK;
+        }
+
+        /// <summary>
+        /// Strength per point of cost; a card of cost 0 counts as cost 1.
+        /// </summary>
+        public static float GetStrengthPerCost(ImmutableCardModel card)
+        {
+            return (float)GetStrength(card) / System.Math.Max(1, card.Cost);
+        }
+
+        /// <summary>
+        /// Chooses the cards to add to the deck. On failure errorCode names why: too few cards,
+        /// too few of the deck master's tribes, or not enough cost left.
+        /// </summary>
+        public static AutoDeckHelperInfo Rest(IDeckAssist deckAssist, ICardDeck deck, ICardBox cardBox)
+        {
+            var inDeck = new List<ImmutableCardModel>();
+            foreach (ImmutableCardModel card in deck)
+            {
+                if (card != null) inDeck.Add(card);
+            }
+            var result = new List<ImmutableCardModel>();
+            int slots = CardDeckModel.CAPACITY - inDeck.Count;
+            if (slots <= 0)
+                return new AutoDeckHelperInfo(true, AlertDefinition.Message.AUTO_DECK_CONFIRM, result);
+
+            var usable = new UsableCardData() { usableCard = new List<ImmutableCardModel>() };
+            foreach (ImmutableCardModel card in cardBox)
+            {
+                if (card == null || deck.SelectableCard(null, card) != CardDisableReason.OK) continue;
+                usable.usableCard.Add(card);
+                if (card.Tribe == Tribe.GOD) usable.godCount++;
+                else if (card.Tribe == Tribe.DEMON) usable.evilCount++;
+                else if (card.Tribe == Tribe.DRAGON) usable.dragonCount++;
+                usable.maxCost = System.Math.Max(usable.maxCost, card.Cost);
+                usable.minCost = System.Math.Min(usable.minCost, card.Cost);
+            }
+            var deckMaster = deckAssist.AssistDecKMaster;
+            int costLeft = deckAssist.AssistCost - deck.GetCostTotal();
+            if (usable.usableCard.Count < slots)
+                return Failure(inDeck.Count > 0 ? AlertDefinition.Message.AUTO_DECK_FAILURE_FOR_ALREADY_SELETED : AlertDefinition.Message.AUTO_DECK_FAILURE_HAVE_CARDS);
+            if (!new TribeCounter(inDeck, usable.usableCard).IsDeckMasterEnough(deckMaster))
+                return Failure(TribeShortMessage(deckMaster));
+            if (usable.minCost * slots > costLeft)
+                return Failure(AlertDefinition.Message.AUTO_DECK_FAILURE_COST_OVER);
+
+            // The tribes the deck master asks for (ten of its tribe, or four of each), then any card;
+            // the best strength per cost first, the cheapest (and strongest of a cost) where that runs out of cost.
+            var counter = new TribeCounter(inDeck);
+            foreach (var tribe in new[] { Tribe.GOD, Tribe.DEMON, Tribe.DRAGON })
+            {
+                int need = deckMaster == DeckMaster.DECK ? 4 : DeckMasterHelper.GetTribe(deckMaster) == tribe ? 10 : 0;
+                usable.usableCard.Sort(new StePerCostDownComparer());
+                costLeft = Take(usable, tribe, need - counter.countTribe[tribe], inDeck, result, slots, costLeft);
+            }
+            usable.usableCard.Sort(new StePerCostDownComparer());
+            costLeft = Take(usable, Tribe.UNKNOWN, slots - result.Count, inDeck, result, slots, costLeft);
+            usable.usableCard.Sort(new CostComparer());
+            costLeft = Take(usable, Tribe.UNKNOWN, slots - result.Count, inDeck, result, slots, costLeft);
+            if (result.Count < slots || costLeft < 0)
+                return Failure(AlertDefinition.Message.AUTO_DECK_FAILURE_COST_OVER);
+
+            // The two weakest chosen cards make way for the strongest pair left out, while one is stronger.
+            Tribe deckTribe = DeckMasterHelper.GetTribe(deckMaster);
+            for (bool swapped = slots >= 2; swapped; )
+            {
+                swapped = false;
+                result.Sort(new StrengthUpComparer());
+                var weak = new PairData(result[0], result[1]);
+                var left = usable.usableCard.Where(c => !result.Contains(c)).ToList();
+                var pairs = new List<PairData>();
+                for (int i = 0; i < left.Count; i++)
+                    for (int j = i + 1; j < left.Count; j++)
+                        pairs.Add(new PairData(left[i], left[j]));
+                var ordered = deckTribe == Tribe.UNKNOWN ? pairs.OrderBy(p => p, new PairStrengthComparer(false))
+                    : pairs.OrderBy(p => p, new PairTribeCountComparer(deckTribe, true)).ThenBy(p => p, new PairStrengthComparer(false));
+                foreach (var pair in ordered)
+                {
+                    if (GetStrength(pair.card1) + GetStrength(pair.card2) <= GetStrength(weak.card1) + GetStrength(weak.card2)) continue;
+                    if (pair.totalCost - weak.totalCost > costLeft) continue;
+                    var after = result.Skip(2).ToList();
+                    if (!FitsSameCardLimit(pair.card1, inDeck, after)) continue;
+                    after.Add(pair.card1);
+                    if (!FitsSameCardLimit(pair.card2, inDeck, after)) continue;
+                    after.Add(pair.card2);
+                    if (!new TribeCounter(inDeck, after).IsDeckMasterEnough(deckMaster)) continue;
+                    costLeft -= pair.totalCost - weak.totalCost;
+                    result = after;
+                    swapped = true;
+                    break;
+                }
+            }
+            return new AutoDeckHelperInfo(true, AlertDefinition.Message.AUTO_DECK_CONFIRM, result);
+        }
+
+        /// <summary>
+        /// Adds up to count cards of the tribe (UNKNOWN: any) in the usable cards' order, each while the
+        /// cheapest usable cost can still fill the slots after it; gives the cost left.
+        /// </summary>
+        private static int Take(UsableCardData usable, Tribe tribe, int count, List<ImmutableCardModel> inDeck, List<ImmutableCardModel> result, int slots, int costLeft)
+        {
+            foreach (var card in usable.usableCard)
+            {
+                if (count <= 0 || result.Count == slots) break;
+                if ((tribe != Tribe.UNKNOWN && card.Tribe != tribe) || result.Contains(card) || !FitsSameCardLimit(card, inDeck, result)) continue;
+                if (card.Cost + usable.minCost * (slots - result.Count - 1) > costLeft) continue;
+                result.Add(card);
+                costLeft -= card.Cost;
+                count--;
+            }
+            return costLeft;
+        }
+
+        private static AutoDeckHelperInfo Failure(AlertDefinition.Message message)
+        {
+            return new AutoDeckHelperInfo(false, message, new List<ImmutableCardModel>());
+        }
+
+        private static AlertDefinition.Message TribeShortMessage(DeckMaster deckMaster)
+        {
+            switch (deckMaster)
+            {
+                case DeckMaster.COMBINATION: return AlertDefinition.Message.AUTO_DECK_FAILURE_GOD_NOT_ENOUGH;
+                case DeckMaster.CONTROL: return AlertDefinition.Message.AUTO_DECK_FAILURE_EVIL_NOT_ENOUGH;
+                case DeckMaster.BEATDOWN: return AlertDefinition.Message.AUTO_DECK_FAILURE_DRAGON_NOT_ENOUGH;
+            }
+            return AlertDefinition.Message.AUTO_DECK_FAILURE_DECK_NOT_ENOUGH;
+        }
+
+        /// <summary>Whether the deck with the chosen cards can take one more of that card (its same-card limit).</summary>
+        private static bool FitsSameCardLimit(ImmutableCardModel card, List<ImmutableCardModel> inDeck, List<ImmutableCardModel> chosen)
+        {
+            int same = inDeck.Count(c => c.RootCardId == card.RootCardId) + chosen.Count(c => c.RootCardId == card.RootCardId);
+            return same < card.DeckLimitCount;
         }
     }
 }

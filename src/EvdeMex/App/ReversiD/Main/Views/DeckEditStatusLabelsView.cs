@@ -43,8 +43,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mTotalAtk_txt.String = totalAtk + "";
 			
 			// Over-cost only when strictly above the cap; equal to the cap stays in the normal
-			// colour.
-			mOverCost_txt.visible = totalCost > mMaxCost;
+			// colour. A cap of 0 is a hidden one (DeckView.HideMaxCost): the total alone shows.
+			mOverCost_txt.visible = mMaxCost > 0 && totalCost > mMaxCost;
 			
 			if (mOverCost_txt.visible) mTotalCost_txt.String = "/" + mMaxCost;
 			if (mOverCost_txt.visible) mOverCost_txt.String = totalCost + "";
@@ -53,7 +53,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			if (mOverCost_txt.visible) mOverCost_txt.x = mTotalCost_txt.x - mTotalCost_txt.width - 5;
 			// Back under the cap the whole "cost/cap" goes in the cream label and the red one is
 			// hidden.
-			if (!mOverCost_txt.visible) mTotalCost_txt.String = totalCost + "/" + mMaxCost;
+			if (!mOverCost_txt.visible) mTotalCost_txt.String = totalCost + (mMaxCost > 0 ? "/" + mMaxCost : "");
 		}
 		
 		private void AddChildren()
