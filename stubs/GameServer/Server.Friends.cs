@@ -3,9 +3,11 @@
 // file's); /friend/confirm and /pvpbattle/opponent find a user by it (or by its user id),
 // /friend/apply keeps a request to that user, /friend/requestlist lists the requests to the asker,
 // /friend/agree makes both friends, /friend/disagree drops the request and /friend/delete the
-// friendship; /friend/list and /pvpbattle/friend list the asker's friends. Each user is answered in
-// the shape of the path's own data file; a user with no friend or request kept gets the data files'
-// answers as they stand. The friendships live in memory.
+// friendship; /friend/list and /pvpbattle/friend list the asker's friends (each user starts with the
+// friends of friend/list's file; after the last delete the list is empty). An id that no user has
+// gets the status errors.uqid.invalid. Each user is answered in the shape of the path's own data file,
+// with its last login (its last /auth/session); a user with no request kept gets the data file's requests.
+// The friendships live in memory.
 using System.Collections.Generic;
 using SimpleJSON;
 
@@ -19,27 +21,39 @@ namespace GameServer
         private readonly HashSet<string> mFriends = new HashSet<string>();
         private readonly Dictionary<string, string[]> mFriendRequests = new Dictionary<string, string[]>();
         private int mFriendRequestsMade;
+        // The users given the data file's friends, and each user's last session (Unix ms).
+        private readonly HashSet<string> mFriendsGiven = new HashSet<string>();
+        private readonly Dictionary<string, double> mLastLogins = new Dictionary<string, double>();
 
-        /// <summary>The paths that depend on the users' friendships (called under the users' lock).</summary>
-        private void Friends(string path, string me, JSONNode request, JSONNode data)
+        /// <summary>
+        /// The paths that depend on the users' friendships (called under the users' lock); gives the
+        /// error status the server answers instead, or null.
+        /// </summary>
+        private string Friends(string path, string me, JSONNode request, JSONNode data)
         {
+            if (me != null && mFriendsGiven.Add(me))
+            {
+                foreach (JSONNode friend in DataFile("friend/list")["friend"].Childs) { mFriends.Add(me + " " + friend["user_id"].Value); }
+            }
             switch (path)
             {
                 case "/member/getuserdata":
                     if (me != null) { data["user_uqid"] = UserUqid(me); }
-                    if (FriendsOf(me).Count > 0) { data["curr_friend"].AsInt = FriendsOf(me).Count; }
+                    if (me != null) { data["curr_friend"].AsInt = FriendsOf(me).Count; }
                     break;
                 case "/friend/confirm":
                 case "/pvpbattle/opponent":
                     {
                         string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value);
                         if (other != null) { AsUser(data, other, me); }
+                        else if (path == "/friend/confirm") { return "errors.uqid.invalid"; }
                     }
                     break;
                 case "/friend/apply":
                     {
                         string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value);
-                        if (other == null || me == null) { break; }
+                        if (other == null) { return "errors.uqid.invalid"; }
+                        if (me == null) { break; }
                         mFriendRequests[FRIEND_REQUEST_PREFIX + (++mFriendRequestsMade)] = new[] { me, other, Now().ToString() };
                         AsUser(data, other, me);
                     }
@@ -90,14 +104,19 @@ namespace GameServer
                 case "/friend/list":
                 case "/pvpbattle/friend":
                     {
+                        // A device's user as the file's first entry shows one; a user of the file as the file has it.
                         string key = path == "/friend/list" ? "friend" : "opponent";
+                        if (me == null) { break; }
                         List<string> friends = FriendsOf(me);
-                        if (friends.Count == 0) { break; }
                         var list = new JSONArray();
                         foreach (string friend in friends)
                         {
                             JSONNode entry = Copy(data[key][0]);
-                            AsUser(entry, friend, me);
+                            foreach (JSONNode listed in data[key].Childs)
+                            {
+                                if (listed["user_id"].Value == friend && !mUsers.Contains(friend)) { entry = Copy(listed); }
+                            }
+                            if (mUsers.Contains(friend) || entry["user_id"].Value != friend) { AsUser(entry, friend, me); }
                             list.Add(entry);
                         }
                         data[key] = list;
@@ -105,6 +124,7 @@ namespace GameServer
                     }
                     break;
             }
+            return null;
         }
 
         /// <summary>A user's player id: the data file's for its own user, else the user id three times (12 digits).</summary>
@@ -141,6 +161,8 @@ namespace GameServer
         {
             JSONNode node = UserNode(user);
             foreach (var key in ((JSONClass)node).Keys) { entry[key] = node[key]; }
+            double login;
+            if (user != null && mLastLogins.TryGetValue(user, out login)) { entry["last_play_time"] = new JSONData(login); }
             entry["is_friend"].AsBool = me != null && mFriends.Contains(me + " " + user);
         }
 

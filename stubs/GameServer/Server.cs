@@ -15,8 +15,10 @@
 // progress and first deck (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
 // each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
 // given, gifts received, missions, the device-change code, PvP battle numbers and results, custom battle
-// rooms (Server.CustomBattle.cs), stored decks (Server.StockDeck.cs) and friendships (Server.Friends.cs). GET /assets/<platform>/... is the
-// asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles.
+// rooms (Server.CustomBattle.cs), stored decks (Server.StockDeck.cs) and friendships (Server.Friends.cs),
+// the news read, the inbox given once, notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
+// asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles;
+// GET /news the news page (common/getnews's news_url, "@server/news"), made from its news items.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +44,7 @@ namespace GameServer
         private const string TODAY_MARK = "@today";
         private const string NEW_PLAYER_SETTING = "REVERSID_NEW_PLAYER";
         private const string FIRST_PLAY_KEY = "firstplay_status";
+        private const string NEWS_PAGE = "/news";
 
         private readonly HttpListener mListener;
         private readonly string mDataDir;
@@ -71,6 +74,13 @@ namespace GameServer
         // A new player's first deck (the tribe test's), its deck 1.
         private readonly Dictionary<string, JSONNode> mFirstDecks = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, JSONNode> mNear = new Dictionary<string, JSONNode>();
+        // Who has read the news (/news/check) and been given the inbox's messages; each user's
+        // notice settings ("user card_id": the time set), stamp sets, and login free 10-draws used ("user gacha_id").
+        private readonly HashSet<string> mNewsRead = new HashSet<string>();
+        private readonly HashSet<string> mMessagesGiven = new HashSet<string>();
+        private readonly Dictionary<string, double> mNotices = new Dictionary<string, double>();
+        private readonly Dictionary<string, JSONNode> mStampSets = new Dictionary<string, JSONNode>();
+        private readonly Dictionary<string, int> mFreeDrawsUsed = new Dictionary<string, int>();
         private const double NEAR_METRES = 1000;
         private const double NEAR_KEEP_MS = 60000;
         private int mPvPBattles;
@@ -176,6 +186,19 @@ namespace GameServer
                 if (parts.Length == 4 && parts[2] == parts[3] && File.Exists(manifest)) { return File.ReadAllText(manifest, Encoding.UTF8); }
                 return path;
             }
+            if (path == NEWS_PAGE)
+            {
+                // The news page (common/getnews's news_url): the news items, latest first.
+                var page = new StringBuilder("<html><body>");
+                var items = new List<JSONNode>(DataFile("common/getnews")["news"].Childs);
+                items.Sort((a, b) => b["from_time"].AsDouble.CompareTo(a["from_time"].AsDouble));
+                foreach (JSONNode item in items)
+                {
+                    page.Append("<h2>" + WebUtility.HtmlEncode(item["title"].Value) + "</h2><p>" + WebUtility.HtmlEncode(item["body"].Value) + "</p>");
+                }
+                Console.Error.WriteLine("[GameServer] news page");
+                return page.Append("</body></html>").ToString();
+            }
             if (path.StartsWith(API_ROOT + "/", StringComparison.Ordinal))
             {
                 path = path.Substring(API_ROOT.Length);
@@ -251,7 +274,8 @@ namespace GameServer
                     string error = Decks(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                     if (error != null) { return error; }
                 }
-                Friends(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                string refused = Friends(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                if (refused != null) { return refused; }
                 switch (path)
                 {
                     case "/auth/uuid":
@@ -279,6 +303,7 @@ namespace GameServer
                                 string id = uuid.Substring(UUID_PREFIX.Length);
                                 data["user_id"] = new JSONData(long.Parse(id));
                                 data["session"] = SESSION_PREFIX + id;
+                                mLastLogins[id] = Now();
                             }
                         }
                         break;
@@ -286,6 +311,72 @@ namespace GameServer
                         if (me != null) { data["user_id"] = me; }
                         Profile(me, data);
                         if (me != null && mTutorials.ContainsKey(me)) { data["tutorial_status"] = mTutorials[me]; }
+                        if (mNewsRead.Contains(me ?? string.Empty)) { data["summary"]["news_update"].AsBool = false; }
+                        break;
+                    case "/news/check":
+                        mNewsRead.Add(me ?? string.Empty);
+                        break;
+                    case "/member/message":
+                        // The inbox's messages once; read, they stay in the history (messagehistlist).
+                        if (!mMessagesGiven.Add(me ?? string.Empty)) { data["message"] = new JSONArray(); }
+                        break;
+                    case "/member/messagehistdesc":
+                        {
+                            JSONNode message = null;
+                            foreach (JSONNode listed in DataFile("member/messagehistlist")["message"].Childs)
+                            {
+                                if (listed["message_id"].Value == requestNode["data"]["message_id"].Value) { message = Fill(listed, new JSONClass(), PvP.Url); }
+                            }
+                            if (message == null) { return "errors.message.nosuchmessage"; }
+                            foreach (var key in ((JSONClass)message).Keys) { data[key] = message[key]; }
+                        }
+                        break;
+                    case "/notification/list":
+                    case "/notification/detail":
+                    case "/notification/setnotification":
+                        {
+                            // The notice cards of the list, each with the time the user set its notice (0: none).
+                            JSONNode request = requestNode != null ? requestNode["data"] : new JSONClass();
+                            if (path == "/notification/setnotification")
+                            {
+                                if (request["notification"].AsBool) { mNotices[me + " " + request["card_id"].Value] = Now(); }
+                                else { mNotices[me + " " + request["card_id"].Value] = 0; }
+                            }
+                            JSONNode cards = Fill(DataFile("notification/list")["notification_card"], new JSONClass(), PvP.Url);
+                            int set = 0;
+                            JSONNode asked = null;
+                            foreach (JSONNode card in cards.Childs)
+                            {
+                                double time;
+                                if (mNotices.TryGetValue(me + " " + card["card_id"].Value, out time)) { card["set_time"] = new JSONData(time); }
+                                if (card["set_time"].AsDouble > 0) { set++; }
+                                if (card["card_id"].Value == request["card_id"].Value) { asked = card; }
+                            }
+                            if (path != "/notification/list" && asked == null) { return "errors.card.nocard"; }
+                            if (path == "/notification/list") { data["notification_card"] = cards; }
+                            if (path == "/notification/detail") { foreach (var key in ((JSONClass)asked).Keys) { data[key] = asked[key]; } }
+                            data["notification_set_count"].AsInt = set;
+                        }
+                        break;
+                    case "/stamp/save":
+                        mStampSets[me ?? string.Empty] = JSON.Parse(requestNode["data"]["stamp_set"].ToString());
+                        break;
+                    case "/stamp/list":
+                        {
+                            JSONNode kept;
+                            if (mStampSets.TryGetValue(me ?? string.Empty, out kept)) { data["stamp_set"] = JSON.Parse(kept.ToString()); }
+                        }
+                        break;
+                    case "/gacha/list":
+                        foreach (JSONNode gacha in data["gacha"].Childs)
+                        {
+                            // The login free 10-draws less those the user has made.
+                            int used;
+                            if (gacha["login_eleven_free_count"] != null && mFreeDrawsUsed.TryGetValue(me + " " + gacha["gacha_id"].Value, out used))
+                            {
+                                gacha["login_eleven_free_count"].AsInt = Math.Max(0, gacha["login_eleven_free_count"].AsInt - used);
+                            }
+                        }
                         break;
                     case "/member/tutorialprogress":
                         {
@@ -510,6 +601,14 @@ namespace GameServer
                                 data["card"] = drawn;
                             }
                             Receive(me, data["card"]);
+                            if (path == "/gacha/vc" && times == 10 && requestNode["data"]["vc_count"].AsInt == 0)
+                            {
+                                // A free 10-draw: one of the login free draws used.
+                                string key = me + " " + requestNode["data"]["gacha_id"].Value;
+                                int used;
+                                mFreeDrawsUsed.TryGetValue(key, out used);
+                                mFreeDrawsUsed[key] = used + 1;
+                            }
                         }
                         break;
                     case "/cardbox/detail":

@@ -25,6 +25,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
 
 		private UIShiftDownButton mDetailButton;
 		private UIButton mBingoButton;
+		private FreeRestBalloon mFreeRestBalloon;
 
 		public PremiumGachaPlateView(ImmutableGachaModel gacha, Action<int> selectedCallback, Action detailCallback)
 			: this(gacha, selectedCallback, detailCallback, null) {
@@ -48,6 +49,10 @@ namespace EvdeMex.App.ReversiD.Main.Views {
 				mBingoButton.Destroy();
 				mBingoButton = null;
 			}
+			if (mFreeRestBalloon != null) {
+				mFreeRestBalloon.Destroy();
+				mFreeRestBalloon = null;
+			}
 			mDetailCallback = null;
 			mSelectBingoCallback = null;
 			base.Destroy();
@@ -61,6 +66,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
 			AddFooterMessage(ColorUtils.HexToColor(0xF2F2F2));
 			InitFooterDetailButton();
 			CheckTimeToFree(755, 320);
+			AddFreeRestBalloon();
 			LoadSlideBanners();
 			AddBingoBanner();
 		}
@@ -110,6 +116,20 @@ namespace EvdeMex.App.ReversiD.Main.Views {
 			var left = TimeSpan.FromSeconds(mGacha.TimeToFree_11);
 			time_txt.text = string.Format("無料まであと{0}時間{1:D2}分", (int)left.TotalHours, left.Minutes);
 			mFooter_mc.addChild(time_txt);
+		}
+
+		/// <summary>
+		/// While logins have left free 10-draws, the balloon over the 10-draw button says how many.
+		/// </summary>
+		protected void AddFreeRestBalloon() {
+			if (mGacha.LoginFreeCount_11 <= 0) {
+				return;
+			}
+			var button10_mc = AsMovieClip(mFooter_mc, "exec_10_btn");
+			mFreeRestBalloon = new FreeRestBalloon(mGacha.LoginFreeCount_11);
+			mFreeRestBalloon.x = button10_mc.x;
+			mFreeRestBalloon.y = button10_mc.y;
+			mFooter_mc.addChild(mFreeRestBalloon);
 		}
 
 		private void AddBingoBanner() {
