@@ -176,9 +176,10 @@ namespace GameServer
                 if (parts.Length == 4 && parts[2] == parts[3] && File.Exists(manifest)) { return File.ReadAllText(manifest, Encoding.UTF8); }
                 return path;
             }
-            if (path.StartsWith(API_ROOT + "/", StringComparison.Ordinal))
+            if (path.StartsWith(API_ROOT, StringComparison.Ordinal))
             {
-                path = path.Substring(API_ROOT.Length);
+                // A path written without its leading slash (pvpbattle/penaltycheck) comes joined to the root's "/api".
+                path = "/" + path.Substring(API_ROOT.Length).TrimStart('/');
             }
             JSONNode requestNode = ReadRequest(request);
             JSONNode requestData = requestNode != null ? requestNode["data"] : null;

@@ -23,7 +23,7 @@ namespace ReversiD.Tests
     // accepts; both enter the same battle.
     public class FriendBattleTests
     {
-        [Fact(Skip = "Passes alone and after other tests; fails when it runs first after the game's start (the invite never shows on the other device): cause not found.")]
+        [Fact]
         public void FriendMadeByTheFriendScreensIsInvitedFromTheFriendBattleListAndBothEnterOneBattle()
         {
             Game.StartAtHome();
@@ -69,13 +69,9 @@ namespace ReversiD.Tests
                 other.Tap("yes_btn");
                 Assert.Equal(me, Reply(replies, "/friend/agree", r => true)["user_id"].Value);
                 other.Tap("AlertButton_LIGHT_BROWN_2"); // 與...成為戰友了。
-                // It opens its own friend battle list (the battle check that lets it be invited),
-                // which lists this player, and goes back to wait on the practice screen.
-                foreach (var name in new[] { "TAB_PVP_BATTLE", "vs_player_btn", "practice_btn", "friend_btn", "cancel_btn" })
-                {
-                    other.Tap(name);
-                }
-                Assert.Contains(me, Reply(replies, "/pvpbattle/friend", r => r["opponent"].Childs.Any(o => o["user_id"].Value == me))["opponent"].Childs.Select(o => o["user_id"].Value));
+                // It goes back to its home, having opened none of its PvP screens.
+                other.Tap("TAB_PVP_BATTLE");
+                Assert.True(other.Wait(() => other.Shows("vs_player_btn"), 30), "the other device is not home:\n" + other.Log);
 
                 // This player's friend battle list holds the friend made; its row invites it.
                 foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn" })

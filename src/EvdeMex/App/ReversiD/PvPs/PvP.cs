@@ -185,7 +185,7 @@ namespace EvdeMex.App.ReversiD.PvPs
         [JsonIgnore]
         public int Opponent_TotalATK
         {
-            get { return OpponentsDeck.TotalHP; }
+            get { return OpponentsDeck.TotalATK; }
         }
         [JsonIgnore]
         public JSONNode ShuffledDeck_Host { get; set; }

@@ -103,6 +103,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					{
 						return;
 					}
+					// The live connection (invitations) once the battle status is known, as each tab's top connects it.
+					if (isHome) { BattleStatusHelper.StartPollingUntilNewStatus(status => ConnectPvP()); }
 					if (!NavigateIfRequired(destinationContent, navigationOptions))
 					{
 						AddViews(destinationContent == Content.BATTLE_TOP_WITH_FRIEND_FOCUS);
