@@ -76,6 +76,9 @@ namespace GameServer
         private readonly Dictionary<string, Member> mLive = new Dictionary<string, Member>();
         private readonly Dictionary<string, Room> mRooms = new Dictionary<string, Room>();
         private int mLastRoomId;
+        // Who left each room by closing the play socket (first first) and the moves relayed in it, kept after the room is gone.
+        private readonly Dictionary<string, List<string>> mGone = new Dictionary<string, List<string>>();
+        private readonly Dictionary<string, int> mMoves = new Dictionary<string, int>();
 
         public int Port { get; private set; }
         /// <summary>ws://127.0.0.1:PORT; the services are Url + "/play" and Url + "/live".</summary>
@@ -99,6 +102,27 @@ namespace GameServer
         public void Dispose()
         {
             try { mServer.Stop(); } catch (Exception) { }
+        }
+
+        /// <summary>The members who left the room by closing their play socket, the first first.</summary>
+        public List<string> Gone(string roomId)
+        {
+            lock (this)
+            {
+                List<string> gone;
+                return mGone.TryGetValue(roomId ?? string.Empty, out gone) ? new List<string>(gone) : new List<string>();
+            }
+        }
+
+        /// <summary>The moves (placed pieces and time-outs) relayed in the room.</summary>
+        public int Moves(string roomId)
+        {
+            lock (this)
+            {
+                int moves;
+                mMoves.TryGetValue(roomId ?? string.Empty, out moves);
+                return moves;
+            }
         }
 
         private static string Key()
@@ -177,6 +201,11 @@ namespace GameServer
                     {
                         var game = Reply("game");
                         game["content"] = data["content"];
+                        Room played = Find(data["roomid"].Value, from.UserId);
+                        if (played != null && (data["content"]["cmd"].Value == "PLACED_PIECE" || data["content"]["cmd"].Value == "I_TIME_OUT"))
+                        {
+                            mMoves[played.Id] = Moves(played.Id) + 1;
+                        }
                         Post(Other(data["roomid"].Value, from.UserId), game);
                     }
                     break;
@@ -211,6 +240,8 @@ namespace GameServer
             {
                 if (room.Owner == member.UserId || room.Client == member.UserId)
                 {
+                    if (!mGone.ContainsKey(room.Id)) { mGone[room.Id] = new List<string>(); }
+                    mGone[room.Id].Add(member.UserId);
                     Post(room.Owner == member.UserId ? room.Client : room.Owner, Reply("disconnect"));
                 }
             }
@@ -218,6 +249,13 @@ namespace GameServer
 
         /// <summary>The other member of the room (the one "game" is without a roomid: the user's room).</summary>
         private string Other(string roomId, string userId)
+        {
+            Room room = Find(roomId, userId);
+            if (room == null) { return null; }
+            return room.Owner == userId ? room.Client : room.Owner;
+        }
+
+        private Room Find(string roomId, string userId)
         {
             Room room;
             if (string.IsNullOrEmpty(roomId) || !mRooms.TryGetValue(roomId, out room))
@@ -228,8 +266,7 @@ namespace GameServer
                     if (r.Owner == userId || r.Client == userId) { room = r; }
                 }
             }
-            if (room == null) { return null; }
-            return room.Owner == userId ? room.Client : room.Owner;
+            return room;
         }
 
         private void Post(string userId, JSONClass data)

@@ -776,6 +776,8 @@ namespace GameServer
                         }
                         break;
                 }
+                string pvpError = PvPBattles(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                if (pvpError != null) { return pvpError; }
                 if (path == "/member/firstplaylog" && requestNode != null && requestNode["data"]["log_id"].AsInt == (int)FirstPlayLogId.TRIBE_TEST_END)
                 {
                     if (data["card"].Count == 0)

@@ -1,0 +1,153 @@
+// Stand-in for the game's server (not the real server's code): the PvP battles it paired, kept per
+// battle: /pvpbattle/start records the battle (its type, start time, owner and opponent, the room of the
+// Relay), /pvpbattle/regist each side's result. A user whose last battle is not registered on its side is
+// told of it (/member/getuserdata's pvp_battle_no), and /pvpbattle/penaltycheck, /pvpbattle/check,
+// /pvpbattle/penaltyexpiate and /pvpbattle/recovery answer from it: decided once the other side registered
+// (owner_win, opponent_win, draw); unsettled while either side is still in its room; once both left it
+// (the Relay saw their play sockets close), noplayer_nogame when no move was made, else
+// noplayer_penalty for the one who left first and noplayer_nopenalty for the other. The one who left
+// first registers its result with a penalty, whose cool time ends when the battle's time (15 minutes from
+// its start) is over.
+using System;
+using System.Collections.Generic;
+using SimpleJSON;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        private const double PVP_BATTLE_MS = 900000;
+
+        private class PvPBattle
+        {
+            public string No, Type, Owner, Opponent, Room;
+            public double Start;
+            public readonly Dictionary<string, string> Results = new Dictionary<string, string>();
+            public string Other(string me) { return me == Owner ? Opponent : Owner; }
+        }
+
+        private readonly Dictionary<string, PvPBattle> mBattles = new Dictionary<string, PvPBattle>();
+        // Each user's last battle, and the end of the penalty of a user who left its battle first.
+        private readonly Dictionary<string, string> mLastBattle = new Dictionary<string, string>();
+        private readonly Dictionary<string, double> mPenalties = new Dictionary<string, double>();
+
+        /// <summary>The user's last battle while its result on the user's side is not registered (or its penalty not over).</summary>
+        private PvPBattle Unfinished(string me)
+        {
+            string no;
+            PvPBattle battle;
+            if (me == null || !mLastBattle.TryGetValue(me, out no) || !mBattles.TryGetValue(no, out battle)) { return null; }
+            return !battle.Results.ContainsKey(me) || mPenalties.ContainsKey(me) ? battle : null;
+        }
+
+        /// <summary>The battle's state as /pvpbattle/check tells it to the user.</summary>
+        private string CheckResult(PvPBattle battle, string me)
+        {
+            string theirs, mine;
+            if (!battle.Results.TryGetValue(battle.Other(me), out theirs) && battle.Results.TryGetValue(me, out mine))
+            {
+                theirs = mine == "win" ? "lose" : mine == "lose" ? "win" : mine;
+            }
+            if (theirs != null)
+            {
+                // The other side's result: its win is the other's side winning; a draw sends none.
+                string winner = theirs == "win" ? battle.Other(me) : theirs == "lose" ? me : null;
+                return winner == null ? "draw" : winner == battle.Owner ? "owner_win" : "opponent_win";
+            }
+            List<string> gone = PvP.Gone(battle.Room);
+            if (!gone.Contains(me) || !gone.Contains(battle.Other(me))) { return "unsettled"; }
+            if (PvP.Moves(battle.Room) == 0) { return "noplayer_nogame"; }
+            return gone[0] == me ? "noplayer_penalty" : "noplayer_nopenalty";
+        }
+
+        private static string PvPTypeOf(PvPBattle battle)
+        {
+            // The practice battles (friend, near, quick) have no type of their own here: a friend battle's.
+            return battle.Type == "FD" || battle.Type == "FL" || battle.Type == "FN" || battle.Type == "QU" ? string.Empty : battle.Type;
+        }
+
+        /// <summary>The PvP battles' paths; gives the error status the server answers instead, or null.</summary>
+        private string PvPBattles(string path, string me, JSONNode request, JSONNode data)
+        {
+            PvPBattle battle = Unfinished(me);
+            switch (path)
+            {
+                case "/member/getuserdata":
+                    if (battle != null) { data["pvp_battle_no"] = battle.No; }
+                    break;
+                case "/pvpbattle/start":
+                    {
+                        var started = new PvPBattle { No = data["pvp_battle_no"].Value, Type = request["pvp_type"].Value, Owner = me, Opponent = request["opponent_user_id"].Value, Room = request["roomid"].Value, Start = Now() };
+                        mBattles[started.No] = started;
+                        mLastBattle[started.Owner] = started.No;
+                        mLastBattle[started.Opponent] = started.No;
+                    }
+                    break;
+                case "/pvpbattle/regist":
+                    {
+                        PvPBattle registered;
+                        if (!mBattles.TryGetValue(request["pvp_battle_no"].Value, out registered)) { break; }
+                        bool penalty = CheckResult(registered, me) == "noplayer_penalty";
+                        registered.Results[me] = request["result"].Value;
+                        if (penalty)
+                        {
+                            mPenalties[me] = registered.Start + PVP_BATTLE_MS;
+                            data["status"] = "penalty";
+                            data["pvp_type"] = PvPTypeOf(registered);
+                            data["to_time"] = new JSONData(mPenalties[me]);
+                        }
+                    }
+                    break;
+                case "/pvpbattle/penaltycheck":
+                    {
+                        if (battle == null) { return "errors.pvpbattle.nopenalty"; }
+                        double end;
+                        bool penalty = mPenalties.TryGetValue(me, out end);
+                        data["pvp_battle_no"] = battle.No;
+                        data["status"] = penalty ? "penalty" : "none";
+                        data["pvp_type"] = PvPTypeOf(battle);
+                        data["opponent_user_id"] = battle.Other(me);
+                        data["to_time"] = new JSONData(penalty ? end : 0);
+                        data["penalty_time"] = new JSONData(penalty ? Math.Max(0, (end - Now()) / 1000) : 0);
+                    }
+                    break;
+                case "/pvpbattle/penaltyexpiate":
+                    {
+                        double end;
+                        if (battle == null || !mPenalties.TryGetValue(me, out end)) { return "errors.pvpbattle.nopenalty"; }
+                        if (Now() < end) { return "errors.pvpbattle.notyetabsolve"; }
+                        mPenalties.Remove(me);
+                        data["pvp_battle_no"] = battle.No;
+                        data["pvp_type"] = PvPTypeOf(battle);
+                        data["result"] = battle.Results[me];
+                        data["status"] = battle.Results[me];
+                    }
+                    break;
+                case "/pvpbattle/check":
+                    {
+                        PvPBattle asked;
+                        if (!mBattles.TryGetValue(request["pvp_battle_no"].Value, out asked)) { break; }
+                        data["result"] = CheckResult(asked, me);
+                        data["pvp_type"] = PvPTypeOf(asked);
+                        data["start_time"] = new JSONData(asked.Start);
+                        data["owner_user_id"] = asked.Owner;
+                        data["opponent_user_id"] = asked.Opponent;
+                    }
+                    break;
+                case "/pvpbattle/recovery":
+                    {
+                        // The last battle the owner started against the opponent.
+                        string no;
+                        PvPBattle paired;
+                        if (!mLastBattle.TryGetValue(request["owner_user_id"].Value, out no) || !mBattles.TryGetValue(no, out paired) || paired.Owner != request["owner_user_id"].Value || paired.Opponent != request["opponent_user_id"].Value)
+                        {
+                            return "errors.pvpbattle.nosuchgame";
+                        }
+                        data["pvp_battle_no"] = paired.No;
+                    }
+                    break;
+            }
+            return null;
+        }
+    }
+}
