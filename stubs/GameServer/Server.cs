@@ -201,9 +201,10 @@ namespace GameServer
                 Console.Error.WriteLine("[GameServer] news page");
                 return page.Append("</body></html>").ToString();
             }
-            if (path.StartsWith(API_ROOT + "/", StringComparison.Ordinal))
+            if (path.StartsWith(API_ROOT, StringComparison.Ordinal))
             {
-                path = path.Substring(API_ROOT.Length);
+                // A path written without its leading slash (pvpbattle/penaltycheck) comes joined to the root's "/api".
+                path = "/" + path.Substring(API_ROOT.Length).TrimStart('/');
             }
             JSONNode requestNode = ReadRequest(request);
             JSONNode requestData = requestNode != null ? requestNode["data"] : null;
@@ -1003,6 +1004,8 @@ namespace GameServer
                         }
                         break;
                 }
+                string pvpError = PvPBattles(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                if (pvpError != null) { return pvpError; }
                 if (path == "/member/firstplaylog" && requestNode != null && requestNode["data"]["log_id"].AsInt == (int)FirstPlayLogId.TRIBE_TEST_END)
                 {
                     if (data["card"].Count == 0)
