@@ -300,9 +300,13 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 			}
 		}
 
+		/// <summary>
+		/// The dragon scale covers its side's HP bar while it is kept.
+		/// </summary>
 		public static IEnumerator DragonScale(IPresentationVisitor visitor, ModelVisitor modelVisitor, ISkill skill)
 		{
-			return Routine2.Empty();
+			var ui = skill.Region == modelVisitor.PlayersRegion ? (IBattleUI)PlayerUI.Instance : EnemyUI.Instance;
+			return ui == null ? Routine2.Empty() : Routine2.Serial(ui.AddKeepProtection(skill), ui.AddProtectionEffect(ProtectionType.DRAGON_SCALE, false));
 		}
 
 		public static IEnumerator OpponentDMGByATK(IPresentationVisitor pVisitor, RoutingVisitor rVisitor, ModelVisitor mVisitor)

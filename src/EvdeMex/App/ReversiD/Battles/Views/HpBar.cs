@@ -21,7 +21,9 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         private readonly MovieClip _asset;
         private readonly List<ISkill> _keepProtections = new List<ISkill>();
         private readonly List<DisplayObject> _progressDmgDisps = new List<DisplayObject>();
-        private float _totalDispTimer;
+        // The turn's totals beside the bar: the damages' and the heals'.
+        private readonly Dictionary<bool, TotalDMGDisplay> _totalDisps = new Dictionary<bool, TotalDMGDisplay>();
+        private DragonScaleDisplay _dragonScale;
 
         public static HpBar Create()
         {
@@ -102,8 +104,11 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             Refresh();
         }
 
+        private PlayerType Owner { get { return parent is PlayerUI ? PlayerType.PLAYER : PlayerType.OPPONENT; } }
+
         /// <summary>
-        /// A damage or heal reaches the bar.
+        /// A damage or heal reaches the bar: a damage shows its own number, and both add to the
+        /// turn's total beside the bar.
         /// </summary>
         public IEnumerator Damaged(int turnCount, DisplayObject dmgDisp, HP_DamagePresentationVO damageVO)
         {
@@ -111,6 +116,21 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             var isHeal = damageVO.Type == HP_ModifierType.HEAL;
             var from = Current;
             var to = Mathf.Clamp(isHeal ? Current + value : Current - value, 0, Total > 0 ? Total : int.MaxValue);
+            if (value > 0 && parent != null)
+            {
+                if (!isHeal)
+                {
+                    ActualDNGDisplay.Create(parent.localToGlobal(DamageDisplayDestination), this, value, Owner);
+                }
+                TotalDMGDisplay total;
+                if (!_totalDisps.TryGetValue(isHeal, out total))
+                {
+                    total = new TotalDMGDisplay(0, isHeal ? NumberStyle.GREEN126 : NumberStyle.RED126, 100, Owner);
+                    _totalDisps[isHeal] = total;
+                }
+                total.AppendValue(value, turnCount);
+                total.ShowCurrentValue(0);
+            }
             ResetTotalDispTimer();
             return Tween.Create(0, 1, 0.3f, 0, Easing.easeOutExpo)
                 .OnUpdate(t =>
@@ -169,9 +189,15 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             _progressDmgDisps.Remove(dmgDisp);
         }
 
+        /// <summary>
+        /// The turn's totals stay while hits keep coming: their hide timers start again.
+        /// </summary>
         public void ResetTotalDispTimer()
         {
-            _totalDispTimer = Time.time;
+            foreach (var total in _totalDisps.Values)
+            {
+                total.ResetAndStartHideTimer();
+            }
         }
 
         public void SyncTotalDmgDispPos()
@@ -179,6 +205,14 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             foreach (var disp in _progressDmgDisps)
             {
                 disp.y = y;
+            }
+            if (parent == null)
+            {
+                return;
+            }
+            foreach (var total in _totalDisps.Values)
+            {
+                total.SetLocation(this);
             }
         }
 
@@ -195,28 +229,61 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
         public IEnumerator RemoveKeepProtection(ISkill skill)
         {
-            return Routine2.Func(() => _keepProtections.Remove(skill));
+            return Routine2.Func(() => { _keepProtections.Remove(skill); HideDragonScale(); });
         }
 
         public IEnumerator RemoveDeadProtection()
         {
-            return Routine2.Func(() => _keepProtections.RemoveAll(s => s.IsDead));
+            return Routine2.Func(() => { _keepProtections.RemoveAll(s => s.IsDead); HideDragonScale(); });
         }
 
         public void ClearProtection()
         {
             _keepProtections.Clear();
+            HideDragonScale();
         }
 
+        /// <summary>
+        /// A protection acts on the bar; a dragon scale covers it with its scales while a kept
+        /// dragon scale lasts.
+        /// </summary>
         public IEnumerator AddProtectionEffect(ProtectionType type, bool isCounter)
         {
+            if (type == ProtectionType.DRAGON_SCALE)
+            {
+                if (_dragonScale == null)
+                {
+                    _dragonScale = new DragonScaleDisplay();
+                    _dragonScale.name = "dragonScale";
+                    addChild(_dragonScale);
+                }
+                _dragonScale.Show();
+            }
             return Routine2.Wait(0.1f);
+        }
+
+        private void HideDragonScale()
+        {
+            if (_dragonScale != null && !_keepProtections.Any(s => s.Type == SkillType.DRAGON_SCALE))
+            {
+                _dragonScale.Hide();
+            }
         }
 
         public void Destroy()
         {
             _keepProtections.Clear();
             _progressDmgDisps.Clear();
+            foreach (var total in _totalDisps.Values)
+            {
+                total.Destroy();
+                total.RemoveFromDisplayList();
+            }
+            _totalDisps.Clear();
+            if (_dragonScale != null)
+            {
+                _dragonScale.Hide();
+            }
             if (parent != null)
             {
                 parent.removeChild(this);
