@@ -36,13 +36,14 @@ namespace ReversiD.Tests
             GameBoardModel.InitializeBoardsWithJSON("[{\"id\":\"0\",\"board\":[" + string.Join(",", cells) + "]}]");
         }
 
-        private static IDeck Deck(string prefix, int id, int hp, int atk)
+        private static IDeck Deck(string prefix, int id, int hp, int atk, string firstCardsSkill = null)
         {
             var cards = new List<IBattleCard>();
             for (var i = 0; i < 16; i++)
             {
                 cards.Add(BattleCard.InitializeWithJSON(JSON.Parse("{\"card_id\":\"" + prefix + i + "\",\"card_uqid\":\"" + prefix + "u" + i +
-                    "\",\"name\":\"" + prefix + i + "\",\"hp\":" + hp + ",\"attack\":" + atk + ",\"level\":1,\"max_level\":10,\"tribe\":\"g\"}")));
+                    "\",\"name\":\"" + prefix + i + "\",\"hp\":" + hp + ",\"attack\":" + atk + ",\"level\":1,\"max_level\":10,\"tribe\":\"g\"" +
+                    (i == 0 && firstCardsSkill != null ? ",\"skill1\":" + firstCardsSkill : "") + "}")));
             }
             return new BattleDeck(id, prefix + "u0", cards);
         }
@@ -89,6 +90,36 @@ namespace ReversiD.Tests
             // The stronger side, the player, wins the quest.
             Assert.Equal(BattleResult.CLEAR, gm.Battle.Result);
             Assert.True(gm.Battle.BattleEndHP_Player > gm.Battle.BattleEndHP_Opponent);
+        }
+
+        /// <summary>
+        /// The computer's choice scores each card's skill (EntryScorer): a heal card (the game's own
+        /// HL_1) is kept while its side's HP is full, where a plain card of the same attack scores
+        /// better, and played once its side has lost half its HP.
+        /// </summary>
+        [Fact]
+        public void TheComputerPlaysItsHealCardWhereItsSkillScoresBest()
+        {
+            System.Func<bool, string> choice = halfHP =>
+            {
+                SixBySixBoard();
+                var gm = new GameMaster();
+                var heal = "{\"id\":\"HL_1\",\"name\":\"heal\",\"level\":1,\"max_level\":5,\"keep\":false,\"birth\":\"3D\",\"die\":\"END\",\"exec\":\"4C\",\"method\":\"ByFlip\",\"value\":{\"absl\":20}}";
+                gm.Initialize(Deck("p", 1, 500, 100, heal), Deck("e", BattleDeck.ENEMY_DECK_ID, 500, 100, heal), "0");
+                var region = gm.CurrentRegion;
+                var deck = gm.GetDeckByRegion(region);
+                // Its backstage: the heal card first, then a plain card.
+                var cards = deck.AllCards.Take(2).ToList();
+                deck.BackStage.RemoveAll();
+                deck.RestCards.RemoveAll(c => cards.Contains(c));
+                cards.ForEach(c => deck.BackStage.Add(c));
+                if (halfHP) { deck.CurrentHP = deck.TotalHP / 2; }
+                var command = new PlaceRsvCommand();
+                new LegacyAIWorker(gm.Clone(), region, command, false).DoWork();
+                return command.UqId;
+            };
+            Assert.EndsWith("u1", choice(false));
+            Assert.EndsWith("u0", choice(true));
         }
 
         [Fact]

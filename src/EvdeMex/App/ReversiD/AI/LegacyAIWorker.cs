@@ -11,9 +11,10 @@ namespace EvdeMex.App.ReversiD.AI
     /// <summary>
     /// 思考ルーチン
     /// Finds the move of region by trying each card of its backstage on each cell it can take, on
-    /// a copy of the game: the move that takes most HP from the other side and loses least of its
-    /// own wins (a move that ends the battle first of all), then the one that flips most, then a
-    /// corner. With a custom order, the backstage's first card is played. Runs off the main
+    /// a copy of the game: the move whose card's skill scores best there (EntryScorer, a point
+    /// worth SKILL_SCORE_WEIGHT HP) and that takes most HP from the other side and loses least of
+    /// its own wins (a move that ends the battle first of all), then the one that flips most, then
+    /// a corner. With a custom order, the backstage's first card is played. Runs off the main
     /// thread; the move is written into the command, then IsComp is set.
     /// </summary>
     public class LegacyAIWorker
@@ -23,6 +24,8 @@ namespace EvdeMex.App.ReversiD.AI
         private readonly IPlaceCommand _command;
         private readonly bool _hasCustomOrder;
         private volatile bool _isComp;
+
+        private const float SKILL_SCORE_WEIGHT = 100f;
 
         public LegacyAIWorker(GameMaster gameMaster, Region region, IPlaceCommand command, bool hasCustomOrder)
         {
@@ -120,7 +123,9 @@ namespace EvdeMex.App.ReversiD.AI
 
                 var dealt = enemyBefore - enemy.CurrentHP;
                 var taken = selfBefore - self.CurrentHP;
-                score = dealt - taken + flips * 0.5f + (cell.IsCorner ? 5f : 0f);
+                var skill = simCard.Skill_Primary;
+                var skillUqId = (skill == null || skill is NullSkillDef) ? NullSkillDef.Instance.UqId : skill.UqId;
+                score = EntryScorer.Score(skillUqId, gm.LastPutVisitor) * SKILL_SCORE_WEIGHT + dealt - taken + flips * 0.5f + (cell.IsCorner ? 5f : 0f);
                 if (enemy.CurrentHP <= 0 && self.CurrentHP > 0)
                 {
                     score += 1000000f;

@@ -100,6 +100,11 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         [JsonProperty] public bool IsAlreadyDrawnThisTurn { get; private set; }
 
         /// <summary>
+        /// What the skills of the last put piece did (the AI scores its tries by it).
+        /// </summary>
+        public RoutingVisitor LastPutVisitor { get; private set; }
+
+        /// <summary>
         /// The side whose turn it is: the first mover on odd turns.
         /// </summary>
         [JsonIgnore]
@@ -330,7 +335,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 
             var pVisitor = _pFactory == null ? null : _pFactory.CreateForPutPiece(context, Battle.WaveID, region == PlayersRegion, fLines);
             var byAI = (context & TraverseContext.AI_SIMULATION) != 0;
-            TStateMachine.Traverse(mVisitor, pVisitor, _pFactory, "3A", "END", byAI, _presentation);
+            LastPutVisitor = TStateMachine.Traverse(mVisitor, pVisitor, _pFactory, "3A", "END", byAI, _presentation);
 
             ApplyHP(mVisitor, region);
             FlipCounter.AddFlipCount(mVisitor);
