@@ -67,6 +67,8 @@ namespace GameServer
         private readonly HashSet<string> mProtected = new HashSet<string>();
         private readonly HashSet<string> mUnprotected = new HashSet<string>();
         private readonly Dictionary<string, string> mPvPResults = new Dictionary<string, string>();
+        // Each side's game record of a PvP battle, by the battle's number and the user.
+        private readonly Dictionary<string, string> mPvPRecords = new Dictionary<string, string>();
         // Who searches near battles: the user's last /pvpbattle/nearsearch (lat, lon, pvp_group) and its time.
         // A new player's first deck (the tribe test's), its deck 1.
         private readonly Dictionary<string, JSONNode> mFirstDecks = new Dictionary<string, JSONNode>();
@@ -689,6 +691,11 @@ namespace GameServer
                             mPvPResults[battle] = me + " " + result;
                             data["pvp_battle_no"] = battle;
                         }
+                        break;
+                    case "/pvpbattle/gamerecord":
+                        // A side's record of the battle, kept; the answer names the battle.
+                        mPvPRecords[requestNode["data"]["pvp_battle_no"].Value + " " + me] = requestNode["data"]["record"].Value;
+                        data["pvp_battle_no"] = requestNode["data"]["pvp_battle_no"].Value;
                         break;
                     case "/pvpbattle/nearsearchleave":
                         mNear.Remove(me ?? string.Empty);

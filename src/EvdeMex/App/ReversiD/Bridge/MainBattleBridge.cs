@@ -307,10 +307,19 @@ namespace EvdeMex.App.ReversiD.Bridge
 
         /// <summary>
         /// Sends a quest battle's record (/battle/gamerecord, PvEBattleGameRecordAPI) with its
-        /// result: 1 clear, -1 lose, 0 abort. PvP records are not sent from here.
+        /// result: 1 clear, -1 lose, 0 abort; a PvP battle's record goes to /pvpbattle/gamerecord
+        /// (PvPBattleGameRecordAPI) under its battle's number.
         /// </summary>
         public static void SendBattleRecords(BattleRecords records)
         {
+            var pvpStart = records == null ? null : records.Start as BattleStartRecordPvP;
+            if (pvpStart != null)
+            {
+                var pvpApi = new PvPBattleGameRecordAPI(UserManager.Instance.Session);
+                pvpApi.RegisterCallback(sender => { }, (sender, error) => { });
+                pvpApi.Send(pvpStart.BattleNo, records.ToJson());
+                return;
+            }
             var start = records == null ? null : records.Start as BattleStartRecordPvE;
             if (start == null)
             {
