@@ -99,6 +99,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 						ChatPresentation.Instance.ShowNPCChat(_gameMaster),
 						Routine2.Func(() => {
 							placeCommand = new PlaceRsvCommand();
+							// The opponent is thinking until its move comes.
+							ThinkingDisplay.Create().Show();
 							UnityUtils.StartCoroutine(PvP.Instance.Game_Opponent(placeCommand));
 						})
 					);
@@ -302,6 +304,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 			// This is set before placing so later Update calls return early and the piece is never
 			// put twice.
 			receivedCmd = true;
+			HideThinking();
 			PutOpponentPiece();
 		}
 		#endregion
@@ -335,6 +338,13 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 		/// <summary>
 		/// 相手が駒を置く処理です。
 		/// </summary>
+		private static void HideThinking() {
+			if (ThinkingDisplay.Instance != null) {
+				ThinkingDisplay.Instance.Reset();
+				ThinkingDisplay.Instance.RemoveFromDisplayList();
+			}
+		}
+
 		private void PutOpponentPiece() {
 			DisableMenu();
 			CloseBattleMenu();
@@ -466,6 +476,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 		public override void TearDown() {
 			// Unregisters from the mediator so menu taps stop reaching this state once it ends.
 			TouchEventMediator.Instance.RemoveColleague(this);
+			HideThinking();
 
 			EnabledBackHardKey(false);
 			CloseBattleMenu();
