@@ -52,6 +52,11 @@ namespace EvdeMex.App.ReversiD.Bridge
         private static ImmutableBattleResultModel mResultModel;
 
         /// <summary>
+        /// The white screen of FadeInWhiteOverlay, until it fades out.
+        /// </summary>
+        private static BackgroundView mWhiteOverlay;
+
+        /// <summary>
         /// The battle's dialogs go on the front overlay stage (Overlay2DCamera), whose input stays
         /// on while the battle's own stage is stopped during play (the pass dialog); elsewhere on
         /// the stage UniSWFUtils gives.
@@ -128,17 +133,17 @@ namespace EvdeMex.App.ReversiD.Bridge
 
         public static DisplayObjectContainer CreateCommonBG(bool dark)
         {
-            return new DisplayObjectContainer();
+            return new BackgroundView(dark ? BackgroundStyle.BLACK : BackgroundStyle.PATTERN_BROWN);
         }
 
         /// <summary>
-        /// The battle-start and loading screens show no tips here: the callback gets a tips view
-        /// with nothing in it.
+        /// The tips of Jsons/tips for the battle-start and loading screens: a quest's or a PvP
+        /// battle's with the battle ones.
         /// </summary>
         public static IEnumerator CreateTipsView(DisplayObjectContainer parent, Action<IDestroyable> callback)
         {
-            var tips = new DummyProgressView();
-            parent.addChild(tips);
+            var tips = new HintPalletView(ApplicationSettings.IsGameModePvP ? HintType.PVP : HintType.QUEST);
+            tips.ShowAt((string)null, parent);
             callback(tips);
             yield break;
         }
@@ -153,12 +158,27 @@ namespace EvdeMex.App.ReversiD.Bridge
             NativeIndicatorUtils.Disappear();
         }
 
+        /// <summary>
+        /// A white screen over the battle fades in; fading out removes it.
+        /// </summary>
         public static void FadeInWhiteOverlay(float duration)
         {
+            if (mWhiteOverlay == null)
+            {
+                mWhiteOverlay = new BackgroundView(BackgroundStyle.WHITE);
+                DialogLayer.addChild(mWhiteOverlay);
+            }
+            mWhiteOverlay.FadeIn(mWhiteOverlay, duration, 0f, true);
         }
 
         public static void FadeOutWhiteOverlay(float duration)
         {
+            var overlay = mWhiteOverlay;
+            mWhiteOverlay = null;
+            if (overlay != null)
+            {
+                overlay.FadeOut(overlay, duration, 0f, true).OnComplete(() => UniSWFUtils.RemoveFromDisplayList(overlay));
+            }
         }
 
         //----------------------------------------------
@@ -210,8 +230,19 @@ namespace EvdeMex.App.ReversiD.Bridge
             TutorialPanelViewController.Create(DialogLayer, bit, completeCallback, delay);
         }
 
+        /// <summary>
+        /// A class-up to BR_2 or BR_1 shows, once, the panel of what that class opens; its OK sets
+        /// the class's tutorial flag (/member/tutorialprogress).
+        /// </summary>
         public static void CheckTutorialFlags(ClassMatchId classId)
         {
+            var bit = classId == ClassMatchId.BR_2 ? TutorialStatusBit.CLASS_UP_BR_2
+                    : classId == ClassMatchId.BR_1 ? TutorialStatusBit.CLASS_UP_BR_1
+                    : TutorialStatusBit.NONE;
+            if (bit != TutorialStatusBit.NONE && NeedTutorial(bit))
+            {
+                CreateTutorialPanel(bit, null, 0.5f);
+            }
         }
 
         //----------------------------------------------

@@ -10,8 +10,10 @@ namespace EvdeMex.App.ReversiD.Presentations
     using EvdeMex.App.ReversiD.Common.Essentials;
     using EvdeMex.App.ReversiD.Common.Interfaces;
     using EvdeMex.App.ReversiD.Common.Models;
+    using EvdeMex.App.ReversiD.Common.Presentations;
     using EvdeMex.App.ReversiD.Utils;
     using EvdeMex.App.ReversiD.Assets;
+    using UnityEngine;
 
     /// <summary>
     /// A card's piece and character, made before the card is put so that putting it shows at
@@ -38,6 +40,17 @@ namespace EvdeMex.App.ReversiD.Presentations
     {
         private static readonly Dictionary<int, Dictionary<string, CharaAssetPool>> _pools = new Dictionary<int, Dictionary<string, CharaAssetPool>>();
         private static readonly HashSet<string> _fontCache = new HashSet<string>();
+        private static readonly Dictionary<int, Dictionary<string, GameObject>> _particles = new Dictionary<int, Dictionary<string, GameObject>>();
+
+        /// <summary>
+        /// The battle's basic particles (ParticleManager's templates) and their prefabs.
+        /// </summary>
+        private static readonly Dictionary<BattleBasicParticle, BattleEmbededResource> _basicParticles = new Dictionary<BattleBasicParticle, BattleEmbededResource>
+        {
+            { BattleBasicParticle.FIREBALL_SUB, BattleEmbededResource.fbsub },
+            { BattleBasicParticle.STAR2, BattleEmbededResource.PieceStar },
+            { BattleBasicParticle.SMOKE, BattleEmbededResource.Smoke },
+        };
 
         public static Dictionary<string, CharaAssetPool> GetPool(int waveId)
         {
@@ -51,23 +64,83 @@ namespace EvdeMex.App.ReversiD.Presentations
         }
 
         /// <summary>
-        /// The object pools of the battle.
+        /// The object pools of the battle and its basic particles (the first play's come on the
+        /// opponent's turn).
         /// </summary>
         public static IEnumerator WarmUp(bool isFirstPlay = false, bool isRecovery = false)
         {
-            return BattleObjectPool.IsInitialized
-                ? Routine2.Empty()
-                : BattleObjectPool.Initialize(Battles.Environment.BattleEnvironment.Instance.Waves, !ApplicationSettings.IsGameModePvP);
+            return Routine2.Serial(
+                BattleObjectPool.IsInitialized
+                    ? Routine2.Empty()
+                    : BattleObjectPool.Initialize(Battles.Environment.BattleEnvironment.Instance.Waves, !ApplicationSettings.IsGameModePvP),
+                isFirstPlay ? Routine2.Empty() : WarmUp_BasicPaticles());
         }
 
+        /// <summary>
+        /// The templates ParticleManager copies its basic particles from (the fire ball's trail,
+        /// the stars and smoke of the pieces), each made once and kept hidden.
+        /// </summary>
         public static IEnumerator WarmUp_BasicPaticles()
         {
-            return Routine2.Empty();
+            return Routine2.Func(() =>
+            {
+                foreach (var basic in _basicParticles.Where(b => !ParticleManager.Instance.Has(b.Key)))
+                {
+                    var template = BattleEmbededResourceLoader.Instantiate<GameObject>(basic.Value);
+                    template.SetActive(false);
+                    ParticleManager.Instance.RegisterBasicParticle(basic.Key, template.GetComponent<ParticleSystem>());
+                }
+            });
         }
 
+        /// <summary>
+        /// The particle a skill shows as it fires (SkillAssetMapper's invoke effect), loaded for
+        /// the wave and kept hidden until SkillPresentation.AppearParticle shows it.
+        /// </summary>
         public static IEnumerator WarmUpPrefabs_Skill(int waveId, string cardUqId, ISkillDef skill)
         {
-            return Routine2.Empty();
+            var fxId = skill == null || SkillAssetMapper.Instance == null ? null : SkillAssetMapper.Instance.GetSkillAssetId(skill.Id, SkillAssetType.INVOKE_EFFECT);
+            if (string.IsNullOrEmpty(fxId) || GetParticles(waveId).ContainsKey(skill.Id))
+            {
+                return Routine2.Empty();
+            }
+            return LoadSkillParticle(waveId, skill.Id, fxId);
+        }
+
+        private static IEnumerator LoadSkillParticle(int waveId, string skillId, string fxId)
+        {
+            var request = AssetBundleUtils.LoadBattleSkillParticle(fxId);
+            while (request.keepWaiting)
+            {
+                yield return null;
+            }
+            if (request.error != null || GetParticles(waveId).ContainsKey(skillId))
+            {
+                yield break;
+            }
+            var particle = UnityUtils.CreateParticle(request.GetAsset<GameObject>(), 0);
+            particle.SetActive(false);
+            GetParticles(waveId)[skillId] = particle;
+        }
+
+        private static Dictionary<string, GameObject> GetParticles(int waveId)
+        {
+            Dictionary<string, GameObject> particles;
+            if (!_particles.TryGetValue(waveId, out particles))
+            {
+                particles = new Dictionary<string, GameObject>();
+                _particles[waveId] = particles;
+            }
+            return particles;
+        }
+
+        /// <summary>
+        /// The skill's particle of the wave, or null when it has none.
+        /// </summary>
+        public static GameObject GetSkillParticle(int waveId, ISkillDef skill)
+        {
+            GameObject particle;
+            return skill != null && GetParticles(waveId).TryGetValue(skill.Id, out particle) ? particle : null;
         }
 
         public static IEnumerator AtlasTask(IEnumerator atlasInitialization)
@@ -110,7 +183,8 @@ namespace EvdeMex.App.ReversiD.Presentations
                     {
                         BattlePresentation.CreateCharaDetail(newPiece, card, card.Id, summonsRegistory);
                     }
-                }));
+                }),
+                reqSkillParticle ? WarmUpPrefabs_Skill(waveId, card.UqId, skill) : Routine2.Empty());
         }
 
         /// <summary>
@@ -165,8 +239,24 @@ namespace EvdeMex.App.ReversiD.Presentations
             }
         }
 
+        /// <summary>
+        /// The skill particles of the wave go hidden at the end of a turn.
+        /// </summary>
         public static void DisableParticles(int waveId)
         {
+            foreach (var particle in GetParticles(waveId).Values.Where(p => p != null))
+            {
+                particle.SetActive(false);
+            }
+        }
+
+        private static void DestroyParticles(int waveId)
+        {
+            foreach (var particle in GetParticles(waveId).Values.Where(p => p != null))
+            {
+                Object.Destroy(particle);
+            }
+            _particles.Remove(waveId);
         }
 
         /// <summary>
@@ -235,16 +325,18 @@ namespace EvdeMex.App.ReversiD.Presentations
         public static void ClearPoolByWaveId_forCharaAndParticles(int waveId)
         {
             _pools.Remove(waveId);
+            DestroyParticles(waveId);
         }
 
         public static void ClearPool()
         {
             _pools.Clear();
+            _particles.Keys.ToList().ForEach(DestroyParticles);
         }
 
         public static void Destroy()
         {
-            _pools.Clear();
+            ClearPool();
             _fontCache.Clear();
         }
     }

@@ -92,7 +92,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                 StarPool = ObjectPoolOf("StarPool", 8);
                 HPHealPool = ObjectPoolOf("HPHealPool");
                 HPPoisonPool = ObjectPoolOf("HPPoisonPool");
-                FBPool = new ObjectPool<FireBall>(8, "FBPool", i => NewObject("fireball" + i).AddComponent<FireBall>(),
+                FBPool = new ObjectPool<FireBall>(8, "FBPool", i => BattleEmbededResourceLoader.Instantiate<GameObject>(BattleEmbededResource.FireBall).GetComponent<FireBall>(),
                     f => f.gameObject.SetActive(false), null, f => Object.Destroy(f.gameObject));
                 WaveDispWinPool = WaveDisplayPoolOf("WaveDispWinPool");
                 WaveDispLosePool = WaveDisplayPoolOf("WaveDispLosePool");

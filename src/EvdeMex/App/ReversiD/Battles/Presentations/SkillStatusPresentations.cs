@@ -7,9 +7,11 @@ using EvdeMex.App.ReversiD.Battles.Core.Skills;
 using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Common.Interfaces;
+using EvdeMex.App.ReversiD.Presentations;
 using EvdeMex.App.ReversiD.Utils;
 using pumpkin.display;
 using pumpkin.text;
+using UnityEngine;
 
 namespace EvdeMex.App.ReversiD.Battles.Presentations
 {
@@ -134,14 +136,39 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
             });
         }
 
+        /// <summary>
+        /// After the cut-in, the skill's name pops up in the middle of the screen.
+        /// </summary>
         public static IEnumerator AppearCutIn(ISkillDef skill)
         {
-            return Routine2.Wait(0.2f);
+            return Routine2.Lazy(() =>
+            {
+                var name = CreateSkillEffectDisplay(skill.Id);
+                UniSWFUtils.AddToDisplayList(name, true, Layer.OVERLAY);
+                name.x = Screen.width / 2f;
+                name.y = Screen.height / 2f;
+                return name.PlayOneShoot(0.2f);
+            });
         }
 
+        /// <summary>
+        /// The skill's particle (BattleWarmup's, loaded now when it was not warmed up) shows on
+        /// the cell it fires from.
+        /// </summary>
         public static IEnumerator AppearParticle(int waveId, ISkillDef skill, GameBoardCellView cell)
         {
-            return Routine2.Wait(0.1f);
+            return Routine2.Serial(
+                BattleWarmup.WarmUpPrefabs_Skill(waveId, cell.Piece == null ? null : cell.Piece.CardUqId, skill),
+                Routine2.Func(() =>
+                {
+                    var particle = BattleWarmup.GetSkillParticle(waveId, skill);
+                    if (particle != null)
+                    {
+                        particle.transform.position = cell.transform.position;
+                        ParticleManager.PlayParticle(particle);
+                    }
+                }),
+                Routine2.Wait(0.1f));
         }
 
         /// <summary>

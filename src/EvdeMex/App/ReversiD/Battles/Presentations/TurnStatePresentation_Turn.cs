@@ -115,7 +115,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         }
     }
 
-    /// <summary>3I, 4B, 4D, 4F, 4H, 4J, 5B: nothing of their own to show.</summary>
+    /// <summary>3I, 4B, 4J: nothing of their own to show.</summary>
     public class TurnStatePresentation_3I : AbstractTurnStatePresentation
     {
         public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
@@ -125,11 +125,59 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
     }
 
     public class TurnStatePresentation_4B : TurnStatePresentation_3I { }
-    public class TurnStatePresentation_4D : TurnStatePresentation_3I { }
-    public class TurnStatePresentation_4F : TurnStatePresentation_3I { }
-    public class TurnStatePresentation_4H : TurnStatePresentation_3I { }
     public class TurnStatePresentation_4J : TurnStatePresentation_3I { }
-    public class TurnStatePresentation_5B : TurnStatePresentation_3I { }
+
+    /// <summary>4D: the buffs of the piece put raise its attack (the whole bonus with the first).</summary>
+    public class TurnStatePresentation_4D : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            return Buffs(rVisitor.Invoked_4D, mVisitor, pVisitor);
+        }
+
+        protected static IEnumerator Buffs(List<ISkill> skills, ModelVisitor mVisitor, IPresentationVisitor pVisitor)
+        {
+            if (skills == null || skills.Count == 0)
+            {
+                return Routine2.Empty();
+            }
+            var bonus = (float)mVisitor.DmgRegistry.Value(DmgType.BUFF_BONUS);
+            return Routine2.Serial(skills.Select((skill, i) => BattlePresentation.BuffDisplay(pVisitor, mVisitor, i == 0 ? bonus : 1f, skill)));
+        }
+    }
+
+    /// <summary>4F: the buffs of the combos.</summary>
+    public class TurnStatePresentation_4F : TurnStatePresentation_4D
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            return Buffs(rVisitor.Invoked_4F, mVisitor, pVisitor);
+        }
+    }
+
+    /// <summary>4H: the skills avoided: the auras of the backstage, traps, combos and skills on the board.</summary>
+    public class TurnStatePresentation_4H : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            var avoided = mVisitor.InvokedAvoidSkills ?? new List<ISkill>();
+            return Routine2.Parallel(
+                avoided.Any(skill => skill.IsAura) ? BattlePresentation.AvoidAuras(mVisitor, rVisitor) : Routine2.Empty(),
+                Routine2.Parallel(avoided.Where(skill => !skill.IsAura).Select(skill =>
+                    skill.IsTrap ? BattlePresentation.AvoidTrap(mVisitor, pVisitor, skill)
+                    : skill.IsPrimary ? BattlePresentation.AvoidSkill(mVisitor, pVisitor, skill)
+                    : BattlePresentation.AvoidComboSkill(mVisitor, pVisitor, skill))));
+        }
+    }
+
+    /// <summary>5B: the skills of the flipped piece die: their status icons go.</summary>
+    public class TurnStatePresentation_5B : AbstractTurnStatePresentation
+    {
+        public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
+        {
+            return StatusIconPresentation.RemoveStatusIcons(rVisitor.Invoked_5B);
+        }
+    }
 
     /// <summary>4A: the character of the piece appears.</summary>
     public class TurnStatePresentation_4A : AbstractTurnStatePresentation

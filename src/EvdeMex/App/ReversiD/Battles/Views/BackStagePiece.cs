@@ -1,7 +1,10 @@
 namespace EvdeMex.App.ReversiD.Battles.Views
 {
     using System.Collections;
+    using EvdeMex.App.ReversiD.Assets;
+    using EvdeMex.App.ReversiD.Battles.Presentations;
     using EvdeMex.App.ReversiD.Common.Essentials;
+    using EvdeMex.App.ReversiD.Presentations;
     using EvdeMex.App.ReversiD.Utils;
     using EvdeMex.App.ReversiD.Views;
     using pumpkin.display;
@@ -63,9 +66,25 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             return Routine2.Func(() => IsSelected = false);
         }
 
+        /// <summary>
+        /// The card's piece image (its "Piece" material) drawn on the piece.
+        /// </summary>
         public IEnumerator BuildTumbnail()
         {
-            return Routine2.Empty();
+            var request = AssetBundleUtils.LoadCharaMaterial(AssetId, "Piece");
+            var mat = request.GetMaterial();
+            if (mat == null)
+            {
+                yield return request;
+                if (request.error != null)
+                {
+                    yield break;
+                }
+                mat = request.GetMaterial();
+            }
+            var thumbnail = new Sprite();
+            addChildAt(thumbnail, 0);
+            UniSWFUtils.DrawMaterial(mat, thumbnail);
         }
 
         public IEnumerator Show(float delay, bool reqPopupAnim, bool withSE)
@@ -83,9 +102,12 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             IsAuraShown = false;
         }
 
+        /// <summary>
+        /// The piece of the side that won hops.
+        /// </summary>
         public IEnumerator Win()
         {
-            return Routine2.Wait(0.2f);
+            return BasicAnimation.ZoomUp(this, 1f, 1f, 1.2f, 0.15f, 0.3f);
         }
 
         public IEnumerator Lose()
@@ -143,9 +165,28 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
         public bool IsConfused { get { return _isConfused; } }
 
+        /// <summary>
+        /// The curse's count over the piece (a display of BattleObjectPool's); a damage of -1
+        /// clears it.
+        /// </summary>
         public IEnumerator Curse(int curseDamage, int curseAmount)
         {
-            return Routine2.Wait(0.2f);
+            if (curseDamage == -1)
+            {
+                return Routine2.Func(() =>
+                {
+                    if (CurseDisplay != null)
+                    {
+                        BattleObjectPool.CurseMiniPool.Return(CurseDisplay);
+                    }
+                    CurseDisplay = null;
+                });
+            }
+            if (CurseDisplay == null)
+            {
+                CurseDisplay = BattleObjectPool.CurseMiniPool.New();
+            }
+            return CurseDisplay.DoEffect(this, curseDamage, CardUqId, curseAmount);
         }
 
         public void Destroy()

@@ -128,8 +128,15 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             BattleEndTouchEventMediator.Instance.Listen(message);
         }
 
+        /// <summary>
+        /// The battle end's mediator turns the view's taps off (Disabled, as it goes) and on.
+        /// </summary>
         public void Receive(ITouchMessage message)
         {
+            if (message.TouchEvent == BattleUIEvent.Disabled || message.TouchEvent == BattleUIEvent.Enabled)
+            {
+                Receivable = message.TouchEvent == BattleUIEvent.Enabled;
+            }
         }
 
         public bool Receivable { get; private set; }

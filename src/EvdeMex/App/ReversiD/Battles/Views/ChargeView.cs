@@ -1,7 +1,10 @@
 namespace EvdeMex.App.ReversiD.Battles.Views
 {
     using System.Collections;
+    using EvdeMex.App.ReversiD.Assets;
+    using EvdeMex.App.ReversiD.Presentations;
     using EvdeMex.App.ReversiD.Utils;
+    using UnityEngine;
     using pumpkin.display;
     using pumpkin.text;
 
@@ -40,14 +43,26 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             }
         }
 
+        /// <summary>
+        /// The charge grew: a flash of light over it.
+        /// </summary>
         public IEnumerator Flash()
         {
-            return Routine2.Wait(0.2f);
+            var request = AssetBundleUtils.LoadBattleParticle("EFFECT_ICON_FLASH");
+            while (request.keepWaiting)
+            {
+                yield return null;
+            }
+            var go = UnityUtils.CreateParticle(request.GetAsset<GameObject>(), 16);
+            OverlayParticlesCamera.AddGameObject(go, this);
         }
 
+        /// <summary>
+        /// The charge is full: the flash, and the value swells.
+        /// </summary>
         public IEnumerator FlashMax()
         {
-            return Routine2.Wait(0.4f);
+            return Routine2.Parallel(Flash(), BasicAnimation.ZoomUp(this, 1f, 1f, 1.3f, 0.2f, 0.4f));
         }
 
         public void ShowValue()

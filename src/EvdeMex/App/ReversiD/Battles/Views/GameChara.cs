@@ -2,6 +2,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 {
     using System.Collections;
     using System.Collections.Generic;
+    using EvdeMex.App.ReversiD.Battles.Presentations;
     using EvdeMex.App.ReversiD.Utils;
     using EvdeMex.App.ReversiD.Views;
     using UnityEngine;
@@ -16,6 +17,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
     {
         private Material _material;
         private int _shots;
+        private FireBall _fireBall;
 
         private readonly Dictionary<Vector3, Vector2> _vertices3DTo2D = new Dictionary<Vector3, Vector2>();
 
@@ -73,34 +75,75 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             ShotCount = 0;
         }
 
+        /// <summary>
+        /// The character stays hidden while its fire ball shoots (a trap of the other side).
+        /// </summary>
         public void ActiveOnlyFireBall()
         {
+            gameObject.SetActive(true);
         }
 
         public void Revert_ActiveOnlyFireBall()
         {
-        }
-
-        public void ShowFireBall(int shooter, bool visible)
-        {
+            gameObject.SetActive(IsShown);
         }
 
         /// <summary>
-        /// The idx-th shot at target.
+        /// A fire ball of the pool (BattleObjectPool.FBPool) over the character, or back to it.
+        /// </summary>
+        public void ShowFireBall(int shooter, bool visible)
+        {
+            if (visible && _fireBall == null)
+            {
+                _fireBall = TakeFireBall();
+                _fireBall.Show(true);
+            }
+            else if (!visible && _fireBall != null)
+            {
+                BattleObjectPool.FBPool.Return(_fireBall);
+                _fireBall = null;
+            }
+        }
+
+        private FireBall TakeFireBall()
+        {
+            var ball = BattleObjectPool.FBPool.New();
+            ball.transform.parent = transform;
+            return ball;
+        }
+
+        /// <summary>
+        /// The idx-th shot at target: the fire ball shown (or another of the pool) flies there
+        /// and goes back to its pool; a hit leaves a star.
         /// </summary>
         public IEnumerator Shoot(int idx, Vector3 target, bool hit, bool isSecret)
         {
+            var ball = _fireBall ?? TakeFireBall();
+            _fireBall = null;
             return Routine2.Serial(
-                Routine2.Wait(0.15f),
+                ball.Shoot(target, hit),
                 Routine2.Func(() => ShotCount = Mathf.Min(_shots, idx + 1)));
         }
 
         /// <summary>
-        /// The line of a combo from this character to another.
+        /// The line of a combo from this character to another, with its fire, over the middle.
         /// </summary>
         public IEnumerator Line(Transform to, Vector3 mid, Quaternion rotation, float distance, bool isPlayersTurn)
         {
-            return Routine2.Wait(0.2f);
+            return Routine2.Serial(
+                Routine2.Func(() =>
+                {
+                    foreach (var resource in new[] { BattleEmbededResource.ComboLine, BattleEmbededResource.ComboLineFire })
+                    {
+                        var line = BattleEmbededResourceLoader.Instantiate<GameObject>(resource);
+                        line.transform.position = mid;
+                        line.transform.rotation = rotation;
+                        line.transform.localScale = new Vector3(1f, 1f, distance);
+                        ParticleManager.PlayParticle(line);
+                        line.AddComponent<LifeTime>().Time = 1f;
+                    }
+                }),
+                Routine2.Wait(0.2f));
         }
 
         public IEnumerator SetTex(Material material)

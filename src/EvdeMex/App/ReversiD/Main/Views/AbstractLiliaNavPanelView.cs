@@ -4,6 +4,7 @@ using UnityEngine;
 using pumpkin.display;
 using pumpkin.tweener;
 
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.UIControls;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
@@ -54,8 +55,12 @@ namespace EvdeMex.App.ReversiD.Main.Views {
             y = LayoutUtils.STAGE_H / 2f;
         }
 
+        /// <summary>
+        /// The panel's sound as it shows; the panels that have their own override it.
+        /// </summary>
         protected virtual void PlayShowSE()
         {
+            AudioManager.PlayAudioEvent("sfx_sys066_s");
         }
 
         /// <summary>
