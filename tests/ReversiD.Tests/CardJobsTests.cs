@@ -352,6 +352,10 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => Thumbnails().Any(t => t.Enabled), 20), "no evolution card box:\n" + Game.Texts);
             var chosen = Thumbnails().First(t => t.Enabled);
             var evolution = Game.ServerData("/cardbox/evolutioncheck")["evolution_card"][0];
+            var need = evolution["need_item"][0];
+            System.Func<int> items = () => Game.Ask("/evoitembox/list")["data"]["evoitem"].Childs.Where(i => i["evoitem_id"].Value == need["evoitem_id"].Value).Sum(i => i["count"].AsInt);
+            int had = items();
+            string uqid = chosen.Card.UqId;
             TapCard(chosen);
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("exec_btn"), 20), "no evolution screen:\n" + Game.Texts);
             Game.Tap("exec_btn");
@@ -359,6 +363,9 @@ namespace ReversiD.Tests
             Game.Tap("是");
             // The animation, then the result: the card detail of the card the reply made, the evolution chosen.
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView") && Game.Shows(evolution["name"].Value) && !Stage.VisibleNames().Contains("exec_btn"), 60), "no evolution result:\n" + Game.Texts);
+            // Kept: the box holds the evolved card under the chosen card's uqid, the items it needed used up.
+            Assert.Contains(Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs, c => c["card_uqid"].Value == uqid && c["card_id"].Value == evolution["card_id"].Value);
+            Assert.Equal(had - need["need_count"].AsInt, items());
             Game.RunFor(1);
             CloseCardDetail();
             Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("CardDetailView"), 10), "result detail not closed:\n" + Game.Texts);
