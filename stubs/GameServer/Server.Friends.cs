@@ -5,7 +5,7 @@
 // /friend/agree makes both friends, /friend/disagree drops the request and /friend/delete the
 // friendship; /friend/list and /pvpbattle/friend list the asker's friends. Each user is answered in
 // the shape of the path's own data file; a user with no friend or request kept gets the data files'
-// answers as they stand. The friendships live in memory.
+// answers as they stand. The friendships are kept with the users' state (Server.State.cs).
 using System.Collections.Generic;
 using SimpleJSON;
 
