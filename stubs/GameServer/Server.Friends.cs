@@ -7,7 +7,7 @@
 // friends of friend/list's file; after the last delete the list is empty). An id that no user has
 // gets the status errors.uqid.invalid. Each user is answered in the shape of the path's own data file,
 // with its last login (its last /auth/session); a user with no request kept gets the data file's requests.
-// The friendships live in memory.
+// The friendships are kept with the users' state (Server.State.cs).
 using System.Collections.Generic;
 using SimpleJSON;
 

@@ -52,6 +52,15 @@ namespace GameServer
                 { "goodsBought", mGoodsBought },
                 { "friends", mFriends },
                 { "friendRequests", mFriendRequests },
+                { "friendsGiven", mFriendsGiven },
+                { "lastLogins", mLastLogins },
+                { "newsRead", mNewsRead },
+                { "messagesGiven", mMessagesGiven },
+                { "notices", mNotices },
+                { "stampSets", mStampSets },
+                { "freeDrawsUsed", mFreeDrawsUsed },
+                { "pvpResults", mPvPResults },
+                { "pvpRecords", mPvPRecords },
             };
         }
 
