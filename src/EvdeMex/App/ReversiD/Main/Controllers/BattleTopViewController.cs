@@ -105,7 +105,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			bool isHome = FirstPlayHelper.Completed && !IsOtherScreen(destinationContent);
 
 			RunAppearTask(
-				LoadSwfBundles(LinkageSWF.MAIN_ASSETS),
+				LoadSwfBundles(LinkageSWF.VS_TOP, LinkageSWF.MAIN_ASSETS),
 				LoadUGUIBundles(UGUI_DIRECTORY),
 				isHome ? CheckAssetLastModified() : Routine.Empty(),
 				isHome ? CheckLoginBonus() : Routine.Empty(),
@@ -501,6 +501,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				mMenuView.UpdateOthellotoButton(othelloto, APIClock.Instance.Now, mOthellotoActivated ? null : (UnityEngine.Events.UnityAction)PushOthellotoTopViewController);
 				mOthellotoActivated = true;
 			}
+
+			mMenuView.UpdateFavoriteTutorial(TutorialHelper.RequiredFavoriteNavigation);
 
 			if (mTopInfoModel != null)
 			{

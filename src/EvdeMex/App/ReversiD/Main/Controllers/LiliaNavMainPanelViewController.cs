@@ -248,7 +248,12 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				Close(Content.MISSION);
 			}, () =>
 			{
-				// 閉じる
+				// 閉じる: the navigation's last step done, its device-change panel follows.
+				if (LiliaNavHelper.IsAllCompleted)
+				{
+					LiliaChangeDevicePanelViewController.Create(CameraHelper.ModalLayer, () => Close(Content.UNKNOWN));
+					return;
+				}
 				Close(Content.UNKNOWN);
 			});
 			mView_mc.addChild(mMainPanel_mc);
