@@ -106,7 +106,8 @@ namespace UnityEngine
 		// The components a .prefab file lists, with their values, put on the prefab. A line whose first
 		// word names no component type names a child (a path, made blank; "inactive" after it leaves it
 		// inactive) and may go on with a component for that child. A serialized field may be set as a
-		// property is; a GameObject[] value lists child paths, a GameObject value names a prefab beside it.
+		// property is; a GameObject[] value lists child paths, a GameObject value names a prefab beside it,
+		// an array of a [Serializable] class lists its items' names.
 		static void AddDescribed(string root, GameObject go, string[] lines)
 		{
 			foreach (var line in lines)
@@ -141,6 +142,19 @@ namespace UnityEngine
 					else if (valueType == typeof(Material)) value = new Material(Shader.Find(text));
 					else if (valueType == typeof(GameObject[])) value = Array.ConvertAll(text.Split(','), x => DescribedChild(go, x));
 					else if (valueType == typeof(GameObject)) value = Make(root, text, typeof(GameObject));
+					else if (valueType.IsArray && valueType.GetElementType().IsSerializable && !valueType.GetElementType().IsPrimitive && valueType.GetElementType() != typeof(string))
+					{
+						// Items of a [Serializable] class, given by their names (their other fields left at their defaults).
+						var names = text.Split(',');
+						var items = Array.CreateInstance(valueType.GetElementType(), names.Length);
+						for (int k = 0; k < names.Length; k++)
+						{
+							var item = Activator.CreateInstance(valueType.GetElementType());
+							valueType.GetElementType().GetField("name").SetValue(item, names[k]);
+							items.SetValue(item, k);
+						}
+						value = items;
+					}
 					else value = Convert.ChangeType(text, valueType, inv);
 					if (prop != null) prop.SetValue(c, value); else field.SetValue(c, value);
 				}

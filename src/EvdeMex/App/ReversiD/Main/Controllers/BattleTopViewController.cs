@@ -10,6 +10,7 @@ using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Notifications;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.Prefs;
 using EvdeMex.App.ReversiD.UGUI;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
@@ -41,6 +42,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		private BattleTopMenuView mMenuView;
 		private BattleTopBannerView mBannerView;
 		private BattleTopPenaltyView mPenaltyView;
+		private BattleTopBackgroundView mBackgroundView;
 		private GiftBoxButton mGiftBox_btn;
 		private bool mLiliaNavActivated;
 		private bool mOthellotoActivated;
@@ -75,6 +77,10 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			if (mBannerView != null)
 			{
 				mBannerView.Destroy();
+			}
+			if (mBackgroundView != null)
+			{
+				mBackgroundView.Destroy();
 			}
 			if (mScene != null)
 			{
@@ -451,6 +457,23 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			}
 			mBannerView = banner.GetView<BattleTopBannerView>();
 			mBannerView.Setup(SelectBanner);
+
+			// Behind them, the player's favourite cards' characters; a long press edits the favourites.
+			mBackgroundView = mScene.Content3D.gameObject.AddComponent<BattleTopBackgroundView>();
+			yield return mBackgroundView.StartCoroutine(mBackgroundView.Setup(mScene.CenterArea, mScene.Camera3D, PresentFavorite));
+		}
+
+		private void PresentFavorite()
+		{
+			PresentModal((close) => FavoriteModalNavigationController.Create((isUpdated) =>
+			{
+				close();
+				if (isUpdated)
+				{
+					UserPrefs.SaveFavoriteCardUqId(string.Empty);
+					mBackgroundView.StartCoroutine(mBackgroundView.UpdateCards(UserManager.Instance.User.Favorite.ToList()));
+				}
+			}));
 		}
 
 		/// <summary>
@@ -503,6 +526,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			}
 
 			mMenuView.UpdateFavoriteTutorial(TutorialHelper.RequiredFavoriteNavigation);
+			mBackgroundView.StartCoroutine(mBackgroundView.UpdateCards(UserManager.Instance.User.Favorite.ToList()));
 
 			if (mTopInfoModel != null)
 			{
