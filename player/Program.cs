@@ -5,10 +5,10 @@
 //   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap), else
 //                  clicks the active uGUI Button of that GameObject name
 //   wait SECONDS   runs frames for that long
-//   names          lists the names that can be tapped
+//   names          lists the names that can be tapped (display objects, then uGUI Buttons)
 //   quit           ends
-// and whenever a screen settles the texts it shows (the TextFields on the stages, and the game's
-// bitmap-font numbers) are printed.
+// and whenever a screen settles the texts it shows (the TextFields on the stages, the game's
+// bitmap-font numbers, and the uGUI views' texts) are printed.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
