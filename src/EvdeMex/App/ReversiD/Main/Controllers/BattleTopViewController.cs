@@ -10,6 +10,7 @@ using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Notifications;
 using EvdeMex.App.ReversiD.Main.Events;
 using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.Prefs;
 using EvdeMex.App.ReversiD.UGUI;
 using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views;
@@ -41,6 +42,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		private BattleTopMenuView mMenuView;
 		private BattleTopBannerView mBannerView;
 		private BattleTopPenaltyView mPenaltyView;
+		private BattleTopBackgroundView mBackgroundView;
 		private GiftBoxButton mGiftBox_btn;
 		private bool mLiliaNavActivated;
 		private bool mOthellotoActivated;
@@ -76,6 +78,10 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			{
 				mBannerView.Destroy();
 			}
+			if (mBackgroundView != null)
+			{
+				mBackgroundView.Destroy();
+			}
 			if (mScene != null)
 			{
 				mScene = null;
@@ -105,7 +111,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			bool isHome = FirstPlayHelper.Completed && !IsOtherScreen(destinationContent);
 
 			RunAppearTask(
-				LoadSwfBundles(LinkageSWF.MAIN_ASSETS),
+				LoadSwfBundles(LinkageSWF.VS_TOP, LinkageSWF.MAIN_ASSETS),
 				LoadUGUIBundles(UGUI_DIRECTORY),
 				isHome ? CheckAssetLastModified() : Routine.Empty(),
 				isHome ? CheckLoginBonus() : Routine.Empty(),
@@ -453,6 +459,23 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			}
 			mBannerView = banner.GetView<BattleTopBannerView>();
 			mBannerView.Setup(SelectBanner);
+
+			// Behind them, the player's favourite cards' characters; a long press edits the favourites.
+			mBackgroundView = mScene.Content3D.gameObject.AddComponent<BattleTopBackgroundView>();
+			yield return mBackgroundView.StartCoroutine(mBackgroundView.Setup(mScene.CenterArea, mScene.Camera3D, PresentFavorite));
+		}
+
+		private void PresentFavorite()
+		{
+			PresentModal((close) => FavoriteModalNavigationController.Create((isUpdated) =>
+			{
+				close();
+				if (isUpdated)
+				{
+					UserPrefs.SaveFavoriteCardUqId(string.Empty);
+					mBackgroundView.StartCoroutine(mBackgroundView.UpdateCards(UserManager.Instance.User.Favorite.ToList()));
+				}
+			}));
 		}
 
 		/// <summary>
@@ -503,6 +526,9 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				mMenuView.UpdateOthellotoButton(othelloto, APIClock.Instance.Now, mOthellotoActivated ? null : (UnityEngine.Events.UnityAction)PushOthellotoTopViewController);
 				mOthellotoActivated = true;
 			}
+
+			mMenuView.UpdateFavoriteTutorial(TutorialHelper.RequiredFavoriteNavigation);
+			mBackgroundView.StartCoroutine(mBackgroundView.UpdateCards(UserManager.Instance.User.Favorite.ToList()));
 
 			if (mTopInfoModel != null)
 			{
