@@ -1,8 +1,10 @@
 // Stand-in for the iCAN account/payment SDK's wrapper (not its code): SDKWrapper.Instance as the game calls it.
 // Nobody is signed in to iCAN here: the login data is an empty JSON object (no "account", no "token", no
-// "loginType"), there is no game account, the store lists no products and every in-app purchase fails (unpaid).
+// "loginType"), there is no game account, the store lists the products of its catalogue (StoreCatalogue.json, beside
+// this file or copied beside the program) and every in-app purchase fails (unpaid).
 // The SDK's own screens (account switch, account/mobile binding) do not exist: those calls do nothing.
 using System;
+using System.IO;
 using SimpleJSON;
 
 public class SDKWrapper
@@ -29,9 +31,16 @@ public class SDKWrapper
         return null;
     }
 
-    // The store's products (ProductID, ProductName, ProductPrice, ProductContent each): none.
+    // The store's products (ProductID, ProductName, ProductPrice, ProductContent each), from the catalogue.
     public JSONNode GetIAPData()
     {
+        for (var dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar)))
+        {
+            foreach (var file in new[] { Path.Combine(dir, "StoreCatalogue.json"), Path.Combine(dir, "stubs", "Plugins", "StoreCatalogue.json") })
+            {
+                if (File.Exists(file)) return JSON.Parse(File.ReadAllText(file));
+            }
+        }
         return new JSONArray();
     }
 

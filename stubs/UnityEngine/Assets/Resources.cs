@@ -2,7 +2,8 @@
 // (Application.DataRoot): a TextAsset from <path>.txt/.json/.bytes/.csv/.xml/.html, a texture from
 // <path>.png/.jpg. A missing asset is given as a blank one: an empty TextAsset, a blank texture, a
 // blank prefab GameObject (with the asked component when a component type is asked), a new
-// ScriptableObject of the asked type. Untyped Load gives what the file is, or a blank prefab.
+// ScriptableObject of the asked type. A ScriptableObject's fields are read from <path>.json when there is one
+// (as JsonUtility reads them). Untyped Load gives what the file is, or a blank prefab.
 // The copies of a blank prefab give the components and children asked of them (GameObject.GetComponent,
 // Transform.Find), as the missing art's objects would have them. What a prefab must hold that nothing
 // asks for (a collider a ray is to hit) is read from <path>.prefab beside it: a line a component,
@@ -86,7 +87,11 @@ namespace UnityEngine
 				asset = type == typeof(GameObject) ? (Object)go : go.GetComponent(type) ?? go.AddComponent(type);
 			}
 			else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+			{
 				asset = ScriptableObject.CreateInstance(type);
+				var f = FindFile(root, path, new[] { ".json" });
+				if (f != null) JsonUtility.FromJsonOverwrite(File.ReadAllText(f), asset);
+			}
 			else if (type == typeof(Shader)) asset = Shader.Find(path);
 			else if (type == typeof(Material)) asset = new Material(Shader.Find(path));
 			else if (type == typeof(AudioClip)) asset = new AudioClip();

@@ -35,6 +35,12 @@ namespace UnityEngine
 			return target;
 		}
 
+		public static void FromJsonOverwrite(string json, object objectToOverwrite)
+		{
+			if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
+			using (var doc = JsonDocument.Parse(json)) ReadInto(doc.RootElement, objectToOverwrite);
+		}
+
 		static IEnumerable<FieldInfo> Fields(Type t)
 		{
 			var stack = new List<Type>();

@@ -13,10 +13,12 @@ namespace UnityEngine
 
 	public struct Keyframe
 	{
-		public float time { get; set; }
-		public float value { get; set; }
-		public float inTangent { get; set; }
-		public float outTangent { get; set; }
+		// Serialized as Unity keeps them (a curve read from a resource file).
+		[SerializeField] float m_Time, m_Value, m_InSlope, m_OutSlope;
+		public float time { get { return m_Time; } set { m_Time = value; } }
+		public float value { get { return m_Value; } set { m_Value = value; } }
+		public float inTangent { get { return m_InSlope; } set { m_InSlope = value; } }
+		public float outTangent { get { return m_OutSlope; } set { m_OutSlope = value; } }
 		public Keyframe(float time, float value) : this() { this.time = time; this.value = value; }
 		public Keyframe(float time, float value, float inTangent, float outTangent) : this() { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
@@ -24,17 +26,17 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
-		List<Keyframe> m_Keys = new List<Keyframe>();
+		[SerializeField] List<Keyframe> m_Curve = new List<Keyframe>();
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		public Keyframe[] keys
 		{
-			get { return m_Keys.ToArray(); }
-			set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
+			get { return m_Curve.ToArray(); }
+			set { m_Curve = new List<Keyframe>(value ?? new Keyframe[0]); m_Curve.Sort((a, b) => a.time.CompareTo(b.time)); }
 		}
-		public int length { get { return m_Keys.Count; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
+		public int length { get { return m_Curve.Count; } }
+		public Keyframe this[int index] { get { return m_Curve[index]; } }
 		public WrapMode preWrapMode { get; set; }
 		public WrapMode postWrapMode { get; set; }
 
@@ -42,18 +44,18 @@ namespace UnityEngine
 		public int AddKey(Keyframe key)
 		{
 			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
-			if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
-			m_Keys.Insert(i, key);
+			while (i < m_Curve.Count && m_Curve[i].time < key.time) i++;
+			if (i < m_Curve.Count && m_Curve[i].time == key.time) return -1;
+			m_Curve.Insert(i, key);
 			return i;
 		}
 
 		public float Evaluate(float time)
 		{
-			int n = m_Keys.Count;
+			int n = m_Curve.Count;
 			if (n == 0) return 0f;
-			if (n == 1) return m_Keys[0].value;
-			float start = m_Keys[0].time, end = m_Keys[n - 1].time, len = end - start;
+			if (n == 1) return m_Curve[0].value;
+			float start = m_Curve[0].time, end = m_Curve[n - 1].time, len = end - start;
 			if (time > end && len > 0f)
 			{
 				if (postWrapMode == WrapMode.Loop) time = start + Mathf.Repeat(time - start, len);
@@ -64,11 +66,11 @@ namespace UnityEngine
 				if (preWrapMode == WrapMode.Loop) time = start + Mathf.Repeat(time - start, len);
 				else if (preWrapMode == WrapMode.PingPong) time = start + Mathf.PingPong(time - start, len);
 			}
-			if (time <= start) return m_Keys[0].value;
-			if (time >= end) return m_Keys[n - 1].value;
+			if (time <= start) return m_Curve[0].value;
+			if (time >= end) return m_Curve[n - 1].value;
 			int i = 1;
-			while (m_Keys[i].time < time) i++;
-			var a = m_Keys[i - 1]; var b = m_Keys[i];
+			while (m_Curve[i].time < time) i++;
+			var a = m_Curve[i - 1]; var b = m_Curve[i];
 			float dt = b.time - a.time;
 			if (dt <= 0f) return b.value;
 			if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;

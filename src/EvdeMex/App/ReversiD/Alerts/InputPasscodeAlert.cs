@@ -32,12 +32,11 @@ namespace EvdeMex.App.ReversiD.Alerts
 
 		public override void Destroy()
 		{
-			// Unlike most alerts here, the base is destroyed before the input views.
-			base.Destroy();
 			mInputContactId_mc.Destroy();
 			mInputContactId_mc = null;
 			mInputPasscode_mc.Destroy();
 			mInputPasscode_mc = null;
+			base.Destroy();
 		}
 
 		public string ContactId

@@ -43,11 +43,11 @@ namespace EvdeMex.App.ReversiD.Alerts
 
 		public override void Destroy()
 		{
-			base.Destroy();
 			mTermsButton.Destroy();
 			mCheckButton.Destroy();
 			mInput_mc.Destroy();
 			mInput_mc = null;
+			base.Destroy();
 		}
 
 		public string Username
