@@ -95,8 +95,8 @@ namespace GameServer
                     }
                     break;
                 case "/custombattle/searchid":
-                    if (mRooms.Count > 0)
                     {
+                        // The room made with that number, or none when no room has it.
                         var found = new JSONArray();
                         if (asked != null) { found.Add(Listed(asked, data["custom_battle"][0])); }
                         data["custom_battle"] = found;

@@ -37,7 +37,8 @@ namespace ReversiD.Tests
             // The news modal (a web page from /common/getnews) opens and closes back to home.
             Assert.True(Game.RunUntil(() => Stage.Find("news_btn") != null, 10), "no home view:\n" + Game.Texts);
             Game.Tap("news_btn");
-            Assert.True(Game.RunUntil(() => Stage.Find("close_btn") != null, 10), "no news modal");
+            Assert.True(Game.RunUntil(() => Stage.Find("close_btn") != null && WebViewObject.Shown != null, 10), "no news modal");
+            WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
             Game.Tap("close_btn");
             Assert.True(Game.RunUntil(() => Stage.Find("close_btn") == null && Stage.Find("news_btn") != null, 10), "not back at home");
             Game.RunFor(2);

@@ -387,7 +387,11 @@ namespace ReversiD.Tests
             var names = Stage.VisibleNames();
             var alertButton = names.FirstOrDefault(n => n.StartsWith("AlertButton_"));
             if (alertButton != null) { Stage.Tap(alertButton); }
-            else if (names.Contains("WebViewFooter") || names.Contains("ModalCloseButtonBackable")) { Stage.Tap("close_btn"); }
+            else if (names.Contains("WebViewFooter") || names.Contains("ModalCloseButtonBackable"))
+            {
+                if (WebViewObject.Shown != null) { WebViewObject.Shown.CallFromPage("hideIndicator"); } // a page's "loaded" ends the screen's lock
+                Stage.Tap("close_btn");
+            }
             else if (names.Contains("NavigationBar") && names.Contains("back_btn")) { Stage.Tap("back_btn"); }
             else if (names.Contains("TAB_PVP_BATTLE")) { Stage.Tap("TAB_PVP_BATTLE"); }
         }

@@ -270,8 +270,9 @@ namespace pumpkin.display
 
 		/// <summary>What a finger at the pointer touches above the target, top first, before reaching it; null
 		/// if nothing. Art is missing, so blank parts have no place of their own; what takes touches there is
-		/// what code lays over the target: an unnamed part that listens, which the target's parent puts over
-		/// it (an input field's button), or a cover of the whole screen (a modal's background).</summary>
+		/// what code lays over the target, by what it draws itself there: an unnamed part that listens, which the
+		/// target's parent puts over it (an input field's button), or a cover of the whole screen (a modal's
+		/// background, a locked screen's cover).</summary>
 		private static DisplayObject Over(DisplayObjectContainer container, DisplayObject target, bool touchable, ref bool reached)
 		{
 			for (int i = container.mChildren.Count - 1; i >= 0; i--)
@@ -285,20 +286,16 @@ namespace pumpkin.display
 					var d = Over(cc, target, touchable && cc.mouseChildrenEnabled, ref reached);
 					if (d != null || reached) { return d; }
 				}
-				if (!touchable || !c.mouseEnabled) { continue; }
-				if (c.mParent == target.mParent && string.IsNullOrEmpty(c.name) && Listens(c) && c.hitTestMousePoint(false)) { return c; }
-				if (c.hasContent && CoversScreen(c)) { return c; }
+				if (!touchable || !c.mouseEnabled || !c.hasContent) { continue; }
+				var m = c.getFullMatrix();
+				var a = m.transformPoint(new Vector2(c.contentXMin, c.contentYMin));
+				var b = m.transformPoint(new Vector2(c.contentXMax, c.contentYMax));
+				if (c.mParent == target.mParent && string.IsNullOrEmpty(c.name) && Listens(c)
+					&& pointerX >= Math.Min(a.x, b.x) && pointerX <= Math.Max(a.x, b.x) && pointerY >= Math.Min(a.y, b.y) && pointerY <= Math.Max(a.y, b.y)) { return c; }
+				// A cover of the whole screen.
+				if (Math.Min(a.x, b.x) <= 0f && Math.Min(a.y, b.y) <= 0f && Math.Max(a.x, b.x) >= Screen.width && Math.Max(a.y, b.y) >= Screen.height) { return c; }
 			}
 			return null;
-		}
-
-		/// <summary>Whether what the object itself draws covers the whole screen.</summary>
-		private static bool CoversScreen(DisplayObject d)
-		{
-			var m = d.getFullMatrix();
-			var a = m.transformPoint(new Vector2(d.contentXMin, d.contentYMin));
-			var b = m.transformPoint(new Vector2(d.contentXMax, d.contentYMax));
-			return Math.Min(a.x, b.x) <= 0f && Math.Min(a.y, b.y) <= 0f && Math.Max(a.x, b.x) >= Screen.width && Math.Max(a.y, b.y) >= Screen.height;
 		}
 	}
 }
