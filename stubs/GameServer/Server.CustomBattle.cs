@@ -13,7 +13,6 @@ namespace GameServer
     public partial class Server
     {
         private const string CUSTOM_BATTLE_ROOT = "/custombattle/";
-        private const string ROOM_PREFIX = "cb";
         private const int FIRST_ROOM = 2001;
         private const double FAR_FUTURE = 4102444800000;
         private const int NEED_USER_NUM = 2;
@@ -47,7 +46,8 @@ namespace GameServer
                         double now = Now();
                         double entryEnd = request["entry_duration_min"].AsInt > 0 ? now + request["entry_duration_min"].AsInt * 60000.0 : FAR_FUTURE;
                         var area = new JSONClass();
-                        string id = ROOM_PREFIX + (FIRST_ROOM + mRoomsMade++);
+                        // A room's id is its number, which a search by number (digits only) types.
+                        string id = (FIRST_ROOM + mRoomsMade++).ToString();
                         area["custom_battle_id"] = id;
                         area["area_id"] = id;
                         area["custom_battle_name"] = request["custom_battle_name"].Value;

@@ -123,28 +123,16 @@ namespace ReversiD.Tests
             guest.Destroy();
         }
 
-        /// <summary>Types into the shown input field of that kind: a tap on it opens the device keyboard.</summary>
-        private static void Type<T>(string text) where T : EvdeMex.App.ReversiD.Views.InputTextView
+        /// <summary>Taps the text field of that name, as a person does, and types into the keyboard it opened.</summary>
+        private static void TypeInto(string field, string text)
         {
-            var input = Stage.all.SelectMany(st => Descendants(st)).OfType<T>().Last();
-            Assert.True(Stage.Tap(input) != null, "the field can't be tapped");
-            Game.RunFor(0.5);
-            var keyboard = (TouchScreenKeyboard)typeof(EvdeMex.App.ReversiD.Views.InputTextView).GetField("mKeyboard", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(input);
-            Assert.True(keyboard != null, "no keyboard opened by " + typeof(T).Name);
+            WaitAndTap(field);
+            var keyboard = TouchScreenKeyboard.Shown;
+            Assert.True(keyboard != null && keyboard.active, "no keyboard opened by " + field);
             keyboard.text = text;
+            keyboard.status = TouchScreenKeyboard.Status.Done;
             keyboard.active = false;
-            Assert.True(Game.RunUntil(() => input.Text == text, 5), "typed text not in " + typeof(T).Name);
-        }
-
-        private static IEnumerable<DisplayObject> Descendants(DisplayObject d)
-        {
-            yield return d;
-            var c = d as DisplayObjectContainer;
-            if (c == null) { yield break; }
-            for (var i = 0; i < c.numChildren; i++)
-            {
-                foreach (var x in Descendants(c.getChildAt(i))) { yield return x; }
-            }
+            Game.RunFor(0.5);
         }
 
         private static void WaitAndTap(string name, double seconds = 20)
@@ -164,9 +152,10 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// Job 5 by taps: the player creates a room (name typed, confirmed) and waits in its entry
-        /// term as its promoter; another player finds it by its id and joins; the promoter's screen
-        /// learns of the second member and starts the room, which then is in its battle term for both.
+        /// Job 5 by taps: a search for a room number that no room has finds none (the empty result); the
+        /// player creates a room (name and capacity typed into its fields, confirmed) and waits in its entry
+        /// term as its promoter; another player finds it by its id and joins; the promoter's screen learns of
+        /// the second member and starts the room, which then is in its battle term for both.
         /// </summary>
         [Fact]
         public void Job5_CustomBattleRoomCreatedByTapsIsFoundJoinedAndStarted()
@@ -174,15 +163,27 @@ namespace ReversiD.Tests
             Game.StartAtHome();
             var me = UserManager.Instance.Session;
             Game.ClosePopupsUntil("vs_player_btn");
+            var searched = new List<JSONNode>();
+            Action<string, JSONNode> replied = (path, data) => { if (path == "/custombattle/searchid") { lock (searched) { searched.Add(data); } } };
+            GameServer.Server.Replied += replied;
             try
             {
-                foreach (var name in new[] { "vs_player_btn", "customBattle_btn", "create_battle_btn" })
+                foreach (var name in new[] { "vs_player_btn", "customBattle_btn", "search_btn" })
                 {
                     WaitAndTap(name);
                 }
+                TypeInto("id_input_mc", "999999");
+                WaitAndTap("id_search_btn");
+                Assert.True(Game.RunUntil(() => { lock (searched) { return searched.Count == 1; } }, 20), "no search:\n" + Game.Texts);
+                Assert.Equal(0, searched[0]["custom_battle"].Count);
+                Assert.True(Game.RunUntil(() => Game.Shows("搜尋結果"), 10), Game.Texts);
+                WaitAndTap("back_btn");
+                WaitAndTap("back_btn");
+
+                WaitAndTap("create_battle_btn");
                 var typed = "週末大會" + (me.UserId % 100);
-                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("name_input_mc"), 20), "no create form:\n" + Game.Texts);
-                Type<EvdeMex.App.ReversiD.Main.Views.CustomBattleInputNameView>(typed);
+                TypeInto("name_input_mc", typed);
+                TypeInto("capacity_input_mc", "12");
                 Game.Tap("PriceFooterButton");
                 WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_mc"), 30), "no promoter's entry term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
@@ -190,6 +191,7 @@ namespace ReversiD.Tests
 
                 var mine = RoomOf(me).BattleArea;
                 Assert.Equal(typed, mine.Name);
+                Assert.Equal(12, mine.CapacityUserNum);
                 Assert.Equal(me.UserId.ToString(), mine.Promoter.UserId.ToString());
                 Assert.Equal(BattleScheduleTerm.ENTRY, mine.CurrentScheduleTerm);
 
@@ -220,6 +222,7 @@ namespace ReversiD.Tests
             }
             finally
             {
+                GameServer.Server.Replied -= replied;
                 BackHome();
             }
         }
