@@ -370,6 +370,39 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 14: the device-change page's account links: each signs in with its service, whose sign-in answers
+        // that nobody is signed in, so no link is sent (/auth/*link) and the game shows its login error; once
+        // closed, the page is shown again for the next link.
+        [Fact]
+        public void AccountLinksFromTheDeviceChangePageEndInTheGamesLoginError()
+        {
+            Home();
+            var sent = new System.Collections.Generic.List<string>();
+            System.Action<string, SimpleJSON.JSONNode> requested = (path, data) => { lock (sent) { sent.Add(path); } };
+            GameServer.Server.Requested += requested;
+            try
+            {
+                TapMissionLinkingTo("WEBVIEW_CHANGE_DEVICE_MENU");
+                Assert.True(Game.RunUntil(() => WebViewObject.Shown != null && Stage.VisibleNames().Contains("WebViewFooter"), 15), string.Join(", ", Stage.VisibleNames()));
+                var page = WebViewObject.Shown;
+                page.CallFromPage("hideIndicator"); // the page's "loaded"
+                foreach (var sns in new[] { "Facebook", "Twitter", "Line" })
+                {
+                    page.CallFromPage("changeDeviceConnect" + sns);
+                    var error = sns.ToUpperInvariant() + "_LOGIN_ERROR";
+                    Assert.True(Game.RunUntil(() => Game.Shows(error), 10), Game.Texts);
+                    Game.Tap("AlertButton_LIGHT_BROWN_2"); // 關閉
+                    Assert.True(Game.RunUntil(() => !Game.Shows(error) && WebViewObject.Shown == page, 10), "the page is not shown again:\n" + Game.Texts);
+                }
+                lock (sent) { Assert.DoesNotContain(sent, p => p.EndsWith("link")); }
+            }
+            finally
+            {
+                GameServer.Server.Requested -= requested;
+                GoHome();
+            }
+        }
+
         /// <summary>Back to home from a screen, a modal web view or a pushed menu screen.</summary>
         private static void GoHome()
         {
