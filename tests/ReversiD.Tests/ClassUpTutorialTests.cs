@@ -69,8 +69,8 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
-            Game.ClosePopupsUntil("vs_cpu_btn");
-            foreach (var name in new[] { "vs_cpu_btn", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
+            Game.ClosePopupsUntil("VSCPUButton");
+            foreach (var name in new[] { "VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
             {
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
                 Game.Tap(name);

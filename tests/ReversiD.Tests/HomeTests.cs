@@ -48,7 +48,8 @@ namespace ReversiD.Tests
             Game.ClosePopupsUntil("NewsButton");
             Assert.True(Game.RunUntil(() => Game.Names().Contains("NewsButton"), 10), "no home view:\n" + Game.Texts);
             Game.Tap("NewsButton");
-            Assert.True(Game.RunUntil(() => Stage.Find("close_btn") != null, 10), "no news modal");
+            Assert.True(Game.RunUntil(() => Stage.Find("close_btn") != null && WebViewObject.Shown != null, 10), "no news modal");
+            WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
             Assert.DoesNotContain("VSCPUButton", Game.Names());
             Game.Tap("close_btn");
             Assert.True(Game.RunUntil(() => Stage.Find("close_btn") == null && Game.Names().Contains("NewsButton"), 10), "not back at home");
