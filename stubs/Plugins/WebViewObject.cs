@@ -35,6 +35,7 @@ public class WebViewObject : MonoBehaviour
     public void LoadURL(string url)
     {
         mUrl = url;
+        Debug.Log("WebViewObject.LoadURL " + url);
         Shown = this;
         if (mOnLoaded != null) mOnLoaded(url);
     }

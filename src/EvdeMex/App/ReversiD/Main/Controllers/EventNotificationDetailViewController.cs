@@ -107,7 +107,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             MainScene.Instance.Lock(true);
             StopAppearTask();
             RunAppearTask(
-                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.EVENT_NOTIFICATION),
+                LoadSwfBundles(LinkageSWF.CARD_TRIBE_CELL, LinkageSWF.EVENT_NOTIFICATION, LinkageSWF.COMMON_SKILL_ICON),
                 RetrieveDetail(),
                 Routine.Func(() =>
                 {
