@@ -35,7 +35,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		{
 			base.Appear(animated, destinationContent, navigationOptions);
 			RunAppearTask(
-				LoadSwfBundles(LinkageSWF.TAB_BAR, LinkageSWF.MAIN_ASSETS, LinkageSWF.MAIN_NUMBERS, LinkageSWF.MAIN_PIECE, LinkageSWF.COMMON_ICON, LinkageSWF.COMMON_NUMBER, LinkageSWF.PVP_READY, LinkageSWF.FRIEND),
+				LoadSwfBundles(LinkageSWF.TAB_BAR, LinkageSWF.MAIN_ASSETS, LinkageSWF.MAIN_NUMBERS, LinkageSWF.MAIN_PIECE, LinkageSWF.COMMON_ICON, LinkageSWF.COMMON_NUMBER, LinkageSWF.COMMON_PARTICLES, LinkageSWF.PVP_READY, LinkageSWF.FRIEND),
 				Routine.Func(() => {
 					TabBarController = new MainTabBarController(mView_mc, ApplicationSettings.StartedTabContent);
 					PvPReadyNavigationController = new PvPReadyNavigationController(CameraHelper.PvPReadyLayer, TabBarController);
