@@ -3,11 +3,11 @@
 // file's); /friend/confirm and /pvpbattle/opponent find a user by it (or by its user id),
 // /friend/apply keeps a request to that user, /friend/requestlist lists the requests to the asker,
 // /friend/agree makes both friends, /friend/disagree drops the request and /friend/delete the
-// friendship; /friend/list and /pvpbattle/friend list the asker's friends (each user starts with the
-// friends of friend/list's file; after the last delete the list is empty). An id that no user has
-// gets the status errors.uqid.invalid. Each user is answered in the shape of the path's own data file,
-// with its last login (its last /auth/session); a user with no request kept gets the data file's requests.
-// The friendships live in memory.
+// friendship; /friend/list and /pvpbattle/friend list the asker's friends (a user who has made or
+// deleted none gets the data files' lists as they stand; after the last delete the list is empty). An id
+// that no user has gets the status errors.uqid.invalid. Each user is answered in the shape of the path's
+// own data file, with its last login (its last /auth/session); a user with no request kept gets the data
+// file's requests. The friendships live in memory.
 using System.Collections.Generic;
 using SimpleJSON;
 
@@ -21,8 +21,8 @@ namespace GameServer
         private readonly HashSet<string> mFriends = new HashSet<string>();
         private readonly Dictionary<string, string[]> mFriendRequests = new Dictionary<string, string[]>();
         private int mFriendRequestsMade;
-        // The users given the data file's friends, and each user's last session (Unix ms).
-        private readonly HashSet<string> mFriendsGiven = new HashSet<string>();
+        // The users whose friends are their own (made or deleted one), and each user's last session (Unix ms).
+        private readonly HashSet<string> mOwnFriends = new HashSet<string>();
         private readonly Dictionary<string, double> mLastLogins = new Dictionary<string, double>();
 
         /// <summary>
@@ -31,15 +31,11 @@ namespace GameServer
         /// </summary>
         private string Friends(string path, string me, JSONNode request, JSONNode data)
         {
-            if (me != null && mFriendsGiven.Add(me))
-            {
-                foreach (JSONNode friend in DataFile("friend/list")["friend"].Childs) { mFriends.Add(me + " " + friend["user_id"].Value); }
-            }
             switch (path)
             {
                 case "/member/getuserdata":
                     if (me != null) { data["user_uqid"] = UserUqid(me); }
-                    if (me != null) { data["curr_friend"].AsInt = FriendsOf(me).Count; }
+                    if (mOwnFriends.Contains(me ?? string.Empty)) { data["curr_friend"].AsInt = FriendsOf(me).Count; }
                     break;
                 case "/friend/confirm":
                 case "/pvpbattle/opponent":
@@ -84,6 +80,8 @@ namespace GameServer
                         {
                             mFriends.Add(me + " " + kept[0]);
                             mFriends.Add(kept[0] + " " + me);
+                            mOwnFriends.Add(me);
+                            mOwnFriends.Add(kept[0]);
                             data["curr_friend_before"].AsInt = before;
                             data["curr_friend_after"].AsInt = before + 1;
                         }
@@ -92,8 +90,11 @@ namespace GameServer
                     break;
                 case "/friend/delete":
                     {
+                        // A friend of the data file's list leaves a user who had only those with none.
                         string other = request["user_id"].Value;
-                        if (me == null || !mFriends.Contains(me + " " + other)) { break; }
+                        if (me == null) { break; }
+                        mOwnFriends.Add(me);
+                        if (!mFriends.Contains(me + " " + other)) { break; }
                         int before = FriendsOf(me).Count;
                         mFriends.Remove(me + " " + other);
                         mFriends.Remove(other + " " + me);
@@ -104,19 +105,14 @@ namespace GameServer
                 case "/friend/list":
                 case "/pvpbattle/friend":
                     {
-                        // A device's user as the file's first entry shows one; a user of the file as the file has it.
                         string key = path == "/friend/list" ? "friend" : "opponent";
-                        if (me == null) { break; }
+                        if (!mOwnFriends.Contains(me ?? string.Empty)) { break; }
                         List<string> friends = FriendsOf(me);
                         var list = new JSONArray();
                         foreach (string friend in friends)
                         {
                             JSONNode entry = Copy(data[key][0]);
-                            foreach (JSONNode listed in data[key].Childs)
-                            {
-                                if (listed["user_id"].Value == friend && !mUsers.Contains(friend)) { entry = Copy(listed); }
-                            }
-                            if (mUsers.Contains(friend) || entry["user_id"].Value != friend) { AsUser(entry, friend, me); }
+                            AsUser(entry, friend, me);
                             list.Add(entry);
                         }
                         data[key] = list;

@@ -16,7 +16,7 @@
 // each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
 // given, gifts received, missions, the device-change code, PvP battle numbers and results, custom battle
 // rooms (Server.CustomBattle.cs), stored decks (Server.StockDeck.cs) and friendships (Server.Friends.cs),
-// the news read, the inbox given once, notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
+// the news read, notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles;
 // GET /news the news page (common/getnews's news_url, "@server/news"), made from its news items.
 using System;
@@ -74,10 +74,9 @@ namespace GameServer
         // A new player's first deck (the tribe test's), its deck 1.
         private readonly Dictionary<string, JSONNode> mFirstDecks = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, JSONNode> mNear = new Dictionary<string, JSONNode>();
-        // Who has read the news (/news/check) and been given the inbox's messages; each user's
+        // Who has read the news (/news/check); each user's
         // notice settings ("user card_id": the time set), stamp sets, and login free 10-draws used ("user gacha_id").
         private readonly HashSet<string> mNewsRead = new HashSet<string>();
-        private readonly HashSet<string> mMessagesGiven = new HashSet<string>();
         private readonly Dictionary<string, double> mNotices = new Dictionary<string, double>();
         private readonly Dictionary<string, JSONNode> mStampSets = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, int> mFreeDrawsUsed = new Dictionary<string, int>();
@@ -315,10 +314,6 @@ namespace GameServer
                         break;
                     case "/news/check":
                         mNewsRead.Add(me ?? string.Empty);
-                        break;
-                    case "/member/message":
-                        // The inbox's messages once; read, they stay in the history (messagehistlist).
-                        if (!mMessagesGiven.Add(me ?? string.Empty)) { data["message"] = new JSONArray(); }
                         break;
                     case "/member/messagehistdesc":
                         {
