@@ -179,6 +179,58 @@ namespace ReversiD.Tests
             BackHome();
         }
 
+        // Job 6: in deck 01's edit, the player clears the deck and taps "auto": the deck assist fills the
+        // 16 cards from the served card box within the deck's cost, each card's same-card limit kept,
+        // and the two weakest cards chosen are not outdone by any pair of the cards left out that the
+        // cost allows (AutoDeckHelper's pair step, by PairStrengthComparer).
+        [Fact]
+        public void AutoDeckFillsTheDeckFromTheCardBoxWithinItsCost()
+        {
+            OpenDeckList();
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("editCards_btn"), 20), "no deck list:\n" + Game.Texts);
+            Game.Tap("editCards_btn");
+            System.Func<List<ImmutableCardModel>> chosen = () => Thumbnails().Where(t => t.Checked).Select(t => (ImmutableCardModel)t.Card).GroupBy(c => c.UqId).Select(g => g.First()).ToList();
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && chosen().Count > 0, 20), "no deck edit:\n" + Game.Texts);
+            try
+            {
+                Game.Tap("clear_btn");
+                Assert.True(Game.RunUntil(() => chosen().Count == 0, 5), "deck not cleared");
+                Game.Tap("auto_btn");
+                Assert.True(Game.RunUntil(() => chosen().Count == CardDeckModel.CAPACITY, 10), "deck not filled:\n" + Game.Texts);
+
+                var data = Game.ServerData("/deck/list");
+                int maxCost = data["deck"]["deck_cost"].AsInt;
+                var deck = chosen();
+                int cost = deck.Sum(c => c.Cost);
+                Assert.True(cost <= maxCost, cost + " over " + maxCost);
+                Assert.All(deck.GroupBy(c => c.RootCardId), g => Assert.True(g.Count() <= g.First().DeckLimitCount, g.Key));
+                var box = data["card_box"]["card"].Childs.Select(c => c["card_uqid"].Value).ToList();
+                Assert.All(deck, c => Assert.Contains(c.UqId, box));
+                var thumbs = Thumbnails().Select(t => (ImmutableCardModel)t.Card).GroupBy(c => c.UqId).Select(g => g.First()).ToList();
+                var left = thumbs.Where(c => !deck.Any(d => d.UqId == c.UqId)).ToList();
+                var weak = deck.OrderBy(AutoDeckHelper.GetStrength).Take(2).ToList();
+                var rest = deck.Except(weak).ToList();
+                for (int i = 0; i < left.Count; i++)
+                {
+                    for (int j = i + 1; j < left.Count; j++)
+                    {
+                        var pair = new[] { left[i], left[j] };
+                        var after = rest.Concat(pair).ToList();
+                        bool fits = cost - weak.Sum(c => c.Cost) + pair.Sum(c => c.Cost) <= maxCost
+                            && after.GroupBy(c => c.RootCardId).All(g => g.Count() <= g.First().DeckLimitCount);
+                        Assert.False(fits && pair.Sum(AutoDeckHelper.GetStrength) > weak.Sum(AutoDeckHelper.GetStrength), "a stronger pair left out: " + left[i].UqId + ", " + left[j].UqId);
+                    }
+                }
+            }
+            finally
+            {
+                Game.Tap("clear_btn");
+                Game.Tap("back_btn");
+                Game.RunUntil(() => { var b = Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_")); if (b != null) { Game.Tap(b); } return Stage.VisibleNames().Contains("editCards_btn"); }, 10);
+                BackHome();
+            }
+        }
+
         // Job 6: the deck menu's rename: the player types a new name for deck 01 and saves it;
         // /deck/changename is sent and the deck list shows the name typed.
         [Fact]

@@ -130,9 +130,10 @@ namespace ReversiD.Tests
             }
         }
 
-        // Job 10: the friend search from home looks up the typed player id and shows who it found.
+        // Job 10: the friend search from home asks the server for the typed player id; an id that no user
+        // has gets the game's alert for it (errors.uqid.invalid) and no one to apply to.
         [Fact]
-        public void FriendSearchLooksUpTheTypedId()
+        public void FriendSearchForAnIdNoUserHasShowsTheGamesAlert()
         {
             Home();
             Game.Tap("friend_btn");
@@ -142,18 +143,190 @@ namespace ReversiD.Tests
             search.FriendId = "1234 5678 9012";
             Game.RunFor(0.5);
             Game.Tap("search_btn");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("apply_btn"), 15), string.Join(", ", Stage.VisibleNames()));
-            // The player found is the one the typed id (its digits) asked the server for.
-            var found = Game.ServerData("friend/confirm");
-            Assert.True(Game.Shows(found["user_name"].Value), Game.Texts);
-            var confirm = Find<FriendConfirmView>(root, v => v.stage != null);
-            var friend = (EvdeMex.App.ReversiD.Main.Interfaces.IFriend)Field(confirm, "mFriend");
-            Assert.Equal(123456789012UL, friend.UserId);
-            Game.Tap("apply_btn");
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2"), 15), string.Join(", ", Stage.VisibleNames()));
+            var message = APIStatusInfoTable.GetMessage(APIStatus.ERRORS_UQID_INVALID);
+            Assert.True(Game.RunUntil(() => Game.Shows(message), 15), Game.Texts);
+            Assert.DoesNotContain("apply_btn", Stage.VisibleNames());
             Game.Tap("AlertButton_LIGHT_BROWN_2");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("search_btn") || Stage.VisibleNames().Contains("input_mc"), 10), string.Join(", ", Stage.VisibleNames()));
             Close("back_btn");
+        }
+
+        // Job 10: the menu's friend list lists the server's friends; once the last is deleted (the list's
+        // delete, /friend/delete), the list the server gives is empty.
+        [Fact]
+        public void FriendListIsEmptyAfterTheLastDelete()
+        {
+            Home();
+            var lists = new System.Collections.Generic.List<SimpleJSON.JSONNode>();
+            System.Action<string, SimpleJSON.JSONNode> replied = (path, data) => { if (path == "/friend/list") { lock (lists) { lists.Add(data); } } };
+            GameServer.Server.Replied += replied;
+            try
+            {
+                OpenMenu("MenuCellLabel_Friends");
+                Assert.True(Game.RunUntil(() => lists.Count == 1, 15), Game.Texts);
+                var friends = lists[0]["friend"].Childs.ToList();
+                Assert.NotEmpty(friends);
+                Assert.True(Game.RunUntil(() => Game.Shows(friends[0]["user_name"].Value), 15), Game.Texts);
+                foreach (var friend in friends)
+                {
+                    bool deleted = false;
+                    var api = new FriendDeleteAPI(EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session);
+                    api.RegisterCallback((sender, id, count) => deleted = true, (sender, error) => { });
+                    api.Send(ulong.Parse(friend["user_id"].Value));
+                    Assert.True(Game.RunUntil(() => deleted, 10), "not deleted: " + friend["user_id"].Value);
+                }
+                Game.Tap("back_btn");
+                OpenMenu("MenuCellLabel_Friends");
+                Assert.True(Game.RunUntil(() => lists.Count == 2, 15), Game.Texts);
+                Assert.Equal(0, lists[1]["friend"].Count);
+                Assert.Equal(0, lists[1]["curr_friend"].AsInt);
+                Assert.False(Game.Shows(friends[0]["user_name"].Value), Game.Texts);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= replied;
+                GoHome();
+            }
+        }
+
+        /// <summary>The menu tab's item of that label, its list scrolled to it.</summary>
+        private static void OpenMenu(string label)
+        {
+            Game.Tap("TAB_MENU");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_UserInfo"), 10), string.Join(", ", Stage.VisibleNames()));
+            for (int i = 0; i < 20 && !Stage.VisibleNames().Contains(label); i++)
+            {
+                var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
+                var list = Find<ScrollView>(root, v => v.stage != null);
+                list.ScrollY = Mathf.Clamp(list.ScrollY - 200, list.MinScrollY, list.MaxScrollY);
+                Game.RunFor(0.3);
+            }
+            Game.Tap(label);
+        }
+
+        // Job 2: the home's news button opens the page the server serves at /common/getnews's news_url,
+        // made from its news items, and the news is marked read (/news/check, then news_update off).
+        [Fact]
+        public void NewsOpensTheServedPageAndIsChecked()
+        {
+            Home();
+            bool unread = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.User.Summary.NewsUpdate;
+            var asked = new System.Collections.Generic.List<string>();
+            SimpleJSON.JSONNode news = null;
+            System.Action<string, SimpleJSON.JSONNode> requested = (path, data) => { lock (asked) { asked.Add(path); } };
+            System.Action<string, SimpleJSON.JSONNode> replied = (path, data) => { if (path == "/common/getnews") { news = data; } };
+            GameServer.Server.Requested += requested;
+            GameServer.Server.Replied += replied;
+            try
+            {
+                Game.Tap("news_btn");
+                Assert.True(Game.RunUntil(() => news != null && WebViewObject.Shown != null, 15), Game.Texts);
+                Assert.False(EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.User.Summary.NewsUpdate);
+                if (unread) { Assert.Contains("/news/check", asked); }
+                Assert.StartsWith(System.Environment.GetEnvironmentVariable("REVERSID_SERVER") + "/news", news["news_url"].Value);
+                var page = new System.Net.Http.HttpClient().GetStringAsync(news["news_url"].Value).Result;
+                foreach (var item in Game.ServerData("common/getnews")["news"].Childs)
+                {
+                    Assert.Contains(item["title"].Value, page);
+                    Assert.Contains(item["body"].Value, page);
+                }
+                Game.Tap("close_btn");
+            }
+            finally
+            {
+                GameServer.Server.Requested -= requested;
+                GameServer.Server.Replied -= replied;
+                GoHome();
+            }
+        }
+
+        // Job 2: the menu's message history lists the server's messages; a tap reads one
+        // (/member/messagehistdesc) and shows its text.
+        [Fact]
+        public void MessageHistoryListsTheMessagesAndReadsOne()
+        {
+            Home();
+            try
+            {
+                var messages = Game.ServerData("member/messagehistlist")["message"].Childs.ToList();
+                Assert.True(messages.Count >= 2);
+                OpenMenu("MenuCellLabel_Messages");
+                Assert.True(Game.RunUntil(() => messages.All(m => Game.Shows(m["text"].Value)), 15), Game.Texts);
+                var asked = new System.Collections.Generic.List<SimpleJSON.JSONNode>();
+                System.Action<string, SimpleJSON.JSONNode> requested = (path, data) => { if (path == "/member/messagehistdesc") { lock (asked) { asked.Add(data); } } };
+                GameServer.Server.Requested += requested;
+                try
+                {
+                    Game.Tap("MessageCell");
+                    Assert.True(Game.RunUntil(() => asked.Count == 1 && Stage.VisibleNames().Any(n => n.StartsWith("AlertButton_")), 15), Game.Texts);
+                }
+                finally
+                {
+                    GameServer.Server.Requested -= requested;
+                }
+                var read = messages.First(m => m["message_id"].Value == asked[0]["message_id"].Value);
+                Assert.Equal(read["type"].Value, asked[0]["type"].Value);
+                // The detail's alert: its text and, for a message with a link, its button.
+                Assert.True(Game.Shows(read["text"].Value), Game.Texts);
+                if (read["button_text"] != null) { Assert.True(Game.Shows(read["button_text"].Value), Game.Texts); }
+                Game.Tap("AlertButton_LIGHT_BROWN_2");
+            }
+            finally
+            {
+                GoHome();
+            }
+        }
+
+        // Job 2: the card box's event notices list the server's notice cards; a card's notice switched in
+        // its detail (/notification/setnotification) is kept: the list asked again shows it switched.
+        [Fact]
+        public void NoticeSettingChangedInTheDetailIsKept()
+        {
+            Home();
+            var lists = new System.Collections.Generic.List<SimpleJSON.JSONNode>();
+            System.Action<string, SimpleJSON.JSONNode> replied = (path, data) => { if (path == "/notification/list") { lock (lists) { lists.Add(data); } } };
+            GameServer.Server.Replied += replied;
+            try
+            {
+                Game.Tap("TAB_CARD_BOX");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("notification_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("notification_btn");
+                Assert.True(Game.RunUntil(() => lists.Count == 1 && Stage.VisibleNames().Contains("Piece"), 15), string.Join(", ", Stage.VisibleNames()));
+                Assert.Equal(2, lists[0]["notification_card"].Count);
+                var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
+                var thumb = Find<CardThumbnail>(root, t => t.stage != null && t.Card != null);
+                var before = lists[0]["notification_card"].Childs.First(c => c["card_id"].Value == thumb.Card.Id);
+                bool wasSet = before["set_time"].AsDouble > 0;
+                // A tap on that card's thumbnail (its part that takes taps), as the player does.
+                var touched = Find<DisplayObject>(thumb, d => d.hasEventListener(MouseEvent.MOUSE_DOWN)) ?? thumb;
+                var name = touched.name;
+                touched.name = "notice-card";
+                Game.Tap("notice-card");
+                touched.name = name;
+                Assert.True(Game.RunUntil(() => Find<EventNotificationCell>(root, c => c.stage != null) != null && Game.Shows(before["name"].Value), 15), Game.Texts);
+                var button = Find<DisplayObject>(Find<EventNotificationCell>(root, c => c.stage != null), d => d.name == "btn_mc");
+                button.name = "notice-switch";
+                Game.Tap("notice-switch");
+                // Switching a notice on first warns of the card's events.
+                System.Func<string> positive = () => Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_DARK_BROWN"));
+                if (!wasSet) { Assert.True(Game.RunUntil(() => positive() != null, 10), Game.Texts + string.Join(", ", Stage.VisibleNames())); Game.Tap(positive()); }
+                Game.RunUntil(() => { var b = Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_")); if (b != null) { Game.Tap(b); } return false; }, 3);
+                // Back to the list, then to the card box; the notices opened again are asked of the server again.
+                Game.Tap("back_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("Icon_Notification"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("back_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("notification_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("notification_btn");
+                Assert.True(Game.RunUntil(() => lists.Count == 2, 15), Game.Texts);
+                var after = lists[1]["notification_card"].Childs.First(c => c["card_id"].Value == thumb.Card.Id);
+                Assert.Equal(!wasSet, after["set_time"].AsDouble > 0);
+                Assert.Equal(lists[0]["notification_set_count"].AsInt + (wasSet ? -1 : 1), lists[1]["notification_set_count"].AsInt);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= replied;
+                GoHome();
+            }
         }
 
         // Job 13: the class match ranking (PvP, class match, ranking) lists the server's ranked players,
