@@ -704,6 +704,31 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 8: the premium gacha's plate shows, while logins have left it free 10-draws (gacha/list's
+        // login_eleven_free_count), the balloon over its 10-draw button with how many are left.
+        [Fact]
+        public void PremiumGachaShowsTheLoginFreeDrawsLeftInItsBalloon()
+        {
+            Game.StartAtHome();
+            try
+            {
+                TapTab(TabContent.GACHA);
+                var premium = Game.ServerData("/gacha/list")["gacha"].Childs.First(g => g["type"].Value == "premium");
+                Assert.True(premium["login_eleven_free_count"].AsInt > 0);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GachaTopViewPremium") && Shown<FreeRestBalloon>().Count == 1, 20), "no free-draw balloon:\n" + string.Join(", ", Stage.VisibleNames()));
+                var balloon = Shown<FreeRestBalloon>()[0];
+                Assert.NotNull(balloon.parent);
+                Assert.Contains(Shown<PremiumGachaPlateView>(), p => Named(p, "exec_10_btn") != null && Named(p, "exec_10_btn").parent == balloon.parent);
+                var numbers = new List<BitmapFontDisplay>();
+                Collect(balloon, numbers);
+                Assert.Contains(numbers, n => n.Num == premium["login_eleven_free_count"].AsInt);
+            }
+            finally
+            {
+                BackHome();
+            }
+        }
+
         // Job 9: the shop tab shows the shop built from the server's shop status.
         [Fact]
         public void ShopTabShowsTheShop()

@@ -189,6 +189,52 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 14: the card box's stamp settings: two slots of the first set swapped and saved (/stamp/save);
+        // the screen opened again is given the set as saved (the server keeps each user's sets).
+        [Fact]
+        public void StampSetSavedStaysSetWhenReopened()
+        {
+            Home();
+            var saves = new System.Collections.Generic.List<SimpleJSON.JSONNode>();
+            var lists = new System.Collections.Generic.List<SimpleJSON.JSONNode>();
+            System.Action<string, SimpleJSON.JSONNode> requested = (path, data) => { if (path == "/stamp/save") { lock (saves) { saves.Add(data); } } };
+            System.Action<string, SimpleJSON.JSONNode> replied = (path, data) => { if (path == "/stamp/list") { lock (lists) { lists.Add(data); } } };
+            GameServer.Server.Requested += requested;
+            GameServer.Server.Replied += replied;
+            try
+            {
+                Game.Tap("TAB_CARD_BOX");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("stamp_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("stamp_btn");
+                Assert.True(Game.RunUntil(() => lists.Count == 1 && Stage.VisibleNames().Contains("swap_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+                var before = lists[0]["stamp_set"][0]["stamp_id"].Childs.Select(n => n.Value).ToList();
+                Game.Tap("swap_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("ok_btn"), 10), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("btn_0");
+                Game.Tap("btn_4");
+                Game.Tap("ok_btn");
+                Assert.True(Game.RunUntil(() => saves.Count == 1 && Stage.VisibleNames().Contains("swap_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+                var saved = saves[0]["stamp_set"][0]["stamp_id"].Childs.Select(n => n.Value).ToList();
+                Assert.Equal(before[0], saved[4]);
+                Assert.Equal(before[4], saved[0]);
+
+                Game.Tap("back_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("stamp_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("stamp_btn");
+                Assert.True(Game.RunUntil(() => lists.Count == 2, 15), Game.Texts);
+                for (int i = 0; i < saves[0]["stamp_set"].Count; i++)
+                {
+                    Assert.Equal(saves[0]["stamp_set"][i]["stamp_id"].Childs.Select(n => n.Value), lists[1]["stamp_set"][i]["stamp_id"].Childs.Select(n => n.Value));
+                }
+            }
+            finally
+            {
+                GameServer.Server.Requested -= requested;
+                GameServer.Server.Replied -= replied;
+                GoHome();
+            }
+        }
+
         /// <summary>The menu tab's item of that label, its list scrolled to it.</summary>
         private static void OpenMenu(string label)
         {
