@@ -310,6 +310,62 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// Job 17, a quest's NPC: the quest battle entered by taps takes its wave's stamps from the served
+        /// enemy deck (/battle/enemydeck "stamp"), and the NPC speaks one of them in the battle played by taps.
+        /// </summary>
+        [Fact]
+        public void Job17_TheQuestNPCSpeaksAStampOfItsServedEnemyDeck()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("vs_cpu_btn");
+            foreach (var name in new[] { "vs_cpu_btn", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
+            {
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
+                Game.Tap(name);
+            }
+            GameMaster game = null;
+            Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && (game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster) != null, 30), "no battle:\n" + Game.Texts);
+            try
+            {
+                var served = Game.ServerData("/battle/enemydeck")["enemy_decks"][0]["stamp"].Childs.Select(s => s["stamp_id"].Value).ToList();
+                Assert.NotEmpty(served);
+                Assert.Equal(served, BattleEnvironment.Instance.GetEnvByWaveId(game.Battle.WaveID).EnemyStampList.Select(s => s.StampID).ToList());
+                int lastTurn = -1;
+                Assert.True(Game.RunUntil(() => {
+                    game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster ?? game;
+                    if (NPCChatProxy.Instance.NPCChatHistory.Any(h => h.Done)) { return true; }
+                    if (BattleState.CurrentState is BattleEndState) { return true; }
+                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    var choice = new PlaceRsvCommand();
+                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; }
+                    return false;
+                }, 300), "the battle went on with no NPC line at turn " + game.TurnCount);
+                var said = NPCChatProxy.Instance.NPCChatHistory.Where(h => h.Done).Select(h => h.ChatActionType).ToList();
+                Assert.NotEmpty(said);
+                Assert.All(said, line => Assert.Contains(line, served));
+            }
+            finally
+            {
+                if (SceneManager.GetSceneByName("BattleMain").IsValid())
+                {
+                    BattleSnapShoot.DeleteQuestSnapShoot();
+                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                    Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
+                }
+                Game.Tap("TAB_PVP_BATTLE");
+                Game.ClosePopupsUntil("vs_cpu_btn");
+            }
+        }
+
+        /// <summary>
         /// Job 17: the stamp set as the host sends it to the guest at the start of a PvP battle
         /// (PvP.StartBattle -> BattleInfo message -> SetAvailableStamp) gives the stamps offered.
         /// </summary>
