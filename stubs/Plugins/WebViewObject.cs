@@ -56,6 +56,7 @@ public class WebViewObject : MonoBehaviour
     public void LoadURL(string url)
     {
         mUrl = url;
+        Debug.Log("WebViewObject.LoadURL " + url);
         Latest();
         if (mOnLoaded != null) mOnLoaded(url);
     }
