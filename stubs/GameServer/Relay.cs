@@ -1,6 +1,8 @@
 // Stand-in for the game's PvP socket servers (not the real servers' code): a WebSocket server on
 // 127.0.0.1 (the WebSocketSharp-netstandard package's WebSocketServer) with two services, /play
-// (rooms: auth, ping, create, enter, game, leave, as Services/PvPPlayConnection sends them) and
+// (rooms: auth, ping, create, enter, game, leave, as Services/PvPPlayConnection sends them; a game
+// command OPPONENT_LIVE_STATUS is answered, not relayed: an error while the rival is offline, the room
+// told closed once the rival has been gone LEFT_SECONDS) and
 // /live (auth, set; a room created for a rival sends that rival's live socket "invited", as
 // Services/PvPLiveConnection reads it). Each message is the hex AES text of the project's own
 // Services.AES with the REVERSID_AES_KEY key: in, { "memid": ..., "data": { "action": ... } };
@@ -79,6 +81,9 @@ namespace GameServer
         // Who left each room by closing the play socket (first first) and the moves relayed in it, kept after the room is gone.
         private readonly Dictionary<string, List<string>> mGone = new Dictionary<string, List<string>>();
         private readonly Dictionary<string, int> mMoves = new Dictionary<string, int>();
+        // When each user's play socket closed; one not back within LEFT_SECONDS has left its room for good.
+        private readonly Dictionary<string, DateTime> mClosedAt = new Dictionary<string, DateTime>();
+        private const double LEFT_SECONDS = 30;
 
         public int Port { get; private set; }
         /// <summary>ws://127.0.0.1:PORT; the services are Url + "/play" and Url + "/live".</summary>
@@ -202,6 +207,23 @@ namespace GameServer
                         var game = Reply("game");
                         game["content"] = data["content"];
                         Room played = Find(data["roomid"].Value, from.UserId);
+                        if (data["content"]["cmd"].Value == "OPPONENT_LIVE_STATUS")
+                        {
+                            // Asked of the server, not relayed: the rival offline, or gone for good (its room closed).
+                            string rival = played == null ? null : played.Owner == from.UserId ? played.Client : played.Owner;
+                            DateTime closed;
+                            if (rival == null || !mPlay.ContainsKey(rival) && mClosedAt.TryGetValue(rival, out closed) && (DateTime.UtcNow - closed).TotalSeconds > LEFT_SECONDS)
+                            {
+                                game["message"] = "errors.play.closed.room";
+                                from.Post(game);
+                            }
+                            else if (!mPlay.ContainsKey(rival))
+                            {
+                                game["message"] = "errors.play.offline.rival";
+                                from.Post(game);
+                            }
+                            break;
+                        }
                         if (played != null && (data["content"]["cmd"].Value == "PLACED_PIECE" || data["content"]["cmd"].Value == "I_TIME_OUT"))
                         {
                             mMoves[played.Id] = Moves(played.Id) + 1;
@@ -236,6 +258,7 @@ namespace GameServer
                 sessions.Remove(member.UserId);
             }
             if (live) { return; }
+            mClosedAt[member.UserId] = DateTime.UtcNow;
             foreach (var room in mRooms.Values)
             {
                 if (room.Owner == member.UserId || room.Client == member.UserId)

@@ -26,6 +26,43 @@ namespace ReversiD.Tests
         [Fact]
         public void FriendMadeByTheFriendScreensIsInvitedFromTheFriendBattleListAndBothEnterOneBattle()
         {
+            FriendBattle(null);
+        }
+
+        [Fact]
+        public void AFriendWhoQuitsTheBattleEndsItHereAndStartingAgainIsLedByTheServersAnswer()
+        {
+            FriendBattle((devices, requests, replies) =>
+            {
+                // The friend quits: the play server tells this side its rival is offline, then its room closed.
+                var dataDir = devices[0].DataDir;
+                devices[0].Dispose();
+                Assert.True(Game.RunUntil(() => Game.Shows("相手が離脱したためバトルを継続できませんでした。"), 120), "the battle goes on:\n" + Game.Texts);
+                // Started again on its data, the friend is the same user: its battle, left by both before a move, is no game.
+                var again = new OtherDevice(true, dataDir);
+                devices.Add(again);
+                again.LogIn(90);
+                Assert.Equal("noplayer_nogame", Reply(replies, "/pvpbattle/check", r => r["result"].Value != "unsettled")["result"].Value);
+                // By taps it is led to that battle's result: the friend battle's check finds it waiting, its view the no game.
+                foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn", "AlertButton_DARK_BROWN_1" })
+                {
+                    again.Tap(name);
+                }
+                Assert.True(again.Wait(() => again.Shows("resultView"), 60), "no result on the friend's device:\n" + again.Log);
+                Assert.True(again.Wait(() => {
+                    if (again.Shows("btn_top")) { again.Send("tap btn_top"); again.Forget(); }
+                    return again.Shows("vs_player_btn");
+                }, 60), "the friend's device is not home:\n" + string.Join("\n", again.All.Where(l => l.Contains("Exception") || l.Contains("at "))));
+            });
+        }
+
+        /// <summary>
+        /// The friend battle between this player and another device, to both in the battle; then
+        /// <paramref name="then"/> with the devices (the other first; a device it starts is added),
+        /// the requests and the replies.
+        /// </summary>
+        private static void FriendBattle(Action<List<OtherDevice>, List<Tuple<string, JSONNode>>, List<Tuple<string, JSONNode>>> then)
+        {
             Game.StartAtHome();
             var me = UserManager.Instance.Session.UserId.ToString();
             var requests = new List<Tuple<string, JSONNode>>();
@@ -35,7 +72,9 @@ namespace ReversiD.Tests
             GameServer.Server.Requested += asked;
             GameServer.Server.Replied += answered;
             var other = new OtherDevice(true);
+            var devices = new List<OtherDevice> { other };
             string friend = null;
+            string battle = null;
             try
             {
                 // The other device logs in; its player id is the one its user data gives it.
@@ -97,14 +136,15 @@ namespace ReversiD.Tests
                 Assert.Equal(friend, start["opponent_user_id"].Value);
                 Assert.True(PvP.Instance.IsHost);
                 Assert.Equal(friend, PvP.Instance.OpponentID);
-                var battle = Reply(replies, "/pvpbattle/start", r => true)["pvp_battle_no"].Value;
+                battle = Reply(replies, "/pvpbattle/start", r => true)["pvp_battle_no"].Value;
                 Assert.Equal(battle, Request(requests, "/pvpbattle/check", r => true)["pvp_battle_no"].Value);
+                if (then != null) { then(devices, requests, replies); }
             }
             finally
             {
                 GameServer.Server.Requested -= asked;
                 GameServer.Server.Replied -= answered;
-                other.Dispose();
+                devices.ForEach(device => device.Dispose());
                 // Out of the battle, and this player's friends as the data files give them again.
                 if (SceneManager.GetSceneByName("BattleMain").IsValid())
                 {
@@ -119,6 +159,15 @@ namespace ReversiD.Tests
                     api.RegisterCallback((s, id, count) => deleted = true, (s, e) => deleted = true);
                     api.Send(ulong.Parse(friend));
                     Game.RunUntil(() => deleted, 10);
+                }
+                // This player's side of the battle registered, so that no later start finds it unfinished.
+                if (battle != null)
+                {
+                    bool registered = false;
+                    var regist = new PvPBattleRegistAPI(UserManager.Instance.Session);
+                    regist.RegisterCallback((s, result) => registered = true, (s, e) => registered = true);
+                    regist.Send(battle, BattleResult.LOSE, false, 0, 0, 0, false, null, null);
+                    Game.RunUntil(() => registered, 10);
                 }
                 // Home, with no invitation, deck choice or failed preparation ("對戰準備 失敗": close_btn) left open.
                 Game.RunUntil(() => {

@@ -31,7 +31,8 @@ namespace ReversiD.Tests
         /// its 15 s on the invited, the 40 s for the other's deck), as they do in hand; else its
         /// frames one after another at once, as this test's own game runs them.
         /// </param>
-        public OtherDevice(bool paced)
+        /// <param name="dataDir">Its data folder (PlayerPrefs, persistent data): a device started again on the one of a device that quit is that device; else a new one.</param>
+        public OtherDevice(bool paced, string dataDir = null)
         {
             mPaced = paced;
             var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "player.dll") + "\"")
@@ -41,7 +42,8 @@ namespace ReversiD.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
-            info.Environment["UNITY_STANDIN_DATA"] = Path.Combine(Path.GetTempPath(), "reversid-other-" + Guid.NewGuid().ToString("N"));
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "reversid-other-" + Guid.NewGuid().ToString("N"));
+            info.Environment["UNITY_STANDIN_DATA"] = DataDir;
             if (!paced) { info.Environment["REVERSID_UNPACED"] = "1"; }
             mProcess = Process.Start(info);
             mProcess.OutputDataReceived += (s, e) => Keep(e.Data, true);
@@ -66,6 +68,8 @@ namespace ReversiD.Tests
                 if (mLog.Count > 4000) { mLog.RemoveAt(0); }
             }
         }
+
+        public string DataDir { get; private set; }
 
         public string Log { get { lock (mLog) { return string.Join("\n", mLog.Skip(Math.Max(0, mLog.Count - 40))); } } }
 

@@ -19,8 +19,8 @@ namespace EvdeMex.App.ReversiD.PvPs
     /// counts, rankings, teams and the stamps of the battle.
     /// <see cref="Start"/>, once the game master is made: the host gives the battle its number,
     /// then the two sides exchange the decks and initiative (PvP.PrepareBattle) and the battle's
-    /// number and stamps (PvP.StartBattle) over the socket; the battle is recorded from there and
-    /// its status polled.
+    /// number and stamps (PvP.StartBattle) over the socket; the battle is recorded from there, its
+    /// status polled and the opponent's presence watched.
     /// </summary>
     public static class PvPEntry
     {
@@ -153,6 +153,11 @@ namespace EvdeMex.App.ReversiD.PvPs
                 gameMaster.BattleRecords.SetStartTime();
             }
 
+            // From here the opponent's presence is asked of the play server (OpponentLiveStatus) in place of the heartbeat.
+            if (!pvp.IsOpponentNPC && pvp.PlayServer != null)
+            {
+                pvp.PlayServer.SwitchPvPConnectionMethod();
+            }
             pvp.StartPvPStatusCheck(gameMaster.Battle, onError);
         }
 

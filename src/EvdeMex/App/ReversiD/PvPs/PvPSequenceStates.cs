@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
+using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Services;
 using SimpleJSON;
 
@@ -216,8 +217,9 @@ namespace EvdeMex.App.ReversiD.PvPs
 
     /// <summary>
     /// The opponent has left: nothing is sent and nothing arrives. The player's own steps go on
-    /// at once, waits for the opponent end at once (their moves count as timed out), and the
-    /// preparing and starting waits report the disconnection.
+    /// at once, waits for the opponent end at once (their moves count as timed out), the
+    /// preparing wait reports the disconnection, and the battle the host started (its number,
+    /// win counts, rankings, teams, stamps) is asked of the server (/pvpbattle/recovery).
     /// </summary>
     public class Opponent_Offline : PvPSequence
     {
@@ -241,8 +243,30 @@ namespace EvdeMex.App.ReversiD.PvPs
 
         public override IEnumerator AcceptStartingMessage(PvPPlayConnection playServer, Action<PvPInfoMessage2> callback, Action callback_disconnectOpponent)
         {
-            if (callback_disconnectOpponent != null) callback_disconnectOpponent();
-            yield break;
+            bool waiting = true;
+            APIProxy.CallPvPRecovery(PvP.Instance.OpponentID, PvP.Instance.PlayerID, model =>
+            {
+                waiting = false;
+                callback(new PvPInfoMessage2
+                {
+                    _battleNo = model.BattleNo,
+                    _hostContinuousWinCount = model.OwnerContinuousWinCount,
+                    _hostRanking = model.OwnerRanking,
+                    _guestContinuousWinCount = model.OpponentContinuousWinCount,
+                    _guestRanking = model.OpponentRanking,
+                    _bwOwnerTeam = model.BWOwnerTeam.ToString(),
+                    _bwOpponentTeam = model.BWOpponentTeam.ToString(),
+                    _stampNode = model.StampNode == null ? "{}" : model.StampNode.ToString(),
+                });
+            }, error =>
+            {
+                waiting = false;
+                if (callback_disconnectOpponent != null) callback_disconnectOpponent();
+            });
+            while (waiting)
+            {
+                yield return null;
+            }
         }
 
         protected override IEnumerator LetMeStartInput(PvPPlayConnection playServer, Action sccess = null)
