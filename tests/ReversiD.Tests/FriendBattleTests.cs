@@ -56,6 +56,32 @@ namespace ReversiD.Tests
             });
         }
 
+        [Fact]
+        public void AFriendWhoQuitsAfterAMoveIsPenalizedWhenItStartsAgain()
+        {
+            FriendBattle((devices, requests, replies) =>
+            {
+                // A move made (the side whose turn it is lets its time run out), then the friend quits.
+                Assert.True(Game.RunUntil(() => { var game = QuestBattleTests.CurrentGame(); return game != null && game.TurnCount > 1; }, 150), "no move:\n" + Game.Texts);
+                var dataDir = devices[0].DataDir;
+                devices[0].Dispose();
+                Assert.True(Game.RunUntil(() => Game.Shows("相手が離脱したためバトルを継続できませんでした。"), 120), "the battle goes on:\n" + Game.Texts);
+                // Started again, the friend, who left first, finds no player left in its battle: the battle is its
+                // to play out (by the AI), and until that is done its PvP battles are refused for the battle's time.
+                var again = new OtherDevice(true, dataDir);
+                devices.Add(again);
+                again.LogIn(90);
+                Assert.Equal("noplayer_penalty", Reply(replies, "/pvpbattle/check", r => r["result"].Value != "unsettled")["result"].Value);
+                // By taps, once its battle is dealt with: its friend battle is refused while the penalty lasts.
+                again.Wait(() => false, 10);
+                foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn" })
+                {
+                    again.Tap(name);
+                }
+                Assert.True(again.Wait(() => again.All.Any(l => l.Contains("由於在前次對戰中離開")), 30), "no penalty shown:\n" + again.Log);
+            });
+        }
+
         /// <summary>
         /// The friend battle between this player and another device, to both in the battle; then
         /// <paramref name="then"/> with the devices (the other first; a device it starts is added),
