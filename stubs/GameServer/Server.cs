@@ -14,7 +14,7 @@
 // shop's card list, a mission's reward, and a new player's first-play
 // progress and first deck (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
 // each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
-// given, gifts received, missions, the device-change code, PvP battle numbers and results, custom battle
+// given, gifts received, missions, the device-change code, PvP battle numbers and results, BW match teams, custom battle
 // rooms (Server.CustomBattle.cs), stored decks (Server.StockDeck.cs) and friendships (Server.Friends.cs). GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles.
 using System;
@@ -67,6 +67,8 @@ namespace GameServer
         private readonly HashSet<string> mProtected = new HashSet<string>();
         private readonly HashSet<string> mUnprotected = new HashSet<string>();
         private readonly Dictionary<string, string> mPvPResults = new Dictionary<string, string>();
+        // The BW match team each user joined, keyed by the user id and the match id.
+        private readonly Dictionary<string, string> mBWTeams = new Dictionary<string, string>();
         // Who searches near battles: the user's last /pvpbattle/nearsearch (lat, lon, pvp_group) and its time.
         // A new player's first deck (the tribe test's), its deck 1.
         private readonly Dictionary<string, JSONNode> mFirstDecks = new Dictionary<string, JSONNode>();
@@ -675,6 +677,28 @@ namespace GameServer
                     case "/pvpbattle/start":
                         // Each battle its own number (the host starts it; the guest learns it over the socket).
                         data["pvp_battle_no"] = BATTLE_NO_PREFIX + (++mPvPBattles);
+                        if (requestNode["data"]["bwmatch_id"] != null)
+                        {
+                            // A BW match's teams: each side's joined team and the match's team names.
+                            string bw = requestNode["data"]["bwmatch_id"].Value, team;
+                            if (mBWTeams.TryGetValue(me + " " + bw, out team)) { data["owner_team"] = team; }
+                            if (mBWTeams.TryGetValue(requestNode["data"]["opponent_user_id"].Value + " " + bw, out team)) { data["opponent_team"] = team; }
+                            data["b_team_name"] = DataFile("bwmatch/info")["b_team_name"].Value;
+                            data["w_team_name"] = DataFile("bwmatch/info")["w_team_name"].Value;
+                        }
+                        break;
+                    case "/bwmatch/join":
+                        // The team the user joins, for the rest of the match.
+                        mBWTeams[me + " " + requestNode["data"]["bwmatch_id"].Value] = requestNode["data"]["team"].Value;
+                        break;
+                    case "/bwmatch/info":
+                    case "/battle/vsplayer":
+                        // A BW match the user has joined tells its team.
+                        foreach (JSONNode area in path == "/bwmatch/info" ? new[] { data } : data["event"].Childs)
+                        {
+                            string team;
+                            if (area["bwmatch_id"] != null && mBWTeams.TryGetValue(me + " " + area["bwmatch_id"].Value, out team)) { area["team"] = team; }
+                        }
                         break;
                     case "/pvpbattle/regist":
                         {

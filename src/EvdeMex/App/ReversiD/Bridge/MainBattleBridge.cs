@@ -792,7 +792,12 @@ namespace EvdeMex.App.ReversiD.Bridge
                 case PvPType.CUP: return CupResultView.Create(null, result, rewardRegistry, isRecovering);
                 case PvPType.CB: return CustomBattleResultView.Create(null, result, rewardRegistry, isRecovering);
                 case PvPType.COLOSSEUM: return MissionResultView.Create(null, result, rewardRegistry, isRecovering);
-                case PvPType.CLASS_MATCH: return EvdeMex.App.ReversiD.Views.ClassMatch.ClassMatchResultView.Create(null, result, rewardRegistry, isRecovering);
+                case PvPType.CLASS_MATCH:
+                    // The class match's standing before and after, as the registered result gives it.
+                    if (mResultModel != null) { PvP.Instance.SetClassMatch(mResultModel.ClassMatch, result); }
+                    return PvP.Instance.ClassMatchRegistProxy.IsPromotionalMatch
+                        ? EvdeMex.App.ReversiD.Views.ClassMatch.PromotionMatchResultView.Create(null, result, rewardRegistry, isRecovering)
+                        : EvdeMex.App.ReversiD.Views.ClassMatch.ClassMatchResultView.Create(null, result, rewardRegistry, isRecovering);
             }
             return PvPResultView.Create(null, result, rewardRegistry, isRecovering);
         }

@@ -54,7 +54,10 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             {
                 case BattleScheduleTerm.BATTLE:
                 case BattleScheduleTerm.TRUCE:
-                    vc = new BWMatchBattleTermViewController(container, bwMatchInfo);
+                    // A player with no team yet enters one first (in the battle term).
+                    vc = (scheduleNow.Term == BattleScheduleTerm.BATTLE && bwMatchInfo.BattleArea.Team == BWMatchTeam.UNKNOWN)
+                        ? (AbstractBWMatchTermViewController)new BWMatchBattleTermEntryViewController(container, bwMatchInfo)
+                        : new BWMatchBattleTermViewController(container, bwMatchInfo);
                     break;
                 case BattleScheduleTerm.TOTALIZATION:
                     vc = new BWMatchTotalizationTermViewController(container, bwMatchInfo);

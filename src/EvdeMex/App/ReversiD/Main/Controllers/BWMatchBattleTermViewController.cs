@@ -104,7 +104,6 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         {
             MovieClip movieClip = termView_mc.getChildByName("your_result") as MovieClip;
             BWMatchTeam team = mBWMatchInfo.BattleArea.Team;
-            // Any team other than B, including an unset one, shows the white team's name.
             string teamName = (team == BWMatchTeam.B) ? mBWMatchInfo.BlackTeamName : mBWMatchInfo.WhiteTeamName;
             mYourResultView_mc = new BWMatchYourResultViewBattleTerm(movieClip, team, teamName);
             termView_mc.addChild(mYourResultView_mc);

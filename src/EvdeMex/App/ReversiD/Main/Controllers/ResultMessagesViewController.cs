@@ -5,12 +5,14 @@ using EvdeMex.App.ReversiD.Alerts;
 using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
+using EvdeMex.App.ReversiD.Main.Views;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {
 	/// <summary>
 	/// Shows the result messages the server sent with an answer (cup, class match, team match,
-	/// custom battle, bonus, purchase) one alert at a time, and reports once where to go next: the
+	/// custom battle, bonus, purchase) one alert at a time, a cup result first as its title display
+	/// (CupResultDisplay), and reports once where to go next: the
 	/// content of a link button the player chose, or UNKNOWN after the last message.
 	/// </summary>
 	public class ResultMessagesViewController : AppViewController
@@ -56,6 +58,27 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			UserManager.Instance.MergeResultMessageList(mMessageList);
 
 			mMessageIndex = 0;
+			if (mMessageList != null && mMessageList.CupResult != null)
+			{
+				MainScene.Instance.Unlock();
+				// The cup title won is shown first, then the messages.
+				CupResultModel cupResult = mMessageList.CupResult;
+				CupResultDisplay display = null;
+				display = new CupResultDisplay(cupResult.CupTitleId, cupResult.Ranking, cupResult.Point, () =>
+				{
+					display.Destroy();
+					mContainer_mc.removeChild(display);
+					ShowMessages();
+				});
+				mContainer_mc.addChild(display);
+				display.Show();
+				return;
+			}
+			ShowMessages();
+		}
+
+		private void ShowMessages()
+		{
 			if (mMessageList == null || mMessageList.MessageCount == 0)
 			{
 				Complete(Content.UNKNOWN);

@@ -13,9 +13,9 @@ using EvdeMex.App.ReversiD.Views;
 namespace EvdeMex.App.ReversiD.Main.Views
 {
 	/// <summary>
-	/// The battle about to start against a matched player: the opponent's plate, one's own deck
-	/// (its leader and name), the countdown to the start, the button to change the deck and the
-	/// complete button. The complete callback gets true when the countdown ran out.
+	/// The battle about to start against a matched player: the opponent's plate (and class match
+	/// win streak), one's own deck (its leader and name), the countdown to the start, the button
+	/// to change the deck and the complete button. The complete callback gets true when the countdown ran out.
 	/// </summary>
 	public class PvPBattleInfoView : AppDisplayObjectContainer
 	{
@@ -32,6 +32,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
 		private MovieClip mPlate_mc;
 		private OpponentPreviewCell mOpponent_mc;
+		private ContinuosWonLabel mContinuosWon_mc;
 		private CardThumbnail mLeader_mc;
 		private UnityTTFBitmapTextField mDeckName_txt;
 		private CountDownView mCountDown_mc;
@@ -69,6 +70,10 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mCompleteButton.Destroy();
 			mChangeDeckButton.Destroy();
 			mOpponent_mc.Destroy();
+			if (mContinuosWon_mc != null) {
+				mContinuosWon_mc.Destroy();
+				mContinuosWon_mc = null;
+			}
 			if (mLeader_mc != null) {
 				mLeader_mc.Destroy();
 				mLeader_mc = null;
@@ -149,6 +154,12 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			});
 			mOpponent_mc.Update(mOpponent);
 			AsMovieClip(mPlate_mc, "opponent_mc").addChild(mOpponent_mc);
+			// The opponent's class match win streak, at the cell's top right.
+			if (mOpponent.ClassMatchContinuosWonCount > 0) {
+				mContinuosWon_mc = new ContinuosWonLabel(mOpponent.ClassMatchContinuosWonCount);
+				mContinuosWon_mc.x = OpponentPreviewCell.CELL_RECT.width - mContinuosWon_mc.width;
+				AsMovieClip(mPlate_mc, "opponent_mc").addChild(mContinuosWon_mc);
+			}
 
 			// 自分のデッキ
 			var myDeck_mc = AsMovieClip(mPlate_mc, "myDeck_mc");

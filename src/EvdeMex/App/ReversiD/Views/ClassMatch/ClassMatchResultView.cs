@@ -23,7 +23,7 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
     public class ClassMatchResultView : PvPResultView
     {
         private DetailView _classMatchDetailView;             // 対戦成績
-        private ClassMatchMasterPlateView _classMatchMasterView; // 昇格通知
+        private Main.Views.ClassMatchMasterPlateView _classMatchMasterView; // 昇格通知
         private PromotionalMatchStartLogoEffect _promotionalMatchStartLogoEffect;
         protected ClassMatchBonusResultStageEffect _bonusResultStageEffect;
 
@@ -342,7 +342,7 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
         
         private void BuildClassMatchMaster()
         {
-            _classMatchMasterView = new ClassMatchMasterPlateView();
+            _classMatchMasterView = new Main.Views.ClassMatchMasterPlateView();
             _classMatchMasterView.addEventListener(CEvent.ADDED_TO_STAGE, (e) => {
                 _classMatchMasterView.removeAllEventListeners(CEvent.ADDED_TO_STAGE);
                 this.LayoutContentCenter(_classMatchMasterView);

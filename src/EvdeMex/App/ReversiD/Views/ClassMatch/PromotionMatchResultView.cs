@@ -22,7 +22,7 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
     public class PromotionMatchResultView : PvPResultView
     {
         private PromotionalMatchInfoMediator _mediator;
-        private ClassMatchMasterPlateView _classMatchMasterView;
+        private Main.Views.ClassMatchMasterPlateView _classMatchMasterView;
 
         public PromotionMatchResultView(MovieClip asset, DisplayObject opponentView, BattleResult result, RewardRegistry rewardRegistry, bool isRecovering)
             : base(asset, opponentView, result, rewardRegistry, isRecovering)
@@ -180,7 +180,7 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
 
         private void BuildClassMatchMaster()
         {
-            _classMatchMasterView = new ClassMatchMasterPlateView();
+            _classMatchMasterView = new Main.Views.ClassMatchMasterPlateView();
             _classMatchMasterView.addEventListener(CEvent.ADDED_TO_STAGE, (CEvent e) =>
             {
                 _classMatchMasterView.removeAllEventListeners(CEvent.ADDED_TO_STAGE);
