@@ -14,7 +14,7 @@
 // shop's card list, a mission's reward, and a new player's first-play
 // progress and first deck (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
 // each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
-// given, gifts received, missions, the device-change code, PvP battle numbers and results, BW match teams, custom battle
+// given, gifts received, missions, the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
 // rooms (Server.CustomBattle.cs), stored decks (Server.StockDeck.cs) and friendships (Server.Friends.cs). GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles.
 using System;
@@ -69,6 +69,8 @@ namespace GameServer
         private readonly Dictionary<string, string> mPvPResults = new Dictionary<string, string>();
         // The BW match team each user joined, keyed by the user id and the match id.
         private readonly Dictionary<string, string> mBWTeams = new Dictionary<string, string>();
+        // The users told the cup result (top/info's cup_result) already.
+        private readonly HashSet<string> mCupResultsTold = new HashSet<string>();
         // Who searches near battles: the user's last /pvpbattle/nearsearch (lat, lon, pvp_group) and its time.
         // A new player's first deck (the tribe test's), its deck 1.
         private readonly Dictionary<string, JSONNode> mFirstDecks = new Dictionary<string, JSONNode>();
@@ -685,6 +687,14 @@ namespace GameServer
                             if (mBWTeams.TryGetValue(requestNode["data"]["opponent_user_id"].Value + " " + bw, out team)) { data["opponent_team"] = team; }
                             data["b_team_name"] = DataFile("bwmatch/info")["b_team_name"].Value;
                             data["w_team_name"] = DataFile("bwmatch/info")["w_team_name"].Value;
+                        }
+                        break;
+                    case "/top/info":
+                        {
+                            // The cup result is told once, at the user's first home after its first play.
+                            FirstPlayStatus playing;
+                            bool firstPlay = me != null && mFirstPlay.TryGetValue(me, out playing) && playing != FirstPlayStatus.COMPLETED;
+                            if (firstPlay || !mCupResultsTold.Add(me ?? string.Empty)) { data.Remove("cup_result"); }
                         }
                         break;
                     case "/bwmatch/join":

@@ -54,6 +54,8 @@ namespace ReversiD.Tests
             Tap("start_btn");
             Assert.True(RunUntil(() => SceneManager.GetSceneByName("Main").IsValid(), 60), "no Main scene after login:\n" + Texts);
             RunFor(3);
+            // The first home's cup result display (top/info's cup_result) hides the tabs until it closes.
+            RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 20);
         }
 
         /// <summary>Runs frames until done() or the time (real seconds) is over; HTTP answers come in real time.</summary>

@@ -6,6 +6,8 @@ using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.Assets;
+using EvdeMex.App.ReversiD.Utils;
 
 namespace EvdeMex.App.ReversiD.Main.Controllers
 {
@@ -60,21 +62,26 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			mMessageIndex = 0;
 			if (mMessageList != null && mMessageList.CupResult != null)
 			{
-				MainScene.Instance.Unlock();
-				// The cup title won is shown first, then the messages.
-				CupResultModel cupResult = mMessageList.CupResult;
-				CupResultDisplay display = null;
-				display = new CupResultDisplay(cupResult.CupTitleId, cupResult.Ranking, cupResult.Point, () =>
-				{
-					display.Destroy();
-					mContainer_mc.removeChild(display);
-					ShowMessages();
-				});
-				mContainer_mc.addChild(display);
-				display.Show();
+				// The cup title won is shown first (from the cup's art), then the messages.
+				RunAppearTask(LoadSwfBundles(LinkageSWF.CUP), Routine.Func(ShowCupResult));
 				return;
 			}
 			ShowMessages();
+		}
+
+		private void ShowCupResult()
+		{
+			MainScene.Instance.Unlock();
+			CupResultModel cupResult = mMessageList.CupResult;
+			CupResultDisplay display = null;
+			display = new CupResultDisplay(cupResult.CupTitleId, cupResult.Ranking, cupResult.Point, () =>
+			{
+				display.Destroy();
+				mContainer_mc.removeChild(display);
+				ShowMessages();
+			});
+			mContainer_mc.addChild(display);
+			display.Show();
 		}
 
 		private void ShowMessages()
