@@ -253,6 +253,8 @@ namespace ReversiD.Tests
                     WaitAndTap("vs_player_btn");
                     Assert.True(Game.RunUntil(() => Game.Shows(left), 20), "no " + left + ":\n" + Game.Texts);
                     Game.Tap(left);
+                    // A BW match not joined yet opens on its team entry (PvPScreensTests): the white team is joined.
+                    if (Game.RunUntil(() => Stage.VisibleNames().Contains("w_entry_btn") || Stage.VisibleNames().Contains("start_btn"), 20) && Stage.VisibleNames().Contains("w_entry_btn")) { Game.Tap("w_entry_btn"); }
                     WaitAndTap("start_btn");
                     lock (sent) { sent.Clear(); }
                     WaitAndTap("select_btn");
