@@ -60,6 +60,8 @@ namespace GameServer
                 { "freeDrawsUsed", mFreeDrawsUsed },
                 { "pvpResults", mPvPResults },
                 { "pvpRecords", mPvPRecords },
+                { "bwTeams", mBWTeams },
+                { "cupResultsTold", mCupResultsTold },
             };
         }
 
