@@ -62,6 +62,9 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 yield return BoardArrangement.SetPresetCharacter(_gameMaster);
             }
 
+            // The start screen goes once the board is ready.
+            yield return StartupState.HideStartScreen();
+
             ChangeState(_gameMaster.IsPlayersTurn ? State.PLAYERS_TURN : State.OPPONENT_TURN);
         }
 

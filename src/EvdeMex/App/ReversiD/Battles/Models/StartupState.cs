@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Text.RegularExpressions;
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Battles.Presentations;
 using EvdeMex.App.ReversiD.Battles.Views;
@@ -31,11 +33,17 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             // recovery straight into the battle) loads what is missing.
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_PreBattleCommon();
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_BattleCommon();
+            // A quest's stage (its first wave) shows its start screen, a PvP match its loading
+            // screen, while the battle gets ready; BattleSetupState hides them.
+            yield return ShowStartScreen();
+            SetProgress(0.2f);
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.WarmUp(ApplicationSettings.IsGameModeFirstPlay, IsRecovering);
+            SetProgress(0.5f);
             // The boards' layouts (/common/getboard, loaded by the main scene) for this battle.
             yield return EvdeMex.App.ReversiD.Bridge.MainBattleBridge.GetGameBoardDef(null);
             // The special cells' art (owner, tribe and effect marks on the board).
             yield return SpecialCellLoader.InitializeExternalResources();
+            SetProgress(0.7f);
 
             // A quest chosen in the main scene enters here: enemy decks, /battle/start and the
             // decks of every wave (a recovered battle or a later wave has them already).
@@ -75,7 +83,77 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                     yield break;
                 }
             }
+            SetProgress(1f);
             ChangeState(ApplicationSettings.IsGameModePvP ? State.START_PvP : State.START_QUEST);
+        }
+
+        /// <summary>
+        /// Whether this start shows a start screen: a quest's first wave (the how-to battle has its
+        /// own titles), or a PvP match handed over by the main scene.
+        /// </summary>
+        internal static bool ShowsQuestStart(bool isRecovering)
+        {
+            return !ApplicationSettings.IsGameModePvP && !ApplicationSettings.IsGameModeHowToBattle && !isRecovering && QuestEntry.IsRequired;
+        }
+
+        private static bool ShowsPvPLoading(bool isRecovering)
+        {
+            return ApplicationSettings.IsGameModePvP && !isRecovering && PvPEntry.IsRequired;
+        }
+
+        private static bool sPvPLoadingShown;
+
+        /// <summary>
+        /// The start screen shown goes (the board is ready).
+        /// </summary>
+        internal static IEnumerator HideStartScreen()
+        {
+            if (BattleStartView.Instance != null)
+            {
+                yield return BattleStartView.Instance.Hide();
+            }
+            if (sPvPLoadingShown)
+            {
+                sPvPLoadingShown = false;
+                yield return PvPLoadingView.Instance.Hide();
+            }
+        }
+
+        private IEnumerator ShowStartScreen()
+        {
+            if (ShowsQuestStart(IsRecovering))
+            {
+                // The view's own hold on its swfs, which its Destroy gives back.
+                yield return LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_START, LinkageSWF.COMMON_ICON);
+                var env = BattleEnvironment.Instance;
+                int stageNo;
+                // The stage's number within its area: the last digits of its id ("1-4" is 4).
+                int.TryParse(Regex.Match(env.StageID ?? string.Empty, "\\d+$").Value, out stageNo);
+                BattleStartView.Create(env.AreaEnv, env.AreaID, env.AreaBossTribe, stageNo, env.AreaName, env.StageName, env.IsEvent, env.IsBonusArea);
+                yield return BattleStartView.Instance.Show();
+            }
+            else if (ShowsPvPLoading(IsRecovering))
+            {
+                if (!LinkageSWF.IsLoadedSwf(LinkageSWF.BATTLE_PVP))
+                {
+                    yield return LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_PVP);
+                }
+                sPvPLoadingShown = true;
+                PvPLoadingView.Instance.SetNavLabel(PvP.Instance.PvPType);
+                yield return PvPLoadingView.Instance.Show();
+            }
+        }
+
+        private void SetProgress(float progress)
+        {
+            if (BattleStartView.Instance != null && BattleStartView.Instance.Loading != null)
+            {
+                BattleStartView.Instance.Loading.Progress = progress;
+            }
+            else if (sPvPLoadingShown)
+            {
+                PvPLoadingView.Instance.Progress = progress;
+            }
         }
 
         public override void Update()
