@@ -78,6 +78,40 @@ public static class BattleScenario
         return placeCommand;
     }
 
+    private static SimpleJSON.JSONNode Wave(int waveId)
+    {
+        var nodeOf_waves = ApplicationSettings.IsGameModeFirstPlay ? json["firstPlay"] : json["tutorial"];
+        return nodeOf_waves["battle"].Childs.FirstOrDefault(node => node["id"].AsInt == waveId);
+    }
+
+    /// <summary>
+    /// The scenario's move of the wave at that turn, or null.
+    /// </summary>
+    public static SimpleJSON.JSONNode GetTurn(int waveId, int turn)
+    {
+        var nodeOf_wave = Wave(waveId);
+        return nodeOf_wave == null ? null : nodeOf_wave["scenario"].Childs.FirstOrDefault(node => node["turn"].AsInt == turn);
+    }
+
+    /// <summary>
+    /// The scenario's move of the wave that puts a piece of that side on col,row, or null.
+    /// </summary>
+    public static SimpleJSON.JSONNode GetTurn(int waveId, bool isPlayersTurn, int col, int row)
+    {
+        var nodeOf_wave = Wave(waveId);
+        return nodeOf_wave == null ? null : nodeOf_wave["scenario"].Childs.FirstOrDefault(node =>
+            (node["turnOwner"].Value == "self") == isPlayersTurn && node["col"].AsInt == col && node["row"].AsInt == row);
+    }
+
+    /// <summary>
+    /// The guide's steps at the end of the wave, or null.
+    /// </summary>
+    public static SimpleJSON.JSONNode GetEnd(int waveId)
+    {
+        var nodeOf_wave = Wave(waveId);
+        return nodeOf_wave == null ? null : nodeOf_wave["end"];
+    }
+
     public static IDeck BuildFirstPlayDeck()
     {
         var asset = Resources.Load("Jsons/firstplay_deck_player") as TextAsset;

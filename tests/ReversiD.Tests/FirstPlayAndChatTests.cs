@@ -121,10 +121,15 @@ namespace ReversiD.Tests
                 Assert.True(first.HasCard && game.OpponentsDeck.AllCards.Any(c => c.UqId == first.Card.UqId), "the enemy's first move holds no card of its deck");
                 // The player's moves: the first play chooses the card (the backstage's third), the
                 // player's finger goes on the cell its scenario names.
+                // The guide's lines and the rings over the cells to take, as they come.
+                var lines = new System.Collections.Generic.List<string>();
+                var rings = new System.Collections.Generic.List<string>();
                 var lastTurn = -1;
                 var tries = 0;
                 Assert.True(Game.RunUntil(() => {
                     game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster ?? game;
+                    lines.AddRange(Shown<EvdeMex.App.ReversiD.Tutorial.Views.HowToMessage>().Select(m => m.name).Where(m => !lines.Contains(m)).ToList());
+                    rings.AddRange(Shown<EvdeMex.App.ReversiD.Tutorial.Views.RingPointer>().Select(r => r.name).Where(r => !rings.Contains(r)).ToList());
                     if (BattleState.CurrentState is BattleEndState || FirstPlayHelper.Status != FirstPlayStatus.INTRO_BATTLE) { return true; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
@@ -139,6 +144,10 @@ namespace ReversiD.Tests
                     tries = 0;
                     return false;
                 }, 120), "the first-play battle did not end at turn " + game.TurnCount);
+                // The guide's lines came in the scenario's order, each ring over the cell of the move after its line.
+                var guided = scenario.Childs.Where(m => m["guide"] != null).ToList();
+                Assert.Equal(guided.SelectMany(m => m["guide"].Childs).Where(g => g["message"] != null).Select(g => g["message"].Value).ToArray(), lines.ToArray());
+                Assert.Equal(guided.Where(m => m["guide"].Childs.Any(g => g["ring"] != null)).Select(m => "ring" + GameBoardView.Instance[move(m["turn"].AsInt + 1)["col"].AsInt, move(m["turn"].AsInt + 1)["row"].AsInt].name).ToArray(), rings.ToArray());
                 // Won once the enemy's HP ran out, its end recorded (/member/firstplaylog INTRO_BATTLE_END).
                 Assert.Equal(BattleResult.CLEAR, game.Battle.Result);
                 Assert.True(game.OpponentsDeck.CurrentHP <= 0);
