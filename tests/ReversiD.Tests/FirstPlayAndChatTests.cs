@@ -147,7 +147,8 @@ namespace ReversiD.Tests
                 // The guide's lines came in the scenario's order, each ring over the cell of the move after its line.
                 var guided = scenario.Childs.Where(m => m["guide"] != null).ToList();
                 Assert.Equal(guided.SelectMany(m => m["guide"].Childs).Where(g => g["message"] != null).Select(g => g["message"].Value).ToArray(), lines.ToArray());
-                Assert.Equal(guided.Where(m => m["guide"].Childs.Any(g => g["ring"] != null)).Select(m => "ring" + GameBoardView.Instance[move(m["turn"].AsInt + 1)["col"].AsInt, move(m["turn"].AsInt + 1)["row"].AsInt].name).ToArray(), rings.ToArray());
+                Assert.Equal(guided.Where(m => m["guide"].Childs.Any(g => g["ring"] != null)).Select(m => "(" + move(m["turn"].AsInt + 1)["col"].AsInt + "," + move(m["turn"].AsInt + 1)["row"].AsInt + ")").ToArray(),
+                    rings.Select(r => r.Substring(r.IndexOf('('))).ToArray());
                 // Won once the enemy's HP ran out, its end recorded (/member/firstplaylog INTRO_BATTLE_END).
                 Assert.Equal(BattleResult.CLEAR, game.Battle.Result);
                 Assert.True(game.OpponentsDeck.CurrentHP <= 0);

@@ -33,6 +33,11 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             // recovery straight into the battle) loads what is missing.
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_PreBattleCommon();
             yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_BattleCommon();
+            // The guide of the first play and the how-to battle is drawn from the opening battle's swfs.
+            if (ApplicationSettings.IsGameModeFirstPlay || ApplicationSettings.IsGameModeHowToBattle)
+            {
+                yield return EvdeMex.App.ReversiD.Presentations.BattleWarmup.InitializeSwfBundles_OpeningBattle();
+            }
             // A quest's stage (its first wave) shows its start screen, a PvP match its loading
             // screen, while the battle gets ready; BattleSetupState hides them.
             yield return ShowStartScreen();
