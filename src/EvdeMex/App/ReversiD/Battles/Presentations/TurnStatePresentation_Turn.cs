@@ -179,7 +179,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         }
     }
 
-    /// <summary>4A: the character of the piece appears.</summary>
+    /// <summary>4A: the character of the piece appears; a trap the opponent put shows only its fire ball.</summary>
     public class TurnStatePresentation_4A : AbstractTurnStatePresentation
     {
         public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
@@ -189,7 +189,9 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                 return Routine2.Empty();
             }
             var atk = (float)mVisitor.DmgRegistry.Value(DmgType.ATK_INIT) * (float)mVisitor.DmgRegistry.Value(DmgType.BUFF_DEBUFF);
-            return BattlePresentation.Substance(pVisitor, mVisitor, mVisitor.PlacedSkill != null, atk);
+            return rVisitor.PlacedTrapInOpponentTurn
+                ? BattlePresentation.SetTrapByOpponent(pVisitor, atk)
+                : BattlePresentation.Substance(pVisitor, mVisitor, mVisitor.PlacedSkill != null, atk);
         }
     }
 
