@@ -506,6 +506,10 @@ namespace GameServer
                                 if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { waiting++; }
                             }
                             data["gift_box"]["badge"].AsInt = waiting;
+                            // The cup result is told once, at the user's first home after its first play.
+                            FirstPlayStatus playing;
+                            bool firstPlay = me != null && mFirstPlay.TryGetValue(me, out playing) && playing != FirstPlayStatus.COMPLETED;
+                            if (firstPlay || !mCupResultsTold.Add(me ?? string.Empty)) { data.Remove("cup_result"); }
                         }
                         break;
                     case "/giftbox/histlist":
@@ -914,14 +918,6 @@ namespace GameServer
                             if (mBWTeams.TryGetValue(requestNode["data"]["opponent_user_id"].Value + " " + bw, out team)) { data["opponent_team"] = team; }
                             data["b_team_name"] = DataFile("bwmatch/info")["b_team_name"].Value;
                             data["w_team_name"] = DataFile("bwmatch/info")["w_team_name"].Value;
-                        }
-                        break;
-                    case "/top/info":
-                        {
-                            // The cup result is told once, at the user's first home after its first play.
-                            FirstPlayStatus playing;
-                            bool firstPlay = me != null && mFirstPlay.TryGetValue(me, out playing) && playing != FirstPlayStatus.COMPLETED;
-                            if (firstPlay || !mCupResultsTold.Add(me ?? string.Empty)) { data.Remove("cup_result"); }
                         }
                         break;
                     case "/bwmatch/join":
