@@ -53,7 +53,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             {
                 yield return null;
             }
-            var go = UnityUtils.CreateParticle(request.GetAsset<GameObject>(), 16);
+            var go = UnityUtils.CreateParticle(request.GetAsset<GameObject>(), 16, 2f);
             OverlayParticlesCamera.AddGameObject(go, this);
         }
 
