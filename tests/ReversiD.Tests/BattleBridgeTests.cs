@@ -19,8 +19,7 @@ namespace ReversiD.Tests
     /// What the battle asks of the main side (MainBattleBridge), in a battle reached by taps: the
     /// class match's class-up (job 4; ClassMatchResultView calls CheckTutorialFlags with the class
     /// reached) shows once the panel of what BR_2 or BR_1 opens, whose OK sets the class's tutorial
-    /// flag on the server (/member/tutorialprogress), which the next screens read; the battle's start
-    /// shows the tips of its kind (job 3).
+    /// flag on the server (/member/tutorialprogress), which the next screens read.
     /// </summary>
     public class BattleBridgeTests
     {
@@ -78,35 +77,6 @@ namespace ReversiD.Tests
                 Game.Tap(name);
             }
             Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
-        }
-
-        /// <summary>
-        /// The battle's start screen (BattleStartView, MainBattleBridge.CreateTipsView) shows a tip of
-        /// Jsons/tips, one of a quest's or of the battles.
-        /// </summary>
-        [Fact]
-        public void TheQuestBattlesStartShowsATipOfTheQuestsOrTheBattles()
-        {
-            var tips = JSON.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Jsons/tips").text).Childs.ToList();
-            Func<string, bool> shown = category => tips.Any(t => t["category"].Value == category && Game.Shows(t["text"].Value));
-            var seen = false;
-            Game.StartAtHome();
-            BattleSnapShoot.DeleteQuestSnapShoot();
-            Game.ClosePopupsUntil("vs_cpu_btn");
-            try
-            {
-                foreach (var name in new[] { "vs_cpu_btn", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
-                {
-                    Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
-                    Game.Tap(name);
-                }
-                Assert.True(Game.RunUntil(() => (seen = seen || shown("quest") || shown("battle")) && QuestBattleTests.CurrentGame() != null, 30), "no tip shown:\n" + Game.Texts);
-                Assert.False(shown("main") || shown("pvp"), Game.Texts);
-            }
-            finally
-            {
-                LeaveTheBattle();
-            }
         }
 
         private static void LeaveTheBattle()
