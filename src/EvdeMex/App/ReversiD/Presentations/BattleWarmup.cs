@@ -33,8 +33,8 @@ namespace EvdeMex.App.ReversiD.Presentations
 
     /// <summary>
     /// バトルの事前準備
-    /// Makes ready what a battle shows before it is needed: the object pools, and for each card
-    /// that may be put, by wave, its piece and its character.
+    /// Makes ready what a battle shows before it is needed: the object pools, the basic particles,
+    /// and for each card that may be put, by wave, its piece, its character and its skill's particle.
     /// </summary>
     public static class BattleWarmup
     {
