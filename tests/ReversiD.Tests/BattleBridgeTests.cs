@@ -16,11 +16,12 @@ using Xunit;
 namespace ReversiD.Tests
 {
     /// <summary>
-    /// Job 4's class match: a class-up (ClassMatchResultView calls MainBattleBridge.CheckTutorialFlags
-    /// with the class reached) shows once the panel of what BR_2 or BR_1 opens; its OK sets the
-    /// class's tutorial flag on the server (/member/tutorialprogress), which the next screens read.
+    /// What the battle asks of the main side (MainBattleBridge), in a battle reached by taps: the
+    /// class match's class-up (job 4; ClassMatchResultView calls CheckTutorialFlags with the class
+    /// reached) shows once the panel of what BR_2 or BR_1 opens, whose OK sets the class's tutorial
+    /// flag on the server (/member/tutorialprogress), which the next screens read.
     /// </summary>
-    public class ClassUpTutorialTests
+    public class BattleBridgeTests
     {
         private static IEnumerable<DisplayObject> Descendants(DisplayObject d)
         {
@@ -78,6 +79,17 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
         }
 
+        private static void LeaveTheBattle()
+        {
+            // As the battle's end does, without a snapshot to resume.
+            if (SceneManager.GetSceneByName("BattleMain").IsValid())
+            {
+                BattleSnapShoot.DeleteQuestSnapShoot();
+                ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+            }
+            Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
+        }
+
         [Fact]
         public void AClassUpToBR2ShowsItsPanelOnceWhoseOKSetsTheClasssFlag()
         {
@@ -109,10 +121,7 @@ namespace ReversiD.Tests
             }
             finally
             {
-                // Leaves the battle as its end does, without a snapshot to resume.
-                BattleSnapShoot.DeleteQuestSnapShoot();
-                ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
-                Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
+                LeaveTheBattle();
             }
         }
     }
