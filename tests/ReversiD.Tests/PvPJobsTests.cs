@@ -513,8 +513,11 @@ namespace ReversiD.Tests
 
                 // The result screen's button leaves the battle.
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("btn_top"), 20), "no btn_top on the result screen:\n" + string.Join(", ", Stage.VisibleNames()));
-                Game.Tap("btn_top");
-                Assert.True(Game.RunUntil(() => !SceneManager.GetSceneByName("BattleMain").IsValid(), 20), "the result screen was not left");
+                // (Tapped again while the result screen still takes no tap.)
+                Assert.True(Game.RunUntil(() => {
+                    if (Stage.VisibleNames().Contains("btn_top")) { Stage.Tap("btn_top"); Game.RunFor(1); }
+                    return !SceneManager.GetSceneByName("BattleMain").IsValid();
+                }, 30), "the result screen was not left");
             }
             finally
             {
