@@ -20,7 +20,9 @@ namespace ReversiD.Tests
     // Job 4's friend battle between two devices: this game's player and a second `player` process on
     // the same server stand-in become friends by the friend screens (search by player id, apply, the
     // other agrees), then this player invites the friend from the friend battle list and the friend
-    // accepts; both enter the same battle.
+    // accepts; both enter the same battle. Then the friend may quit the battle: this side's battle ends
+    // once the play server tells its room closed, and the friend started again is led down the branch
+    // of /pvpbattle/check's answer.
     public class FriendBattleTests
     {
         [Fact]
