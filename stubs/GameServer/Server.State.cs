@@ -60,6 +60,9 @@ namespace GameServer
                 { "freeDrawsUsed", mFreeDrawsUsed },
                 { "pvpResults", mPvPResults },
                 { "pvpRecords", mPvPRecords },
+                { "pvpBattlesPaired", mBattles },
+                { "lastBattle", mLastBattle },
+                { "penalties", mPenalties },
                 { "bwTeams", mBWTeams },
                 { "cupResultsTold", mCupResultsTold },
             };
