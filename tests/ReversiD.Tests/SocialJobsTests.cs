@@ -341,7 +341,8 @@ namespace ReversiD.Tests
                 Assert.Equal(2, lists[0]["notification_card"].Count);
                 var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
                 var thumb = Find<CardThumbnail>(root, t => t.stage != null && t.Card != null);
-                var before = lists[0]["notification_card"].Childs.First(c => c["card_id"].Value == thumb.Card.Id);
+                var cardId = thumb.Card.Id;
+                var before = lists[0]["notification_card"].Childs.First(c => c["card_id"].Value == cardId);
                 bool wasSet = before["set_time"].AsDouble > 0;
                 // A tap on that card's thumbnail (its part that takes taps), as the player does.
                 var touched = Find<DisplayObject>(thumb, d => d.hasEventListener(MouseEvent.MOUSE_DOWN)) ?? thumb;
@@ -364,7 +365,7 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("notification_btn"), 15), string.Join(", ", Stage.VisibleNames()));
                 Game.Tap("notification_btn");
                 Assert.True(Game.RunUntil(() => lists.Count == 2, 15), Game.Texts);
-                var after = lists[1]["notification_card"].Childs.First(c => c["card_id"].Value == thumb.Card.Id);
+                var after = lists[1]["notification_card"].Childs.First(c => c["card_id"].Value == cardId);
                 Assert.Equal(!wasSet, after["set_time"].AsDouble > 0);
                 Assert.Equal(lists[0]["notification_set_count"].AsInt + (wasSet ? -1 : 1), lists[1]["notification_set_count"].AsInt);
             }
