@@ -198,7 +198,7 @@ namespace ReversiD.Tests
                 Game.Tap("auto_btn");
                 Assert.True(Game.RunUntil(() => chosen().Count == CardDeckModel.CAPACITY, 10), "deck not filled:\n" + Game.Texts);
 
-                var data = Game.ServerData("/deck/list");
+                var data = Game.Ask("/deck/list")["data"]; // the card box as the other tests left it
                 int maxCost = data["deck"]["deck_cost"].AsInt;
                 var deck = chosen();
                 int cost = deck.Sum(c => c.Cost);

@@ -328,10 +328,10 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
-            Game.ClosePopupsUntil("vs_cpu_btn");
-            foreach (var name in new[] { "vs_cpu_btn", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
+            Game.ClosePopupsUntil("VSCPUButton");
+            foreach (var name in new[] { "VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
             {
-                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
+                Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
                 Game.Tap(name);
             }
             GameMaster game = null;
@@ -371,7 +371,7 @@ namespace ReversiD.Tests
                     Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
                 }
                 Game.Tap("TAB_PVP_BATTLE");
-                Game.ClosePopupsUntil("vs_cpu_btn");
+                Game.ClosePopupsUntil("VSCPUButton");
             }
         }
 

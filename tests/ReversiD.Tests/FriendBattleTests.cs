@@ -46,14 +46,14 @@ namespace ReversiD.Tests
                 again.LogIn(90);
                 Assert.Equal("noplayer_nogame", Reply(replies, "/pvpbattle/check", r => r["result"].Value != "unsettled")["result"].Value);
                 // By taps it is led to that battle's result: the friend battle's check finds it waiting, its view the no game.
-                foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn", "AlertButton_DARK_BROWN_1" })
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn", "AlertButton_DARK_BROWN_1" })
                 {
                     again.Tap(name);
                 }
                 Assert.True(again.Wait(() => again.Shows("resultView"), 60), "no result on the friend's device:\n" + again.Log);
                 Assert.True(again.Wait(() => {
                     if (again.Shows("btn_top")) { again.Send("tap btn_top"); again.Forget(); }
-                    return again.Shows("vs_player_btn");
+                    return again.Shows("VSPlayerButton");
                 }, 60), "the friend's device is not home:\n" + string.Join("\n", again.All.Where(l => l.Contains("Exception") || l.Contains("at "))));
             });
         }
@@ -76,7 +76,7 @@ namespace ReversiD.Tests
                 Assert.Equal("noplayer_penalty", Reply(replies, "/pvpbattle/check", r => r["result"].Value != "unsettled")["result"].Value);
                 // By taps, once its battle is dealt with: its friend battle is refused while the penalty lasts.
                 again.Wait(() => false, 10);
-                foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn" })
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn" })
                 {
                     again.Tap(name);
                 }
@@ -130,6 +130,7 @@ namespace ReversiD.Tests
                 WaitAndTap("AlertButton_LIGHT_BROWN_2"); // 已送出戰友申請。
                 Assert.Equal(playerId, Request(requests, "/friend/apply", r => true)["user_uqid"].Value);
                 WaitAndTap("back_btn");
+                WaitAndTap("TAB_PVP_BATTLE");
 
                 // The other device agrees to the request in its menu's friend requests.
                 other.Tap("TAB_MENU");

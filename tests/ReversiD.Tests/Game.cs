@@ -128,11 +128,11 @@ namespace ReversiD.Tests
 
         public static string Texts { get { return Player.Program.ShownTexts(); } }
 
-        /// <summary>The reply of the server stand-in (the running one, or the one at url) to a path asked as the logged-in user.</summary>
-        public static JSONNode Ask(string path, JSONNode data = null, string url = null)
+        /// <summary>The reply of the server stand-in (the running one, or the one at url) to a path asked as the logged-in user (or the session's).</summary>
+        public static JSONNode Ask(string path, JSONNode data = null, string url = null, string session = null)
         {
             var request = new JSONClass();
-            request["session"] = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.Session;
+            request["session"] = session ?? EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.Session;
             request["data"] = data ?? new JSONClass();
             using (var http = new System.Net.Http.HttpClient())
             {

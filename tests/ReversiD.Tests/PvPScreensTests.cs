@@ -48,7 +48,7 @@ namespace ReversiD.Tests
             try
             {
                 other.LogIn(90);
-                other.Tap("vs_player_btn");
+                other.Tap("VSPlayerButton");
                 // The BW match's cell, by the time its battle term has left (a text, as a finger finds it).
                 Assert.True(other.Wait(() => other.Shows("EventCell"), 30), "no event cells on the other device:\n" + other.Log);
                 other.Send("tap " + cell);
@@ -59,8 +59,8 @@ namespace ReversiD.Tests
                 Assert.Equal("b", join["team"].Value);
                 Assert.True(other.Wait(() => other.Shows("start_btn") && other.All.Any(l => l.Contains(info["b_team_name"].Value)), 30), "the other device is not on its team's battle term:\n" + other.Log);
 
-                Game.ClosePopupsUntil("vs_player_btn");
-                WaitAndTap("vs_player_btn");
+                Game.ClosePopupsUntil("VSPlayerButton");
+                WaitAndTap("VSPlayerButton");
                 Assert.True(Game.RunUntil(() => Game.Shows(cell), 20), "no " + cell + ":\n" + Game.Texts);
                 Game.Tap(cell);
                 if (Game.RunUntil(() => Stage.VisibleNames().Contains("w_entry_btn") || Stage.VisibleNames().Contains("start_btn"), 20) && Stage.VisibleNames().Contains("w_entry_btn"))
@@ -101,7 +101,7 @@ namespace ReversiD.Tests
                 }
                 Game.RunUntil(() => {
                     var names = Stage.VisibleNames();
-                    if (names.Contains("vs_cpu_btn") && !names.Contains("SelectDeckViewFooter") && !names.Contains("back_btn")) { return true; }
+                    if (names.Contains("VSCPUButton") && !names.Contains("SelectDeckViewFooter") && !names.Contains("back_btn")) { return true; }
                     var step = names.FirstOrDefault(n => n.StartsWith("AlertButton_")) ?? new[] { "close_btn", "cancel_btn", "back_btn" }.FirstOrDefault(names.Contains) ?? "TAB_PVP_BATTLE";
                     Stage.Tap(step);
                     Game.RunFor(1);
@@ -158,7 +158,7 @@ namespace ReversiD.Tests
             Game.StartAtHome();
             var load = LinkageSWF.LoadSwfs(LinkageSWF.PVP_READY, LinkageSWF.MAIN_ASSETS);
             Assert.True(Game.RunUntil(() => !load.keepWaiting, 20), "the ready art did not load");
-            var served = Game.ServerData("/pvpbattle/opponent");
+            var served = Game.Ask("/pvpbattle/opponent")["data"]; // as served: its times filled in
             Assert.True(served["class_match_continuous_won_count"].AsInt > 0);
             foreach (var count in new[] { served["class_match_continuous_won_count"].AsInt, 0 })
             {
@@ -203,7 +203,7 @@ namespace ReversiD.Tests
 
         private static void WaitAndTap(string name)
         {
-            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name), 30), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+            Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 30), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Game.Names()));
             Game.Tap(name);
         }
     }

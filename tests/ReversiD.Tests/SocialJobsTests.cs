@@ -165,6 +165,19 @@ namespace ReversiD.Tests
             GameServer.Server.Replied += replied;
             try
             {
+                if (Game.Ask("/friend/list")["data"]["friend"].Count == 0)
+                {
+                    // Another test deleted this player's last friend: a new device's user becomes one (applied to, it agrees).
+                    var device = new SimpleJSON.JSONClass();
+                    device["uuid"] = Game.Ask("/auth/uuid")["data"]["uuid"].Value;
+                    var session = Game.Ask("/auth/session", device)["data"]["session"].Value;
+                    var apply = new SimpleJSON.JSONClass();
+                    apply["user_id"] = Game.Ask("/member/getuserdata", null, null, session)["data"]["user_id"].Value;
+                    Game.Ask("/friend/apply", apply);
+                    var agree = new SimpleJSON.JSONClass();
+                    agree["friend_request_no"] = Game.Ask("/friend/requestlist", null, null, session)["data"]["request"][0]["friend_request_no"].Value;
+                    Game.Ask("/friend/agree", agree, null, session);
+                }
                 OpenMenu("MenuCellLabel_Friends");
                 Assert.True(Game.RunUntil(() => lists.Count == 1, 15), Game.Texts);
                 var friends = lists[0]["friend"].Childs.ToList();
@@ -268,7 +281,7 @@ namespace ReversiD.Tests
             GameServer.Server.Replied += replied;
             try
             {
-                Game.Tap("news_btn");
+                Game.Tap("NewsButton");
                 Assert.True(Game.RunUntil(() => news != null && WebViewObject.Shown != null, 15), Game.Texts);
                 Assert.False(EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.User.Summary.NewsUpdate);
                 if (unread) { Assert.Contains("/news/check", asked); }
@@ -279,6 +292,7 @@ namespace ReversiD.Tests
                     Assert.Contains(item["title"].Value, page);
                     Assert.Contains(item["body"].Value, page);
                 }
+                WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
                 Game.Tap("close_btn");
             }
             finally
@@ -446,6 +460,8 @@ namespace ReversiD.Tests
                 System.Func<BattleAreaCell> cell = () => Find<BattleAreaCell>(root, c => c.stage != null && c.TargetArea is EvdeMex.App.ReversiD.Main.Models.BWMatchAreaModel);
                 Assert.True(Game.RunUntil(() => cell() != null, 15), string.Join(", ", Stage.VisibleNames()));
                 Stage.Tap(cell());
+                // A BW match not joined yet opens on its team entry (PvPScreensTests): the white team is joined.
+                if (Game.RunUntil(() => Stage.VisibleNames().Contains("w_entry_btn") || Stage.VisibleNames().Contains("ranking_btn"), 15) && Stage.VisibleNames().Contains("w_entry_btn")) { Game.Tap("w_entry_btn"); }
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("ranking_btn") && Stage.VisibleNames().Contains("gauge"), 15), string.Join(", ", Stage.VisibleNames()));
                 var info = Game.ServerData("bwmatch/info");
                 Assert.True(Game.RunUntil(() => Game.Shows(info["w_win_cnt"].AsInt + "W") && Game.Shows(info["b_win_cnt"].AsInt + "W"), 5), Game.Texts);
