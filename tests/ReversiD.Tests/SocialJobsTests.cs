@@ -161,23 +161,23 @@ namespace ReversiD.Tests
         {
             Home();
             var lists = new System.Collections.Generic.List<SimpleJSON.JSONNode>();
+            if (Game.Ask("/friend/list")["data"]["friend"].Count == 0)
+            {
+                // Another test deleted this player's last friend: a new device's user becomes one (applied to, it agrees).
+                var device = new SimpleJSON.JSONClass();
+                device["uuid"] = Game.Ask("/auth/uuid")["data"]["uuid"].Value;
+                var session = Game.Ask("/auth/session", device)["data"]["session"].Value;
+                var apply = new SimpleJSON.JSONClass();
+                apply["user_id"] = Game.Ask("/member/getuserdata", null, null, session)["data"]["user_id"].Value;
+                Game.Ask("/friend/apply", apply);
+                var agree = new SimpleJSON.JSONClass();
+                agree["friend_request_no"] = Game.Ask("/friend/requestlist", null, null, session)["data"]["request"][0]["friend_request_no"].Value;
+                Game.Ask("/friend/agree", agree, null, session);
+            }
             System.Action<string, SimpleJSON.JSONNode> replied = (path, data) => { if (path == "/friend/list") { lock (lists) { lists.Add(data); } } };
             GameServer.Server.Replied += replied;
             try
             {
-                if (Game.Ask("/friend/list")["data"]["friend"].Count == 0)
-                {
-                    // Another test deleted this player's last friend: a new device's user becomes one (applied to, it agrees).
-                    var device = new SimpleJSON.JSONClass();
-                    device["uuid"] = Game.Ask("/auth/uuid")["data"]["uuid"].Value;
-                    var session = Game.Ask("/auth/session", device)["data"]["session"].Value;
-                    var apply = new SimpleJSON.JSONClass();
-                    apply["user_id"] = Game.Ask("/member/getuserdata", null, null, session)["data"]["user_id"].Value;
-                    Game.Ask("/friend/apply", apply);
-                    var agree = new SimpleJSON.JSONClass();
-                    agree["friend_request_no"] = Game.Ask("/friend/requestlist", null, null, session)["data"]["request"][0]["friend_request_no"].Value;
-                    Game.Ask("/friend/agree", agree, null, session);
-                }
                 OpenMenu("MenuCellLabel_Friends");
                 Assert.True(Game.RunUntil(() => lists.Count == 1, 15), Game.Texts);
                 var friends = lists[0]["friend"].Childs.ToList();
