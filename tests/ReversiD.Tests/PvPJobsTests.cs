@@ -354,7 +354,7 @@ namespace ReversiD.Tests
         /// Whether this device waits for the opponent's placed piece: the opponent has started its
         /// turn's input (PvPSequence's TURN_START_SYNC came) and not moved yet.
         /// </summary>
-        private static bool WaitsForTheOpponentsMove()
+        internal static bool WaitsForTheOpponentsMove()
         {
             var play = PvP.Instance.PlayServer;
             if (play == null) { return false; }
@@ -363,7 +363,7 @@ namespace ReversiD.Tests
         }
 
         /// <summary>A move the game's own AI chooses for a side: the card's uqid, its column and row.</summary>
-        private static PlaceRsvCommand Choose(GameMaster game, Region region)
+        internal static PlaceRsvCommand Choose(GameMaster game, Region region)
         {
             var choice = new PlaceRsvCommand();
             new LegacyAIWorker(game.Clone(), region, choice, false).DoWork();
@@ -374,7 +374,7 @@ namespace ReversiD.Tests
         /// The backstage slot (0-3) of the opponent's card: this device shows the opponent's pieces
         /// in the same slots, at the x of their slot; a card not found: each slot in turn.
         /// </summary>
-        private static int OpponentsSlot(string uqid, int tries)
+        internal static int OpponentsSlot(string uqid, int tries)
         {
             var enemy = EnemyUI.Instance as EnemyUI;
             var piece = enemy == null ? null : enemy.GetBackStagePieceByUqID(uqid) as DisplayObject;

@@ -4,6 +4,7 @@ using System.Linq;
 using EvdeMex.App.ReversiD;
 using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.BattleMeta.Models;
+using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Essentials;
@@ -15,6 +16,12 @@ using EvdeMex.App.ReversiD.Views.ClassMatch;
 using pumpkin.display;
 using SimpleJSON;
 using UnityEngine.SceneManagement;
+using EvdeMex.App.ReversiD.Battles;
+using EvdeMex.App.ReversiD.Battles.Environment;
+using EvdeMex.App.ReversiD.Battles.Presentations.Pieces;
+using EvdeMex.App.ReversiD.Battles.Views;
+using TouchScript;
+using UnityEngine;
 using Xunit;
 
 namespace ReversiD.Tests
@@ -107,6 +114,113 @@ namespace ReversiD.Tests
                     Game.RunFor(1);
                     return false;
                 }, 40);
+            }
+        }
+
+        /// <summary>
+        /// A promotion class match played by taps to its end between two devices (a second
+        /// `player`): both search the class match with their class match deck, are matched, and
+        /// play each side's moves (this device's by touches, the other's through its input, as the
+        /// game's AI would choose them); this device's result screen is the promotion match's.
+        /// </summary>
+        [Fact]
+        public void PromotionClassMatchPlayedByTwoDevicesEndsOnThePromotionResult()
+        {
+            Game.StartAtHome();
+            var other = new OtherDevice(false);
+            try
+            {
+                other.LogIn(90);
+                Game.ClosePopupsUntil("vs_player_btn");
+                var taps = new[] { "vs_player_btn", "classMatch_btn", "start_btn", "ArrowRight", "select_btn" };
+                foreach (var name in taps)
+                {
+                    WaitAndTap(name);
+                    if (name == "ArrowRight") { Game.RunFor(1); }
+                }
+                foreach (var name in taps)
+                {
+                    other.Tap(name);
+                }
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+
+                GameMaster game = null;
+                int tries = 0, sentTurn = -1;
+                DateTime asked = DateTime.MinValue, sentAt = DateTime.MinValue;
+                Assert.True(Game.RunUntil(() => {
+                    game = QuestBattleTests.CurrentGame() ?? game;
+                    if (BattleState.CurrentState is BattleEndState) { return true; }
+                    if (game == null) { return false; }
+                    var mine = BattleState.CurrentState as PlayersTurnState;
+                    var theirs = BattleState.CurrentState as OpponentsTurnState;
+                    var pass = Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_"));
+                    if ((mine != null || theirs != null) && pass != null)
+                    {
+                        Stage.Tap(pass);
+                        Game.RunFor(0.5);
+                    }
+                    else if (mine != null && mine.EnableInteraction)
+                    {
+                        Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
+                        var choice = PvPJobsTests.Choose(game, game.PlayersRegion);
+                        TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject);
+                        Game.RunFor(0.2);
+                        Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
+                        Game.RunFor(0.5);
+                        if (!mine.EnableInteraction) { tries = 0; }
+                    }
+                    else if (theirs != null)
+                    {
+                        if ((DateTime.UtcNow - asked).TotalSeconds > 1)
+                        {
+                            asked = DateTime.UtcNow;
+                            var button = other.ShownStartingWith("AlertButton_");
+                            if (button != null)
+                            {
+                                other.Send("tap " + button);
+                                other.Forget();
+                                return false;
+                            }
+                        }
+                        if (!PvPJobsTests.WaitsForTheOpponentsMove() || (sentTurn == game.TurnCount && (DateTime.UtcNow - sentAt).TotalSeconds < 2)) { return false; }
+                        Assert.True(++tries <= 10, "the other device made no move at turn " + game.TurnCount + ":\n" + other.Log);
+                        var choice = PvPJobsTests.Choose(game, game.OpponentsRegion);
+                        other.Send("wait 0.1");
+                        other.Send("touch BackStagePiece" + PvPJobsTests.OpponentsSlot(choice.UqId, tries));
+                        other.Send("wait 0.2");
+                        other.Send("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
+                        other.Forget();
+                        sentTurn = game.TurnCount;
+                        sentAt = DateTime.UtcNow;
+                    }
+                    else
+                    {
+                        tries = 0;
+                    }
+                    return false;
+                }, 150), "the battle did not end at turn " + (game == null ? -1 : game.TurnCount) + "\n" + Game.Texts + "\nOTHER:\n" + other.Log);
+
+                // The class match's result screen of the battle, as the promotion match's.
+                Assert.True(Game.RunUntil(() => Stage.all.Any(st => Descendants(st).Any(d => d is PromotionMatchResultView)), 60), "no promotion match result:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+                Assert.False(Stage.all.Any(st => Descendants(st).Any(d => d is ClassMatchResultView)));
+            }
+            finally
+            {
+                other.Dispose();
+                if (SceneManager.GetSceneByName("BattleMain").IsValid())
+                {
+                    Game.RunUntil(() => {
+                        if (Stage.VisibleNames().Contains("btn_top")) { Stage.Tap("btn_top"); Game.RunFor(1); }
+                        return !SceneManager.GetSceneByName("BattleMain").IsValid();
+                    }, 30);
+                }
+                if (SceneManager.GetSceneByName("BattleMain").IsValid())
+                {
+                    BattleSnapShoot.DeletePvPSnapShoot();
+                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                }
+                Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
+                Game.Tap("TAB_PVP_BATTLE");
             }
         }
 
