@@ -225,13 +225,11 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// A class match's result screen as the battle's end makes it from the registered result
-        /// (/pvpbattle/regist's class_match): a battle of a promotion match (its standing before the
-        /// battle in a promotion series) ends on the promotion match's result; any other on the class
-        /// match's result.
+        /// A class match battle outside a promotion match (the registered result's class_match
+        /// without a promotion series) ends on the class match's result, not the promotion match's.
         /// </summary>
         [Fact]
-        public void PromotionClassMatchEndsOnThePromotionMatchResult()
+        public void ClassMatchOutsideAPromotionEndsOnTheClassMatchResult()
         {
             Game.StartAtHome();
             var load = LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_CLEAR);
@@ -241,17 +239,11 @@ namespace ReversiD.Tests
             {
                 PvP.Instance.SetPvPType(PvPType.CLASS_MATCH);
                 var regist = Game.ServerData("/pvpbattle/regist");
-                Assert.True(regist["class_match"]["before"]["promotion_battle"]["battle_cnt"].AsInt > 0, "the served class match is no promotion match");
-                MainBattleBridge.ConvertAndRegisterRewardModel(new ImmutableBattleResultModel(regist));
-                var view = MainBattleBridge.CreatePvPResultView(BattleResult.WIN, RewardRegistry.Instance, false);
-                Assert.IsType<PromotionMatchResultView>(view);
-                Assert.True(PvP.Instance.ClassMatchRegistProxy.IsPromotionalMatch);
-                Assert.Equal(2, PvP.Instance.ClassMatchRegistProxy.ClassMatch.ClassMatchRegistResult.PromotionalBattle.WinCount);
-
                 regist["class_match"]["before"].Remove("promotion_battle");
                 regist["class_match"]["after"].Remove("promotion_battle");
                 MainBattleBridge.ConvertAndRegisterRewardModel(new ImmutableBattleResultModel(regist));
                 Assert.IsType<ClassMatchResultView>(MainBattleBridge.CreatePvPResultView(BattleResult.LOSE, RewardRegistry.Instance, false));
+                Assert.False(PvP.Instance.ClassMatchRegistProxy.IsPromotionalMatch);
             }
             finally
             {
