@@ -58,6 +58,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 yield return QuestEntry.Run(BattleEnvironment.Instance, message => error = message);
                 if (error != null)
                 {
+                    UnityUtils.StartCoroutine(HideStartScreen());
                     Disconnect(error);
                     yield break;
                 }
@@ -84,26 +85,13 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 yield return PvPEntry.Run(BattleEnvironment.Instance, message => error = message);
                 if (error != null)
                 {
+                    UnityUtils.StartCoroutine(HideStartScreen());
                     Disconnect(error);
                     yield break;
                 }
             }
             SetProgress(1f);
             ChangeState(ApplicationSettings.IsGameModePvP ? State.START_PvP : State.START_QUEST);
-        }
-
-        /// <summary>
-        /// Whether this start shows a start screen: a quest's first wave (the how-to battle has its
-        /// own titles), or a PvP match handed over by the main scene.
-        /// </summary>
-        internal static bool ShowsQuestStart(bool isRecovering)
-        {
-            return !ApplicationSettings.IsGameModePvP && !ApplicationSettings.IsGameModeHowToBattle && !isRecovering && QuestEntry.IsRequired;
-        }
-
-        private static bool ShowsPvPLoading(bool isRecovering)
-        {
-            return ApplicationSettings.IsGameModePvP && !isRecovering && PvPEntry.IsRequired;
         }
 
         private static bool sPvPLoadingShown;
@@ -124,9 +112,18 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             }
         }
 
+        /// <summary>
+        /// A quest's first wave shows its start screen (the how-to battle has its own titles), a
+        /// PvP match handed over by the main scene its loading screen.
+        /// </summary>
         private IEnumerator ShowStartScreen()
         {
-            if (ShowsQuestStart(IsRecovering))
+            // The swfs of the PvP screens (the loading screen, the opponent thinking).
+            if (ApplicationSettings.IsGameModePvP && !LinkageSWF.IsLoadedSwf(LinkageSWF.BATTLE_PVP))
+            {
+                yield return LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_PVP);
+            }
+            if (!ApplicationSettings.IsGameModePvP && !ApplicationSettings.IsGameModeHowToBattle && !IsRecovering && QuestEntry.IsRequired)
             {
                 // The view's own hold on its swfs, which its Destroy gives back.
                 yield return LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_START, LinkageSWF.COMMON_ICON);
@@ -137,12 +134,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 BattleStartView.Create(env.AreaEnv, env.AreaID, env.AreaBossTribe, stageNo, env.AreaName, env.StageName, env.IsEvent, env.IsBonusArea);
                 yield return BattleStartView.Instance.Show();
             }
-            else if (ShowsPvPLoading(IsRecovering))
+            else if (ApplicationSettings.IsGameModePvP && !IsRecovering && PvPEntry.IsRequired)
             {
-                if (!LinkageSWF.IsLoadedSwf(LinkageSWF.BATTLE_PVP))
-                {
-                    yield return LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_PVP);
-                }
                 sPvPLoadingShown = true;
                 PvPLoadingView.Instance.SetNavLabel(PvP.Instance.PvPType);
                 yield return PvPLoadingView.Instance.Show();

@@ -249,8 +249,12 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         /// </summary>
         public IEnumerator AddProtectionEffect(ProtectionType type, bool isCounter)
         {
-            if (type == ProtectionType.DRAGON_SCALE)
+            return Routine2.Serial(Routine2.Func(() =>
             {
+                if (type != ProtectionType.DRAGON_SCALE)
+                {
+                    return;
+                }
                 if (_dragonScale == null)
                 {
                     _dragonScale = new DragonScaleDisplay();
@@ -258,8 +262,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
                     addChild(_dragonScale);
                 }
                 _dragonScale.Show();
-            }
-            return Routine2.Wait(0.1f);
+            }), Routine2.Wait(0.1f));
         }
 
         private void HideDragonScale()
