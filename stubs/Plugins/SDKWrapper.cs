@@ -1,6 +1,6 @@
 // Stand-in for the iCAN account/payment SDK's wrapper (not its code): SDKWrapper.Instance as the game calls it.
-// Nobody is signed in to iCAN here: the login data is an empty JSON object (no "account", no "token", no
-// "loginType"), there is no game account, the store lists the products of its catalogue (StoreCatalogue.json, beside
+// Nobody is signed in to an iCAN account here: the login data is the guest's (loginType "4", no "account", no
+// "token"), there is no game account, the store lists the products of its catalogue (StoreCatalogue.json, beside
 // this file or copied beside the program) and every in-app purchase fails (unpaid).
 // The SDK's own screens (account switch, account/mobile binding) do not exist: those calls do nothing.
 using System;
@@ -20,10 +20,10 @@ public class SDKWrapper
         }
     }
 
-    // The signed-in account as JSON text ("account", "token", "loginType"): not signed in, so none of them.
+    // The signed-in account as JSON text ("account", "token", "loginType"): no account signed in, only the guest (type 4).
     public string GetLoginData()
     {
-        return "{}";
+        return "{\"loginType\":\"4\"}";
     }
 
     public string GetICANGameAccount()
