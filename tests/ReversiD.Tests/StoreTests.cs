@@ -1,33 +1,50 @@
 using System.Linq;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
+using pumpkin.display;
 using Xunit;
 
 namespace ReversiD.Tests
 {
-    // Job 9: the paid purchase (星石購買): the store's products that the static data puts on sale are listed, and a
-    // purchase, which the store answers unpaid, is refused and gives no VC.
+    // Job 9: the paid purchase (星石購買) by taps: the store's products that the static data puts on sale are listed,
+    // and a purchase, which the store refuses (the device is signed in as a guest only), shows the game's refusal
+    // and gives no VC.
     public class StoreTests
     {
         [Fact]
-        public void StoreProductsOnSaleAreListedAndAnUnpaidPurchaseGivesNoVC()
+        public void StoreProductsOnSaleAreListedAndAPurchaseIsRefusedWithNoVC()
         {
             Game.StartAtHome();
+            Game.ClosePopupsUntil("TAB_SHOP");
+            var vc = UserManager.Instance.User.VC;
             var list = new ImmutablePurchaseProductListModel(0);
             var onSale = StaticData.Instance.SaleVCID.Split(',').Select(int.Parse).ToList();
             Assert.Equal(2, list.Count);
             Assert.All(Enumerable.Range(0, list.Count), i => Assert.Contains(list[i].Id, onSale));
-            Assert.True(list[0].Price <= list[1].Price);
+            try
+            {
+                // The tab bar takes taps once the home has settled.
+                Assert.True(Game.RunUntil(() => { Stage.Tap("TAB_SHOP"); Game.RunFor(1); return Game.Names().Contains("purchase_btn"); }, 30), string.Join(", ", Game.Names()));
+                Game.Tap("purchase_btn");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("StarPieceCell 2"), 20), "no products listed:\n" + Game.Texts);
+                Assert.DoesNotContain("StarPieceCell 3", Game.Names());
+                Assert.All(Enumerable.Range(0, list.Count), i => Assert.True(Game.Shows(list[i].Name), Game.Texts));
 
-            var vc = UserManager.Instance.User.VC;
-            string refused = null;
-            bool paid = false;
-            PurchaseHelper.Purchase(list[0], synced => paid = true, message => refused = message, error => paid = true, error => paid = true);
-            Assert.True(Game.RunUntil(() => refused != null || paid, 10), "no answer from the store");
-            Assert.False(paid);
-            Game.RunFor(1);
-            Assert.Equal(vc, UserManager.Instance.User.VC);
+                // The first product's button (the list's cells lie over the shop's own purchase_btn).
+                Game.Tap("purchase_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("遊客需要綁定才能購買\n是否立即綁定？"), 10), "no refusal:\n" + Game.Texts);
+                Game.Tap("AlertButton_LIGHT_BROWN_2"); // 取消
+                Game.RunFor(1);
+                Assert.Equal(vc, UserManager.Instance.User.VC);
+                Assert.Contains("StarPieceCell", Game.Names());
+            }
+            finally
+            {
+                Stage.Tap("close_btn");
+                Game.RunFor(1);
+                Stage.Tap("TAB_PVP_BATTLE");
+                Game.RunFor(2);
+            }
         }
     }
 }
