@@ -46,5 +46,41 @@ namespace ReversiD.Tests
                 Game.RunFor(2);
             }
         }
+
+        // Job 8's refusal: the premium gacha's 1-draw (its price more than the user's VC) is refused by the gacha
+        // top's own check with the VC short, before anything is drawn; its "購買" opens the purchase screen.
+        [Fact]
+        public void PremiumDrawWithTooLittleVCIsRefusedWithTheVCShort()
+        {
+            Game.StartAtHome();
+            Game.ClosePopupsUntil("TAB_GACHA");
+            var vc = UserManager.Instance.User.VC;
+            var premium = Game.ServerData("/gacha/list")["gacha"].Childs.First(g => g["type"].Value == "premium");
+            Assert.True(premium["price"].AsInt > vc);
+            var drawn = false;
+            System.Action<string, SimpleJSON.JSONNode> watch = (path, data) => { if (path == "/gacha/vc") { drawn = true; } };
+            GameServer.Server.Requested += watch;
+            try
+            {
+                Assert.True(Game.RunUntil(() => { Stage.Tap("TAB_GACHA"); Game.RunFor(1); return Game.Names().Contains("GachaTopViewPremium"); }, 30), string.Join(", ", Game.Names()));
+                // The event-coin plate's buttons have the same names: the premium plate's is the next after its name.
+                var names = Game.Names();
+                var n = names.Take(names.IndexOf("GachaTopViewPremium")).Count(x => x == "exec_1_btn" || x.StartsWith("exec_1_btn ")) + 1;
+                Game.Tap("exec_1_btn", n);
+                Assert.True(Game.RunUntil(() => Game.Shows("不足" + (premium["price"].AsInt - vc) + "個星石。\n要前往購買嗎？"), 10), "no refusal:\n" + Game.Texts);
+                Game.Tap("AlertButton_DARK_BROWN_2"); // 購買
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("StarPieceCell 2"), 20), "no purchase screen:\n" + Game.Texts);
+                Assert.False(drawn);
+                Assert.Equal(vc, UserManager.Instance.User.VC);
+            }
+            finally
+            {
+                GameServer.Server.Requested -= watch;
+                Stage.Tap("close_btn");
+                Game.RunFor(1);
+                Stage.Tap("TAB_PVP_BATTLE");
+                Game.RunFor(2);
+            }
+        }
     }
 }
