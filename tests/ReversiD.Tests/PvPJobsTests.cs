@@ -154,8 +154,9 @@ namespace ReversiD.Tests
         /// <summary>
         /// Job 5 by taps: a search for a room number that no room has finds none (the empty result); the
         /// player creates a room (name and capacity typed into its fields, confirmed) and waits in its entry
-        /// term as its promoter; another player finds it by its id and joins; the promoter's screen learns of
-        /// the second member and starts the room, which then is in its battle term for both.
+        /// term as its promoter; a second device finds it by its number and joins; the promoter's screen learns
+        /// of the second member and starts the room, which then is in its battle term; its ranking, the
+        /// reports of the rooms played and the prize box are shown.
         /// </summary>
         [Fact]
         public void Job5_CustomBattleRoomCreatedByTapsIsFoundJoinedAndStarted()
@@ -195,30 +196,36 @@ namespace ReversiD.Tests
                 Assert.Equal(me.UserId.ToString(), mine.Promoter.UserId.ToString());
                 Assert.Equal(BattleScheduleTerm.ENTRY, mine.CurrentScheduleTerm);
 
-                // Another player looks the room up by its id and joins it.
-                var rival = SignUpAnotherPlayer();
-                var found = Call<CustomBattleSearchListModel>((ok, ng) =>
+                // A second device looks the room up by its number and joins it, by taps.
+                using (var other = new OtherDevice(false))
                 {
-                    var api = new CustomBattleSearchIdAPI(rival);
-                    api.RegisterCallback((s, m) => ok(m), (s, e) => ng(e));
-                    api.Send(mine.Id);
-                });
-                var room = found.Cast<CustomBattleSearchModel>().Single();
-                Assert.Equal(typed, room.BattleArea.Name);
-                Call<ImmutableDistRewardsModel>((ok, ng) =>
-                {
-                    var api = new CustomBattleJoinAPI(rival);
-                    api.RegisterCallback((s, m) => ok(m), (s, e) => ng(e));
-                    api.Send(room.BattleArea.Id, null, BattleSearchType.ID);
-                });
-                Assert.Equal(mine.Id, RoomOf(rival).BattleArea.Id);
+                    other.LogIn(90);
+                    foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "search_btn", "id_input_mc" }) { other.Tap(name); }
+                    other.Send("type " + mine.Id);
+                    foreach (var name in new[] { "id_search_btn", "CustomBattleCell", "PriceFooterButton", "AlertButton_DARK_BROWN_2" }) { other.Tap(name); }
+                    Assert.True(other.Wait(() => other.Shows("start_mc") || other.Shows("cancel_btn"), 30) || RoomOf(me).BattleArea.CurrentUserNum == 2, "not joined:\n" + other.Log);
+                }
 
                 // The promoter's screen polls the entries; with two it may start the room at once.
                 Assert.True(Game.RunUntil(() => Game.Shows("2/" + mine.CapacityUserNum), 20), "the second member never showed:\n" + Game.Texts);
                 Game.Tap("start_mc");
                 WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_btn"), 30), "no battle term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
-                Assert.Equal(BattleScheduleTerm.BATTLE, RoomOf(rival).BattleArea.CurrentScheduleTerm);
+                Assert.Equal(BattleScheduleTerm.BATTLE, RoomOf(me).BattleArea.CurrentScheduleTerm);
+
+                // Its ranking (the battle term's top 3), the reports of the rooms played, and the prize box.
+                WaitAndTap("top3_mc");
+                Assert.True(Game.RunUntil(() => Game.Shows("排名"), 20), "no ranking:\n" + Game.Texts + "\n" + string.Join(", ", Game.Names()));
+                WaitAndTap("back_btn");
+                WaitAndTap("back_btn");
+                WaitAndTap("history_btn");
+                WaitAndTap("CustomBattleCell");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("CustomBattleResultTermView"), 20), "no report:\n" + Game.Texts);
+                WaitAndTap("back_btn");
+                WaitAndTap("back_btn");
+                WaitAndTap("reward_btn");
+                WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
+                Assert.True(Game.RunUntil(() => Game.Shows("打開了寶箱"), 20), "no prize:\n" + Game.Texts);
             }
             finally
             {
