@@ -153,7 +153,7 @@ namespace ReversiD.Tests
 
         /// <summary>
         /// Job 5 by taps: a search for a room number that no room has finds none (the empty result); the
-        /// player creates a room (name and capacity typed into its fields, confirmed) and waits in its entry
+        /// player creates a room (name and capacity typed into its fields, its entry term's length chosen, confirmed) and waits in its entry
         /// term as its promoter; a second device finds it by its number and joins; the promoter's screen learns
         /// of the second member and starts the room, which then is in its battle term; its ranking, the
         /// reports of the rooms played and the prize box are shown.
@@ -185,6 +185,9 @@ namespace ReversiD.Tests
                 var typed = "週末大會" + (me.UserId % 100);
                 TypeInto("name_input_mc", typed);
                 TypeInto("capacity_input_mc", "12");
+                // The entry term's length picked from its menu: its first choice, 5 minutes.
+                foreach (var name in new[] { "entryduration_pulldown_mc", "SelectButtonCell", "complete_btn" }) { WaitAndTap(name); }
+                Assert.True(Game.Shows("5分"), Game.Texts);
                 Game.Tap("PriceFooterButton");
                 WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_mc"), 30), "no promoter's entry term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
@@ -195,6 +198,8 @@ namespace ReversiD.Tests
                 Assert.Equal(12, mine.CapacityUserNum);
                 Assert.Equal(me.UserId.ToString(), mine.Promoter.UserId.ToString());
                 Assert.Equal(BattleScheduleTerm.ENTRY, mine.CurrentScheduleTerm);
+                var entry = mine.ScheduleList.GetSchedule(BattleScheduleTerm.ENTRY);
+                Assert.InRange(entry.ToTime - entry.FromTime, 5 * 60000, 5 * 60000 + 2000);
 
                 // A second device looks the room up by its number and joins it, by taps.
                 using (var other = new OtherDevice(false))
