@@ -55,6 +55,7 @@ namespace GameServer
                 { "ownFriends", mOwnFriends },
                 { "lastLogins", mLastLogins },
                 { "newsRead", mNewsRead },
+                { "messagesGiven", mMessagesGiven },
                 { "notices", mNotices },
                 { "stampSets", mStampSets },
                 { "freeDrawsUsed", mFreeDrawsUsed },

@@ -81,9 +81,10 @@ namespace GameServer
         // A new player's first deck (the tribe test's), its deck 1.
         private readonly Dictionary<string, JSONNode> mFirstDecks = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, JSONNode> mNear = new Dictionary<string, JSONNode>();
-        // Who has read the news (/news/check); each user's
+        // Who has read the news (/news/check) and been given the inbox's messages; each user's
         // notice settings ("user card_id": the time set), stamp sets, and login free 10-draws used ("user gacha_id").
         private readonly HashSet<string> mNewsRead = new HashSet<string>();
+        private readonly HashSet<string> mMessagesGiven = new HashSet<string>();
         private readonly Dictionary<string, double> mNotices = new Dictionary<string, double>();
         private readonly Dictionary<string, JSONNode> mStampSets = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, int> mFreeDrawsUsed = new Dictionary<string, int>();
@@ -326,6 +327,10 @@ namespace GameServer
                         break;
                     case "/news/check":
                         mNewsRead.Add(me ?? string.Empty);
+                        break;
+                    case "/member/message":
+                        // The inbox's messages are each given once per user.
+                        if (!mMessagesGiven.Add(me ?? string.Empty)) { data["message"] = new JSONArray(); }
                         break;
                     case "/member/messagehistdesc":
                         {
