@@ -74,9 +74,17 @@ namespace ReversiD.Tests
                 devices.Add(again);
                 again.LogIn(90);
                 Assert.Equal("noplayer_penalty", Reply(replies, "/pvpbattle/check", r => r["result"].Value != "unsettled")["result"].Value);
+                // Its home shows the penalty view, counting down the minutes and seconds left of the battle's 15 minutes.
+                var end = Reply(replies, "/pvpbattle/check", r => r["result"].Value == "noplayer_penalty")["start_time"].AsDouble + 900000;
+                Func<int> shown = () => { var t = again.All.Where(l => !l.StartsWith("E ")).Reverse().SkipWhile(l => l != "----------------").Skip(1).Take(2).Select(int.Parse).ToArray(); return t[1] * 60 + t[0]; };
+                Assert.True(again.Wait(() => again.Shows("AIBattle"), 60), "no penalty view:\n" + again.Log);
+                again.Wait(() => false, 2);
+                var left = shown();
+                Assert.InRange(left, (end - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 1000 - 10, (end - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 1000 + 10);
+                again.Wait(() => false, 3);
+                Assert.InRange(shown(), 0, left - 1);
                 // By taps, once its battle is dealt with: its friend battle is refused while the penalty lasts.
-                again.Wait(() => false, 10);
-                foreach (var name in new[] { "vs_player_btn", "practice_btn", "friend_btn" })
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn" })
                 {
                     again.Tap(name);
                 }
@@ -143,6 +151,7 @@ namespace ReversiD.Tests
                 Assert.True(other.Wait(() => other.Shows("VSPlayerButton"), 30), "the other device is not home:\n" + other.Log);
 
                 // This player's friend battle list holds the friend made; its row invites it.
+                if (!Game.RunUntil(() => Game.Names().Contains("VSPlayerButton"), 5)) { WaitAndTap("TAB_PVP_BATTLE"); }
                 foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn" })
                 {
                     WaitAndTap(name);
