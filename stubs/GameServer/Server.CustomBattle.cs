@@ -3,7 +3,8 @@
 // found by /custombattle/searchid, /searchdetail (with the request's conditions) and /recommend,
 // joined by /custombattle/join, and started by its promoter (/custombattle/start ends its entry
 // term). /custombattle/info answers the asker's own room (or none), /infoupdate and /member its
-// members. The replies keep the data files' other fields; the rooms live in memory.
+// members, /ranking its members ranked. The replies keep the data files' other fields; the rooms
+// live in memory.
 using System;
 using System.Collections.Generic;
 using SimpleJSON;
@@ -130,6 +131,22 @@ namespace GameServer
                         var members = new JSONArray();
                         foreach (string member in asked.Members) { members.Add(UserNode(member)); }
                         data["member"] = members;
+                    }
+                    break;
+                case "/custombattle/ranking":
+                    if (asked != null)
+                    {
+                        // The room's members in the order they entered, none with a battle played yet.
+                        var ranking = new JSONArray();
+                        foreach (string member in asked.Members)
+                        {
+                            JSONNode entry = JSON.Parse(data["ranking"][0].ToString());
+                            Put((JSONClass)UserNode(member), entry);
+                            foreach (string key in new[] { "win_cnt", "continuous_win_cnt", "play_cnt", "point" }) { entry[key].AsInt = 0; }
+                            entry["ranking"].AsInt = ranking.Count + 1;
+                            ranking.Add(entry);
+                        }
+                        data["ranking"] = ranking;
                     }
                     break;
                 case "/custombattle/start":

@@ -218,9 +218,10 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_btn"), 30), "no battle term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
                 Assert.Equal(BattleScheduleTerm.BATTLE, RoomOf(me).BattleArea.CurrentScheduleTerm);
 
-                // Its ranking (the battle term's top 3), the reports of the rooms played, and the prize box.
+                // Its ranking (the battle term's top 3: its two members), the reports of the rooms played, and the prize box.
                 WaitAndTap("top3_mc");
                 Assert.True(Game.RunUntil(() => Game.Shows("排名"), 20), "no ranking:\n" + Game.Texts + "\n" + string.Join(", ", Game.Names()));
+                Assert.Equal(2, Game.Names().Count(n => n == "RankingCell" || n.StartsWith("RankingCell ")));
                 WaitAndTap("back_btn");
                 WaitAndTap("back_btn");
                 WaitAndTap("history_btn");
