@@ -131,8 +131,8 @@ namespace ReversiD.Tests
             try
             {
                 other.LogIn(90);
-                Game.ClosePopupsUntil("vs_player_btn");
-                var taps = new[] { "vs_player_btn", "classMatch_btn", "start_btn", "ArrowRight", "select_btn" };
+                Game.ClosePopupsUntil("VSPlayerButton");
+                var taps = new[] { "VSPlayerButton", "classMatch_btn", "start_btn", "ArrowRight", "select_btn" };
                 foreach (var name in taps)
                 {
                     WaitAndTap(name);
