@@ -62,7 +62,7 @@ namespace ReversiD.Tests
             RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 20);
             if (!closePopups) { return; }
             var clock = Stopwatch.StartNew();
-            while (clock.Elapsed.TotalSeconds < 30 && RunUntil(() => Popup() != null, 3))
+            while (clock.Elapsed.TotalSeconds < 30 && RunUntil(() => Popup() != null, 10)) // the inbox's message comes after the home's popups
             {
                 Stage.Tap(Popup());
                 RunFor(0.5);

@@ -23,10 +23,9 @@ namespace pumpkin.display
 
 		public MovieClip() { }
 
-		/// <summary>The size of a symbol's missing art: a blank box as wide as the 1024-wide frame the art is drawn
-		/// for, so that layouts that divide by a clip's size (tiling, fitting to the screen) stay finite and scale
-		/// as with the art.</summary>
-		public const float PLACEHOLDER_SIZE = 1024f;
+		/// <summary>The size of a symbol's missing art: a blank box, so that layouts that divide by a clip's
+		/// size (tiling, fitting) stay finite.</summary>
+		public const float PLACEHOLDER_SIZE = 100f;
 
 		public MovieClip(string symbolPath)
 		{
