@@ -91,6 +91,7 @@ namespace ReversiD.Tests
                 if (banner.TransitionType == TopBannerTransitionType.WEBVIEW)
                 {
                     Assert.True(Game.RunUntil(() => Game.Names().Contains("WebViewFooter"), 10), "no banner page: " + string.Join(", ", Game.Names()));
+                    WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
                     Game.Tap("close_btn");
                 }
                 else
