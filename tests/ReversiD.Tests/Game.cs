@@ -61,10 +61,13 @@ namespace ReversiD.Tests
             // The first home's cup result display (top/info's cup_result) hides the tabs until it closes.
             RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 20);
             if (!closePopups) { return; }
+            // The inbox's messages come after the home's popups (/member/message), each an alert of its own.
+            var inbox = false;
+            GameServer.Server.Replied += (path, data) => { if (path == "/member/message") { inbox = true; } };
             var clock = Stopwatch.StartNew();
-            while (clock.Elapsed.TotalSeconds < 30 && RunUntil(() => Popup() != null, 10)) // the inbox's message comes after the home's popups
+            while (clock.Elapsed.TotalSeconds < 60 && (RunUntil(() => Popup() != null, 3) || !inbox))
             {
-                Stage.Tap(Popup());
+                if (Popup() != null) { Stage.Tap(Popup()); }
                 RunFor(0.5);
             }
         }

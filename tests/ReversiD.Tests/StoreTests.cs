@@ -35,8 +35,8 @@ namespace ReversiD.Tests
                 PurchaseHelper.Purchase(list[0], synced => paid = true, message => refused = message, error => paid = true, error => paid = true);
                 Assert.True(Game.RunUntil(() => Game.Shows("遊客需要綁定才能購買\n是否立即綁定？"), 10), "no refusal:\n" + Game.Texts);
                 Assert.False(paid);
-                Game.Tap("AlertButton_LIGHT_BROWN_2"); // 取消
-                Game.RunFor(1);
+                // 取消, until the refusal is gone (a message of the inbox may have come over it).
+                Assert.True(Game.RunUntil(() => { if (!Game.Shows("遊客需要綁定才能購買\n是否立即綁定？")) { return true; } Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }, 15), Game.Texts);
                 Assert.Equal(vc, UserManager.Instance.User.VC);
             }
             finally
