@@ -71,6 +71,8 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => Game.Shows("不足" + (premium["price"].AsInt - vc) + "個星石。\n要前往購買嗎？"), 10), "no refusal:\n" + Game.Texts);
                 Game.Tap("AlertButton_DARK_BROWN_2"); // 購買
                 Game.RunFor(2);
+                // The purchase it starts is refused for the guest: 取消.
+                Game.RunUntil(() => { if (!Game.Shows("遊客需要綁定才能購買\n是否立即綁定？")) { return true; } Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }, 15);
                 Assert.False(drawn);
                 Assert.Equal(vc, UserManager.Instance.User.VC);
             }
