@@ -1,6 +1,6 @@
 // Stand-in for uniSWF's MovieClip and Sprite (not uniSWF's code). Art is missing: a clip made
 // from an SWF symbol ("path.swf:Symbol", or the swf and the symbol apart) is a blank placeholder
-// whose named parts are made blank when asked for (see DisplayObjectContainer.getChildByName).
+// (100 px square, or the art's size where a screen's layout rests on it) whose named parts are made blank when asked for (see DisplayObjectContainer.getChildByName).
 // The playhead is kept as numbers and names: frames run 1..totalFrames, where totalFrames grows to
 // the highest frame asked for; a label the clip doesn't know is kept as a name and given the next
 // frame. A playing clip moves one frame each frame of the Unity stand-in's loop.
@@ -27,11 +27,21 @@ namespace pumpkin.display
 		/// size (tiling, fitting) stay finite.</summary>
 		public const float PLACEHOLDER_SIZE = 100f;
 
+		/// <summary>The art's size of the symbols whose blank the game fits to the screen's width and whose
+		/// height it then takes from its design frame (1024 wide): a 100-px blank would be scaled to many
+		/// times the screen. The purchase list's footer: PurchaseViewFooter.PSD_UNLIMITED_FOOTER_HEIGHT.</summary>
+		private static readonly Dictionary<string, float[]> sSymbolSizes = new Dictionary<string, float[]>
+		{
+			{ "PurchaseViewFooter", new[] { 1024f, 365f } },
+		};
+
 		public MovieClip(string symbolPath)
 		{
 			isPlaceholder = true;
-			ExtendContent(0f, 0f, PLACEHOLDER_SIZE, PLACEHOLDER_SIZE);
 			symbolName = symbolPath == null ? null : symbolPath.Substring(symbolPath.LastIndexOf(':') + 1);
+			float[] size;
+			if (symbolName == null || !sSymbolSizes.TryGetValue(symbolName, out size)) { size = new[] { PLACEHOLDER_SIZE, PLACEHOLDER_SIZE }; }
+			ExtendContent(0f, 0f, size[0], size[1]);
 		}
 
 		public MovieClip(string swf, string symbolName) : this(swf + ":" + symbolName) { }
