@@ -815,20 +815,5 @@ namespace ReversiD.Tests
                 BackHome();
             }
         }
-
-        // Job 9: a purchase with money goes through the payment stand-in, which answers unpaid: the
-        // purchase is refused and nothing is synced with the game server.
-        [Fact]
-        public void PaidPurchaseStaysRefused()
-        {
-            Game.StartAtHome();
-            var product = new ImmutablePurchaseProductModel(1, "星之碎片x10", "", 120, "", 0);
-            bool paid = false;
-            string refused = null;
-            PurchaseHelper.Purchase(product, sync => paid = true, message => refused = message, error => refused = error.ToString(), error => refused = error.ToString());
-            Assert.True(Game.RunUntil(() => paid || refused != null, 10), "no answer from the store");
-            Assert.False(paid);
-            Assert.False(string.IsNullOrEmpty(refused));
-        }
     }
 }

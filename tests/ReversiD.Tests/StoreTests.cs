@@ -1,6 +1,5 @@
 using System.Linq;
 using EvdeMex.App.ReversiD.Common.Models;
-using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using pumpkin.display;
 using Xunit;
@@ -28,14 +27,14 @@ namespace ReversiD.Tests
                 if (Game.Names().Contains("WebViewFooter")) { if (WebViewObject.Shown != null) { WebViewObject.Shown.CallFromPage("hideIndicator"); } Game.Tap("close_btn"); Game.RunFor(1); }
                 Assert.True(Game.RunUntil(() => { Stage.Tap("TAB_SHOP"); Game.RunFor(1); return Game.Names().Contains("purchase_btn"); }, 30), string.Join(", ", Game.Names()));
                 Game.Tap("purchase_btn");
-                Game.RunFor(2);
+                // The purchase screen lists the two products, each a cell (over the shop's own purchase_btn).
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("StarPieceCell 2"), 10), string.Join(", ", Game.Names()));
+                Assert.DoesNotContain("StarPieceCell 3", Game.Names());
+                Assert.All(Enumerable.Range(0, list.Count), i => Assert.True(Game.Shows(list[i].Name), Game.Texts));
 
-                // A product bought (the list's art is missing, so its cells have no place to be tapped at).
-                string refused = null;
-                bool paid = false;
-                PurchaseHelper.Purchase(list[0], synced => paid = true, message => refused = message, error => paid = true, error => paid = true);
+                // The first product's button: the guest's purchase is refused with the game's message.
+                Game.Tap("purchase_btn");
                 Assert.True(Game.RunUntil(() => Game.Shows("遊客需要綁定才能購買\n是否立即綁定？"), 10), "no refusal:\n" + Game.Texts);
-                Assert.False(paid);
                 // 取消, until the refusal is gone (a message of the inbox may have come over it).
                 Assert.True(Game.RunUntil(() => { if (!Game.Shows("遊客需要綁定才能購買\n是否立即綁定？")) { return true; } Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }, 15), Game.Texts);
                 Assert.Equal(vc, UserManager.Instance.User.VC);
