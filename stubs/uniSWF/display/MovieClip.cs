@@ -1,6 +1,7 @@
 // Stand-in for uniSWF's MovieClip and Sprite (not uniSWF's code). Art is missing: a clip made
 // from an SWF symbol ("path.swf:Symbol", or the swf and the symbol apart) is a blank placeholder
-// (100 px square, or the art's size where a screen's layout rests on it) whose named parts are made blank when asked for (see DisplayObjectContainer.getChildByName).
+// (100 px square, or the art's size where a screen's layout rests on it) whose named parts are
+// made blank when asked for (see DisplayObjectContainer.getChildByName).
 // The playhead is kept as numbers and names: frames run 1..totalFrames, where totalFrames grows to
 // the highest frame asked for; a label the clip doesn't know is kept as a name and given the next
 // frame. A playing clip moves one frame each frame of the Unity stand-in's loop.
