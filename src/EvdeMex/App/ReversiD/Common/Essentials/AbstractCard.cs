@@ -12,21 +12,21 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
     /// </summary>
     public abstract class AbstractCard : ICard
     {
-        public string Id { get; protected set; }
-        public string AssetId { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public string Id { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public string AssetId { get; protected set; }
         public string UqId { get; protected set; }
-        public string Name_JP { get; protected set; }
-        public Tribe Tribe { get; protected set; }
-        public int CardType { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public string Name_JP { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public Tribe Tribe { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public int CardType { get; protected set; }
         public int HP { get; protected set; }
         public int ATK { get; protected set; }
         public int Level { get; protected set; }
-        public int MaxLevel { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public int MaxLevel { get; protected set; }
         public bool IsMaxLevel { get { return Level >= MaxLevel; } }
         public string CharacterVoice { get; protected set; }
         public bool HasRichVoice { get; protected set; }
 
-        public ISkillDef Skill_Primary { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public ISkillDef Skill_Primary { get; protected set; }
         public int SkillLevel_Primary { get { return Skill_Primary == null ? 0 : Skill_Primary.Level; } }
         public int MaxSkillLevel_Primary { get { return Skill_Primary == null ? 0 : Skill_Primary.MaxLevel; } }
         public string SkillID_Primary { get { return Skill_Primary == null ? null : Skill_Primary.Id; } }
@@ -34,7 +34,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         public string SkillName_Primary { get { return Skill_Primary == null ? null : Skill_Primary.Name; } }
         public SkillType SkillType_Primary { get { return Skill_Primary == null ? default(SkillType) : Skill_Primary.Type; } }
 
-        public ISkillDef Skill_Secondary { get; protected set; }
+        [Newtonsoft.Json.JsonProperty] public ISkillDef Skill_Secondary { get; protected set; }
         public int SkillLevel_Secondary { get { return Skill_Secondary == null ? 0 : Skill_Secondary.Level; } }
         public int MaxSkillLevel_Secondary { get { return Skill_Secondary == null ? 0 : Skill_Secondary.MaxLevel; } }
         public string SkillID_Secondary { get { return Skill_Secondary == null ? null : Skill_Secondary.Id; } }

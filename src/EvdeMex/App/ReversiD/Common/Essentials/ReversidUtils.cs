@@ -13,6 +13,8 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         private static Newtonsoft.Json.JsonSerializerSettings deserializeSetting = new Newtonsoft.Json.JsonSerializerSettings
         {
             TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All,
+            // The saved members replace what a constructor made (a GameMaster's board and turn states).
+            ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace,
         };
 
         public static string Serialize(this object o)

@@ -76,7 +76,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         }
 
         [JsonProperty] public Battle Battle { get; private set; }
-        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)] public IBoard Board { get; private set; }
+        [JsonProperty] public IBoard Board { get; private set; }
         [JsonProperty] public IDeck PlayersDeck { get; private set; }
         [JsonProperty] public IDeck OpponentsDeck { get; private set; }
         [JsonProperty] public TurnStateMachine TStateMachine { get; private set; }

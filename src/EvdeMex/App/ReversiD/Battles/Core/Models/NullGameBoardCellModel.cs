@@ -14,6 +14,12 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         {
         }
 
+        /// <summary>A saved hole, at its saved place.</summary>
+        [Newtonsoft.Json.JsonConstructor]
+        public NullGameBoardCellModel(ILocation location) : this(location.Col, location.Row)
+        {
+        }
+
         public override ICell Clone()
         {
             return new NullGameBoardCellModel(Col, Row);
