@@ -2,7 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD;
+using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Models;
+using EvdeMex.App.ReversiD.Battles.Presentations.Pieces;
+using EvdeMex.App.ReversiD.Battles.Views;
+using EvdeMex.App.ReversiD.Bridge;
+using EvdeMex.App.ReversiD.Common.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main;
 using EvdeMex.App.ReversiD.Main.Helpers;
@@ -59,12 +64,13 @@ namespace ReversiD.Tests
         }
 
         [Fact]
-        public void AFriendWhoQuitsAfterAMoveIsPenalizedWhenItStartsAgain()
+        public void AFriendWhoQuitsAfterAMoveIsPenalizedWhenItStartsAgainAndThisSideStartedAgainGetsTheDecidedResult()
         {
             FriendBattle((devices, requests, replies) =>
             {
-                // A move made (the side whose turn it is lets its time run out), then the friend quits.
-                Assert.True(Game.RunUntil(() => { var game = QuestBattleTests.CurrentGame(); return game != null && game.TurnCount > 1; }, 150), "no move:\n" + Game.Texts);
+                // A move made (the side whose turn it is puts a piece, by taps), then the friend quits.
+                MakeAMove(devices[0]);
+                devices[0].Wait(() => false, 3);
                 var dataDir = devices[0].DataDir;
                 devices[0].Dispose();
                 Assert.True(Game.RunUntil(() => Game.Shows("相手が離脱したためバトルを継続できませんでした。"), 120), "the battle goes on:\n" + Game.Texts);
@@ -90,7 +96,65 @@ namespace ReversiD.Tests
                     again.Tap(name);
                 }
                 Assert.True(again.Wait(() => again.All.Any(l => l.Contains("由於在前次對戰中離開")), 30), "no penalty shown:\n" + again.Log);
+                JSONNode friends = null;
+                Assert.True(again.Wait(() => { lock (requests) { friends = requests.LastOrDefault(r => r.Item1 == "/pvpbattle/regist")?.Item2; } return friends != null; }, 20), "the friend's battle not played out:\n" + string.Join("\n", again.All.Where(l => l.StartsWith("E "))));
+
+                // This game started again (the menu's title item, and a new process's battle status): the
+                // friend's result registered, its battle is decided; its own result, the other side's, is
+                // registered and its home leads to the battle's result.
+                int asked;
+                lock (requests) { asked = requests.Count; }
+                UserManager.Instance.InitWithSession(new ImmutableSessionModel());
+                BattleTransition.Instance.ResetStatus();
+                ApplicationMain.Instance.StartCoroutine(ApplicationMain.Instance.Restart(TabContent.UNKNOWN, false));
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName(ApplicationMain.TITLE_SCENE).IsValid() && Stage.VisibleNames().Contains("start_btn"), 30), "no title:\n" + Game.Texts);
+                Game.Tap("start_btn");
+                var decided = Reply(replies, "/pvpbattle/check", r => r["result"].Value.EndsWith("_win"))["result"].Value;
+                Assert.Equal(friends["result"].Value == "win" ? "opponent_win" : "owner_win", decided);
+                JSONNode mine = null;
+                Assert.True(Game.RunUntil(() => { lock (requests) { mine = requests.Skip(asked).FirstOrDefault(r => r.Item1 == "/pvpbattle/regist")?.Item2; } return mine != null; }, 20), "no result registered here");
+                Assert.Equal(decided == "owner_win" ? "win" : "lose", mine["result"].Value);
+                Game.ClosePopupsUntil("AIBattleEnd");
+                Game.Tap("AIBattleEnd");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("resultView"), 60), "no result:\n" + Game.Texts);
+                Assert.True(Game.Shows("對戰結果"), Game.Texts);
+                Game.RunUntil(() => { var tap = new[] { "btn_top", "resultView" }.FirstOrDefault(Game.Names().Contains); if (tap != null) { Stage.Tap(tap); Game.RunFor(1); } return Game.Names().Contains("VSCPUButton"); }, 60);
             });
+        }
+
+        /// <summary>
+        /// The side whose turn it is puts the piece the game's AI would choose: this side by touching its
+        /// bench card and the cell, the other device by the same touches sent to it.
+        /// </summary>
+        private static void MakeAMove(OtherDevice other)
+        {
+            GameMaster game = null;
+            int tries = 0;
+            DateTime sent = DateTime.MinValue;
+            Assert.True(other.Wait(() => {
+                game = QuestBattleTests.CurrentGame() ?? game;
+                if (game == null) { return false; }
+                if (game.TurnCount > 1) { return true; }
+                var mine = BattleState.CurrentState as PlayersTurnState;
+                if (mine != null && mine.EnableInteraction)
+                {
+                    var choice = PvPJobsTests.Choose(game, game.PlayersRegion);
+                    TouchScript.TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                }
+                else if (BattleState.CurrentState is OpponentsTurnState && PvPJobsTests.WaitsForTheOpponentsMove() && (DateTime.UtcNow - sent).TotalSeconds > 2)
+                {
+                    var choice = PvPJobsTests.Choose(game, game.OpponentsRegion);
+                    other.Send("touch BackStagePiece" + PvPJobsTests.OpponentsSlot(choice.UqId, tries++));
+                    other.Send("wait 0.2");
+                    other.Send("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
+                    other.Forget();
+                    sent = DateTime.UtcNow;
+                }
+                return false;
+            }, 90), "no move:\n" + Game.Texts);
         }
 
         /// <summary>
