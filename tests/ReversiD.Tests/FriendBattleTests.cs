@@ -27,7 +27,8 @@ namespace ReversiD.Tests
     // other agrees), then this player invites the friend from the friend battle list and the friend
     // accepts; both enter the same battle. Then the friend may quit the battle: this side's battle ends
     // once the play server tells its room closed, and the friend started again is led down the branch
-    // of /pvpbattle/check's answer.
+    // of /pvpbattle/check's answer; after a move, this side started again gets the battle decided by
+    // the friend's registered result.
     public class FriendBattleTests
     {
         [Fact]
