@@ -1,4 +1,12 @@
+using System;
 using System.Linq;
+using EvdeMex.App.ReversiD.AI;
+using EvdeMex.App.ReversiD.Battles;
+using EvdeMex.App.ReversiD.Battles.Core.Models;
+using EvdeMex.App.ReversiD.Battles.Presentations.Pieces;
+using EvdeMex.App.ReversiD.Battles.Views;
+using TouchScript;
+using UnityEngine;
 using EvdeMex.App.ReversiD;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Common.Essentials;
@@ -58,6 +66,60 @@ namespace ReversiD.Tests
                 Assert.Equal(deck["leader_card_uqid"].Value, QuestEntry.PlayersDeck.Leader.UqId);
                 Assert.Equal(helper["user_name"].Value, BattleEnvironment.Instance.PvEHelper.Name);
                 Assert.Equal(helper["helper_card"]["card_id"].Value, BattleEnvironment.Instance.HelperCard.Id);
+            }
+            finally
+            {
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
+        /// Job 3's skills: the dragon tab's helper (/battle/helper) holds a dragon scale (DSCL); played by
+        /// taps when it comes to the bench, its skill fires in 6B and its scales cover the player's HP bar.
+        /// </summary>
+        [Fact]
+        public void TheDragonHelpersScaleCoversThePlayersHPBar()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                foreach (var name in new[] { "VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "tab_3_btn", "btn_mc" })
+                {
+                    Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
+                    Game.Tap(name);
+                }
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
+
+                // Each turn the dragon scale card if it is on the bench, else the AI's move, touched as a finger does.
+                GameMaster game = null;
+                var played = false;
+                var lastTurn = -1;
+                Func<DisplayObject> scale = () => PlayerUI.Instance == null ? null : PlayerUI.Instance.Hpbar.getChildByName("dragonScale");
+                Assert.True(Game.RunUntil(() => {
+                    game = QuestBattleTests.CurrentGame() ?? game;
+                    if (scale() != null && scale().visible) { return true; }
+                    if (BattleState.CurrentState is BattleEndState) { return true; }
+                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (played || turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    var dragon = game.PlayersDeck.BackStage.AllEntries.FirstOrDefault(c => c != null && c.Skill_Primary != null && c.Skill_Primary.Type == SkillType.DRAGON_SCALE);
+                    var choice = new PlaceRsvCommand();
+                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(dragon == null ? choice.UqId : dragon.UqId).gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; played = dragon != null; }
+                    return false;
+                }, 300), "neither a dragon scale nor the battle's end came");
+                Assert.True(played, "the battle ended before the dragon scale card came to the bench");
+                Assert.True(Game.RunUntil(() => scale() != null && scale().visible, 20), "no dragon scale on the player's HP bar");
+                Assert.Equal(23, ((DisplayObjectContainer)scale()).numChildren);
+                // The turn's presentations end (the player's next turn) before the battle is left.
+                Game.RunUntil(() => BattleState.CurrentState is BattleEndState || (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60);
             }
             finally
             {
