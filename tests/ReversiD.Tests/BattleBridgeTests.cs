@@ -71,11 +71,7 @@ namespace ReversiD.Tests
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
             Game.ClosePopupsUntil("VSCPUButton");
-            foreach (var name in new[] { "VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc" })
-            {
-                Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
-                Game.Tap(name);
-            }
+            Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
             Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
         }
 

@@ -102,6 +102,21 @@ namespace ReversiD.Tests
             RunFor(0.5);
         }
 
+        /// <summary>Taps each name in turn once it shows; one that leads on is tapped again until the next shows
+        /// (a screen still coming in takes no tap).</summary>
+        public static void TapThrough(params string[] names)
+        {
+            for (var i = 0; i < names.Length; i++)
+            {
+                var name = names[i];
+                Assert.True(RunUntil(() => Names().Contains(name), 20), "no " + name + ":\n" + Texts);
+                Tap(name);
+                if (i + 1 == names.Length) { return; }
+                var next = names[i + 1];
+                RunUntil(() => { if (RunUntil(() => Names().Contains(next), 5)) { return true; } if (Names().Contains(name)) { Tap(name); } return false; }, 30);
+            }
+        }
+
         /// <summary>Taps the N-th visible object of that name, in the order Stage.VisibleNames lists them.</summary>
         public static void Tap(string name, int n)
         {

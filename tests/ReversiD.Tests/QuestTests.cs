@@ -86,11 +86,7 @@ namespace ReversiD.Tests
             Game.ClosePopupsUntil("VSCPUButton");
             try
             {
-                foreach (var name in new[] { "VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "tab_3_btn", "btn_mc" })
-                {
-                    Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
-                    Game.Tap(name);
-                }
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "tab_3_btn", "btn_mc");
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
 
                 // Each turn the dragon scale card if it is on the bench, else the AI's move, touched as a finger does.
