@@ -66,6 +66,7 @@ namespace GameServer
                 { "penalties", mPenalties },
                 { "bwTeams", mBWTeams },
                 { "cupResultsTold", mCupResultsTold },
+                { "lilia", mLilia },
             };
         }
 

@@ -1069,6 +1069,7 @@ namespace GameServer
                 {
                     FirstDeck(path, requestNode["data"], data, firstDeck);
                 }
+                Lilia(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 // Each reply that tells the user's tutorial flags tells the ones kept for the user.
                 if (data["tutorial_status"] != null || data["user"]["tutorial_status"] != null)
                 {
