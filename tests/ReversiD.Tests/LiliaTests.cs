@@ -49,15 +49,17 @@ namespace ReversiD.Tests
                 Environment.SetEnvironmentVariable(NEW_PLAYER_SETTING, null);
                 Assert.Equal("000000", UserManager.Instance.User.LiliaStatus);
 
-                int answered = 0;
+                bool answered = false;
                 var log = new FirstPlayLogAPI(UserManager.Instance.Session);
-                log.RegisterCallback((api, node) => answered++, (api, error) => { });
+                log.RegisterCallback((api, node) => answered = true, (api, error) => { });
                 log.Send(FirstPlayLogId.FIRST_PLAY_END);
+                Assert.True(Game.RunUntil(() => answered, 15), "the first play's end not answered");
                 foreach (var bit in new[] { LiliaStatusBit.LILIA_GACHA, LiliaStatusBit.QUICK_BATTLE, LiliaStatusBit.QUEST, LiliaStatusBit.POWER_UP, LiliaStatusBit.DAIRY_COLOSSEUM })
                 {
-                    UserManager.Instance.ProgressLiliaStatus(bit, LiliaNavHelper.COMPLETED, progress => answered++);
+                    answered = false;
+                    UserManager.Instance.ProgressLiliaStatus(bit, LiliaNavHelper.COMPLETED, progress => answered = true);
+                    Assert.True(Game.RunUntil(() => answered, 15), "step " + bit + " not answered");
                 }
-                Assert.True(Game.RunUntil(() => answered == 6, 15), "not answered: " + answered);
                 Assert.Equal("222220", UserManager.Instance.User.LiliaStatus);
 
                 LogInAgain(() => SceneManager.GetSceneByName("Main").IsValid() && Stage.VisibleNames().Contains("TAB_PVP_BATTLE"));
@@ -87,9 +89,9 @@ namespace ReversiD.Tests
                 PlayerPrefs.SetString(ImmutableSessionModel.UUID_KEY, uuid);
                 PlayerPrefs.SetString(ImmutableSessionModel.SALT_KEY, salt);
                 PlayerPrefs.Save();
+                LogInAgain(() => SceneManager.GetSceneByName("Main").IsValid() && Stage.VisibleNames().Contains("TAB_PVP_BATTLE"));
+                Game.ClosePopupsUntil("MissionButton");
             }
-            LogInAgain(() => SceneManager.GetSceneByName("Main").IsValid() && Stage.VisibleNames().Contains("TAB_PVP_BATTLE"));
-            Game.ClosePopupsUntil("MissionButton");
         }
     }
 }
