@@ -257,7 +257,11 @@ namespace ReversiD.Tests
                     BattleSnapShoot.DeletePvPSnapShoot();
                     PvP.Instance.Destroy();
                     ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                    Game.RunUntil(() => SceneManager.GetSceneByName("Main").IsValid(), 20);
                 }
+                // No battle of this side left to resume for the tests after it (a battle check would lead there).
+                BattleSnapShoot.DeletePvPSnapShoot();
+                BattleTransition.Instance.ResetStatus();
                 if (friend != null)
                 {
                     bool deleted = false;

@@ -53,7 +53,12 @@ namespace ReversiD.Tests
         public static void StartAtHome(bool closePopups = true)
         {
             Start();
-            if (SceneManager.GetSceneByName("Main").IsValid()) { return; }
+            if (SceneManager.GetSceneByName("Main").IsValid())
+            {
+                // A web page a test before left open (the tests share one game) is closed once loaded.
+                RunUntil(() => { if (!Names().Contains("WebViewFooter")) { return true; } if (WebViewObject.Shown != null) { WebViewObject.Shown.CallFromPage("hideIndicator"); } Stage.Tap("close_btn"); RunFor(1); return false; }, 15);
+                return;
+            }
             Assert.True(RunUntil(() => Stage.VisibleNames().Contains("start_btn")), "the title screen shows no start button");
             Tap("start_btn");
             Assert.True(RunUntil(() => SceneManager.GetSceneByName("Main").IsValid(), 60), "no Main scene after login:\n" + Texts);

@@ -92,7 +92,8 @@ namespace ReversiD.Tests
                 {
                     Assert.True(Game.RunUntil(() => Game.Names().Contains("WebViewFooter"), 10), "no banner page: " + string.Join(", ", Game.Names()));
                     WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
-                    Game.Tap("close_btn");
+                    // Closed again until it is gone (the lock may still be ending); the menu's buttons are named under it too.
+                    Assert.True(Game.RunUntil(() => { if (!Game.Names().Contains("WebViewFooter")) { return true; } Stage.Tap("close_btn"); Game.RunFor(1); return false; }, 15), "the banner page stays");
                 }
                 else
                 {
