@@ -378,6 +378,80 @@ namespace ReversiD.Tests
             return listening.Contains(CommandType.PLACED_PIECE);
         }
 
+        /// <summary>
+        /// Plays a battle between this device and the other to its end: this device's moves by a touch on its backstage
+        /// card and a finger on the cell; the other's the same way through its input, the move its own AI would choose,
+        /// worked out on this device's copy of the shared board.
+        /// </summary>
+        internal static GameMaster PlayBothSides(OtherDevice other)
+        {
+            GameMaster game = null;
+            int tries = 0, moves = 0, sentTurn = -1;
+            DateTime asked = DateTime.MinValue, sentAt = DateTime.MinValue;
+            Assert.True(Game.RunUntil(() => {
+                game = QuestBattleTests.CurrentGame() ?? game;
+                if (BattleState.CurrentState is BattleEndState) { return true; }
+                if (game == null) { return false; }
+                var mine = BattleState.CurrentState as PlayersTurnState;
+                var theirs = BattleState.CurrentState as OpponentsTurnState;
+                var pass = Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_"));
+                if ((mine != null || theirs != null) && pass != null)
+                {
+                    // A side with no cell to go to: the turn's pass dialog, on either side's turn.
+                    Stage.Tap(pass);
+                    Game.RunFor(0.5);
+                }
+                else if (mine != null && mine.EnableInteraction)
+                {
+                    Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
+                    var choice = Choose(game, game.PlayersRegion);
+                    var card = PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId);
+                    Assert.True(card != null, "no touch area holds the backstage card " + choice.UqId);
+                    TouchManager.Tap(card.gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (!mine.EnableInteraction) { moves++; tries = 0; }
+                }
+                else if (theirs != null)
+                {
+                    // The other device's turn. Its pass dialog (no cell to go to, as its own
+                    // board has it) is tapped away.
+                    if ((DateTime.UtcNow - asked).TotalSeconds > 1)
+                    {
+                        asked = DateTime.UtcNow;
+                        var button = other.ShownStartingWith("AlertButton_");
+                        if (button != null)
+                        {
+                            other.Send("tap " + button);
+                            other.Forget();
+                            return false;
+                        }
+                    }
+                    // Its move (its card slot and the cell: the same board both sides) once it
+                    // may move, i.e. this device waits for its placed piece; again when none
+                    // came in 2 s.
+                    if (!WaitsForTheOpponentsMove() || (sentTurn == game.TurnCount && (DateTime.UtcNow - sentAt).TotalSeconds < 2)) { return false; }
+                    Assert.True(++tries <= 10, "the other device made no move at turn " + game.TurnCount + ":\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
+                    var choice = Choose(game, game.OpponentsRegion);
+                    Assert.True(choice.Col >= 0 && choice.Row >= 0 && !string.IsNullOrEmpty(choice.UqId), "no move for the other device at turn " + game.TurnCount);
+                    other.Send("wait 0.1");
+                    other.Send("touch BackStagePiece" + OpponentsSlot(choice.UqId, tries));
+                    other.Send("wait 0.2");
+                    other.Send("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
+                    other.Forget();
+                    sentTurn = game.TurnCount;
+                    sentAt = DateTime.UtcNow;
+                }
+                else
+                {
+                    tries = 0;
+                }
+                return false;
+            }, 150), "the battle did not end: " + moves + " moves of this device, turn " + (game == null ? -1 : game.TurnCount) + " " + BattleState.CurrentState + "\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()) + "\nOTHER:\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
+            return game;
+        }
+
         /// <summary>A move the game's own AI chooses for a side: the card's uqid, its column and row.</summary>
         internal static PlaceRsvCommand Choose(GameMaster game, Region region)
         {
@@ -436,73 +510,7 @@ namespace ReversiD.Tests
                 }, 40), "the other device's stamp palette never opened:\n" + other.Log);
                 other.Tap("btn_3");
 
-                // Each side's moves: this device's by a touch on its backstage card and a finger on
-                // the cell; the other's the same way through its input, the move its own AI would
-                // choose, worked out on this device's copy of the shared board.
-                GameMaster game = null;
-                int tries = 0, moves = 0, sentTurn = -1;
-                DateTime asked = DateTime.MinValue, sentAt = DateTime.MinValue;
-                Assert.True(Game.RunUntil(() => {
-                    game = QuestBattleTests.CurrentGame() ?? game;
-                    if (BattleState.CurrentState is BattleEndState) { return true; }
-                    if (game == null) { return false; }
-                    var mine = BattleState.CurrentState as PlayersTurnState;
-                    var theirs = BattleState.CurrentState as OpponentsTurnState;
-                    var pass = Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_"));
-                    if ((mine != null || theirs != null) && pass != null)
-                    {
-                        // A side with no cell to go to: the turn's pass dialog, on either side's turn.
-                        Stage.Tap(pass);
-                        Game.RunFor(0.5);
-                    }
-                    else if (mine != null && mine.EnableInteraction)
-                    {
-                        Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
-                        var choice = Choose(game, game.PlayersRegion);
-                        var card = PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId);
-                        Assert.True(card != null, "no touch area holds the backstage card " + choice.UqId);
-                        TouchManager.Tap(card.gameObject);
-                        Game.RunFor(0.2);
-                        Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
-                        Game.RunFor(0.5);
-                        if (!mine.EnableInteraction) { moves++; tries = 0; }
-                    }
-                    else if (theirs != null)
-                    {
-                        // The other device's turn. Its pass dialog (no cell to go to, as its own
-                        // board has it) is tapped away.
-                        if ((DateTime.UtcNow - asked).TotalSeconds > 1)
-                        {
-                            asked = DateTime.UtcNow;
-                            var button = other.ShownStartingWith("AlertButton_");
-                            if (button != null)
-                            {
-                                other.Send("tap " + button);
-                                other.Forget();
-                                return false;
-                            }
-                        }
-                        // Its move (its card slot and the cell: the same board both sides) once it
-                        // may move, i.e. this device waits for its placed piece; again when none
-                        // came in 2 s.
-                        if (!WaitsForTheOpponentsMove() || (sentTurn == game.TurnCount && (DateTime.UtcNow - sentAt).TotalSeconds < 2)) { return false; }
-                        Assert.True(++tries <= 10, "the other device made no move at turn " + game.TurnCount + ":\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
-                        var choice = Choose(game, game.OpponentsRegion);
-                        Assert.True(choice.Col >= 0 && choice.Row >= 0 && !string.IsNullOrEmpty(choice.UqId), "no move for the other device at turn " + game.TurnCount);
-                        other.Send("wait 0.1");
-                        other.Send("touch BackStagePiece" + OpponentsSlot(choice.UqId, tries));
-                        other.Send("wait 0.2");
-                        other.Send("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
-                        other.Forget();
-                        sentTurn = game.TurnCount;
-                        sentAt = DateTime.UtcNow;
-                    }
-                    else
-                    {
-                        tries = 0;
-                    }
-                    return false;
-                }, 150), "the battle did not end: " + moves + " moves of this device, turn " + (game == null ? -1 : game.TurnCount) + " " + BattleState.CurrentState + "\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()) + "\nOTHER:\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
+                var game = PlayBothSides(other);
                 Assert.Contains(game.BattleRecords.BattleStamps, r => r.StampId == stamps[3]["stamp_id"].Value);
 
                 // This side's result is what the HP left give; each side registers its own, the

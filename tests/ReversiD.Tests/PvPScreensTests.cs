@@ -144,61 +144,7 @@ namespace ReversiD.Tests
                 }
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
 
-                GameMaster game = null;
-                int tries = 0, sentTurn = -1;
-                DateTime asked = DateTime.MinValue, sentAt = DateTime.MinValue;
-                Assert.True(Game.RunUntil(() => {
-                    game = QuestBattleTests.CurrentGame() ?? game;
-                    if (BattleState.CurrentState is BattleEndState) { return true; }
-                    if (game == null) { return false; }
-                    var mine = BattleState.CurrentState as PlayersTurnState;
-                    var theirs = BattleState.CurrentState as OpponentsTurnState;
-                    var pass = Stage.VisibleNames().FirstOrDefault(n => n.StartsWith("AlertButton_"));
-                    if ((mine != null || theirs != null) && pass != null)
-                    {
-                        Stage.Tap(pass);
-                        Game.RunFor(0.5);
-                    }
-                    else if (mine != null && mine.EnableInteraction)
-                    {
-                        Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
-                        var choice = PvPJobsTests.Choose(game, game.PlayersRegion);
-                        TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject);
-                        Game.RunFor(0.2);
-                        Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
-                        Game.RunFor(0.5);
-                        if (!mine.EnableInteraction) { tries = 0; }
-                    }
-                    else if (theirs != null)
-                    {
-                        if ((DateTime.UtcNow - asked).TotalSeconds > 1)
-                        {
-                            asked = DateTime.UtcNow;
-                            var button = other.ShownStartingWith("AlertButton_");
-                            if (button != null)
-                            {
-                                other.Send("tap " + button);
-                                other.Forget();
-                                return false;
-                            }
-                        }
-                        if (!PvPJobsTests.WaitsForTheOpponentsMove() || (sentTurn == game.TurnCount && (DateTime.UtcNow - sentAt).TotalSeconds < 2)) { return false; }
-                        Assert.True(++tries <= 10, "the other device made no move at turn " + game.TurnCount + ":\n" + other.Log);
-                        var choice = PvPJobsTests.Choose(game, game.OpponentsRegion);
-                        other.Send("wait 0.1");
-                        other.Send("touch BackStagePiece" + PvPJobsTests.OpponentsSlot(choice.UqId, tries));
-                        other.Send("wait 0.2");
-                        other.Send("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
-                        other.Forget();
-                        sentTurn = game.TurnCount;
-                        sentAt = DateTime.UtcNow;
-                    }
-                    else
-                    {
-                        tries = 0;
-                    }
-                    return false;
-                }, 150), "the battle did not end at turn " + (game == null ? -1 : game.TurnCount) + "\n" + Game.Texts + "\nOTHER:\n" + other.Log);
+                PvPJobsTests.PlayBothSides(other);
 
                 // The class match's result screen of the battle, as the promotion match's.
                 Assert.True(Game.RunUntil(() => Stage.all.Any(st => Descendants(st).Any(d => d is PromotionMatchResultView)), 60), "no promotion match result:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));

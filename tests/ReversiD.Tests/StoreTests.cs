@@ -23,8 +23,7 @@ namespace ReversiD.Tests
             Assert.All(Enumerable.Range(0, list.Count), i => Assert.Contains(list[i].Id, onSale));
             try
             {
-                // A web page a test before left open is closed (once it has loaded); the tab bar takes taps once the home has settled.
-                if (Game.Names().Contains("WebViewFooter")) { if (WebViewObject.Shown != null) { WebViewObject.Shown.CallFromPage("hideIndicator"); } Game.Tap("close_btn"); Game.RunFor(1); }
+                // The tab bar takes taps once the home has settled.
                 Assert.True(Game.RunUntil(() => { Stage.Tap("TAB_SHOP"); Game.RunFor(1); return Game.Names().Contains("purchase_btn"); }, 30), string.Join(", ", Game.Names()));
                 Game.Tap("purchase_btn");
                 // The purchase screen lists the two products, each a cell (over the shop's own purchase_btn).
