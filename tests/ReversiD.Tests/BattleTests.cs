@@ -50,6 +50,8 @@ namespace ReversiD.Tests
 
         private static GameMaster NewGame(int playerAtk, int enemyAtk)
         {
+            // A quest's battle, whatever battle a test before played (the tests share one game).
+            EvdeMex.App.ReversiD.Common.Models.ApplicationSettings.GameMode = GameMode.QUEST;
             SixBySixBoard();
             var gm = new GameMaster();
             gm.Initialize(Deck("p", 1, 500, playerAtk), Deck("e", BattleDeck.ENEMY_DECK_ID, 500, enemyAtk), "0");

@@ -4,6 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using EvdeMex.App.ReversiD;
+using EvdeMex.App.ReversiD.Alerts;
+using EvdeMex.App.ReversiD.Battles;
+using EvdeMex.App.ReversiD.Battles.Models;
+using EvdeMex.App.ReversiD.Bridge;
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Main.Models;
+using EvdeMex.App.ReversiD.PvPs;
+using EvdeMex.App.ReversiD.Utils;
+using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using SimpleJSON;
 using UnityEngine;
@@ -53,10 +62,9 @@ namespace ReversiD.Tests
         public static void StartAtHome(bool closePopups = true)
         {
             Start();
-            if (SceneManager.GetSceneByName("Main").IsValid())
+            if (SceneManager.GetSceneByName("Main").IsValid() || SceneManager.GetSceneByName("BattleMain").IsValid())
             {
-                // A web page a test before left open (the tests share one game) is closed once loaded.
-                RunUntil(() => { if (!Names().Contains("WebViewFooter")) { return true; } if (WebViewObject.Shown != null) { WebViewObject.Shown.CallFromPage("hideIndicator"); } Stage.Tap("close_btn"); RunFor(1); return false; }, 15);
+                Home();
                 return;
             }
             Assert.True(RunUntil(() => Stage.VisibleNames().Contains("start_btn")), "the title screen shows no start button");
@@ -72,9 +80,104 @@ namespace ReversiD.Tests
             var clock = Stopwatch.StartNew();
             while (clock.Elapsed.TotalSeconds < 60 && (RunUntil(() => Popup() != null, 3) || !inbox))
             {
-                if (Popup() != null) { Stage.Tap(Popup()); }
+                ClosePopup();
                 RunFor(0.5);
             }
+        }
+
+        /// <summary>
+        /// The home, settled, with nothing left over it that a test before left (the tests share one game):
+        /// out of a battle and no PvP battle of this side to resume (LeaveBattle), a web page closed once
+        /// loaded, an alert closed by its closing button, a modal or pushed screen closed, the battle tab's
+        /// top shown, and its screen no longer locked.
+        /// </summary>
+        private static void Home()
+        {
+            LeaveBattle();
+            Assert.True(RunUntil(() => {
+                var names = Names();
+                if (names.Contains("WebViewFooter"))
+                {
+                    if (WebViewObject.Shown != null) { WebViewObject.Shown.CallFromPage("hideIndicator"); }
+                    Stage.Tap("close_btn");
+                    RunFor(1);
+                    return false;
+                }
+                if (Locked(null)) { return false; }
+                if (ClosePopup()) { RunFor(1); return false; }
+                var step = new[] { "ModalCloseButtonBackable", "close_btn", "cancel_btn", "back_btn" }.FirstOrDefault(names.Contains);
+                // The home's view of a battle status asked before (a PvP battle's cool time or result to see) is left for a new home.
+                if (step == null && (names.Contains("AIBattle") || names.Contains("AIBattleEnd"))) { step = "TAB_MENU"; }
+                if (step == null && names.Contains("VSCPUButton")) { return true; }
+                Stage.Tap(step ?? "TAB_PVP_BATTLE");
+                RunFor(1);
+                return false;
+            }, 60), "not at home: " + string.Join(", ", Names()) + "\n" + Texts);
+        }
+
+        /// <summary>
+        /// Out of a battle a test before left (its snapshots deleted, as a battle's end does, so none is
+        /// resumed), on the Main scene; no PvP battle of this side unregistered on the server (a battle of
+        /// this side a test left: its result registered here, a loss), and the battle status asked anew.
+        /// </summary>
+        public static void LeaveBattle()
+        {
+            if (SceneManager.GetSceneByName("BattleMain").IsValid())
+            {
+                BattleSnapShoot.DeletePvPSnapShoot();
+                BattleSnapShoot.DeleteQuestSnapShoot();
+                PvP.Instance.Destroy();
+                ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                Assert.True(RunUntil(() => SceneManager.GetSceneByName("Main").IsValid() && Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30), "no Main scene after the battle:\n" + Texts);
+            }
+            var left = Ask("/pvpbattle/penaltycheck")["data"];
+            if (left["pvp_battle_no"] != null)
+            {
+                Assert.True(left["status"].Value != "penalty", "a PvP battle this side left first, under penalty: " + left.ToString());
+                bool registered = false;
+                var regist = new PvPBattleRegistAPI(UserManager.Instance.Session);
+                regist.RegisterCallback((s, result) => registered = true, (s, e) => registered = true);
+                regist.Send(left["pvp_battle_no"].Value, BattleResult.LOSE, false, 0, 0, 0, false, null, null);
+                Assert.True(RunUntil(() => registered, 10), "the PvP battle left not registered");
+            }
+            BattleSnapShoot.DeletePvPSnapShoot();
+            BattleMain.PvPSnapShoot = null;
+            BattleTransition.Instance.ResetStatus();
+        }
+
+        /// <summary>The topmost shown alert button that closes its alert (關閉, 取消, 否: not one that leads on, such as a battle's 觀看結果), or null.</summary>
+        private static AlertButton ClosingButton(DisplayObjectContainer container)
+        {
+            for (int i = container.visible ? container.numChildren - 1 : -1; i >= 0; i--)
+            {
+                var child = container.getChildAt(i);
+                var button = child as AlertButton;
+                if (button != null && button.visible && new[] { "關閉", "取消", "否" }.Contains(button.LabelName)) { return button; }
+                if (child is DisplayObjectContainer && (button = ClosingButton((DisplayObjectContainer)child)) != null) { return button; }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Whether a stage lock (a screen still coming in, an answer awaited) lies over that object (else
+        /// over any stage): a tap there goes to the lock's cover and is lost. Parts of the lock itself are not under it.
+        /// </summary>
+        private static bool Locked(DisplayObject target)
+        {
+            for (var p = target; p != null; p = p.parent) { if (p is StageLockView) { return false; } }
+            var stages = Stage.all.ToList();
+            return stages.Skip(target == null || target.stage == null ? 0 : Math.Max(0, stages.IndexOf(target.stage))).Any(ApplicationUtils.LockedStage);
+        }
+
+        /// <summary>Closes the popup shown as a person would: an alert by its closing button (not one that leads on,
+        /// such as a PvP battle's 觀看結果), else by its button; the login bonus by a tap. False if none shows.</summary>
+        private static bool ClosePopup()
+        {
+            var popup = Popup();
+            if (popup == null) { return false; }
+            var closing = popup == "DailyLoginBonusView" ? null : Stage.all.Reverse().Select(ClosingButton).FirstOrDefault(b => b != null);
+            if (closing != null) { Stage.Tap(closing); } else { Stage.Tap(popup); }
+            return true;
         }
 
         private static string Popup()
@@ -103,6 +206,8 @@ namespace ReversiD.Tests
         /// <summary>Taps the visible display object (else clicks the active uGUI Button) of that name, then lets the screen settle a little.</summary>
         public static void Tap(string name)
         {
+            // A screen still coming in (its stage locked) takes no tap: made once the lock is gone.
+            RunUntil(() => { var target = Stage.Find(name); return target == null || !Locked(target); }, 30);
             Assert.True(Stage.Tap(name) != null || Player.Program.ClickButton(name), "no visible '" + name + "' among: " + string.Join(", ", Names()));
             RunFor(0.5);
         }
@@ -138,8 +243,7 @@ namespace ReversiD.Tests
         public static void ClosePopupsUntil(string name)
         {
             RunUntil(() => {
-                var pop = Popup();
-                if (pop != null) { Stage.Tap(pop); RunFor(0.5); }
+                if (ClosePopup()) { RunFor(0.5); }
                 return Names().Contains(name);
             });
         }

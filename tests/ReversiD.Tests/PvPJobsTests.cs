@@ -557,11 +557,7 @@ namespace ReversiD.Tests
                         return !SceneManager.GetSceneByName("BattleMain").IsValid();
                     }, 30);
                 }
-                if (SceneManager.GetSceneByName("BattleMain").IsValid())
-                {
-                    BattleSnapShoot.DeletePvPSnapShoot();
-                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
-                }
+                Game.LeaveBattle();
                 Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
             }
             Game.Tap("TAB_PVP_BATTLE");

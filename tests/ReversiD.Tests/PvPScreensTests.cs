@@ -100,12 +100,8 @@ namespace ReversiD.Tests
                 GameServer.Server.Requested -= asked;
                 GameServer.Server.Replied -= answered;
                 other.Dispose();
-                if (SceneManager.GetSceneByName("BattleMain").IsValid())
-                {
-                    BattleSnapShoot.DeletePvPSnapShoot();
-                    PvP.Instance.Destroy();
-                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
-                }
+                // Out of the battle, with no battle of this side left to resume.
+                Game.LeaveBattle();
                 Game.RunUntil(() => {
                     var names = Stage.VisibleNames();
                     if (names.Contains("VSCPUButton") && !names.Contains("SelectDeckViewFooter") && !names.Contains("back_btn")) { return true; }
@@ -160,11 +156,7 @@ namespace ReversiD.Tests
                         return !SceneManager.GetSceneByName("BattleMain").IsValid();
                     }, 30);
                 }
-                if (SceneManager.GetSceneByName("BattleMain").IsValid())
-                {
-                    BattleSnapShoot.DeletePvPSnapShoot();
-                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
-                }
+                Game.LeaveBattle();
                 Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
                 Game.Tap("TAB_PVP_BATTLE");
             }
