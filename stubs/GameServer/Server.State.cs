@@ -2,7 +2,8 @@
 // user's state (the collections that Kept() names) is written to <state folder>/state.json after each
 // request and read back when a server starts on the same folder (Server.Start's stateDir; none: kept in
 // memory only). And each user's currencies (gold, VC, event, battle and reverse coins, Othelloto
-// tickets, the box's card count), first as the data files give them.
+// tickets), first as the data files give them; the box's card counts (curr_normal_card, curr_reinforce_card)
+// are those of the cards the user keeps (the box less the cards used or sold).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,13 +18,20 @@ namespace GameServer
     {
         private const string STATE_FILE = "state.json";
         // The user's currencies as the replies name them (X, X_before, X_after).
-        private static readonly string[] CURRENCIES = { "gold", "vc", "event_coin", "battle_coin", "reverse_coin", "othelloto_ticket", "curr_normal_card" };
+        private static readonly string[] CURRENCIES = { "gold", "vc", "event_coin", "battle_coin", "reverse_coin", "othelloto_ticket" };
+        private const int REINFORCE_CARD_TYPE = 1;
 
         private string mStateFile;
         // Each user's currencies ("user currency"), evolution items ("user evoitem_id") and event-shop goods bought ("user goods_id").
         private readonly Dictionary<string, double> mWallets = new Dictionary<string, double>();
         private readonly Dictionary<string, int> mEvoItems = new Dictionary<string, int>();
         private readonly Dictionary<string, int> mGoodsBought = new Dictionary<string, int>();
+        // Cards used (power-up, evolution materials) or sold ("user card_uqid"), each user's favourites (card_uqids),
+        // helpers ("user element": card_uqid) and gacha draws of a day ("user gacha_id yyyyMMdd").
+        private readonly HashSet<string> mGone = new HashSet<string>();
+        private readonly Dictionary<string, JSONNode> mFavorites = new Dictionary<string, JSONNode>();
+        private readonly Dictionary<string, string> mHelpers = new Dictionary<string, string>();
+        private readonly Dictionary<string, int> mDraws = new Dictionary<string, int>();
 
         /// <summary>
         /// The per-user state kept across restarts, each collection under its name: a further one
@@ -50,6 +58,10 @@ namespace GameServer
                 { "wallets", mWallets },
                 { "evoItems", mEvoItems },
                 { "goodsBought", mGoodsBought },
+                { "gone", mGone },
+                { "favorites", mFavorites },
+                { "helpers", mHelpers },
+                { "draws", mDraws },
                 { "friends", mFriends },
                 { "friendRequests", mFriendRequests },
                 { "ownFriends", mOwnFriends },
@@ -186,8 +198,9 @@ namespace GameServer
         /// <summary>
         /// Before a reply is made: each X_before of a currency is what the user has, its X_after that
         /// plus the data file's change (a path that reckons its own change sets X_after again).
+        /// Gives the box's card counts before the request (see CardCounts).
         /// </summary>
-        private void CurrenciesBefore(string me, JSONNode data)
+        private int[] CurrenciesBefore(string me, JSONNode data)
         {
             foreach (string currency in CURRENCIES)
             {
@@ -196,13 +209,45 @@ namespace GameServer
                 data[currency + "_before"].AsDouble = Has(me, currency);
                 data[currency + "_after"].AsDouble = Has(me, currency) + change;
             }
+            return CardCounts(me);
+        }
+
+        /// <summary>
+        /// The user's card box: deck/list's (the box given), a card received (evolved, powered up) instead of the given one, then the others
+        /// received (drawn, bought, given, evolved, powered up); the cards used or sold are gone.
+        /// </summary>
+        private List<JSONNode> Box(string user, JSONNode given)
+        {
+            var box = new List<JSONNode>();
+            var listed = new HashSet<string>();
+            foreach (JSONNode card in given.Childs)
+            {
+                JSONNode received;
+                listed.Add(card["card_uqid"].Value);
+                if (mGone.Contains(user + " " + card["card_uqid"].Value)) { continue; }
+                box.Add(mReceived.TryGetValue(user + " " + card["card_uqid"].Value, out received) ? JSON.Parse(received.ToString()) : card);
+            }
+            foreach (var received in mReceived)
+            {
+                if (received.Key.StartsWith(user + " ", StringComparison.Ordinal) && !listed.Contains(received.Value["card_uqid"].Value) && !mGone.Contains(received.Key)) { box.Add(JSON.Parse(received.Value.ToString())); }
+            }
+            return box;
+        }
+
+        /// <summary>The user's normal and reinforce cards, as many as the box holds.</summary>
+        private int[] CardCounts(string user)
+        {
+            var counts = new int[2];
+            foreach (JSONNode card in Box(user, DataFile("deck/list")["card_box"]["card"])) { counts[card["card_type"].AsInt == REINFORCE_CARD_TYPE ? 1 : 0]++; }
+            return counts;
         }
 
         /// <summary>
         /// After: the user has each X_after from now on; one below nothing is a spend the user can't
-        /// pay (its status, nothing kept). The replies that tell what the user has tell it.
+        /// pay (its status, nothing kept). The replies that tell what the user has tell it; a reply that
+        /// tells the box's card counts, or changes them, tells them before (cards) and after.
         /// </summary>
-        private string CurrenciesAfter(string path, string me, JSONNode data)
+        private string CurrenciesAfter(string path, string me, JSONNode data, int[] cards)
         {
             foreach (string currency in CURRENCIES)
             {
@@ -211,6 +256,17 @@ namespace GameServer
             foreach (string currency in CURRENCIES)
             {
                 if (data[currency + "_before"] != null) { mWallets[me + " " + currency] = data[currency + "_after"].AsDouble; }
+            }
+            int[] now = CardCounts(me);
+            string[] kinds = { "curr_normal_card", "curr_reinforce_card" };
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                if (data[kinds[i] + "_before"] != null || now[0] != cards[0] || now[1] != cards[1])
+                {
+                    data[kinds[i] + "_before"].AsInt = cards[i];
+                    data[kinds[i] + "_after"].AsInt = now[i];
+                }
+                if (path == "/member/getuserdata") { data[kinds[i]].AsInt = now[i]; }
             }
             switch (path)
             {

@@ -61,6 +61,8 @@ namespace GameServer
         private const string BATTLE_NO_PREFIX = "pvp-";
         private const int MISSION_ACHIEVED = 2;
         private const int MISSION_REWARDED = 3;
+        // The helper's elements as /cardbox/sethelper numbers them (1, 2, 3) and the user data names them.
+        private static readonly string[] HELPER_ELEMENTS = { "god", "evil", "dragon" };
         // Each user's state, keyed by the user id (with " " and the item's id where one user has many).
         private readonly Dictionary<string, JSONNode> mReceived = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, string> mPasscodes = new Dictionary<string, string>();
@@ -275,7 +277,7 @@ namespace GameServer
                 {
                     me = session.Substring(SESSION_PREFIX.Length);
                 }
-                CurrenciesBefore(me, data);
+                int[] counts = CurrenciesBefore(me, data);
                 if (path.StartsWith(CUSTOM_BATTLE_ROOT, StringComparison.Ordinal))
                 {
                     string error = CustomBattle(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
@@ -324,6 +326,32 @@ namespace GameServer
                         Profile(me, data);
                         if (me != null && mTutorials.ContainsKey(me)) { data["tutorial_status"] = mTutorials[me]; }
                         if (mNewsRead.Contains(me ?? string.Empty)) { data["summary"]["news_update"].AsBool = false; }
+                        {
+                            // The favourites and helpers the user set, of the cards still in the box.
+                            JSONNode favorites;
+                            if (mFavorites.TryGetValue(me ?? string.Empty, out favorites))
+                            {
+                                var cards = new JSONArray();
+                                foreach (JSONNode uqid in favorites.Childs)
+                                {
+                                    JSONNode card = BoxCard(uqid.Value, me);
+                                    if (card != null) { cards.Add(card); }
+                                }
+                                data["favorite"] = cards;
+                            }
+                            foreach (string element in HELPER_ELEMENTS)
+                            {
+                                string uqid;
+                                JSONNode card = mHelpers.TryGetValue(me + " " + element, out uqid) ? BoxCard(uqid, me) : null;
+                                if (card != null) { data["helper"][element] = card; }
+                            }
+                        }
+                        break;
+                    case "/cardbox/setfavorite":
+                        mFavorites[me ?? string.Empty] = JSON.Parse(requestNode["data"]["favorite_card_uqid"].ToString());
+                        break;
+                    case "/cardbox/sethelper":
+                        mHelpers[me + " " + HELPER_ELEMENTS[requestNode["data"]["element"].AsInt - 1]] = requestNode["data"]["card_uqid"].Value;
                         break;
                     case "/news/check":
                         mNewsRead.Add(me ?? string.Empty);
@@ -388,6 +416,8 @@ namespace GameServer
                             {
                                 gacha["login_eleven_free_count"].AsInt = Math.Max(0, gacha["login_eleven_free_count"].AsInt - used);
                             }
+                            // The draws the user made today.
+                            if (gacha["today_times"] != null && mDraws.TryGetValue(me + " " + gacha["gacha_id"].Value + " " + Today(), out used)) { gacha["today_times"].AsInt = used; }
                         }
                         break;
                     case "/member/tutorialprogress":
@@ -421,6 +451,7 @@ namespace GameServer
                         foreach (var type in ((JSONClass)data).Keys)
                         {
                             foreach (JSONNode mission in data[type]["mission"].Childs) { MissionState(me, type, mission); }
+                            data[type]["badge"].AsInt = Rewards(me, type);
                         }
                         break;
                     case "/mission/clearmission":
@@ -468,19 +499,15 @@ namespace GameServer
                     case "/deck/list":
                     case "/cardbox/list":
                         {
-                            // The box as the user has it: the cards received (drawn, bought, given, evolved) over the file's, then the others.
-                            JSONNode box = path == "/deck/list" ? data["card_box"]["card"] : data["card"];
-                            var listed = new HashSet<string>();
-                            foreach (JSONNode card in box.Childs)
+                            // The box as the user has it (Box); the decks without the cards used or sold.
+                            var box = new JSONArray();
+                            foreach (JSONNode card in Box(me, path == "/deck/list" ? data["card_box"]["card"] : data["card"])) { box.Add(card); }
+                            if (path == "/deck/list") { data["card_box"]["card"] = box; } else { data["card"] = box; }
+                            foreach (JSONNode deck in data["deck"]["list"].Childs)
                             {
-                                JSONNode received;
-                                listed.Add(card["card_uqid"].Value);
-                                if (!mReceived.TryGetValue(me + " " + card["card_uqid"].Value, out received)) { continue; }
-                                foreach (var key in ((JSONClass)received).Keys) { card[key] = JSON.Parse(received[key].ToString()); }
-                            }
-                            foreach (var received in mReceived)
-                            {
-                                if (received.Key.StartsWith(me + " ", StringComparison.Ordinal) && !listed.Contains(received.Value["card_uqid"].Value)) { box.Add(JSON.Parse(received.Value.ToString())); }
+                                var kept = new JSONArray();
+                                foreach (JSONNode uqid in deck["card_uqid"].Childs) { if (!mGone.Contains(me + " " + uqid.Value)) { kept.Add(uqid); } }
+                                deck["card_uqid"] = kept;
                             }
                         }
                         foreach (JSONNode card in (path == "/deck/list" ? data["card_box"]["card"] : data["card"]).Childs)
@@ -511,6 +538,11 @@ namespace GameServer
                                 if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { waiting++; }
                             }
                             data["gift_box"]["badge"].AsInt = waiting;
+                            // The mission badge: the rewards still to receive; the Othelloto tickets the user has.
+                            int rewards = 0;
+                            foreach (var type in ((JSONClass)DataFile("mission/list")).Keys) { rewards += Rewards(me, type); }
+                            data["mission"]["badge"].AsInt = rewards;
+                            data["othelloto"]["othelloto_ticket"].AsDouble = Has(me, "othelloto_ticket");
                             // The cup result is told once, at the user's first home after its first play.
                             FirstPlayStatus playing;
                             bool firstPlay = me != null && mFirstPlay.TryGetValue(me, out playing) && playing != FirstPlayStatus.COMPLETED;
@@ -553,6 +585,15 @@ namespace GameServer
                                 if (path == "/giftbox/receive" ? gift["gift_id"].Value == request["gift_id"].Value : gift["reward_type"].Value != request["exclude"].Value) { taken.Add(gift); }
                             }
                             if (path == "/giftbox/receive" && taken.Count == 0) { return "errors.receivegift.nosuchgiftid"; }
+                            if (path == "/giftbox/receiveall")
+                            {
+                                // What was taken (at most the count asked); nothing taken: no message, the game shows the box as it is.
+                                int left = 0;
+                                foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs) { if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { left++; } }
+                                if (request["count"].AsInt > 0 && taken.Count > request["count"].AsInt) { taken.RemoveRange(request["count"].AsInt, taken.Count - request["count"].AsInt); }
+                                if (taken.Count == 0) { data.Remove("title"); data.Remove("message"); }
+                                else if (taken.Count < left) { data["message"] = "已領取" + taken.Count + "件禮物。"; }
+                            }
                             var keys = new List<string>(((JSONClass)data).Keys);
                             foreach (string key in keys)
                             {
@@ -653,9 +694,13 @@ namespace GameServer
                             data[coin + "_before"].AsDouble = Has(me, coin);
                             data[coin + "_after"].AsDouble = Has(me, coin) - price;
                             if (coin == "event_coin") { data["event_coin_id"] = requestNode["data"]["event_coin_id"].Value; }
-                            data["curr_normal_card_before"].AsDouble = Has(me, "curr_normal_card");
-                            data["curr_normal_card_after"].AsDouble = Has(me, "curr_normal_card") + data["card"].Count;
                             Receive(me, data["card"]);
+                            {
+                                int drawn;
+                                string day = me + " " + requestNode["data"]["gacha_id"].Value + " " + Today();
+                                mDraws.TryGetValue(day, out drawn);
+                                mDraws[day] = drawn + Math.Max(times, 1);
+                            }
                             if (path == "/gacha/vc" && times == 10 && requestNode["data"]["vc_count"].AsInt == 0)
                             {
                                 // A free 10-draw: one of the login free draws used.
@@ -688,7 +733,16 @@ namespace GameServer
                                     mEvoItems[me + " " + item["evoitem_id"].Value] = EvoItems(me, item["evoitem_id"].Value) - item["need_count"].AsInt;
                                 }
                             }
-                            mReceived[me + " " + request["base_card_uqid"].Value] = JSON.Parse(data.ToString());
+                            // It keeps the base card's kind and box fields; it evolves further only as the card data gives it; the materials are used.
+                            JSONNode card = BoxCard(request["base_card_uqid"].Value, me) ?? new JSONClass();
+                            JSONNode master = CardMaster(data["card_id"].Value);
+                            foreach (var key in ((JSONClass)data).Keys) { if (key != "card_type") { card[key] = data[key]; } }
+                            card["can_evolution_type"] = master["can_evolution_type"] != null ? master["can_evolution_type"] : new JSONArray();
+                            card.Remove("evolution_card");
+                            if (master["evolution_card"] != null) { card["evolution_card"] = master["evolution_card"]; }
+                            foreach (var key in ((JSONClass)card).Keys) { data[key] = card[key]; }
+                            mReceived[me + " " + request["base_card_uqid"].Value] = JSON.Parse(card.ToString());
+                            foreach (JSONNode uqid in request["material_card_uqid"].Childs) { mGone.Add(me + " " + uqid.Value); }
                         }
                         break;
                     case "/evoitembox/list":
@@ -712,17 +766,24 @@ namespace GameServer
                         break;
                     case "/othelloto/spin":
                         {
-                            // One of the current grade's cards (the spin file's, the grade's added and raised ones) for the grade's price in tickets, put in the box.
+                            // One of the current grade's cards (the spin file's that no other grade lists, the grade's added and raised ones) for the grade's price in tickets, put in the box.
                             JSONNode list = DataFile("othelloto/list");
-                            var cards = new List<JSONNode>(data["card"].Childs);
+                            var cards = new List<JSONNode>();
+                            var others = new HashSet<string>();
                             double price = 0;
                             foreach (JSONNode grade in list["grade_list"].Childs)
                             {
-                                if (grade["grade"].Value != list["gacha"]["grade"].Value) { continue; }
+                                var graded = new List<JSONNode>(grade["add_card"].Childs);
+                                graded.AddRange(grade["up_card"].Childs);
+                                if (grade["grade"].Value != list["gacha"]["grade"].Value)
+                                {
+                                    foreach (JSONNode card in graded) { others.Add(card["card_id"].Value); }
+                                    continue;
+                                }
                                 price = grade["price"].AsDouble;
-                                cards.AddRange(grade["add_card"].Childs);
-                                cards.AddRange(grade["up_card"].Childs);
+                                cards.AddRange(graded);
                             }
+                            foreach (JSONNode card in data["card"].Childs) { if (!others.Contains(card["card_id"].Value)) { cards.Add(card); } }
                             if (price > Has(me, "othelloto_ticket")) { return Short(path, "othelloto_ticket"); }
                             var drawn = new JSONArray();
                             drawn.Add(JSON.Parse(cards[mRandom.Next(cards.Count)].ToString()));
@@ -730,8 +791,6 @@ namespace GameServer
                             data["othelloto_ticket_before"].AsDouble = Has(me, "othelloto_ticket");
                             data["othelloto_ticket_after"].AsDouble = Has(me, "othelloto_ticket") - price;
                             data["othelloto_ticket"].AsDouble = Has(me, "othelloto_ticket") - price;
-                            data["curr_normal_card_before"].AsDouble = Has(me, "curr_normal_card");
-                            data["curr_normal_card_after"].AsDouble = Has(me, "curr_normal_card") + 1;
                             Receive(me, drawn);
                         }
                         break;
@@ -748,7 +807,8 @@ namespace GameServer
                         break;
                     case "/cardbox/powerup":
                         {
-                            // The base card of the box with the exp and plus values the materials give.
+                            // The base card of the box with the exp and plus values the materials give, at the level the exp
+                            // table (powerupcheck's) gives that exp, with its HP and ATK (the card data's, from level 1 to the max's); the materials are used.
                             JSONNode request = requestNode["data"];
                             if (request["gold"].AsDouble > data["gold_before"].AsDouble) { return Short(path, "gold"); }
                             JSONNode card = BoxCard(request["base_card_uqid"].Value, me);
@@ -757,6 +817,13 @@ namespace GameServer
                                 data["exp_before"].AsInt = card["exp"].AsInt;
                                 card["exp"].AsInt += request["exp"].AsInt;
                                 data["exp_after"].AsInt = card["exp"].AsInt;
+                                foreach (string step in new[] { "before", "after" })
+                                {
+                                    if (step == "after") { Level(card); }
+                                    foreach (string key in new[] { "level", "hp", "attack", "exp_progress" }) { data[key + "_" + step] = card[key]; }
+                                }
+                                data["curr_level_exp"] = card["curr_level_exp"];
+                                data["next_level_exp"] = card["next_level_exp"];
                                 data["hp_plus_before"].AsInt = card["hp_plus"].AsInt;
                                 card["hp_plus"].AsInt += request["add_hp_plus"].AsInt;
                                 data["hp_plus_after"].AsInt = card["hp_plus"].AsInt;
@@ -767,6 +834,7 @@ namespace GameServer
                                 data["base_card_uqid"] = request["base_card_uqid"].Value;
                                 mReceived[me + " " + request["base_card_uqid"].Value] = JSON.Parse(card.ToString());
                             }
+                            foreach (JSONNode uqid in request["material_card_uqid"].Childs) { mGone.Add(me + " " + uqid.Value); }
                             data["gold_after"].AsDouble = data["gold_before"].AsDouble - request["gold"].AsDouble;
                         }
                         break;
@@ -783,6 +851,7 @@ namespace GameServer
                             {
                                 JSONNode card = BoxCard(uqid.Value, me);
                                 if (card != null) { gold += card["sale_price"].AsDouble; }
+                                mGone.Add(me + " " + uqid.Value);
                             }
                             data["gold_after"].AsDouble = gold;
                         }
@@ -1085,7 +1154,7 @@ namespace GameServer
                     if (next > status) { mFirstPlay[me] = status = next; }
                     data[FIRST_PLAY_KEY] = new JSONData((int)status);
                 }
-                return CurrenciesAfter(path, me, data);
+                return CurrenciesAfter(path, me, data, counts);
             }
         }
 
@@ -1170,6 +1239,40 @@ namespace GameServer
             return null;
         }
 
+        /// <summary>
+        /// Sets a card's level by its exp (the levels of powerupcheck's exp table that it has reached, to its max
+        /// level), the exp of that level and the next, its progress, and its HP and ATK: the card data's at level 1
+        /// (else the card's own) raised evenly to its max_hp and max_attack at the max level.
+        /// </summary>
+        private void Level(JSONNode card)
+        {
+            JSONNode table = DataFile("cardbox/powerupcheck")["exp_table"];
+            JSONNode master = CardMaster(card["card_id"].Value);
+            int max = Math.Max(1, card["max_level"].AsInt), level = 0;
+            while (level < Math.Min(max, table.Count) && table[level].AsInt <= card["exp"].AsInt) { level++; }
+            level = Math.Max(1, level);
+            double current = table[level - 1].AsDouble, next = level < Math.Min(max, table.Count) ? table[level].AsDouble : 0;
+            card["level"].AsInt = level;
+            card["curr_level_exp"] = current.ToString();
+            card["next_level_exp"] = next.ToString();
+            card["exp_progress"] = (next > current ? Math.Round((card["exp"].AsDouble - current) / (next - current), 3) : 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            foreach (string stat in new[] { "hp", "attack" })
+            {
+                double first = (master[stat] != null ? master[stat] : card[stat]).AsDouble;
+                card[stat].AsInt = (int)Math.Round(first + (card["max_" + stat].AsDouble - first) * (level - 1) / Math.Max(1, max - 1));
+            }
+        }
+
+        /// <summary>The card of the card data (common/getcarddata) with that card_id, or an empty object.</summary>
+        private JSONNode CardMaster(string cardId)
+        {
+            foreach (JSONNode card in DataFile("common/getcarddata")["card_master"].Childs)
+            {
+                if (card["card_id"].Value == cardId) { return card; }
+            }
+            return new JSONClass();
+        }
+
         /// <summary>Puts the name and comment the user has given over a user node.</summary>
         private void Profile(string user, JSONNode node)
         {
@@ -1197,6 +1300,18 @@ namespace GameServer
                 mission["status"].AsInt = state;
                 mission["cnt"].AsInt = mission["clear_cnt"].AsInt;
             }
+        }
+
+        /// <summary>The missions of mission/list's type whose reward the user has still to receive (achieved).</summary>
+        private int Rewards(string user, string type)
+        {
+            int rewards = 0;
+            foreach (JSONNode mission in DataFile("mission/list")[type]["mission"].Childs)
+            {
+                MissionState(user, type, mission);
+                if (mission["status"].AsInt == MISSION_ACHIEVED) { rewards++; }
+            }
+            return rewards;
         }
 
         /// <summary>Keeps the cards a user has drawn or bought, as their box now holds them (a card_uqid the user has already: one of its own).</summary>
@@ -1279,11 +1394,7 @@ namespace GameServer
                 return result;
             }
             string text = node.Value;
-            if (text == TODAY_MARK)
-            {
-                // The game's day ("yyyyMMdd"), as the client's own clock reckons it.
-                return new JSONData(DateTimeUtils.ToJapaneaseDateTime(Now()).ToString("yyyyMMdd"));
-            }
+            if (text == TODAY_MARK) { return new JSONData(Today()); }
             if (text != null && text.StartsWith(SERVER_MARK, StringComparison.Ordinal))
             {
                 return new JSONData(Url + text.Substring(SERVER_MARK.Length));
@@ -1337,6 +1448,12 @@ namespace GameServer
             double dLon = (b["lon"].AsDouble - a["lon"].AsDouble) * rad;
             double h = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(a["lat"].AsDouble * rad) * Math.Cos(b["lat"].AsDouble * rad) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
             return 2 * 6371000 * Math.Asin(Math.Min(1, Math.Sqrt(h)));
+        }
+
+        /// <summary>The game's day ("yyyyMMdd"), as the client's own clock reckons it.</summary>
+        private static string Today()
+        {
+            return DateTimeUtils.ToJapaneaseDateTime(Now()).ToString("yyyyMMdd");
         }
 
         private static double Now()
