@@ -2,9 +2,12 @@
 // made by /custombattle/create from the request (the creator is its promoter and first member),
 // found by /custombattle/searchid, /searchdetail (with the request's conditions) and /recommend,
 // joined by /custombattle/join, and started by its promoter (/custombattle/start ends its entry
-// term). /custombattle/info answers the asker's own room (or none), /infoupdate and /member its
-// members, /ranking its members ranked. The replies keep the data files' other fields; the rooms
-// live in memory.
+// term). /custombattle/info answers the asker's own room (or none) with its top 3 and a ticker line
+// for each member's entry, /infoupdate its members and, once it has started, its open message (the
+// members waiting in the entry term are taken to the battle), /member its members with their last
+// logins, /ranking its members ranked, /report the rooms the asker was in, /receiveprize the room's
+// prize once a member (its gold added to the user's). The replies keep the data files' other fields;
+// the rooms live in memory.
 using System;
 using System.Collections.Generic;
 using SimpleJSON;
@@ -24,6 +27,7 @@ namespace GameServer
             public JSONClass Area;
             public string Password;
             public readonly List<string> Members = new List<string>();
+            public readonly HashSet<string> PrizeTaken = new HashSet<string>();
         }
 
         private readonly List<Room> mRooms = new List<Room>();
@@ -87,6 +91,11 @@ namespace GameServer
                     {
                         Put(mine.Area, data);
                         if (mine.Members[0] == me && !string.IsNullOrEmpty(mine.Password)) { data["password"] = mine.Password; }
+                        JSONArray ranking = Ranking(mine, data["top_ranking"][0]), top = new JSONArray();
+                        for (int i = 0; i < Math.Min(3, ranking.Count); i++) { top.Add(ranking[i]); }
+                        data["top_ranking"] = top;
+                        data["ticker"] = Ticker(mine);
+                        if (mine.PrizeTaken.Contains(me)) { data["prize"]["level"].AsInt = 0; }
                     }
                     else
                     {
@@ -124,6 +133,40 @@ namespace GameServer
                 case "/custombattle/infoupdate":
                     if (asked == null) { return "errors.custombattle.nosuchid"; }
                     data["current_user_num"].AsInt = asked.Members.Count;
+                    if (asked.Area["schedule"][0]["to_time"].AsDouble < Now())
+                    {
+                        // The room has started: its open message takes the members waiting in the entry term to the battle.
+                        var open = new JSONClass();
+                        open["type"] = "custom_battle";
+                        open["status"] = "open";
+                        open["title"] = "大會開始";
+                        open["text"] = "「" + asked.Area["custom_battle_name"].Value + "」開始了。";
+                        data["message"].Add(open);
+                    }
+                    break;
+                case "/custombattle/tickerupdate":
+                    if (asked != null) { data["ticker"] = Ticker(asked); }
+                    break;
+                case "/custombattle/report":
+                    {
+                        // The rooms the asker was in, with the asker's standing.
+                        var rooms = new JSONArray();
+                        foreach (Room room in mRooms)
+                        {
+                            if (!room.Members.Contains(me)) { continue; }
+                            JSONNode listed = Listed(room, data["custom_battle"][0]);
+                            Put((JSONClass)Ranking(room, listed)[room.Members.IndexOf(me)], listed);
+                            rooms.Add(listed);
+                        }
+                        data["custom_battle"] = rooms;
+                    }
+                    break;
+                case "/custombattle/reportdetail":
+                    if (asked != null) { Put(asked.Area, data); }
+                    break;
+                case "/custombattle/receiveprize":
+                    // The prize of the asker's room, once: its gold is the user's from now on.
+                    if (mine == null || !mine.PrizeTaken.Add(me)) { data["gold_after"] = data["gold_before"]; }
                     break;
                 case "/custombattle/member":
                     if (asked != null)
@@ -134,20 +177,7 @@ namespace GameServer
                     }
                     break;
                 case "/custombattle/ranking":
-                    if (asked != null)
-                    {
-                        // The room's members in the order they entered, none with a battle played yet.
-                        var ranking = new JSONArray();
-                        foreach (string member in asked.Members)
-                        {
-                            JSONNode entry = JSON.Parse(data["ranking"][0].ToString());
-                            Put((JSONClass)UserNode(member), entry);
-                            foreach (string key in new[] { "win_cnt", "continuous_win_cnt", "play_cnt", "point" }) { entry[key].AsInt = 0; }
-                            entry["ranking"].AsInt = ranking.Count + 1;
-                            ranking.Add(entry);
-                        }
-                        data["ranking"] = ranking;
-                    }
+                    if (asked != null) { data["ranking"] = Ranking(asked, data["ranking"][0]); }
                     break;
                 case "/custombattle/start":
                     if (asked == null) { return "errors.custombattle.nosuchid"; }
@@ -177,6 +207,34 @@ namespace GameServer
                     break;
             }
             return null;
+        }
+
+        /// <summary>The room's members in the order they entered, none with a battle played yet, each over a copy of the template.</summary>
+        private JSONArray Ranking(Room room, JSONNode template)
+        {
+            var ranking = new JSONArray();
+            foreach (string member in room.Members)
+            {
+                JSONNode entry = JSON.Parse(template.ToString());
+                Put((JSONClass)UserNode(member), entry);
+                foreach (string key in new[] { "win_cnt", "continuous_win_cnt", "play_cnt", "point" }) { entry[key].AsInt = 0; }
+                entry["ranking"].AsInt = ranking.Count + 1;
+                ranking.Add(entry);
+            }
+            return ranking;
+        }
+
+        /// <summary>The room's ticker: a line for each member's entry.</summary>
+        private JSONArray Ticker(Room room)
+        {
+            var ticker = new JSONArray();
+            foreach (string member in room.Members)
+            {
+                var line = new JSONClass();
+                line["text"] = UserNode(member)["user_name"].Value + " 加入了大會";
+                ticker.Add(line);
+            }
+            return ticker;
         }
 
         private Room FindRoom(string id)
@@ -239,7 +297,7 @@ namespace GameServer
             return schedule;
         }
 
-        /// <summary>A user as a list of users shows one: the user data of member/getuserdata with the user's id.</summary>
+        /// <summary>A user as a list of users shows one: the user data of member/getuserdata with the user's id and last login.</summary>
         private JSONNode UserNode(string user)
         {
             JSONNode data = DataFile("member/getuserdata");
@@ -249,6 +307,8 @@ namespace GameServer
                 if (data[key] != null) { node[key] = data[key]; }
             }
             if (user != null) { node["user_id"] = user; node["user_uqid"] = UserUqid(user); }
+            double login;
+            if (user != null && mLastLogins.TryGetValue(user, out login)) { node["last_play_time"] = new JSONData(login); }
             Profile(user, node);
             return node;
         }

@@ -4,11 +4,11 @@
 // /friend/apply keeps a request to that user, /friend/requestlist lists the requests to the asker,
 // /friend/agree makes both friends, /friend/disagree drops the request and /friend/delete the
 // friendship; /friend/list and /pvpbattle/friend list the asker's friends (a user who has made or
-// deleted none gets the data files' lists as they stand; after the last delete the list is empty). An id
-// that no user has gets the status errors.uqid.invalid. Each user is answered in the shape of the path's
-// own data file, with its last login (its last /auth/session); a user with no request kept gets the data
-// file's requests. The friendships are kept with the users' state
-// (Server.State.cs).
+// deleted none gets the data files' lists as they stand, whose friends stay the user's until deleted;
+// after the last delete the list is empty). An id that no user has gets the status errors.uqid.invalid.
+// Each user is answered in the shape of the path's own data file, with its last login (its last
+// /auth/session); the request list holds only the requests kept. The friendships are kept with the
+// users' state (Server.State.cs).
 using System.Collections.Generic;
 using SimpleJSON;
 
@@ -67,7 +67,7 @@ namespace GameServer
                             entry["regist_time"] = new JSONData(double.Parse(kept.Value[2]));
                             requests.Add(entry);
                         }
-                        if (requests.Count > 0) { data["request"] = requests; }
+                        data["request"] = requests;
                     }
                     break;
                 case "/friend/agree":
@@ -81,8 +81,8 @@ namespace GameServer
                         {
                             mFriends.Add(me + " " + kept[0]);
                             mFriends.Add(kept[0] + " " + me);
-                            mOwnFriends.Add(me);
-                            mOwnFriends.Add(kept[0]);
+                            OwnFriends(me);
+                            OwnFriends(kept[0]);
                             data["curr_friend_before"].AsInt = before;
                             data["curr_friend_after"].AsInt = before + 1;
                         }
@@ -94,7 +94,7 @@ namespace GameServer
                         // A friend of the data file's list leaves a user who had only those with none.
                         string other = request["user_id"].Value;
                         if (me == null) { break; }
-                        mOwnFriends.Add(me);
+                        OwnFriends(me);
                         if (!mFriends.Contains(me + " " + other)) { break; }
                         int before = FriendsOf(me).Count;
                         mFriends.Remove(me + " " + other);
@@ -112,8 +112,10 @@ namespace GameServer
                         var list = new JSONArray();
                         foreach (string friend in friends)
                         {
-                            JSONNode entry = Copy(data[key][0]);
-                            AsUser(entry, friend, me);
+                            // A friend of the data file's list stays as the file gives it.
+                            JSONNode entry = null;
+                            foreach (JSONNode listed in data[key].Childs) { if (KnownUser(friend) == null && listed["user_id"].Value == friend) { entry = listed; } }
+                            if (entry == null) { AsUser(entry = Copy(data[key][0]), friend, me); }
                             list.Add(entry);
                         }
                         data[key] = list;
@@ -142,6 +144,13 @@ namespace GameServer
             return null;
         }
 
+        /// <summary>The user's friends are its own from now on: the data file's friends first.</summary>
+        private void OwnFriends(string user)
+        {
+            if (!mOwnFriends.Add(user)) { return; }
+            foreach (JSONNode listed in DataFile("friend/list")["friend"].Childs) { mFriends.Add(user + " " + listed["user_id"].Value); }
+        }
+
         /// <summary>The user's friends.</summary>
         private List<string> FriendsOf(string user)
         {
@@ -158,8 +167,6 @@ namespace GameServer
         {
             JSONNode node = UserNode(user);
             foreach (var key in ((JSONClass)node).Keys) { entry[key] = node[key]; }
-            double login;
-            if (user != null && mLastLogins.TryGetValue(user, out login)) { entry["last_play_time"] = new JSONData(login); }
             entry["is_friend"].AsBool = me != null && mFriends.Contains(me + " " + user);
         }
 

@@ -1,6 +1,9 @@
 // Stand-in for the game's server (not the real server's code): the PvP battles it paired, kept per
 // battle: /pvpbattle/start records the battle (its type, start time, owner and opponent, the room of the
-// Relay), /pvpbattle/regist each side's result. A user whose last battle is not registered on its side is
+// Relay), /pvpbattle/regist each side's result, answered with it, its reward (the data file's case of
+// the result; its gold is the user's from now on) and, for a class match or cup battle, that match's
+// data (the point rows that the result earns, the promotion battle's progress with it, the cup's wins
+// and win streak from the user's cup battles). /pvpbattle/deck answers the user's deck asked for. A user whose last battle is not registered on its side is
 // told of it (/member/getuserdata's pvp_battle_no), and /pvpbattle/penaltycheck, /pvpbattle/check,
 // /pvpbattle/penaltyexpiate and /pvpbattle/recovery answer from it: decided once the other side registered
 // (owner_win, opponent_win, draw); unsettled while either side is still in its room; once both left it
@@ -66,6 +69,50 @@ namespace GameServer
             return battle.Type == "FD" || battle.Type == "FL" || battle.Type == "FN" || battle.Type == "QU" ? string.Empty : battle.Type;
         }
 
+        /// <summary>The point rows that a result earns: its own (win, lose, draw), and a win's streak and rank gap bonuses.</summary>
+        private static JSONArray Points(JSONNode rows, string result)
+        {
+            var earned = new JSONArray();
+            foreach (JSONNode row in rows.Childs)
+            {
+                string type = row["type"].Value;
+                if (type == result || result == "win" && type != "lose" && type != "draw") { earned.Add(JSON.Parse(row.ToString())); }
+            }
+            return earned;
+        }
+
+        /// <summary>A class match battle's data: after it, the points it earned added, the streak and the promotion battle's progress with the result.</summary>
+        private static void ClassMatchResult(JSONNode match, string result)
+        {
+            match["point_detail"] = Points(match["point_detail"], result);
+            JSONNode after = JSON.Parse(match["before"].ToString());
+            foreach (JSONNode row in match["point_detail"].Childs) { after["class_point"].AsInt += row["point"].AsInt; }
+            after["continuous_win_cnt"].AsInt = result == "win" ? after["continuous_win_cnt"].AsInt + 1 : 0;
+            after["combo"].AsInt = result == "win" ? after["combo"].AsInt + 1 : 0;
+            JSONNode progress = after["promotion_battle"]["progress"];
+            for (int i = 0; i < progress.Count; i++)
+            {
+                if (progress[i].Value == string.Empty) { progress[i] = result; break; }
+            }
+            match["after"] = after;
+        }
+
+        /// <summary>A cup battle's data: the points the result earned, the user's cup wins and win streak.</summary>
+        private void CupResult(JSONNode cup, string me, string result)
+        {
+            cup["point_detail"] = Points(cup["point_detail"], result);
+            int wins = 0, streak = 0;
+            foreach (PvPBattle battle in mBattles.Values)
+            {
+                string mine;
+                if (battle.Type != "CP" || !battle.Results.TryGetValue(me, out mine)) { continue; }
+                wins += mine == "win" ? 1 : 0;
+                streak = mine == "win" ? streak + 1 : 0;
+            }
+            cup["win_cnt"].AsInt = wins;
+            cup["continuous_win_cnt"].AsInt = streak;
+        }
+
         /// <summary>The PvP battles' paths; gives the error status the server answers instead, or null.</summary>
         private string PvPBattles(string path, string me, JSONNode request, JSONNode data)
         {
@@ -95,7 +142,33 @@ namespace GameServer
                             data["status"] = "penalty";
                             data["pvp_type"] = PvPTypeOf(registered);
                             data["to_time"] = new JSONData(mPenalties[me]);
+                            break;
                         }
+                        string result = request["result"].Value;
+                        data["status"] = result;
+                        data["pvp_type"] = PvPTypeOf(registered);
+                        foreach (JSONNode reward in data["reward"].Childs)
+                        {
+                            if (reward["reward_type"].Value != "gold") { continue; }
+                            data["gold_before"].AsDouble = Has(me, "gold");
+                            data["gold_after"].AsDouble = Has(me, "gold") + reward["amount"].AsDouble;
+                        }
+                        if (registered.Type == "CM") { ClassMatchResult(data["class_match"], result); } else { data.Remove("class_match"); }
+                        if (registered.Type == "CP") { CupResult(data["cup"], me, result); } else { data.Remove("cup"); }
+                    }
+                    break;
+                case "/pvpbattle/deck":
+                    {
+                        // The user's deck of the number and type asked, with its cards of the box.
+                        JSONNode deck = Deck(me, request["deck_type"] != null ? request["deck_type"].Value : NORMAL_DECK, request["deck_no"].Value);
+                        var cards = new JSONArray();
+                        foreach (JSONNode uqid in deck["card_uqid"].Childs)
+                        {
+                            JSONNode card = BoxCard(uqid.Value, me);
+                            if (card != null) { cards.Add(card); }
+                        }
+                        foreach (var key in ((JSONClass)deck).Keys) { data[key] = JSON.Parse(deck[key].ToString()); }
+                        data["card"] = cards;
                     }
                     break;
                 case "/pvpbattle/penaltycheck":

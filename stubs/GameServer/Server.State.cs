@@ -56,6 +56,8 @@ namespace GameServer
                 { "lastLogins", mLastLogins },
                 { "newsRead", mNewsRead },
                 { "messagesGiven", mMessagesGiven },
+                { "messageHistory", mMessageHistory },
+                { "loginDays", mLoginDays },
                 { "notices", mNotices },
                 { "stampSets", mStampSets },
                 { "freeDrawsUsed", mFreeDrawsUsed },

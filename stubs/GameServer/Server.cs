@@ -46,6 +46,7 @@ namespace GameServer
         private const string NEW_PLAYER_SETTING = "REVERSID_NEW_PLAYER";
         private const string FIRST_PLAY_KEY = "firstplay_status";
         private const string NEWS_PAGE = "/news";
+        private const string NOTICE_PAGE = "/banner/notice";
 
         private readonly HttpListener mListener;
         private readonly string mDataDir;
@@ -195,9 +196,9 @@ namespace GameServer
                 if (parts.Length == 4 && parts[2] == parts[3] && File.Exists(manifest)) { return File.ReadAllText(manifest, Encoding.UTF8); }
                 return path;
             }
-            if (path == NEWS_PAGE)
+            if (path == NEWS_PAGE || path == NOTICE_PAGE)
             {
-                // The news page (common/getnews's news_url): the news items, latest first.
+                // The news page (common/getnews's news_url, the notice banner's url): the news items, latest first.
                 var page = new StringBuilder("<html><body>");
                 var items = new List<JSONNode>(DataFile("common/getnews")["news"].Childs);
                 items.Sort((a, b) => b["from_time"].AsDouble.CompareTo(a["from_time"].AsDouble));
@@ -329,19 +330,19 @@ namespace GameServer
                         mNewsRead.Add(me ?? string.Empty);
                         break;
                     case "/member/message":
-                        // The inbox's messages are each given once per user.
+                        // The inbox's messages are each given once per user, and kept for its history.
                         if (!mMessagesGiven.Add(me ?? string.Empty)) { data["message"] = new JSONArray(); }
+                        else { mMessageHistory[me ?? string.Empty] = JSON.Parse(data["message"].ToString()); }
                         break;
+                    case "/member/messagehistlist":
                     case "/member/messagehistdesc":
                         {
-                            JSONNode message = null;
-                            foreach (JSONNode listed in DataFile("member/messagehistlist")["message"].Childs)
-                            {
-                                if (listed["message_id"].Value == requestNode["data"]["message_id"].Value) { message = Fill(listed, new JSONClass(), PvP.Url); }
-                            }
-                            if (message == null) { return "errors.message.nosuchmessage"; }
-                            foreach (var key in ((JSONClass)message).Keys) { data[key] = message[key]; }
+                            string error = MessageHistory(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                            if (error != null) { return error; }
                         }
+                        break;
+                    case "/member/loginbonus":
+                        LoginStreak(me, data);
                         break;
                     case "/notification/list":
                     case "/notification/detail":
@@ -976,6 +977,8 @@ namespace GameServer
                                 opponent["user_id"] = entry.Key;
                                 opponent["user_name"] = DataFile("member/getuserdata")["user_name"].Value;
                                 opponent["distance"] = new JSONData((int)Math.Round(metres));
+                                double login;
+                                if (mLastLogins.TryGetValue(entry.Key, out login)) { opponent["last_play_time"] = new JSONData(login); }
                                 Profile(entry.Key, opponent);
                                 found.Add(opponent);
                             }
