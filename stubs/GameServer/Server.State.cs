@@ -68,6 +68,8 @@ namespace GameServer
                 { "lastLogins", mLastLogins },
                 { "newsRead", mNewsRead },
                 { "messagesGiven", mMessagesGiven },
+                { "messageHistory", mMessageHistory },
+                { "loginDays", mLoginDays },
                 { "notices", mNotices },
                 { "stampSets", mStampSets },
                 { "freeDrawsUsed", mFreeDrawsUsed },
