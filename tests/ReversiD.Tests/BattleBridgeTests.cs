@@ -2,12 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD;
+using EvdeMex.App.ReversiD.Assets;
+using EvdeMex.App.ReversiD.Battles.BattleMeta.Models;
 using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Main.Helpers;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.Meta;
+using EvdeMex.App.ReversiD.PvPs;
+using EvdeMex.App.ReversiD.Utils;
+using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using SimpleJSON;
 using UnityEngine.SceneManagement;
@@ -117,6 +124,44 @@ namespace ReversiD.Tests
             }
             finally
             {
+                LeaveTheBattle();
+            }
+        }
+
+        /// <summary>
+        /// A cup match's winner gets its result screen, tapped through to its back button: the
+        /// registered result without cup data gives no cup reward to show, whatever rewards the
+        /// battle's progress registered.
+        /// </summary>
+        [Fact]
+        public void ACupMatchsWinnerWithoutACupRewardIsShownItsResult()
+        {
+            IntoABattle();
+            var load = LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_CLEAR);
+            var pvpType = PvP.Instance.PvPType;
+            IDisplay view = null;
+            try
+            {
+                Assert.True(Game.RunUntil(() => !load.keepWaiting, 20), "the battle clear art did not load");
+                PvP.Instance.SetPvPType(PvPType.CUP);
+                RewardRegistry.Instance.SetRewards(new List<Reward> { Reward.Create(RewardType.GOLD, "gold", name: "100") }, new List<MutableCardModel>());
+                MainBattleBridge.ConvertAndRegisterRewardModel(new ImmutableBattleResultModel(Game.ServerData("/pvpbattle/regist")));
+                view = MainBattleBridge.CreatePvPResultView(BattleResult.WIN, RewardRegistry.Instance, false);
+                Assert.IsType<CupResultView>(view);
+                UnityUtils.StartCoroutine(view.Show());
+                Assert.True(Game.RunUntil(() => {
+                    if (Stage.VisibleNames().Contains("resultHit")) { Stage.Tap("resultHit"); }
+                    Game.RunFor(0.5);
+                    return Stage.VisibleNames().Contains("btn_top");
+                }, 30), "the winner's cup result has no back button:\n" + string.Join(", ", Stage.VisibleNames()));
+            }
+            finally
+            {
+                if (view != null) { UniSWFUtils.RemoveFromDisplayList((DisplayObject)view); }
+                PvP.Instance.SetPvPType(pvpType);
+                MainBattleBridge.ConvertAndRegisterRewardModel(null);
+                RewardRegistry.Destroy();
+                LinkageSWF.UnloadSwfs(LinkageSWF.BATTLE_CLEAR);
                 LeaveTheBattle();
             }
         }

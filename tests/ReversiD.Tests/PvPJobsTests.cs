@@ -473,6 +473,72 @@ namespace ReversiD.Tests
             return Enumerable.Range(0, slots.Count).OrderBy(i => Math.Abs(slots[i] - piece.x)).First();
         }
 
+        /// <summary>
+        /// An invitation reaches a device on its home after it started again from a PvP battle whose
+        /// result it had not registered (its login carries the battle, whose status the home asks of the
+        /// server first): the other device, this player's friend, hosted a friend battle against this
+        /// player, who registered a loss; started again, it is led to that battle's result and back home,
+        /// where this player's friend battle list invites it, and it refuses.
+        /// </summary>
+        [Fact]
+        public void Job4_AnInvitationReachesTheHomeOfADeviceStartedAgainAfterAPvPBattle()
+        {
+            Game.StartAtHome();
+            var me = UserManager.Instance.Session.UserId.ToString();
+            var users = new List<string>();
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
+            GameServer.Server.Replied += answered;
+            var other = new OtherDevice(true);
+            string friend = null;
+            Func<string, string, JSONNode> data = (key, value) => { var node = new JSONClass(); node[key] = value; return node; };
+            try
+            {
+                other.LogIn(90);
+                Assert.True(Game.RunUntil(() => { lock (users) { friend = users.LastOrDefault(id => id != me); } return friend != null; }, 20), "no user data of the other device");
+                var session = "sess-" + friend;
+                Game.Ask("/friend/apply", data("user_id", friend));
+                var applied = Game.Ask("/friend/requestlist", null, null, session)["data"]["request"].Childs.Last(r => r["user_id"].Value == me);
+                Game.Ask("/friend/agree", data("friend_request_no", applied["friend_request_no"].Value), null, session);
+                var start = data("pvp_type", "FL");
+                start["opponent_user_id"] = me;
+                var battle = Game.Ask("/pvpbattle/start", start, null, session)["data"]["pvp_battle_no"].Value;
+                var lost = data("pvp_battle_no", battle);
+                lost["result"] = "lose";
+                Game.Ask("/pvpbattle/regist", lost);
+
+                // Started again on its data: its home leads to the battle's result, then back home.
+                var dataDir = other.DataDir;
+                other.Dispose();
+                other = new OtherDevice(true, dataDir);
+                other.LogIn(90);
+                other.Tap("AIBattleEnd");
+                // (Tapped again while the result screen still takes no tap.)
+                Assert.True(other.Wait(() => {
+                    if (other.Shows("btn_top")) { other.Send("tap btn_top"); other.Forget(); }
+                    return other.Shows("VSPlayerButton");
+                }, 60), "the other device is not home:\n" + other.Log);
+
+                // This player invites it from the friend battle list; it sees the invitation on its home.
+                Game.ClosePopupsUntil("VSPlayerButton");
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn", "btn" })
+                {
+                    Assert.True(other.Wait(() => Game.Names().Contains(name), 30), "no " + name + ":\n" + Game.Texts);
+                    Game.Tap(name);
+                }
+                Assert.True(other.Wait(() => other.Shows("yes_btn"), 30), "no invitation on the other device:\n" + other.Log);
+                other.Tap("no_btn");
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                other.Dispose();
+                if (friend != null) { Game.Ask("/friend/delete", data("user_id", friend)); }
+                // The refused invitation's failure view ("對戰準備 失敗") closed.
+                if (Game.RunUntil(() => Game.Names().Contains("close_btn"), 10)) { Game.Tap("close_btn"); }
+                BackHome();
+            }
+        }
+
         [Fact]
         public void Job4_QuickMatchPlayedByTwoDevicesEndsWithEachSidesResult()
         {

@@ -8,10 +8,12 @@ using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Common.Interfaces;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
 using EvdeMex.App.ReversiD.PvPs;
 using EvdeMex.App.ReversiD.Views;
+using EvdeMex.App.ReversiD.Utils;
 using EvdeMex.App.ReversiD.Views.ClassMatch;
 using pumpkin.display;
 using SimpleJSON;
@@ -26,7 +28,7 @@ using Xunit;
 
 namespace ReversiD.Tests
 {
-    // Job 4's PvP screens: the BW match's team entry and battle, the class match's promotion result,
+    // Job 4's PvP screens: the BW match's team entry and battle, the class match's promotion and ranking results,
     // the matched opponent's win streak.
     public class PvPScreensTests
     {
@@ -34,8 +36,9 @@ namespace ReversiD.Tests
         /// A BW match by taps from the start: a new device (a second `player`) opens the BW match of
         /// the PvP tab, which shows the team entry, and enters the black team (/bwmatch/join with the
         /// match and "b"); it goes on the battle term of that team. This device, on the white team
-        /// (entered the same way when not yet), searches too; both are matched and the battle starts
-        /// with each side's team and the match's team names (/pvpbattle/start).
+        /// (entered the same way when not yet), searches too; both are matched and the battle opens
+        /// on the start view of both players and both teams' names, each side's team and the match's
+        /// team names coming from /pvpbattle/start.
         /// </summary>
         [Fact]
         public void BWMatchEnteredOnAChosenTeamIsPlayedWithBothTeams()
@@ -83,6 +86,9 @@ namespace ReversiD.Tests
                     other.Tap(name);
                 }
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+                // It opens on the start view: both players, and both teams by the match's names (this side's first).
+                var faces = PvP.Instance.PlayerName + "  VS  " + PvP.Instance.OpponentName + "\n" + info["w_team_name"].Value + "  VS  " + info["b_team_name"].Value;
+                Assert.True(Game.RunUntil(() => Game.Shows(faces), 60), "no start view of " + faces + ":\n" + Game.Texts);
 
                 // The host starts it: its own team and the other's, and the match's names.
                 var start = Find(replies, "/pvpbattle/start");
@@ -193,6 +199,38 @@ namespace ReversiD.Tests
             }
             finally
             {
+                PvP.Instance.SetPvPType(pvpType);
+                MainBattleBridge.ConvertAndRegisterRewardModel(null);
+                LinkageSWF.UnloadSwfs(LinkageSWF.BATTLE_CLEAR);
+            }
+        }
+
+        /// <summary>
+        /// A class match fought from DI_0 (the registered result's class before the battle) is a
+        /// ranking battle: it ends on the ranking match's result.
+        /// </summary>
+        [Fact]
+        public void ClassMatchFoughtFromDI0EndsOnTheRankingMatchResult()
+        {
+            Game.StartAtHome();
+            var load = LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_CLEAR);
+            Assert.True(Game.RunUntil(() => !load.keepWaiting, 20), "the battle clear art did not load");
+            var pvpType = PvP.Instance.PvPType;
+            IDisplay view = null;
+            try
+            {
+                PvP.Instance.SetPvPType(PvPType.CLASS_MATCH);
+                var regist = Game.ServerData("/pvpbattle/regist");
+                regist["class_match"]["before"]["class_id"] = "di_0";
+                regist["class_match"]["before"].Remove("promotion_battle");
+                MainBattleBridge.ConvertAndRegisterRewardModel(new ImmutableBattleResultModel(regist));
+                view = MainBattleBridge.CreatePvPResultView(BattleResult.WIN, RewardRegistry.Instance, false);
+                Assert.IsType<RankingMatchResultView>(view);
+                Assert.True(PvP.Instance.ClassMatchRegistProxy.IsRankingBattle);
+            }
+            finally
+            {
+                if (view != null) { UniSWFUtils.RemoveFromDisplayList((DisplayObject)view); }
                 PvP.Instance.SetPvPType(pvpType);
                 MainBattleBridge.ConvertAndRegisterRewardModel(null);
                 LinkageSWF.UnloadSwfs(LinkageSWF.BATTLE_CLEAR);

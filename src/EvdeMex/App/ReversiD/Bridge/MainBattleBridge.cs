@@ -372,10 +372,14 @@ namespace EvdeMex.App.ReversiD.Bridge
         //----------------------------------------------
         // Result values for the result screens
         //----------------------------------------------
+        /// <summary>
+        /// Whether the event battle gave a reward for the result screens' reward view: the one
+        /// ChoiceReward shows, from the result's event data.
+        /// </summary>
         public static bool HasReward()
         {
-            var registry = RewardRegistry.Instance;
-            return registry != null && registry.Rewards != null && registry.Rewards.Count > 0;
+            var node = EventNode;
+            return node != null && node["reward"] != null;
         }
 
         private static JSONNode EventNode
@@ -837,6 +841,8 @@ namespace EvdeMex.App.ReversiD.Bridge
                     if (mResultModel != null) { PvP.Instance.SetClassMatch(mResultModel.ClassMatch, result); }
                     return PvP.Instance.ClassMatchRegistProxy.IsPromotionalMatch
                         ? EvdeMex.App.ReversiD.Views.ClassMatch.PromotionMatchResultView.Create(null, result, rewardRegistry, isRecovering)
+                        : PvP.Instance.ClassMatchRegistProxy.IsRankingBattle
+                        ? EvdeMex.App.ReversiD.Views.ClassMatch.RankingMatchResultView.Create(null, result, rewardRegistry, isRecovering)
                         : EvdeMex.App.ReversiD.Views.ClassMatch.ClassMatchResultView.Create(null, result, rewardRegistry, isRecovering);
             }
             return PvPResultView.Create(null, result, rewardRegistry, isRecovering);

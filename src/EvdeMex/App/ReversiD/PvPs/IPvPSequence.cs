@@ -55,6 +55,8 @@ namespace EvdeMex.App.ReversiD.PvPs
 		public int _guestRanking;
 		public string _bwOwnerTeam;
 		public string _bwOpponentTeam;
+		public string _blackTeamName;
+		public string _whiteTeamName;
 		/// <summary>
 		/// Stamp data carried in the starting message.
 		/// </summary>

@@ -631,6 +631,8 @@ namespace EvdeMex.App.ReversiD.PvPs
             // Team values go out as enum names. The receiver parses them back with Enum.Parse.
             fixedData["bwOwnerTeam"] = BWOwnerTeam.ToString();
             fixedData["bwOpponentTeam"] = BWOpponentTeam.ToString();
+            fixedData["blackTeamName"] = BlackTeamName ?? string.Empty;
+            fixedData["whiteTeamName"] = WhiteTeamName ?? string.Empty;
             fixedData["stampNode"] = stampNode.ToString();
             UnityUtils.StartCoroutine(PvPSequence.Instance.SendStartingMessage(PlayServer, fixedData, callback));
         }
@@ -658,6 +660,8 @@ namespace EvdeMex.App.ReversiD.PvPs
                                         && System.Enum.IsDefined(typeof(BWMatchTeam), battleInfoMes._bwOwnerTeam)
                                         ? (BWMatchTeam)System.Enum.Parse(typeof(BWMatchTeam), battleInfoMes._bwOwnerTeam)
                                         : BWMatchTeam.UNKNOWN;
+                        BlackTeamName = battleInfoMes._blackTeamName;
+                        WhiteTeamName = battleInfoMes._whiteTeamName;
                         BattleEnvironment.Instance.SetAvailableStamp(JSON.Parse(battleInfoMes._stampNode), false);
 
                         callback.Invoke();

@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
+using EvdeMex.App.ReversiD.Assets;
 using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Battles.Models;
+using EvdeMex.App.ReversiD.Battles.Views;
 using EvdeMex.App.ReversiD.Bridge;
 using EvdeMex.App.ReversiD.Main.Models;
 using UnityEngine;
@@ -159,6 +161,20 @@ namespace EvdeMex.App.ReversiD.PvPs
                 pvp.PlayServer.SwitchPvPConnectionMethod();
             }
             pvp.StartPvPStatusCheck(gameMaster.Battle, onError);
+
+            // Both players face to face (PvPStartFactory): names, tribes, classes, and what the exchange gave, win streaks, rankings and BW teams.
+            if (!LinkageSWF.IsLoadedSwf(LinkageSWF.BATTLE_PVP_START))
+            {
+                yield return LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_PVP_START);
+            }
+            var view = PvPStartFactory.CreatePvPStartView();
+            yield return view.Build(gameMaster.PlayersDeck.Leader.Tribe, gameMaster.OpponentsDeck.Leader.Tribe, pvp.PlayerName, pvp.OpponentName,
+                UserManager.Instance.User.IsOfficial, false, null, null, pvp.PvPType, pvp.PlayerClassMatchID, pvp.OpponentClassMatchID,
+                pvp.IsHost ? pvp.HostContinuousWinCount : pvp.GuestContinuousWinCount, pvp.IsHost ? pvp.HostRanking : pvp.GuestRanking,
+                pvp.IsHost ? pvp.GuestContinuousWinCount : pvp.HostContinuousWinCount, pvp.IsHost ? pvp.GuestRanking : pvp.HostRanking,
+                pvp.PlayerClassRankId, pvp.OpponentClassRankId, pvp.BWOwnerTeam, pvp.BWOpponentTeam);
+            yield return view.Show();
+            view.Destroy();
         }
 
         public static void Clear()

@@ -36,7 +36,7 @@ namespace EvdeMex.App.ReversiD.PvPs
     /// <summary>
     /// The opponent is connected: each step is a "game" message on the play server (PvPPlayConnection.Game)
     /// and its answer (ListenOneShot), named by CommandType. The host sends PREPARING (decks,
-    /// initiative, board) and STARTING (battle number, win counts, rankings, teams, stamps); each
+    /// initiative, board) and STARTING (battle number, win counts, rankings, teams and their names, stamps); each
     /// turn the owner sends TURN_START_SYNC, then PLACED_PIECE with the move or I_TIME_OUT.
     /// </summary>
     public class Opponent_Online : PvPSequence
@@ -79,6 +79,8 @@ namespace EvdeMex.App.ReversiD.PvPs
                     _guestRanking = content["guestRanking"].AsInt,
                     _bwOwnerTeam = content["bwOwnerTeam"].Value,
                     _bwOpponentTeam = content["bwOpponentTeam"].Value,
+                    _blackTeamName = content["blackTeamName"].Value,
+                    _whiteTeamName = content["whiteTeamName"].Value,
                     _stampNode = content["stampNode"].Value,
                 });
             }, callback_disconnectOpponent);
@@ -256,6 +258,8 @@ namespace EvdeMex.App.ReversiD.PvPs
                     _guestRanking = model.OpponentRanking,
                     _bwOwnerTeam = model.BWOwnerTeam.ToString(),
                     _bwOpponentTeam = model.BWOpponentTeam.ToString(),
+                    _blackTeamName = model.BlackTeamName,
+                    _whiteTeamName = model.WhiteTeamName,
                     _stampNode = model.StampNode == null ? "{}" : model.StampNode.ToString(),
                 });
             }, error =>

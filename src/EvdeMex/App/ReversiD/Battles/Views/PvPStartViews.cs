@@ -4,6 +4,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
     using System.Collections;
     using EvdeMex.App.ReversiD.Assets;
     using EvdeMex.App.ReversiD.Common.Essentials;
+    using EvdeMex.App.ReversiD.PvPs;
     using EvdeMex.App.ReversiD.Utils;
     using pumpkin.display;
     using pumpkin.text;
@@ -45,7 +46,17 @@ namespace EvdeMex.App.ReversiD.Battles.Views
                 PlayerName = playerName;
                 OpponentName = opponentName;
                 _names.text = string.Format("{0}  VS  {1}", playerName, opponentName);
+                // A BW battle's teams by the names of the match (PvP's BlackTeamName, WhiteTeamName).
+                if (bwOwnerTeam != BWMatchTeam.UNKNOWN)
+                {
+                    _names.text += string.Format("\n{0}  VS  {1}", TeamName(bwOwnerTeam), TeamName(bwOpponentTeam));
+                }
             });
+        }
+
+        private static string TeamName(BWMatchTeam team)
+        {
+            return team == BWMatchTeam.B || team == BWMatchTeam.BLACK ? PvP.Instance.BlackTeamName : PvP.Instance.WhiteTeamName;
         }
 
         public IEnumerator Show(Action callback = null)

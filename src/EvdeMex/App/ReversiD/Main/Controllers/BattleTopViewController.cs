@@ -128,8 +128,6 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					{
 						return;
 					}
-					// The live connection (invitations) once the battle status is known, as each tab's top connects it.
-					if (isHome) { BattleStatusHelper.StartPollingUntilNewStatus(status => ConnectPvP()); }
 					if (!NavigateIfRequired(destinationContent, navigationOptions))
 					{
 						AddViews();
@@ -539,11 +537,11 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			mView_mc.addChild(mGiftBox_btn);
 			mGiftBox_btn.y = LayoutUtils.NAV_BAR_H + LayoutUtils.PROFILE_HEADER_H;
 
-			// The cool time of a PvP battle left unfinished, once the battle status is known.
+			// The cool time of a PvP battle left unfinished, and the live connection (invitations), once the battle status is known.
 			if (FirstPlayHelper.Completed)
 			{
 				BattleStatusHelper.RegisterEvent(OnBattleStatus);
-				BattleStatusHelper.StartPollingUntilNewStatus((status) => { });
+				BattleStatusHelper.StartPollingUntilNewStatus(status => ConnectPvP());
 			}
 
 			UpdateIcons();
