@@ -27,6 +27,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             mIndicator = transform.Find("Indicator");
             GetComponent<ButtonSE>().Setup();
             mButton = GetComponent<Button>();
+            mButton.onClick.RemoveListener(OnSelect);
             mButton.onClick.AddListener(OnSelect);
         }
 
