@@ -21,8 +21,9 @@ namespace EvdeMex.App.ReversiD.PvPs
     /// counts, rankings, teams and the stamps of the battle.
     /// <see cref="Start"/>, once the game master is made: the host gives the battle its number,
     /// then the two sides exchange the decks and initiative (PvP.PrepareBattle) and the battle's
-    /// number and stamps (PvP.StartBattle) over the socket; the battle is recorded from there, its
-    /// status polled and the opponent's presence watched.
+    /// number, stamps and teams (PvP.StartBattle) over the socket; the battle is recorded from there,
+    /// its status polled and the opponent's presence watched, and it opens on the start view of both
+    /// players (PvPStartFactory).
     /// </summary>
     public static class PvPEntry
     {
@@ -162,7 +163,8 @@ namespace EvdeMex.App.ReversiD.PvPs
             }
             pvp.StartPvPStatusCheck(gameMaster.Battle, onError);
 
-            // Both players face to face (PvPStartFactory): names, tribes, classes, and what the exchange gave, win streaks, rankings and BW teams.
+            // Both players face to face (PvPStartFactory): names, tribes, classes, and what the
+            // exchange gave, win streaks, rankings and BW teams.
             if (!LinkageSWF.IsLoadedSwf(LinkageSWF.BATTLE_PVP_START))
             {
                 yield return LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_PVP_START);
