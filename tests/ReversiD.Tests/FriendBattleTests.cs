@@ -166,6 +166,13 @@ namespace ReversiD.Tests
         private static void FriendBattle(Action<List<OtherDevice>, List<Tuple<string, JSONNode>>, List<Tuple<string, JSONNode>>> then)
         {
             Game.StartAtHome();
+            // No friend beforehand (the prepared account's is kept until deleted): the friend battle list then holds the one made here.
+            foreach (JSONNode kept in Game.Ask("/pvpbattle/friend")["data"]["opponent"].Childs)
+            {
+                var gone = new JSONClass();
+                gone["user_id"] = kept["user_id"].Value;
+                Game.Ask("/friend/delete", gone);
+            }
             var me = UserManager.Instance.Session.UserId.ToString();
             var requests = new List<Tuple<string, JSONNode>>();
             var replies = new List<Tuple<string, JSONNode>>();
