@@ -76,13 +76,13 @@ namespace GameServer
                         string[] kept;
                         if (!mFriendRequests.TryGetValue(request["friend_request_no"].Value, out kept) || kept[1] != me) { break; }
                         mFriendRequests.Remove(request["friend_request_no"].Value);
-                        int before = FriendsOf(me).Count;
                         if (path == "/friend/agree")
                         {
-                            mFriends.Add(me + " " + kept[0]);
-                            mFriends.Add(kept[0] + " " + me);
                             OwnFriends(me);
                             OwnFriends(kept[0]);
+                            int before = FriendsOf(me).Count;
+                            mFriends.Add(me + " " + kept[0]);
+                            mFriends.Add(kept[0] + " " + me);
                             data["curr_friend_before"].AsInt = before;
                             data["curr_friend_after"].AsInt = before + 1;
                         }

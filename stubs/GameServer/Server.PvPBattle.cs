@@ -3,7 +3,7 @@
 // Relay), /pvpbattle/regist each side's result, answered with it, its reward (the data file's case of
 // the result; its gold is the user's from now on) and, for a class match or cup battle, that match's
 // data (the point rows that the result earns, the promotion battle's progress with it, the cup's wins
-// and win streak from the user's cup battles). /pvpbattle/deck answers the user's deck asked for. A user whose last battle is not registered on its side is
+// and win streak from the user's cup battles). /pvpbattle/deck answers the user's deck asked for, /pvpbattle/opponentdeck the opponent's. A user whose last battle is not registered on its side is
 // told of it (/member/getuserdata's pvp_battle_no), and /pvpbattle/penaltycheck, /pvpbattle/check,
 // /pvpbattle/penaltyexpiate and /pvpbattle/recovery answer from it: decided once the other side registered
 // (owner_win, opponent_win, draw); unsettled while either side is still in its room; once both left it
@@ -158,13 +158,15 @@ namespace GameServer
                     }
                     break;
                 case "/pvpbattle/deck":
+                case "/pvpbattle/opponentdeck":
                     {
-                        // The user's deck of the number and type asked, with its cards of the box.
-                        JSONNode deck = Deck(me, request["deck_type"] != null ? request["deck_type"].Value : NORMAL_DECK, request["deck_no"].Value);
+                        // The user's (or the opponent's) deck of the number and type asked, with its cards of the box.
+                        string user = path == "/pvpbattle/deck" ? me : request["opponent_user_id"].Value;
+                        JSONNode deck = Deck(user, request["deck_type"] != null ? request["deck_type"].Value : NORMAL_DECK, request[path == "/pvpbattle/deck" ? "deck_no" : "opponent_deck_no"].Value);
                         var cards = new JSONArray();
                         foreach (JSONNode uqid in deck["card_uqid"].Childs)
                         {
-                            JSONNode card = BoxCard(uqid.Value, me);
+                            JSONNode card = BoxCard(uqid.Value, user);
                             if (card != null) { cards.Add(card); }
                         }
                         foreach (var key in ((JSONClass)deck).Keys) { data[key] = JSON.Parse(deck[key].ToString()); }

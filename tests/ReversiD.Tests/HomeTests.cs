@@ -12,7 +12,7 @@ using Xunit;
 namespace ReversiD.Tests
 {
     // Job 2: the home screen shows the login bonus from /member/loginbonus (the popup with the
-    // continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
+    // user's continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
     // opens the news, the gift box and vs CPU by taps, its gift badge counts the gifts the server
     // keeps waiting, and a banner of /top/info opens what its data names.
     public class HomeTests
@@ -29,9 +29,10 @@ namespace ReversiD.Tests
             // before this one ran takes it away: the next check is then tomorrow).
             if (Game.RunUntil(() => Stage.Find("DailyLoginBonusView") != null, 10))
             {
+                // A new user's streak of login days is its first: 1 day, the rest of the bonus's period to go.
                 var lines = Game.Texts.Split('\n');
-                Assert.Contains(continuous["continuous_login_count"].Value, lines);
-                Assert.Contains(continuous["remain"].Value, lines);
+                Assert.Contains("1", lines);
+                Assert.Contains((continuous["continuous_login_count"].AsInt + continuous["remain"].AsInt - 1).ToString(), lines);
 
                 // A tap on the popup shows the reward given: the day count and the dist_reward's amount.
                 Game.Tap("DailyLoginBonusView");

@@ -155,8 +155,9 @@ namespace ReversiD.Tests
         /// Job 5 by taps: a search for a room number that no room has finds none (the empty result); the
         /// player creates a room (name and capacity typed into its fields, its entry term's length chosen, confirmed) and waits in its entry
         /// term as its promoter; a second device finds it by its number and joins; the promoter's screen learns
-        /// of the second member and starts the room, which then is in its battle term; its ranking, the
-        /// reports of the rooms played and the prize box are shown.
+        /// of the second member (the member list with their last logins) and starts the room, which then is in
+        /// its battle term, and the member is taken there; its ranking and top 3 (its members), the reports of
+        /// the rooms played (this one) and the prize box (its gold added) are shown.
         /// </summary>
         [Fact]
         public void Job5_CustomBattleRoomCreatedByTapsIsFoundJoinedAndStarted()
@@ -209,14 +210,23 @@ namespace ReversiD.Tests
                     other.Send("type " + mine.Id);
                     foreach (var name in new[] { "id_search_btn", "CustomBattleCell", "PriceFooterButton", "AlertButton_DARK_BROWN_2" }) { other.Tap(name); }
                     Assert.True(other.Wait(() => other.Shows("start_mc") || other.Shows("cancel_btn"), 30) || RoomOf(me).BattleArea.CurrentUserNum == 2, "not joined:\n" + other.Log);
-                }
 
-                // The promoter's screen polls the entries; with two it may start the room at once.
-                Assert.True(Game.RunUntil(() => Game.Shows("2/" + mine.CapacityUserNum), 20), "the second member never showed:\n" + Game.Texts);
-                Game.Tap("start_mc");
-                WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
-                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_btn"), 30), "no battle term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
-                Assert.Equal(BattleScheduleTerm.BATTLE, RoomOf(me).BattleArea.CurrentScheduleTerm);
+                    // The promoter's screen polls the entries; its member list shows both members' last logins.
+                    Assert.True(Game.RunUntil(() => Game.Shows("2/" + mine.CapacityUserNum), 20), "the second member never showed:\n" + Game.Texts);
+                    WaitAndTap("list_btn_mc");
+                    Assert.True(Game.RunUntil(() => Game.Texts.Split('\n').Count(l => l.EndsWith("前登入") || l == "剛剛登入") == 2 && !Game.Shows("天前登入"), 20), "no members' last logins:\n" + Game.Texts);
+                    WaitAndTap("back_btn");
+                    // With two it may start the room at once: the member waiting in the entry term is told and taken to the battle.
+                    WaitAndTap("start_mc");
+                    WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
+                    Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_btn"), 30), "no battle term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+                    Assert.Equal(BattleScheduleTerm.BATTLE, RoomOf(me).BattleArea.CurrentScheduleTerm);
+                    Assert.True(other.Wait(() => other.All.Any(l => l.Contains("開始了")), 30), "the member was not told of the start:\n" + other.Log);
+                    other.Tap("AlertButton_LIGHT_BROWN_2");
+                    Assert.True(other.Wait(() => other.Shows("start_btn"), 30), "the member was not taken to the battle:\n" + other.Log);
+                }
+                // The battle term's top 3 and ticker are the room's own members'.
+                Assert.False(Game.Shows(Game.ServerData("custombattle/info")["top_ranking"][0]["user_name"].Value), Game.Texts);
 
                 // Its ranking (the battle term's top 3: its two members), the reports of the rooms played, and the prize box.
                 WaitAndTap("top3_mc");
@@ -224,14 +234,22 @@ namespace ReversiD.Tests
                 Assert.Equal(2, Game.Names().Count(n => n == "RankingCell" || n.StartsWith("RankingCell ")));
                 WaitAndTap("back_btn");
                 WaitAndTap("back_btn");
+                // The reports list the room the player was in.
                 WaitAndTap("history_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows(typed), 20), "the room is not reported:\n" + Game.Texts);
+                Assert.False(Game.Shows(Game.ServerData("custombattle/report")["custom_battle"][0]["custom_battle_name"].Value), Game.Texts);
                 WaitAndTap("CustomBattleCell");
-                Assert.True(Game.RunUntil(() => Game.Names().Contains("CustomBattleResultTermView"), 20), "no report:\n" + Game.Texts);
+                // A room still in its battle term has no report yet: the game's alert says so.
+                Assert.True(Game.RunUntil(() => Game.Shows("集計・結果掲載期間外"), 20), "no report's alert:\n" + Game.Texts);
+                WaitAndTap(Stage.VisibleNames().First(n => n.StartsWith("AlertButton_")));
                 WaitAndTap("back_btn");
-                WaitAndTap("back_btn");
+                // The prize received is added to the player's gold.
+                var gold = Game.Ask("/member/getuserdata")["data"]["gold"].AsDouble;
                 WaitAndTap("reward_btn");
                 WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
                 Assert.True(Game.RunUntil(() => Game.Shows("打開了寶箱"), 20), "no prize:\n" + Game.Texts);
+                var prize = Game.ServerData("custombattle/receiveprize");
+                Assert.Equal(gold + prize["gold_after"].AsDouble - prize["gold_before"].AsDouble, Game.Ask("/member/getuserdata")["data"]["gold"].AsDouble);
             }
             finally
             {
@@ -478,8 +496,13 @@ namespace ReversiD.Tests
         {
             Game.StartAtHome();
             var regists = new List<JSONNode>();
-            Action<string, JSONNode> watch = (path, data) => { if (path == "/pvpbattle/regist") { lock (regists) { regists.Add(data); } } };
+            var answers = new List<JSONNode>();
+            JSONNode started = null;
+            Action<string, JSONNode> watch = (path, data) => { if (path == "/pvpbattle/regist") { lock (regists) { regists.Add(data); } } if (path == "/pvpbattle/start") { started = data; } };
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/pvpbattle/regist") { lock (answers) { answers.Add(data); } } };
             GameServer.Server.Requested += watch;
+            GameServer.Server.Replied += answered;
+            var gold = Game.Ask("/member/getuserdata")["data"]["gold"].AsDouble;
             var other = new OtherDevice(false);
             try
             {
@@ -487,11 +510,13 @@ namespace ReversiD.Tests
                 // waits, the other finds it and hosts.
                 other.LogIn(90);
 
+                // This one picks its second deck.
                 Game.ClosePopupsUntil("VSPlayerButton");
-                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "random_btn", "select_btn" })
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "random_btn", "ArrowRight", "select_btn" })
                 {
                     Assert.True(Game.RunUntil(() => Game.Names().Contains(name), 20), "no " + name + ":\n" + Game.Texts);
                     Game.Tap(name);
+                    if (name == "ArrowRight") { Assert.True(Game.RunUntil(() => Game.Shows("編組02"), 10), Game.Texts); }
                 }
                 foreach (var name in new[] { "VSPlayerButton", "practice_btn", "random_btn", "select_btn" })
                 {
@@ -499,6 +524,9 @@ namespace ReversiD.Tests
                 }
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
                 var isHost = PvP.Instance.IsHost;
+                // The battle is fought with the deck this side picked (the host starts it with each side's deck).
+                Assert.True(Game.RunUntil(() => started != null, 20), "no battle started");
+                Assert.Equal(2, started[isHost ? "owner_deck_no" : "opponent_deck_no"].AsInt);
 
                 // A stamp of the other device (job 17): its palette's 4th stamp of the first page,
                 // from its own set (the host's "owner" set of /pvpbattle/start, the guest's "opponent").
@@ -520,8 +548,11 @@ namespace ReversiD.Tests
                 lock (regists) { sent = regists.ToList(); }
                 // Both screens show the result.
                 Assert.True(Game.RunUntil(() => Game.Shows("對戰結果") && other.All.Any(l => l.Contains("對戰結果")), 30), "no result screen:\n" + Game.Texts + "\n" + other.Log);
-                var won = game.PlayersDeck.CurrentHP > game.OpponentsDeck.CurrentHP;
-                if (game.PlayersDeck.CurrentHP != game.OpponentsDeck.CurrentHP)
+                // (The decks differ: the side that kept more of its HP wins.)
+                var mineLeft = (float)game.PlayersDeck.CurrentHP / game.PlayersDeck.TotalHP;
+                var theirsLeft = (float)game.OpponentsDeck.CurrentHP / game.OpponentsDeck.TotalHP;
+                var won = mineLeft > theirsLeft;
+                if (Math.Abs(mineLeft - theirsLeft) > 0.0001f)
                 {
                     Assert.Equal(won ? BattleResult.WIN : BattleResult.LOSE, game.Battle.Result);
                 }
@@ -536,6 +567,11 @@ namespace ReversiD.Tests
                 var mineSent = sent.Last(r => r["result"].Value == (game.Battle.Result == BattleResult.WIN ? "win" : "lose"));
                 Assert.Equal(Math.Max(0, game.PlayersDeck.CurrentHP), mineSent[isHost ? "owner_hp_remain" : "opponent_hp_remain"].AsInt);
                 Assert.Equal(Math.Max(0, game.OpponentsDeck.CurrentHP), mineSent[isHost ? "opponent_hp_remain" : "owner_hp_remain"].AsInt);
+                // Each side is answered its own result, and this side's reward of gold is kept.
+                Assert.True(Game.RunUntil(() => { lock (answers) { return answers.Count == 2; } }, 20), "regist answers: " + answers.Count);
+                Assert.Equal(new List<string> { "lose", "win" }, answers.Select(r => r["status"].Value).OrderBy(r => r).ToList());
+                var mine = answers.First(r => r["status"].Value == mineSent["result"].Value);
+                Assert.Equal(gold + mine["reward"][0]["amount"].AsDouble, Game.Ask("/member/getuserdata")["data"]["gold"].AsDouble);
 
                 // The result screen's button leaves the battle.
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("btn_top"), 20), "no btn_top on the result screen:\n" + string.Join(", ", Stage.VisibleNames()));
@@ -548,6 +584,7 @@ namespace ReversiD.Tests
             finally
             {
                 GameServer.Server.Requested -= watch;
+                GameServer.Server.Replied -= answered;
                 other.Dispose();
                 // Back to Main and home, also when the test stopped inside the battle.
                 if (SceneManager.GetSceneByName("BattleMain").IsValid())

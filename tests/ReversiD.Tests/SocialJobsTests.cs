@@ -205,6 +205,44 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 10: the menu's friend requests list only the requests made to the player (a new user's); agreeing to
+        // it (yes_btn, /friend/agree) adds that user to the friends the player had.
+        [Fact]
+        public void FriendRequestListsTheRequestMadeAndAgreeingAddsTheFriend()
+        {
+            Home();
+            var had = Game.Ask("/friend/list")["data"]["friend"].Childs.Select(f => f["user_id"].Value).ToList();
+            var device = new JSONClass();
+            device["uuid"] = Game.Ask("/auth/uuid")["data"]["uuid"].Value;
+            var session = Game.Ask("/auth/session", device)["data"]["session"].Value;
+            var newUser = Game.Ask("/member/getuserdata", null, null, session)["data"]["user_id"].Value;
+            var apply = new JSONClass();
+            apply["user_id"] = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.UserId.ToString();
+            Game.Ask("/friend/apply", apply, null, session);
+            var lists = new System.Collections.Generic.List<JSONNode>();
+            System.Action<string, JSONNode> replied = (path, data) => { if (path == "/friend/requestlist" || path == "/friend/list") { lock (lists) { lists.Add(data); } } };
+            GameServer.Server.Replied += replied;
+            try
+            {
+                OpenMenu("MenuCellLabel_FriendRequests");
+                Assert.True(Game.RunUntil(() => lists.Count == 1 && Stage.VisibleNames().Contains("yes_btn"), 15), Game.Texts);
+                Assert.Equal(new[] { newUser }, lists[0]["request"].Childs.Select(r => r["user_id"].Value));
+                Game.Tap("yes_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Any(n => n.StartsWith("AlertButton_")), 15), Game.Texts);
+                Game.Tap("AlertButton_LIGHT_BROWN_2");
+                Game.Tap("back_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_Friends"), 10), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("MenuCellLabel_Friends");
+                Assert.True(Game.RunUntil(() => lists.Count == 2, 15), Game.Texts);
+                Assert.Equal(had.Concat(new[] { newUser }), lists[1]["friend"].Childs.Select(f => f["user_id"].Value));
+            }
+            finally
+            {
+                GameServer.Server.Replied -= replied;
+                GoHome();
+            }
+        }
+
         // Job 14: the card box's stamp settings: two slots of the first set swapped and saved (/stamp/save);
         // the screen opened again is given the set as saved (the server keeps each user's sets).
         [Fact]
@@ -303,15 +341,15 @@ namespace ReversiD.Tests
             }
         }
 
-        // Job 2: the menu's message history lists the server's messages; a tap reads one
-        // (/member/messagehistdesc) and shows its text.
+        // Job 2: the menu's message history lists the messages given to the player (the inbox's, at its
+        // first home); a tap reads one (/member/messagehistdesc) and shows its text.
         [Fact]
         public void MessageHistoryListsTheMessagesAndReadsOne()
         {
             Home();
             try
             {
-                var messages = Game.ServerData("member/messagehistlist")["message"].Childs.ToList();
+                var messages = Game.ServerData("member/message")["message"].Childs.ToList();
                 Assert.True(messages.Count >= 2);
                 OpenMenu("MenuCellLabel_Messages");
                 Assert.True(Game.RunUntil(() => messages.All(m => Game.Shows(m["text"].Value)), 15), Game.Texts);
