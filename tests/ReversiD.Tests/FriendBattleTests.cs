@@ -177,6 +177,7 @@ namespace ReversiD.Tests
             var devices = new List<OtherDevice> { other };
             string friend = null;
             string battle = null;
+            var had = Game.Ask("/pvpbattle/friend")["data"]["opponent"].Childs.Select(o => o["user_id"].Value).ToList();
             try
             {
                 // The other device logs in; its player id is the one its user data gives it.
@@ -217,19 +218,19 @@ namespace ReversiD.Tests
                 other.Tap("TAB_PVP_BATTLE");
                 Assert.True(other.Wait(() => other.Shows("VSPlayerButton"), 30), "the other device is not home:\n" + other.Log);
 
-                // This player's friend battle list holds the friend made; its row invites it.
+                // This player's friend battle list holds the friend made after those it had; its row invites it.
                 if (!Game.RunUntil(() => Game.Names().Contains("VSPlayerButton"), 5)) { WaitAndTap("TAB_PVP_BATTLE"); }
                 foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn" })
                 {
                     WaitAndTap(name);
                 }
                 var listed = Reply(replies, "/pvpbattle/friend", r => r["opponent"].Childs.Any(o => o["user_id"].Value == friend));
-                Assert.Equal(new[] { friend }, listed["opponent"].Childs.Select(o => o["user_id"].Value).ToArray());
+                Assert.Equal(had.Concat(new[] { friend }), listed["opponent"].Childs.Select(o => o["user_id"].Value));
                 // From the invitation on, this game's frames run in real time as the other device's do
                 // (OtherDevice paced): each side's countdown (the invitation's 30 s here, 15 s there,
                 // the 40 s for the other's deck) counts alike; unpaced, this side's 30 s would pass in
                 // ~2 real seconds and a slow answer there would come after the invitation was dropped.
-                WaitAndTap("btn", other);
+                WaitAndTap(had.Count == 0 ? "btn" : "btn " + (had.Count + 1), other);
                 other.Tap("yes_btn", 30);
                 WaitAndTap("complete_btn", other);
                 other.Tap("complete_btn", 30);
