@@ -331,8 +331,8 @@ namespace ReversiD.Tests
 
         /// <summary>
         /// Near battle (practice -> near): with the device at a place (the device stand-in's
-        /// REVERSID_LOCATION), the search sends that place (/pvpbattle/nearsearch lat/lon);
-        /// cancelling it leaves it (/pvpbattle/nearsearchleave).
+        /// REVERSID_LOCATION), the search sends that place (/pvpbattle/nearsearch lat/lon) and lists
+        /// a user searching there with its last login; cancelling it leaves it (/pvpbattle/nearsearchleave).
         /// </summary>
         [Fact]
         public void Job4_NearBattleIsSearchedAtTheDevicesLocation()
@@ -343,6 +343,14 @@ namespace ReversiD.Tests
             Action<string, JSONNode> watch = (path, data) => { lock (sent) { sent.Add(Tuple.Create(path, data)); } };
             string location = Environment.GetEnvironmentVariable(LocationService.SETTING);
             Environment.SetEnvironmentVariable(LocationService.SETTING, "25.0330,121.5654");
+            // A new user searches at the same place.
+            var device = new JSONClass();
+            device["uuid"] = Game.Ask("/auth/uuid")["data"]["uuid"].Value;
+            var session = Game.Ask("/auth/session", device)["data"]["session"].Value;
+            var place = new JSONClass();
+            place["lat"].AsDouble = 25.0331;
+            place["lon"].AsDouble = 121.5655;
+            Game.Ask("/pvpbattle/nearsearch", place, null, session);
             GameServer.Server.Requested += watch;
             try
             {
@@ -357,12 +365,15 @@ namespace ReversiD.Tests
                     Assert.Equal(25.0330, search["lat"].AsDouble, 4);
                     Assert.Equal(121.5654, search["lon"].AsDouble, 4);
                 }
+                Assert.True(Game.RunUntil(() => Game.Texts.Split('\n').Any(l => l.EndsWith("前登入") || l == "剛剛登入"), 20), "no near user's last login:\n" + Game.Texts);
+                Assert.False(Game.Shows("天前登入"), Game.Texts);
                 WaitAndTap("cancel_btn");
                 Assert.True(Game.RunUntil(() => { lock (sent) { return sent.Any(r => r.Item1 == "/pvpbattle/nearsearchleave"); } }, 20), "no /pvpbattle/nearsearchleave");
             }
             finally
             {
                 GameServer.Server.Requested -= watch;
+                Game.Ask("/pvpbattle/nearsearchleave", null, null, session);
                 Environment.SetEnvironmentVariable(LocationService.SETTING, location);
                 BackHome();
             }
