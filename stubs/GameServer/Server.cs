@@ -15,11 +15,11 @@
 // progress and first deck (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
 // each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
 // given, gifts received, missions, the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
-// rooms (Server.CustomBattle.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), evolved cards,
+// rooms (Server.CustomBattle.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), evolved cards,
 // evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), the news read,
 // notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles;
-// GET /news the news page (common/getnews's news_url, "@server/news"), made from its news items.
+// GET /news the news page (common/getnews's news_url, "@server/news"; also /banner/notice, the notice banner's), made from its news items.
 using System;
 using System.Collections.Generic;
 using System.IO;
