@@ -30,9 +30,8 @@ namespace ReversiD.Tests
             if (Game.RunUntil(() => Stage.Find("DailyLoginBonusView") != null, 10))
             {
                 // A new user's streak of login days is its first: 1 day, the rest of the bonus's period to go.
-                var lines = Game.Texts.Split('\n');
-                Assert.Contains("1", lines);
-                Assert.Contains((continuous["continuous_login_count"].AsInt + continuous["remain"].AsInt - 1).ToString(), lines);
+                var remain = continuous["continuous_login_count"].AsInt + continuous["remain"].AsInt - 1;
+                Assert.Contains("\n1\n日\n連續登入中！\n再進行\n" + remain + "\n日\n", Game.Texts);
 
                 // A tap on the popup shows the reward given: the day count and the dist_reward's amount.
                 Game.Tap("DailyLoginBonusView");

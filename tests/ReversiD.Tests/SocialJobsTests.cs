@@ -205,8 +205,8 @@ namespace ReversiD.Tests
             }
         }
 
-        // Job 10: the menu's friend requests list only the requests made to the player (a new user's); agreeing to
-        // it (yes_btn, /friend/agree) adds that user to the friends the player had.
+        // Job 10: the menu's friend requests list only the requests made to the player (none, then a new user's);
+        // agreeing to it (yes_btn, /friend/agree) adds that user to the friends the player had.
         [Fact]
         public void FriendRequestListsTheRequestMadeAndAgreeingAddsTheFriend()
         {
@@ -216,25 +216,30 @@ namespace ReversiD.Tests
             device["uuid"] = Game.Ask("/auth/uuid")["data"]["uuid"].Value;
             var session = Game.Ask("/auth/session", device)["data"]["session"].Value;
             var newUser = Game.Ask("/member/getuserdata", null, null, session)["data"]["user_id"].Value;
-            var apply = new JSONClass();
-            apply["user_id"] = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.UserId.ToString();
-            Game.Ask("/friend/apply", apply, null, session);
             var lists = new System.Collections.Generic.List<JSONNode>();
             System.Action<string, JSONNode> replied = (path, data) => { if (path == "/friend/requestlist" || path == "/friend/list") { lock (lists) { lists.Add(data); } } };
             GameServer.Server.Replied += replied;
             try
             {
                 OpenMenu("MenuCellLabel_FriendRequests");
-                Assert.True(Game.RunUntil(() => lists.Count == 1 && Stage.VisibleNames().Contains("yes_btn"), 15), Game.Texts);
-                Assert.Equal(new[] { newUser }, lists[0]["request"].Childs.Select(r => r["user_id"].Value));
+                Assert.True(Game.RunUntil(() => lists.Count == 1, 15), Game.Texts);
+                Assert.Equal(0, lists[0]["request"].Count);
+                Game.Tap("back_btn");
+                var apply = new JSONClass();
+                apply["user_id"] = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.UserId.ToString();
+                Game.Ask("/friend/apply", apply, null, session);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_FriendRequests"), 10), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("MenuCellLabel_FriendRequests");
+                Assert.True(Game.RunUntil(() => lists.Count == 2 && Stage.VisibleNames().Contains("yes_btn"), 15), Game.Texts);
+                Assert.Equal(new[] { newUser }, lists[1]["request"].Childs.Select(r => r["user_id"].Value));
                 Game.Tap("yes_btn");
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Any(n => n.StartsWith("AlertButton_")), 15), Game.Texts);
                 Game.Tap("AlertButton_LIGHT_BROWN_2");
                 Game.Tap("back_btn");
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_Friends"), 10), string.Join(", ", Stage.VisibleNames()));
                 Game.Tap("MenuCellLabel_Friends");
-                Assert.True(Game.RunUntil(() => lists.Count == 2, 15), Game.Texts);
-                Assert.Equal(had.Concat(new[] { newUser }), lists[1]["friend"].Childs.Select(f => f["user_id"].Value));
+                Assert.True(Game.RunUntil(() => lists.Count == 3, 15), Game.Texts);
+                Assert.Equal(had.Concat(new[] { newUser }), lists[2]["friend"].Childs.Select(f => f["user_id"].Value));
             }
             finally
             {
