@@ -12,7 +12,7 @@ using Xunit;
 namespace ReversiD.Tests
 {
     // Job 2: the home screen shows the login bonus from /member/loginbonus (the popup with the
-    // continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
+    // user's continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
     // opens the news, the gift box and vs CPU by taps, its gift badge counts the gifts the server
     // keeps waiting, and a banner of /top/info opens what its data names.
     public class HomeTests
@@ -29,9 +29,9 @@ namespace ReversiD.Tests
             // before this one ran takes it away: the next check is then tomorrow).
             if (Game.RunUntil(() => Stage.Find("DailyLoginBonusView") != null, 10))
             {
-                var lines = Game.Texts.Split('\n');
-                Assert.Contains(continuous["continuous_login_count"].Value, lines);
-                Assert.Contains(continuous["remain"].Value, lines);
+                // A new user's streak of login days is its first: 1 day, the rest of the bonus's period to go.
+                var remain = continuous["continuous_login_count"].AsInt + continuous["remain"].AsInt - 1;
+                Assert.Contains("\n1\n日\n連續登入中！\n再進行\n" + remain + "\n日\n", Game.Texts);
 
                 // A tap on the popup shows the reward given: the day count and the dist_reward's amount.
                 Game.Tap("DailyLoginBonusView");
