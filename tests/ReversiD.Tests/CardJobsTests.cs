@@ -385,6 +385,9 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("CardDetailView") && Stage.VisibleNames().Contains("reinforce_btn"), 20), "not back at the power-up top:\n" + Game.Texts);
             var after = Thumbnails().First(t => t.Card.UqId == baseCard.UqId).Card;
             Assert.Equal(expAfter, after.EXP);
+            // The level the game reckons from the exp table, and the box's counts those of the cards it holds.
+            Assert.Equal(check.CalculateAtainLevelAfter(baseCard, new List<ImmutableCardModel> { materialCard }), after.Level);
+            Assert.Equal(Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.Count(c => c["card_type"].AsInt == 1), UserManager.Instance.User.CurrentReinforceCard);
             Game.Tap("reinforce_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn"), 20), "no material box:\n" + Game.Texts);
             Game.RunFor(1);
@@ -408,6 +411,7 @@ namespace ReversiD.Tests
             System.Func<int> items = () => Game.Ask("/evoitembox/list")["data"]["evoitem"].Childs.Where(i => i["evoitem_id"].Value == need["evoitem_id"].Value).Sum(i => i["count"].AsInt);
             int had = items();
             string uqid = chosen.Card.UqId;
+            int kind = chosen.Card.CardType;
             TapCard(chosen);
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("exec_btn"), 20), "no evolution screen:\n" + Game.Texts);
             Game.Tap("exec_btn");
@@ -416,7 +420,11 @@ namespace ReversiD.Tests
             // The animation, then the result: the card detail of the card the reply made, the evolution chosen.
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView") && Game.Shows(evolution["name"].Value) && !Stage.VisibleNames().Contains("exec_btn"), 60), "no evolution result:\n" + Game.Texts);
             // Kept: the box holds the evolved card under the chosen card's uqid, the items it needed used up.
-            Assert.Contains(Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs, c => c["card_uqid"].Value == uqid && c["card_id"].Value == evolution["card_id"].Value);
+            var evolved = Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.Single(c => c["card_uqid"].Value == uqid);
+            Assert.Equal(evolution["card_id"].Value, evolved["card_id"].Value);
+            // It keeps its kind and, the card data giving it none, evolves no further.
+            Assert.Equal(kind, evolved["card_type"].AsInt);
+            Assert.False(new ImmutableCardModel(evolved).ExistEvolutionCard(APIClock.Instance.Now));
             Assert.Equal(had - need["need_count"].AsInt, items());
             Game.RunFor(1);
             CloseCardDetail();
@@ -436,7 +444,8 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Any(t => t.DisableReason == CardDisableReason.OK), 20), "no sale box:\n" + Game.Texts);
 
             var prices = Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value, c => c["sale_price"].AsInt);
-            var chosen = Thumbnails().Where(t => t.DisableReason == CardDisableReason.OK).Take(2).ToList();
+            // Not the card the evolution test evolves: a sold card leaves the box.
+            var chosen = Thumbnails().Where(t => t.DisableReason == CardDisableReason.OK && !t.Card.ExistEvolutionCard(APIClock.Instance.Now)).Take(2).ToList();
             Assert.Equal(2, chosen.Count);
             var sold = chosen.Select(t => t.Card.UqId).ToList();
             foreach (var thumb in chosen)
@@ -693,6 +702,8 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GachaTopViewGold") && Game.Shows("x " + gold["price"].Value), 20), "no gacha top view:\n" + Game.Texts);
                 // The gold gacha's own one-draw button (every gacha plate has one of that name).
                 var plate = Shown<GoldGachaPlateView>().Last();
+                System.Func<int> today = () => Game.Ask("/gacha/list")["data"]["gacha"].Childs.First(g => g["gacha_id"].Value == gold["gacha_id"].Value)["today_times"].AsInt;
+                int drawnToday = today();
                 TapObject(Named(plate, "exec_1_btn"), "gold-exec_1_btn");
                 Assert.True(Game.RunUntil(() => Game.Shows("確定使用" + gold["price"].Value + "金幣") && Game.Shows("是"), 10), "no draw confirmation:\n" + Game.Texts);
                 Game.Tap("是");
@@ -701,6 +712,8 @@ namespace ReversiD.Tests
                 var drawn = Game.ServerData("/gacha/gold")["card"][0];
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CardDetailView") && Game.Shows(drawn["name"].Value) && Game.Shows("No." + drawn["card_reference_no"].Value), 90), "no drawn card's detail:\n" + Game.Texts);
                 Assert.Contains("轉蛋 結果", Game.Texts);
+                // The day's draws counted for the daily limit.
+                Assert.Equal(drawnToday + 1, today());
                 Game.RunFor(1);
                 CloseCardDetail();
                 Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("CardDetailView") && Stage.VisibleNames().Contains("exec_1_btn"), 20), "not back at the gacha top:\n" + Game.Texts);

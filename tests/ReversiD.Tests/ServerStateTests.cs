@@ -136,6 +136,36 @@ namespace ReversiD.Tests
             }
         }
 
+        // Favourites (/cardbox/setfavorite) and a helper (/cardbox/sethelper), as the game sends them, are the user's
+        // data (member/getuserdata) after a restart.
+        [Fact]
+        public void FavouritesAndHelpersAreKeptAcrossARestart()
+        {
+            Game.StartAtHome();
+            var box = Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.Select(c => new ImmutableCardModel(c)).ToList();
+            var favourites = UserManager.Instance.User.Favorite.ToList();
+            var helper = box.First(c => c.Tribe == Tribe.DRAGON);
+            int done = 0;
+            var favourite = new CardBoxSetFavoriteAPI(UserManager.Instance.Session);
+            favourite.RegisterCallback(sender => done++, null);
+            favourite.Send(favourites.Concat(box.Where(c => !favourites.Any(f => f.UqId == c.UqId)).Take(1)).ToList());
+            var helperApi = new CardBoxSetHelperAPI(UserManager.Instance.Session);
+            helperApi.RegisterCallback(sender => done++, null);
+            helperApi.Send(Tribe.DRAGON, helper.UqId);
+            Assert.True(Game.RunUntil(() => done == 2, 10), "not set");
+            using (var again = GameServer.Server.Start(0, Game.DataDir, Game.StateDir))
+            {
+                var user = Game.Ask("/member/getuserdata", null, again.Url)["data"];
+                Assert.Equal(favourites.Count + 1, user["favorite"].Count);
+                Assert.Equal(helper.UqId, user["helper"]["dragon"]["card_uqid"].Value);
+            }
+            // The favourites as they were, for the other tests.
+            var back = new CardBoxSetFavoriteAPI(UserManager.Instance.Session);
+            back.RegisterCallback(sender => done++, null);
+            back.Send(favourites);
+            Assert.True(Game.RunUntil(() => done == 3, 10), "favourites not set back");
+        }
+
         /// <summary>A reply's data without the fields that tell the time.</summary>
         private static string Without(JSONNode data)
         {
