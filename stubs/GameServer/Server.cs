@@ -14,7 +14,10 @@
 // shop's card list, a mission's reward, and a new player's first-play
 // progress and first deck (REVERSID_NEW_PLAYER=1: a new device is a new member, its tutorials all ahead); and some keep
 // each user's state: the tutorials done, the name and comment, protected cards, cards drawn, bought or
-// given, gifts received, missions, the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
+// given, powered up (level, HP and ATK by the exp table and card data), used or sold (gone from the box and decks; the box's
+// card counts are those of the cards kept), favourites and helpers, each day's gold and event-coin gacha draws (gacha/list's today_times),
+// gifts received (receive-all answers what it took), missions (top/info's and mission/list's badges: the rewards still
+// to receive), Othelloto tickets (top/info's too; a spin draws from the current grade's cards), the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
 // rooms (Server.CustomBattle.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), evolved cards,
 // evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), the news read,
 // notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
@@ -416,7 +419,7 @@ namespace GameServer
                             {
                                 gacha["login_eleven_free_count"].AsInt = Math.Max(0, gacha["login_eleven_free_count"].AsInt - used);
                             }
-                            // The draws the user made today.
+                            // The draws the user made today (of gold and event coins).
                             if (gacha["today_times"] != null && mDraws.TryGetValue(me + " " + gacha["gacha_id"].Value + " " + Today(), out used)) { gacha["today_times"].AsInt = used; }
                         }
                         break;
@@ -695,6 +698,7 @@ namespace GameServer
                             data[coin + "_after"].AsDouble = Has(me, coin) - price;
                             if (coin == "event_coin") { data["event_coin_id"] = requestNode["data"]["event_coin_id"].Value; }
                             Receive(me, data["card"]);
+                            if (coin != "vc")
                             {
                                 int drawn;
                                 string day = me + " " + requestNode["data"]["gacha_id"].Value + " " + Today();

@@ -444,8 +444,9 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Any(t => t.DisableReason == CardDisableReason.OK), 20), "no sale box:\n" + Game.Texts);
 
             var prices = Game.Ask("/deck/list")["data"]["card_box"]["card"].Childs.ToDictionary(c => c["card_uqid"].Value, c => c["sale_price"].AsInt);
-            // Not the card the evolution test evolves: a sold card leaves the box.
-            var chosen = Thumbnails().Where(t => t.DisableReason == CardDisableReason.OK && !t.Card.ExistEvolutionCard(APIClock.Instance.Now)).Take(2).ToList();
+            // Cards no deck or stored deck uses, nor the one the evolution test evolves: a sold card leaves the box.
+            string used = Game.Ask("/deck/list")["data"]["deck"].ToString() + Game.Ask("/stockdeck/list")["data"].ToString() + System.IO.File.ReadAllText(System.IO.Path.Combine(Game.DataDir, "stockdeck/load.txt"));
+            var chosen = Thumbnails().Where(t => t.DisableReason == CardDisableReason.OK && !used.Contains("\"" + t.Card.UqId + "\"") && !t.Card.ExistEvolutionCard(APIClock.Instance.Now)).Take(2).ToList();
             Assert.Equal(2, chosen.Count);
             var sold = chosen.Select(t => t.Card.UqId).ToList();
             foreach (var thumb in chosen)
