@@ -824,7 +824,7 @@ namespace GameServer
                                 foreach (string step in new[] { "before", "after" })
                                 {
                                     if (step == "after") { Level(card); }
-                                    foreach (string key in new[] { "level", "hp", "attack", "exp_progress" }) { data[key + "_" + step] = card[key]; }
+                                    foreach (string key in new[] { "level", "hp", "attack", "exp_progress" }) { data[key + "_" + step] = JSON.Parse(card[key].ToString()); }
                                 }
                                 data["curr_level_exp"] = card["curr_level_exp"];
                                 data["next_level_exp"] = card["next_level_exp"];
