@@ -297,9 +297,12 @@ namespace EvdeMex.App.ReversiD.Presentations
             return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR);
         }
 
+        /// <summary>
+        /// The give-up screen's swfs: it is BattleClearView's "battleClear" too.
+        /// </summary>
         public static IEnumerator InitializeSwfBundles_BattleGiveup()
         {
-            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT);
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR);
         }
 
         public static IEnumerator InitializeSwfBundles_PvPEnd()

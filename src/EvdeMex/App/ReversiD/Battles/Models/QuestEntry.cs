@@ -72,6 +72,29 @@ namespace EvdeMex.App.ReversiD.Battles.Models
         }
 
         /// <summary>
+        /// The stamps the computer may send (each wave's "stamp" list) as the opponent's page of a
+        /// stamp set, the form PvPEntry hands the environment from /pvpbattle/start.
+        /// </summary>
+        private static JSONNode StampSetOf(JSONNode enemyDecks)
+        {
+            var page = new JSONClass();
+            page["set_no"].AsInt = 1;
+            page["stamp"] = new JSONArray();
+            foreach (JSONNode wave in enemyDecks.Childs)
+            {
+                foreach (JSONNode stamp in wave["stamp"].Childs)
+                {
+                    page["stamp"].Add(stamp);
+                }
+            }
+            var stampSet = new JSONClass();
+            stampSet["owner"] = new JSONArray();
+            stampSet["opponent"] = new JSONArray();
+            stampSet["opponent"].Add(page);
+            return stampSet;
+        }
+
+        /// <summary>
         /// Runs the entry; <paramref name="onError"/> gets the message when the server refuses the
         /// start. On success DeckRegistry holds the player's deck for every wave (with the extra
         /// battles) and the enemy deck of each wave, and the environment knows each wave's board.
@@ -103,6 +126,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             }
             DeckRegistry.Instance.RegisterEnemyDecks(enemyDecks, rgen);
             env.RegisterBoardInfo(enemyDecks);
+            env.SetAvailableStamp(StampSetOf(enemyDecks), true);
 
             var startDone = false;
             string error = null;

@@ -62,8 +62,9 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             addChild(_rewards);
 
             // The screen's buttons (BattleEndState goes on by their names): back to the top, or,
-            // after a loss that may be tried again, retry and give up.
-            var canRetry = isRetryEnable && result == BattleResult.LOSE;
+            // after a loss that may be tried again and on the give-up screen (GiveupState: retry
+            // goes back to play), retry and give up.
+            var canRetry = isRetryEnable && (result == BattleResult.LOSE || result == BattleResult.GIVEUP);
             ShowButton("btn_top", !canRetry);
             ShowButton("btn_retry", canRetry);
             ShowButton("btn_giveup", canRetry);
