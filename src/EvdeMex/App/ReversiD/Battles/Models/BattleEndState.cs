@@ -683,6 +683,9 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             return (result == BattleResult.CLEAR || result == BattleResult.LOSE) ? MainBattleBridge.CallBattleRegistAPI(_gameMaster.Battle, new BattleKPIDTO(_gameMaster.BattleKPI), (resultModel) =>
             {
                 MainBattleBridge.ConvertAndRegisterRewardModel(resultModel);
+                // The gold (and the other currencies) the result gives, which the home's header
+                // shows on return.
+                Main.Models.UserManager.Instance.MergeDistRewards(resultModel.DistRewards, false);
 
                 // After registration succeeds the battle is marked as needing no recovery, so a
                 // restart does not register it again.

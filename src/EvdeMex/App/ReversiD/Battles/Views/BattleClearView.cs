@@ -57,7 +57,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
             _rewards = new TextField();
             _rewards.name = "rewards";
-            _rewards.text = string.Join("\n", Rewards.Concat(FstTmRewards).Select(r => r.ToString()).ToArray());
+            _rewards.text = string.Join("\n", Rewards.Concat(FstTmRewards).Select(RewardText).ToArray());
             _rewards.y = 200;
             addChild(_rewards);
 
@@ -80,6 +80,20 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             {
                 button.visible = show;
             }
+        }
+
+        /// <summary>
+        /// A reward as the game's reward views show it (ImmutableRewardModel.DetailName): gold as
+        /// "1,000金幣" (its Name is the amount the server's result gave), a card as "name×1".
+        /// </summary>
+        private static string RewardText(Reward reward)
+        {
+            long gold;
+            if (reward.Type == RewardType.GOLD && long.TryParse(reward.Name, out gold))
+            {
+                return string.Format("{0:#,0}金幣", gold);
+            }
+            return reward.IsCard ? reward.Name + "×1" : reward.Name;
         }
 
         private static string ResultText(BattleResult result)
