@@ -202,6 +202,10 @@ namespace ReversiD.Tests
                 var won = game.PlayersDeck.CurrentHP > game.OpponentsDeck.CurrentHP;
                 Assert.Equal(won ? BattleResult.CLEAR : BattleResult.LOSE, result);
                 Assert.True(Game.Shows(won ? "STAGE CLEAR" : "LOSE"), Game.Texts);
+                // Its rewards as the game's reward views name them (the gold the server's result gives);
+                // the computer's stamps (its deck's, job 17) came during the battle.
+                Assert.True(Game.Shows(string.Format("{0:#,0}金幣", Game.ServerData("/battle/progress")["reward"]["gold"].AsInt)), Game.Texts);
+                Assert.NotEmpty(game.BattleRecords.BattleStamps);
 
                 // Its button (won: back to the top; lost with a retry allowed: give up), then Main.
                 var button = Stage.VisibleNames().Contains("btn_top") ? "btn_top" : "btn_giveup";
@@ -211,6 +215,8 @@ namespace ReversiD.Tests
                     return SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid();
                 }, 60), "not back on Main:\n" + Game.Texts);
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30), "no tab bar:\n" + string.Join(", ", Stage.VisibleNames()));
+                // The header shows the gold the server now keeps for the user.
+                Assert.True(Game.RunUntil(() => Game.Shows(Game.Ask("/member/getuserdata")["data"]["gold"].Value), 10), "the header's gold is not the server's:\n" + Game.Texts);
             }
             finally
             {

@@ -87,10 +87,13 @@ namespace ReversiD.Tests
                 var item = UnityEngine.Object.FindObjectsOfType<BattleTopBannerItemView>().First(i => i.name == "Item0");
                 var banner = (ITopBanner)typeof(BattleTopBannerItemView).GetField("mBanner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
                 Assert.Contains(banner.Type, new[] { TopBannerType.NOTICE, TopBannerType.GACHA });
+                // Home shown again (vs CPU, the gift box) set its banners up again: one tap still opens one page.
                 Game.Tap("Item0");
                 if (banner.TransitionType == TopBannerTransitionType.WEBVIEW)
                 {
                     Assert.True(Game.RunUntil(() => Game.Names().Contains("WebViewFooter"), 10), "no banner page: " + string.Join(", ", Game.Names()));
+                    Game.RunFor(1);
+                    Assert.DoesNotContain("WebViewFooter 2", Game.Names());
                     WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
                     // Closed again until it is gone (the lock may still be ending); the menu's buttons are named under it too.
                     Assert.True(Game.RunUntil(() => { if (!Game.Names().Contains("WebViewFooter")) { return true; } Stage.Tap("close_btn"); Game.RunFor(1); return false; }, 15), "the banner page stays");

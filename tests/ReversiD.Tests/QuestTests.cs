@@ -125,6 +125,37 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// Job 3's give-up: the battle menu (menuHitArea) names the stage as the start screen does
+        /// (AREA1 STAGE1 from the stage id "1-1"); its giveup shows the give-up screen, whose give up
+        /// ends the quest (/battle/progress) and goes back to Main.
+        /// </summary>
+        [Fact]
+        public void GivingUpFromTheBattleMenuEndsTheQuest()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+                Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no player's turn:\n" + Game.Texts);
+                TouchManager.Tap(GameObject.Find("menuHitArea"));
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("giveup"), 10), "no battle menu:\n" + Game.Texts);
+                Assert.True(Game.Shows("AREA1  STAGE1"), Game.Texts);
+                Stage.Tap("giveup");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("btn_giveup"), 20), "no give-up screen:\n" + Game.Texts);
+                Assert.True(Game.Shows("GIVE UP"), Game.Texts);
+                Stage.Tap("btn_giveup");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid(), 30), "the give-up did not end the battle:\n" + Game.Texts);
+            }
+            finally
+            {
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
         /// Leaves the battle as its end does (without a snapshot left to resume), then the home tab.
         /// </summary>
         private static void GoHome()
