@@ -160,14 +160,13 @@ namespace GameServer
                 case "/pvpbattle/deck":
                 case "/pvpbattle/opponentdeck":
                     {
-                        // The user's deck (the opponent's, asked by its opponent: the file's number if none is asked) of the number and type asked, with its cards of the box.
-                        string owner = path == "/pvpbattle/deck" ? me : request["opponent_user_id"].Value;
-                        string no = path == "/pvpbattle/deck" ? request["deck_no"].Value : request["opponent_deck_no"] != null ? request["opponent_deck_no"].Value : data["deck_no"].Value;
-                        JSONNode deck = Deck(owner, request["deck_type"] != null ? request["deck_type"].Value : NORMAL_DECK, no);
+                        // The user's (or the opponent's) deck of the number and type asked, with its cards of the box.
+                        string user = path == "/pvpbattle/deck" ? me : request["opponent_user_id"].Value;
+                        JSONNode deck = Deck(user, request["deck_type"] != null ? request["deck_type"].Value : NORMAL_DECK, request[path == "/pvpbattle/deck" ? "deck_no" : "opponent_deck_no"].Value);
                         var cards = new JSONArray();
                         foreach (JSONNode uqid in deck["card_uqid"].Childs)
                         {
-                            JSONNode card = BoxCard(uqid.Value, owner);
+                            JSONNode card = BoxCard(uqid.Value, user);
                             if (card != null) { cards.Add(card); }
                         }
                         foreach (var key in ((JSONClass)deck).Keys) { data[key] = JSON.Parse(deck[key].ToString()); }

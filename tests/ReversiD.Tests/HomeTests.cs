@@ -12,7 +12,7 @@ using Xunit;
 namespace ReversiD.Tests
 {
     // Job 2: the home screen shows the login bonus from /member/loginbonus (the popup with the
-    // continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
+    // user's continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
     // opens the news, the gift box and vs CPU by taps, its gift badge counts the gifts the server
     // keeps waiting, and a banner of /top/info opens what its data names.
     public class HomeTests
@@ -29,9 +29,9 @@ namespace ReversiD.Tests
             // before this one ran takes it away: the next check is then tomorrow).
             if (Game.RunUntil(() => Stage.Find("DailyLoginBonusView") != null, 10))
             {
-                var lines = Game.Texts.Split('\n');
-                Assert.Contains(continuous["continuous_login_count"].Value, lines);
-                Assert.Contains(continuous["remain"].Value, lines);
+                // A new user's streak of login days is its first: 1 day, the rest of the bonus's period to go.
+                var remain = continuous["continuous_login_count"].AsInt + continuous["remain"].AsInt - 1;
+                Assert.Contains("\n1\n日\n連續登入中！\n再進行\n" + remain + "\n日\n", Game.Texts);
 
                 // A tap on the popup shows the reward given: the day count and the dist_reward's amount.
                 Game.Tap("DailyLoginBonusView");
@@ -87,10 +87,13 @@ namespace ReversiD.Tests
                 var item = UnityEngine.Object.FindObjectsOfType<BattleTopBannerItemView>().First(i => i.name == "Item0");
                 var banner = (ITopBanner)typeof(BattleTopBannerItemView).GetField("mBanner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
                 Assert.Contains(banner.Type, new[] { TopBannerType.NOTICE, TopBannerType.GACHA });
+                // Home shown again (vs CPU, the gift box) set its banners up again: one tap still opens one page.
                 Game.Tap("Item0");
                 if (banner.TransitionType == TopBannerTransitionType.WEBVIEW)
                 {
                     Assert.True(Game.RunUntil(() => Game.Names().Contains("WebViewFooter"), 10), "no banner page: " + string.Join(", ", Game.Names()));
+                    Game.RunFor(1);
+                    Assert.DoesNotContain("WebViewFooter 2", Game.Names());
                     WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
                     // Closed again until it is gone (the lock may still be ending); the menu's buttons are named under it too.
                     Assert.True(Game.RunUntil(() => { if (!Game.Names().Contains("WebViewFooter")) { return true; } Stage.Tap("close_btn"); Game.RunFor(1); return false; }, 15), "the banner page stays");
