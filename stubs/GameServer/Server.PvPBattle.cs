@@ -2,7 +2,8 @@
 // battle: /pvpbattle/start records the battle (its type, start time, owner and opponent, the room of the
 // Relay), /pvpbattle/regist each side's result, answered with it, its reward (the data file's case of
 // the result; its gold is the user's from now on) and, for a class match or cup battle, that match's
-// data (the point rows that the result earns, the promotion battle's progress with it, the cup's wins
+// data (the point rows that the result earns, the promotion battle's progress with it: the user's class
+// match status moved, Server.ClassMatch.cs; the cup's wins
 // and win streak from the user's cup battles). /pvpbattle/deck answers the user's deck asked for, /pvpbattle/opponentdeck the opponent's. A user whose last battle is not registered on its side is
 // told of it (/member/getuserdata's pvp_battle_no), and /pvpbattle/penaltycheck, /pvpbattle/check,
 // /pvpbattle/penaltyexpiate and /pvpbattle/recovery answer from it: decided once the other side registered
@@ -153,9 +154,12 @@ namespace GameServer
                             data["gold_before"].AsDouble = Has(me, "gold");
                             data["gold_after"].AsDouble = Has(me, "gold") + reward["amount"].AsDouble;
                         }
-                        if (registered.Type == "CM") { ClassMatchResult(data["class_match"], result); } else { data.Remove("class_match"); }
+                        if (registered.Type == "CM") { ClassMatchRegist(me, data["class_match"], result); } else { data.Remove("class_match"); }
                         if (registered.Type == "CP") { CupResult(data["cup"], me, result); } else { data.Remove("cup"); }
                     }
+                    break;
+                case "/classmatch/info":
+                    ClassMatchInfo(me, data);
                     break;
                 case "/pvpbattle/deck":
                 case "/pvpbattle/opponentdeck":

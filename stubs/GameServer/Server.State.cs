@@ -81,6 +81,7 @@ namespace GameServer
                 { "bwTeams", mBWTeams },
                 { "cupResultsTold", mCupResultsTold },
                 { "lilia", mLilia },
+                { "classMatch", mClassMatch },
             };
         }
 

@@ -37,6 +37,9 @@ namespace ReversiD.Tests
             Start();
         }
 
+        /// <summary>The server stand-in the game talks to.</summary>
+        public static GameServer.Server Server { get; private set; }
+
         public static void Start()
         {
             if (sStarted) { return; }
@@ -44,7 +47,8 @@ namespace ReversiD.Tests
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(Path.GetTempPath(), "reversid-tests-" + Guid.NewGuid().ToString("N")));
             Environment.SetEnvironmentVariable("REVERSID_AES_KEY", Guid.NewGuid().ToString("N"));
             Player.Program.Setup();
-            Environment.SetEnvironmentVariable("REVERSID_SERVER", GameServer.Server.Start(0, DataDir, StateDir).Url);
+            Server = GameServer.Server.Start(0, DataDir, StateDir);
+            Environment.SetEnvironmentVariable("REVERSID_SERVER", Server.Url);
             SceneManager.LoadScene(ApplicationMain.TITLE_SCENE);
         }
 

@@ -133,6 +133,44 @@ namespace ReversiD.Tests
         public void PromotionClassMatchPlayedByTwoDevicesEndsOnThePromotionResult()
         {
             Game.StartAtHome();
+            FightAClassMatch(() => {
+                Assert.True(Game.RunUntil(() => Stage.all.Any(st => Descendants(st).Any(d => d is PromotionMatchResultView)), 60), "no promotion match result:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+                Assert.False(Stage.all.Any(st => Descendants(st).Any(d => d is ClassMatchResultView)));
+            });
+        }
+
+        /// <summary>
+        /// A class match fought from DI_0 (this side's user put there in the server stand-in's kept
+        /// class match status, which /classmatch/info and the regist's "before" answer) by two devices
+        /// is a ranking battle: it ends on the ranking match's result.
+        /// </summary>
+        [Fact]
+        public void ClassMatchFoughtFromDI0EndsOnTheRankingMatchResult()
+        {
+            Game.StartAtHome();
+            var me = UserManager.Instance.Session.UserId.ToString();
+            var had = Game.Server.PutInClass(me, ClassMatchId.DI_0);
+            try
+            {
+                FightAClassMatch(() => {
+                    Assert.True(Game.RunUntil(() => Stage.all.Any(st => Descendants(st).Any(d => d is RankingMatchResultView)), 60), "no ranking match result:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+                    Assert.True(PvP.Instance.ClassMatchRegistProxy.IsRankingBattle);
+                    Assert.False(Stage.all.Any(st => Descendants(st).Any(d => d is PromotionMatchResultView)));
+                });
+            }
+            finally
+            {
+                Game.Server.PutInClass(me, had);
+            }
+        }
+
+        /// <summary>
+        /// Both devices search the class match with their class match deck by taps, are matched and
+        /// play each side's moves to the end (PvPJobsTests.PlayBothSides); then ended() looks at this
+        /// side's result, and the battle is left for the home.
+        /// </summary>
+        private static void FightAClassMatch(Action ended)
+        {
             var other = new OtherDevice(false);
             try
             {
@@ -151,10 +189,7 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
 
                 PvPJobsTests.PlayBothSides(other);
-
-                // The class match's result screen of the battle, as the promotion match's.
-                Assert.True(Game.RunUntil(() => Stage.all.Any(st => Descendants(st).Any(d => d is PromotionMatchResultView)), 60), "no promotion match result:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
-                Assert.False(Stage.all.Any(st => Descendants(st).Any(d => d is ClassMatchResultView)));
+                ended();
             }
             finally
             {
@@ -199,38 +234,6 @@ namespace ReversiD.Tests
             }
             finally
             {
-                PvP.Instance.SetPvPType(pvpType);
-                MainBattleBridge.ConvertAndRegisterRewardModel(null);
-                LinkageSWF.UnloadSwfs(LinkageSWF.BATTLE_CLEAR);
-            }
-        }
-
-        /// <summary>
-        /// A class match fought from DI_0 (the registered result's class before the battle) is a
-        /// ranking battle: it ends on the ranking match's result.
-        /// </summary>
-        [Fact]
-        public void ClassMatchFoughtFromDI0EndsOnTheRankingMatchResult()
-        {
-            Game.StartAtHome();
-            var load = LinkageSWF.LoadSwfs(LinkageSWF.BATTLE_CLEAR);
-            Assert.True(Game.RunUntil(() => !load.keepWaiting, 20), "the battle clear art did not load");
-            var pvpType = PvP.Instance.PvPType;
-            IDisplay view = null;
-            try
-            {
-                PvP.Instance.SetPvPType(PvPType.CLASS_MATCH);
-                var regist = Game.ServerData("/pvpbattle/regist");
-                regist["class_match"]["before"]["class_id"] = "di_0";
-                regist["class_match"]["before"].Remove("promotion_battle");
-                MainBattleBridge.ConvertAndRegisterRewardModel(new ImmutableBattleResultModel(regist));
-                view = MainBattleBridge.CreatePvPResultView(BattleResult.WIN, RewardRegistry.Instance, false);
-                Assert.IsType<RankingMatchResultView>(view);
-                Assert.True(PvP.Instance.ClassMatchRegistProxy.IsRankingBattle);
-            }
-            finally
-            {
-                if (view != null) { UniSWFUtils.RemoveFromDisplayList((DisplayObject)view); }
                 PvP.Instance.SetPvPType(pvpType);
                 MainBattleBridge.ConvertAndRegisterRewardModel(null);
                 LinkageSWF.UnloadSwfs(LinkageSWF.BATTLE_CLEAR);
