@@ -23,7 +23,7 @@ namespace ReversiD.Tests
         [Fact]
         public void ATwoWaveQuestIsPlayedByTapsThroughBothWaves()
         {
-            // This run's copy of the server's data: stage s1 gets two waves, each enemy deck a low HP
+            // This run's copy of the server's data: stage 1-1 gets two waves, each enemy deck a low HP
             // (each card 5) so a wave ends in a few moves.
             var questFile = Path.Combine(Game.DataDir, "battle/quest.txt");
             var deckFile = Path.Combine(Game.DataDir, "battle/enemydeck.txt");
