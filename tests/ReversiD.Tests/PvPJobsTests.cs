@@ -507,7 +507,8 @@ namespace ReversiD.Tests
         /// result it had not registered (its login carries the battle, whose status the home asks of the
         /// server first): the other device, this player's friend, hosted a friend battle against this
         /// player, who registered a loss; started again, it is led to that battle's result and back home,
-        /// where this player's friend battle list invites it, and it refuses.
+        /// where this player's friend battle list invites it (its row, after the friends this player
+        /// had), and it refuses.
         /// </summary>
         [Fact]
         public void Job4_AnInvitationReachesTheHomeOfADeviceStartedAgainAfterAPvPBattle()
@@ -515,7 +516,11 @@ namespace ReversiD.Tests
             Game.StartAtHome();
             var me = UserManager.Instance.Session.UserId.ToString();
             var users = new List<string>();
-            Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
+            var listed = new List<string>();
+            Action<string, JSONNode> answered = (path, data) => {
+                if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } }
+                if (path == "/pvpbattle/friend") { lock (users) { listed = data["opponent"].Childs.Select(o => o["user_id"].Value).ToList(); } }
+            };
             GameServer.Server.Replied += answered;
             var other = new OtherDevice(true);
             string friend = null;
@@ -549,10 +554,15 @@ namespace ReversiD.Tests
 
                 // This player invites it from the friend battle list; it sees the invitation on its home.
                 Game.ClosePopupsUntil("VSPlayerButton");
-                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn", "btn" })
+                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn", null })
                 {
-                    Assert.True(other.Wait(() => Game.Names().Contains(name), 30), "no " + name + ":\n" + Game.Texts);
-                    Game.Tap(name);
+                    // The friend's row: the list holds the friends this player had before it.
+                    string tap = name;
+                    Assert.True(other.Wait(() => {
+                        lock (users) { int row = listed.IndexOf(friend); tap = name ?? (row < 0 ? null : row == 0 ? "btn" : "btn " + (row + 1)); }
+                        return tap != null && Game.Names().Contains(tap);
+                    }, 30), "no " + (name ?? "row of the friend") + ":\n" + Game.Texts);
+                    Game.Tap(tap);
                 }
                 Assert.True(other.Wait(() => other.Shows("yes_btn"), 30), "no invitation on the other device:\n" + other.Log);
                 other.Tap("no_btn");
