@@ -104,7 +104,7 @@ namespace ReversiD.Tests
             {
                 SixBySixBoard();
                 var gm = new GameMaster();
-                var heal = "{\"id\":\"HL_1\",\"name\":\"heal\",\"level\":1,\"max_level\":5,\"keep\":false,\"birth\":\"3D\",\"die\":\"END\",\"exec\":\"4C\",\"method\":\"ByFlip\",\"value\":{\"absl\":20}}";
+                var heal = "{\"id\":\"HL_1\",\"name\":\"heal\",\"level\":1,\"max_level\":5,\"keep\":false,\"birth\":\"3D\",\"die\":\"END\",\"exec\":\"5J\",\"method\":\"ByFlip\",\"value\":{\"absl\":20}}";
                 gm.Initialize(Deck("p", 1, 500, 100, heal), Deck("e", BattleDeck.ENEMY_DECK_ID, 500, 100, heal), "0");
                 var region = gm.CurrentRegion;
                 var deck = gm.GetDeckByRegion(region);

@@ -183,6 +183,9 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
                 CreateLifeTimeSkillIfNeed(skill, tsm, mVisitor);
                 if (mVisitor != null && def.IsPrimary && def.HasLocation)
                 {
+                    // The placed skill fires at 4C, as a summoned one does; its effect comes where
+                    // its definition says.
+                    tsm.GetState("4C").RegisterInvokingSkill(skill, false);
                     mVisitor.PlacedSkill = skill;
                 }
                 created.Add(skill);

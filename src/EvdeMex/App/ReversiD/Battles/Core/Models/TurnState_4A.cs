@@ -39,7 +39,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 
     /// <summary>
     /// 4C : 配置スキル発動
-    /// The skill of the piece put fires, when its condition holds.
+    /// The skill of the piece put fires, when its condition holds; its effect comes here only when
+    /// its definition names 4C (a damage comes at 5F, a heal at 5J).
     /// </summary>
     class TurnState_4C : TurnState
     {
@@ -61,7 +62,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         {
             var skill = visitor.Invoked_4C;
             visitor.InvokedPlacedSkill = skill == mVisitor.PlacedSkill;
-            InvokeAll(new List<ISkill> { skill }, visitor, mVisitor, stateMachine);
+            InvokeAll(new List<ISkill> { skill }.Where(s => s.SkillDef.InvokeTiming.Contains(Name)).ToList(), visitor, mVisitor, stateMachine);
             if (skill.IsTrap)
             {
                 mVisitor.TrapComboStatusManager.InvokeTrap(skill);
