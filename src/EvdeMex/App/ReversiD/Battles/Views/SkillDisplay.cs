@@ -17,7 +17,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
     public class SkillDisplay : DamageDisplay, ISkillDisplay
     {
         public SkillDisplay(GameObject cell, string skillID, float value, HpBar dest, Rect? range = null)
-            : base(cell, NumberStyle.WHITE84, HP_ModifierType.DAMAGE, value, dest, range)
+            : base(cell, NumberStyle.WHITE84, CommonDefinition.SkillIdToHpModifierType(skillID), value, dest, range)
         {
             SkillID = skillID;
             _skillID = skillID;
@@ -25,7 +25,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         }
 
         public SkillDisplay(GameObject cell, string skillID, float value, HpBar dest, bool mainVisible)
-            : base(cell, NumberStyle.WHITE84, HP_ModifierType.DAMAGE, value, dest, null)
+            : base(cell, NumberStyle.WHITE84, CommonDefinition.SkillIdToHpModifierType(skillID), value, dest, null)
         {
             SkillID = skillID;
             _skillID = skillID;
