@@ -125,6 +125,61 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// Job 3's fire cards: played by taps when one comes to the bench, its skill (DMG_1, 30 a flip,
+        /// at 5F) shows its number on the enemy's HP bar after the attack's; the turn's total there is
+        /// the HP the enemy lost.
+        /// </summary>
+        [Fact]
+        public void AFireCardsDamageShowsItsNumberAndCountsInTheTurnsTotal()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
+
+                GameMaster game = null;
+                var lastTurn = -1;
+                var hpBefore = -1;
+                var skillDamage = 0;
+                var shownSkill = false;
+                Assert.True(Game.RunUntil(() => {
+                    game = QuestBattleTests.CurrentGame() ?? game;
+                    if (BattleState.CurrentState is BattleEndState) { return true; }
+                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (skillDamage > 0 || turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return skillDamage > 0 && game.OpponentsDeck.CurrentHP < hpBefore; }
+                    var fire = game.PlayersDeck.BackStage.AllEntries.FirstOrDefault(c => c != null && c.Skill_Primary != null && c.Skill_Primary.Id == "DMG_1");
+                    var choice = new PlaceRsvCommand();
+                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    var flips = game.Board.TestPuttingPiece(game.PlayersRegion, choice.Col, choice.Row).Flips.Count;
+                    hpBefore = game.OpponentsDeck.CurrentHP;
+                    TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(fire == null ? choice.UqId : fire.UqId).gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; skillDamage = fire == null ? 0 : 30 * flips; }
+                    return false;
+                }, 300), "neither a fire card's turn nor the battle's end came");
+                Assert.True(skillDamage > 0, "the battle ended before a fire card came to the bench");
+                var lost = hpBefore - game.OpponentsDeck.CurrentHP;
+                Assert.True(Game.RunUntil(() => {
+                    shownSkill |= Game.Texts.Split('\n').Contains("-" + skillDamage);
+                    return Game.Texts.Split('\n').Contains("-" + lost);
+                }, 20), "the enemy lost " + lost + " but the turn's total did not show it:\n" + Game.Texts);
+                Assert.True(shownSkill, "the fire card's damage " + skillDamage + " showed no number on the HP bar");
+                Game.RunUntil(() => BattleState.CurrentState is BattleEndState || (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60);
+            }
+            finally
+            {
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
         /// Job 3's give-up: the battle menu (menuHitArea) names the stage as the start screen does
         /// (AREA1 STAGE1 from the stage id "1-1"); its giveup shows the give-up screen, whose give up
         /// ends the quest (/battle/progress) and goes back to Main.
