@@ -62,7 +62,15 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         {
             var skill = visitor.Invoked_4C;
             visitor.InvokedPlacedSkill = skill == mVisitor.PlacedSkill;
-            InvokeAll(new List<ISkill> { skill }.Where(s => s.SkillDef.InvokeTiming.Contains(Name)).ToList(), visitor, mVisitor, stateMachine);
+            if (skill.SkillDef.InvokeTiming.Contains(Name))
+            {
+                InvokeAll(new List<ISkill> { skill }, visitor, mVisitor, stateMachine);
+            }
+            else
+            {
+                // It fires here once, when it is placed; a kept one does not fire again each turn.
+                InvokingSkills.Remove(skill);
+            }
             if (skill.IsTrap)
             {
                 mVisitor.TrapComboStatusManager.InvokeTrap(skill);
