@@ -74,16 +74,16 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         /// <summary>
         /// Builds the primary and secondary skills from "skill1" and "skill2"; a missing skill is
         /// NullSkillDef.Instance, which the battle code compares against. Each skill's unique id
-        /// is the card's UqId followed by "_1" or "_2", so the two skills of a card differ.
+        /// is the card's UqId (the records find the skill's card by it); IsPrimary tells the two apart.
         /// </summary>
         protected void ParseSkills_Internal(JSONNode json, ISummonedCardFactory factory)
         {
             var primary = json["skill1"];
             Skill_Primary = (primary == null || primary["id"] == null) ? (ISkillDef)NullSkillDef.Instance
-                : ImmutableSkillModel.InitializeWithJSON(primary, true, UqId + "_1", factory);
+                : ImmutableSkillModel.InitializeWithJSON(primary, true, UqId, factory);
             var secondary = json["skill2"];
             Skill_Secondary = (secondary == null || secondary["id"] == null) ? (ISkillDef)NullSkillDef.Instance
-                : ImmutableSkillModel.InitializeWithJSON(secondary, false, UqId + "_2", factory);
+                : ImmutableSkillModel.InitializeWithJSON(secondary, false, UqId, factory);
         }
     }
 }
