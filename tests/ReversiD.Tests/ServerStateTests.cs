@@ -108,6 +108,7 @@ namespace ReversiD.Tests
             bool renamed = false;
             var api = new ChangeDeckNameAPI(UserManager.Instance.Session);
             api.RegisterCallback(sender => renamed = true, null);
+            var name = Game.Ask("/deck/list")["data"]["deck"]["list"].Childs.First(d => d["deck_no"].AsInt == 2)["name"].Value;
             api.Send(DeckType.NORMAL, 2, "保留編組");
             Assert.True(Game.RunUntil(() => renamed, 10), "deck not renamed");
             var save = new JSONClass();
@@ -134,6 +135,10 @@ namespace ReversiD.Tests
                 Assert.Equal("保留編組", loaded["name"].Value);
                 Assert.Equal(deck["card_uqid"].ToString(), loaded["card_uqid"].ToString());
             }
+            // The deck's own name back, which the quick match test picks it by.
+            renamed = false;
+            api.Send(DeckType.NORMAL, 2, name);
+            Assert.True(Game.RunUntil(() => renamed, 10), "deck not renamed back");
         }
 
         // Favourites (/cardbox/setfavorite) and a helper (/cardbox/sethelper), as the game sends them, are the user's
