@@ -209,7 +209,7 @@ namespace ReversiD.Tests
                     foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "search_btn", "id_input_mc" }) { other.Tap(name); }
                     other.Send("type " + mine.Id);
                     foreach (var name in new[] { "id_search_btn", "CustomBattleCell", "PriceFooterButton", "AlertButton_DARK_BROWN_2" }) { other.Tap(name); }
-                    Assert.True(other.Wait(() => other.Shows("start_mc") || other.Shows("cancel_btn"), 30) || RoomOf(me).BattleArea.CurrentUserNum == 2, "not joined:\n" + other.Log);
+                    Assert.True(other.Wait(() => other.Shows("cancel_btn_mc"), 30) || RoomOf(me).BattleArea.CurrentUserNum == 2, "not joined:\n" + other.Log);
 
                     // The promoter's screen polls the entries; its member list shows both members' last logins.
                     Assert.True(Game.RunUntil(() => Game.Shows("2/" + mine.CapacityUserNum), 20), "the second member never showed:\n" + Game.Texts);
