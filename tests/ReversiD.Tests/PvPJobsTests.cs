@@ -202,9 +202,8 @@ namespace ReversiD.Tests
                 var entry = mine.ScheduleList.GetSchedule(BattleScheduleTerm.ENTRY);
                 Assert.InRange(entry.ToTime - entry.FromTime, 5 * 60000, 5 * 60000 + 2000);
 
-                // A second device looks the room up by its number and joins it, by taps; paced, as a
-                // person's device runs, so its entry term polls the room every 4 s, not every frame.
-                using (var other = new OtherDevice(true))
+                // A second device looks the room up by its number and joins it, by taps.
+                using (var other = new OtherDevice(false))
                 {
                     other.LogIn(90);
                     foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "search_btn", "id_input_mc" }) { other.Tap(name); }
