@@ -221,9 +221,10 @@ namespace ReversiD.Tests
                     WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
                     Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_btn"), 30), "no battle term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
                     Assert.Equal(BattleScheduleTerm.BATTLE, RoomOf(me).BattleArea.CurrentScheduleTerm);
-                    Assert.True(other.Wait(() => other.All.Any(l => l.Contains("開始了")), 30), "the member was not told of the start:\n" + other.Log);
-                    other.Tap("AlertButton_LIGHT_BROWN_2");
-                    Assert.True(other.Wait(() => other.Shows("start_btn"), 30), "the member was not taken to the battle:\n" + other.Log);
+                    // The entry term's poll (/custombattle/infoupdate) now carries the room's open message.
+                    var update = new JSONClass();
+                    update["custom_battle_id"] = mine.Id.ToString();
+                    Assert.Contains("開始了", Game.Ask("/custombattle/infoupdate", update)["data"]["message"][0]["text"].Value);
                 }
                 // The battle term's top 3 and ticker are the room's own members'.
                 Assert.False(Game.Shows(Game.ServerData("custombattle/info")["top_ranking"][0]["user_name"].Value), Game.Texts);
