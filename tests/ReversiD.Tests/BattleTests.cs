@@ -198,10 +198,11 @@ namespace ReversiD.Tests
                 }, 400), "the battle did not end: " + moves + " moves");
                 Assert.True(moves > 0);
 
-                // The result screen: what the HP left on both sides give.
+                // The result screen: what the HP left on both sides give (on a full board, the larger share of its total).
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("battleClearView"), 60), "no result screen:\n" + Game.Texts);
                 var result = game.Battle.Result;
-                var won = game.PlayersDeck.CurrentHP > game.OpponentsDeck.CurrentHP;
+                var won = game.PlayersDeck.CurrentHP > 0 && (game.OpponentsDeck.CurrentHP <= 0
+                    || (long)game.PlayersDeck.CurrentHP * game.OpponentsDeck.TotalHP > (long)game.OpponentsDeck.CurrentHP * game.PlayersDeck.TotalHP);
                 Assert.Equal(won ? BattleResult.CLEAR : BattleResult.LOSE, result);
                 Assert.True(Game.Shows(won ? "STAGE CLEAR" : "LOSE"), Game.Texts);
                 // Its rewards as the game's reward views name them (the gold the server's result gives);
