@@ -202,8 +202,10 @@ namespace ReversiD.Tests
                 var entry = mine.ScheduleList.GetSchedule(BattleScheduleTerm.ENTRY);
                 Assert.InRange(entry.ToTime - entry.FromTime, 5 * 60000, 5 * 60000 + 2000);
 
-                // A second device looks the room up by its number and joins it, by taps.
-                using (var other = new OtherDevice(false))
+                // A second device looks the room up by its number and joins it, by taps. Paced, as a person's device
+                // runs: its screen is printed once its texts stay the same half a second, which unpaced its entry
+                // term's ticker (a line each 4 s of its time, one a member) never lets them do once names differ.
+                using (var other = new OtherDevice(true))
                 {
                     other.LogIn(90);
                     foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "search_btn", "id_input_mc" }) { other.Tap(name); }
@@ -221,10 +223,9 @@ namespace ReversiD.Tests
                     WaitAndTap("AlertButton_DARK_BROWN_2"); // 是
                     Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("start_btn"), 30), "no battle term:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
                     Assert.Equal(BattleScheduleTerm.BATTLE, RoomOf(me).BattleArea.CurrentScheduleTerm);
-                    // The entry term's poll (/custombattle/infoupdate) now carries the room's open message.
-                    var update = new JSONClass();
-                    update["custom_battle_id"] = mine.Id.ToString();
-                    Assert.Contains("開始了", Game.Ask("/custombattle/infoupdate", update)["data"]["message"][0]["text"].Value);
+                    Assert.True(other.Wait(() => other.All.Any(l => l.Contains("開始了")), 30), "the member was not told of the start:\n" + other.Log);
+                    other.Tap("AlertButton_LIGHT_BROWN_2");
+                    Assert.True(other.Wait(() => other.Shows("start_btn"), 30), "the member was not taken to the battle:\n" + other.Log);
                 }
                 // The battle term's top 3 and ticker are the room's own members'.
                 Assert.False(Game.Shows(Game.ServerData("custombattle/info")["top_ranking"][0]["user_name"].Value), Game.Texts);
