@@ -3,6 +3,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
     using System.Collections;
     using EvdeMex.App.ReversiD.Battles.Core.Skills;
     using EvdeMex.App.ReversiD.Battles.Core.ViewModels;
+    using EvdeMex.App.ReversiD.Battles.Interfaces;
     using EvdeMex.App.ReversiD.Common.Essentials;
     using EvdeMex.App.ReversiD.Utils;
     using EvdeMex.App.ReversiD.Utils.Essentials;
@@ -14,7 +15,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
     /// name, which then flies to the HP bar it hits. The kinds of skill display that do more on
     /// the board (by flips, by count, drain) derive from it.
     /// </summary>
-    public class SkillDisplay : DamageDisplay, ISkillDisplay
+    public class SkillDisplay : DamageDisplay, ISkillDisplay, ICalculatable
     {
         public SkillDisplay(GameObject cell, string skillID, float value, HpBar dest, Rect? range = null)
             : base(cell, NumberStyle.WHITE84, CommonDefinition.SkillIdToHpModifierType(skillID), value, dest, range)
