@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD.AI;
 using EvdeMex.App.ReversiD.Battles;
@@ -125,12 +126,13 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// Job 3's fire cards: played by taps when one comes to the bench, its skill (DMG_1, 30 a flip,
-        /// at 5F) shows its number on the enemy's HP bar after the attack's; the turn's total there is
-        /// the HP the enemy lost.
+        /// Job 3's fire and heal cards: played by taps when one comes to the bench, where it flips two
+        /// or more (its number grows on the board flip by flip), its skill (DMG_1, 30 a flip, at 5F;
+        /// HL_1, 20 a flip, at 5J) shows its number, and the turn's total on the HP bar it hits is the
+        /// HP lost or healed.
         /// </summary>
         [Fact]
-        public void AFireCardsDamageShowsItsNumberAndCountsInTheTurnsTotal()
+        public void AFireCardsDamageAndAHealCardsHPShowTheirNumbersAndCountInTheTurnsTotals()
         {
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
@@ -143,33 +145,47 @@ namespace ReversiD.Tests
                 GameMaster game = null;
                 var lastTurn = -1;
                 var hpBefore = -1;
-                var skillDamage = 0;
-                var shownSkill = false;
-                Assert.True(Game.RunUntil(() => {
-                    game = QuestBattleTests.CurrentGame() ?? game;
-                    if (BattleState.CurrentState is BattleEndState) { return true; }
-                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
-                    var turn = BattleState.CurrentState as PlayersTurnState;
-                    if (skillDamage > 0 || turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return skillDamage > 0 && game.OpponentsDeck.CurrentHP < hpBefore; }
-                    var fire = game.PlayersDeck.BackStage.AllEntries.FirstOrDefault(c => c != null && c.Skill_Primary != null && c.Skill_Primary.Id == "DMG_1");
-                    var choice = new PlaceRsvCommand();
-                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
-                    var flips = game.Board.TestPuttingPiece(game.PlayersRegion, choice.Col, choice.Row).Flips.Count;
-                    hpBefore = game.OpponentsDeck.CurrentHP;
-                    TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(fire == null ? choice.UqId : fire.UqId).gameObject);
-                    Game.RunFor(0.2);
-                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
-                    Game.RunFor(0.5);
-                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; skillDamage = fire == null ? 0 : 30 * flips; }
-                    return false;
-                }, 300), "neither a fire card's turn nor the battle's end came");
-                Assert.True(skillDamage > 0, "the battle ended before a fire card came to the bench");
-                var lost = hpBefore - game.OpponentsDeck.CurrentHP;
-                Assert.True(Game.RunUntil(() => {
-                    shownSkill |= Game.Texts.Split('\n').Contains("-" + skillDamage);
-                    return Game.Texts.Split('\n').Contains("-" + lost);
-                }, 20), "the enemy lost " + lost + " but the turn's total did not show it:\n" + Game.Texts);
-                Assert.True(shownSkill, "the fire card's damage " + skillDamage + " showed no number on the HP bar");
+                // The texts that came on the screen since the card was placed (a total left from a turn before does not count).
+                var seen = new HashSet<string>();
+                var shown = new string[0];
+                Action look = () => { var now = Game.Texts.Split('\n'); seen.UnionWith(now.Where(t => now.Count(n => n == t) > shown.Count(n => n == t))); shown = now; };
+                // Each turn the bench's card of that skill at its cell of most flips, if two or more, else
+                // the AI's move, touched as a finger does; gives that card's flips once its HP change came.
+                Func<string, Func<int>, int> playSkillCard = (skillId, hp) => {
+                    var flips = 0;
+                    Assert.True(Game.RunUntil(() => {
+                        game = QuestBattleTests.CurrentGame() ?? game;
+                        look();
+                        if (BattleState.CurrentState is BattleEndState) { return true; }
+                        if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
+                        var turn = BattleState.CurrentState as PlayersTurnState;
+                        if (flips > 0 || turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return flips > 0 && hp() != hpBefore; }
+                        var card = game.PlayersDeck.BackStage.AllEntries.FirstOrDefault(c => c != null && c.Skill_Primary != null && c.Skill_Primary.Id == skillId);
+                        var best = game.Board.PuttableCells(game.PlayersRegion).OrderByDescending(c => game.Board.TestPuttingPiece(game.PlayersRegion, c.Col, c.Row).Flips.Count).FirstOrDefault();
+                        var choice = new PlaceRsvCommand();
+                        new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                        var skillFlips = best == null ? 0 : game.Board.TestPuttingPiece(game.PlayersRegion, best.Col, best.Row).Flips.Count;
+                        if (card == null || skillFlips < 2) { card = null; best = null; }
+                        hpBefore = hp();
+                        TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(card == null ? choice.UqId : card.UqId).gameObject);
+                        Game.RunFor(0.2);
+                        Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[best?.Col ?? choice.Col, best?.Row ?? choice.Row].transform.position), TouchPhase.Began);
+                        Game.RunFor(0.5);
+                        if (!turn.EnableInteraction) { lastTurn = game.TurnCount; flips = card == null ? 0 : skillFlips; seen.Clear(); }
+                        return false;
+                    }, 300), "neither a " + skillId + " card's turn nor the battle's end came");
+                    Assert.True(flips > 0, "the battle ended before a " + skillId + " card came to the bench");
+                    return flips;
+                };
+                Action<string, string> shows = (number, total) => {
+                    Assert.True(Game.RunUntil(() => { look(); return seen.Contains(total); }, 20), "the HP changed by " + total + " but the turn's total did not show it:\n" + Game.Texts);
+                    Assert.True(seen.Contains(number), "the skill's number " + number + " was not shown");
+                };
+
+                var fireFlips = playSkillCard("DMG_1", () => game.OpponentsDeck.CurrentHP);
+                shows("-" + 30 * fireFlips, "-" + (hpBefore - game.OpponentsDeck.CurrentHP));
+                var healFlips = playSkillCard("HL_1", () => game.PlayersDeck.CurrentHP);
+                shows((20 * healFlips).ToString(), "+" + (game.PlayersDeck.CurrentHP - hpBefore));
                 Game.RunUntil(() => BattleState.CurrentState is BattleEndState || (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60);
             }
             finally
