@@ -1113,7 +1113,7 @@ namespace GameServer
                             }
                             else
                             {
-                                data["user_id"] = opponent;
+                                AsUser(data, opponent, me);
                             }
                         }
                         break;
