@@ -181,6 +181,8 @@ namespace ReversiD.Tests
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    // The turn's draw ran to its end, also once the deck has no card left to draw.
+                    Assert.True(game.IsAlreadyDrawnThisTurn, "the draw of turn " + game.TurnCount + " did not finish");
                     // The piece put on the last turn stands on the board's view.
                     Assert.True(put == null || GameBoardView.Instance[put.Col, put.Row].HasPiece, "the piece put at " + put?.Col + "," + put?.Row + " is not on the board");
                     Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);

@@ -15,8 +15,10 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
     {
         public override IEnumerator Presentation(TurnState state, RoutingVisitor rVisitor, ModelVisitor mVisitor, IPresentationVisitor pVisitor, TurnStateMachine stateMachine)
         {
+            // A bench already laid out takes one piece per card drawn: nothing drawn is null to UpdateBackstage.
+            var entry = rVisitor.NewEntry_self ?? new List<IBattleCard>();
             return BattlePresentation.UpdateBackStage(rVisitor, mVisitor, mVisitor.TurnRegion, mVisitor.PlayersRegion,
-                rVisitor.NewEntry_self ?? new List<IBattleCard>());
+                entry.Count == 0 && mVisitor.Deck_self.BackStage.IsModified ? null : entry);
         }
     }
 
