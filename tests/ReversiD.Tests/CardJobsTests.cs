@@ -189,7 +189,10 @@ namespace ReversiD.Tests
             OpenDeckList();
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("editCards_btn"), 20), "no deck list:\n" + Game.Texts);
             Game.Tap("editCards_btn");
-            System.Func<List<ImmutableCardModel>> chosen = () => Thumbnails().Where(t => t.Checked).Select(t => (ImmutableCardModel)t.Card).GroupBy(c => c.UqId).Select(g => g.First()).ToList();
+            // The deck being edited as the deck edit screen keeps it (its working copy), the box's cards as its list holds them: not only those on the screen.
+            System.Func<CardBoxView> boxView = () => Shown<CardBoxView>().LastOrDefault(v => v.DelegateCardList != null && v.DelegateCardList.Target is EvdeMex.App.ReversiD.Main.Controllers.DeckEditCardsViewController);
+            var editing = typeof(EvdeMex.App.ReversiD.Main.Controllers.DeckAssistableViewController).GetField("mTmpEditingDeck", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            System.Func<List<ImmutableCardModel>> chosen = () => boxView() == null ? new List<ImmutableCardModel>() : ((CardDeckModel)editing.GetValue(boxView().DelegateCardList.Target)).ToList();
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && chosen().Count > 0, 20), "no deck edit:\n" + Game.Texts);
             try
             {
@@ -206,8 +209,7 @@ namespace ReversiD.Tests
                 Assert.All(deck.GroupBy(c => c.RootCardId), g => Assert.True(g.Count() <= g.First().DeckLimitCount, g.Key));
                 var box = data["card_box"]["card"].Childs.Select(c => c["card_uqid"].Value).ToList();
                 Assert.All(deck, c => Assert.Contains(c.UqId, box));
-                var thumbs = Thumbnails().Select(t => (ImmutableCardModel)t.Card).GroupBy(c => c.UqId).Select(g => g.First()).ToList();
-                var left = thumbs.Where(c => !deck.Any(d => d.UqId == c.UqId)).ToList();
+                var left = boxView().DelegateCardList().Where(c => !deck.Any(d => d.UqId == c.UqId)).ToList();
                 var weak = deck.OrderBy(AutoDeckHelper.GetStrength).Take(2).ToList();
                 var rest = deck.Except(weak).ToList();
                 for (int i = 0; i < left.Count; i++)
