@@ -23,8 +23,8 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch.StageEffect
         }
 
         /// <summary>
-        /// Invokes completion when the last letter's move tween ends; with no children in the asset
-        /// it is never invoked.
+        /// Invokes completion when the last letter's move tween ends; with no children in the asset,
+        /// at once.
         /// </summary>
         public void StartAnimation(Action completion)
         {
@@ -36,6 +36,7 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch.StageEffect
             ScaleTo(mIconContainer_mc, scale, 0f, 0f, false, "easeInOutExpo");
 
             var iconCount = mAsset_mc.numChildren;
+            if (iconCount == 0) { completion(); }
 
             // Letter clips are looked up by name "c_1_mc" to "c_N_mc", N being the asset's child
             // count, so every child must follow that naming.
