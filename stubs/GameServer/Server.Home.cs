@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server's code), the home's login days and messages:
 // each user's days of login (the game's days of its /member/loginbonus), whose streak the continuous
-// login bonus counts (a new user: 1) and whose first login of a day alone gets the daily bonus, and the inbox's messages given to each user (/member/message),
-// which its message history (/member/messagehistlist, /member/messagehistdesc) lists.
+// login bonus counts (a new user: 1) and whose first login of a day alone gets the daily bonus, and the
+// inbox's messages given to each user (/member/message), which its message history
+// (/member/messagehistlist, /member/messagehistdesc) lists.
 using System;
 using System.Collections.Generic;
 using EvdeMex.App.ReversiD.Utils;
@@ -25,9 +26,10 @@ namespace GameServer
             {
                 string[] parts = kept.Split(' ');
                 string yesterday = today.AddDays(-1).ToString("yyyyMMdd");
-                streak = parts[0] == today.ToString("yyyyMMdd") ? int.Parse(parts[1]) : parts[0] == yesterday ? int.Parse(parts[1]) + 1 : 1;
+                bool again = parts[0] == today.ToString("yyyyMMdd");
+                streak = again ? int.Parse(parts[1]) : parts[0] == yesterday ? int.Parse(parts[1]) + 1 : 1;
                 // The day's bonus is given at its first login: a later check that day distributes none.
-                if (parts[0] == today.ToString("yyyyMMdd")) { data["daily_login_bonus"].Remove("dist_reward"); }
+                if (again) { data["daily_login_bonus"].Remove("dist_reward"); }
             }
             mLoginDays[me ?? string.Empty] = today.ToString("yyyyMMdd") + " " + streak;
             // The bonus comes each period of days (the file's count and days remaining).
