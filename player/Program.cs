@@ -5,7 +5,8 @@
 //   tap NAME       taps the visible display object of that name (uniSWF stand-in's Stage.Tap), else
 //                  clicks the active uGUI Button of that GameObject name
 //   wait SECONDS   runs frames for that long
-//   names          lists the names that can be tapped (display objects, then uGUI Buttons)
+//   names          lists the names that can be tapped (display objects, then uGUI Buttons, then the 3D objects
+//                  tap and touch reach: a battle's board cells, bench pieces and touch areas)
 //   quit           ends
 // and whenever a screen settles the texts it shows (the TextFields on the stages, the game's
 // bitmap-font numbers, and the uGUI views' texts) are printed.
@@ -340,7 +341,7 @@ namespace Player
 					while (sClock.Elapsed.TotalSeconds < end && !HostLoop.QuitRequested) { Frame(); }
 					return true;
 				case "names":
-					Console.WriteLine("> " + string.Join(", ", Stage.VisibleNames().Concat(ButtonNames())));
+					Console.WriteLine("> " + string.Join(", ", Names()));
 					return true;
 				case "quit":
 					return false;
@@ -348,6 +349,18 @@ namespace Player
 					Console.WriteLine("> commands: tap NAME, touch NAME, scroll DY, page MESSAGE, type TEXT, wait SECONDS, names, quit");
 					return true;
 			}
+		}
+
+		/// <summary>
+		/// What `names` lists: the display objects, the uGUI Buttons, then the 3D objects a finger reaches by
+		/// name (tap's ray hits their Collider: a board cell; touch raises their Gesture: a bench piece, menuHitArea),
+		/// each once, as GameObject.Find finds it for tap and touch.
+		/// </summary>
+		public static IEnumerable<string> Names()
+		{
+			var objects = UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled).Select(c => c.gameObject)
+				.Concat(UnityEngine.Object.FindObjectsOfType<Gesture>().Where(g => g.enabled).Select(g => g.gameObject)).ToList();
+			return Stage.VisibleNames().Concat(ButtonNames()).Concat(objects.Select(o => o.name).Distinct().Where(n => objects.Contains(GameObject.Find(n))));
 		}
 
 		/// <summary>

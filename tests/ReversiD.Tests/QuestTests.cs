@@ -196,6 +196,45 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// Jobs 4, 5: in a battle the player's `names` lists the board's cells and the bench's pieces
+        /// (the 3D objects tap and touch reach), a move made by those names works, and after its damage
+        /// number (a turn's total) they are still listed on the player's next turn.
+        /// </summary>
+        [Fact]
+        public void NamesListsTheBoardsCellsAndTheBenchsPiecesAfterADamageNumber()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+                Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no player's turn:\n" + Game.Texts);
+                var game = QuestBattleTests.CurrentGame();
+                var turn = game.TurnCount;
+                var choice = new PlaceRsvCommand();
+                new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                var piece = PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject.name;
+                var cell = GameBoardView.Instance[choice.Col, choice.Row].gameObject.name;
+                Assert.Contains(piece, Player.Program.Names());
+                Assert.Contains(cell, Player.Program.Names());
+                Player.Program.Run("touch " + piece);
+                Game.RunFor(0.2);
+                Player.Program.Run("tap " + cell);
+                Assert.True(Game.RunUntil(() => Player.Program.Names().Any(n => n.StartsWith("TOTAL_")), 20), "no damage number after the move:\n" + Game.Texts);
+                Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true && game.TurnCount > turn, 60), "no next turn:\n" + Game.Texts);
+                var names = Player.Program.Names().ToList();
+                Assert.Contains(cell, names);
+                Assert.Contains("BackStagePiece0", names);
+            }
+            finally
+            {
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
         /// Job 3's give-up: the battle menu (menuHitArea) names the stage as the start screen does
         /// (AREA1 STAGE1 from the stage id "1-1"); its giveup shows the give-up screen, whose give up
         /// ends the quest (/battle/progress) and goes back to Main.
