@@ -572,12 +572,9 @@ public class PvPBattlePenaltyCheckAPI : AppAPI {
 	// 成功したらコールバック
 	private Action<AppAPI, JSONNode> mSucceedCallback;
 
-	/// <summary>
-	/// This path has no leading slash, unlike the other endpoints in this file.
-	/// </summary>
 	public PvPBattlePenaltyCheckAPI(ImmutableSessionModel session) : base(session) {
 		// バトルAPIの定義
-		mPath = "pvpbattle/penaltycheck";
+		mPath = "/pvpbattle/penaltycheck";
 	}
 
 	// リザルト画面用APIのリクエストを登録
@@ -603,12 +600,9 @@ public class PvPBattlePenaltyExpiateAPI : AppAPI {
 	// 成功したらコールバック
 	private Action<AppAPI, string, ImmutableBattleResultModel> mSucceedCallback;
 
-	/// <summary>
-	/// No leading slash here either; it is kept exactly as the server path is written.
-	/// </summary>
 	public PvPBattlePenaltyExpiateAPI(ImmutableSessionModel session) : base(session) {
 		// バトルAPIの定義
-		mPath = "pvpbattle/penaltyexpiate";
+		mPath = "/pvpbattle/penaltyexpiate";
 	}
 
 	// リザルト画面用APIのリクエストを登録

@@ -214,10 +214,9 @@ namespace GameServer
                 Console.Error.WriteLine("[GameServer] news page");
                 return page.Append("</body></html>").ToString();
             }
-            if (path.StartsWith(API_ROOT, StringComparison.Ordinal))
+            if (path.StartsWith(API_ROOT + "/", StringComparison.Ordinal))
             {
-                // A path written without its leading slash (pvpbattle/penaltycheck) comes joined to the root's "/api".
-                path = "/" + path.Substring(API_ROOT.Length).TrimStart('/');
+                path = path.Substring(API_ROOT.Length);
             }
             JSONNode requestNode = ReadRequest(request);
             JSONNode requestData = requestNode != null ? requestNode["data"] : null;
