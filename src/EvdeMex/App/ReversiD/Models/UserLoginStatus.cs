@@ -527,6 +527,12 @@ namespace EvdeMex.App.ReversiD.Main.Models {
         }
 
 
+        // 現在の対人用バトルNoの変更
+        public void ChangePvPBattleNo(string newNo) {
+            this.PvPBattleNo = newNo;
+        }
+
+
         // ゴールドの変更
         public void ChangeGold(long newGold) {
             this.Gold = newGold;

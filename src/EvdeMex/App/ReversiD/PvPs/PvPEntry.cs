@@ -143,6 +143,10 @@ namespace EvdeMex.App.ReversiD.PvPs
                 }
             }
 
+            // This battle is the user's current PvP battle from now on, as the battle status (and
+            // its no-game notice shown once) and a recovery read it.
+            UserManager.Instance.ChangePvPBattleNo(gameMaster.Battle.BattleNO);
+
             if (gameMaster.BattleRecords != null && gameMaster.BattleRecords.Start == null)
             {
                 gameMaster.BattleRecords.InitializePvP(gameMaster, new BattleRecordInfo

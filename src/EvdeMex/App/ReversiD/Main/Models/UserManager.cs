@@ -235,6 +235,10 @@ namespace EvdeMex.App.ReversiD.Main.Models {
 			api.Send(newComment);
 		}
 
+		public void ChangePvPBattleNo(string battleNo) {
+			mUser.ChangePvPBattleNo(battleNo);
+		}
+
 		public void ChangeVC(int vc) {
 			mUser.ChangeVC(vc);
 			UpdateUserDataEvent(this, new UserDataUpdateEventArgs(false));
