@@ -33,11 +33,12 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         [JsonIgnore] private readonly ITurnStatePresentation _presentation;
         [JsonIgnore] private readonly IRandomSeedGenFactory _randomSeedGenFactory;
         [JsonIgnore] private readonly IGameInitiative _initiative;
+        [JsonIgnore] private readonly IBattleChat _chat;
 
         /// <summary>
         /// A game master with nothing injected: the rules run without presentation.
         /// </summary>
-        public GameMaster() : this(null, null, null, null, null, null, new Battle())
+        public GameMaster() : this(null, null, null, null, null, null, null, new Battle())
         {
         }
 
@@ -47,6 +48,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
                           IPresentationVisitorFactory pFactory,
                           ITurnStatePresentation presentation,
                           IRandomSeedGenFactory randomSeedGenFactory,
+                          IBattleChat chat,
                           BattleRecords battleRecords,
                           Battle battle)
         {
@@ -55,6 +57,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
             _pFactory = pFactory;
             _presentation = presentation;
             _randomSeedGenFactory = randomSeedGenFactory;
+            _chat = chat;
             BattleRecords = battleRecords;
             Battle = battle ?? new Battle();
 
@@ -344,6 +347,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
             {
                 BattleRecords.SetPostPutSituation(this, mVisitor, col, row);
             }
+            // The computer's lines whose conditions read the put's model (reversal count, combos).
+            if (_chat != null && !byAI) { _chat.CheckCondition(this, mVisitor); }
 
             EndTurn(region);
             return PresentationOf(pVisitor);
@@ -460,7 +465,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         /// </summary>
         public GameMaster Clone()
         {
-            var gm = new GameMaster(Constant, _initiative, null, null, _randomSeedGenFactory, null,
+            var gm = new GameMaster(Constant, _initiative, null, null, _randomSeedGenFactory, null, null,
                 new Battle(Battle.BattleNO, Battle.WaveID, Battle.TryCount, Battle.Result, Battle.BattleEndHP_Player, Battle.BattleEndHP_Opponent, Battle.BattleEndTurn));
             gm.Board = Board.Clone();
             gm.PlayersDeck = PlayersDeck == null ? null : PlayersDeck.Clone();
