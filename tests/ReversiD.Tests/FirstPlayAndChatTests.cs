@@ -326,6 +326,35 @@ namespace ReversiD.Tests
         [Fact]
         public void Job17_TheQuestNPCSpeaksAStampOfItsServedEnemyDeck()
         {
+            QuestBattleByTaps(() => NPCChatProxy.Instance.NPCChatHistory.Any(h => h.Done), (game, served) =>
+            {
+                var said = NPCChatProxy.Instance.NPCChatHistory.Where(h => h.Done).Select(h => h.ChatActionType).ToList();
+                Assert.NotEmpty(said);
+                Assert.All(said, line => Assert.Contains(line, served));
+            });
+        }
+
+        /// <summary>
+        /// Job 17, the computer's conditional line: in the quest battle played by taps, once the player's
+        /// reversal count (read from the put's model) is over 4, the computer sends its served line for it (p05).
+        /// </summary>
+        [Fact]
+        public void Job17_TheQuestComputerSendsItsReversalCountLineWhenTheCountHolds()
+        {
+            QuestBattleByTaps(() => NPCChatProxy.Instance.NPCChatHistory.Any(h => h.Done && h.ChatActionType == "p05"), (game, served) =>
+            {
+                Assert.Contains("p05", served);
+                Assert.True(game.ReversalCountModel.SimpleCount > 4, "the battle ended with the reversal count at " + game.ReversalCountModel.SimpleCount);
+                Assert.Contains("p05", NPCChatProxy.Instance.NPCChatHistory.Where(h => h.Done).Select(h => h.ChatActionType));
+            });
+        }
+
+        /// <summary>
+        /// The first quest entered by taps, its wave's stamps those of the served enemy deck; the player's moves put
+        /// by taps until said() or the battle's end, then <paramref name="then"/> with the game and the served stamps.
+        /// </summary>
+        private static void QuestBattleByTaps(Func<bool> said, Action<GameMaster, System.Collections.Generic.List<string>> then)
+        {
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
             Game.ClosePopupsUntil("VSCPUButton");
@@ -340,7 +369,7 @@ namespace ReversiD.Tests
                 int lastTurn = -1;
                 Assert.True(Game.RunUntil(() => {
                     game = UnityEngine.Object.FindObjectOfType<BattleMain>()?.GameMaster ?? game;
-                    if (NPCChatProxy.Instance.NPCChatHistory.Any(h => h.Done)) { return true; }
+                    if (said()) { return true; }
                     if (BattleState.CurrentState is BattleEndState) { return true; }
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
@@ -353,10 +382,8 @@ namespace ReversiD.Tests
                     Game.RunFor(0.5);
                     if (!turn.EnableInteraction) { lastTurn = game.TurnCount; }
                     return false;
-                }, 300), "the battle went on with no NPC line at turn " + game.TurnCount);
-                var said = NPCChatProxy.Instance.NPCChatHistory.Where(h => h.Done).Select(h => h.ChatActionType).ToList();
-                Assert.NotEmpty(said);
-                Assert.All(said, line => Assert.Contains(line, served));
+                }, 600), "the battle went on with no NPC line at turn " + game.TurnCount);
+                then(game, served);
             }
             finally
             {

@@ -27,8 +27,9 @@ namespace ReversiD.Tests
     // other agrees), then this player invites the friend from the friend battle list and the friend
     // accepts; both enter the same battle. Then the friend may quit the battle: this side's battle ends
     // once the play server tells its room closed, and the friend started again is led down the branch
-    // of /pvpbattle/check's answer; after a move, this side started again gets the battle decided by
-    // the friend's registered result.
+    // of /pvpbattle/check's answer (with no move made, this side too sees the no-game result once, then
+    // plays on); after a move, this side started again gets the battle decided by the friend's
+    // registered result.
     public class FriendBattleTests
     {
         [Fact]
@@ -61,6 +62,22 @@ namespace ReversiD.Tests
                     if (again.Shows("btn_top")) { again.Send("tap btn_top"); again.Forget(); }
                     return again.Shows("VSPlayerButton");
                 }, 60), "the friend's device is not home:\n" + string.Join("\n", again.All.Where(l => l.Contains("Exception") || l.Contains("at "))));
+
+                // This side, which stayed, closes its notice: its home leads once to the no-game result, then it is
+                // home with its PvP battles open (the friend battle list, not the restriction's alert).
+                Game.Tap("AlertButton_LIGHT_BROWN_2");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("AIBattleEnd"), 60), "no result waiting here:\n" + Game.Texts);
+                Game.Tap("AIBattleEnd");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("btn_top"), 60), "no result here:\n" + Game.Texts);
+                Game.Tap("btn_top");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("VSPlayerButton"), 60), "not home:\n" + Game.Texts);
+                int asked;
+                lock (replies) { asked = replies.Count; }
+                Game.RunFor(5);
+                Assert.DoesNotContain("AIBattleEnd", Game.Names());
+                Game.TapThrough("VSPlayerButton", "practice_btn", "friend_btn");
+                Assert.True(Game.RunUntil(() => { lock (replies) { return replies.Skip(asked).Any(r => r.Item1 == "/pvpbattle/friend"); } }, 20), "no friend battle list:\n" + Game.Texts);
+                Assert.False(Game.Shows("由於在前次對戰中離開"), Game.Texts);
             });
         }
 
