@@ -2,8 +2,9 @@
 // user's state (the collections that Kept() names) is written to <state folder>/state.json after each
 // request and read back when a server starts on the same folder (Server.Start's stateDir; none: kept in
 // memory only). And each user's currencies (gold, VC, event, battle and reverse coins, Othelloto
-// tickets), first as the data files give them; the box's card counts (curr_normal_card, curr_reinforce_card)
-// are those of the cards the user keeps (the box less the cards used or sold).
+// tickets) and card box limit (max_box_slot), first as the data files give them; the box's card counts
+// (curr_normal_card, curr_reinforce_card) are those of the cards the user keeps (the box less the cards
+// used or sold).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,12 +18,12 @@ namespace GameServer
     public partial class Server
     {
         private const string STATE_FILE = "state.json";
-        // The user's currencies as the replies name them (X, X_before, X_after).
-        private static readonly string[] CURRENCIES = { "gold", "vc", "event_coin", "battle_coin", "reverse_coin", "othelloto_ticket" };
+        // The user's currencies, and its card box's limit, as the replies name them (X, X_before, X_after).
+        private static readonly string[] CURRENCIES = { "gold", "vc", "event_coin", "battle_coin", "reverse_coin", "othelloto_ticket", "max_box_slot" };
         private const int REINFORCE_CARD_TYPE = 1;
 
         private string mStateFile;
-        // Each user's currencies ("user currency"), evolution items ("user evoitem_id") and event-shop goods bought ("user goods_id").
+        // Each user's currencies and box limit ("user currency"), evolution items ("user evoitem_id") and event-shop goods bought ("user goods_id").
         private readonly Dictionary<string, double> mWallets = new Dictionary<string, double>();
         private readonly Dictionary<string, int> mEvoItems = new Dictionary<string, int>();
         private readonly Dictionary<string, int> mGoodsBought = new Dictionary<string, int>();
