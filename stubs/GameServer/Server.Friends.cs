@@ -1,11 +1,12 @@
 // Stand-in for the game's server (not the real server's code), its friendships: each device has a
 // player id (user_uqid: its user id three times, 12 digits; the data file's own user keeps the
 // file's); /friend/confirm and /pvpbattle/opponent find a user by it (or by its user id),
-// /friend/apply keeps a request to that user, /friend/requestlist lists the requests to the asker,
-// /friend/agree makes both friends, /friend/disagree drops the request and /friend/delete the
-// friendship; /friend/list and /pvpbattle/friend list the asker's friends (a user who has made or
-// deleted none gets the data files' lists as they stand, whose friends stay the user's until deleted;
-// after the last delete the list is empty). An id that no user has gets the status errors.uqid.invalid.
+// /friend/apply keeps a request to that user (refused for the asker itself and for a friend already),
+// /friend/requestlist lists the requests to the asker, /friend/agree makes both friends (a friend
+// counted once), /friend/disagree drops the request and /friend/delete the friendship; /friend/list
+// and /pvpbattle/friend list the asker's friends (a user who has made or deleted none gets the data
+// files' lists as they stand, whose friends stay the user's until deleted; after the last delete the
+// list is empty). An id that no user has gets the status errors.uqid.invalid.
 // Each user is answered in the shape of the path's own data file, with its last login (its last
 // /auth/session); the request list holds only the requests kept. The friendships are kept with the
 // users' state (Server.State.cs).
@@ -51,6 +52,8 @@ namespace GameServer
                         string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value);
                         if (other == null) { return "errors.uqid.invalid"; }
                         if (me == null) { break; }
+                        if (other == me) { return "errors.friend.cannotfriendyourself"; }
+                        if (mFriends.Contains(me + " " + other)) { return "errors.friend.alreadyfriend"; }
                         mFriendRequests[FRIEND_REQUEST_PREFIX + (++mFriendRequestsMade)] = new[] { me, other, Now().ToString() };
                         AsUser(data, other, me);
                     }
@@ -84,7 +87,7 @@ namespace GameServer
                             mFriends.Add(me + " " + kept[0]);
                             mFriends.Add(kept[0] + " " + me);
                             data["curr_friend_before"].AsInt = before;
-                            data["curr_friend_after"].AsInt = before + 1;
+                            data["curr_friend_after"].AsInt = FriendsOf(me).Count;
                         }
                         AsUser(data, kept[0], me);
                     }
