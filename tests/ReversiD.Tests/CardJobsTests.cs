@@ -469,6 +469,27 @@ namespace ReversiD.Tests
             BackHome();
         }
 
+        // Job 7: sale: a card of one of the player's decks (no leader) is ticked with the game's warning that the deck
+        // uses it (SaleValidator, by the card's IsBusy as /deck/list serves it); 否 leaves it unticked.
+        [Fact]
+        public void SellingACardOfADeckWarnsThatTheDeckUsesIt()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.CARD_BOX);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sale_btn"), 20), "no card box top:\n" + Game.Texts);
+            Game.Tap("sale_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("complete_btn") && Thumbnails().Any(t => t.DisableReason == CardDisableReason.OK), 20), "no sale box:\n" + Game.Texts);
+            var decks = Game.Ask("/deck/list")["data"]["deck"]["list"].Childs.ToList();
+            System.Func<string, JSONNode> deckOf = uqid => decks.FirstOrDefault(d => d["card_uqid"].Childs.Any(u => u.Value == uqid));
+            var thumb = Thumbnails().First(t => t.DisableReason == CardDisableReason.OK && deckOf(t.Card.UqId) != null);
+            TapCard(thumb);
+            Assert.True(Game.RunUntil(() => Game.Shows(deckOf(thumb.Card.UqId)["name"].Value + "正在使用中。"), 10), "no warning:\n" + Game.Texts);
+            Game.Tap("否");
+            Game.RunFor(1);
+            Assert.False(thumb.Checked);
+            BackHome();
+        }
+
         // Job 7: protect and favourite: the player protects one card in its detail (/cardbox/protect) and
         // picks another as a favourite from the menu (/cardbox/setfavorite); the sale box then refuses
         // both, the first as protected, the second as a favourite.
@@ -750,6 +771,95 @@ namespace ReversiD.Tests
             {
                 BackHome();
             }
+        }
+
+        // Job 15: a new player's first deck (the tribe test's end, /member/firstplaylog) is in the card box's character
+        // tab, and the power-up's reinforce list (its materials) offers none of it.
+        [Fact]
+        public void ANewPlayersFirstDeckIsOfCharactersNotMaterials()
+        {
+            Game.StartAtHome();
+            string uuid = UserManager.Instance.Session.UUID, salt = UserManager.Instance.Session.Salt;
+            try
+            {
+                System.Environment.SetEnvironmentVariable("REVERSID_NEW_PLAYER", "1");
+                UnityEngine.PlayerPrefs.DeleteKey(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.UUID_KEY);
+                UnityEngine.PlayerPrefs.DeleteKey(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.SALT_KEY);
+                LogInAgain(() => Stage.VisibleNames().Contains("IntroView"));
+                System.Environment.SetEnvironmentVariable("REVERSID_NEW_PLAYER", null);
+                JSONNode deck = null;
+                var log = new FirstPlayLogAPI(UserManager.Instance.Session);
+                log.RegisterCallback((api, node) => deck = node["card"], (api, error) => { });
+                log.SendWithTribeTestEnd(0, 1);
+                Assert.True(Game.RunUntil(() => deck != null, 15), "no first deck");
+                var firstDeck = deck.Childs.Select(c => c["card_uqid"].Value).ToList();
+                bool ended = false;
+                log = new FirstPlayLogAPI(UserManager.Instance.Session);
+                log.RegisterCallback((api, node) => ended = true, (api, error) => { });
+                log.Send(FirstPlayLogId.FIRST_PLAY_END);
+                Assert.True(Game.RunUntil(() => ended, 15), "the first play's end not answered");
+                LogInAgain(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Main").IsValid() && Stage.VisibleNames().Contains("TAB_PVP_BATTLE"));
+                Game.ClosePopupsUntil("LiliaNavButton");
+
+                TapTab(TabContent.CARD_BOX);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("possessionCard_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("possessionCard_btn");
+                Assert.True(Game.RunUntil(() => firstDeck.All(u => Thumbnails().Any(t => t.Card.UqId == u)), 20), "first deck not in the character tab:\n" + Game.Texts);
+                Game.Tap("back_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("powerUp_btn"), 20), "no card box top:\n" + Game.Texts);
+                Game.Tap("powerUp_btn");
+                // A new player's power-up opens with Lilia's panel first.
+                Assert.True(Game.RunUntil(() => { if (Stage.VisibleNames().Contains("ok_btn")) { Game.Tap("ok_btn"); } return Thumbnails().Any(); }, 20), "no power-up box:\n" + Game.Texts);
+                var baseCard = Thumbnails().First();
+                string baseId = baseCard.Card.UqId;
+                TapCard(baseCard);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("reinforce_btn"), 20), "no power-up top:\n" + Game.Texts);
+                Game.Tap("reinforce_btn");
+                Assert.True(Game.RunUntil(() => Thumbnails().Any(t => t.Card.UqId != baseId), 20), "no reinforce list:\n" + Game.Texts);
+                Assert.Empty(Thumbnails().Select(t => t.Card.UqId).Where(u => u != baseId).Intersect(firstDeck));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("REVERSID_NEW_PLAYER", null);
+                UnityEngine.PlayerPrefs.SetString(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.UUID_KEY, uuid);
+                UnityEngine.PlayerPrefs.SetString(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.SALT_KEY, salt);
+                UnityEngine.PlayerPrefs.Save();
+                LogInAgain(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Main").IsValid() && Stage.VisibleNames().Contains("TAB_PVP_BATTLE"));
+                Game.ClosePopupsUntil("MissionButton");
+            }
+        }
+
+        /// <summary>Back to the title and logged in again, as a restart would.</summary>
+        private static void LogInAgain(System.Func<bool> arrived)
+        {
+            UserManager.Instance.InitWithSession(new EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel());
+            EvdeMex.App.ReversiD.ApplicationMain.Instance.StartCoroutine(EvdeMex.App.ReversiD.ApplicationMain.Instance.Restart(TabContent.UNKNOWN, false));
+            Assert.True(Game.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName(EvdeMex.App.ReversiD.ApplicationMain.TITLE_SCENE).IsValid() && Stage.VisibleNames().Contains("start_btn"), 30), "no title screen");
+            Game.Tap("start_btn");
+            Assert.True(Game.RunUntil(arrived, 60), "not arrived: " + string.Join(", ", Stage.VisibleNames()) + "\n" + Game.Texts);
+        }
+
+        // Job 9: the shop's card box expansion asks for its price (vc/itemlist's) first; confirmed, /vc/addcardboxslot
+        // takes it from the player's VC and the box's limit rises by the step, kept: the user data read again gives it.
+        [Fact]
+        public void CardBoxExpansionAsksItsPriceAndRaisesTheKeptLimit()
+        {
+            Game.StartAtHome();
+            int price = Game.ServerData("/vc/itemlist")["item"].Childs.First(i => i["item_id"].Value == "addcardboxslot")["price"].AsInt;
+            int vc = UserManager.Instance.User.VC, slots = UserManager.Instance.User.MaxBoxSlot + ImmutableVCItemModel.ADD_MAX_BOX_SLOT;
+            TapTab(TabContent.SHOP);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("maxBoxSlot_btn"), 20), "no shop top view:\n" + Game.Texts);
+            Game.Tap("maxBoxSlot_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows("確定使用" + price + "個星石"), 10), "no confirmation:\n" + Game.Texts);
+            Game.Tap("是");
+            Assert.True(Game.RunUntil(() => Game.Shows("棋子的持有上限增為" + slots + "。"), 15), "no expansion:\n" + Game.Texts);
+            Assert.Equal(vc - price, UserManager.Instance.User.VC);
+            Game.Tap("關閉");
+            bool answered = false;
+            UserManager.Instance.RetrieveUserData(error => answered = true, true);
+            Assert.True(Game.RunUntil(() => answered, 15), "no user data");
+            Assert.Equal(slots, UserManager.Instance.User.MaxBoxSlot);
+            BackHome();
         }
 
         // Job 9: the shop tab shows the shop built from the server's shop status.

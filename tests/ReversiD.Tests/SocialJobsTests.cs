@@ -248,6 +248,60 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 10: a player who searches its own id and applies, and one who applies to a user already its friend, is
+        // refused with the game's texts (errors.friend.cannotfriendyourself, errors.friend.alreadyfriend); agreeing to
+        // that friend's earlier request counts no second friend.
+        [Fact]
+        public void FriendApplyToItselfOrToAFriendIsRefused()
+        {
+            Home();
+            var device = new JSONClass();
+            device["uuid"] = Game.Ask("/auth/uuid")["data"]["uuid"].Value;
+            var session = Game.Ask("/auth/session", device)["data"]["session"].Value;
+            var other = Game.Ask("/member/getuserdata", null, null, session)["data"];
+            var toMe = new JSONClass();
+            toMe["user_id"] = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.UserId.ToString();
+            Game.Ask("/friend/apply", toMe, null, session);
+            var root = (DisplayObjectContainer)MainScene.Instance.RootController.TabBarController.TabBar.stage;
+            System.Action<string, string> apply = (id, shown) => {
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("input_mc") && Find<FriendSearchView>(root, v => v.stage != null) != null, 15), string.Join(", ", Stage.VisibleNames()));
+                Find<FriendSearchView>(root, v => v.stage != null).FriendId = id;
+                Game.RunFor(0.5);
+                Game.Tap("search_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("apply_btn"), 15), Game.Texts);
+                Game.Tap("apply_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows(shown), 15), Game.Texts);
+                Game.Tap("AlertButton_LIGHT_BROWN_2");
+            };
+            try
+            {
+                OpenMenu("MenuCellLabel_FriendApply");
+                apply(Game.Ask("/member/getuserdata")["data"]["user_uqid"].Value, APIStatusInfoTable.GetMessage(APIStatus.ERRORS_FRIEND_CANNOTFRIENDYOURSELF));
+                apply(other["user_uqid"].Value, "已送出戰友申請。");
+                var agree = new JSONClass();
+                agree["friend_request_no"] = Game.Ask("/friend/requestlist", null, null, session)["data"]["request"][0]["friend_request_no"].Value;
+                Game.Ask("/friend/agree", agree, null, session);
+                apply(other["user_uqid"].Value, APIStatusInfoTable.GetMessage(APIStatus.ERRORS_FRIEND_ALREADYFRIEND));
+
+                int friends = Game.Ask("/friend/list")["data"]["curr_friend"].AsInt;
+                Game.Tap("back_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_FriendRequests"), 10), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("MenuCellLabel_FriendRequests");
+                // The friend's request, in the list's order.
+                var requests = Game.Ask("/friend/requestlist")["data"]["request"].Childs.Select(r => r["user_id"].Value).ToList();
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("yes_btn"), 15), Game.Texts);
+                Game.Tap("yes_btn", requests.IndexOf(other["user_id"].Value) + 1);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Any(n => n.StartsWith("AlertButton_")), 15), Game.Texts);
+                Game.Tap("AlertButton_LIGHT_BROWN_2");
+                var user = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.User;
+                Assert.True(Game.RunUntil(() => user.CurrentFriend == friends && Game.Shows(friends + "/" + user.MaxFriend), 10), user.CurrentFriend + " friends:\n" + Game.Texts);
+            }
+            finally
+            {
+                GoHome();
+            }
+        }
+
         // Job 14: the card box's stamp settings: two slots of the first set swapped and saved (/stamp/save);
         // the screen opened again is given the set as saved (the server keeps each user's sets).
         [Fact]
