@@ -2,14 +2,20 @@
 // made by /custombattle/create from the request (the creator is its promoter and first member),
 // found by /custombattle/searchid, /searchdetail (with the request's conditions) and /recommend,
 // joined by /custombattle/join, and started by its promoter (/custombattle/start ends its entry
-// term). /custombattle/info answers the asker's own room (or none) with its top 3 and a ticker line
-// for each member's entry, /infoupdate its members and, once it has started, its open message (the
-// members waiting in the entry term are taken to the battle), /member its members with their last
-// logins, /ranking its members ranked, /report the rooms the asker was in, /receiveprize the room's
-// prize once a member (its gold added to the user's). The replies keep the data files' other fields;
-// the rooms live in memory.
+// term). Its battle term is as long as the entry term chosen (entry_duration_min), then its
+// totalization term (a fifth of it) and its result term (as long again); once that is over its
+// members are in no room. /custombattle/info answers the asker's own room (or none, with no prize) with
+// its top 3, the asker's own figures and a ticker line for each member's entry, /infoupdate its members
+// and, once it has started, its open message (the members waiting in the entry term are taken to the
+// battle), /member its members with their last logins, /ranking its members ranked by the room battles
+// each registered (/pvpbattle/regist of a battle started with the room's custom_battle_id: plays, wins,
+// win streak, and points by the rows of the regist file's custom_battle), /report the rooms the asker
+// was in, /reportdetail one of them, /receiveprize the room's prize once a member (its gold added to
+// the user's; none to open otherwise). The replies keep the data files' other fields; the rooms live
+// in memory.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SimpleJSON;
 
 namespace GameServer
@@ -26,6 +32,8 @@ namespace GameServer
         {
             public JSONClass Area;
             public string Password;
+            // The entry term's length chosen (entry_duration_min), which the room's later terms are given.
+            public double Minutes;
             public readonly List<string> Members = new List<string>();
             public readonly HashSet<string> PrizeTaken = new HashSet<string>();
         }
@@ -41,7 +49,8 @@ namespace GameServer
         private string CustomBattle(string path, string me, JSONNode request, JSONNode data)
         {
             Room mine = null;
-            if (me != null) { mRoomOf.TryGetValue(me, out mine); }
+            // The user's room until its result term is over; then the user is in no room.
+            if (me != null && mRoomOf.TryGetValue(me, out mine) && Over(mine)) { mine = null; }
             Room asked = FindRoom(request["custom_battle_id"].Value);
             switch (path)
             {
@@ -49,7 +58,8 @@ namespace GameServer
                     {
                         if (mine != null) { return "errors.custombattle.alreadyjoin"; }
                         double now = Now();
-                        double entryEnd = request["entry_duration_min"].AsInt > 0 ? now + request["entry_duration_min"].AsInt * 60000.0 : FAR_FUTURE;
+                        double minutes = request["entry_duration_min"].AsDouble;
+                        double entryEnd = minutes > 0 ? now + minutes * 60000.0 : FAR_FUTURE;
                         var area = new JSONClass();
                         // A room's id is its number, which a search by number (digits only) types.
                         string id = (FIRST_ROOM + mRoomsMade++).ToString();
@@ -59,7 +69,7 @@ namespace GameServer
                         area["area_name"] = request["custom_battle_name"].Value;
                         area["from_time"] = new JSONData(now - 1000);
                         area["to_time"] = new JSONData(FAR_FUTURE);
-                        area["schedule"] = Schedule(now - 1000, entryEnd);
+                        area["schedule"] = Schedule(now - 1000, entryEnd, minutes);
                         area["promoter_user"] = UserNode(me);
                         area["bet_battle_coin"].AsInt = request["bet_battle_coin"].AsInt;
                         area["exists_password"].AsBool = !string.IsNullOrEmpty(request["password"].Value);
@@ -72,7 +82,7 @@ namespace GameServer
                         {
                             area["need_deck_type_" + type].AsBool = request["need_deck_type_" + type].AsBool;
                         }
-                        var room = new Room { Area = area, Password = request["password"].Value };
+                        var room = new Room { Area = area, Password = request["password"].Value, Minutes = minutes };
                         mRooms.Add(room);
                         Enter(room, me);
                         data["battle_coin_after"].AsDouble = data["battle_coin_before"].AsDouble - area["bet_battle_coin"].AsInt;
@@ -91,17 +101,16 @@ namespace GameServer
                     {
                         Put(mine.Area, data);
                         if (mine.Members[0] == me && !string.IsNullOrEmpty(mine.Password)) { data["password"] = mine.Password; }
-                        JSONArray ranking = Ranking(mine, data["top_ranking"][0]), top = new JSONArray();
-                        for (int i = 0; i < Math.Min(3, ranking.Count); i++) { top.Add(ranking[i]); }
-                        data["top_ranking"] = top;
+                        Standing(mine, me, data);
                         data["ticker"] = Ticker(mine);
                         if (mine.PrizeTaken.Contains(me)) { data["prize"]["level"].AsInt = 0; }
                     }
                     else
                     {
-                        // No room: the top offers to make or look for one.
+                        // No room: the top offers to make or look for one, and no prize.
                         foreach (string key in new[] { "custom_battle_id", "area_id", "custom_battle_name", "area_name" }) { data[key] = string.Empty; }
                         data.Remove("schedule");
+                        data["prize"]["level"].AsInt = 0;
                     }
                     break;
                 case "/custombattle/searchid":
@@ -155,18 +164,28 @@ namespace GameServer
                         {
                             if (!room.Members.Contains(me)) { continue; }
                             JSONNode listed = Listed(room, data["custom_battle"][0]);
-                            Put((JSONClass)Ranking(room, listed)[room.Members.IndexOf(me)], listed);
+                            Standing(room, me, listed);
                             rooms.Add(listed);
                         }
                         data["custom_battle"] = rooms;
                     }
                     break;
                 case "/custombattle/reportdetail":
-                    if (asked != null) { Put(asked.Area, data); }
+                    if (asked != null)
+                    {
+                        Put(asked.Area, data);
+                        Standing(asked, me, data);
+                    }
                     break;
                 case "/custombattle/receiveprize":
-                    // The prize of the asker's room, once: its gold is the user's from now on.
-                    if (mine == null || !mine.PrizeTaken.Add(me)) { data["gold_after"] = data["gold_before"]; }
+                    // The prize of the asker's room, once: its gold is the user's from now on. None to
+                    // open (no room, or taken): no gold, no message.
+                    if (mine == null || !mine.PrizeTaken.Add(me))
+                    {
+                        data["gold_after"] = data["gold_before"];
+                        data["prize"]["level_before"].AsInt = 0;
+                        data["message"] = new JSONArray();
+                    }
                     break;
                 case "/custombattle/member":
                     if (asked != null)
@@ -186,7 +205,7 @@ namespace GameServer
                     {
                         // The entry term ends now: the room is in its battle term.
                         double now = Now() - 1;
-                        asked.Area["schedule"] = Schedule(asked.Area["schedule"][0]["from_time"].AsDouble, now);
+                        asked.Area["schedule"] = Schedule(asked.Area["schedule"][0]["from_time"].AsDouble, now, asked.Minutes);
                     }
                     break;
                 case "/custombattle/cancel":
@@ -209,19 +228,87 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>The room's members in the order they entered, none with a battle played yet, each over a copy of the template.</summary>
+        /// <summary>
+        /// The room's members ranked by the room battles each has registered (/pvpbattle/regist of a battle
+        /// started in the room): by points, then wins, then the order they entered; each over a copy of the template.
+        /// </summary>
         private JSONArray Ranking(Room room, JSONNode template)
         {
-            var ranking = new JSONArray();
+            JSONNode rows = DataFile("pvpbattle/regist")["custom_battle"]["point_detail"];
+            var entries = new List<JSONNode>();
             foreach (string member in room.Members)
             {
                 JSONNode entry = JSON.Parse(template.ToString());
                 Put((JSONClass)UserNode(member), entry);
-                foreach (string key in new[] { "win_cnt", "continuous_win_cnt", "play_cnt", "point" }) { entry[key].AsInt = 0; }
+                int plays = 0, wins = 0, streak = 0, points = 0;
+                foreach (PvPBattle battle in mBattles.Values)
+                {
+                    string result;
+                    if (battle.CustomBattleId != room.Area["custom_battle_id"].Value || !battle.Results.TryGetValue(member, out result)) { continue; }
+                    plays++;
+                    wins += result == "win" ? 1 : 0;
+                    streak = result == "win" ? streak + 1 : 0;
+                    foreach (JSONNode row in RoomPoints(rows, result, streak).Childs) { points += row["point"].AsInt; }
+                }
+                entry["play_cnt"].AsInt = plays;
+                entry["win_cnt"].AsInt = wins;
+                entry["continuous_win_cnt"].AsInt = streak;
+                entry["point"].AsInt = points;
+                entries.Add(entry);
+            }
+            var ranking = new JSONArray();
+            foreach (JSONNode entry in entries.OrderByDescending(e => e["point"].AsInt).ThenByDescending(e => e["win_cnt"].AsInt))
+            {
                 entry["ranking"].AsInt = ranking.Count + 1;
                 ranking.Add(entry);
             }
             return ranking;
+        }
+
+        /// <summary>The point rows a room battle's result earns: its own (win, lose, draw), and a win's streak bonus from the second win in a row.</summary>
+        private static JSONArray RoomPoints(JSONNode rows, string result, int streak)
+        {
+            var earned = new JSONArray();
+            foreach (JSONNode row in rows.Childs)
+            {
+                string type = row["type"].Value;
+                if (type == result || result == "win" && type == "continuous_win_cnt" && streak > 1) { earned.Add(JSON.Parse(row.ToString())); }
+            }
+            return earned;
+        }
+
+        /// <summary>A room battle's data for its regist: the points the result earned, the user's wins and win streak in the room.</summary>
+        private void RoomBattleResult(JSONNode custom, PvPBattle battle, string me, string result)
+        {
+            Room room = FindRoom(battle.CustomBattleId);
+            JSONNode entry = room == null ? null : Find(Ranking(room, new JSONClass()), me);
+            custom["point_detail"] = RoomPoints(custom["point_detail"], result, entry == null ? 0 : entry["continuous_win_cnt"].AsInt);
+            foreach (string key in new[] { "win_cnt", "continuous_win_cnt", "point", "ranking" })
+            {
+                if (entry != null) { custom[key].AsInt = entry[key].AsInt; }
+            }
+        }
+
+        /// <summary>The room's ranking: its top 3 and the user's own figures (its rank, points, wins, streak and plays) into node.</summary>
+        private void Standing(Room room, string me, JSONNode node)
+        {
+            JSONArray ranking = Ranking(room, node["top_ranking"][0]), top = new JSONArray();
+            for (int i = 0; i < Math.Min(3, ranking.Count); i++) { top.Add(ranking[i]); }
+            node["top_ranking"] = top;
+            JSONNode mine = Find(ranking, me);
+            foreach (string key in new[] { "win_cnt", "continuous_win_cnt", "play_cnt", "point", "ranking" })
+            {
+                node[key].AsInt = mine == null ? 0 : mine[key].AsInt;
+            }
+        }
+
+        private static JSONNode Find(JSONArray ranking, string user)
+        {
+            foreach (JSONNode entry in ranking.Childs)
+            {
+                if (entry["user_id"].Value == user) { return entry; }
+            }
+            return null;
         }
 
         /// <summary>The room's ticker: a line for each member's entry.</summary>
@@ -244,6 +331,13 @@ namespace GameServer
                 if (room.Area["custom_battle_id"].Value == id) { return room; }
             }
             return null;
+        }
+
+        /// <summary>Whether the room's last term (its result term) is over.</summary>
+        private static bool Over(Room room)
+        {
+            JSONNode schedule = room.Area["schedule"];
+            return schedule[schedule.Count - 1]["to_time"].AsDouble < Now();
         }
 
         private void Enter(Room room, string user)
@@ -280,20 +374,25 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>The entry term from its start to entryEnd, then the battle term.</summary>
-        private static JSONArray Schedule(double from, double entryEnd)
+        /// <summary>
+        /// The entry term from its start to entryEnd, then the battle term, the totalization term and the
+        /// result term: the battle and result terms as long as the entry term chosen (minutes), the
+        /// totalization a fifth of it (a room without an entry term's length has no end).
+        /// </summary>
+        private static JSONArray Schedule(double from, double entryEnd, double minutes)
         {
             var schedule = new JSONArray();
-            var entry = new JSONClass();
-            entry["term"] = "entry";
-            entry["from_time"] = new JSONData(from);
-            entry["to_time"] = new JSONData(entryEnd);
-            schedule.Add(entry);
-            var battle = new JSONClass();
-            battle["term"] = "battle";
-            battle["from_time"] = new JSONData(entryEnd);
-            battle["to_time"] = new JSONData(FAR_FUTURE);
-            schedule.Add(battle);
+            double length = minutes > 0 ? minutes * 60000.0 : FAR_FUTURE;
+            double end = from;
+            foreach (var term in new[] { Tuple.Create("entry", entryEnd - from), Tuple.Create("battle", length), Tuple.Create("totalization", length / 5), Tuple.Create("result", length) })
+            {
+                var node = new JSONClass();
+                node["term"] = term.Item1;
+                node["from_time"] = new JSONData(end);
+                end = Math.Min(end + term.Item2, FAR_FUTURE);
+                node["to_time"] = new JSONData(end);
+                schedule.Add(node);
+            }
             return schedule;
         }
 

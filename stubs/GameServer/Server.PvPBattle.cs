@@ -4,7 +4,8 @@
 // the result; its gold is the user's from now on) and, for a class match or cup battle, that match's
 // data (the point rows that the result earns, the promotion battle's progress with it: the user's class
 // match status moved, Server.ClassMatch.cs; the cup's wins
-// and win streak from the user's cup battles). /pvpbattle/deck answers the user's deck asked for, /pvpbattle/opponentdeck the opponent's. A user whose last battle is not registered on its side is
+// and win streak from the user's cup battles; a custom battle room's battle, its points, wins and win streak in the
+// room, Server.CustomBattle.cs). /pvpbattle/deck answers the user's deck asked for, /pvpbattle/opponentdeck the opponent's. A user whose last battle is not registered on its side is
 // told of it (/member/getuserdata's pvp_battle_no), and /pvpbattle/penaltycheck, /pvpbattle/check,
 // /pvpbattle/penaltyexpiate and /pvpbattle/recovery answer from it: decided once the other side registered
 // (owner_win, opponent_win, draw); unsettled while either side is still in its room; once both left it
@@ -24,7 +25,7 @@ namespace GameServer
 
         private class PvPBattle
         {
-            public string No, Type, Owner, Opponent, Room;
+            public string No, Type, Owner, Opponent, Room, CustomBattleId;
             public double Start;
             public readonly Dictionary<string, string> Results = new Dictionary<string, string>();
             public string Other(string me) { return me == Owner ? Opponent : Owner; }
@@ -125,7 +126,7 @@ namespace GameServer
                     break;
                 case "/pvpbattle/start":
                     {
-                        var started = new PvPBattle { No = data["pvp_battle_no"].Value, Type = request["pvp_type"].Value, Owner = me, Opponent = request["opponent_user_id"].Value, Room = request["roomid"].Value, Start = Now() };
+                        var started = new PvPBattle { No = data["pvp_battle_no"].Value, Type = request["pvp_type"].Value, Owner = me, Opponent = request["opponent_user_id"].Value, Room = request["roomid"].Value, CustomBattleId = request["custom_battle_id"].Value, Start = Now() };
                         mBattles[started.No] = started;
                         mLastBattle[started.Owner] = started.No;
                         mLastBattle[started.Opponent] = started.No;
@@ -156,6 +157,7 @@ namespace GameServer
                         }
                         if (registered.Type == "CM") { ClassMatchRegist(me, data["class_match"], result); } else { data.Remove("class_match"); }
                         if (registered.Type == "CP") { CupResult(data["cup"], me, result); } else { data.Remove("cup"); }
+                        if (registered.Type == "CB") { RoomBattleResult(data["custom_battle"], registered, me, result); } else { data.Remove("custom_battle"); }
                     }
                     break;
                 case "/classmatch/info":

@@ -18,7 +18,7 @@
 // card counts are those of the cards kept), favourites and helpers, each day's gold and event-coin gacha draws (gacha/list's today_times),
 // gifts received (receive-all answers what it took), missions (top/info's and mission/list's badges: the rewards still
 // to receive), Othelloto tickets (top/info's too; a spin draws from the current grade's cards), the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
-// rooms (Server.CustomBattle.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), evolved cards,
+// rooms (Server.CustomBattle.cs: their members, their terms to the report, the room battles counted in their rankings, the prize), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), evolved cards,
 // evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), the news read,
 // notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles;
