@@ -257,6 +257,121 @@ namespace ReversiD.Tests
             {
                 GameServer.Server.Replied -= replied;
                 BackHome();
+                // The promoter's cancel ends the room: the player is in no room for the tests after.
+                Game.Ask("/custombattle/cancel", Data("custom_battle_id", RoomOf(me).BattleArea.Id));
+            }
+        }
+
+        private static JSONClass Data(string key, string value)
+        {
+            var node = new JSONClass();
+            node[key] = value;
+            return node;
+        }
+
+        /// <summary>A room the player made (its entry term's length, minutes), joined by another player and started by this one: its id.</summary>
+        private static string StartedRoom(ImmutableSessionModel member, double minutes)
+        {
+            var create = Data("custom_battle_name", "房" + minutes);
+            create["capacity_user_num"].AsInt = 10;
+            create["entry_duration_min"].AsDouble = minutes;
+            Assert.Equal("0", Game.Ask("/custombattle/create", create)["status"].Value);
+            var id = Game.Ask("/custombattle/info")["data"]["custom_battle_id"].Value;
+            Assert.Equal("0", Game.Ask("/custombattle/join", Data("custom_battle_id", id), null, member.Session)["status"].Value);
+            Assert.Equal("0", Game.Ask("/custombattle/start", Data("custom_battle_id", id))["status"].Value);
+            return id;
+        }
+
+        /// <summary>A battle the member started against the player (in the room, or none), the player's win registered by both: the player's regist answer.</summary>
+        private static JSONNode PlayerWins(ImmutableSessionModel member, string room)
+        {
+            var start = Data("pvp_type", room == null ? "QU" : "CB");
+            start["opponent_user_id"] = UserManager.Instance.Session.UserId.ToString();
+            if (room != null) { start["custom_battle_id"] = room; }
+            var battle = Game.Ask("/pvpbattle/start", start, null, member.Session)["data"]["pvp_battle_no"].Value;
+            var lost = Data("pvp_battle_no", battle);
+            lost["result"] = "lose";
+            Game.Ask("/pvpbattle/regist", lost, null, member.Session);
+            var won = Data("pvp_battle_no", battle);
+            won["result"] = "win";
+            return Game.Ask("/pvpbattle/regist", won)["data"];
+        }
+
+        /// <summary>
+        /// Job 5: a player in no room has no prize (the box's 「沒有參加獎勵。」, a receive gives nothing); the
+        /// room battles its members register count in the room's ranking (a battle outside the room does not):
+        /// the winner's own figures (rank, points, wins) on the battle term's screen, its top 3 and ranking.
+        /// </summary>
+        [Fact]
+        public void Job5_TheRoomBattlesItsMembersRegisterCountInItsRanking()
+        {
+            Game.StartAtHome();
+            Game.ClosePopupsUntil("VSPlayerButton");
+            var member = SignUpAnotherPlayer();
+            string room = null;
+            try
+            {
+                foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "reward_btn" }) { WaitAndTap(name); }
+                Assert.True(Game.RunUntil(() => Game.Shows("沒有參加獎勵。"), 20), "a prize without a room:\n" + Game.Texts);
+                var none = Game.Ask("/custombattle/receiveprize")["data"];
+                Assert.Equal(none["gold_before"].AsDouble, none["gold_after"].AsDouble);
+                Assert.Equal(0, none["message"].Count);
+                BackHome();
+
+                room = StartedRoom(member, 15);
+                PlayerWins(member, null);
+                var rows = Game.ServerData("/pvpbattle/regist")["custom_battle"]["point_detail"];
+                var win = rows.Childs.Single(r => r["type"].Value == "win")["point"].AsInt;
+                var lose = rows.Childs.Single(r => r["type"].Value == "lose")["point"].AsInt;
+                var answer = PlayerWins(member, room)["custom_battle"];
+                Assert.Equal(win, answer["point"].AsInt);
+                Assert.Equal(1, answer["win_cnt"].AsInt);
+
+                foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "CustomBattleCell" }) { WaitAndTap(name); }
+                Assert.True(Game.RunUntil(() => Game.Shows("1R") && Game.Shows(win + "P") && Game.Shows("1W"), 20), "the winner's own figures:\n" + Game.Texts);
+                var top3 = Game.Texts;
+                Assert.True(top3.IndexOf(win + "pt") >= 0 && top3.IndexOf(win + "pt") < top3.IndexOf(lose + "pt"), "the top 3:\n" + top3);
+                WaitAndTap("top3_mc");
+                Assert.True(Game.RunUntil(() => Game.Shows(win + "P") && Game.Shows(lose + "P"), 20), "the ranking:\n" + Game.Texts);
+            }
+            finally
+            {
+                BackHome();
+                if (room != null) { Game.Ask("/custombattle/cancel", Data("custom_battle_id", room)); }
+            }
+        }
+
+        /// <summary>
+        /// Job 5: a room's battle term ends (as long as its entry term chosen, here half a minute), then its
+        /// totalization term (a fifth of it) and its result term follow: the past room of the player's
+        /// reports opens its totalization screen, then its result screen with the room's top 3.
+        /// </summary>
+        [Fact]
+        public void Job5_ARoomsBattleTermEndsInItsTotalizationThenItsResult()
+        {
+            Game.StartAtHome();
+            Game.ClosePopupsUntil("VSPlayerButton");
+            var member = SignUpAnotherPlayer();
+            string room = null;
+            try
+            {
+                room = StartedRoom(member, 0.5);
+                var win = PlayerWins(member, room)["custom_battle"]["point"].AsInt;
+                var schedule = RoomOf(UserManager.Instance.Session).BattleArea.ScheduleList;
+                foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "history_btn" }) { WaitAndTap(name); }
+                Func<BattleScheduleTerm, bool> reached = term => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() > schedule.GetSchedule(term).FromTime + 200;
+                Assert.True(Game.RunUntil(() => reached(BattleScheduleTerm.TOTALIZATION), 60), "no totalization term");
+                WaitAndTap("CustomBattleCell");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CustomBattleTotalizationView"), 10), "no totalization:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+                WaitAndTap("back_btn");
+                Assert.True(Game.RunUntil(() => reached(BattleScheduleTerm.RESULT), 30), "no result term");
+                WaitAndTap("CustomBattleCell");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("CustomBattleResultTermView") && Game.Shows(win + "pt"), 20), "no result:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+            }
+            finally
+            {
+                BackHome();
+                if (room != null) { Game.Ask("/custombattle/cancel", Data("custom_battle_id", room)); }
             }
         }
 
