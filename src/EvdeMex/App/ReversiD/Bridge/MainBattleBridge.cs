@@ -382,12 +382,14 @@ namespace EvdeMex.App.ReversiD.Bridge
             return node != null && node["reward"] != null;
         }
 
+        /// <summary>The result's event data: the first of cup, custom battle, colosseum and BW that the
+        /// registration answered (the result model holds an empty node for each it did not).</summary>
         private static JSONNode EventNode
         {
             get
             {
                 if (mResultModel == null) return null;
-                return mResultModel.Cup ?? mResultModel.CB ?? mResultModel.Colosseum ?? mResultModel.BW;
+                return System.Linq.Enumerable.FirstOrDefault(new[] { mResultModel.Cup, mResultModel.CB, mResultModel.Colosseum, mResultModel.BW }, n => n != null && n.Count > 0);
             }
         }
 
