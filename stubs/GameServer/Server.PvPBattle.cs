@@ -4,7 +4,7 @@
 // the result; its gold is the user's from now on) and, for a class match or cup battle, that match's
 // data (the point rows that the result earns, the promotion battle's progress with it: the user's class
 // match status moved, Server.ClassMatch.cs; the cup's wins
-// and win streak from the user's cup battles). /pvpbattle/deck answers the user's deck asked for, /pvpbattle/opponentdeck the opponent's. A user whose last battle is not registered on its side is
+// and win streak from the user's cup battles, as /cup/info answers them: Server.Rankings.cs). /pvpbattle/deck answers the user's deck asked for, /pvpbattle/opponentdeck the opponent's. A user whose last battle is not registered on its side is
 // told of it (/member/getuserdata's pvp_battle_no), and /pvpbattle/penaltycheck, /pvpbattle/check,
 // /pvpbattle/penaltyexpiate and /pvpbattle/recovery answer from it: decided once the other side registered
 // (owner_win, opponent_win, draw); unsettled while either side is still in its room; once both left it
@@ -102,16 +102,9 @@ namespace GameServer
         private void CupResult(JSONNode cup, string me, string result)
         {
             cup["point_detail"] = Points(cup["point_detail"], result);
-            int wins = 0, streak = 0;
-            foreach (PvPBattle battle in mBattles.Values)
-            {
-                string mine;
-                if (battle.Type != "CP" || !battle.Results.TryGetValue(me, out mine)) { continue; }
-                wins += mine == "win" ? 1 : 0;
-                streak = mine == "win" ? streak + 1 : 0;
-            }
-            cup["win_cnt"].AsInt = wins;
-            cup["continuous_win_cnt"].AsInt = streak;
+            JSONNode record = Record(me, "CP");
+            cup["win_cnt"] = record["win_cnt"];
+            cup["continuous_win_cnt"] = record["continuous_win_cnt"];
         }
 
         /// <summary>The PvP battles' paths; gives the error status the server answers instead, or null.</summary>

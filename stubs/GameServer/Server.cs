@@ -18,7 +18,8 @@
 // card counts are those of the cards kept), favourites and helpers, each day's gold and event-coin gacha draws (gacha/list's today_times),
 // gifts received (receive-all answers what it took), missions (top/info's and mission/list's badges: the rewards still
 // to receive), Othelloto tickets (top/info's too; a spin draws from the current grade's cards), the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
-// rooms (Server.CustomBattle.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), evolved cards,
+// rooms (Server.CustomBattle.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), the rankings of each tab, the cup's and BW match's records from
+// the battles registered, a past season's end and the tower floors' friend counts (Server.Rankings.cs), evolved cards,
 // evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), the news read,
 // notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles;
@@ -1120,6 +1121,7 @@ namespace GameServer
                 }
                 string pvpError = PvPBattles(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 if (pvpError != null) { return pvpError; }
+                Rankings(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 if (path == "/member/firstplaylog" && requestNode != null && requestNode["data"]["log_id"].AsInt == (int)FirstPlayLogId.TRIBE_TEST_END)
                 {
                     if (data["card"].Count == 0)

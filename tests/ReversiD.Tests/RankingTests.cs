@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EvdeMex.App.ReversiD.Common.Essentials;
+using SimpleJSON;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace ReversiD.Tests
+{
+    // Jobs 4 and 13: the rankings' tabs, the cup's top after its battles, the past season and the tower's floors,
+    // as the server stand-in answers them from the users' kept state.
+    public class RankingTests
+    {
+        /// <summary>
+        /// The class match ranking's friend tab lists the user and its friends (/friend/list), none of
+        /// the ranking's other users.
+        /// </summary>
+        [Fact]
+        public void ClassMatchFriendTabListsTheUserAndItsFriends()
+        {
+            Game.StartAtHome();
+            var name = Game.Ask("/member/getuserdata")["data"]["user_name"].Value;
+            var friends = Game.Ask("/friend/list")["data"]["friend"].Childs.ToList();
+            var others = Game.ServerData("classmatch/ranking")["ranking"].Childs.Where(r => friends.All(f => f["user_id"].Value != r["user_id"].Value)).ToList();
+            Assert.NotEmpty(others);
+            try
+            {
+                TapThrough("VSPlayerButton", "classMatch_btn", "ranking_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows(others[0]["user_name"].Value), 15), Game.Texts);
+                Game.Tap("tab_2_btn");
+                Assert.True(Game.RunUntil(() => !Game.Shows(others[0]["user_name"].Value), 15), Game.Texts);
+                Assert.True(Game.RunUntil(() => Game.Shows(name) && friends.All(f => Game.Shows(f["user_name"].Value)), 5), Game.Texts);
+                Assert.DoesNotContain(others, r => Game.Shows(r["user_name"].Value));
+            }
+            finally
+            {
+                Game.StartAtHome();
+            }
+        }
+
+        /// <summary>The BW match ranking's white team tab lists that team's users, none of the black team's.</summary>
+        [Fact]
+        public void BWMatchTeamTabListsThatTeamsUsers()
+        {
+            Game.StartAtHome();
+            var ranking = Game.ServerData("bwmatch/ranking")["ranking"].Childs.ToList();
+            var area = Game.ServerData("/battle/vsplayer")["event"].Childs.Single(e => e["bwmatch_id"] != null);
+            var term = area["schedule"].Childs.First(t => t["term"].Value == "battle");
+            try
+            {
+                TapThrough("VSPlayerButton", "剩餘" + (long.Parse(term["to_time"].Value.Substring("@now+".Length)) / 86400000) + "天以上");
+                // A BW match not joined yet opens on its team entry: the white team is joined.
+                if (Game.RunUntil(() => Game.Names().Contains("w_entry_btn") || Game.Names().Contains("ranking_btn"), 15) && Game.Names().Contains("w_entry_btn")) { Game.Tap("w_entry_btn"); }
+                TapThrough("ranking_btn");
+                Assert.True(Game.RunUntil(() => ranking.All(r => Game.Shows(r["user_name"].Value)), 15), Game.Texts);
+                Game.Tap("tab_2_btn"); // the white team
+                Assert.True(Game.RunUntil(() => ranking.All(r => Game.Shows(r["user_name"].Value) == (r["team"].Value == "w")), 15), Game.Texts);
+            }
+            finally
+            {
+                Game.StartAtHome();
+            }
+        }
+
+        /// <summary>
+        /// A cup battle played by two devices (PvPJobsTests.PlayBothSides): the cup's top then shows this
+        /// side's wins, win streak and points as its registration answered them (the points added to those before).
+        /// </summary>
+        [Fact]
+        public void CupTopFollowsTheCupBattlesPlayed()
+        {
+            Game.StartAtHome();
+            var before = Game.Ask("/cup/info")["data"];
+            var answers = new List<JSONNode>();
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/pvpbattle/regist") { lock (answers) { answers.Add(data); } } };
+            GameServer.Server.Replied += answered;
+            var area = Game.ServerData("/battle/vsplayer")["event"].Childs.Single(e => e["cup_id"] != null);
+            var term = area["schedule"].Childs.First(t => t["term"].Value == "battle");
+            var cell = "剩餘" + (long.Parse(term["to_time"].Value.Substring("@now+".Length)) / 86400000) + "天以上";
+            var other = new OtherDevice(false);
+            try
+            {
+                other.LogIn(90);
+                Game.ClosePopupsUntil("VSPlayerButton");
+                TapThrough("VSPlayerButton", cell, "start_btn", "select_btn");
+                other.Tap("VSPlayerButton");
+                Assert.True(other.Wait(() => other.Shows("EventCell"), 30), other.Log);
+                other.Send("tap " + cell);
+                other.Forget();
+                other.Tap("start_btn");
+                other.Tap("select_btn");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+                var game = PvPJobsTests.PlayBothSides(other);
+                Assert.True(Game.RunUntil(() => { lock (answers) { return answers.Count == 2; } }, 60), "regist answers: " + answers.Count);
+                var mine = answers.First(a => a["status"].Value == (game.Battle.Result == BattleResult.WIN ? "win" : "lose"))["cup"];
+                var points = before["point"].AsInt + mine["point_detail"].Childs.Sum(r => r["point"].AsInt);
+                Game.RunUntil(() => {
+                    if (Game.Names().Contains("btn_top")) { Game.Tap("btn_top"); Game.RunFor(1); }
+                    return !SceneManager.GetSceneByName("BattleMain").IsValid();
+                }, 30);
+                Game.StartAtHome();
+                TapThrough("VSPlayerButton", cell);
+                Assert.True(Game.RunUntil(() => Game.Shows(points + "P"), 15), points + "P:\n" + Game.Texts);
+                Assert.True(Game.Shows(mine["win_cnt"].AsInt + "W") && Game.Shows(mine["continuous_win_cnt"].AsInt + "W"), Game.Texts);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                other.Dispose();
+                Game.LeaveBattle();
+                Game.StartAtHome();
+            }
+        }
+
+        /// <summary>
+        /// The season report of a past season (classmatch/report's first) reads as ended; the tower's floors
+        /// each count the friends its list (/tower/friend) holds.
+        /// </summary>
+        [Fact]
+        public void PastSeasonReadsAsEndedAndTowerFloorsCountTheirListsFriends()
+        {
+            Game.StartAtHome();
+            try
+            {
+                TapThrough("VSPlayerButton", "classMatch_btn", "SeasonReportButton", "SelectButtonCell");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("SeasonReportDetailView") && Game.Shows("終了"), 15), Game.Texts);
+                Assert.DoesNotContain("剩餘", Game.Texts);
+                Game.StartAtHome();
+                TapThrough("VSCPUButton", "EventCell", "friend_couter_mc");
+                var friends = Game.ServerData("tower/friend")["friend"].Childs.ToList();
+                Assert.NotEmpty(friends);
+                Assert.True(Game.RunUntil(() => friends.All(f => Game.Shows(f["user_name"].Value)), 15), Game.Texts);
+                Game.Tap("back_btn");
+                var floors = Game.ServerData("battle/vscpu")["event"].Childs.SelectMany(w => w["area"].Childs).Single(a => a["tower_season"] != null)["stage"].Childs.ToList();
+                Assert.True(Game.RunUntil(() => floors.All(f => Game.Shows(f["stage_name"].Value + "\n" + friends.Count + "\n")), 15), Game.Texts);
+            }
+            finally
+            {
+                Game.StartAtHome();
+            }
+        }
+
+        private static void TapThrough(params string[] names)
+        {
+            foreach (var name in names)
+            {
+                Assert.True(Game.RunUntil(() => Game.Names().Contains(name) || Game.Shows(name), 20), "no " + name + ":\n" + Game.Texts + "\n" + string.Join(", ", Game.Names()));
+                Game.RunFor(0.5);
+                Game.Tap(name);
+            }
+        }
+    }
+}
