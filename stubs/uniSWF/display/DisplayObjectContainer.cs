@@ -28,10 +28,11 @@ namespace pumpkin.display
 			return addChildAt(child, mChildren.Count);
 		}
 
-		/// <summary>An index past either end is taken as the nearest end.</summary>
+		/// <summary>An index past either end is taken as the nearest end. A null child is nothing added: the
+		/// game adds one knowingly (FriendApplyAlert.AddUserInfo's thumbnail, made later by AddCard).</summary>
 		public DisplayObject addChildAt(DisplayObject child, int index)
 		{
-			if (child == null) { throw new ArgumentNullException("child"); }
+			if (child == null) { return null; }
 			if (child == this) { throw new ArgumentException("An object cannot be added to itself."); }
 			for (DisplayObject p = this; p != null; p = p.mParent)
 			{
