@@ -548,13 +548,16 @@ namespace EvdeMex.App.ReversiD.Bridge
         }
 
         /// <summary>
-        /// Hands a PvP result to callback: its campaigns, any penalty, the result, whether the
-        /// opponent is a friend, and the model; with no callback, onFriendSkip runs.
+        /// Merges a PvP result's currencies into the user, then hands it to callback: its campaigns, any
+        /// penalty, the result, whether the opponent is a friend, and the model; with no callback, onFriendSkip runs.
         /// </summary>
         public static void RegisterPvPRewards(ImmutableBattleResultModel model, BattleResult result,
             Action<IEnumerator, Penalty, BattleResult, bool, ImmutableBattleResultModel> callback, Action onFriendSkip)
         {
             IEnumerator campaign = null;
+            // The gold (and the other currencies) the result gives, which the home's header shows
+            // on return, as a quest's registration merges them.
+            if (model != null) UserManager.Instance.MergeDistRewards(model.DistRewards, false);
             if (model != null && model.Campaign != null && model.Campaign.Count > 0)
             {
                 EvdeMex.App.ReversiD.Campaign.CampaignProxyFactory.Create(model.Campaign);
