@@ -664,9 +664,9 @@ namespace ReversiD.Tests
 
                 // The result screen's button leaves the battle.
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("btn_top"), 20), "no btn_top on the result screen:\n" + string.Join(", ", Stage.VisibleNames()));
-                // (Tapped again while the result screen still takes no tap.)
+                // (Tapped again while the result screen still takes no tap; the friend application after it answered no.)
                 Assert.True(Game.RunUntil(() => {
-                    if (Stage.VisibleNames().Contains("btn_top")) { Stage.Tap("btn_top"); Game.RunFor(1); }
+                    var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(Stage.VisibleNames().Contains); if (tap != null) { Stage.Tap(tap); Game.RunFor(1); }
                     return !SceneManager.GetSceneByName("BattleMain").IsValid();
                 }, 30), "the result screen was not left");
             }
@@ -679,7 +679,7 @@ namespace ReversiD.Tests
                 if (SceneManager.GetSceneByName("BattleMain").IsValid())
                 {
                     Game.RunUntil(() => {
-                        if (Stage.VisibleNames().Contains("btn_top")) { Stage.Tap("btn_top"); Game.RunFor(1); }
+                        var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(Stage.VisibleNames().Contains); if (tap != null) { Stage.Tap(tap); Game.RunFor(1); }
                         return !SceneManager.GetSceneByName("BattleMain").IsValid();
                     }, 30);
                 }

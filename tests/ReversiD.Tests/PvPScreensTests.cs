@@ -193,7 +193,7 @@ namespace ReversiD.Tests
                 if (SceneManager.GetSceneByName("BattleMain").IsValid())
                 {
                     Game.RunUntil(() => {
-                        if (Stage.VisibleNames().Contains("btn_top")) { Stage.Tap("btn_top"); Game.RunFor(1); }
+                        var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(Stage.VisibleNames().Contains); if (tap != null) { Stage.Tap(tap); Game.RunFor(1); }
                         return !SceneManager.GetSceneByName("BattleMain").IsValid();
                     }, 30);
                 }

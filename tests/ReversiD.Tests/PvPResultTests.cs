@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EvdeMex.App.ReversiD.Common.Essentials;
+using EvdeMex.App.ReversiD.Main.Models;
+using pumpkin.display;
+using SimpleJSON;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace ReversiD.Tests
+{
+    // Job 4: what follows a PvP battle played by two devices: the result screens tapped through to the
+    // home, the friend application offered after a battle against a player who is not a friend, and
+    // the gold the battle gave in the home's header.
+    public class PvPResultTests
+    {
+        private const string FriendApplication = "申請成為戰友嗎？";
+
+        /// <summary>
+        /// A plain class match (both players at 鑽石1, no promotion series) played by two devices: each side,
+        /// the winner too, taps through its result (the class points counted up) to btn_top and the home.
+        /// </summary>
+        [Fact]
+        public void PlainClassMatchsSidesTapThroughTheirResultsToTheHome()
+        {
+            Game.StartAtHome();
+            var me = UserManager.Instance.Session.UserId.ToString();
+            var users = new List<string>();
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
+            GameServer.Server.Replied += answered;
+            var had = Game.Server.PutInClass(me, ClassMatchId.DI_1);
+            var other = new OtherDevice(false);
+            try
+            {
+                other.LogIn(90);
+                string rival = null;
+                Assert.True(Game.RunUntil(() => { lock (users) { rival = users.LastOrDefault(id => id != me); } return rival != null; }, 20), "no user data of the other device");
+                Game.Server.PutInClass(rival, ClassMatchId.DI_1);
+                Play(other, "classMatch_btn", "start_btn", "ArrowRight", "select_btn");
+                TapThroughTheResult();
+                TapThroughTheResult(other);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                other.Dispose();
+                Game.Server.PutInClass(me, had);
+            }
+        }
+
+        /// <summary>
+        /// After a quick match against a player who is not a friend, btn_top of the result brings the friend
+        /// application (answered no), and the home's header shows the gold the server keeps, the battle's reward added.
+        /// </summary>
+        [Fact]
+        public void QuickMatchAgainstANonFriendOffersTheFriendApplicationAndItsGoldShowsInTheHeader()
+        {
+            Game.StartAtHome();
+            var gold = Game.Ask("/member/getuserdata")["data"]["gold"].Value;
+            var other = new OtherDevice(false);
+            try
+            {
+                other.LogIn(90);
+                Play(other, "practice_btn", "random_btn", "select_btn");
+                Assert.True(TapThroughTheResult(), "no friend application after the battle");
+                var now = Game.Ask("/member/getuserdata")["data"]["gold"].Value;
+                Assert.NotEqual(gold, now);
+                Assert.True(Game.RunUntil(() => Game.Shows(now), 10), "the header's gold is not the server's " + now + ":\n" + Game.Texts);
+                TapThroughTheResult(other);
+            }
+            finally
+            {
+                other.Dispose();
+            }
+        }
+
+        /// <summary>Both devices search by those taps from the PvP button, are matched and play each side's moves to the end.</summary>
+        private static void Play(OtherDevice other, params string[] taps)
+        {
+            Game.ClosePopupsUntil("VSPlayerButton");
+            Game.TapThrough(new[] { "VSPlayerButton" }.Concat(taps).ToArray());
+            foreach (var name in new[] { "VSPlayerButton" }.Concat(taps))
+            {
+                other.Tap(name);
+            }
+            Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+            PvPJobsTests.PlayBothSides(other);
+        }
+
+        /// <summary>
+        /// Taps this device's result through (its hits, then btn_top) to the home; the friend application
+        /// answered no. Gives whether it came.
+        /// </summary>
+        internal static bool TapThroughTheResult()
+        {
+            var offered = false;
+            Assert.True(Game.RunUntil(() => {
+                var names = Stage.VisibleNames();
+                var tap = Game.Shows(FriendApplication) ? "no_btn" : new[] { "btn_top", "expHit", "resultHit" }.FirstOrDefault(names.Contains);
+                offered |= tap == "no_btn";
+                if (tap != null) { Stage.Tap(tap); Game.RunFor(1); }
+                return !SceneManager.GetSceneByName("BattleMain").IsValid() && Game.Names().Contains("VSPlayerButton");
+            }, 90), "not home from the result:\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()));
+            return offered;
+        }
+
+        /// <summary>The other device's result tapped through the same way.</summary>
+        private static void TapThroughTheResult(OtherDevice other)
+        {
+            Assert.True(other.Wait(() => {
+                var tap = new[] { "no_btn", "btn_top", "expHit", "resultHit" }.FirstOrDefault(other.Shows);
+                if (tap != null) { other.Send("tap " + tap); other.Forget(); }
+                return other.Shows("VSPlayerButton");
+            }, 90), "the other device is not home from its result:\n" + other.Log);
+        }
+    }
+}
