@@ -23,7 +23,7 @@
 // the battles registered, a past season's end and the tower floors' friend counts (Server.Rankings.cs), evolved cards,
 // evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), the news read,
 // notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
-// asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks) and blank bundles;
+// asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks, the BW match's art, the exp bar's particle) and blank bundles;
 // GET /news the news page (common/getnews's news_url, "@server/news"; also /banner/notice, the notice banner's), made from its news items.
 using System;
 using System.Collections.Generic;

@@ -96,7 +96,7 @@ namespace ReversiD.Tests
                 var mine = answers.First(a => a["status"].Value == (game.Battle.Result == BattleResult.WIN ? "win" : "lose"))["cup"];
                 var points = before["point"].AsInt + mine["point_detail"].Childs.Sum(r => r["point"].AsInt);
                 Game.RunUntil(() => {
-                    if (Game.Names().Contains("btn_top")) { Game.Tap("btn_top"); Game.RunFor(1); }
+                    var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(n => Game.Names().Contains(n)); if (tap != null) { Game.Tap(tap); Game.RunFor(1); }
                     return !SceneManager.GetSceneByName("BattleMain").IsValid();
                 }, 30);
                 Game.StartAtHome();
