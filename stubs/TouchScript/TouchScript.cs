@@ -39,8 +39,9 @@ namespace TouchScript
             var gestures = GesturesOn(target);
             foreach (var g in gestures)
                 if (g.isActiveAndEnabled) g.Press();
+            // A handler that throws is logged and the touch goes on, as Unity does with an event handler's exception.
             foreach (var g in gestures)
-                if (g.isActiveAndEnabled) recognise(g);
+                if (g.isActiveAndEnabled) { try { recognise(g); } catch (Exception e) { Debug.LogException(e); } }
             foreach (var g in gestures)
                 if (g.isActiveAndEnabled) g.Release();
         }
