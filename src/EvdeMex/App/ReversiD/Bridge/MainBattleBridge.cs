@@ -101,15 +101,19 @@ namespace EvdeMex.App.ReversiD.Bridge
 
         public static DisplayObjectContainer CreateNavigationBar(string title, PvPType pvpType)
         {
+            // A battle's bar has no back: its button's callback would be null, which NavigationBar does not take.
             var nav = new NavigationBar(null);
             nav.Title = title;
+            nav.HiddenBackButton = true;
             return nav;
         }
 
         public static DisplayObjectContainer CreateQuestNavigationBar(string title, bool isEvent)
         {
+            // A battle's bar has no back: its button's callback would be null, which NavigationBar does not take.
             var nav = new NavigationBar(null);
             nav.Title = title;
+            nav.HiddenBackButton = true;
             return nav;
         }
 
