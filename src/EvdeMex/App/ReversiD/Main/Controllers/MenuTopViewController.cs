@@ -507,13 +507,13 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         private void PresentGiftBoxModalViewController()
         {
-            GiftBoxModalNavigationController.Create(null);
+            GiftBoxModalNavigationController.Create((newBadgeCount) => OnCloseModalWebView(null));
         }
 
         private void PresentMissionModalViewController()
         {
             // Opened through a link (Lilia's panel, a notice); the tab named by the options first.
-            MissionModalNavigationController.Create(false, CurrentNavigationOptions.MissionTabName, (selectedMission, newBadgeCount) => { });
+            MissionModalNavigationController.Create(false, CurrentNavigationOptions.MissionTabName, (selectedMission, newBadgeCount) => OnCloseModalWebView(null));
         }
 
         private void OpenWiki()
