@@ -400,6 +400,30 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 2: a news link to the gift box (moveTo?page=GIFTBOX) opens it over the menu tab; closed, it
+        // leaves the menu, whose cells take taps.
+        [Fact]
+        public void GiftBoxFromANewsLinkClosesToTheMenu()
+        {
+            Home();
+            try
+            {
+                Game.Tap("NewsButton");
+                Assert.True(Game.RunUntil(() => WebViewObject.Shown != null, 15), Game.Texts);
+                WebViewObject.Shown.CallFromPage("hideIndicator");
+                WebViewObject.Shown.CallFromPage("moveTo?page=GIFTBOX");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GiftBoxTab"), 15), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("close_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_UserInfo"), 10), string.Join(", ", Stage.VisibleNames()));
+                Game.Tap("MenuCellLabel_UserInfo");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("UserInfoView"), 15), string.Join(", ", Stage.VisibleNames()));
+            }
+            finally
+            {
+                GoHome();
+            }
+        }
+
         // Job 2: the menu's message history lists the messages given to the player (the inbox's, at its
         // first home); a tap reads one (/member/messagehistdesc) and shows its text.
         [Fact]
