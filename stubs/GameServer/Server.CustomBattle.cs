@@ -1,10 +1,11 @@
 // Stand-in for the game's server (not the real server's code), its custom battle rooms: a room is
 // made by /custombattle/create from the request (the creator is its promoter and first member),
-// found by /custombattle/searchid, /searchdetail (with the request's conditions) and /recommend,
-// joined by /custombattle/join, and started by its promoter (/custombattle/start ends its entry
-// term). Its battle term is as long as the entry term chosen (entry_duration_min), then its
-// totalization term (a fifth of it) and its result term (as long again); once that is over its
-// members are in no room. /custombattle/info answers the asker's own room (or none, with no prize) with
+// found by /custombattle/searchid, /searchdetail (with the request's conditions) and /recommend (these
+// two offer only the rooms in their entry term, not full), joined by /custombattle/join in its entry term
+// only, and started by its promoter (/custombattle/start ends its entry term). Its battle term is as
+// long as the entry term chosen (entry_duration_min), then its totalization term (a fifth of it) and its
+// result term (as long again); once that is over its members are in no room. /custombattle/info
+// answers the asker's own room (or none, with no prize) with
 // its top 3, the asker's own figures and a ticker line for each member's entry, /infoupdate its members
 // and, once it has started, its open message (the members waiting in the entry term are taken to the
 // battle), /member its members with their last logins, /ranking its members ranked by the room battles
@@ -90,6 +91,8 @@ namespace GameServer
                     break;
                 case "/custombattle/join":
                     if (asked == null) { return "errors.custombattle.nosuchid"; }
+                    // Joined in its entry term only (a member, in the room since, is not counted twice).
+                    if (Started(asked)) { return "errors.custombattle.entryoutofschedule"; }
                     if (mine != null) { return "errors.custombattle.alreadyjoin"; }
                     if (asked.Members.Count >= asked.Area["capacity_user_num"].AsInt) { return "errors.custombattle.alreadyfull"; }
                     if (!string.IsNullOrEmpty(asked.Password) && asked.Password != request["password"].Value) { return "errors.custombattle.invalidpassword"; }
@@ -124,11 +127,12 @@ namespace GameServer
                 case "/custombattle/searchdetail":
                 case "/custombattle/recommend":
                     {
-                        // The rooms made (not full, not the asker's), then the file's; a search keeps those meeting its conditions.
+                        // The rooms made that can still be joined (in their entry term, not full, not the asker's), then
+                        // the file's; a search keeps those meeting its conditions.
                         var list = new JSONArray();
                         foreach (Room room in mRooms)
                         {
-                            if (room == mine || room.Members.Count >= room.Area["capacity_user_num"].AsInt) { continue; }
+                            if (room == mine || Started(room) || room.Members.Count >= room.Area["capacity_user_num"].AsInt) { continue; }
                             JSONNode listed = Listed(room, data["custom_battle"][0]);
                             if (path == "/custombattle/recommend" || Meets(listed, request)) { list.Add(listed); }
                         }
@@ -142,7 +146,7 @@ namespace GameServer
                 case "/custombattle/infoupdate":
                     if (asked == null) { return "errors.custombattle.nosuchid"; }
                     data["current_user_num"].AsInt = asked.Members.Count;
-                    if (asked.Area["schedule"][0]["to_time"].AsDouble < Now())
+                    if (Started(asked))
                     {
                         // The room has started: its open message takes the members waiting in the entry term to the battle.
                         var open = new JSONClass();
@@ -331,6 +335,12 @@ namespace GameServer
                 if (room.Area["custom_battle_id"].Value == id) { return room; }
             }
             return null;
+        }
+
+        /// <summary>Whether the room's entry term is over (by its end or its promoter's start).</summary>
+        private static bool Started(Room room)
+        {
+            return room.Area["schedule"][0]["to_time"].AsDouble < Now();
         }
 
         /// <summary>Whether the room's last term (its result term) is over.</summary>

@@ -376,6 +376,42 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// Job 5: a room past its terms is neither offered nor joined: the recommend list leaves it out, and its
+        /// member, finding it by its number, is refused a second join (the game's 「指定的自訂大賽不在申請期間。」),
+        /// the room keeping its two members.
+        /// </summary>
+        [Fact]
+        public void Job5_AnEndedRoomIsNeitherOfferedNorJoinedAgain()
+        {
+            Game.StartAtHome();
+            Game.ClosePopupsUntil("VSPlayerButton");
+            var member = SignUpAnotherPlayer();
+            string room = null;
+            try
+            {
+                room = StartedRoom(member, 0.1);
+                var result = RoomOf(UserManager.Instance.Session).BattleArea.ScheduleList.GetSchedule(BattleScheduleTerm.RESULT);
+                Assert.True(Game.RunUntil(() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() > result.ToTime + 200, 30), "the room is not over");
+                foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "recommend_btn" }) { WaitAndTap(name); }
+                var offered = Game.ServerData("custombattle/recommend")["custom_battle"][0]["custom_battle_name"].Value;
+                Assert.True(Game.RunUntil(() => Game.Shows(offered), 20), "no recommend list:\n" + Game.Texts);
+                Assert.False(Game.Shows("房0.1"), Game.Texts);
+                WaitAndTap("back_btn");
+                WaitAndTap("search_btn");
+                TypeInto("id_input_mc", room);
+                foreach (var name in new[] { "id_search_btn", "CustomBattleCell", "PriceFooterButton", "AlertButton_DARK_BROWN_2" }) { WaitAndTap(name); }
+                Assert.True(Game.RunUntil(() => Game.Shows("指定的自訂大賽不在申請期間。"), 20), "joined an ended room:\n" + Game.Texts);
+                WaitAndTap("AlertButton_LIGHT_BROWN_2");
+                Assert.True(Game.RunUntil(() => Game.Shows("搜尋結果") && Game.Shows("2/10"), 20), "the room's members:\n" + Game.Texts);
+            }
+            finally
+            {
+                BackHome();
+                if (room != null) { Game.Ask("/custombattle/cancel", Data("custom_battle_id", room)); }
+            }
+        }
+
+        /// <summary>
         /// The event matches of the PvP tab (colosseum, BW match, cup): each area's cell (found by the
         /// time left it shows) opens its screen, whose start and deck select send that area's search
         /// (/pvpbattle/colosseum with its colosseum_id, /pvpbattle/bwmatch with its bwmatch_id,
