@@ -127,17 +127,13 @@ namespace GameServer
                 case "/custombattle/searchdetail":
                 case "/custombattle/recommend":
                     {
-                        // The rooms made that can still be joined (in their entry term, not full, not the asker's), then
-                        // the file's; a search keeps those meeting its conditions.
+                        // The rooms made that can still be joined (in their entry term, not full, not the asker's; the
+                        // file's rows only lend their shape); a search keeps those meeting its conditions.
                         var list = new JSONArray();
                         foreach (Room room in mRooms)
                         {
                             if (room == mine || Started(room) || room.Members.Count >= room.Area["capacity_user_num"].AsInt) { continue; }
                             JSONNode listed = Listed(room, data["custom_battle"][0]);
-                            if (path == "/custombattle/recommend" || Meets(listed, request)) { list.Add(listed); }
-                        }
-                        foreach (JSONNode listed in data["custom_battle"].Childs)
-                        {
                             if (path == "/custombattle/recommend" || Meets(listed, request)) { list.Add(listed); }
                         }
                         data["custom_battle"] = list;

@@ -393,8 +393,7 @@ namespace ReversiD.Tests
                 var result = RoomOf(UserManager.Instance.Session).BattleArea.ScheduleList.GetSchedule(BattleScheduleTerm.RESULT);
                 Assert.True(Game.RunUntil(() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() > result.ToTime + 200, 30), "the room is not over");
                 foreach (var name in new[] { "VSPlayerButton", "customBattle_btn", "recommend_btn" }) { WaitAndTap(name); }
-                var offered = Game.ServerData("custombattle/recommend")["custom_battle"][0]["custom_battle_name"].Value;
-                Assert.True(Game.RunUntil(() => Game.Shows(offered), 20), "no recommend list:\n" + Game.Texts);
+                Assert.True(Game.RunUntil(() => Game.Shows("推薦"), 20), "no recommend list:\n" + Game.Texts);
                 Assert.False(Game.Shows("房0.1"), Game.Texts);
                 WaitAndTap("back_btn");
                 WaitAndTap("search_btn");
