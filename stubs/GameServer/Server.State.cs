@@ -33,6 +33,8 @@ namespace GameServer
         private readonly Dictionary<string, JSONNode> mFavorites = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, string> mHelpers = new Dictionary<string, string>();
         private readonly Dictionary<string, int> mDraws = new Dictionary<string, int>();
+        // Each user's board of a gacha's bingo ("user bingo_id": its sheet_no and got_layout; Server.Gacha.cs).
+        private readonly Dictionary<string, JSONNode> mBingos = new Dictionary<string, JSONNode>();
 
         /// <summary>
         /// The per-user state kept across restarts, each collection under its name: a further one
@@ -63,6 +65,7 @@ namespace GameServer
                 { "favorites", mFavorites },
                 { "helpers", mHelpers },
                 { "draws", mDraws },
+                { "bingos", mBingos },
                 { "friends", mFriends },
                 { "friendRequests", mFriendRequests },
                 { "ownFriends", mOwnFriends },

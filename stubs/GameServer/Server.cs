@@ -1120,6 +1120,7 @@ namespace GameServer
                         break;
                 }
                 CardBox(path, me, data);
+                Gacha(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 string pvpError = PvPBattles(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 if (pvpError != null) { return pvpError; }
                 Rankings(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
