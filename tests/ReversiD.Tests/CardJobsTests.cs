@@ -773,6 +773,69 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 8: a premium draw (a login-free 10-draw, on a new device: another user, whose free draws and box no other test
+        // counts) shows the bingo board with a cell not yet got, got; its reward (with a line's bingo reward) is added to the
+        // kept gold, and the board is kept: the gacha top's bingo banner shows it, as a restarted server does.
+        [Fact]
+        public void PremiumDrawGetsABingoCellKept()
+        {
+            Game.StartAtHome();
+            string uuid = UserManager.Instance.Session.UUID, salt = UserManager.Instance.Session.Salt;
+            try
+            {
+                UnityEngine.PlayerPrefs.DeleteKey(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.UUID_KEY);
+                UnityEngine.PlayerPrefs.DeleteKey(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.SALT_KEY);
+                LogInAgain(() => Stage.VisibleNames().Contains("TAB_GACHA"));
+                Game.ClosePopupsUntil("MissionButton");
+                var premium = Game.ServerData("/gacha/list")["gacha"].Childs.First(g => g["type"].Value == "premium" && g["bingo"] != null);
+                var bingo = premium["bingo"];
+                var ask = new JSONClass();
+                ask["gacha_id"] = premium["gacha_id"].Value;
+                var board = Game.Ask("/gacha/bingostatus", ask)["data"]["got_layout"];
+                var free = Enumerable.Range(0, board.Count).Where(i => board[i].AsInt == 0).ToList();
+                long gold = UserManager.Instance.User.Gold;
+                TapTab(TabContent.GACHA);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GachaTopViewPremium"), 20), "no premium gacha:\n" + Game.Texts);
+                TapObject(Named((DisplayObjectContainer)Stage.Find("GachaTopViewPremium"), "exec_10_btn"), "premium-exec_10_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("是"), 10), "no draw confirmation:\n" + Game.Texts);
+                Game.Tap("是");
+                // The board: the cell got this time, its reward told (each cell's amount is its own); a line completed tells the bingo's reward too.
+                var got = new List<int>();
+                bool bingoReward = false;
+                Assert.True(Game.RunUntil(() => {
+                    got.AddRange(free.Where(i => !got.Contains(i) && Game.Shows("BINGO格獎勵\n" + bingo["sheet_layout"][i]["amount"].AsInt + "金幣")));
+                    bingoReward |= Game.Shows("BINGO獎勵");
+                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Game.Tap("AlertButton_LIGHT_BROWN_2"); }
+                    return Stage.VisibleNames().Contains("BtnClose");
+                }, 120), "no bingo board:\n" + Game.Texts);
+                Assert.Single(got);
+                gold += bingo["sheet_layout"][got[0]]["amount"].AsInt + (bingoReward ? bingo["bingo_reward"]["amount"].AsInt : 0);
+                Assert.Equal(gold, UserManager.Instance.User.Gold);
+                Assert.Equal(gold, Game.Ask("/member/getuserdata")["data"]["gold"].AsInt);
+                Game.Tap("BtnClose");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("close_btn"), 20), "no draw result:\n" + Game.Texts);
+                Game.Tap("close_btn");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GachaBingoBanner"), 20), "no bingo banner:\n" + Game.Texts);
+                Game.Tap("GachaBingoBanner");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("BtnClose"), 20), "no bingo board:\n" + Game.Texts);
+                Assert.DoesNotContain("Reward_" + got[0], Stage.VisibleNames());
+                Assert.Equal(free.Count - 1, free.Count(i => Stage.VisibleNames().Contains("Reward_" + i)));
+                using (var again = GameServer.Server.Start(0, Game.DataDir, Game.StateDir))
+                {
+                    Assert.Equal(1, Game.Ask("/gacha/bingostatus", ask, again.Url)["data"]["got_layout"][got[0]].AsInt);
+                }
+                Game.Tap("BtnClose");
+            }
+            finally
+            {
+                UnityEngine.PlayerPrefs.SetString(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.UUID_KEY, uuid);
+                UnityEngine.PlayerPrefs.SetString(EvdeMex.App.ReversiD.Common.Models.ImmutableSessionModel.SALT_KEY, salt);
+                UnityEngine.PlayerPrefs.Save();
+                LogInAgain(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Main").IsValid() && Stage.VisibleNames().Contains("TAB_PVP_BATTLE"));
+                Game.ClosePopupsUntil("MissionButton");
+            }
+        }
+
         // Job 15: a new player's first deck (the tribe test's end, /member/firstplaylog) is in the card box's character
         // tab, and the power-up's reinforce list (its materials) offers none of it.
         [Fact]

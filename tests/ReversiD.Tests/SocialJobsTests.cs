@@ -801,5 +801,26 @@ namespace ReversiD.Tests
             Game.Tap("TAB_PVP_BATTLE");
             Assert.True(Game.RunUntil(() => AtHome(), 10), "not back home");
         }
+
+        // Job 14: the profile's star stones (starPiece_btn) show the balance alert (/member/vcbalance): none paid, the
+        // user's kept VC free; its close leaves the profile as it was.
+        [Fact]
+        public void ProfileStarStonesShowTheKeptBalance()
+        {
+            Home();
+            Game.Tap("TAB_MENU");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("MenuCellLabel_UserInfo"), 15), string.Join(", ", Stage.VisibleNames()));
+            Game.Tap("MenuCellLabel_UserInfo");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("starPiece_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+            int vc = Game.Ask("/member/getuserdata")["data"]["vc"].AsInt;
+            Game.Tap("starPiece_btn");
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("close_btn"), 10), Game.Texts);
+            Assert.True(Game.Shows("0個\n" + vc + "個"), Game.Texts);
+            Game.Tap("close_btn");
+            Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("close_btn") && Stage.VisibleNames().Contains("starPiece_btn"), 10), Game.Texts);
+            Game.Tap("back_btn");
+            Game.Tap("TAB_PVP_BATTLE");
+            Assert.True(Game.RunUntil(() => AtHome(), 10), "not back home");
+        }
     }
 }
