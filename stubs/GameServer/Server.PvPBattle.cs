@@ -4,7 +4,9 @@
 // the result; its gold is the user's from now on) and, for a class match or cup battle, that match's
 // data (the point rows that the result earns, the promotion battle's progress with it: the user's class
 // match status moved, Server.ClassMatch.cs; the cup's wins
-// and win streak from the user's cup battles, as /cup/info answers them: Server.Rankings.cs; a custom battle room's battle, its points, wins and win streak in the
+// and win streak from the user's cup battles, as /cup/info answers them: Server.Rankings.cs; a colosseum battle's wins
+// after it, from the user's colosseum battles, and the reward of the colosseum's list, battle/vsplayer's, whose wins a win
+// reaches, given with the first regist of that side; a custom battle room's battle, its points, wins and win streak in the
 // room, Server.CustomBattle.cs). /pvpbattle/deck answers the user's deck asked for, /pvpbattle/opponentdeck the opponent's. A user whose last battle is not registered on its side is
 // told of it (/member/getuserdata's pvp_battle_no), and /pvpbattle/penaltycheck, /pvpbattle/check,
 // /pvpbattle/penaltyexpiate and /pvpbattle/recovery answer from it: decided once the other side registered
@@ -108,6 +110,30 @@ namespace GameServer
             cup["continuous_win_cnt"] = record["continuous_win_cnt"];
         }
 
+        /// <summary>
+        /// A colosseum battle's data: the user's colosseum wins after it and, when this first regist of the
+        /// user's win reaches the wins a reward of the colosseum's list needs (need_win_cnt), that reward, added to what the user has.
+        /// </summary>
+        private void ColosseumResult(JSONNode data, string me, string result, bool first)
+        {
+            JSONNode colosseum = new JSONClass();
+            colosseum["win_cnt"] = Record(me, "CS")["win_cnt"];
+            foreach (JSONNode area in DataFile("battle/vsplayer")["event"].Childs)
+            {
+                if (area["colosseum_id"] == null) { continue; }
+                colosseum["colosseum_id"] = area["colosseum_id"].Value;
+                foreach (JSONNode reward in area["reward"].Childs)
+                {
+                    if (!first || result != "win" || reward["need_win_cnt"].AsInt != colosseum["win_cnt"].AsInt) { continue; }
+                    colosseum["reward"] = JSON.Parse(reward.ToString());
+                    string currency = reward["reward_type"].Value.ToLower();
+                    if (data[currency + "_before"] == null) { data[currency + "_before"].AsDouble = Has(me, currency); data[currency + "_after"].AsDouble = Has(me, currency); }
+                    data[currency + "_after"].AsDouble += reward["amount"].AsDouble;
+                }
+            }
+            data["colosseum"] = colosseum;
+        }
+
         /// <summary>The PvP battles' paths; gives the error status the server answers instead, or null.</summary>
         private string PvPBattles(string path, string me, JSONNode request, JSONNode data)
         {
@@ -130,6 +156,7 @@ namespace GameServer
                         PvPBattle registered;
                         if (!mBattles.TryGetValue(request["pvp_battle_no"].Value, out registered)) { break; }
                         bool penalty = CheckResult(registered, me) == "noplayer_penalty";
+                        bool first = !registered.Results.ContainsKey(me);
                         registered.Results[me] = request["result"].Value;
                         if (penalty)
                         {
@@ -150,6 +177,7 @@ namespace GameServer
                         }
                         if (registered.Type == "CM") { ClassMatchRegist(me, data["class_match"], result); } else { data.Remove("class_match"); }
                         if (registered.Type == "CP") { CupResult(data["cup"], me, result); } else { data.Remove("cup"); }
+                        if (registered.Type == "CS") { ColosseumResult(data, me, result, first); }
                         if (registered.Type == "CB") { RoomBattleResult(data["custom_battle"], registered, me, result); } else { data.Remove("custom_battle"); }
                     }
                     break;

@@ -1,10 +1,10 @@
 // Stand-in for the game's server (not the real server's code): the rankings and the figures of the
-// class match, the cup and the BW match from the users' kept state. Each user's record of a kind of
-// PvP battle (cup "CP", BW match "BW") is reckoned from the battles registered (Server.PvPBattle.cs):
+// class match, the cup, the BW match and the colosseum from the users' kept state. Each user's record of a kind of
+// PvP battle (cup "CP", BW match "BW", colosseum "CS") is reckoned from the battles registered (Server.PvPBattle.cs):
 // the wins, the win streak, the battles, today's battles and wins, and for the cup the points their
 // regist answered (the point rows each result earns). /cup/info and /bwmatch/info answer the asker's
 // record (the cup's ranking: its place in the cup's ranking, 0 before its first cup battle; the BW
-// teams' wins: the data file's and those of the users who joined each team). /classmatch/ranking,
+// teams' wins: the data file's and those of the users who joined each team); /battle/vsplayer's colosseum its wins and plays. /classmatch/ranking,
 // /cup/ranking and /bwmatch/ranking answer the ranking of the type asked, numbered from 1: "top" the
 // data file's users and the users with a record (for the class match: a kept class status, in the
 // current season only, ranked by class, then points; for the BW match: a team joined, ranked by wins;
@@ -72,6 +72,15 @@ namespace GameServer
                             string team;
                             if (mBWTeams.TryGetValue(user + " " + data["bwmatch_id"].Value, out team)) { data[team + "_win_cnt"].AsInt += Record(user, "BW")["win_cnt"].AsInt; }
                         }
+                    }
+                    break;
+                case "/battle/vsplayer":
+                    foreach (JSONNode area in data["event"].Childs)
+                    {
+                        if (area["colosseum_id"] == null) { continue; }
+                        JSONNode record = Record(me, "CS");
+                        area["win_cnt"] = record["win_cnt"];
+                        area["play_cnt"] = record["play_cnt"];
                     }
                     break;
                 case "/classmatch/reportdetail":

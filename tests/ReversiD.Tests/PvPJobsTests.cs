@@ -695,6 +695,83 @@ namespace ReversiD.Tests
             }
         }
 
+        /// <summary>The colosseum's screen, by its cell (the text of the time its battle term has left).</summary>
+        private static void Colosseum(string cell)
+        {
+            WaitAndTap("VSPlayerButton");
+            Assert.True(Game.RunUntil(() => Game.Shows(cell), 20), "no " + cell + ":\n" + Game.Texts);
+            Game.Tap(cell);
+        }
+
+        /// <summary>
+        /// A colosseum battle played by two devices: the winner's result shows its colosseum wins and the reward
+        /// of the colosseum's list (battle/vsplayer's, by need_win_cnt) that they reach (its first win's), whose
+        /// gold it is given; this device's colosseum screen then shows its wins at the reward it goes for next.
+        /// </summary>
+        [Fact]
+        public void Job4_AColosseumWinShowsItsWinsAndTheRewardTheyReach()
+        {
+            Game.StartAtHome();
+            var me = UserManager.Instance.Session.UserId.ToString();
+            var users = new List<string>();
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
+            GameServer.Server.Replied += answered;
+            var area = Game.ServerData("/battle/vsplayer")["event"].Childs.Single(e => e["colosseum_id"] != null);
+            var cell = "剩餘" + (long.Parse(area["schedule"][0]["to_time"].Value.Substring("@now+".Length)) / 86400000) + "天以上";
+            Func<string, string, JSONNode> ask = (path, session) => Game.Ask(path, null, null, session)["data"];
+            Func<IList<string>, string[], bool> has = (lines, seq) => Enumerable.Range(0, lines.Count).Any(i => seq.Select((s, j) => i + j < lines.Count && lines[i + j] == s).All(b => b));
+            var other = new OtherDevice(false);
+            try
+            {
+                other.LogIn(90);
+                string theirs = null;
+                Assert.True(Game.RunUntil(() => { lock (users) { theirs = users.LastOrDefault(id => id != me); } return theirs != null; }, 20), "no user data of the other device");
+                var sessions = new[] { null, "sess-" + theirs };
+                var wins = sessions.Select(s => ask("/battle/vsplayer", s)["event"].Childs.Single(e => e["colosseum_id"] != null)["win_cnt"].AsInt).ToArray();
+                var gold = sessions.Select(s => ask("/member/getuserdata", s)["gold"].AsDouble).ToArray();
+                Game.ClosePopupsUntil("VSPlayerButton");
+                Colosseum(cell);
+                Game.TapThrough("start_btn", "select_btn");
+                other.Tap("VSPlayerButton");
+                Assert.True(other.Wait(() => other.Shows("EventCell"), 30), other.Log);
+                other.Send("tap " + cell);
+                other.Forget();
+                other.Tap("start_btn");
+                other.Tap("select_btn");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+                var winner = PlayBothSides(other).Battle.Result == BattleResult.WIN ? 0 : 1;
+                wins[winner]++;
+                var reward = area["reward"].Childs.Single(r => r["need_win_cnt"].AsInt == wins[winner]);
+                Func<IList<string>> texts = () => winner == 0 ? Game.Texts.Split('\n') : other.All;
+                foreach (var seq in new[] { new[] { "對戰結果", wins[winner].ToString() }, new[] { "對戰結果", reward["amount"].Value + "金幣", wins[winner].ToString() } })
+                {
+                    Assert.True(Game.RunUntil(() => {
+                        if (has(texts(), seq)) { return true; }
+                        if (winner == 1) { other.Send("tap resultHit"); other.Forget(); } else if (Game.Names().Contains("resultHit")) { Game.Tap("resultHit"); }
+                        Game.RunFor(2);
+                        return false;
+                    }, 60), string.Join(" | ", seq) + ":\n" + string.Join("\n", texts().Reverse().Take(40).Reverse()));
+                }
+                Assert.Equal(gold[winner] + Game.ServerData("pvpbattle/regist")["reward"][0]["amount"].AsDouble + reward["amount"].AsDouble, ask("/member/getuserdata", sessions[winner])["gold"].AsDouble);
+                Game.RunUntil(() => {
+                    var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(n => Game.Names().Contains(n)); if (tap != null) { Game.Tap(tap); Game.RunFor(1); }
+                    return !SceneManager.GetSceneByName("BattleMain").IsValid();
+                }, 30);
+                Game.StartAtHome();
+                Colosseum(cell);
+                var next = area["reward"].Childs.First(r => r["need_win_cnt"].AsInt > wins[0]);
+                var progress = new[] { next["amount"].Value + "金幣", next["need_win_cnt"].Value, wins[0].ToString(), (next["need_win_cnt"].AsInt - wins[0]).ToString() };
+                Assert.True(Game.RunUntil(() => has(Game.Texts.Split('\n'), progress), 15), string.Join(" | ", progress) + ":\n" + Game.Texts);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                other.Dispose();
+                Game.LeaveBattle();
+                Game.StartAtHome();
+            }
+        }
+
         [Fact]
         public void Job4_QuickMatchPlayedByTwoDevicesEndsWithEachSidesResult()
         {
