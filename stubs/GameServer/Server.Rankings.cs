@@ -4,7 +4,9 @@
 // the wins, the win streak, the battles, today's battles and wins, and for the cup the points their
 // regist answered (the point rows each result earns). /cup/info and /bwmatch/info answer the asker's
 // record (the cup's ranking: its place in the cup's ranking, 0 before its first cup battle; the BW
-// teams' wins: the data file's and those of the users who joined each team); /battle/vsplayer's colosseum its wins and plays. /classmatch/ranking,
+// teams' wins: the data file's and those of the users who joined each team; each team's friends, w_friend and b_friend,
+// as /bwmatch/friend lists the team asked: the asker's friends on that team, the file's users by their team in
+// bwmatch/ranking); /battle/vsplayer's colosseum its wins and plays. /classmatch/ranking,
 // /cup/ranking and /bwmatch/ranking answer the ranking of the type asked, numbered from 1: "top" the
 // data file's users and the users with a record (for the class match: a kept class status, in the
 // current season only, ranked by class, then points; for the BW match: a team joined, ranked by wins;
@@ -72,7 +74,15 @@ namespace GameServer
                             string team;
                             if (mBWTeams.TryGetValue(user + " " + data["bwmatch_id"].Value, out team)) { data[team + "_win_cnt"].AsInt += Record(user, "BW")["win_cnt"].AsInt; }
                         }
+                        foreach (string team in new[] { "w", "b" })
+                        {
+                            data[team + "_friend"] = TeamFriends(me, data["bwmatch_id"].Value, team, data["b_friend"][0]);
+                            data[team + "_friend_cnt"].AsInt = data[team + "_friend"].Count;
+                        }
                     }
+                    break;
+                case "/bwmatch/friend":
+                    data["friend"] = TeamFriends(me, request["bwmatch_id"].Value, request["team"].Value, data["friend"][0]);
                     break;
                 case "/battle/vsplayer":
                     foreach (JSONNode area in data["event"].Childs)
@@ -132,6 +142,35 @@ namespace GameServer
             };
         }
 
+        /// <summary>The asker's friends who joined that BW team (the file's by their team in bwmatch/ranking), each over a copy of the file's entry (entry).</summary>
+        private JSONArray TeamFriends(string me, string bwmatchId, string team, JSONNode entry)
+        {
+            var friends = new JSONArray();
+            foreach (string friend in FriendIds(me))
+            {
+                string joined = null;
+                JSONNode row = null;
+                foreach (JSONNode listed in DataFile("bwmatch/ranking")["ranking"].Childs)
+                {
+                    if (KnownUser(friend) == null && listed["user_id"].Value == friend) { joined = listed["team"].Value; row = JSON.Parse(listed.ToString()); }
+                }
+                if (row == null) { mBWTeams.TryGetValue(friend + " " + bwmatchId, out joined); AsUser(row = Copy(entry), friend, me); }
+                if (joined != team) { continue; }
+                row["is_friend"].AsBool = true;
+                friends.Add(row);
+            }
+            return friends;
+        }
+
+        /// <summary>The user's friends: its own (Server.Friends.cs), else the data file's friend list.</summary>
+        private HashSet<string> FriendIds(string me)
+        {
+            var friends = new HashSet<string>();
+            if (mOwnFriends.Contains(me ?? string.Empty)) { friends.UnionWith(FriendsOf(me)); }
+            else { foreach (JSONNode friend in DataFile("friend/list")["friend"].Childs) { friends.Add(friend["user_id"].Value); } }
+            return friends;
+        }
+
         /// <summary>
         /// The ranking's rows of the type asked, best first: the data file's (file) users and the users with a
         /// record, each over a copy of the file's first row with its figures; the friend tab's users without one too.
@@ -142,8 +181,7 @@ namespace GameServer
             bool current = path != "/classmatch/ranking" || request["season"].Value == DataFile("classmatch/info")["season"].Value;
             var friends = new HashSet<string>();
             if (me != null) { friends.Add(me); }
-            if (mOwnFriends.Contains(me ?? string.Empty)) { friends.UnionWith(FriendsOf(me)); }
-            else { foreach (JSONNode friend in DataFile("friend/list")["friend"].Childs) { friends.Add(friend["user_id"].Value); } }
+            friends.UnionWith(FriendIds(me));
             var rows = new List<JSONNode>();
             var unranked = new HashSet<JSONNode>(ReferenceEqualityComparer.Instance);
             foreach (JSONNode listed in file.Childs)

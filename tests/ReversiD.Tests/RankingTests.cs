@@ -64,6 +64,61 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// The BW match's team entry (a new device, on no team) counts and lists each team's friends who joined it:
+        /// a new friend who joined the white team on the entry and on the white team's friend list, the data file's
+        /// friend (on the black team, as bwmatch/ranking has it) only on the black team's.
+        /// </summary>
+        [Fact]
+        public void BWMatchEntryListsTheFriendsOnEachTeam()
+        {
+            Game.StartAtHome();
+            var me = EvdeMex.App.ReversiD.Main.Models.UserManager.Instance.Session.UserId.ToString();
+            var users = new List<string>();
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
+            GameServer.Server.Replied += answered;
+            var area = Game.ServerData("/battle/vsplayer")["event"].Childs.Single(e => e["bwmatch_id"] != null);
+            var cell = "剩餘" + (long.Parse(area["schedule"][0]["to_time"].Value.Substring("@now+".Length)) / 86400000) + "天以上";
+            var helper = Game.ServerData("friend/list")["friend"][0]["user_name"].Value;
+            Func<string, string, JSONClass> data = (key, value) => new JSONClass { { key, value } };
+            var other = new OtherDevice(false);
+            try
+            {
+                other.LogIn(90);
+                string viewer = null;
+                Assert.True(Game.RunUntil(() => { lock (users) { viewer = users.LastOrDefault(id => id != me); } return viewer != null; }, 20), "no user data of the other device");
+                // A new user, 隊友, becomes its friend and joins the white team.
+                var session = Game.Ask("/auth/session", data("uuid", Game.Ask("/auth/uuid")["data"]["uuid"].Value))["data"]["session"].Value;
+                Game.Ask("/member/changename", data("user_name", "隊友"), null, session);
+                Game.Ask("/friend/apply", data("user_id", viewer), null, session);
+                var request = Game.Ask("/friend/requestlist", null, null, "sess-" + viewer)["data"]["request"][0]["friend_request_no"].Value;
+                Game.Ask("/friend/agree", data("friend_request_no", request), null, "sess-" + viewer);
+                var join = data("bwmatch_id", area["bwmatch_id"].Value);
+                join["team"] = "w";
+                Game.Ask("/bwmatch/join", join, null, session);
+                other.Tap("VSPlayerButton");
+                Assert.True(other.Wait(() => other.Shows("EventCell"), 30), other.Log);
+                other.Send("tap " + cell);
+                other.Forget();
+                Assert.True(other.Wait(() => other.Shows("friend_btn 2") && other.All.Contains("隊友"), 30), other.Log);
+                // The white team's list (friend_btn), then the black team's: the last screen shown with its title.
+                foreach (var list in new[] { Tuple.Create("friend_btn", "白隊的參加戰友一覧", "隊友", helper), Tuple.Create("friend_btn 2", "黑隊的參加戰友一覧", helper, "隊友") })
+                {
+                    other.Tap(list.Item1);
+                    Func<List<string>> screen = () => { var all = other.All; var title = Array.LastIndexOf(all, list.Item2); return all.Take(title + 1).Reverse().TakeWhile(l => l != "---- screen ----").ToList(); };
+                    Assert.True(other.Wait(() => screen().Contains(list.Item3), 30), other.Log);
+                    Assert.DoesNotContain(list.Item4, screen());
+                    other.Tap("back_btn");
+                }
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                other.Dispose();
+                Game.StartAtHome();
+            }
+        }
+
+        /// <summary>
         /// A cup battle played by two devices (PvPJobsTests.PlayBothSides): the cup's top then shows this
         /// side's wins, win streak and points as its registration answered them (the points added to those before).
         /// </summary>
