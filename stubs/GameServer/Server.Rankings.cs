@@ -142,7 +142,7 @@ namespace GameServer
             };
         }
 
-        /// <summary>The asker's friends who joined that BW team (the file's by their team in bwmatch/ranking), each over a copy of the file's entry (entry).</summary>
+        /// <summary>The asker's friends who joined that BW team, each over a copy of the file's entry (entry); the file's users by their team in bwmatch/ranking.</summary>
         private JSONArray TeamFriends(string me, string bwmatchId, string team, JSONNode entry)
         {
             var friends = new JSONArray();
@@ -150,12 +150,14 @@ namespace GameServer
             {
                 string joined = null;
                 JSONNode row = null;
-                foreach (JSONNode listed in DataFile("bwmatch/ranking")["ranking"].Childs)
+                if (KnownUser(friend) != null) { mBWTeams.TryGetValue(friend + " " + bwmatchId, out joined); AsUser(row = Copy(entry), friend, me); }
+                else
                 {
-                    if (KnownUser(friend) == null && listed["user_id"].Value == friend) { joined = listed["team"].Value; row = JSON.Parse(listed.ToString()); }
+                    // A file's user: its friend/list entry, on its team of bwmatch/ranking.
+                    foreach (JSONNode listed in DataFile("bwmatch/ranking")["ranking"].Childs) { if (listed["user_id"].Value == friend) { joined = listed["team"].Value; } }
+                    foreach (JSONNode listed in DataFile("friend/list")["friend"].Childs) { if (listed["user_id"].Value == friend) { row = Copy(listed); } }
                 }
-                if (row == null) { mBWTeams.TryGetValue(friend + " " + bwmatchId, out joined); AsUser(row = Copy(entry), friend, me); }
-                if (joined != team) { continue; }
+                if (joined != team || row == null) { continue; }
                 row["is_friend"].AsBool = true;
                 friends.Add(row);
             }
