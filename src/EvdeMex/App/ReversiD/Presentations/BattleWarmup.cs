@@ -290,11 +290,12 @@ namespace EvdeMex.App.ReversiD.Presentations
 
         /// <summary>
         /// The result swfs of a quest: the result, and the clear display (BattleClearView's
-        /// "battleClear", won or lost).
+        /// "battleClear", won or lost), and main_piece and main_assets for the friend application after
+        /// it (FriendApplyAlert's helper card, a CardThumbnail), unloaded with the main scene.
         /// </summary>
         public static IEnumerator InitializeSwfBundles_BattleEnd(bool isLose, bool isRetryEnable)
         {
-            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR);
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR, LinkageSWF.MAIN_PIECE, LinkageSWF.MAIN_ASSETS);
         }
 
         /// <summary>
