@@ -6,7 +6,8 @@
 // counted once), /friend/disagree drops the request and /friend/delete the friendship; /friend/list
 // and /pvpbattle/friend list the asker's friends (a user who has made or deleted none gets the data
 // files' lists as they stand, whose friends stay the user's until deleted; after the last delete the
-// list is empty). An id that no user has gets the status errors.uqid.invalid.
+// list is empty). /friend/apply also keeps a request to a user of battle/helper's lists (by its user id,
+// answered with its name and rank). An id that no user has gets the status errors.uqid.invalid.
 // Each user is answered in the shape of the path's own data file, with its last login (its last
 // /auth/session); the request list holds only the requests kept. The friendships are kept with the
 // users' state (Server.State.cs).
@@ -49,13 +50,16 @@ namespace GameServer
                     break;
                 case "/friend/apply":
                     {
-                        string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value);
+                        // A quest helper (battle/helper's user, offered after the quest) is asked by its user id too.
+                        JSONNode helper = Helper(request["user_id"].Value);
+                        string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value) ?? (helper == null ? null : helper["user_id"].Value);
                         if (other == null) { return "errors.uqid.invalid"; }
                         if (me == null) { break; }
                         if (other == me) { return "errors.friend.cannotfriendyourself"; }
                         if (mFriends.Contains(me + " " + other)) { return "errors.friend.alreadyfriend"; }
                         mFriendRequests[FRIEND_REQUEST_PREFIX + (++mFriendRequestsMade)] = new[] { me, other, Now().ToString() };
                         AsUser(data, other, me);
+                        if (helper != null && KnownUser(other) == null) { foreach (string key in new[] { "user_name", "rank" }) { data[key] = helper[key]; } }
                     }
                     break;
                 case "/friend/requestlist":
@@ -143,6 +147,16 @@ namespace GameServer
             foreach (string user in mUsers)
             {
                 if (user == id || UserUqid(user) == id) { return user; }
+            }
+            return null;
+        }
+
+        /// <summary>The user of battle/helper's lists with that user id, or null.</summary>
+        private JSONNode Helper(string id)
+        {
+            foreach (JSONNode tribe in DataFile("battle/helper")["helper_list"].Childs)
+            {
+                foreach (JSONNode helper in tribe.Childs) { if (helper["user_id"].Value == id) { return helper; } }
             }
             return null;
         }
