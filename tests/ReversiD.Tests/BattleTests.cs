@@ -146,7 +146,8 @@ namespace ReversiD.Tests
     /// Battle scene; each of the player's moves is a tap on a backstage card (its TouchScript touch
     /// area) and a finger on a board cell (Camera.main's ray), the computer answers with its own;
     /// the result screen shows the result the two sides' HP give, /battle/progress and
-    /// /battle/regist are sent, and its button leads back to Main, then home.
+    /// /battle/regist are sent, and its button leads back to Main, then home (won, through the
+    /// friend application to the helper, not a friend).
     /// </summary>
     public class QuestBattleTests
     {
@@ -162,7 +163,8 @@ namespace ReversiD.Tests
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
             Game.ClosePopupsUntil("VSCPUButton");
-            Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+            // The dragon tab's helper, 龍之客, not the player's friend.
+            Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "tab_3_btn", "btn_mc");
             Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
 
             try
@@ -211,6 +213,24 @@ namespace ReversiD.Tests
                 // the computer's stamps (its deck's, job 17) came during the battle.
                 Assert.True(Game.Shows(string.Format("{0:#,0}金幣", Game.ServerData("/battle/progress")["reward"]["gold"].AsInt)), Game.Texts);
                 Assert.NotEmpty(game.BattleRecords.BattleStamps);
+
+                // Won, its btn_top offers the friend application to the helper: its name and its card (a dragon's
+                // piece), whose yes sends the request (/friend/apply) and says so.
+                if (won)
+                {
+                    var helper = Game.ServerData("/battle/helper")["helper_list"]["dragon"][0];
+                    Assert.True(Game.RunUntil(() => {
+                        if (Game.Shows("申請成為戰友嗎？")) { return true; }
+                        Stage.Tap("btn_top");
+                        Game.RunFor(1);
+                        return false;
+                    }, 30), "no friend application:\n" + Game.Texts);
+                    Assert.True(Game.Shows(helper["user_name"].Value), Game.Texts);
+                    Assert.Equal((int)Tribe.DRAGON, ((MovieClip)Stage.Find("tribe_mc")).currentFrame);
+                    Stage.Tap("yes_btn");
+                    Assert.True(Game.RunUntil(() => Game.Shows("已送出戰友申請。"), 20), "the request was not sent:\n" + Game.Texts);
+                    Stage.Tap("AlertButton_LIGHT_BROWN_2");
+                }
 
                 // Its button (won: back to the top; lost with a retry allowed: give up), then Main.
                 var button = Stage.VisibleNames().Contains("btn_top") ? "btn_top" : "btn_giveup";
