@@ -13,8 +13,7 @@
 // users by the team joined); /bwmatch/ranking's my_ranking is the asker's place in it (-1: not in
 // it). A friend of the file's friend list is the file's user of that id. A past season's class
 // figures are its report's (classmatch/reportdetail), whose season times are those of the season
-// asked in classmatch/report's list. The tower's floors (battle/vscpu's tower stages) count the
-// friends that /tower/friend lists there.
+// asked in classmatch/report's list. (The tower's floors and ranking: Server.Quest.cs.)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,16 +79,6 @@ namespace GameServer
                     {
                         if (season["season"].Value != request["season"].Value) { continue; }
                         foreach (string key in new[] { "season_battle_to_time", "season_totalize_to_time" }) { data[key] = Fill(season[key], request, PvP.Url); }
-                    }
-                    break;
-                case "/battle/vscpu":
-                    foreach (JSONNode world in data["event"].Childs)
-                    {
-                        foreach (JSONNode area in world["area"].Childs)
-                        {
-                            if (area["tower_season"] == null) { continue; }
-                            foreach (JSONNode stage in area["stage"].Childs) { stage["cleared_friend_count"].AsInt = DataFile("tower/friend")["friend"].Count; }
-                        }
                     }
                     break;
             }

@@ -33,6 +33,9 @@ namespace GameServer
         private readonly Dictionary<string, JSONNode> mFavorites = new Dictionary<string, JSONNode>();
         private readonly Dictionary<string, string> mHelpers = new Dictionary<string, string>();
         private readonly Dictionary<string, int> mDraws = new Dictionary<string, int>();
+        // Each user's quest stage played (its last /battle/start's stage_id) and stages cleared ("user stage_id"), Server.Quest.cs.
+        private readonly Dictionary<string, string> mStagePlayed = new Dictionary<string, string>();
+        private readonly HashSet<string> mStagesCleared = new HashSet<string>();
 
         /// <summary>
         /// The per-user state kept across restarts, each collection under its name: a further one
@@ -83,6 +86,8 @@ namespace GameServer
                 { "cupResultsTold", mCupResultsTold },
                 { "lilia", mLilia },
                 { "classMatch", mClassMatch },
+                { "stagePlayed", mStagePlayed },
+                { "stagesCleared", mStagesCleared },
             };
         }
 
