@@ -115,28 +115,42 @@ namespace ReversiD.Tests
 
         /// <summary>
         /// The season report of a past season (classmatch/report's first) reads as ended; the tower's floors
-        /// each count the friends its list (/tower/friend) holds.
+        /// count the friends who cleared them: a friend (a new device's user, applied to, it agrees) clears the
+        /// first floor; its count is 1, the second's 0, its list (/tower/friend) holds that friend and not the
+        /// file's, and the tower ranking (戰友狀況) holds it.
         /// </summary>
         [Fact]
-        public void PastSeasonReadsAsEndedAndTowerFloorsCountTheirListsFriends()
+        public void PastSeasonReadsAsEndedAndTowerFloorsListTheFriendsWhoClearedThem()
         {
             Game.StartAtHome();
+            Func<string, string, JSONNode> data = (key, value) => new JSONClass { { key, value } };
+            var session = Game.Ask("/auth/session", data("uuid", Game.Ask("/auth/uuid")["data"]["uuid"].Value))["data"]["session"].Value;
+            var friend = Game.Ask("/member/getuserdata", null, null, session)["data"]["user_id"].Value;
             try
             {
                 TapThrough("VSPlayerButton", "classMatch_btn", "SeasonReportButton", "SelectButtonCell");
                 Assert.True(Game.RunUntil(() => Game.Names().Contains("SeasonReportDetailView") && Game.Shows("終了"), 15), Game.Texts);
                 Assert.DoesNotContain("剩餘", Game.Texts);
                 Game.StartAtHome();
-                TapThrough("VSCPUButton", "EventCell", "friend_couter_mc");
-                var friends = Game.ServerData("tower/friend")["friend"].Childs.ToList();
-                Assert.NotEmpty(friends);
-                Assert.True(Game.RunUntil(() => friends.All(f => Game.Shows(f["user_name"].Value)), 15), Game.Texts);
-                Game.Tap("back_btn");
-                var floors = Game.ServerData("battle/vscpu")["event"].Childs.SelectMany(w => w["area"].Childs).Single(a => a["tower_season"] != null)["stage"].Childs.ToList();
-                Assert.True(Game.RunUntil(() => floors.All(f => Game.Shows(f["stage_name"].Value + "\n" + friends.Count + "\n")), 15), Game.Texts);
+                Game.Ask("/friend/apply", data("user_id", friend));
+                Game.Ask("/friend/agree", data("friend_request_no", Game.Ask("/friend/requestlist", null, null, session)["data"]["request"][0]["friend_request_no"].Value), null, session);
+                Game.Ask("/member/changename", data("user_name", "塔友"), null, session);
+                var floors = Game.ServerData("battle/vscpu")["event"].Childs.SelectMany(w => w["area"].Childs).Single(a => a["tower_season"] != null)["stage"].Childs.OrderBy(f => f["stage_no"].AsInt).ToList();
+                Game.Ask("/battle/start", data("stage_id", floors[0]["stage_id"].Value), null, session);
+                Game.Ask("/battle/regist", data("result", "clear"), null, session);
+                // The VS CPU list the game keeps five minutes asked anew, as after a battle.
+                EvdeMex.App.ReversiD.Caches.APICacheTable.Unset(EvdeMex.App.ReversiD.Caches.VsCpuAPICache.KEY);
+                TapThrough("VSCPUButton", "EventCell");
+                Assert.True(Game.RunUntil(() => Game.Shows(floors[0]["stage_name"].Value + "\n1\n") && Game.Shows(floors[1]["stage_name"].Value + "\n0\n"), 15), Game.Texts);
+                TapThrough("friend_couter_mc");
+                Assert.True(Game.RunUntil(() => Game.Shows("塔友"), 15), Game.Texts);
+                Assert.DoesNotContain(Game.ServerData("tower/friend")["friend"][0]["user_name"].Value, Game.Texts);
+                TapThrough("back_btn", "friend_situation_mc");
+                Assert.True(Game.RunUntil(() => Game.Shows("塔友") && Game.Shows(Game.ServerData("tower/ranking")["ranking"][0]["user_name"].Value), 15), Game.Texts);
             }
             finally
             {
+                Game.Ask("/friend/delete", data("user_id", friend));
                 Game.StartAtHome();
             }
         }
