@@ -35,6 +35,9 @@ namespace GameServer
         private readonly Dictionary<string, int> mDraws = new Dictionary<string, int>();
         // Each user's board of a gacha's bingo ("user bingo_id": its sheet_no and got_layout; Server.Gacha.cs).
         private readonly Dictionary<string, JSONNode> mBingos = new Dictionary<string, JSONNode>();
+        // Each user's quest stage played (its last /battle/start's stage_id) and stages cleared ("user stage_id"), Server.Quest.cs.
+        private readonly Dictionary<string, string> mStagePlayed = new Dictionary<string, string>();
+        private readonly HashSet<string> mStagesCleared = new HashSet<string>();
 
         /// <summary>
         /// The per-user state kept across restarts, each collection under its name: a further one
@@ -86,6 +89,8 @@ namespace GameServer
                 { "cupResultsTold", mCupResultsTold },
                 { "lilia", mLilia },
                 { "classMatch", mClassMatch },
+                { "stagePlayed", mStagePlayed },
+                { "stagesCleared", mStagesCleared },
             };
         }
 
