@@ -266,6 +266,41 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// Job 3's progress: the area's first stage (草原) cleared (its /battle/start and a /battle/regist clear, as
+        /// the battle's end sends them) reads cleared on the stage list, and the next stage (洞窟, locked in the
+        /// data file) opens: no lock on it, and a tap on it leads to the deck select; a restarted server keeps both.
+        /// </summary>
+        [Fact]
+        public void ClearingAStageOpensTheNextStageOfItsArea()
+        {
+            Game.StartAtHome();
+            Game.ClosePopupsUntil("VSCPUButton");
+            var stages = Game.ServerData("/battle/quest")["area"][0]["stage"];
+            try
+            {
+                Game.Ask("/battle/start", new SimpleJSON.JSONClass { { "stage_id", stages[0]["stage_id"].Value } });
+                Game.Ask("/battle/regist", new SimpleJSON.JSONClass { { "result", "clear" } });
+                // The quest list the game keeps a while asked anew, as after a battle.
+                EvdeMex.App.ReversiD.Caches.APICacheTable.Unset(EvdeMex.App.ReversiD.Caches.QuestAPICache.KEY);
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell");
+                Assert.True(Game.RunUntil(() => Game.Shows(stages[1]["stage_name"].Value) && Stage.VisibleNames().Contains("Icon_Cleared"), 20), "no cleared stage:\n" + Game.Texts);
+                Assert.DoesNotContain("StageCellLock", Stage.VisibleNames());
+                Game.Tap(stages[1]["stage_name"].Value);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("DeckSelectButton"), 20), "the next stage leads to no deck select:\n" + Game.Texts);
+                using (var again = GameServer.Server.Start(0, Game.DataDir, Game.StateDir))
+                {
+                    var kept = Game.Ask("/battle/quest", null, again.Url)["data"]["area"][0]["stage"];
+                    Assert.Equal(new[] { "cleared", "new" }, new[] { kept[0]["flag"].Value, kept[1]["flag"].Value });
+                }
+            }
+            finally
+            {
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
         /// Leaves the battle as its end does (without a snapshot left to resume), then the home tab.
         /// </summary>
         private static void GoHome()
