@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD;
@@ -157,6 +158,9 @@ namespace ReversiD.Tests
             return main == null ? null : main.GameMaster;
         }
 
+        // The cells (6 * col + row) of job03's first quest, 草原 won by taps to a full board.
+        static readonly int[] Cleared = { 8, 27, 0, 25, 13, 30, 9, 35, 10, 4, 5, 24, 33, 12, 23, 17 };
+
         [Fact]
         public void AQuestBattlePlayedByTapsEndsOnItsResultAndGoesBackHome()
         {
@@ -169,8 +173,10 @@ namespace ReversiD.Tests
 
             try
             {
-                // The player's turns: a card of the backstage and a cell it may go to (the game's own
-                // AI chooses for the player), both touched as a finger does.
+                // The player's turns: a card of the backstage and a cell it may go to, both touched as a finger
+                // does. The cells are those of a quest won by taps (Cleared; the computer answers each board
+                // alike, the draws differ) with the backstage's first card; if the computer went elsewhere,
+                // the game's own AI chooses (greedy: playing the whole quest, it lost every run seen).
                 GameMaster game = null;
                 var moves = 0;
                 var lastTurn = -1;
@@ -190,6 +196,11 @@ namespace ReversiD.Tests
                     Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
                     var choice = new PlaceRsvCommand();
                     new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    var next = Cleared[Math.Min(game.TurnCount / 2, Cleared.Length - 1)];
+                    if (game.Board.PuttableCells(game.PlayersRegion).Any(c => c.Col * 6 + c.Row == next))
+                    {
+                        choice.Place(next / 6, next % 6, game.PlayersDeck.BackStage.Entries[0].UqId);
+                    }
                     var card = PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId);
                     Assert.True(card != null, "no touch area holds the backstage card " + choice.UqId);
                     TouchManager.Tap(card.gameObject);
@@ -202,13 +213,13 @@ namespace ReversiD.Tests
                 }, 400), "the battle did not end: " + moves + " moves");
                 Assert.True(moves > 0);
 
-                // The result screen: what the HP left on both sides give (on a full board, the larger share of its total).
+                // The result screen: won, as the HP left on both sides give (on a full board, the larger share of its total).
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("battleClearView"), 60), "no result screen:\n" + Game.Texts);
                 var result = game.Battle.Result;
-                var won = game.PlayersDeck.CurrentHP > 0 && (game.OpponentsDeck.CurrentHP <= 0
-                    || (long)game.PlayersDeck.CurrentHP * game.OpponentsDeck.TotalHP > (long)game.OpponentsDeck.CurrentHP * game.PlayersDeck.TotalHP);
-                Assert.Equal(won ? BattleResult.CLEAR : BattleResult.LOSE, result);
-                Assert.True(Game.Shows(won ? "STAGE CLEAR" : "LOSE"), Game.Texts);
+                Assert.True(game.PlayersDeck.CurrentHP > 0 && (game.OpponentsDeck.CurrentHP <= 0
+                    || (long)game.PlayersDeck.CurrentHP * game.OpponentsDeck.TotalHP > (long)game.OpponentsDeck.CurrentHP * game.PlayersDeck.TotalHP), "lost: " + game.PlayersDeck.CurrentHP + " to " + game.OpponentsDeck.CurrentHP);
+                Assert.Equal(BattleResult.CLEAR, result);
+                Assert.True(Game.Shows("STAGE CLEAR"), Game.Texts);
                 // Its rewards as the game's reward views name them (the gold the server's result gives);
                 // the computer's stamps (its deck's, job 17) came during the battle.
                 Assert.True(Game.Shows(string.Format("{0:#,0}金幣", Game.ServerData("/battle/progress")["reward"]["gold"].AsInt)), Game.Texts);
@@ -216,26 +227,22 @@ namespace ReversiD.Tests
 
                 // Won, its btn_top offers the friend application to the helper: its name and its card (a dragon's
                 // piece), whose yes sends the request (/friend/apply) and says so.
-                if (won)
-                {
-                    var helper = Game.ServerData("/battle/helper")["helper_list"]["dragon"][0];
-                    Assert.True(Game.RunUntil(() => {
-                        if (Game.Shows("申請成為戰友嗎？")) { return true; }
-                        Stage.Tap("btn_top");
-                        Game.RunFor(1);
-                        return false;
-                    }, 30), "no friend application:\n" + Game.Texts);
-                    Assert.True(Game.Shows(helper["user_name"].Value), Game.Texts);
-                    Assert.Equal((int)Tribe.DRAGON, ((MovieClip)Stage.Find("tribe_mc")).currentFrame);
-                    Stage.Tap("yes_btn");
-                    Assert.True(Game.RunUntil(() => Game.Shows("已送出戰友申請。"), 20), "the request was not sent:\n" + Game.Texts);
-                    Stage.Tap("AlertButton_LIGHT_BROWN_2");
-                }
-
-                // Its button (won: back to the top; lost with a retry allowed: give up), then Main.
-                var button = Stage.VisibleNames().Contains("btn_top") ? "btn_top" : "btn_giveup";
+                var helper = Game.ServerData("/battle/helper")["helper_list"]["dragon"][0];
                 Assert.True(Game.RunUntil(() => {
-                    Stage.Tap(button);
+                    if (Game.Shows("申請成為戰友嗎？")) { return true; }
+                    Stage.Tap("btn_top");
+                    Game.RunFor(1);
+                    return false;
+                }, 30), "no friend application:\n" + Game.Texts);
+                Assert.True(Game.Shows(helper["user_name"].Value), Game.Texts);
+                Assert.Equal((int)Tribe.DRAGON, ((MovieClip)Stage.Find("tribe_mc")).currentFrame);
+                Stage.Tap("yes_btn");
+                Assert.True(Game.RunUntil(() => Game.Shows("已送出戰友申請。"), 20), "the request was not sent:\n" + Game.Texts);
+                Stage.Tap("AlertButton_LIGHT_BROWN_2");
+
+                // Its button back to the top, then Main.
+                Assert.True(Game.RunUntil(() => {
+                    Stage.Tap("btn_top");
                     Game.RunFor(1);
                     return SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid();
                 }, 60), "not back on Main:\n" + Game.Texts);
