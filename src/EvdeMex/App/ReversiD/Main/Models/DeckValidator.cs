@@ -458,6 +458,12 @@ namespace EvdeMex.App.ReversiD.Main.Models
                 mDeckDics[DeckType.CLASS_MATCH] = CreateDeckList(DeckType.CLASS_MATCH, node["class_match_deck"], cardBox);
             }
 
+            // タワーデッキ
+            if (AppModel.ValidateJSONValue(node, "tower_deck"))
+            {
+                mDeckDics[DeckType.TOWER] = CreateDeckList(DeckType.TOWER, node["tower_deck"], cardBox);
+            }
+
             // お試し
             if (AppModel.ValidateJSONValue(node, "trial_deck"))
             {
