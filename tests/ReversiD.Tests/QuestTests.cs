@@ -235,6 +235,34 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// The tower's current floor (the focused cell, 第1層) → start_btn leads to the deck select, whose
+        /// DeckSelectButton starts the floor's battle: the deck select lists the tower decks (deck/list's tower_deck).
+        /// </summary>
+        [Fact]
+        public void TheTowersFloorBattleStartsFromItsDeckSelect()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                Game.TapThrough("VSCPUButton", "EventCell");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("focus_frame_top_mc"), 20), "no tower:\n" + Game.Texts);
+                Game.RunFor(0.5);
+                var names = Game.Names().ToList();
+                Game.Tap(names[names.IndexOf("focus_frame_top_mc") + 1]);
+                Assert.True(Game.RunUntil(() => Game.Shows("第1層") && Game.Names().Contains("start_btn"), 20), "no floor's detail:\n" + Game.Texts);
+                Game.TapThrough("start_btn", "DeckSelectButton");
+                Assert.True(Game.RunUntil(() => Player.Program.Names().Contains("cell0(0,0)"), 60), "no battle:\n" + Game.Texts);
+            }
+            finally
+            {
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
         /// Job 3's give-up: the battle menu (menuHitArea) names the stage as the start screen does
         /// (AREA1 STAGE1 from the stage id "1-1"); its giveup shows the give-up screen, whose give up
         /// ends the quest (/battle/progress) and goes back to Main.
