@@ -253,7 +253,8 @@ namespace ReversiD.Tests
                 Game.Tap(names[names.IndexOf("focus_frame_top_mc") + 1]);
                 Assert.True(Game.RunUntil(() => Game.Shows("第1層") && Game.Names().Contains("start_btn"), 20), "no floor's detail:\n" + Game.Texts);
                 Game.TapThrough("start_btn", "DeckSelectButton");
-                Assert.True(Game.RunUntil(() => Player.Program.Names().Contains("cell0(0,0)"), 60), "no battle:\n" + Game.Texts);
+                // Tapped again while the deck select stays (a tap before its deck list is in does nothing), as TapThrough does.
+                Assert.True(Game.RunUntil(() => { if (Game.RunUntil(() => Player.Program.Names().Contains("cell0(0,0)"), 5)) { return true; } if (Game.Names().Contains("DeckSelectButton")) { Game.Tap("DeckSelectButton"); } return false; }, 60), "no battle:\n" + Game.Texts);
             }
             finally
             {
