@@ -560,6 +560,35 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// An event's battle started by both devices: each opens the event by its cell (as EventScreen), its
+        /// start_btn and the deck select's select_btn; this device is then in the battle.
+        /// </summary>
+        internal static void StartEventBattle(OtherDevice other, string cell)
+        {
+            Game.ClosePopupsUntil("VSPlayerButton");
+            EventScreen(cell);
+            Game.TapThrough("start_btn", "select_btn");
+            other.Tap("VSPlayerButton");
+            Assert.True(other.Wait(() => other.Shows("EventCell"), 30), other.Log);
+            other.Send("tap " + cell);
+            other.Forget();
+            other.Tap("start_btn");
+            other.Tap("select_btn");
+            Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+        }
+
+        /// <summary>From a battle's result to the home: btn_top (tapped again while the result screen still takes
+        /// no tap), the friend application after it answered no.</summary>
+        internal static void LeaveTheResult()
+        {
+            Game.RunUntil(() => {
+                var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(n => Game.Names().Contains(n)); if (tap != null) { Game.Tap(tap); Game.RunFor(1); }
+                return !SceneManager.GetSceneByName("BattleMain").IsValid();
+            }, 30);
+            Game.StartAtHome();
+        }
+
+        /// <summary>
         /// Plays a battle between this device and the other to its end: this device's moves by a touch on its backstage
         /// card and a finger on the cell; the other's the same way through its input, the move its own AI would choose,
         /// worked out on this device's copy of the shared board.
@@ -730,8 +759,8 @@ namespace ReversiD.Tests
             }
         }
 
-        /// <summary>The colosseum's screen, by its cell (the text of the time its battle term has left).</summary>
-        private static void Colosseum(string cell)
+        /// <summary>An event's screen (the colosseum's, the cup's), by its cell (the text of the time its battle term has left).</summary>
+        private static void EventScreen(string cell)
         {
             WaitAndTap("VSPlayerButton");
             Assert.True(Game.RunUntil(() => Game.Shows(cell), 20), "no " + cell + ":\n" + Game.Texts);
@@ -764,16 +793,7 @@ namespace ReversiD.Tests
                 var sessions = new[] { null, "sess-" + theirs };
                 var wins = sessions.Select(s => ask("/battle/vsplayer", s)["event"].Childs.Single(e => e["colosseum_id"] != null)["win_cnt"].AsInt).ToArray();
                 var gold = sessions.Select(s => ask("/member/getuserdata", s)["gold"].AsDouble).ToArray();
-                Game.ClosePopupsUntil("VSPlayerButton");
-                Colosseum(cell);
-                Game.TapThrough("start_btn", "select_btn");
-                other.Tap("VSPlayerButton");
-                Assert.True(other.Wait(() => other.Shows("EventCell"), 30), other.Log);
-                other.Send("tap " + cell);
-                other.Forget();
-                other.Tap("start_btn");
-                other.Tap("select_btn");
-                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+                StartEventBattle(other, cell);
                 var winner = PlayBothSides(other).Battle.Result == BattleResult.WIN ? 0 : 1;
                 wins[winner]++;
                 var reward = area["reward"].Childs.Single(r => r["need_win_cnt"].AsInt == wins[winner]);
@@ -788,12 +808,8 @@ namespace ReversiD.Tests
                     }, 60), string.Join(" | ", seq) + ":\n" + string.Join("\n", texts().Reverse().Take(40).Reverse()));
                 }
                 Assert.Equal(gold[winner] + Game.ServerData("pvpbattle/regist")["reward"][0]["amount"].AsDouble + reward["amount"].AsDouble, ask("/member/getuserdata", sessions[winner])["gold"].AsDouble);
-                Game.RunUntil(() => {
-                    var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(n => Game.Names().Contains(n)); if (tap != null) { Game.Tap(tap); Game.RunFor(1); }
-                    return !SceneManager.GetSceneByName("BattleMain").IsValid();
-                }, 30);
-                Game.StartAtHome();
-                Colosseum(cell);
+                LeaveTheResult();
+                EventScreen(cell);
                 var next = area["reward"].Childs.First(r => r["need_win_cnt"].AsInt > wins[0]);
                 var progress = new[] { next["amount"].Value + "金幣", next["need_win_cnt"].Value, wins[0].ToString(), (next["need_win_cnt"].AsInt - wins[0]).ToString() };
                 Assert.True(Game.RunUntil(() => has(Game.Texts.Split('\n'), progress), 15), string.Join(" | ", progress) + ":\n" + Game.Texts);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using SimpleJSON;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace ReversiD.Tests
@@ -119,7 +118,7 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// A cup battle played by two devices (PvPJobsTests.PlayBothSides): the cup's top then shows this
+        /// A cup battle played by two devices (PvPJobsTests.StartEventBattle, PlayBothSides): the cup's top then shows this
         /// side's wins, win streak and points as its registration answered them (the points added to those before).
         /// </summary>
         [Fact]
@@ -137,24 +136,12 @@ namespace ReversiD.Tests
             try
             {
                 other.LogIn(90);
-                Game.ClosePopupsUntil("VSPlayerButton");
-                TapThrough("VSPlayerButton", cell, "start_btn", "select_btn");
-                other.Tap("VSPlayerButton");
-                Assert.True(other.Wait(() => other.Shows("EventCell"), 30), other.Log);
-                other.Send("tap " + cell);
-                other.Forget();
-                other.Tap("start_btn");
-                other.Tap("select_btn");
-                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+                PvPJobsTests.StartEventBattle(other, cell);
                 var game = PvPJobsTests.PlayBothSides(other);
                 Assert.True(Game.RunUntil(() => { lock (answers) { return answers.Count == 2; } }, 60), "regist answers: " + answers.Count);
                 var mine = answers.First(a => a["status"].Value == (game.Battle.Result == BattleResult.WIN ? "win" : "lose"))["cup"];
                 var points = before["point"].AsInt + mine["point_detail"].Childs.Sum(r => r["point"].AsInt);
-                Game.RunUntil(() => {
-                    var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(n => Game.Names().Contains(n)); if (tap != null) { Game.Tap(tap); Game.RunFor(1); }
-                    return !SceneManager.GetSceneByName("BattleMain").IsValid();
-                }, 30);
-                Game.StartAtHome();
+                PvPJobsTests.LeaveTheResult();
                 TapThrough("VSPlayerButton", cell);
                 Assert.True(Game.RunUntil(() => Game.Shows(points + "P"), 15), points + "P:\n" + Game.Texts);
                 Assert.True(Game.Shows(mine["win_cnt"].AsInt + "W") && Game.Shows(mine["continuous_win_cnt"].AsInt + "W"), Game.Texts);
