@@ -374,8 +374,7 @@ namespace ReversiD.Tests
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
-                    var choice = new PlaceRsvCommand();
-                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    var choice = Closest(game);
                     TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject);
                     Game.RunFor(0.2);
                     Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
@@ -396,6 +395,29 @@ namespace ReversiD.Tests
                 Game.Tap("TAB_PVP_BATTLE");
                 Game.ClosePopupsUntil("VSCPUButton");
             }
+        }
+
+        /// <summary>
+        /// The player's put (simulated on copies of the game, as the game's AI does) after which both sides' HP
+        /// rates are closest, one that takes the lead first: the lead changes hands often (the greedy AI's puts
+        /// ended some battles with the reversal count at 2 to 4).
+        /// </summary>
+        private static PlaceRsvCommand Closest(GameMaster game)
+        {
+            var choice = new PlaceRsvCommand();
+            var best = float.MaxValue;
+            foreach (var card in game.PlayersDeck.BackStage.Entries.Where(c => c != null))
+            {
+                foreach (var cell in game.Board.PuttableCells(game.PlayersRegion))
+                {
+                    var copy = game.Clone();
+                    copy.PutPiece(copy.PlayersRegion, copy.PlayersDeck.BackStage.GetCardByUqId(card.UqId), cell.Col, cell.Row, TraverseContext.AI_SIMULATION);
+                    var gap = Math.Abs((float)copy.PlayersDeck.CurrentHP / copy.PlayersDeck.TotalHP - (float)copy.OpponentsDeck.CurrentHP / copy.OpponentsDeck.TotalHP)
+                        + (copy.ReversalCountModel.SimpleCount > game.ReversalCountModel.SimpleCount ? 0 : 10);
+                    if (gap < best) { best = gap; choice.Place(cell.Col, cell.Row, card.UqId); }
+                }
+            }
+            return choice;
         }
 
         /// <summary>
