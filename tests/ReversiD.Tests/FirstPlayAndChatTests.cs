@@ -398,9 +398,9 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// The player's put (simulated on copies of the game, as the game's AI does) after which both sides' HP
-        /// rates are closest, one that takes the lead first: the lead changes hands often (the greedy AI's puts
-        /// ended some battles with the reversal count at 2 to 4).
+        /// The player's put (simulated on copies of the game, as the game's AI does) that takes the lead and, after
+        /// the computer's answer (its AI's), leaves the player least behind: the lead changes hands each turn (the
+        /// greedy AI's puts ended about a third of the battles with the reversal count at 2 to 4).
         /// </summary>
         private static PlaceRsvCommand Closest(GameMaster game)
         {
@@ -412,8 +412,12 @@ namespace ReversiD.Tests
                 {
                     var copy = game.Clone();
                     copy.PutPiece(copy.PlayersRegion, copy.PlayersDeck.BackStage.GetCardByUqId(card.UqId), cell.Col, cell.Row, TraverseContext.AI_SIMULATION);
-                    var gap = Math.Abs((float)copy.PlayersDeck.CurrentHP / copy.PlayersDeck.TotalHP - (float)copy.OpponentsDeck.CurrentHP / copy.OpponentsDeck.TotalHP)
-                        + (copy.ReversalCountModel.SimpleCount > game.ReversalCountModel.SimpleCount ? 0 : 10);
+                    var reversed = copy.ReversalCountModel.SimpleCount > game.ReversalCountModel.SimpleCount;
+                    var answer = new PlaceRsvCommand();
+                    new LegacyAIWorker(copy.Clone(), copy.OpponentsRegion, answer, false).DoWork();
+                    if (answer.UqId != null) { copy.PutPiece(copy.OpponentsRegion, copy.OpponentsDeck.BackStage.GetCardByUqId(answer.UqId), answer.Col, answer.Row, TraverseContext.AI_SIMULATION); }
+                    var lead = (float)copy.PlayersDeck.CurrentHP / copy.PlayersDeck.TotalHP - (float)copy.OpponentsDeck.CurrentHP / copy.OpponentsDeck.TotalHP;
+                    var gap = (reversed ? 0 : 10) + (lead < 0 ? -lead : 1 + lead);
                     if (gap < best) { best = gap; choice.Place(cell.Col, cell.Row, card.UqId); }
                 }
             }
