@@ -374,8 +374,7 @@ namespace ReversiD.Tests
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     if (turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
-                    var choice = new PlaceRsvCommand();
-                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    var choice = Closest(game);
                     TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject);
                     Game.RunFor(0.2);
                     Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
@@ -396,6 +395,33 @@ namespace ReversiD.Tests
                 Game.Tap("TAB_PVP_BATTLE");
                 Game.ClosePopupsUntil("VSCPUButton");
             }
+        }
+
+        /// <summary>
+        /// The player's put (simulated on copies of the game, as the game's AI does) that takes the lead and, after
+        /// the computer's answer (its AI's), leaves the player least behind: the lead changes hands each turn (the
+        /// greedy AI's puts ended about a third of the battles with the reversal count at 2 to 4).
+        /// </summary>
+        private static PlaceRsvCommand Closest(GameMaster game)
+        {
+            var choice = new PlaceRsvCommand();
+            var best = float.MaxValue;
+            foreach (var card in game.PlayersDeck.BackStage.Entries.Where(c => c != null))
+            {
+                foreach (var cell in game.Board.PuttableCells(game.PlayersRegion))
+                {
+                    var copy = game.Clone();
+                    copy.PutPiece(copy.PlayersRegion, copy.PlayersDeck.BackStage.GetCardByUqId(card.UqId), cell.Col, cell.Row, TraverseContext.AI_SIMULATION);
+                    var reversed = copy.ReversalCountModel.SimpleCount > game.ReversalCountModel.SimpleCount;
+                    var answer = new PlaceRsvCommand();
+                    new LegacyAIWorker(copy.Clone(), copy.OpponentsRegion, answer, false).DoWork();
+                    if (answer.UqId != null) { copy.PutPiece(copy.OpponentsRegion, copy.OpponentsDeck.BackStage.GetCardByUqId(answer.UqId), answer.Col, answer.Row, TraverseContext.AI_SIMULATION); }
+                    var lead = (float)copy.PlayersDeck.CurrentHP / copy.PlayersDeck.TotalHP - (float)copy.OpponentsDeck.CurrentHP / copy.OpponentsDeck.TotalHP;
+                    var gap = (reversed ? 0 : 10) + (lead < 0 ? -lead : 1 + lead);
+                    if (gap < best) { best = gap; choice.Place(cell.Col, cell.Row, card.UqId); }
+                }
+            }
+            return choice;
         }
 
         /// <summary>
