@@ -752,9 +752,9 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             }
             
             MainScene.Instance.Lock(true);
-            // The card box bundle is loaded before the deck list, and both finish before the
-            // screen is built.
-            RunAppearTask(LoadSwfBundles(LinkageSWF.CARD_BOX), RetrieveDeckList(), Routine.Func(() => {
+            // The deck bundle (deck view, footer) is loaded before the deck list, and both finish
+            // before the screen is built.
+            RunAppearTask(LoadSwfBundles(LinkageSWF.DECK), RetrieveDeckList(), Routine.Func(() => {
                 MainScene.Instance.Unlock();
                 CompleteAppearTask();
             }));

@@ -81,7 +81,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
         /// <summary>
         /// タワーのデッキが含まれているか？
         /// </summary>
-        public bool HasTowerDeckList { get { return false; } }
+        public bool HasTowerDeckList { get { return mDeckDics.ContainsKey(DeckType.TOWER); } }
 
         /// <summary>
         /// お試し用のデッキが含まれているか？
