@@ -235,7 +235,7 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
-        /// The tower's current floor (the focused cell, 第1層) → start_btn leads to the deck select, whose
+        /// The tower's current floor (the focused cell, 第1層): its deck_btn shows the tower deck and leads back; start_btn leads to the deck select, whose
         /// DeckSelectButton starts the floor's battle: the deck select lists the tower decks (deck/list's tower_deck).
         /// </summary>
         [Fact]
@@ -252,6 +252,12 @@ namespace ReversiD.Tests
                 var names = Game.Names().ToList();
                 Game.Tap(names[names.IndexOf("focus_frame_top_mc") + 1]);
                 Assert.True(Game.RunUntil(() => Game.Shows("第1層") && Game.Names().Contains("start_btn"), 20), "no floor's detail:\n" + Game.Texts);
+                // The floor's deck_btn shows the tower deck (its count), and its complete_btn leads back to the floor.
+                Game.TapThrough("deck_btn", "DeckView");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("DeckView") && Game.Shows("56/60"), 20), "no tower deck:\n" + Game.Texts);
+                Game.ClosePopupsUntil("complete_btn");
+                Game.Tap("complete_btn");
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("start_btn") && !Game.Names().Contains("DeckView"), 20), "not back on the floor:\n" + Game.Texts);
                 Game.TapThrough("start_btn", "DeckSelectButton");
                 // Tapped again while the deck select stays (a tap before its deck list is in does nothing), as TapThrough does.
                 Assert.True(Game.RunUntil(() => { if (Game.RunUntil(() => Player.Program.Names().Contains("cell0(0,0)"), 5)) { return true; } if (Game.Names().Contains("DeckSelectButton")) { Game.Tap("DeckSelectButton"); } return false; }, 60), "no battle:\n" + Game.Texts);
