@@ -77,6 +77,7 @@ namespace GameServer
                 { "messagesGiven", mMessagesGiven },
                 { "messageHistory", mMessageHistory },
                 { "loginDays", mLoginDays },
+                { "loginGifts", mLoginGifts },
                 { "notices", mNotices },
                 { "stampSets", mStampSets },
                 { "freeDrawsUsed", mFreeDrawsUsed },

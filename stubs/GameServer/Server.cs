@@ -19,7 +19,7 @@
 // gifts received (receive-all answers what it took), missions (top/info's and mission/list's badges: the rewards still
 // to receive), Othelloto tickets (top/info's too; a spin draws from the current grade's cards), the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
 // rooms (Server.CustomBattle.cs: their members, their terms to the report, the room battles counted in their rankings, the prize), the box's cards busy while in one of the user's decks and the box limit raised by
-// /vc/addcardboxslot for the VC item list's price (Server.CardBox.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), the rankings of each tab, the cup's and BW match's records from
+// /vc/addcardboxslot for the VC item list's price (Server.CardBox.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days, the day's login bonus given into the gift box (in place of its file's 登入獎勵) and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), the rankings of each tab, the cup's and BW match's records from
 // the battles registered, the colosseum's and the BW teams' friends (Server.Rankings.cs, Server.PvPBattle.cs), a past season's end (Server.Rankings.cs), the quests' stages cleared and opened, the tower
 // floors' friends who cleared them and the tower ranking (Server.Quest.cs), the gacha's bingo boards and the VC balance
 // (Server.Gacha.cs), evolved cards,
@@ -528,7 +528,7 @@ namespace GameServer
                         {
                             // The gifts the user has not received yet.
                             var left = new JSONArray();
-                            foreach (JSONNode gift in data["gift_box"].Childs)
+                            foreach (JSONNode gift in Gifts(me, data["gift_box"]).Childs)
                             {
                                 if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { left.Add(gift); }
                             }
@@ -540,7 +540,7 @@ namespace GameServer
                         {
                             // The home's gift badge: the gifts the user has not received yet.
                             int waiting = 0;
-                            foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs)
+                            foreach (JSONNode gift in Gifts(me, DataFile("giftbox/list")["gift_box"]).Childs)
                             {
                                 if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { waiting++; }
                             }
@@ -560,7 +560,7 @@ namespace GameServer
                         {
                             // The gifts the user received here, latest first, then the file's history.
                             var received = new List<JSONNode>();
-                            foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs)
+                            foreach (JSONNode gift in Gifts(me, DataFile("giftbox/list")["gift_box"]).Childs)
                             {
                                 double time;
                                 if (mGiftsReceived.TryGetValue(me + " " + gift["gift_id"].Value, out time))
@@ -586,7 +586,7 @@ namespace GameServer
                             // The gifts asked for (one, or all but the excluded kind) leave the box; their rewards are added.
                             JSONNode request = requestNode["data"];
                             var taken = new List<JSONNode>();
-                            foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs)
+                            foreach (JSONNode gift in Gifts(me, DataFile("giftbox/list")["gift_box"]).Childs)
                             {
                                 if (mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { continue; }
                                 if (path == "/giftbox/receive" ? gift["gift_id"].Value == request["gift_id"].Value : gift["reward_type"].Value != request["exclude"].Value) { taken.Add(gift); }
@@ -596,7 +596,7 @@ namespace GameServer
                             {
                                 // What was taken (at most the count asked); nothing taken: no message, the game shows the box as it is.
                                 int left = 0;
-                                foreach (JSONNode gift in DataFile("giftbox/list")["gift_box"].Childs) { if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { left++; } }
+                                foreach (JSONNode gift in Gifts(me, DataFile("giftbox/list")["gift_box"]).Childs) { if (!mGiftsReceived.ContainsKey(me + " " + gift["gift_id"].Value)) { left++; } }
                                 if (request["count"].AsInt > 0 && taken.Count > request["count"].AsInt) { taken.RemoveRange(request["count"].AsInt, taken.Count - request["count"].AsInt); }
                                 if (taken.Count == 0) { data.Remove("title"); data.Remove("message"); }
                                 else if (taken.Count < left) { data["message"] = "已領取" + taken.Count + "件禮物。"; }

@@ -12,7 +12,8 @@ using Xunit;
 namespace ReversiD.Tests
 {
     // Job 2: the home screen shows the login bonus from /member/loginbonus (the popup with the
-    // user's continuous-login count, then the reward given); the battle top's menu (BattleTopMenuView)
+    // user's continuous-login count, then the reward given, which the day's first login puts in the gift
+    // box); the battle top's menu (BattleTopMenuView)
     // opens the news, the gift box and vs CPU by taps, its gift badge counts the gifts the server
     // keeps waiting, and a banner of /top/info opens what its data names.
     public class HomeTests
@@ -108,6 +109,67 @@ namespace ReversiD.Tests
             finally
             {
                 GameServer.Server.Replied -= answered;
+            }
+        }
+
+        // Job 2: the day's first login puts that day's login bonus (its reward of the daily bonus, as the popup
+        // tells it) in the gift box; received, it is added to the header's gold; another login that day adds none.
+        // The next day comes as a restart then finds it: the user's kept last day of login a day earlier, the
+        // device's next check of the bonus due.
+        [Fact]
+        public void TheDaysFirstLoginPutsItsBonusInTheGiftBoxOnce()
+        {
+            Game.StartAtHome();
+            var replies = new List<Tuple<string, JSONNode>>();
+            Action<string, JSONNode> answered = (path, data) => { lock (replies) { replies.Add(Tuple.Create(path, data)); } };
+            GameServer.Server.Replied += answered;
+            try
+            {
+                var days = (Dictionary<string, string>)typeof(GameServer.Server).GetField("mLoginDays", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Server);
+                var user = UserManager.Instance.User.UserId.ToString();
+                days[user] = EvdeMex.App.ReversiD.Utils.DateTimeUtils.ToJapaneaseDateTime(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()).Date.AddDays(-1).ToString("yyyyMMdd") + " " + days[user].Split(' ')[1];
+                var before = Game.Ask("/giftbox/list")["data"]["gift_box"].Childs.Select(g => g["gift_id"].Value).ToList();
+                EvdeMex.App.ReversiD.Prefs.UserPrefs.LoginBonusNextCheckTime = 0;
+                Game.Tap("TAB_MENU");
+                Assert.True(Game.RunUntil(() => Reply(replies, "/member/loginbonus") != null, 15), "no login bonus asked");
+                var daily = Reply(replies, "/member/loginbonus")["daily_login_bonus"];
+                var reward = daily["reward"][daily["dist_reward"].AsInt];
+                var title = "總計" + daily["increase_login_count"].AsInt + "天的獎勵";
+                Assert.True(Game.RunUntil(() => Stage.Find("DailyLoginBonusView") != null, 15), "no login bonus:\n" + Game.Texts);
+                Game.Tap("DailyLoginBonusView");
+                Assert.True(Game.RunUntil(() => Game.Shows(title) && Game.Shows(reward["amount"].AsInt.ToString("N0") + "金幣"), 10), "no day's bonus:\n" + Game.Texts);
+                Game.Tap("AlertButton_LIGHT_BROWN_2");
+                Assert.True(Game.RunUntil(() => !Game.Shows(title), 10));
+                Game.Tap("TAB_PVP_BATTLE");
+                Game.ClosePopupsUntil("GiftboxButton");
+
+                // The day's bonus is the gift box's one new gift; received, its gold is the header's.
+                var gold = UserManager.Instance.User.Gold;
+                Game.Tap("GiftboxButton");
+                Assert.True(Game.RunUntil(() => Reply(replies, "/giftbox/list") != null && Game.Names().Contains("receive_btn"), 15), "no gift box");
+                var gifts = Reply(replies, "/giftbox/list")["gift_box"].Childs.ToList();
+                var given = gifts.Where(g => !before.Contains(g["gift_id"].Value)).ToList();
+                Assert.Single(given);
+                Assert.Equal(new[] { "登入獎勵", reward["reward_type"].Value, reward["amount"].Value }, new[] { given[0]["title"].Value, given[0]["reward_type"].Value, given[0]["amount"].Value });
+                Game.Tap("receive_btn", gifts.IndexOf(given[0]) + 1);
+                Assert.True(Game.RunUntil(() => UserManager.Instance.User.Gold == gold + reward["amount"].AsInt && Game.Shows((gold + reward["amount"].AsInt).ToString()), 15), "no bonus gold:\n" + Game.Texts);
+                Game.ClosePopupsUntil("close_btn");
+                Game.Tap("close_btn");
+
+                // Another login that day: no bonus, nothing new in the box.
+                lock (replies) { replies.Clear(); }
+                EvdeMex.App.ReversiD.Prefs.UserPrefs.LoginBonusNextCheckTime = 0;
+                Game.Tap("TAB_MENU");
+                Assert.True(Game.RunUntil(() => Reply(replies, "/member/loginbonus") != null, 15), "no login bonus asked");
+                Assert.True(Reply(replies, "/member/loginbonus")["daily_login_bonus"]["dist_reward"] == null, "a bonus again");
+                Assert.Equal(gifts.Count - 1, Game.Ask("/giftbox/list")["data"]["gift_box"].Count);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                Game.ClosePopupsUntil("TAB_PVP_BATTLE");
+                Game.Tap("TAB_PVP_BATTLE");
+                Game.ClosePopupsUntil("VSCPUButton");
             }
         }
 
