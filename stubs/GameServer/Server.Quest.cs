@@ -6,7 +6,9 @@
 // "cleared". The tower's floors count the asker's friends (Server.Friends.cs) who cleared them
 // (cleared_friend_count), /tower/friend lists those of the floor asked, and /tower/ranking ranks the data
 // file's users and the users who cleared floors of that season by the floors cleared (cleared_floor),
-// my_ranking the asker's place (-1: not in it). Kept with the users' state (Server.State.cs).
+// my_ranking the asker's place (-1: not in it). A clear's /battle/progress and /battle/regist answer the
+// stage played's own reward (its "reward" in battle/quest, battle/vscpu or battle/towerdetail), its gold
+// added to the kept gold; a loss none. Kept with the users' state (Server.State.cs).
 using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
@@ -24,10 +26,26 @@ namespace GameServer
                 case "/battle/start":
                     mStagePlayed[me] = request["stage_id"].Value;
                     break;
+                case "/battle/progress":
                 case "/battle/regist":
                     {
                         string stage;
-                        if (request["result"].Value == "clear" && mStagePlayed.TryGetValue(me, out stage) && stage != string.Empty) { mStagesCleared.Add(me + " " + stage); }
+                        mStagePlayed.TryGetValue(me, out stage);
+                        bool clear = request["result"].Value == "clear";
+                        if (path == "/battle/regist" && clear && !string.IsNullOrEmpty(stage)) { mStagesCleared.Add(me + " " + stage); }
+                        // The stage's own reward on its clear (the result screen shows the progress's), none on a loss.
+                        JSONNode played = Stage(stage);
+                        JSONNode reward = clear && played != null ? played["reward"] : null;
+                        int gold = reward != null && reward["reward_type"].Value == "gold" ? reward["amount"].AsInt : 0;
+                        if (path == "/battle/progress")
+                        {
+                            data["reward"]["gold"].AsInt = gold;
+                            data["total_reward"]["gold"].AsInt = gold;
+                            break;
+                        }
+                        data["reward"] = new JSONArray();
+                        if (reward != null) { data["reward"].Add(Copy(reward)); }
+                        data["gold_after"].AsDouble = data["gold_before"].AsDouble + gold;
                     }
                     break;
                 case "/battle/quest":
@@ -97,6 +115,13 @@ namespace GameServer
                 if (area["tower_season"] != null) { stage["cleared_friend_count"].AsInt = ClearedBy(stage["stage_id"].Value).Count(user => mFriends.Contains(me + " " + user)); }
             }
             if (area["stage"].Count > 0 && cleared.Count == area["stage"].Count) { area["flag"] = "cleared"; }
+        }
+
+        /// <summary>The stage of that id as battle/quest, battle/vscpu and battle/towerdetail give it, null if none.</summary>
+        private JSONNode Stage(string id)
+        {
+            var areas = DataFile("battle/quest")["area"].Childs.Concat(DataFile("battle/vscpu")["event"].Childs.SelectMany(world => world["area"].Childs)).Concat(new[] { DataFile("battle/towerdetail") });
+            return areas.SelectMany(area => area["stage"].Childs).FirstOrDefault(stage => stage["stage_id"].Value == id);
         }
 
         /// <summary>The users who cleared that stage.</summary>

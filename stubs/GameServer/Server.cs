@@ -20,7 +20,7 @@
 // to receive), Othelloto tickets (top/info's too; a spin draws from the current grade's cards), the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
 // rooms (Server.CustomBattle.cs: their members, their terms to the report, the room battles counted in their rankings, the prize), the box's cards busy while in one of the user's decks and the box limit raised by
 // /vc/addcardboxslot for the VC item list's price (Server.CardBox.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), the rankings of each tab, the cup's and BW match's records from
-// the battles registered, the colosseum's and the BW teams' friends (Server.Rankings.cs, Server.PvPBattle.cs), a past season's end (Server.Rankings.cs), the quests' stages cleared and opened, the tower
+// the battles registered, the colosseum's and the BW teams' friends (Server.Rankings.cs, Server.PvPBattle.cs), a past season's end (Server.Rankings.cs), the quests' stages cleared and opened and their rewards, the tower
 // floors' friends who cleared them and the tower ranking (Server.Quest.cs), the gacha's bingo boards and the VC balance
 // (Server.Gacha.cs), evolved cards,
 // evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), the news read,

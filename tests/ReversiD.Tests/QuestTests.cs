@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using EvdeMex.App.ReversiD.AI;
 using EvdeMex.App.ReversiD.Battles;
@@ -330,6 +331,85 @@ namespace ReversiD.Tests
             }
             finally
             {
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
+        /// Job 3's reward: a quest cleared by taps pays its stage's own reward (its "reward" in battle/quest), which
+        /// the result screen names and /battle/regist adds to the kept gold the header shows; a quest lost pays nothing.
+        /// </summary>
+        [Fact]
+        public void AQuestClearedPaysItsStagesRewardAndALostOneNothing()
+        {
+            // This run's copy of the server's data: 草原's reward 250 gold (the result file's is 100), and the enemy
+            // deck's cards of HP 5 (the player's first put clears it), then of ATK 99999 (the computer's first put wins).
+            var questFile = Path.Combine(Game.DataDir, "battle/quest.txt");
+            var deckFile = Path.Combine(Game.DataDir, "battle/enemydeck.txt");
+            var quest = File.ReadAllText(questFile);
+            var decks = File.ReadAllText(deckFile);
+            var q = SimpleJSON.JSON.Parse(quest);
+            q["data"]["area"][0]["stage"][0]["reward"]["amount"].AsInt = 250;
+            File.WriteAllText(questFile, q.ToString());
+            Action<string, int> cards = (key, value) => {
+                var d = SimpleJSON.JSON.Parse(decks);
+                foreach (SimpleJSON.JSONNode card in d["data"]["enemy_decks"][0]["card"].Childs) { card[key].AsInt = value; }
+                File.WriteAllText(deckFile, d.ToString());
+            };
+            Func<int> gold = () => Game.Ask("/member/getuserdata")["data"]["gold"].AsInt;
+            // 草原 entered and played by taps (the game's AI's puts) to its result screen (its texts), left by that button to Main.
+            Func<string, string> play = button => {
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
+                var lastTurn = -1;
+                Assert.True(Game.RunUntil(() => {
+                    var game = QuestBattleTests.CurrentGame();
+                    if (Stage.VisibleNames().Contains(button)) { return true; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (game == null || turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }
+                    var choice = new PlaceRsvCommand();
+                    new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                    TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[choice.Col, choice.Row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    if (!turn.EnableInteraction) { lastTurn = game.TurnCount; }
+                    return false;
+                }, 90), "no result screen:\n" + Game.Texts);
+                var shown = Game.Texts;
+                Assert.True(Game.RunUntil(() => {
+                    Stage.Tap(button);
+                    Game.RunFor(1);
+                    return SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid();
+                }, 60), "not back on Main:\n" + Game.Texts);
+                return shown;
+            };
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                var before = gold();
+                cards("hp", 5);
+                var shown = play("btn_top");
+                Assert.Contains("STAGE CLEAR", shown);
+                Assert.Contains("250金幣", shown);
+                Assert.Equal(before + 250, gold());
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE") && Game.Shows((before + 250).ToString()), 20), "the header's gold is not the kept one:\n" + Game.Texts);
+                GoHome();
+                Game.ClosePopupsUntil("VSCPUButton");
+                cards("attack", 99999);
+                shown = play("btn_giveup");
+                Assert.Contains("LOSE", shown);
+                Assert.DoesNotContain("金幣", shown);
+                Assert.Equal(before + 250, gold());
+            }
+            finally
+            {
+                File.WriteAllText(questFile, quest);
+                File.WriteAllText(deckFile, decks);
+                EvdeMex.App.ReversiD.Caches.APICacheTable.Unset(EvdeMex.App.ReversiD.Caches.QuestAPICache.KEY);
                 GoHome();
             }
             Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));

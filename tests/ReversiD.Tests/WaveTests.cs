@@ -7,6 +7,7 @@ using EvdeMex.App.ReversiD.Battles.Core.Models;
 using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Battles.Presentations.Pieces;
 using EvdeMex.App.ReversiD.Battles.Views;
+using EvdeMex.App.ReversiD.Caches;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using pumpkin.display;
 using SimpleJSON;
@@ -17,44 +18,50 @@ using Xunit;
 
 namespace ReversiD.Tests
 {
-    // Job 3: a quest stage of two waves (two enemy decks), played by taps through both waves.
+    // Job 3: a quest stage of two waves (洞窟, "battle": 2), played by taps into its second wave against the
+    // second enemy deck the server's data holds for it (/battle/enemydeck of its stage_id).
     public class WaveTests
     {
         [Fact]
-        public void ATwoWaveQuestIsPlayedByTapsThroughBothWaves()
+        public void ATwoWaveStageIsPlayedByTapsIntoItsSecondWaveAgainstItsSecondDeck()
         {
-            // This run's copy of the server's data: stage 1-1 gets two waves, each enemy deck a low HP
-            // (each card 5) so a wave ends in a few moves.
-            var questFile = Path.Combine(Game.DataDir, "battle/quest.txt");
+            // This run's copy of the server's data: each first enemy deck a low HP (each card 5) so the first
+            // wave ends at the player's first put.
             var deckFile = Path.Combine(Game.DataDir, "battle/enemydeck.txt");
-            var quest = File.ReadAllText(questFile);
             var decks = File.ReadAllText(deckFile);
-            var q = JSON.Parse(quest);
-            q["data"]["area"][0]["stage"][0]["battle"].AsInt = 2;
             var d = JSON.Parse(decks);
-            var deck = d["data"]["enemy_decks"][0];
-            for (var i = 0; i < deck["card"].Count; i++) { deck["card"][i]["hp"].AsInt = 5; deck["card"][i]["max_hp"].AsInt = 5; }
-            d["data"]["enemy_decks"].Add(JSON.Parse(deck.ToString()));
-            File.WriteAllText(questFile, q.ToString());
+            foreach (JSONNode deck in new[] { d["data"] }.Concat(d["by"]["cases"].Childs).Select(answer => answer["enemy_decks"][0]))
+            {
+                foreach (JSONNode card in deck["card"].Childs) { card["hp"].AsInt = 5; card["max_hp"].AsInt = 5; }
+            }
             File.WriteAllText(deckFile, d.ToString());
+            var stages = Game.ServerData("/battle/quest")["area"][0]["stage"];
+            var second = JSON.Parse(decks)["by"]["cases"][stages[1]["stage_id"].Value]["enemy_decks"][1]["card"].Childs.Select(c => c["card_id"].Value).OrderBy(c => c).ToList();
 
             Game.StartAtHome();
             BattleSnapShoot.DeleteQuestSnapShoot();
             Game.ClosePopupsUntil("VSCPUButton");
             try
             {
-                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+                // 洞窟 opens once 草原 is cleared (its start and clear, as the battle's end sends them).
+                Game.Ask("/battle/start", new JSONClass { { "stage_id", stages[0]["stage_id"].Value } });
+                Game.Ask("/battle/regist", new JSONClass { { "result", "clear" } });
+                APICacheTable.Unset(QuestAPICache.KEY);
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell");
+                Assert.True(Game.RunUntil(() => Game.Shows(stages[1]["stage_name"].Value) && Stage.VisibleNames().Contains("Icon_Cleared"), 20), "no stage list:\n" + Game.Texts);
+                Game.Tap(stages[1]["stage_name"].Value);
+                Game.TapThrough("DeckSelectButton", "btn_mc");
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
 
                 // Each player's turn: the move the game's AI picks, made by touching the bench card's
-                // touch area and then the cell.
+                // touch area and then the cell, until a move of the second wave is made.
                 GameMaster game = null;
                 var movesInWave = new int[3];
                 var lastTurn = -1;
                 var tries = 0;
                 Assert.True(Game.RunUntil(() => {
                     game = QuestBattleTests.CurrentGame() ?? game;
-                    if (Stage.VisibleNames().Contains("battleClearView")) { return true; }
+                    if (movesInWave[2] > 0) { return true; }
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     var key = game.Battle.WaveID * 1000 + game.TurnCount;
@@ -74,24 +81,23 @@ namespace ReversiD.Tests
                     Game.RunFor(0.5);
                     if (!turn.EnableInteraction) { lastTurn = key; movesInWave[game.Battle.WaveID]++; tries = 0; }
                     return false;
-                }, 400), "the battle did not end: moves " + string.Join("/", movesInWave));
+                }, 90), "no move of the second wave: moves " + string.Join("/", movesInWave) + "\n" + Game.Texts);
 
-                // Both waves were played by taps; the stage ends on the second wave's result.
-                Assert.Equal(2, game.Battle.WaveID);
-                Assert.True(movesInWave[1] > 0 && movesInWave[2] > 0, "moves " + string.Join("/", movesInWave));
-                var won = game.PlayersDeck.CurrentHP > game.OpponentsDeck.CurrentHP;
-                Assert.Equal(won ? BattleResult.CLEAR : BattleResult.LOSE, game.Battle.Result);
+                // The first wave was won by taps; the second is played against the stage's second deck.
+                Assert.True(movesInWave[1] > 0, "moves " + string.Join("/", movesInWave));
+                Assert.Equal(second, game.OpponentsDeck.AllCards.Select(c => c.Id).OrderBy(c => c).ToList());
 
-                var button = Stage.VisibleNames().Contains("btn_top") ? "btn_top" : "btn_giveup";
-                Assert.True(Game.RunUntil(() => {
-                    Stage.Tap(button);
-                    Game.RunFor(1);
-                    return SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid();
-                }, 60), "not back on Main:\n" + Game.Texts);
+                // Given up from the battle menu at the player's next turn: the quest ends with no clear (洞窟 stays to be cleared).
+                Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no player's turn:\n" + Game.Texts);
+                TouchManager.Tap(GameObject.Find("menuHitArea"));
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("giveup"), 10), "no battle menu:\n" + Game.Texts);
+                Stage.Tap("giveup");
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("btn_giveup"), 20), "no give-up screen:\n" + Game.Texts);
+                Stage.Tap("btn_giveup");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid(), 30), "not back on Main:\n" + Game.Texts);
             }
             finally
             {
-                File.WriteAllText(questFile, quest);
                 File.WriteAllText(deckFile, decks);
                 if (SceneManager.GetSceneByName("BattleMain").IsValid())
                 {
