@@ -309,9 +309,10 @@ namespace EvdeMex.App.ReversiD.Presentations
         public static IEnumerator InitializeSwfBundles_PvPEnd()
         {
             // The PvP result views (ClassMatchResultView, RankingMatchResultView...) draw from
-            // battle_clear's "cont"; the friend application after it (FriendApplyAlert) shows the
+            // battle_clear's "cont", a reward's plate (RewardPlateView) its icon from common_icon, which a
+            // recovered result's battle never loaded; the friend application after it (FriendApplyAlert) shows the
             // opponent's leader card, a CardThumbnail of main_piece and main_assets, unloaded with the main scene.
-            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR, LinkageSWF.BATTLE_PVP, LinkageSWF.MAIN_PIECE, LinkageSWF.MAIN_ASSETS);
+            return LoadMissingSwfs(LinkageSWF.BATTLE_RESULT, LinkageSWF.BATTLE_CLEAR, LinkageSWF.BATTLE_PVP, LinkageSWF.COMMON_ICON, LinkageSWF.MAIN_PIECE, LinkageSWF.MAIN_ASSETS);
         }
 
         /// <summary>
