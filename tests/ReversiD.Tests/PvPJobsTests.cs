@@ -591,9 +591,10 @@ namespace ReversiD.Tests
         /// <summary>
         /// Plays a battle between this device and the other to its end: this device's moves by a touch on its backstage
         /// card and a finger on the cell; the other's the same way through its input, the move its own AI would choose,
-        /// worked out on this device's copy of the shared board.
+        /// worked out on this device's copy of the shared board. This device's put is choose's, else its own AI's; the
+        /// battle must end within seconds (a paced device's moves take real time).
         /// </summary>
-        internal static GameMaster PlayBothSides(OtherDevice other)
+        internal static GameMaster PlayBothSides(OtherDevice other, Func<GameMaster, PlaceRsvCommand> choose = null, double seconds = 150)
         {
             GameMaster game = null;
             int tries = 0, moves = 0, sentTurn = -1;
@@ -614,7 +615,7 @@ namespace ReversiD.Tests
                 else if (mine != null && mine.EnableInteraction)
                 {
                     Assert.True(++tries <= 5, "five touches made no move at turn " + game.TurnCount);
-                    var choice = Choose(game, game.PlayersRegion);
+                    var choice = choose != null ? choose(game) : Choose(game, game.PlayersRegion);
                     var card = PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId);
                     Assert.True(card != null, "no touch area holds the backstage card " + choice.UqId);
                     TouchManager.Tap(card.gameObject);
@@ -658,7 +659,7 @@ namespace ReversiD.Tests
                     tries = 0;
                 }
                 return false;
-            }, 150), "the battle did not end: " + moves + " moves of this device, turn " + (game == null ? -1 : game.TurnCount) + " " + BattleState.CurrentState + "\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()) + "\nOTHER:\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
+            }, seconds), "the battle did not end: " + moves + " moves of this device, turn " + (game == null ? -1 : game.TurnCount) + " " + BattleState.CurrentState + "\n" + Game.Texts + "\n" + string.Join(", ", Stage.VisibleNames()) + "\nOTHER:\n" + string.Join("\n", other.All.Where(l => !l.Contains("> touched")).Reverse().Take(60).Reverse()));
             return game;
         }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EvdeMex.App.ReversiD.Battles.Core.Models;
+using EvdeMex.App.ReversiD.Battles.Models;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Main.Models;
 using pumpkin.display;
@@ -73,6 +75,85 @@ namespace ReversiD.Tests
             {
                 other.Dispose();
             }
+        }
+
+        /// <summary>
+        /// A colosseum win that reaches a reward (the other device's first win: this side puts where it falls furthest
+        /// behind), its device quit before its result is registered: started again, its home registers the win, and
+        /// AIBattleEnd leads to the result with the reward and btn_top, then home with the header's gold the server's.
+        /// The other device plays paced: it finds this device and hosts, and its first messages come once this side's
+        /// main scene has closed (the guest's main scene closing drops the messages that came before it).
+        /// </summary>
+        [Fact]
+        public void RecoveredColosseumWinWithARewardShowsItAndGoesHome()
+        {
+            Game.StartAtHome();
+            var me = UserManager.Instance.Session.UserId.ToString();
+            var users = new List<string>();
+            var won = false;
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
+            Action<string, JSONNode> registered = (path, data) => { if (path == "/pvpbattle/regist" && data["result"].Value == "win") { won = true; } };
+            GameServer.Server.Replied += answered;
+            GameServer.Server.Requested += registered;
+            var area = Game.ServerData("/battle/vsplayer")["event"].Childs.Single(e => e["colosseum_id"] != null);
+            var reward = area["reward"].Childs.Single(r => r["need_win_cnt"].AsInt == 1)["amount"].Value + "金幣";
+            var other = new OtherDevice(true);
+            try
+            {
+                other.LogIn(90);
+                string theirs = null;
+                Assert.True(Game.RunUntil(() => { lock (users) { theirs = users.LastOrDefault(id => id != me); } return theirs != null; }, 20), "no user data of the other device");
+                PvPJobsTests.StartEventBattle(other, "剩餘" + (long.Parse(area["schedule"][0]["to_time"].Value.Substring("@now+".Length)) / 86400000) + "天以上");
+                Assert.Equal(BattleResult.LOSE, PvPJobsTests.PlayBothSides(other, Behind, 400).Battle.Result);
+                var dataDir = other.DataDir;
+                other.Dispose();
+                Assert.False(won, "the other device registered its win before it quit");
+                PvPJobsTests.LeaveTheResult();
+
+                other = new OtherDevice(false, dataDir);
+                other.LogIn(90);
+                Assert.True(Game.RunUntil(() => won, 20), "the win not registered at the other device's login");
+                var shown = other.All.Length;
+                other.Tap("AIBattleEnd");
+                Assert.True(other.Wait(() => {
+                    if (other.Shows("resultHit") && !other.Shows("btn_top")) { other.Send("tap resultHit"); other.Forget(); other.Wait(() => false, 1); }
+                    return other.Shows("btn_top");
+                }, 60), "no btn_top on the recovered result:\n" + other.Log);
+                Assert.Contains(reward, other.All.Skip(shown));
+                var gold = Game.Ask("/member/getuserdata", null, null, "sess-" + theirs)["data"]["gold"].Value;
+                shown = other.All.Length;
+                Assert.True(other.Wait(() => {
+                    var tap = new[] { "no_btn", "btn_top" }.FirstOrDefault(other.Shows);
+                    if (tap != null) { other.Send("tap " + tap); other.Forget(); }
+                    return other.Shows("VSPlayerButton") && other.All.Skip(shown).Contains(gold);
+                }, 60), "not home with the header's gold " + gold + ":\n" + other.Log);
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                GameServer.Server.Requested -= registered;
+                other.Dispose();
+                Game.LeaveBattle();
+                Game.StartAtHome();
+            }
+        }
+
+        /// <summary>This side's put that leaves its HP rate furthest behind the other's (simulated on a copy of the game).</summary>
+        private static PlaceRsvCommand Behind(GameMaster game)
+        {
+            var choice = new PlaceRsvCommand();
+            var worst = float.MaxValue;
+            foreach (var card in game.PlayersDeck.BackStage.Entries.Where(c => c != null))
+            {
+                foreach (var cell in game.Board.PuttableCells(game.PlayersRegion))
+                {
+                    var copy = game.Clone();
+                    copy.PutPiece(copy.PlayersRegion, copy.PlayersDeck.BackStage.GetCardByUqId(card.UqId), cell.Col, cell.Row, TraverseContext.AI_SIMULATION);
+                    var lead = (float)copy.PlayersDeck.CurrentHP / copy.PlayersDeck.TotalHP - (float)copy.OpponentsDeck.CurrentHP / copy.OpponentsDeck.TotalHP;
+                    if (lead < worst) { worst = lead; choice.Place(cell.Col, cell.Row, card.UqId); }
+                }
+            }
+            return choice;
         }
 
         /// <summary>Both devices search by those taps from the PvP button, are matched and play each side's moves to the end.</summary>
