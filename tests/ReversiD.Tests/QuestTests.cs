@@ -336,6 +336,53 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// Job 3's interrupted quest: a quest left after a move (its snapshot kept, as when the player quits
+        /// mid-battle), a tap on a stage shows 由於存在前次中斷對戰, whose OK leads to the battle scene's
+        /// question 是否繼續對戰; its 否 and the drop's 放棄 end it.
+        /// </summary>
+        [Fact]
+        public void AnInterruptedQuestsAlertLeadsToTheResumeQuestion()
+        {
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+                Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no player's turn:\n" + Game.Texts);
+                var game = QuestBattleTests.CurrentGame();
+                var turn = game.TurnCount;
+                var choice = new PlaceRsvCommand();
+                new LegacyAIWorker(game.Clone(), game.PlayersRegion, choice, false).DoWork();
+                Player.Program.Run("touch " + PieceInteractionProxy.Instance.GetPieceInstance(choice.UqId).gameObject.name);
+                Game.RunFor(0.2);
+                Player.Program.Run("tap " + GameBoardView.Instance[choice.Col, choice.Row].gameObject.name);
+                Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true && game.TurnCount > turn, 60), "no next turn:\n" + Game.Texts);
+                Game.RunFor(1);
+                Assert.True(BattleRecovery.IsRequiredRecoveryQuest, "no snapshot of the quest");
+
+                // Left with its snapshot, as a quit leaves it.
+                ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 30), "no home:\n" + Game.Texts);
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell");
+                Assert.True(Game.RunUntil(() => Game.Shows("由於存在前次中斷對戰"), 20), "no interrupted battle's alert:\n" + Game.Texts);
+                Game.Tap("AlertButton_LIGHT_BROWN_2");
+                Assert.True(Game.RunUntil(() => Game.Shows("是否繼續對戰"), 60), "no resume question:\n" + Game.Texts);
+                Game.Tap("否");
+                Assert.True(Game.RunUntil(() => Game.Shows("是否確定放棄對戰"), 20), "no drop's confirmation:\n" + Game.Texts);
+                Game.Tap("放棄");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid(), 30), "the drop did not end the battle:\n" + Game.Texts);
+                Assert.False(BattleRecovery.IsRequiredRecoveryQuest);
+            }
+            finally
+            {
+                BattleSnapShoot.DeleteQuestSnapShoot();
+                GoHome();
+            }
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
         /// Leaves the battle as its end does (without a snapshot left to resume), then the home tab.
         /// </summary>
         private static void GoHome()

@@ -108,24 +108,24 @@ namespace EvdeMex.App.ReversiD.Battles.Environment
             json["stage_id"] = StageID ?? string.Empty;
         }
 
-        public bool IsPvE { get; private set; }
-        public bool IsPvP { get; private set; }
-        public ulong UserId { get; private set; }
-        public int AreaID { get; private set; }
-        public string AreaName { get; private set; }
-        public Env AreaEnv { get; private set; }
-        public Tribe AreaBossTribe { get; private set; }
-        public string StageID { get; private set; }
-        public string StageName { get; private set; }
-        public int Waves { get; private set; }
+        [JsonProperty] public bool IsPvE { get; private set; }
+        [JsonProperty] public bool IsPvP { get; private set; }
+        [JsonProperty] public ulong UserId { get; private set; }
+        [JsonProperty] public int AreaID { get; private set; }
+        [JsonProperty] public string AreaName { get; private set; }
+        [JsonProperty] public Env AreaEnv { get; private set; }
+        [JsonProperty] public Tribe AreaBossTribe { get; private set; }
+        [JsonProperty] public string StageID { get; private set; }
+        [JsonProperty] public string StageName { get; private set; }
+        [JsonProperty] public int Waves { get; private set; }
         public bool IsEvent { get { return AreaEnv == Env.Event || _eventType != BattleEventType.UNKNOWN; } }
         public bool IsTowerEvent { get { return !string.IsNullOrEmpty(_towerSeason); } }
-        public bool IsExtremeBattle { get; private set; }
-        public bool HasCustomOrder { get; private set; }
-        public bool HaveChanceFirstPlayReward { get; private set; }
-        public bool IsRetryEnable { get; private set; }
-        public int ClearRestruction { get; private set; }
-        public bool IsBonusArea { get; private set; }
+        [JsonProperty] public bool IsExtremeBattle { get; private set; }
+        [JsonProperty] public bool HasCustomOrder { get; private set; }
+        [JsonProperty] public bool HaveChanceFirstPlayReward { get; private set; }
+        [JsonProperty] public bool IsRetryEnable { get; private set; }
+        [JsonProperty] public int ClearRestruction { get; private set; }
+        [JsonProperty] public bool IsBonusArea { get; private set; }
 
         public string StageNameText(int waveId)
         {
@@ -206,13 +206,13 @@ namespace EvdeMex.App.ReversiD.Battles.Environment
         public string HelperName { get { return PvEHelper == null ? string.Empty : PvEHelper.Name; } }
         public int HelperWonCount { get { return PvEHelper == null ? 0 : PvEHelper.WonCount; } }
         public ulong HelperID { get { return PvEHelper == null ? 0 : PvEHelper.ID; } }
-        public PvEHelper PvEHelper { get; private set; }
+        [JsonProperty] public PvEHelper PvEHelper { get; private set; }
         public IBattleCard HelperCard { get { return PvEHelper == null ? null : PvEHelper.HelperCard; } }
 
-        public string BattleBgm { get; private set; }
-        public string WinBgm { get; private set; }
-        public string LoseBgm { get; private set; }
-        public string StageSelectClickSE { get; private set; }
+        [JsonProperty] public string BattleBgm { get; private set; }
+        [JsonProperty] public string WinBgm { get; private set; }
+        [JsonProperty] public string LoseBgm { get; private set; }
+        [JsonProperty] public string StageSelectClickSE { get; private set; }
 
         public void SetBattleBGM(string battleBgm, string winBgm, string loseBgm, string stageSelectClick)
         {
@@ -228,9 +228,9 @@ namespace EvdeMex.App.ReversiD.Battles.Environment
             return _waveBgms.TryGetValue(waveId, out bgm) ? bgm : BattleBgm;
         }
 
-        public bool IsProgressExtraBattle { get; private set; }
+        [JsonProperty] public bool IsProgressExtraBattle { get; private set; }
         public ExtraBattleNotification ExtraBattle { get; private set; }
-        public int WavesWithExtra { get; private set; }
+        [JsonProperty] public int WavesWithExtra { get; private set; }
 
         public void RegisterExtraInfo(JSONNode extraInfo)
         {
@@ -278,6 +278,6 @@ namespace EvdeMex.App.ReversiD.Battles.Environment
             BossSerif = new BossSerif(before, after, extra_after);
         }
 
-        public string WorldID { get; private set; }
+        [JsonProperty] public string WorldID { get; private set; }
     }
 }

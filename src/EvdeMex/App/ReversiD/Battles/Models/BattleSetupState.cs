@@ -61,6 +61,11 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             {
                 yield return BoardArrangement.SetPresetCharacter(_gameMaster);
             }
+            // A resumed battle's bench is rebuilt from its snapshot (the turn's draw fills the slot played last).
+            if (IsRecovering)
+            {
+                BackstagePresentation.Recovery(_gameMaster);
+            }
 
             // The start screen goes once the board is ready.
             yield return StartupState.HideStartScreen();

@@ -39,12 +39,21 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             container.Install<BattleInstaller>();
             GameMaster = container.Resolve<GameMaster>();
         }
+
+        /// <summary>
+        /// A saved file read back: its GameMaster is filled into the one made here.
+        /// </summary>
+        [JsonConstructor]
+        private BattleSnapShoot() : this(GameMode.UNKNOWN)
+        {
+        }
         #region Serializable Field
         public string AppVersion { get; set; }
         public State StartAt { get; set; }
         public RecoveryState RecoveryState { get; set; }
         public GameMode GameMode { get; set; }
-        public GameMaster GameMaster { get; set; }
+        // Read back into the GameMaster the constructor made, which keeps its presentation.
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Reuse)] public GameMaster GameMaster { get; set; }
         public DeckRegistry Decks { get; set; }
         public PvP PvP { get; set; }        
         public Dictionary<int, bool> DoneSetupBoardArrangement { get; set; }

@@ -91,6 +91,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 // without counting another turn or drawing again.
                 if (_gameMaster.IsAlreadyDrawnThisTurn)
                 {
+                    // The cells the bench can take now (the board changed since the draw, or was resumed).
+                    ComboablePresentation.Initialize(_gameMaster, _gameMaster.PlayersDeck.BackStage.Entries);
                     StartInteraction();
                     return;
                 }

@@ -114,9 +114,9 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
             if (this == PlayerBS) {
                 var i = 0;
                 _backStage.AllEntries.ForEach(card => {
-                    // Detail indexes skip the last submitted slot so they line up with the piece
-                    // slots chosen below for the same cards.
-                    if (_backStage.LastSubmitIndex == i) { i++; }
+                    // Detail indexes skip the empty slots (the one played last, until the turn's
+                    // draw fills it) so they line up with the piece slots chosen below.
+                    while (!_backStage.Slots[i]) { i++; }
                     CreateDetail(i++, card, summonsRegistory);
                 });
             }
@@ -125,10 +125,9 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
             UnityUtils.StartCoroutine(
             Routine2.Serial(
                 Routine2.Parallel(entry.Select(card => {
-                    // Skips the slot of the last submitted card, which is excluded from the
-                    // entries, so each remaining card lands on its own slot index. Example: with
-                    // LastSubmitIndex 1 and three entries, the pieces go to slots 0, 2 and 3.
-                    j = j + (j == _backStage.LastSubmitIndex ? 1 : 0);
+                    // Skips the empty slots, so each card lands on its own slot index. Example:
+                    // with slot 1 empty and three entries, the pieces go to slots 0, 2 and 3.
+                    while (!_backStage.Slots[j]) { j++; }
                     var routine = CreateBackStagePiece(battle, region, card, j);
                     j++;
                     return routine;

@@ -561,7 +561,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
 					case BattleDisableReason.EXIST_UNCOMPLETE_CPU_BATTLE:
 						AlertsFactory.CreateExistUncompleteBattle( CameraHelper.AlertLayer, ( IAlert sender, int index ) => {
-							if ( sender.IsSelectPositive )
+							if ( sender.IsSelectClose )
 							{
 								BattleNavigationHelper.ResumeQuestBattle();
 							}
