@@ -2,7 +2,7 @@
 // user's state (the collections that Kept() names) is written to <state folder>/state.json after each
 // request and read back when a server starts on the same folder (Server.Start's stateDir; none: kept in
 // memory only). And each user's currencies (gold, VC, event, battle and reverse coins, Othelloto
-// tickets) and card box limit (max_box_slot), first as the data files give them; the box's card counts
+// tickets), card box limit (max_box_slot) and stamina (Server.Stamina.cs), first as the data files give them; the box's card counts
 // (curr_normal_card, curr_reinforce_card) are those of the cards the user keeps (the box less the cards
 // used or sold).
 using System;
@@ -23,7 +23,7 @@ namespace GameServer
         private const int REINFORCE_CARD_TYPE = 1;
 
         private string mStateFile;
-        // Each user's currencies and box limit ("user currency"), evolution items ("user evoitem_id") and event-shop goods bought ("user goods_id").
+        // Each user's currencies, box limit and stamina ("user currency"; "user first_recovery_time": the stamina's next point), evolution items ("user evoitem_id") and event-shop goods bought ("user goods_id").
         private readonly Dictionary<string, double> mWallets = new Dictionary<string, double>();
         private readonly Dictionary<string, int> mEvoItems = new Dictionary<string, int>();
         private readonly Dictionary<string, int> mGoodsBought = new Dictionary<string, int>();

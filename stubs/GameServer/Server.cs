@@ -23,7 +23,7 @@
 // the battles registered, the colosseum's and the BW teams' friends (Server.Rankings.cs, Server.PvPBattle.cs), a past season's end (Server.Rankings.cs), the quests' stages cleared and opened, the tower
 // floors' friends who cleared them and the tower ranking (Server.Quest.cs), the gacha's bingo boards and the VC balance
 // (Server.Gacha.cs), evolved cards,
-// evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), the news read,
+// evolution items and currencies (Server.State.cs, which keeps the users' state across restarts), stamina (Server.Stamina.cs), the news read,
 // notice settings, stamp sets and login free 10-draws used. GET /assets/<platform>/... is the
 // asset server: the manifest's hash, the manifest (assets/manifest.txt: the sound banks, the BW match's art, the exp bar's particle) and blank bundles;
 // GET /news the news page (common/getnews's news_url, "@server/news"; also /banner/notice, the notice banner's), made from its news items.
@@ -1122,6 +1122,8 @@ namespace GameServer
                         break;
                 }
                 CardBox(path, me, data);
+                string staminaError = Stamina(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
+                if (staminaError != null) { return staminaError; }
                 Gacha(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 string pvpError = PvPBattles(path, me, requestNode != null ? requestNode["data"] : new JSONClass(), data);
                 if (pvpError != null) { return pvpError; }

@@ -135,6 +135,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
                 {
                     StartModel = model;
                     BattleNo = model.BattleNo;
+                    // The stamina the stage took and its recovery, which the home's header shows: the user's data asked again.
+                    UserManager.Instance.RetrieveUserData(null, true);
                     env.SetStageOptions(model.HaveChanceFirstPlayReward, model.IsRetryEnable, model.CanClearCount);
                     if (!string.IsNullOrEmpty(model.BattleBgm) || !string.IsNullOrEmpty(model.WinBgm) || !string.IsNullOrEmpty(model.LoseBgm))
                     {
