@@ -24,7 +24,8 @@ namespace GameServer
             {
                 case "/battle/start":
                     {
-                        int cost = StageStamina(request["stage_id"].Value);
+                        JSONNode stage = Stage(request["stage_id"].Value);
+                        int cost = stage != null ? stage[STAMINA].AsInt : 0;
                         if (cost > left) { return "errors.battlestart.shortstamina"; }
                         // From full, the first point comes back recovery_speed seconds from now.
                         if (left >= user["max_stamina"].AsInt && cost > 0) { mWallets[me + " " + RECOVERY_TIME] = Now() + user["recovery_speed"].AsDouble * 1000; }
@@ -64,23 +65,6 @@ namespace GameServer
             mWallets[me + " " + STAMINA] = stamina;
             mWallets[me + " " + RECOVERY_TIME] = next;
             return (int)stamina;
-        }
-
-        /// <summary>The stamina the stage of that id costs (battle/quest's stages, then battle/vscpu's: the tower's floors), 0 for none.</summary>
-        private int StageStamina(string stageId)
-        {
-            foreach (JSONNode area in DataFile("battle/quest")["area"].Childs)
-            {
-                foreach (JSONNode stage in area["stage"].Childs) { if (stage["stage_id"].Value == stageId) { return stage[STAMINA].AsInt; } }
-            }
-            foreach (JSONNode world in DataFile("battle/vscpu")["event"].Childs)
-            {
-                foreach (JSONNode area in world["area"].Childs)
-                {
-                    foreach (JSONNode stage in area["stage"].Childs) { if (stage["stage_id"].Value == stageId) { return stage[STAMINA].AsInt; } }
-                }
-            }
-            return 0;
         }
     }
 }
