@@ -402,7 +402,7 @@ namespace GameServer
             return schedule;
         }
 
-        /// <summary>A user as a list of users shows one: the user data of member/getuserdata with the user's id and last login.</summary>
+        /// <summary>A user as a list of users shows one: the user data of member/getuserdata with the user's id, last login, battles and wins.</summary>
         private JSONNode UserNode(string user)
         {
             JSONNode data = DataFile("member/getuserdata");
@@ -415,6 +415,7 @@ namespace GameServer
             double login;
             if (user != null && mLastLogins.TryGetValue(user, out login)) { node["last_play_time"] = new JSONData(login); }
             Profile(user, node);
+            BattlesWon(user, node);
             return node;
         }
     }

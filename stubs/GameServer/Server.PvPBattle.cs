@@ -14,7 +14,9 @@
 // (the Relay saw their play sockets close), noplayer_nogame when no move was made, else
 // noplayer_penalty for the one who left first and noplayer_nopenalty for the other. The one who left
 // first registers its result with a penalty, whose cool time ends when the battle's time (15 minutes from
-// its start) is over.
+// its start) is over. Each user's battles and wins (battle_count, battle_won_count: /member/getuserdata's
+// and those of a user answered as an opponent or a friend, Server.CustomBattle.cs's UserNode) are its PvP
+// battles of every kind registered on its side and those it won (quests against the computer not counted).
 using System;
 using System.Collections.Generic;
 using SimpleJSON;
@@ -134,6 +136,21 @@ namespace GameServer
             data["colosseum"] = colosseum;
         }
 
+        /// <summary>Puts the user's battles and wins (battle_count, battle_won_count) over a user node: its PvP battles of every kind registered on its side.</summary>
+        private void BattlesWon(string user, JSONNode node)
+        {
+            int played = 0, won = 0;
+            foreach (PvPBattle battle in mBattles.Values)
+            {
+                string mine;
+                if (user == null || !battle.Results.TryGetValue(user, out mine)) { continue; }
+                played++;
+                won += mine == "win" ? 1 : 0;
+            }
+            node["battle_count"] = new JSONData(played);
+            node["battle_won_count"] = new JSONData(won);
+        }
+
         /// <summary>The PvP battles' paths; gives the error status the server answers instead, or null.</summary>
         private string PvPBattles(string path, string me, JSONNode request, JSONNode data)
         {
@@ -142,6 +159,7 @@ namespace GameServer
             {
                 case "/member/getuserdata":
                     if (battle != null) { data["pvp_battle_no"] = battle.No; }
+                    BattlesWon(me, data);
                     break;
                 case "/pvpbattle/start":
                     {

@@ -17,7 +17,7 @@
 // given, powered up (level, HP and ATK by the exp table and card data), used or sold (gone from the box and decks; the box's
 // card counts are those of the cards kept), favourites and helpers, each day's gold and event-coin gacha draws (gacha/list's today_times),
 // gifts received (receive-all answers what it took), missions (top/info's and mission/list's badges: the rewards still
-// to receive), Othelloto tickets (top/info's too; a spin draws from the current grade's cards), the device-change code, PvP battle numbers and results, BW match teams, the cup result told, custom battle
+// to receive), Othelloto tickets (top/info's too; a spin draws from the current grade's cards), the device-change code, PvP battle numbers and results (each user's battles and wins counted from them), BW match teams, the cup result told, custom battle
 // rooms (Server.CustomBattle.cs: their members, their terms to the report, the room battles counted in their rankings, the prize), the box's cards busy while in one of the user's decks and the box limit raised by
 // /vc/addcardboxslot for the VC item list's price (Server.CardBox.cs), decks and stored decks (Server.StockDeck.cs), friendships (Server.Friends.cs), Lilia's navigation (Server.Lilia.cs), login days and messages given (Server.Home.cs), class match status (Server.ClassMatch.cs), the rankings of each tab, the cup's and BW match's records from
 // the battles registered, the colosseum's and the BW teams' friends (Server.Rankings.cs, Server.PvPBattle.cs), a past season's end (Server.Rankings.cs), the quests' stages cleared and opened, the tower
@@ -1056,6 +1056,7 @@ namespace GameServer
                                 double login;
                                 if (mLastLogins.TryGetValue(entry.Key, out login)) { opponent["last_play_time"] = new JSONData(login); }
                                 Profile(entry.Key, opponent);
+                                BattlesWon(entry.Key, opponent);
                                 found.Add(opponent);
                             }
                             data["opponent"] = found;

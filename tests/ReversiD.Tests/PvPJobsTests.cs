@@ -823,6 +823,84 @@ namespace ReversiD.Tests
             }
         }
 
+        /// <summary>
+        /// A user's wins are its PvP battles won as the server registered them: after a quick match played by two
+        /// devices, the loser's friend application shows the winner with the wins it had when they were matched,
+        /// and the winner's profile (menu, player info) those wins and this one.
+        /// </summary>
+        [Fact]
+        public void Job4_AfterAQuickMatchTheLosersFriendApplicationAndTheWinnersProfileShowItsWins()
+        {
+            Game.StartAtHome();
+            var me = UserManager.Instance.Session.UserId.ToString();
+            var users = new List<string>();
+            Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
+            GameServer.Server.Replied += answered;
+            Func<IList<string>, string[], bool> has = (lines, seq) => Enumerable.Range(0, lines.Count).Any(i => seq.Select((s, j) => i + j < lines.Count && lines[i + j] == s).All(b => b));
+            var other = new OtherDevice(false);
+            try
+            {
+                other.LogIn(90);
+                string theirs = null;
+                Assert.True(Game.RunUntil(() => { lock (users) { theirs = users.LastOrDefault(id => id != me); } return theirs != null; }, 20), "no user data of the other device");
+                var before = new[] { null, "sess-" + theirs }.Select(s => Game.Ask("/member/getuserdata", null, null, s)["data"]).ToArray();
+                var taps = new[] { "VSPlayerButton", "practice_btn", "random_btn", "select_btn" };
+                Game.ClosePopupsUntil("VSPlayerButton");
+                Game.TapThrough(taps);
+                foreach (var name in taps) { other.Tap(name); }
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 60), "no battle:\n" + Game.Texts + "\n" + other.Log);
+                var winner = PlayBothSides(other).Battle.Result == BattleResult.WIN ? 0 : 1;
+                var won = before[winner];
+                var applied = new[] { won["user_name"].Value, won["battle_won_count"].AsInt + "勝" };
+                Func<int, IList<string>> texts = i => i == 0 ? Game.Texts.Split('\n') : other.All;
+
+                // Both tap their results through to the home; the loser answers no to its friend application once it showed the winner's wins.
+                var seen = false;
+                Assert.True(Game.RunUntil(() => {
+                    seen |= has(texts(1 - winner), applied);
+                    var results = new[] { "btn_top", "expHit", "resultHit" };
+                    var tap = (winner == 0 || seen ? new[] { "no_btn" } : new string[0]).Concat(results).FirstOrDefault(Stage.VisibleNames().Contains);
+                    if (tap != null) { Stage.Tap(tap); Game.RunFor(1); }
+                    tap = (winner == 1 || seen ? new[] { "no_btn" } : new string[0]).Concat(results).FirstOrDefault(other.Shows);
+                    if (tap != null) { other.Send("tap " + tap); other.Forget(); }
+                    return !SceneManager.GetSceneByName("BattleMain").IsValid() && Game.Names().Contains("VSPlayerButton") && other.Shows("VSPlayerButton");
+                }, 90), "no friend application showing " + string.Join(" | ", applied) + ", or not home:\n" + string.Join("\n", texts(1 - winner).Reverse().Take(40).Reverse()));
+
+                // The winner's profile (its name, comment and wins) once its user data is asked again: this game left a few
+                // seconds and come back to, the other device started again.
+                var profile = new[] { won["user_name"].Value, won["user_comment"].Value, (won["battle_won_count"].AsInt + 1).ToString() };
+                int asked;
+                lock (users) { asked = users.Count; }
+                if (winner == 0)
+                {
+                    HostLoop.Broadcast("OnApplicationPause", true);
+                    System.Threading.Thread.Sleep(4000);
+                    HostLoop.Broadcast("OnApplicationPause", false);
+                    Assert.True(Game.RunUntil(() => { lock (users) { return users.Count > asked; } }, 20), "no user data asked again");
+                    WaitAndTap("TAB_MENU");
+                    WaitAndTap("MenuCellLabel_UserInfo");
+                }
+                else
+                {
+                    var dataDir = other.DataDir;
+                    other.Dispose();
+                    other = new OtherDevice(false, dataDir);
+                    other.LogIn(90);
+                    other.Tap("TAB_MENU");
+                    other.Tap("MenuCellLabel_UserInfo");
+                }
+                Assert.True(Game.RunUntil(() => has(texts(winner), profile), 20), string.Join(" | ", profile) + ":\n" + string.Join("\n", texts(winner).Reverse().Take(40).Reverse()));
+                if (winner == 0) { WaitAndTap("back_btn"); WaitAndTap("TAB_PVP_BATTLE"); }
+            }
+            finally
+            {
+                GameServer.Server.Replied -= answered;
+                other.Dispose();
+                Game.LeaveBattle();
+                Game.StartAtHome();
+            }
+        }
+
         [Fact]
         public void Job4_QuickMatchPlayedByTwoDevicesEndsWithEachSidesResult()
         {
