@@ -81,15 +81,17 @@ namespace EvdeMex.App.ReversiD.Main.PvP
 
         public void LeavePlay(bool alreadyClosed = false, bool force = false)
         {
-            Play.UnSubscribeAll();
-
             // GameがあったらひとまずはGame側で切断する
+            // The battle takes this connection over: the commands it already holds (the host's
+            // PREPARING and STARTING, which may arrive before this player's main view closes) stay
+            // for it, so nothing is unsubscribed here.
             if (!force && ReadyCompleted)
             {
                 Play.OnDisconnectPlayer = null;
                 return;
             }
 
+            Play.UnSubscribeAll();
             InitPlay(Play.Name, alreadyClosed);
         }
 
