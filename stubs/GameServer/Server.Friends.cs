@@ -7,7 +7,8 @@
 // and /pvpbattle/friend list the asker's friends (a user who has made or deleted none gets the data
 // files' lists as they stand, whose friends stay the user's until deleted; after the last delete the
 // list is empty). /friend/apply also keeps a request to a user of battle/helper's lists (by its user id,
-// answered with its name and rank). An id that no user has gets the status errors.uqid.invalid.
+// answered with its name and rank). An id that no user has gets the status errors.uqid.invalid (but
+// /pvpbattle/opponent asked by user id, as the battle asks for its opponent, gets the file's opponent).
 // Each user is answered in the shape of the path's own data file, with its last login (its last
 // /auth/session); the request list holds only the requests kept. The friendships are kept with the
 // users' state (Server.State.cs).
@@ -45,7 +46,7 @@ namespace GameServer
                     {
                         string other = KnownUser(request["user_uqid"].Value) ?? KnownUser(request["user_id"].Value);
                         if (other != null) { AsUser(data, other, me); }
-                        else if (path == "/friend/confirm") { return "errors.uqid.invalid"; }
+                        else if (request["user_uqid"] != null) { return "errors.uqid.invalid"; }
                     }
                     break;
                 case "/friend/apply":

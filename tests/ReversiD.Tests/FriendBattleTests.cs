@@ -24,8 +24,9 @@ namespace ReversiD.Tests
 {
     // Job 4's friend battle between two devices: this game's player and a second `player` process on
     // the same server stand-in become friends by the friend screens (search by player id, apply, the
-    // other agrees), then this player invites the friend from the friend battle list and the friend
-    // accepts; both enter the same battle. Then the friend may quit the battle: this side's battle ends
+    // other agrees; the practice battle's search by player id lists it, and refuses an id no user has), then
+    // this player invites the friend from the friend battle list and the friend accepts; both enter the
+    // same battle. Then the friend may quit the battle: this side's battle ends
     // once the play server tells its room closed, and the friend started again is led down the branch
     // of /pvpbattle/check's answer (with no move made, this side too sees the no-game result once, then
     // plays on); after a move, this side started again gets the battle decided by the friend's
@@ -237,10 +238,31 @@ namespace ReversiD.Tests
 
                 // This player's friend battle list holds the friend made after those it had; its row invites it.
                 if (!Game.RunUntil(() => Game.Names().Contains("VSPlayerButton"), 5)) { WaitAndTap("TAB_PVP_BATTLE"); }
-                foreach (var name in new[] { "VSPlayerButton", "practice_btn", "friend_btn" })
+                WaitAndTap("VSPlayerButton");
+                WaitAndTap("practice_btn");
+                // The practice battle's search by player id: an id no user has gets the game's alert and lists no
+                // one; the friend's id lists the friend.
+                foreach (var id in new[] { "999999999999", playerId })
                 {
-                    WaitAndTap(name);
+                    WaitAndTap("playerId_btn");
+                    Game.Tap("input_mc");
+                    Assert.True(TouchScreenKeyboard.Shown.active, "no keyboard opened by the player id field");
+                    TouchScreenKeyboard.Shown.text = id;
+                    TouchScreenKeyboard.Shown.status = TouchScreenKeyboard.Status.Done;
+                    TouchScreenKeyboard.Shown.active = false;
+                    Game.RunFor(0.5);
+                    WaitAndTap("search_btn");
+                    Assert.True(Game.RunUntil(() => Game.Names().Contains("OpponentInviteCell") || Game.Names().Contains("AlertButton_LIGHT_BROWN_2"), 20), "no search:\n" + Game.Texts);
+                    Assert.True(Game.Names().Contains("OpponentInviteCell") == (id == playerId), id + ":\n" + Game.Texts + "\n" + string.Join(", ", Game.Names()));
+                    if (id != playerId)
+                    {
+                        Assert.True(Game.Shows(APIStatusInfoTable.GetMessage(APIStatus.ERRORS_UQID_INVALID)), Game.Texts);
+                        WaitAndTap("AlertButton_LIGHT_BROWN_2");
+                    }
+                    else { Assert.Equal(friend, Reply(replies, "/pvpbattle/opponent", r => true)["user_id"].Value); }
+                    WaitAndTap("cancel_btn");
                 }
+                WaitAndTap("friend_btn");
                 var listed = Reply(replies, "/pvpbattle/friend", r => r["opponent"].Childs.Any(o => o["user_id"].Value == friend));
                 Assert.Equal(had.Concat(new[] { friend }), listed["opponent"].Childs.Select(o => o["user_id"].Value));
                 // From the invitation on, this game's frames run in real time as the other device's do
