@@ -26,10 +26,11 @@ namespace EvdeMex.App.ReversiD.Services
         private object lockObj = new object();
         private Dictionary<CommandType, GameCommand> listeningCmd = new Dictionary<CommandType, GameCommand>();
         /// <summary>
-        /// Commands that arrived with no listener, keyed by type; a later arrival of the same type
-        /// overwrites the earlier one.
+        /// Commands that arrived with no listener, keyed by type, each type's in the order they came:
+        /// the opponent may send a later turn's (after a pass, which is not sent) before this side
+        /// has taken the one before.
         /// </summary>
-        private Dictionary<CommandType, SimpleJSON.JSONNode> pendingCmd = new Dictionary<CommandType, SimpleJSON.JSONNode>();
+        private Dictionary<CommandType, Queue<SimpleJSON.JSONNode>> pendingCmd = new Dictionary<CommandType, Queue<SimpleJSON.JSONNode>>();
 
         public PvPPlayConnection(string name = null) : base(string.IsNullOrEmpty(name) ? "PLAY" : name)
         {
@@ -405,10 +406,9 @@ namespace EvdeMex.App.ReversiD.Services
         public void CheckPendingCommandOrListenOneShot(CommandType cmd, Action<SimpleJSON.JSONNode> success, long timeoutSec = int.MaxValue, Action timeout = null)
         {
             // A command that arrived before anyone listened is delivered at once and consumed.
-            if (pendingCmd.ContainsKey(cmd))
+            if (pendingCmd.ContainsKey(cmd) && pendingCmd[cmd].Count > 0)
             {
-                success(pendingCmd[cmd]);
-                pendingCmd.Remove(cmd);
+                success(pendingCmd[cmd].Dequeue());
                 return;
             }
             this.ListenOneShot(cmd, success, timeoutSec, timeout);
@@ -427,10 +427,7 @@ namespace EvdeMex.App.ReversiD.Services
         }
         public void UnSubscribe(CommandType cmd)
         {
-            if (pendingCmd.ContainsKey(cmd))
-            {
-                pendingCmd.Remove(cmd);
-            }
+            // Commands of this type still pending came for a later turn: they stay.
             if (!listeningCmd.ContainsKey(cmd))
             {
                 return;
@@ -630,7 +627,11 @@ namespace EvdeMex.App.ReversiD.Services
                 {
                     return;
                 }
-                this.pendingCmd[cmdType] = content;
+                if (!this.pendingCmd.ContainsKey(cmdType))
+                {
+                    this.pendingCmd[cmdType] = new Queue<SimpleJSON.JSONNode>();
+                }
+                this.pendingCmd[cmdType].Enqueue(content);
                 return;
             }
             var gcmd = this.listeningCmd[cmdType];
