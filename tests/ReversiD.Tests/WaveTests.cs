@@ -25,14 +25,14 @@ namespace ReversiD.Tests
         [Fact]
         public void ATwoWaveStageIsPlayedByTapsIntoItsSecondWaveAgainstItsSecondDeck()
         {
-            // This run's copy of the server's data: each first enemy deck a low HP (each card 5) so the first
-            // wave ends at the player's first put.
+            // This run's copy of the server's data: each first enemy deck a low HP (each card 20) so the first
+            // wave ends at the player's next put after the computer's first has hit the player.
             var deckFile = Path.Combine(Game.DataDir, "battle/enemydeck.txt");
             var decks = File.ReadAllText(deckFile);
             var d = JSON.Parse(decks);
             foreach (JSONNode deck in new[] { d["data"] }.Concat(d["by"]["cases"].Childs).Select(answer => answer["enemy_decks"][0]))
             {
-                foreach (JSONNode card in deck["card"].Childs) { card["hp"].AsInt = 5; card["max_hp"].AsInt = 5; }
+                foreach (JSONNode card in deck["card"].Childs) { card["hp"].AsInt = 20; card["max_hp"].AsInt = 20; }
             }
             File.WriteAllText(deckFile, d.ToString());
             var stages = Game.ServerData("/battle/quest")["area"][0]["stage"];
@@ -59,9 +59,11 @@ namespace ReversiD.Tests
                 var movesInWave = new int[3];
                 var lastTurn = -1;
                 var tries = 0;
+                var endOfFirst = 0;
                 Assert.True(Game.RunUntil(() => {
                     game = QuestBattleTests.CurrentGame() ?? game;
                     if (movesInWave[2] > 0) { return true; }
+                    if (game.Battle.WaveID == 1 && game.Battle.HasResult) { endOfFirst = game.Battle.BattleEndHP_Player; }
                     if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     var key = game.Battle.WaveID * 1000 + game.TurnCount;
@@ -70,6 +72,13 @@ namespace ReversiD.Tests
                     foreach (var card in game.PlayersDeck.BackStage.AllEntries.Where(c => c != null))
                     {
                         Assert.True(PieceInteractionProxy.Instance.GetPieceInstance(card.UqId) != null, "wave " + game.Battle.WaveID + ": no touch area holds the bench card " + card.UqId);
+                    }
+                    // The second wave starts with the HP the player ended the first with, and its HP bar shows it.
+                    if (game.Battle.WaveID == 2 && movesInWave[2] == 0 && tries == 0)
+                    {
+                        Assert.True(endOfFirst > 0 && endOfFirst < game.PlayersDeck.OriginalTotalHP, "the first wave ended at " + endOfFirst + "/" + game.PlayersDeck.OriginalTotalHP);
+                        Assert.Equal(endOfFirst, game.PlayersDeck.CurrentHP);
+                        Assert.Equal(endOfFirst, PlayerUI.Instance.Hpbar.Current);
                     }
                     Assert.True(++tries <= 5, "five touches made no move at wave " + game.Battle.WaveID + " turn " + game.TurnCount);
                     var choice = new PlaceRsvCommand();

@@ -992,6 +992,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             RemoveResultView();
 
             _snapshoot.Mode = SnapShootMode.RECORD;
+            // The wave's GameMaster goes; Reset keeps its player's HP for the next wave's GameStart.
+            _main.Reset();
             
             // The state change must come before the HP bars are destroyed, as the inline note
             // says; keep this order when adding steps.

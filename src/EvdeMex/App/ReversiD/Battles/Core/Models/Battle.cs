@@ -76,12 +76,12 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 
         /// <summary>
         /// A wave after the first keeps the HP the player ended the last one with, unless the
-        /// stage says otherwise; this is that case.
+        /// stage says otherwise; this is that case. A retry of it starts whole, as a resumed retry does.
         /// </summary>
         [JsonIgnore]
         public bool ReqRecoverHP
         {
-            get { return WaveID > 1; }
+            get { return WaveID > 1 && TryCount == 1; }
         }
 
         public void Start(string battleNo, bool isRecovering = false)
