@@ -73,12 +73,13 @@ namespace ReversiD.Tests
                     {
                         Assert.True(PieceInteractionProxy.Instance.GetPieceInstance(card.UqId) != null, "wave " + game.Battle.WaveID + ": no touch area holds the bench card " + card.UqId);
                     }
-                    // The second wave starts with the HP the player ended the first with, and its HP bar shows it.
+                    // The second wave starts with the HP the player ended the first with, and its HP bar on the screen shows it.
                     if (game.Battle.WaveID == 2 && movesInWave[2] == 0 && tries == 0)
                     {
                         Assert.True(endOfFirst > 0 && endOfFirst < game.PlayersDeck.OriginalTotalHP, "the first wave ended at " + endOfFirst + "/" + game.PlayersDeck.OriginalTotalHP);
                         Assert.Equal(endOfFirst, game.PlayersDeck.CurrentHP);
                         Assert.Equal(endOfFirst, PlayerUI.Instance.Hpbar.Current);
+                        Assert.NotNull(PlayerUI.Instance.Hpbar.stage);
                     }
                     Assert.True(++tries <= 5, "five touches made no move at wave " + game.Battle.WaveID + " turn " + game.TurnCount);
                     var choice = new PlaceRsvCommand();

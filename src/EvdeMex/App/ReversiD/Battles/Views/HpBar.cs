@@ -273,6 +273,9 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             }
         }
 
+        /// <summary>
+        /// The wave's marks on the bar go; the bar stays on its side's UI, which the next wave keeps.
+        /// </summary>
         public void Destroy()
         {
             _keepProtections.Clear();
@@ -286,10 +289,6 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             if (_dragonScale != null)
             {
                 _dragonScale.Hide();
-            }
-            if (parent != null)
-            {
-                parent.removeChild(this);
             }
         }
     }
