@@ -81,7 +81,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             {
                 bar.scaleX = Rate;
             }
-            var label = _asset.getChildByName("hp") as TextField;
+            var label = _asset.getChildByName<TextField>("hp");
             if (label != null)
             {
                 label.text = Current.ToString();
