@@ -24,7 +24,8 @@ namespace ReversiD.Tests
 {
     // Job 4's friend battle between two devices: this game's player and a second `player` process on
     // the same server stand-in become friends by the friend screens (search by player id, apply, the
-    // other agrees; the practice battle's search by player id lists it, and refuses an id no user has), then
+    // other agrees; the practice battle's search by player id lists it, and in the first test refuses an
+    // id no user has), then
     // this player invites the friend from the friend battle list and the friend accepts; both enter the
     // same battle. Then the friend may quit the battle: this side's battle ends
     // once the play server tells its room closed, and the friend started again is led down the branch
@@ -240,9 +241,9 @@ namespace ReversiD.Tests
                 if (!Game.RunUntil(() => Game.Names().Contains("VSPlayerButton"), 5)) { WaitAndTap("TAB_PVP_BATTLE"); }
                 WaitAndTap("VSPlayerButton");
                 WaitAndTap("practice_btn");
-                // The practice battle's search by player id: an id no user has gets the game's alert and lists no
-                // one; the friend's id lists the friend.
-                foreach (var id in new[] { "999999999999", playerId })
+                // The practice battle's search by player id: the friend's id lists the friend; in the first test
+                // (no then) an id no user has first gets the game's alert and lists no one.
+                foreach (var id in then == null ? new[] { "999999999999", playerId } : new[] { playerId })
                 {
                     WaitAndTap("playerId_btn");
                     Game.Tap("input_mc");
