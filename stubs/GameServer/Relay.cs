@@ -1,5 +1,7 @@
 // Stand-in for the game's PvP socket servers (not the real servers' code): a WebSocket server on
-// 127.0.0.1 (the WebSocketSharp-netstandard package's WebSocketServer) with two services, /play
+// 127.0.0.1 (.NET's HttpListener: WebSocketSharp's WebSocketServer, on .NET, drops a connection whose first
+// message, the client's auth, comes in before its accept is done, as it may on a loaded machine: its open()
+// hands that message to a delegate's BeginInvoke, which .NET does not have) with two services, /play
 // (rooms: auth, ping, create, enter, game, leave, as Services/PvPPlayConnection sends them; a game
 // command OPPONENT_LIVE_STATUS is answered, not relayed: an error while the rival is offline, the room
 // told closed once the rival has been gone LEFT_SECONDS) and
@@ -10,11 +12,13 @@
 // member of the room.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
 using EvdeMex.App.ReversiD.Services;
 using SimpleJSON;
-using WebSocketSharp;
-using WebSocketSharp.Server;
 
 namespace GameServer
 {
@@ -27,10 +31,11 @@ namespace GameServer
             public string Client;
         }
 
-        private class Member : WebSocketBehavior
+        private class Member
         {
             private readonly Relay mRelay;
             private readonly bool mLive;
+            private WebSocket mSocket;
             public string UserId { get; private set; }
 
             public Member(Relay relay, bool live)
@@ -44,14 +49,15 @@ namespace GameServer
                 var envelope = new JSONClass();
                 envelope["success"].AsBool = true;
                 envelope["data"] = data;
-                try { Send(AES.EncryptStringToBytes(Key(), envelope.ToString())); }
+                var text = Encoding.UTF8.GetBytes(AES.EncryptStringToBytes(Key(), envelope.ToString()));
+                try { mSocket.SendAsync(new ArraySegment<byte>(text), WebSocketMessageType.Text, true, CancellationToken.None).Wait(); }
                 catch (Exception) { }
             }
 
-            protected override void OnMessage(MessageEventArgs e)
+            private void OnMessage(string data)
             {
                 JSONNode message;
-                try { message = JSON.Parse(AES.DecryptStringFromBytes(Key(), e.Data)); }
+                try { message = JSON.Parse(AES.DecryptStringFromBytes(Key(), data)); }
                 catch (Exception ex)
                 {
                     Console.Error.WriteLine("[GameServer] PvP: unreadable message: " + ex.Message);
@@ -64,8 +70,32 @@ namespace GameServer
                 }
             }
 
-            protected override void OnClose(CloseEventArgs e)
+            /// <summary>Accepts the socket and reads its messages one after another until it closes.</summary>
+            public void Run(HttpListenerContext context)
             {
+                var buffer = new byte[4096];
+                var text = new MemoryStream();
+                try
+                {
+                    mSocket = context.AcceptWebSocketAsync(null).Result.WebSocket;
+                    while (true)
+                    {
+                        var got = mSocket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+                        if (got.MessageType == WebSocketMessageType.Close)
+                        {
+                            // Under the relay's lock, as Post sends: a socket takes one send at a time.
+                            lock (mRelay) { mSocket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None).Wait(); }
+                            break;
+                        }
+                        text.Write(buffer, 0, got.Count);
+                        if (got.EndOfMessage)
+                        {
+                            OnMessage(Encoding.UTF8.GetString(text.ToArray()));
+                            text.SetLength(0);
+                        }
+                    }
+                }
+                catch (Exception) { }
                 lock (mRelay)
                 {
                     mRelay.Closed(this, mLive);
@@ -73,7 +103,7 @@ namespace GameServer
             }
         }
 
-        private readonly WebSocketServer mServer;
+        private readonly HttpListener mListener;
         private readonly Dictionary<string, Member> mPlay = new Dictionary<string, Member>();
         private readonly Dictionary<string, Member> mLive = new Dictionary<string, Member>();
         private readonly Dictionary<string, Room> mRooms = new Dictionary<string, Room>();
@@ -92,10 +122,22 @@ namespace GameServer
         private Relay(int port)
         {
             Port = port;
-            mServer = new WebSocketServer(IPAddress.Loopback, port);
-            mServer.AddWebSocketService<Member>("/play", () => new Member(this, false));
-            mServer.AddWebSocketService<Member>("/live", () => new Member(this, true));
-            mServer.Start();
+            mListener = new HttpListener();
+            mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            mListener.Start();
+            new Thread(Accept) { IsBackground = true, Name = "GameServer PvP" }.Start();
+        }
+
+        private void Accept()
+        {
+            while (mListener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = mListener.GetContext(); }
+                catch (Exception) { return; }
+                var member = new Member(this, context.Request.Url.AbsolutePath == "/live");
+                new Thread(() => member.Run(context)) { IsBackground = true, Name = "GameServer PvP" }.Start();
+            }
         }
 
         /// <summary>Starts the socket servers on 127.0.0.1:PORT (0: a free port). Dispose() stops them.</summary>
@@ -106,7 +148,7 @@ namespace GameServer
 
         public void Dispose()
         {
-            try { mServer.Stop(); } catch (Exception) { }
+            try { mListener.Stop(); mListener.Close(); } catch (Exception) { }
         }
 
         /// <summary>The members who left the room by closing their play socket, the first first.</summary>
