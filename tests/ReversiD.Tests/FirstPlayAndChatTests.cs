@@ -160,10 +160,10 @@ namespace ReversiD.Tests
                 Assert.True(Game.RunUntil(() => answered, 15), "no user data");
                 Assert.Equal(FirstPlayStatus.TRIBE_TEST, FirstPlayHelper.Status);
 
-                // The tribe test (questions skipped), a tribe chosen and confirmed: its end is
-                // recorded with the first deck the server gives, and the how-to battle starts with
-                // that deck.
-                foreach (var name in new[] { "start_btn", "skip_btn", "g713", "ok_btn", "是" })
+                // The tribe test (questions skipped), a tribe chosen (the dragon, whose cards cost most)
+                // and confirmed: its end is recorded with the first deck the server gives, and the
+                // how-to battle starts with that deck.
+                foreach (var name in new[] { "start_btn", "skip_btn", "d717", "ok_btn", "是" })
                 {
                     Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains(name) || Game.Shows(name), 60), "no " + name + ": " + string.Join(", ", Stage.VisibleNames()));
                     Game.Tap(name);
@@ -173,7 +173,7 @@ namespace ReversiD.Tests
                 var firstDeck = replies.Last(r => r.Key == "/member/firstplaylog" && r.Value["card"].Count > 0).Value["card"];
                 Assert.Equal(firstDeck.Childs.Select(c => c["card_uqid"].Value).OrderBy(id => id).ToArray(), game.PlayersDeck.AllCards.Select(c => c.UqId).OrderBy(id => id).ToArray());
                 // Its lesson set up (BattleScenario): the leader is the character chosen, the enemy's HP the lesson's.
-                Assert.Equal("g713", game.PlayersDeck.Leader.Id);
+                Assert.Equal("d717", game.PlayersDeck.Leader.Id);
                 Assert.Equal(1000, game.OpponentsDeck.TotalHP);
                 Assert.Empty(game.PlayersDeck.BackStage.AllEntries.Select(c => c.UqId).Intersect(game.PlayersDeck.RestCards.Select(c => c.UqId)));
 
@@ -240,6 +240,10 @@ namespace ReversiD.Tests
                 for (int i = 0; i < 4 && Stage.VisibleNames().Contains("hand_mc"); i++) { Game.Tap("BlackRectangle"); }
                 Assert.True(Game.RunUntil(() => !TutorialHelper.RequiredDeckLeader && !Stage.VisibleNames().Contains("hand_mc"), 20), "the deck tutorial's end was not recorded");
                 Assert.Equal('1', replies.Last(r => r.Key == "/member/tutorialprogress").Value["tutorial_status"].Value[(int)TutorialStatusBit.DECK_LEADER - 1]);
+                // The first deck, deck 1 as the list shows it, is within its cost: usable for a battle.
+                var deckOf = typeof(DeckView).GetField("mDeck", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                var deck1 = Shown<DeckView>().Select(v => deckOf.GetValue(v) as CardDeckModel).First(d => d != null && d.No == 1);
+                Assert.True(deck1.Usable(), string.Join(", ", deck1.GetIncompleteReasons()) + ": cost " + deck1.GetCostTotal() + " of " + deck1.GetMaxCost());
 
                 // Each step, in order, recorded by the request that ended the one before.
                 var steps = new System.Collections.Generic.List<string>();
