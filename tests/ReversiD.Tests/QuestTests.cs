@@ -338,7 +338,8 @@ namespace ReversiD.Tests
 
         /// <summary>
         /// Job 3's reward: a quest cleared by taps pays its stage's own reward (its "reward" in battle/quest), which
-        /// the result screen names and /battle/regist adds to the kept gold the header shows; a quest lost pays nothing.
+        /// the result screen names and /battle/regist adds to the kept gold the header shows; a quest lost pays nothing,
+        /// and its retry, paid with VC, plays the wave again.
         /// </summary>
         [Fact]
         public void AQuestClearedPaysItsStagesRewardAndALostOneNothing()
@@ -363,8 +364,23 @@ namespace ReversiD.Tests
                 Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
                 Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && QuestBattleTests.CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
                 var lastTurn = -1;
+                var retried = button != "btn_giveup";
                 Assert.True(Game.RunUntil(() => {
                     var game = QuestBattleTests.CurrentGame();
+                    if (!retried && Stage.VisibleNames().Contains("btn_retry"))
+                    {
+                        // The lost quest's retry: the continue item's confirm (its price, the VC held), whose 是 pays 5 VC and plays the wave again.
+                        var vc = Game.Ask("/member/getuserdata")["data"]["vc"].AsInt;
+                        Assert.True(Game.RunUntil(() => { Stage.Tap("btn_retry"); Game.RunFor(1); return Game.Shows("確定使用5個星石再次挑戰嗎？"); }, 20), "no continue confirm:\n" + Game.Texts);
+                        Assert.Contains("(目前持有數：" + vc + "個)", Game.Texts);
+                        Game.Tap("AlertButton_DARK_BROWN_2");
+                        Assert.True(Game.RunUntil(() => Game.Shows("再次進行對戰。"), 10), "no retry:\n" + Game.Texts);
+                        Game.Tap("AlertButton_LIGHT_BROWN_2");
+                        Assert.Equal(vc - 5, Game.Ask("/member/getuserdata")["data"]["vc"].AsInt);
+                        Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains(button), 20), "the result screen stays:\n" + Game.Texts);
+                        retried = true;
+                        lastTurn = -1;
+                    }
                     if (Stage.VisibleNames().Contains(button)) { return true; }
                     var turn = BattleState.CurrentState as PlayersTurnState;
                     if (game == null || turn == null || !turn.EnableInteraction || game.TurnCount == lastTurn) { return false; }

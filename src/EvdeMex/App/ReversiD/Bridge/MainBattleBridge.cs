@@ -791,14 +791,14 @@ namespace EvdeMex.App.ReversiD.Bridge
         }
 
         /// <summary>
-        /// No continue item can be used from here: the player is told so and callback gets false.
+        /// Buys the continue item (VCItemId.CONTINUEGAME) on the battle's stage: onRetry runs once it is
+        /// paid, before the done alert; callback gets whether it was (false on 否 or any failure).
         /// </summary>
         public static void UseContinueGameItem(Stage stage, Action<bool> callback, Action onRetry)
         {
-            Alert.Create(DialogLayer, null, "沒有可以使用的道具。", (a, i) =>
-            {
-                if (callback != null) callback(false);
-            });
+            UseVCItemController controller = null;
+            controller = new UseVCItemController(stage);
+            controller.StartUseItem(null, VCItemId.CONTINUEGAME, isSuccess => { controller.Destroy(); callback(isSuccess); }, onRetry);
         }
 
         /// <summary>
