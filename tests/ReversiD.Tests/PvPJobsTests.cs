@@ -119,6 +119,15 @@ namespace ReversiD.Tests
             Assert.Equal(3, received["col"].AsInt);
             Assert.Equal(5, received["row"].AsInt);
             Assert.Equal("u007", received["uqid"].Value);
+            // Moves sent and done before the next frame, then the leave (no ping after it): the leave's own send is
+            // reported (a flag the sends shared told two sends done between frames as one: a battle's end waited forever).
+            var left = false;
+            host.StopHeartBeat();
+            for (var i = 0; i < 10; i++) { host.Game(CommandType.PLACED_PIECE, move, () => { }); }
+            System.Threading.Thread.Sleep(500);
+            Game.RunFor(0.1);
+            host.Leave(() => left = true);
+            Assert.True(Game.RunUntil(() => left, 10), "the leave's send was never reported");
             host.Destroy();
             guest.Destroy();
         }

@@ -15,8 +15,6 @@ public abstract class PvPConnection
 
     private static readonly string PlayServerKey = Environment.GetEnvironmentVariable("REVERSID_AES_KEY") ?? "YOUR_PLAY_SERVER_KEY";
 
-    private volatile bool isSendSucceed = false;
-
     private volatile bool haserror;
 
     protected PvPConnection(string name)
@@ -281,27 +279,31 @@ public abstract class PvPConnection
 
         this.errorCallBack = error;
         var sending = _webSocket;
-        System.Threading.Tasks.Task.Run(() => sending.Send(encData)).ContinueWith(task =>
+        var sent = System.Threading.Tasks.Task.Run(() => sending.Send(encData));
+        sent.ContinueWith(task =>
         {
-            this.isSendSucceed = !task.IsFaulted;
             this.haserror = task.IsFaulted;
         });
 
         if (success != null)
         {
-            UnityUtils.StartCoroutine(this.SyncCallSuccessCallback(success));
+            UnityUtils.StartCoroutine(this.SyncCallSuccessCallback(sent, success));
         }
     }
 
-    private IEnumerator SyncCallSuccessCallback(System.Action success)
+    // Waits for this send's own task: a flag that every send set and each waiter reset lost a send when two
+    // completed before the next frame, and a waiter left so took the next send's (the battle's leave waited forever).
+    private IEnumerator SyncCallSuccessCallback(System.Threading.Tasks.Task sent, System.Action success)
     {
-        while(!isSendSucceed)
+        while(!sent.IsCompleted)
         {
             yield return null;
         }
 
-        this.isSendSucceed = false;
-        success();
+        if (!sent.IsFaulted)
+        {
+            success();
+        }
     }
 
     protected virtual void OnDisconnectMessage()
