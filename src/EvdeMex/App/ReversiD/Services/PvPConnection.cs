@@ -291,8 +291,7 @@ public abstract class PvPConnection
         }
     }
 
-    // Waits for this send's own task: a flag that every send set and each waiter reset lost a send when two
-    // completed before the next frame, and a waiter left so took the next send's (the battle's leave waited forever).
+    // Waits for this send's own task, so each waiter reports its own send however many complete in one frame.
     private IEnumerator SyncCallSuccessCallback(System.Threading.Tasks.Task sent, System.Action success)
     {
         while(!sent.IsCompleted)
