@@ -153,7 +153,7 @@ namespace EvdeMex.App.ReversiD
 		/// <summary>
 		/// The alert layer in the Main scene, the overlay camera's stage elsewhere.
 		/// </summary>
-		private static DisplayObjectContainer AlertContainer
+		public static DisplayObjectContainer AlertContainer
 		{
 			get { return (MainScene.Instance != null) ? CameraHelper.AlertLayer : (DisplayObjectContainer)MovieClipOverlayCameraBehaviour.instance.stage; }
 		}

@@ -16,7 +16,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models
     public class QuestState : BattleState
     {
         /// <summary>
-        /// The opponent's HP to start with when the wave is tried again (0: full).
+        /// The opponent's HP to start with when the wave is tried again (0: full); a retry resumed from its
+        /// snapshot takes it from there.
         /// </summary>
         public static int OpponentHP { get; set; }
 
@@ -38,6 +39,11 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             _gameMaster = _main.GameMaster;
             QuestEntry.ApplyBattleNo(_gameMaster.Battle);
 
+            // A retry resumed after a restart: the HP the opponent had when the wave was lost is in its snapshot.
+            if (IsRecovering && _snapshoot.IsRetryWithComsumedStartDust)
+            {
+                OpponentHP = _snapshoot.GameMaster.OpponentsDeck.CurrentHP;
+            }
             if (OpponentHP > 0)
             {
                 _gameMaster.OpponentsDeck.CurrentHP = OpponentHP;
