@@ -60,7 +60,7 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
                     }
                 }
                     );
-                alert.ShowAt(ApplicationMain.AlertContainer, "sfx_sys005");
+                alert.ShowAt(ApplicationMain.AlertContainer.stage, "sfx_sys005");
                 cancel("遊客需要綁定才能購買。");
                 return;
 
