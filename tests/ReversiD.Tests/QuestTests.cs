@@ -13,6 +13,7 @@ using EvdeMex.App.ReversiD;
 using EvdeMex.App.ReversiD.Battles.Environment;
 using EvdeMex.App.ReversiD.Common.Essentials;
 using EvdeMex.App.ReversiD.Battles.Models;
+using EvdeMex.App.ReversiD.Main.Models;
 using pumpkin.display;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -339,7 +340,9 @@ namespace ReversiD.Tests
         /// <summary>
         /// Job 3's reward: a quest cleared by taps pays its stage's own reward (its "reward" in battle/quest), which
         /// the result screen names and /battle/regist adds to the kept gold the header shows; a quest lost pays nothing,
-        /// and its retry, paid with VC, plays the wave again.
+        /// and its retry, paid with VC, plays the wave again. With too little VC, the retry's 購買 opens the purchase
+        /// list, whose product shows the guest's refusal in the battle, and the list's close goes back to the LOSE view,
+        /// VC unchanged. A paid retry quit before its first move and resumed keeps the computer's HP of the loss.
         /// </summary>
         [Fact]
         public void AQuestClearedPaysItsStagesRewardAndALostOneNothing()
@@ -359,6 +362,21 @@ namespace ReversiD.Tests
                 File.WriteAllText(deckFile, d.ToString());
             };
             Func<int> gold = () => Game.Ask("/member/getuserdata")["data"]["gold"].AsInt;
+            // What a restart clears: the retry's opponent HP, the resume question's choice made before (ConfirmRecoveryBattle's).
+            Action restart = () => {
+                QuestState.OpponentHP = 0;
+                foreach (var field in new[] { "_determined", "_reconfirm" }) { typeof(ConfirmRecoveryBattle).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false); }
+            };
+            // The server's kept VC set (as if spent elsewhere), and the game's user data read again.
+            int? vcHad = null;
+            Action<int> setVC = n => {
+                var server = typeof(GameServer.Server);
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                lock (server.GetField("mUsers", flags).GetValue(Game.Server)) { ((Dictionary<string, double>)server.GetField("mWallets", flags).GetValue(Game.Server))[UserManager.Instance.User.UserId + " vc"] = n; }
+                var read = false;
+                UserManager.Instance.RetrieveUserData(error => read = true, true);
+                Assert.True(Game.RunUntil(() => read, 15), "no user data");
+            };
             // 草原 entered and played by taps (the game's AI's puts) to its result screen (its texts), left by that button to Main.
             Func<string, string> play = button => {
                 Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
@@ -371,13 +389,47 @@ namespace ReversiD.Tests
                     {
                         // The lost quest's retry: the continue item's confirm (its price, the VC held), whose 是 pays 5 VC and plays the wave again.
                         var vc = Game.Ask("/member/getuserdata")["data"]["vc"].AsInt;
-                        Assert.True(Game.RunUntil(() => { Stage.Tap("btn_retry"); Game.RunFor(1); return Game.Shows("確定使用5個星石再次挑戰嗎？"); }, 20), "no continue confirm:\n" + Game.Texts);
-                        Assert.Contains("(目前持有數：" + vc + "個)", Game.Texts);
-                        Game.Tap("AlertButton_DARK_BROWN_2");
+                        var hp = game.OpponentsDeck.CurrentHP;
+                        Assert.InRange(hp, 1, game.OpponentsDeck.TotalHP - 1);
+                        Action confirm = () => {
+                            Assert.True(Game.RunUntil(() => { Stage.Tap("btn_retry"); Game.RunFor(1); return Game.Shows("確定使用5個星石再次挑戰嗎？"); }, 20), "no continue confirm:\n" + Game.Texts);
+                            Assert.Contains("(目前持有數：" + UserManager.Instance.User.VC + "個)", Game.Texts);
+                            Game.Tap("AlertButton_DARK_BROWN_2");
+                        };
+                        // With no VC: 購買 opens the purchase list, whose product shows the guest's refusal; 取消, the list's close: the LOSE view.
+                        vcHad = vc;
+                        setVC(0);
+                        confirm();
+                        Assert.True(Game.RunUntil(() => Game.Shows("不足5個星石。\n要前往購買嗎？"), 10), "no short VC:\n" + Game.Texts);
+                        Game.Tap("購買");
+                        Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("purchase_btn"), 10), "no purchase list:\n" + Game.Texts);
+                        Game.Tap("purchase_btn");
+                        Assert.True(Game.RunUntil(() => Game.Shows("遊客需要綁定才能購買\n是否立即綁定？"), 10), "no guest's refusal:\n" + Game.Texts);
+                        Game.Tap("取消");
+                        Game.Tap("close_btn");
+                        Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains("purchase_btn") && !Game.Shows("是否立即綁定") && Stage.VisibleNames().Contains("btn_retry"), 10), "not back on the LOSE view:\n" + Game.Texts);
+                        Assert.Equal(0, Game.Ask("/member/getuserdata")["data"]["vc"].AsInt);
+                        setVC(vc);
+                        vcHad = null;
+                        confirm();
                         Assert.True(Game.RunUntil(() => Game.Shows("再次進行對戰。"), 10), "no retry:\n" + Game.Texts);
                         Game.Tap("AlertButton_LIGHT_BROWN_2");
                         Assert.Equal(vc - 5, Game.Ask("/member/getuserdata")["data"]["vc"].AsInt);
                         Assert.True(Game.RunUntil(() => !Stage.VisibleNames().Contains(button), 20), "the result screen stays:\n" + Game.Texts);
+                        // Quit before the retried wave's first move (its snapshot kept, the statics cleared), then resumed.
+                        Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no retried wave:\n" + Game.Texts);
+                        var left = BattleState.CurrentState;
+                        ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                        restart();
+                        Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 30), "no home:\n" + Game.Texts);
+                        Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell");
+                        Assert.True(Game.RunUntil(() => Game.Shows("由於存在前次中斷對戰"), 20), "no interrupted battle's alert:\n" + Game.Texts);
+                        Game.Tap("AlertButton_LIGHT_BROWN_2");
+                        Assert.True(Game.RunUntil(() => Game.Shows("是否繼續對戰"), 60), "no resume question:\n" + Game.Texts);
+                        Game.Tap("是");
+                        Assert.True(Game.RunUntil(() => BattleState.CurrentState != left && (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no resumed retry:\n" + Game.Texts);
+                        // The computer's HP is the one it had when the quest was lost (not full).
+                        Assert.Equal(hp, QuestBattleTests.CurrentGame().OpponentsDeck.CurrentHP);
                         retried = true;
                         lastTurn = -1;
                     }
@@ -392,7 +444,7 @@ namespace ReversiD.Tests
                     Game.RunFor(0.5);
                     if (!turn.EnableInteraction) { lastTurn = game.TurnCount; }
                     return false;
-                }, 90), "no result screen:\n" + Game.Texts);
+                }, 180), "no result screen:\n" + Game.Texts);
                 var shown = Game.Texts;
                 Assert.True(Game.RunUntil(() => {
                     Stage.Tap(button);
@@ -425,6 +477,9 @@ namespace ReversiD.Tests
             {
                 File.WriteAllText(questFile, quest);
                 File.WriteAllText(deckFile, decks);
+                if (vcHad != null) { setVC(vcHad.Value); }
+                BattleSnapShoot.DeleteQuestSnapShoot();
+                restart();
                 EvdeMex.App.ReversiD.Caches.APICacheTable.Unset(EvdeMex.App.ReversiD.Caches.QuestAPICache.KEY);
                 GoHome();
             }
