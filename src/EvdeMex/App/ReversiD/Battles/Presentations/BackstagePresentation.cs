@@ -51,11 +51,13 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
             // The last submitted card has already left the bench, so it is filtered out here and
             // no piece is rebuilt for it.
             List<IBattleCard> entries_player = bs_player.AllEntries.Where(card => card != bs_player.LastSubmit).ToList();
-            PlayerBS.RecoveryBackStagePieces(gameMaster.Battle, gameMaster.PlayersRegion, entries_player, gameMaster.SummonsRegistory);
+            // A bench never modified (no card put from it yet: a retried wave's, or the side yet to play its first turn)
+            // is laid out whole by its side's next draw (UpdateBackstage), so it is not rebuilt here too.
+            if (bs_player.IsModified) PlayerBS.RecoveryBackStagePieces(gameMaster.Battle, gameMaster.PlayersRegion, entries_player, gameMaster.SummonsRegistory);
 
             IBackStage bs_opponent     = gameMaster.OpponentsDeck.BackStage;
             List<IBattleCard> entries_opponent = bs_opponent.AllEntries.Where(card => card != bs_opponent.LastSubmit).ToList();
-            EnemyBS.RecoveryBackStagePieces(gameMaster.Battle, gameMaster.OpponentsRegion, entries_opponent, gameMaster.SummonsRegistory);
+            if (bs_opponent.IsModified) EnemyBS.RecoveryBackStagePieces(gameMaster.Battle, gameMaster.OpponentsRegion, entries_opponent, gameMaster.SummonsRegistory);
         }
 
         private readonly IBackStage _backStage;
