@@ -342,7 +342,8 @@ namespace ReversiD.Tests
         /// the result screen names and /battle/regist adds to the kept gold the header shows; a quest lost pays nothing,
         /// and its retry, paid with VC, plays the wave again. With too little VC, the retry's 購買 opens the purchase
         /// list, whose product shows the guest's refusal in the battle, and the list's close goes back to the LOSE view,
-        /// VC unchanged. A paid retry quit before its first move and resumed keeps the computer's HP of the loss.
+        /// VC unchanged. A paid retry quit before its first move and resumed keeps the computer's HP of the loss, its
+        /// bench laid out once.
         /// </summary>
         [Fact]
         public void AQuestClearedPaysItsStagesRewardAndALostOneNothing()
@@ -430,6 +431,8 @@ namespace ReversiD.Tests
                         Assert.True(Game.RunUntil(() => BattleState.CurrentState != left && (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no resumed retry:\n" + Game.Texts);
                         // The computer's HP is the one it had when the quest was lost (not full).
                         Assert.Equal(hp, QuestBattleTests.CurrentGame().OpponentsDeck.CurrentHP);
+                        // Its bench laid out once (its first draw's four pieces).
+                        Assert.Equal(4, ((PlayerUI)PlayerUI.Instance).BackStagePieces.Count);
                         retried = true;
                         lastTurn = -1;
                     }
