@@ -420,13 +420,8 @@ namespace ReversiD.Tests
                         // Quit before the retried wave's first move (its snapshot kept, the statics cleared), then resumed.
                         Assert.True(Game.RunUntil(() => (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no retried wave:\n" + Game.Texts);
                         var left = BattleState.CurrentState;
-                        ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
                         restart();
-                        Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 30), "no home:\n" + Game.Texts);
-                        Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell");
-                        Assert.True(Game.RunUntil(() => Game.Shows("由於存在前次中斷對戰"), 20), "no interrupted battle's alert:\n" + Game.Texts);
-                        Game.Tap("AlertButton_LIGHT_BROWN_2");
-                        Assert.True(Game.RunUntil(() => Game.Shows("是否繼續對戰"), 60), "no resume question:\n" + Game.Texts);
+                        LeaveToTheResumeQuestion();
                         Game.Tap("是");
                         Assert.True(Game.RunUntil(() => BattleState.CurrentState != left && (BattleState.CurrentState as PlayersTurnState)?.EnableInteraction == true, 60), "no resumed retry:\n" + Game.Texts);
                         // The computer's HP is the one it had when the quest was lost (not full).
@@ -516,12 +511,7 @@ namespace ReversiD.Tests
                 Assert.True(BattleRecovery.IsRequiredRecoveryQuest, "no snapshot of the quest");
 
                 // Left with its snapshot, as a quit leaves it.
-                ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
-                Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 30), "no home:\n" + Game.Texts);
-                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell");
-                Assert.True(Game.RunUntil(() => Game.Shows("由於存在前次中斷對戰"), 20), "no interrupted battle's alert:\n" + Game.Texts);
-                Game.Tap("AlertButton_LIGHT_BROWN_2");
-                Assert.True(Game.RunUntil(() => Game.Shows("是否繼續對戰"), 60), "no resume question:\n" + Game.Texts);
+                LeaveToTheResumeQuestion();
                 Game.Tap("否");
                 Assert.True(Game.RunUntil(() => Game.Shows("是否確定放棄對戰"), 20), "no drop's confirmation:\n" + Game.Texts);
                 Game.Tap("放棄");
@@ -534,6 +524,20 @@ namespace ReversiD.Tests
                 GoHome();
             }
             Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
+        }
+
+        /// <summary>
+        /// Leaves the battle with its snapshot, as a quit leaves it, and taps the quest's stage again: the interrupted
+        /// battle's alert, whose OK leads to the resume question.
+        /// </summary>
+        private static void LeaveToTheResumeQuestion()
+        {
+            ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+            Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 30), "no home:\n" + Game.Texts);
+            Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell");
+            Assert.True(Game.RunUntil(() => Game.Shows("由於存在前次中斷對戰"), 20), "no interrupted battle's alert:\n" + Game.Texts);
+            Game.Tap("AlertButton_LIGHT_BROWN_2");
+            Assert.True(Game.RunUntil(() => Game.Shows("是否繼續對戰"), 60), "no resume question:\n" + Game.Texts);
         }
 
         /// <summary>

@@ -41,8 +41,8 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
         }
 
         /// <summary>
-        /// Rebuilds both benches from the deck state; does nothing unless Initialize has created
-        /// both presentations.
+        /// Rebuilds each bench played from (a bench never modified is laid out whole by its side's
+        /// next draw) from the deck state; does nothing unless Initialize has created both presentations.
         /// </summary>
         public static void Recovery(GameMaster gameMaster) {
             if (PlayerBS == null || EnemyBS == null) return;
@@ -51,8 +51,6 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
             // The last submitted card has already left the bench, so it is filtered out here and
             // no piece is rebuilt for it.
             List<IBattleCard> entries_player = bs_player.AllEntries.Where(card => card != bs_player.LastSubmit).ToList();
-            // A bench never modified (no card put from it yet: a retried wave's, or the side yet to play its first turn)
-            // is laid out whole by its side's next draw (UpdateBackstage), so it is not rebuilt here too.
             if (bs_player.IsModified) PlayerBS.RecoveryBackStagePieces(gameMaster.Battle, gameMaster.PlayersRegion, entries_player, gameMaster.SummonsRegistory);
 
             IBackStage bs_opponent     = gameMaster.OpponentsDeck.BackStage;
