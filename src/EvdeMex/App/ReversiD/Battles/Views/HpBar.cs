@@ -168,6 +168,11 @@ namespace EvdeMex.App.ReversiD.Battles.Views
                     Current = Mathf.RoundToInt(Mathf.Lerp(from, 0, t));
                     Refresh();
                 })
+                .OnComplete(() =>
+                {
+                    Current = 0;
+                    Refresh();
+                })
                 .ToRoutine();
         }
 
