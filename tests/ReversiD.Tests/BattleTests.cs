@@ -264,5 +264,53 @@ namespace ReversiD.Tests
             Game.ClosePopupsUntil("VSCPUButton");
             Assert.True(Game.RunUntil(() => Game.Names().Contains("VSCPUButton"), 20), "not back home:\n" + string.Join(", ", Game.Names()));
         }
+
+        /// <summary>
+        /// 草原 lost by taps to a wipe-out (job03's cells; the computer's colour fills the board at T23): the LOSE
+        /// view shows the player's HP bar run down to 0 (BattleEndState's ExtraHPAnimation), not its HP/1024.
+        /// </summary>
+        [Fact]
+        public void AQuestLostByAWipeOutRunsThePlayersHPBarDownToZero()
+        {
+            int[] worst = { 8, 6, 13, 28, 2, 10, 4, 18, 16, 22 };
+            Game.StartAtHome();
+            BattleSnapShoot.DeleteQuestSnapShoot();
+            Game.ClosePopupsUntil("VSCPUButton");
+            try
+            {
+                Game.TapThrough("VSCPUButton", "quest_btn", "QuestCell", "QuestStageCell", "DeckSelectButton", "btn_mc");
+                Assert.True(Game.RunUntil(() => SceneManager.GetSceneByName("BattleMain").IsValid() && CurrentGame() != null, 30), "no battle:\n" + Game.Texts);
+                var game = CurrentGame();
+                Assert.True(Game.RunUntil(() => {
+                    if (Stage.VisibleNames().Contains("btn_retry")) { return true; }
+                    if (Stage.VisibleNames().Contains("AlertButton_LIGHT_BROWN_2")) { Stage.Tap("AlertButton_LIGHT_BROWN_2"); Game.RunFor(0.5); return false; }
+                    var turn = BattleState.CurrentState as PlayersTurnState;
+                    if (turn == null || !turn.EnableInteraction) { return false; }
+                    var cells = game.Board.PuttableCells(game.PlayersRegion);
+                    var cell = cells.FirstOrDefault(c => c.Col * 6 + c.Row == worst[Math.Min(game.TurnCount / 2, worst.Length - 1)]) ?? cells.FirstOrDefault();
+                    if (cell == null) { return false; }
+                    TouchManager.Tap(PieceInteractionProxy.Instance.GetPieceInstance(game.PlayersDeck.BackStage.Entries[0].UqId).gameObject);
+                    Game.RunFor(0.2);
+                    Input.SimulateTouch(Camera.main.WorldToScreenPoint(GameBoardView.Instance[cell.Col, cell.Row].transform.position), TouchPhase.Began);
+                    Game.RunFor(0.5);
+                    return false;
+                }, 300), "no LOSE view at turn " + game.TurnCount + ":\n" + Game.Texts);
+                Assert.True(game.Board.CompleteOccupation(game.OpponentsRegion), "not a wipe-out");
+                Assert.True(game.PlayersDeck.CurrentHP > 1024 && Game.Shows("LOSE"), game.PlayersDeck.CurrentHP + ":\n" + Game.Texts);
+                Assert.Equal(0, PlayerUI.Instance.Hpbar.Current);
+                Assert.True(Game.RunUntil(() => { Stage.Tap("btn_giveup"); Game.RunFor(1); return SceneManager.GetSceneByName("Main").IsValid() && !SceneManager.GetSceneByName("BattleMain").IsValid(); }, 60), "not back on Main:\n" + Game.Texts);
+            }
+            finally
+            {
+                if (SceneManager.GetSceneByName("BattleMain").IsValid())
+                {
+                    BattleSnapShoot.DeleteQuestSnapShoot();
+                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
+                }
+                Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
+            }
+            Game.Tap("TAB_PVP_BATTLE");
+            Game.ClosePopupsUntil("VSCPUButton");
+        }
     }
 }
