@@ -514,8 +514,9 @@ namespace ReversiD.Tests
             }
         }
 
-        // Job 13: the class match ranking (PvP, class match, ranking) lists the server's ranked players,
-        // each with its place and class points.
+        // Job 13: the class match ranking (PvP, class match, ranking) lists the ranking the server answered (the
+        // data file's users among the users with a class match record), each row with its place and class points,
+        // the list scrolled to it as the player does.
         [Fact]
         public void ClassMatchRankingShowsTheServersRanking()
         {
@@ -524,14 +525,19 @@ namespace ReversiD.Tests
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("classMatch_btn"), 15), string.Join(", ", Stage.VisibleNames()));
             Game.Tap("classMatch_btn");
             Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("ranking_btn"), 15), string.Join(", ", Stage.VisibleNames()));
+            JSONNode ranking = null;
+            System.Action<string, JSONNode> replied = (path, data) => { if (path == "/classmatch/ranking") { ranking = data["ranking"]; } };
+            GameServer.Server.Replied += replied;
             Game.Tap("ranking_btn");
-            var ranking = Game.ServerData("classmatch/ranking")["ranking"].AsArray;
-            Assert.True(Game.RunUntil(() => Game.Shows(ranking[0]["user_name"].Value), 15), Game.Texts);
-            foreach (SimpleJSON.JSONNode r in ranking)
+            bool shown = Game.RunUntil(() => ranking != null && Game.Shows(ranking[0]["user_name"].Value), 15);
+            GameServer.Server.Replied -= replied;
+            Assert.True(shown, Game.Texts);
+            Assert.Subset(ranking.Childs.Select(r => r["user_name"].Value).ToHashSet(), Game.ServerData("classmatch/ranking")["ranking"].Childs.Select(r => r["user_name"].Value).ToHashSet());
+            foreach (JSONNode r in ranking.Childs)
             {
-                Assert.True(Game.Shows(r["user_name"].Value), Game.Texts);
-                Assert.True(Game.Shows(r["ranking"].AsInt.ToString()), Game.Texts);
-                Assert.True(Game.Shows(r["class_point"].AsInt + "P"), Game.Texts);
+                var row = r["user_name"].Value + "\n" + r["ranking"].AsInt + "\n" + r["class_point"].AsInt + "P";
+                for (int i = 0; i < 30 && !Game.Shows(row); i++) { Player.Program.Run("scroll 100"); }
+                Assert.True(Game.Shows(row), row + ":\n" + Game.Texts);
             }
             Close("TAB_PVP_BATTLE");
         }
