@@ -83,12 +83,20 @@ namespace ReversiD.Tests
         /// AIBattleEnd leads to the result with the reward and btn_top, then home with the header's gold the server's.
         /// The other device plays paced: it finds this device and hosts, and its first messages come once this side's
         /// main scene has closed (the guest's main scene closing drops the messages that came before it).
+        /// This side plays deck 1 as the data file gives it (the deck tests change it, and a stronger deck wins even so; it is
+        /// put back after), the other device its box's 16 strongest cards: the side behind loses by more than a power-up of a card.
         /// </summary>
         [Fact]
         public void RecoveredColosseumWinWithARewardShowsItAndGoesHome()
         {
             Game.StartAtHome();
             var me = UserManager.Instance.Session.UserId.ToString();
+            var had = Game.Ask("/deck/list")["data"]["deck"]["list"].Childs.First(d => d["deck_no"].AsInt == 1);
+            Game.Ask("/deck/setdeck", Game.ServerData("/deck/list")["deck"]["list"][0]);
+            var strongest = new JSONClass();
+            strongest["deck_no"] = "1";
+            foreach (var card in Game.ServerData("/deck/list")["card_box"]["card"].Childs.OrderByDescending(c => c["hp"].AsInt).Take(16)) { strongest["card_uqid"].Add(card["card_uqid"]); }
+            strongest["leader_card_uqid"] = strongest["card_uqid"][0];
             var users = new List<string>();
             var won = false;
             Action<string, JSONNode> answered = (path, data) => { if (path == "/member/getuserdata") { lock (users) { users.Add(data["user_id"].Value); } } };
@@ -103,6 +111,7 @@ namespace ReversiD.Tests
                 other.LogIn(90);
                 string theirs = null;
                 Assert.True(Game.RunUntil(() => { lock (users) { theirs = users.LastOrDefault(id => id != me); } return theirs != null; }, 20), "no user data of the other device");
+                Game.Ask("/deck/setdeck", strongest, null, "sess-" + theirs);
                 PvPJobsTests.StartEventBattle(other, "剩餘" + (long.Parse(area["schedule"][0]["to_time"].Value.Substring("@now+".Length)) / 86400000) + "天以上");
                 Assert.Equal(BattleResult.LOSE, PvPJobsTests.PlayBothSides(other, Behind, 400).Battle.Result);
                 var dataDir = other.DataDir;
@@ -135,6 +144,7 @@ namespace ReversiD.Tests
                 other.Dispose();
                 Game.LeaveBattle();
                 Game.StartAtHome();
+                Game.Ask("/deck/setdeck", had);
             }
         }
 
