@@ -143,8 +143,9 @@ namespace ReversiD.Tests
                 Game.Tap("TAB_PVP_BATTLE");
                 Game.ClosePopupsUntil("GiftboxButton");
 
-                // The day's bonus is the gift box's one new gift; received, its gold is the header's.
-                var gold = UserManager.Instance.User.Gold;
+                // The day's bonus is the gift box's one new gift; received, it is added to the gold the server keeps (tests
+                // before may have changed it behind the game's back), which the header then shows.
+                var gold = Game.Ask("/member/getuserdata")["data"]["gold"].AsInt;
                 Game.Tap("GiftboxButton");
                 Assert.True(Game.RunUntil(() => Reply(replies, "/giftbox/list") != null && Game.Names().Contains("receive_btn"), 15), "no gift box");
                 var gifts = Reply(replies, "/giftbox/list")["gift_box"].Childs.ToList();
