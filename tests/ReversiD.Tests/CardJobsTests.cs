@@ -684,7 +684,7 @@ namespace ReversiD.Tests
                 Game.Tap("evolutionBox_btn");
                 var items = Game.ServerData("/evoitembox/list")["evoitem"].Childs.ToList();
                 Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("sale_btn") && items.All(i => Game.Shows(i["evoitem_name"].Value)), 20), "no evolution items:\n" + Game.Texts);
-                long goldBefore = UserManager.Instance.User.Gold;
+                long goldBefore = Game.Ask("/member/getuserdata")["data"]["gold"].AsInt;
                 Game.Tap("sale_btn");
                 Assert.True(Game.RunUntil(() => Game.Shows("販賣") && Game.Shows("進化道具販售"), 10), "no sale dialog:\n" + Game.Texts);
                 Game.Tap("販賣");
