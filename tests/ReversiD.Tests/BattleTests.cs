@@ -302,12 +302,7 @@ namespace ReversiD.Tests
             }
             finally
             {
-                if (SceneManager.GetSceneByName("BattleMain").IsValid())
-                {
-                    BattleSnapShoot.DeleteQuestSnapShoot();
-                    ApplicationMain.Instance.SwitchScene(ApplicationScene.Main);
-                }
-                Game.RunUntil(() => Stage.VisibleNames().Contains("TAB_PVP_BATTLE"), 30);
+                Game.LeaveBattle();
             }
             Game.Tap("TAB_PVP_BATTLE");
             Game.ClosePopupsUntil("VSCPUButton");
