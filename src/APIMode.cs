@@ -30,6 +30,7 @@ public class APIMode
     }
     bool isOk = true;
     if (sslPolicyErrors != System.Net.Security.SslPolicyErrors.None) {
+      isOk = chain.ChainStatus.Length > 0;
       for (int i = 0; i < chain.ChainStatus.Length; ++i) {
         if (chain.ChainStatus[i].Status
             != System.Security.Cryptography.X509Certificates.X509ChainStatusFlags.RevocationStatusUnknown) {
