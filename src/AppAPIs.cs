@@ -146,6 +146,7 @@ public abstract class AppAPI {
     private APIError mWebError;
     private int mRetryCount = 0;
     private bool mUseTransaction = false;
+    private volatile bool mDecodeFailed = false;
 
     protected System.Action<AppAPI, APIError> mFailureCallback;
 
@@ -376,16 +377,29 @@ public abstract class AppAPI {
     private void DecodeJSON() {
         string responseText = mResponseText;
 
-        if (CheckCryctResponseText(responseText)) {
-            AESUtils.ToDecodeAndUnzip(ref responseText);
+        try {
+            if (CheckCryctResponseText(responseText)) {
+                AESUtils.ToDecodeAndUnzip(ref responseText);
+            }
+        }
+        catch (Exception) {
+            mDecodeFailed = true;
+            return;
         }
 
         mParsedJSON = ParseToJSON(responseText);
     }
 
     private IEnumerator WaitParsedJSON() {
-        while (mParsedJSON == null) {
+        while (mParsedJSON == null && !mDecodeFailed) {
             yield return null;
+        }
+        if (mDecodeFailed) {
+            mDecodeFailed = false;
+            mWebError = new APIError(APIStatus.JSON_INVALID, APIStatusHelper.GetAPIErrorMessage(APIStatus.JSON_INVALID), this);
+            yield return mTimeoutWait.ResetTimeout();
+            RetryIfNeed();
+            yield break;
         }
         CheckJSON(mParsedJSON);
         mParsedJSON = null;
