@@ -292,14 +292,17 @@ public static class BattleScenario
             {
                 throw new Exception("条件Cの駒がない\n" + deck);
             }
+            backstage.Remove(card_c);
             if (backstage.Contains(card_a))
             {
                 backstage.Remove(card_a);
             }
+            deck.RestCards.Remove(card_a);
             if (backstage.Contains(card_b))
             {
                 backstage.Remove(card_b);
             }
+            deck.RestCards.Remove(card_b);
             // Card A is taken out first so that it lands at exactly index 1. Card B then lands at
             // index 2. For example, with a backstage of 5 where A sits at index 3, removing A
             // gives 4 entries and the two inserts give 6. The loop below then moves the last 2
@@ -311,8 +314,8 @@ public static class BattleScenario
             {
                 deck.RestCards.Remove(card_c);
             }
-            // Card C goes to the front of RestCards. It is only removed from RestCards here, not
-            // from the backstage.
+            // Card C goes to the front of RestCards. It was taken out of the backstage above and
+            // is removed from RestCards here.
             deck.RestCards.Insert(0, card_c);
             // Trimming from the end keeps index 0 and the A and B placed above. The trimmed cards
             // go to the back of RestCards, behind C.
