@@ -103,7 +103,10 @@ namespace EvdeMex.App.ReversiD.Alerts
         {
             if (mDestroy) return;
             mDestroy = true;
-            HardKeyInputService.Instance.UnregisterOneShot(this);
+            if (HardKeyInputService.Instance != null)
+            {
+                HardKeyInputService.Instance.UnregisterOneShot(this);
+            }
 
             // Cleared first so nothing reaches the caller after destruction. A later Close finds
             // it null and reports nothing.
