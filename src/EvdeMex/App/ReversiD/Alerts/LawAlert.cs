@@ -63,6 +63,7 @@ namespace EvdeMex.App.ReversiD.Alerts
     private void AddLawButton()
     {
       mLaw_btn = LinkageSWF.CreateMovieClip(LinkageSWF.EMBED_ALERT, "LawButton");
+      mBody_mc.addChild(mLaw_btn);
       mLawButton = new UIButton(mLaw_btn, (sender) => {
         SelectedIndex = LAW_BUTTON_INDEX;
         Close();
