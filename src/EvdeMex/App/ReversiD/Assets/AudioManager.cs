@@ -446,9 +446,10 @@ namespace EvdeMex.App.ReversiD.Assets
 			var unloadBankList = m_LoadedAudioBank.Select(data => data.Key).ToArray();
 			foreach (var unloadBankName in unloadBankList)
 			{
+				m_AudioClipBundlerReferencedCounts[unloadBankName] = 1;
 				UnloadBank(unloadBankName);
 			}
-			// Clears banks still held by other references, which UnloadBank only decremented.
+			// Clears the remaining bank and playback tables.
 			m_LoadedAudioBank.Clear();
 			m_AudioClipBundlerReferencedCounts.Clear();
 			m_LoadedAudioBankErrors.Clear();
