@@ -139,6 +139,8 @@ namespace EvdeMex.App.ReversiD.Assets
             }
             else
             {
+                m_DownloadingErrors.Remove(materialName);
+
                 // Uses the legacy WWW request; the operation disposes it once the download
                 // finishes.
                 operation = new LoadMaterialFromWebOperation(materialName, new WWW(url));
