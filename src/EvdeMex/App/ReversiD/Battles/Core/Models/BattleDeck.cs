@@ -149,15 +149,15 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 			Region = region;
 			AllCards.ForEach(card =>
 			{
-				card.Skill_Primary.Region = Region;
-				card.Skill_Secondary.Region = Region;
+				if (card.Skill_Primary != null) card.Skill_Primary.Region = Region;
+				if (card.Skill_Secondary != null) card.Skill_Secondary.Region = Region;
 			});
 			if (BackStage != null && BackStage.AllEntries != null)
 			{
 				BackStage.AllEntries.ForEach(card =>
 				{
-					card.Skill_Primary.Region = Region;
-					card.Skill_Secondary.Region = Region;
+					if (card.Skill_Primary != null) card.Skill_Primary.Region = Region;
+					if (card.Skill_Secondary != null) card.Skill_Secondary.Region = Region;
 				});
 			}
 		}
@@ -232,11 +232,13 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 				.ToList();
 
 			// After shuffling, the leader is moved to index 0 so DrawOne picks it first. If no
-			// card is a leader, leader is null, Remove does nothing and null is inserted at the
-			// front.
+			// card is a leader, the shuffled order is kept as is.
 			var leader = AllCards.FirstOrDefault(c => c.IsLeader);
-			AllCards.Remove(leader);
-			AllCards.Insert(0, leader);
+			if (leader != null)
+			{
+				AllCards.Remove(leader);
+				AllCards.Insert(0, leader);
+			}
 
 			// RestCards is rebuilt from the shuffled AllCards, so any earlier draws or
 			// RemovePresetCards calls are discarded; call those after shuffling.
