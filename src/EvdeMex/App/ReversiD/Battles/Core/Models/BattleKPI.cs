@@ -17,7 +17,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
     {
         /// <summary>
         /// Static, so snapshots are shared across every instance; the JsonConstructor below also
-        /// overwrites this shared dictionary.
+        /// overwrites this shared dictionary with the one it reads, when it reads one.
         /// </summary>
         [JsonProperty]
         public static Dictionary<string, BattleKPI> AllBattleKPIs { get; private set; }
@@ -89,7 +89,10 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         [JsonConstructor]
         public BattleKPI(Dictionary<string, BattleKPI> allBattleKPIs, string leaderCardId, Region playersRegion, int playerTurnCount, FlipCounter flipCounter, int aquiredCornerCount, int stampCount, Dictionary<string, CharaStats> allCharaStats, Dictionary<int, int> specialDamages)
         {
-            AllBattleKPIs = allBattleKPIs;
+            if (allBattleKPIs != null)
+            {
+                AllBattleKPIs = allBattleKPIs;
+            }
             LeaderCardId = leaderCardId;
             PlayersRegion = playersRegion;
             PlayerTurnCount = playerTurnCount;
