@@ -178,7 +178,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
                             break;
 
                         case Tribe.DRAGON:
-                            this.BoxType = "god";
+                            this.BoxType = "dragon";
                             break;
 
                         case Tribe.ALL:
