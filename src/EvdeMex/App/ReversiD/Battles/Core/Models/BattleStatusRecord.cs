@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using EvdeMex.App.ReversiD.Battles.Interfaces;
 using EvdeMex.App.ReversiD.Common.Essentials;
@@ -204,7 +205,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
         /// <summary>
         /// -1 means no time was set; ShouldSerializeTime omits the field while it holds -1.
         /// </summary>
-        [JsonProperty("ms")]
+        [JsonProperty("ms", DefaultValueHandling = DefaultValueHandling.Populate)]
+        [DefaultValue(-1)]
         public int Time = -1;
 
         /// <summary>
