@@ -365,12 +365,13 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
             if (definition != null)
             {
                 // Same square-board assumption as Initialize. An entry that ToArray2D left null
-                // would fail here, since there is no fallback to [0,0].
+                // falls back to [0,0], as in Initialize.
                 for (int y = 0; y < definition.GetLength(0); y++)
                 {
                     for (var x = 0; x < definition.GetLength(1); x++)
                     {
-                        var index = (int)(definition[x, y]["chara_index"].AsFloat);
+                        var node = definition[x, y] ?? definition[0, 0];
+                        var index = (int)(node["chara_index"].AsFloat);
                         if (0 != index)
                         {
                             list.Add(index);
