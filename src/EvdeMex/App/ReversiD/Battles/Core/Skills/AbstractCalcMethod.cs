@@ -168,9 +168,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
                     .FirstOrDefault(n => n["message"] != null);
             }
 
-            // For the array case, the message is read from that child's own "param" object, one
-            // level deeper.
-            this._value = (string)param["param"]["message"];
+            // For the array case, the message is read from that child directly.
+            this._value = (string)(childs != null ? param["message"] : param["param"]["message"]);
         }
 
         [Newtonsoft.Json.JsonConstructor]
