@@ -4,13 +4,15 @@ using EvdeMex.App.ReversiD.Battles.Core.Models;
 
 namespace EvdeMex.App.ReversiD.Battles.Core.Skills {
     /// <summary>
-    /// Per card unique id, keeps a multiplier per skill; the Drawing and Putting lists record which
-    /// context each skill was registered under, so the getters below can filter by context.
+    /// Per card unique id, keeps a multiplier per skill; the per card drawing and putting sets record
+    /// which context each skill was registered under for that card, so the getters below can filter by context.
     /// </summary>
     public class BuffRegistry {
         private Dictionary<string, Dictionary<ISkill, float>> cardUqIdToDic = new Dictionary<string, Dictionary<ISkill, float>> ();
         private List<ISkill> Drawing = new List<ISkill> ();
         private List<ISkill> Putting = new List<ISkill> ();
+        private HashSet<KeyValuePair<string, ISkill>> drawingByCard = new HashSet<KeyValuePair<string, ISkill>> ();
+        private HashSet<KeyValuePair<string, ISkill>> puttingByCard = new HashSet<KeyValuePair<string, ISkill>> ();
 
         public void Register(string cardUqId, ISkill skill, float value, bool isKeep, TraverseContext context) {
             if (string.IsNullOrEmpty(cardUqId)) { return; }
@@ -26,8 +28,10 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills {
             // totals but never in the drawing or putting buffs.
             if ((context & TraverseContext.DRAWING) == TraverseContext.DRAWING) { 
                 Drawing.Add(skill);
+                drawingByCard.Add(new KeyValuePair<string, ISkill> (cardUqId, skill));
             } else if ((context & TraverseContext.PUTTING) == TraverseContext.PUTTING) { 
                 Putting.Add(skill);
+                puttingByCard.Add(new KeyValuePair<string, ISkill> (cardUqId, skill));
             } else { 
                 //nop
             }
@@ -52,7 +56,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills {
         public float GetDrawingBuff(string cardUqId) {
             if (!cardUqIdToDic.ContainsKey (cardUqId)) { return 1.0f; }
             var buffs = from kvp in cardUqIdToDic [cardUqId]
-                       where Drawing.Contains(kvp.Key)
+                       where drawingByCard.Contains(new KeyValuePair<string, ISkill> (cardUqId, kvp.Key))
                        select kvp.Value;
             // Multipliers combine by product, e.g. 1.5 and 0.8 give 1.2; no matching skills gives
             // the neutral 1.
@@ -62,7 +66,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills {
         public float GetPuttingBuff(string cardUqId) {
             if (!cardUqIdToDic.ContainsKey (cardUqId)) { return 1.0f; }
             var buffs = from kvp in cardUqIdToDic [cardUqId]
-                       where Putting.Contains(kvp.Key)
+                       where puttingByCard.Contains(new KeyValuePair<string, ISkill> (cardUqId, kvp.Key))
                        select kvp.Value;
             return buffs.Count () == 0 ? 1.0f : buffs.Aggregate ((a, b) => a * b);
         }
