@@ -29,6 +29,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
         /// </summary>
         public override IBattleCard Value(ModelVisitor turnModel, IEnumerable<IBattleCard> collection)
         {
+            if (!collection.Any()) { return null; }
             // Max and Min throw on an empty collection.
             int atk = (minOrMax == "max") ? collection.Max(c => c.ATK * turnModel.GetBackStageBuffTotal(c.UqId)).RoundToInt() : collection.Min(c => c.ATK * turnModel.GetBackStageBuffTotal(c.UqId)).RoundToInt();
             // On a tie, the first card in collection order is returned.
