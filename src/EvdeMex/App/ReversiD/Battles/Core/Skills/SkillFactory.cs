@@ -140,9 +140,9 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
 			if (className.Contains('&'))
 			{
 				// A name with "&" builds one effect per part. Each part gets the parameter text
-				// with only the tags for the whole joined name removed.
+				// with the tags for that part removed.
 				return new CompositeEffect(def, className.Split('&').Select(
-					effectStr => SkillElement<ISkillEffect>(effectStr, "Effects.", param == null ? string.Empty : TrimExtendMeta(param.ToString(), className))
+					effectStr => SkillElement<ISkillEffect>(effectStr, "Effects.", param == null ? string.Empty : TrimExtendMeta(param.ToString(), effectStr))
 				).ToArray());
 			}
 			return SkillElement<ISkillEffect>(className, "Effects.", param == null ? string.Empty : TrimExtendMeta(param.ToString(), className));
