@@ -67,7 +67,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
             try
             {
                 // Any conversion failure, such as "abc" read as int, gives the fallback.
-                return (T)Convert.ChangeType(textValue, t);
+                return (T)Convert.ChangeType(textValue, t, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {
