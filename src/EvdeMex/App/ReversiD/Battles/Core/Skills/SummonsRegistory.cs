@@ -62,7 +62,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
 
         public bool IsSummonedId(string summonedId)
         {
-            return _summonsCache.Any(i => i.Summoned.Id == summonedId);
+            return _summonsCache.Any(i => i.Summoned != null && i.Summoned.Id == summonedId);
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
                     var summonerSkillDef = (summoner.Skill_Primary.Type == SkillType.SUMMON) ? summoner.Skill_Primary :
                         (summoner.Skill_Secondary.Type == SkillType.SUMMON) ? summoner.Skill_Secondary : null;
                     // Summoned is null when the skill's Summon is not an IBattleCard. Later
-                    // Summoned.Id reads would then throw.
+                    // Summoned.Id reads must check for that.
                     var summonedIBattleCard = summonerSkillDef.Summon as IBattleCard;
                     return new SummonCache(summoner, summonedIBattleCard);
                 })
