@@ -128,9 +128,9 @@ namespace EvdeMex.App.ReversiD.Battles.Models
             if (!ApplicationSettings.IsGameModeQuest && !ApplicationSettings.IsGameModePvP)
                 return;
             RecoveryState = recoveryState;
-            // Always writes synchronously to the quest path, whatever GameMode is, and only the
+            // Always writes synchronously to the path for the current GameMode, and only the
             // recovery state changes before the write.
-            Record(Path_Quest, false, true);
+            Record(Path, false, true);
         }
 
         /// <summary>
