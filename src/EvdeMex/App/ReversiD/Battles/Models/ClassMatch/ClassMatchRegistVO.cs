@@ -52,7 +52,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
             if (AppModel.ValidateJSONValue(node, "class_id")) {
                 // Upper-cased so the server's id matches the enum names; an unknown id becomes
                 // UNKNOWN instead of throwing.
-                var classId = AppModel.ParseJSONValue<string>(node, "class_id", string.Empty).ToUpper();
+                var classId = AppModel.ParseJSONValue<string>(node, "class_id", string.Empty).ToUpperInvariant();
                 ClassID = Enum.IsDefined(typeof(ClassMatchId), classId) ? (ClassMatchId)Enum.Parse(typeof(ClassMatchId), classId) : ClassMatchId.UNKNOWN;
             }
 
@@ -85,7 +85,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
             }
             ClassRankID = AppModel.ParseJSONValue<string>(node, "class_rank_id", string.Empty);
 
-            var curr_highest_class_id = AppModel.ParseJSONValue<string>(node, "curr_highest_class_id", string.Empty).ToUpper();
+            var curr_highest_class_id = AppModel.ParseJSONValue<string>(node, "curr_highest_class_id", string.Empty).ToUpperInvariant();
             // A missing or unknown id gives UNKNOWN, in the same way as class_id.
             CurrentHighestClassId = Enum.IsDefined(typeof(ClassMatchId), curr_highest_class_id) ? (ClassMatchId)Enum.Parse(typeof(ClassMatchId), curr_highest_class_id) : ClassMatchId.UNKNOWN;
             CurrentHighestClassName = AppModel.ParseJSONValue<string>(node, "curr_highest_class_name", string.Empty);
