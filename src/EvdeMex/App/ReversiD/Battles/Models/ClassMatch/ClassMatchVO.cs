@@ -54,7 +54,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
 		[JsonIgnore]
 		public bool IsAchivedVarietyMaster { get { return IsIncreasedVariety && IsVarietyMaster; } }
 		[JsonIgnore]
-		public bool IsAchivedMaster { get { return IsAchivedGodMaster || IsAchivedDragonMaster || IsAchivedDemonMaster; } }
+		public bool IsAchivedMaster { get { return IsAchivedGodMaster || IsAchivedDragonMaster || IsAchivedDemonMaster || IsAchivedVarietyMaster; } }
 		public Dictionary<PointDetailEnum, int> PointDetail { get; private set; }
 		[JsonIgnore]
 		public int BattleWinBonus { get { return PointDetail[PointDetailEnum.WIN]; } }
