@@ -235,8 +235,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 
 			IDeck _deck = _gameMaster.OpponentsDeck;
 
-			// Outside first play this is the deck's own backstage list, so the rest card is added
-			// to that list.
+			// Outside first play this is a copy of the deck's backstage list, so the rest card is
+			// added only to the preload list.
 			List<IBattleCard> entry = ApplicationSettings.IsGameModeFirstPlay ? new List<IBattleCard>() : _gameMaster.OpponentsDeck.BackStage.Entries;
 
 			// From turn 3 on, if cards remain, the first rest card is preloaded along with the
