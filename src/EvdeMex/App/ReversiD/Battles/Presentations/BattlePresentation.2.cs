@@ -55,13 +55,18 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 				CharaDetailPresentation.Register(
 					detailID,
 					card.Name_JP, card.CardType, card.Tribe,
-					primary.Type, primary.Id, primary.Level, primary.MaxLevel, primary != null ? SkillDescription.GenerateCompText(primary) : string.Empty,
-					secondary.Type, secondary.Id, secondary.Level, secondary.MaxLevel, secondary != null ? SkillDescription.GenerateCompText(secondary) : string.Empty,
+					ValueOrDefault(primary, s => s.Type), ValueOrDefault(primary, s => s.Id), ValueOrDefault(primary, s => s.Level), ValueOrDefault(primary, s => s.MaxLevel), primary != null ? SkillDescription.GenerateCompText(primary) : string.Empty,
+					ValueOrDefault(secondary, s => s.Type), ValueOrDefault(secondary, s => s.Id), ValueOrDefault(secondary, s => s.Level), ValueOrDefault(secondary, s => s.MaxLevel), secondary != null ? SkillDescription.GenerateCompText(secondary) : string.Empty,
 					summonsRegistory);
 			}
 			catch (Exception)
 			{
 			}
+		}
+
+		private static TResult ValueOrDefault<TSource, TResult>(TSource source, Func<TSource, TResult> selector) where TSource : class
+		{
+			return source != null ? selector(source) : default(TResult);
 		}
 
 		private static IEnumerator LastShootVoice(ModelVisitor mVisitor, IPresentationVisitor visitor, string charaId, string voiceId)
