@@ -313,10 +313,14 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                     aura.Region == BattleUtils.InvertRegion(mVisitor.TurnRegion)).ToList();
 
                 return Routine2.Parallel(
-                    BackStageBuffEffect(invokeSkills, mVisitor.PlayersRegion, PlayerType.PLAYER,
-                        mVisitor.Deck_self.BackStage, mVisitor.BuffRegistry),
-                    BackStageBuffEffect(opponentAuras, mVisitor.PlayersRegion, PlayerType.OPPONENT,
-                        mVisitor.Deck_opponent.BackStage, mVisitor.BuffRegistry));
+                    BackStageBuffEffect(invokeSkills, mVisitor.PlayersRegion,
+                        mVisitor.IsPlayersTurn ? PlayerType.PLAYER : PlayerType.OPPONENT,
+                        mVisitor.IsPlayersTurn ? mVisitor.Deck_self.BackStage : mVisitor.Deck_opponent.BackStage,
+                        mVisitor.BuffRegistry),
+                    BackStageBuffEffect(opponentAuras, mVisitor.PlayersRegion,
+                        mVisitor.IsPlayersTurn ? PlayerType.OPPONENT : PlayerType.PLAYER,
+                        mVisitor.IsPlayersTurn ? mVisitor.Deck_opponent.BackStage : mVisitor.Deck_self.BackStage,
+                        mVisitor.BuffRegistry));
             }
 
             return BackStageBuffEffect(invokeSkills, mVisitor.PlayersRegion,
