@@ -119,6 +119,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                 _asyncFactoryMethod(_nextAvailableIndex, t =>
                 {
                     AddPool(t);
+                    _nextAvailableIndex--;
                 });
             }
             return null;
@@ -127,8 +128,8 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         private T AddPool(T t)
         {
             _objects.Add(t);
-            // Counts the new object as handed out. For an async object that arrives late this
-            // still holds, because the index stays equal to the list size.
+            // Counts the new object as handed out. For an async object that arrives late the
+            // callback lowers the index again, so the object stays idle for the next New.
             _nextAvailableIndex++;
             if (_onetimeInitAction != null) _onetimeInitAction(t);
             SetHierarchy(t);
