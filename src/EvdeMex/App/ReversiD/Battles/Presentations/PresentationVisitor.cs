@@ -331,12 +331,11 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                 waitFlags = waitFlags | System.Convert.ToInt32("0010", 2);
             }
 
-            // Physical and skill flags give different waits. 8 or 4 together with 8 (12 or higher)
-            // gives 2.5s, while 8 alone also reaches 2.5s because 8 >= 12 is false but 8 >= 4
-            // holds, giving 1.8s; skill bits alone (1 to 3) give 0.4s. Example: protection only =
-            // 4 gives 1.8s.
+            // Physical and skill flags give different waits. Any physical counter or trap (8 or
+            // higher) gives 2.5s, physical protection without it (4 to 7) gives 1.8s; skill bits
+            // alone (1 to 3) give 0.4s. Example: protection only = 4 gives 1.8s.
             var delaySec =
-                waitFlags >= System.Convert.ToInt32("1100", 2) ? 2.5f :
+                waitFlags >= System.Convert.ToInt32("1000", 2) ? 2.5f :
                 waitFlags >= System.Convert.ToInt32("0100", 2) ? 1.8f :
                 0.4f;
             // This stores an absolute time on Time.time's clock, not a duration.
