@@ -232,8 +232,6 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
         public override void Destroy()
         {
-            BattleObjectPool.ATKDispPool.Return(this);
-
             base.Destroy();
         }
     }
