@@ -89,6 +89,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             if (_confuse != null) yield break;
             _confuse = _isMini ? BattleObjectPool.ConfusionMiniPool.New() : BattleObjectPool.ConfusionPool.New();
             if (_confuse == null) yield break;
+            var particle = _confuse;
             
             var confusion = _confuse.confusion;
             // The pooled object may already have the sync component from an earlier use, so it is
@@ -108,12 +109,14 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             confusionTransition.PlayParticle();
 
             yield return null;
+            if (_confuse != particle) yield break;
 
             // The transition particle is played again after one frame.
             confusionTransition.PlayParticle();
             
             var frm = 0;
             while (frm++ < 55) yield return null;
+            if (_confuse != particle) yield break;
             
             confusion.PlayParticle();
         }
@@ -131,6 +134,10 @@ namespace EvdeMex.App.ReversiD.Battles.Views
                 if (BattleObjectPool.ConfusionPool != null) BattleObjectPool.ConfusionPool.Return(_confuse);
             }
 
+            allConfusions.Remove(_locSync);
+            allConfusions.Remove(_locSync2);
+            _locSync = null;
+            _locSync2 = null;
             _confuse = null;
         }
     }
