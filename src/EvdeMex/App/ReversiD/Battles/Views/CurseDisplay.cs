@@ -64,7 +64,11 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             
             // Reuses an existing SyncLocation3D if there is one, so that cloned objects do not end
             // up with two copies.
-            _sync = _curseUI.GetComponent<SyncLocation3D>() ?? _curseUI.AddComponent<SyncLocation3D>();
+            _sync = _curseUI.GetComponent<SyncLocation3D>();
+            if (_sync == null)
+            {
+                _sync = _curseUI.AddComponent<SyncLocation3D>();
+            }
 
             _sync.Offset = isMini ? new Vector2(1.5f, 0f) : new Vector2(4, -10f);
 
