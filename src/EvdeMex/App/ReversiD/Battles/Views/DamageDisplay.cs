@@ -214,12 +214,20 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 						changed = true;
 						if( NumDisp != null )
 						{
+							if( _styleCache != null )
+							{
+								var cached = _styleCache.FirstOrDefault( kvp => kvp.Value == NumDisp );
+								if( cached.Value != null )
+									_styleCache.Remove( cached.Key );
+							}
 							NumDisp.Destroy();
 							NumDisp = null;
 						}
 						NumDisp = newDmgNum;
 						NumDisp.visible = true;
 					}
+					if( NumDisp == null )
+						return;
 
 					float a = Mathf.Cos( v );
 					NumDisp.scaleY = a;
