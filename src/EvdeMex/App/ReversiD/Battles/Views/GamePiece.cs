@@ -89,6 +89,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 			VoiceId = null;
 			isSecret = false;
 			IsPrevent = false;
+			isTrapPiece = false;
 			Tribe = Tribe.UNKNOWN;
 			region = Region.UNKNOWN;
 
