@@ -68,6 +68,12 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         public override void AddProtection(float protection)
         {
             base.AddProtection(protection);
+            if (_hasEnhance)
+            {
+                var enhanced = _dmgVO_enhanced.Value;
+                enhanced.Value_Protection = DmgVO.Value_Protection;
+                _dmgVO_enhanced = enhanced;
+            }
             // Protection is shown on the enhanced copy when one exists, otherwise on DmgVO.
             var dmgVO = _hasEnhance ? _dmgVO_enhanced.Value : DmgVO;
             NumDisp.Num = dmgVO.ValueFinal_WithProtection;
