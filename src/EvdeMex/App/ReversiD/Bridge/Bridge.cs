@@ -348,8 +348,11 @@ namespace EvdeMex.App.ReversiD.Bridge {
             if(result == BattleResult.NOGAME) {
                 return Routine2.Func(CallPvPBack_NoGame);
             }
-            // Throws if no snapshot is held and recovery returns null.
+            // Falls back to a normal start if no snapshot is held and recovery returns null.
             this.Snapshoot = this.Snapshoot ?? BattleRecovery.RecoveryPvP(false);
+            if (this.Snapshoot == null) {
+                return Routine2.Func(CallNormalBack);
+            }
 
             //Pvpがシリアライズに失敗しているとき, resultが復元できない
             if (this.Snapshoot.PvP == null) {
