@@ -123,6 +123,7 @@ namespace EvdeMex.App.ReversiD.Caches {
 
 		private static void Restore() {
 			string json = Restore(mPath);
+			mJSON = null;
 			try {
 				if (json != null) {
 					mJSON = JSON.Parse(json).AsObject;
