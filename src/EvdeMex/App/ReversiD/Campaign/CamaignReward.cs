@@ -38,7 +38,7 @@ namespace EvdeMex.App.ReversiD.Campaign
             // Waits one frame before building the dialog.
             yield return null;
             var campaign = new CamaignDataObject(json);
-            var waiting = true;
+            var waiting = campaign.IsLilliaCampaign;
             if (campaign.IsLilliaCampaign)
             {
                 MainBattleBridge.ShowLilliaDialog(json, (Content toContent) =>
