@@ -57,7 +57,7 @@ namespace EvdeMex.App.ReversiD.Chat.NPC
 				try
 				{
 					list.Add(new ReactionRateValueObject(
-						(NPCActionID)v, (float)reactionRateDic[type].GetValue(id)
+						(NPCActionID)v, (float)reactionRateDic[type].GetValue(id - 1)
 					));
 				}
 				catch
