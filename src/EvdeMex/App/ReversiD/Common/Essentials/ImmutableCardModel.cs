@@ -290,9 +290,8 @@ namespace EvdeMex.App.ReversiD.Common.Essentials {
             SalePrice = long.Parse(json["sale_price"] != null ? json["sale_price"].Value : "0");
             SaleReverseCoin = long.Parse(json["sale_reverse_coin"] != null ? json["sale_reverse_coin"].Value : "0");
             EvolutionCards = json["evolution_card"] != null ? ImmutableEvolutionTypeModel.Create(json["evolution_card"].AsArray) : null;
-            // base_exp is parsed as a long and then stored in a float property, so a fractional
-            // value in the JSON throws here.
-            BaseEXP = long.Parse(json["base_exp"] != null ? json["base_exp"].Value : "0");
+            // base_exp is parsed as a float so that a fractional value in the JSON is kept.
+            BaseEXP = float.Parse(json["base_exp"] != null ? json["base_exp"].Value : "0");
             // When the coefficient is absent it defaults to 1, not 0, so the value is never zeroed
             // just because the field is missing.
             CoefficientNeedPowerUpGold = json["coefficient_need_power_up_gold"] == null ? 1f : json["coefficient_need_power_up_gold"].AsFloat;
