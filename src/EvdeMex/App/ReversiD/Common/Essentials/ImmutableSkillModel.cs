@@ -51,6 +51,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
                 SetupSummon(summon, new Battles.Core.Models.BattleSummonedCardFactory());
             }
             SetupSacrifice(Param);
+            IsComposite = System.Linq.Enumerable.Contains(Effect, '&');
             ParamStr = Param.ToString();
             InvokeTiming = ResolveInvokeTiming(this);
             IsTrap = Regex.IsMatch(Id, ".+_T\\d+_?\\d?");
@@ -180,7 +181,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
             Icon = other.Icon;
             LifeTime_Begin = other.LifeTime_Begin;
             LifeTime_End = other.LifeTime_End;
-            InvokeTiming = other.InvokeTiming;
+            InvokeTiming = other.InvokeTiming != null ? new List<string>(other.InvokeTiming) : null;
             Effect = other.Effect;
             Method = other.Method;
             Condition_Start = other.Condition_Start;
@@ -188,7 +189,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
             Comboable = other.Comboable;
             IsTrap = other.IsTrap;
             IsAura = other.IsAura;
-            Param = other.Param;
+            Param = other.Param != null ? JSON.Parse(other.Param.ToString()) : null;
             ParamStr = other.ParamStr;
             MaxParam = other.MaxParam;
             IsPrimary = other.IsPrimary;
@@ -396,6 +397,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         {
             Level = newLevel;
             Param["param"] = value;
+            ParamStr = Param.ToString();
         }
 
         public void SetLocation(ILocation loc)
@@ -478,6 +480,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         public virtual void Override_Param(JSONNode newVariable)
         {
             Param = newVariable;
+            ParamStr = newVariable != null ? newVariable.ToString() : null;
         }
 
         public void Override_Method(string method)
