@@ -45,10 +45,10 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
     {
 
       if (_silverBullets == null || card == null) return false;
-      // Assumes both card skills are non-null; a card missing either skill throws here.
+      // Either card skill may be null; a missing skill never matches.
       return _silverBullets.Any(silverBullet =>
-        silverBullet.Type == card.Skill_Primary.SilverBulletType||
-        silverBullet.Type == card.Skill_Secondary.SilverBulletType
+        (card.Skill_Primary != null && silverBullet.Type == card.Skill_Primary.SilverBulletType)||
+        (card.Skill_Secondary != null && silverBullet.Type == card.Skill_Secondary.SilverBulletType)
       );
     }
 
