@@ -47,10 +47,12 @@ namespace EvdeMex.App.ReversiD.Common.Models {
         /// </summary>
         /// <returns></returns>
         private static string GetRandomPvPBoardId(List<JSONNode> data) {
-            // An empty or null list falls back to the global PvP list. That only ends if
-            // PvPBoardJSONList is non-empty, which ParseJSON guarantees on success; before a
-            // successful parse this recurses without end.
-            if (data == null || data.Count == 0) return GetRandomPvPBoardId();
+            // An empty or null list falls back to the global PvP list, which ParseJSON guarantees
+            // to be non-empty on success; before a successful parse no board id is returned.
+            if (data == null || data.Count == 0) {
+                if (PvPBoardJSONList == null || PvPBoardJSONList.Count == 0) return null;
+                data = PvPBoardJSONList;
+            }
 
             var boardIds = new List<string>();
             var weights = new List<int>();
