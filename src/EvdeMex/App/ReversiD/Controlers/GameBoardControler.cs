@@ -40,12 +40,13 @@ namespace EvdeMex.App.ReversiD.Controlers
 		}
 
 		/// <summary>
-		/// Moves the init handler to the new board; the stored model is not replaced.
+		/// Moves the init handler to the new board and stores it as the model.
 		/// </summary>
 		public void ReplaceGameBoard(GameBoardModel newGameBoard)
 		{
 			boardModel.GameBoardInitHandler -= GameBoardInitHandler;
 			newGameBoard.GameBoardInitHandler += GameBoardInitHandler;
+			boardModel = newGameBoard;
 		}
 
 		private void ListenEvents()
