@@ -25,6 +25,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
         private HintPalletView mHintPallete_mc = null;
         private bool mIsOpening = false;
         private IEnumerator mDownloadTask = null;
+        private bool mDownloadFailed = false;
         public DownloadBundleViewController(DisplayObjectContainer container, bool hasBanners, bool isOpening, Action succeedCallback, Action<string, CacheErrorType> failureCallback)
         {
 
@@ -75,6 +76,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
 
         public void StartDownloadAssetBundles()
         {
+            mDownloadFailed = false;
             mDownloadTask = DownloadAssetBundlesRoutine();
             UnityUtils.StartCoroutine(mDownloadTask);
         }
@@ -131,7 +133,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
             // OnDownloadError.
             AssetBundleCacheManager.SaveAssetBundleCacheVersions();
 
-            if (mIsOpening)
+            if (mIsOpening && !mDownloadFailed)
             {
                 // These steps run in order: first-play info must be set before the board
                 // definition is fetched, and each warmup bundle step is followed by its progress
@@ -194,6 +196,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
         /// </summary>
         private void OnDownloadError(string error, CacheErrorType cacheErrorType)
         {
+            mDownloadFailed = true;
             FPSManager.ChangeFPS(FPS.LOW);
             UnlockStage();
             mFailureCallback(error, cacheErrorType);
