@@ -593,7 +593,7 @@ namespace EvdeMex.App.ReversiD.Login.Controllers
 
         private void OpenContact()
         {
-            var URL_POST = "http://m.support-portal.example/member/site/sitelogin?rurl=//m.support-portal.example/kf/question/";
+            var URL_POST = "https://m.support-portal.example/member/site/sitelogin?rurl=//m.support-portal.example/kf/question/";
             UnityEngine.Application.OpenURL(URL_POST);
         }
 
