@@ -262,6 +262,13 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
                 mView_mc.removeChild(mFooter_mc);
                 mFooter_mc = null;
             }
+
+            if (mBg_mc != null)
+            {
+                mBg_mc.Destroy();
+                mView_mc.removeChild(mBg_mc);
+                mBg_mc = null;
+            }
         }
 
         private void RemoveTableView()
