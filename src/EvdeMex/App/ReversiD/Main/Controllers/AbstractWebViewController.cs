@@ -267,6 +267,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             string func = "(";
             if(json != null)
             {
+                json = JSONNode.Parse(json.ToString());
                 string key = json["key"].Value;
                 json.Remove("key");
 
