@@ -149,7 +149,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
 			}
             while(true) {
                 if(CurrentViewController.Content == toContent) {
-                    CurrentViewController.Appear(false, destinationContent, navigationOptions);
+                    AppearViewController(CurrentViewController, false, destinationContent, navigationOptions);
                     break;
                 } else {
                     var controller = mStackViewControllers.Pop() as AppViewController;
