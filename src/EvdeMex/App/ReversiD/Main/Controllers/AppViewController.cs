@@ -301,8 +301,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
 		private IEnumerator WaitForUnloading()
 		{
-			// Waits at most one frame, and only if an unload is running when this starts.
-			if ( STResources.IsUnloading() )
+			// Waits frame by frame until no unload is running.
+			while ( STResources.IsUnloading() )
 			{
 				yield return null;
 			}
