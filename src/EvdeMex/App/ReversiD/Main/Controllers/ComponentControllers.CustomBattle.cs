@@ -1068,6 +1068,9 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		// ビューを破棄する
 		protected override void RemoveViews()
 		{
+			// フッター破棄
+			RemoveFooterView();
+
 			base.RemoveViews();
 		}
 
