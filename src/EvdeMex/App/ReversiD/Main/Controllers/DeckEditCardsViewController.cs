@@ -202,6 +202,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
             mTmpEditingDeck.ClearAll();
             mCardBoxView_mc.ReloadVisibleThumbnails();
             mStatus_mc.ClearAll();
+            UpdateDeckStatus();
             
             CheckTutorial();
         }
