@@ -104,7 +104,10 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             // the list cannot be retrieved.
             RunAppearTask(LoadSwfBundles(LinkageSWF.DECK), RetrieveDeckList(), Routine.Func(() => {
                 MainScene.Instance.Unlock();
-                AddChildren();
+                if (TargetDeckList != null)
+                {
+                    AddChildren();
+                }
             }));
         }
 
@@ -206,22 +209,23 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             {
                 yield break;
             }
+            bool failed = false;
             var api = new DeckListAPI(UserManager.Instance.Session);
             api.RegisterCallback((AppAPI sender, DeckValidator deckValidator) =>
             {
                 mDeckValidator = deckValidator;
             }, (AppAPI sender, APIError apiError) =>
             {
+                failed = true;
                 MainScene.Instance.Unlock();
                 AlertsFactory.CreateAPIError(CameraHelper.AlertLayer, apiError, null, "關閉");
             });
             MainScene.Instance.Lock(true);
             api.Send(mTargetDeckType, false, true);
 
-            // Polls once per frame until the success callback assigns the validator; on an API
-            // error it is never assigned, so this routine keeps waiting and the completion step
-            // that adds children does not run.
-            while (mDeckValidator == null) { yield return null; }
+            // Polls once per frame until the success callback assigns the validator or the error
+            // callback reports a failure; on an API error the validator stays null.
+            while (mDeckValidator == null && !failed) { yield return null; }
         }
 
         private void SetNavigationBarRightItemDeckType()
