@@ -359,6 +359,10 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					this.ClearAPICaches();
 					this.NavigationController.PushViewController(controller);
 				}
+				else
+				{
+					this.ConnectPvP();
+				}
 			}
 				);
 		}
@@ -378,6 +382,10 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					var controller = new GoldViewController(mContainer_mc, gacha, times, this.FailGacha);
 					this.ClearAPICaches();
 					this.NavigationController.PushViewController(controller);
+				}
+				else
+				{
+					this.ConnectPvP();
 				}
 				});
 		}
