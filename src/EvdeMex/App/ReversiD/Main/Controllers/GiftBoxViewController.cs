@@ -115,6 +115,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			if (mRetrieveTask != null)
 			{
 				UnityUtils.StopCoroutine(mRetrieveTask);
+				mRetrieveTask = null;
 			}
 			StopAppearTask();
 			RemoveViews();
@@ -403,6 +404,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 					waiting = false;
 
 					mCurrentGifts = gifts;
+					if (mTab_mc == null || mStatus_mc == null || mGiftBoxView_mc == null) return;
 					OnUpdateCurrentGifts();
 				},
 				(sender, apiError) =>
