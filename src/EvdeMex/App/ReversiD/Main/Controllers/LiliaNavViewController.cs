@@ -175,10 +175,12 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		public override void Disappear(bool animated)
 		{
 			base.Disappear(animated);
+			base.RemoveView();
 		}
 
 		public override void Destroy()
 		{
+			base.RemoveView();
 			base.Destroy();
 		}
 
