@@ -48,7 +48,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             base.Appear(animated, destinationContent, navigationOptions);
 
             // A start tab of UNKNOWN means no tab is created here; Select must be called later.
-            if (mStartTab == TabContent.UNKNOWN)
+            if (mStartTab == TabContent.UNKNOWN && mActiveNavigationController == null)
             {
                 return;
             }
@@ -115,9 +115,9 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
             // On the current tab the active controller decides whether the icon is still needed,
             // overriding the enable above.
-            if (currentLiliaNavTabContent == SelectedTabContent)
+            if (currentLiliaNavTabContent == SelectedTabContent && this.mActiveNavigationController != null)
             {
-                // Assumes an active controller exists whenever SelectedTabContent is set.
+                // Skipped while no active controller exists, such as during a tab switch.
                 var selectedTabLiliaNavIconRequired = this.mActiveNavigationController.GetSelectedTabLiliaNavIconRequired();
                 TabBar.LiliaNavIconEnabledAt(SelectedTabContent, selectedTabLiliaNavIconRequired);
             }
