@@ -47,6 +47,9 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         {
             base.Appear(animated, destinationContent, navigationOptions);
 
+            UserManager.Instance.UpdateUserDataEvent -= new System.EventHandler<UserDataUpdateEventArgs>(OnUpdateUserData);
+            UserManager.Instance.UpdateUserDataEvent += new System.EventHandler<UserDataUpdateEventArgs>(OnUpdateUserData);
+
             NavigationController.NavigationBar.Hidden = false;
 
             // UNKNOWN falls back to this page's own Content, MENU_TOP, so the plain menu is shown.
