@@ -131,9 +131,9 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
                 // A friend request always ends the sequence, whichever button is chosen.
                 ShowFriendRequestAlertView(message);
                 break;
-			// Other message types show nothing and do not advance, so the completion callback is
-			// not called.
+			// Other message types show nothing and move on to the next message.
 			default:
+                NextMessage();
                 break;
             }
         }
