@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 using pumpkin.display;
 using pumpkin.events;
 
@@ -18,6 +20,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 	public class ModalNavigationController : AppNavigationController, IModalDismissable
 	{
 		private static int mTotalModal = 0;
+		private static readonly List<int> mOpenModalIds = new List<int>();
 
 		private int mModalId;
 		private bool mConnectLiveServerOnDestroy;
@@ -30,6 +33,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			// Ids count up from 1; 0 marks a destroyed instance.
 			mTotalModal++;
 			mModalId = mTotalModal;
+			mOpenModalIds.Add(mModalId);
 
 			mConnectLiveServerOnDestroy = connectLiveServerOnDestroy;
 		}
@@ -88,12 +92,11 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
 		public override void Destroy()
 		{
-			// The id guard keeps a second Destroy from lowering the shared count twice, and Max
-			// keeps it from going below 0.
+			// The id guard keeps a second Destroy from touching the open list twice.
 			if (mModalId > 0)
 			{
+				mOpenModalIds.Remove(mModalId);
 				mModalId = 0;
-				mTotalModal = System.Math.Max(0, mTotalModal - 1);
 			}
 
   			RemoveCloseButton();
@@ -112,7 +115,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		{
 			// Back works only on the newest modal with the stage unlocked and no alert or web view
 			// above it.
-			return mModalId == mTotalModal && !ApplicationUtils.LockedStage(mContainer_mc.stage) && !MainSceneHelper.ExistedAlert && !WebViewController.Existed;
+			return mOpenModalIds.Count > 0 && mOpenModalIds[mOpenModalIds.Count - 1] == mModalId && !ApplicationUtils.LockedStage(mContainer_mc.stage) && !MainSceneHelper.ExistedAlert && !WebViewController.Existed;
 		}
 
 		// INTERFACE CALLBACK
