@@ -77,7 +77,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             if (mBg_mc != null)
             {
                 mBg_mc.Destroy();
-                mView_mc.removeChild(mBg_mc);
+                ContentView.removeChild(mBg_mc);
                 mBg_mc = null;
             }
 
