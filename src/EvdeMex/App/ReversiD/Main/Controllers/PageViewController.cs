@@ -337,7 +337,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
 			// With one page both arrows are hidden; the first and last pages each hide only the
 			// arrow that would leave the range.
-			if (totalPage == 1) {
+			if (totalPage <= 1) {
 				mRightArrow_mc.visible = mLeftArrow_mc.visible = false;
 				return;
 			}
