@@ -40,7 +40,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 			mAllBoardIdList = allBoardIdList == null ? new List<string> () : new List<string> (allBoardIdList);
 			// Surplus preselected ids are dropped from the end, so the earliest ones are kept.
 			if (mSelectedBoardIdList.Count > mMaxSelectableCount) {
-				mSelectedBoardIdList.RemoveRange (maxSelectableCount, mSelectedBoardIdList.Count - maxSelectableCount);
+				mSelectedBoardIdList.RemoveRange (mMaxSelectableCount, mSelectedBoardIdList.Count - mMaxSelectableCount);
 			}
 			mDismissCallback = dismissCallback;
 		}
