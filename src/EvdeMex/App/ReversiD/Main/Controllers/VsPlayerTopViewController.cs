@@ -366,6 +366,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             CupInfoAPI api = new CupInfoAPI(UserManager.Instance.Session);
             api.RegisterCallback((sender, cupInfo) =>
             {
+                MainScene.Instance.Unlock();
                 PushCupTermViewController(cupInfo);
             }, (sender, apiError) =>
             {
