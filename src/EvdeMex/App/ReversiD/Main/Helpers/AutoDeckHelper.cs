@@ -346,13 +346,15 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
             this.isUp = isUp;
         }
         /// <summary>
-        /// Compares the summed strength of both cards. Equal sums never return 0, so x and y each
-        /// compare as smaller than the other; isUp true gives ascending order.
+        /// Compares the summed strength of both cards. Equal sums compare as 0; isUp true gives
+        /// ascending order.
         /// </summary>
         public int Compare(PairData x, PairData y)
         {
             var a = AutoDeckHelper.GetStrength(x.card1) + AutoDeckHelper.GetStrength(x.card2);
             var b = AutoDeckHelper.GetStrength(y.card1) + AutoDeckHelper.GetStrength(y.card2);
+            if (a == b)
+                return 0;
             return (a - b > 0 ? 1 : -1) * (isUp ? 1 : -1);
         }
     }
