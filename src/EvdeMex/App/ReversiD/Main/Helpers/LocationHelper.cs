@@ -70,16 +70,18 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
             // poll.
             if (maxWait < 1)
             {
+                Input.location.Stop();
                 failureCallback("超過指定時間未能取得位置情報，請稍後再試。\n\n請將裝置的位置情報服務設定為開啟並且允許應用程式使用。");
                 yield break;
             }
             if (Input.location.status == LocationServiceStatus.Failed)
             {
+                Input.location.Stop();
                 failureCallback("無法取得位置情報。請將裝置的位置情報服務設定為開啟並且允許應用程式使用。");
                 yield break;
             }
  
-            // The service is stopped only here; the failure paths return without calling Stop.
+            // The service is stopped here on success, as on the failure paths above.
             successCallback(Latitude, Longitude);
             Input.location.Stop();            
         }
