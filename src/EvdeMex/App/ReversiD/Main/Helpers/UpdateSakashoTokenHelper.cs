@@ -52,7 +52,8 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
         private static IEnumerator RetrieveSakashoPlayerToken()
         {
             // On an error, Callback stops the routine, so the wait loop below does not spin
-            // forever. The token stays as it was.
+            // forever. The token stays null.
+            mPlayerToken = null;
             SakashoGameServerLinkage.GetLinkagePlayerToken((data) => {
                 JSONNode json = JSON.Parse(data);
                 mPlayerToken = (string)json["sakasho_player_game_linkage_token"];
@@ -61,7 +62,7 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
             });
 
             // This waits until the service response sets the token. A token from an earlier run is
-            // never cleared, so the loop ends at once and that token is reused.
+            // cleared before the request, so only the fresh token ends the loop.
             while (mPlayerToken == null)
             {
                 yield return null;
