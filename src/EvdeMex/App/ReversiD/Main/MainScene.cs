@@ -108,6 +108,7 @@ namespace EvdeMex.App.ReversiD.Main
 
 		void OnDestroy()
 		{
+			if (Instance != this) { return; }
 			MainCaches.ClearAll();
 			LayerInfo = null;
 			Instance = null;
