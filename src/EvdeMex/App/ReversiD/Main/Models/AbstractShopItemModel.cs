@@ -12,7 +12,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 	/// </summary>
 	public abstract class AbstractShopItemModel : AppModel, IShopItem
 	{
-		private List<ShopSaleModel> mSaleList;
+		private List<ShopSaleModel> mSaleList = new List<ShopSaleModel>();
 
 		private ShopSaleModel mSaleInfo;
 
@@ -185,8 +185,8 @@ namespace EvdeMex.App.ReversiD.Main.Models
 		protected void ParseShopItem(JSONNode node)
 		{
 			GoodsId = ParseJSONValue(node, "goods_id", 0);
-			// Without a goods id the item cannot be bought. Period, price, stock and sale list are
-			// left unset.
+			// Without a goods id the item cannot be bought. Period, price and stock are left unset
+			// and the sale list stays empty.
 			if (GoodsId == 0)
 			{
 				return;
