@@ -163,7 +163,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
                 {
                     mode = ClassMatchMode.RANKING;
                 }
-                else if (this.PromotionBattle.Progress != null)
+                else if (this.PromotionBattle != null && this.PromotionBattle.Progress != null)
                 {
                     mode = ClassMatchMode.PROMOTION;
                 }
