@@ -127,8 +127,8 @@ namespace EvdeMex.App.ReversiD.Main.PvP
         // 対戦相手の取得
         public IEnumerator RetrieveOpponent()
         {
-            // Waiting stops only when a non-null opponent arrives. An API error or a null result
-            // leaves this coroutine waiting with no end.
+            // Waiting stops when a non-null opponent arrives or the API reports an error. A null
+            // result leaves this coroutine waiting with no end.
             bool wating = true;
 
             var api = new PvPBattleOpponentAPI(UserManager.Instance.Session);
@@ -139,6 +139,8 @@ namespace EvdeMex.App.ReversiD.Main.PvP
             },
             (sender, apiError) =>
             {
+                OnAPIError(apiError);
+                wating = false;
             });
             api.Send(OpponentId, IsOpponentNPC);
 
