@@ -47,8 +47,8 @@ namespace EvdeMex.App.ReversiD.Main.Utils
 
 		public static GameObject CreatePowerUpMaterialParticle(Tribe tribe, Vector3 position, int cameraLayer)
 		{
-			// Tribes other than GOD, DEMON and DRAGON leave name null, and the positioned overload
-			// does not guard against null.
+			// Tribes other than GOD, DEMON and DRAGON leave name null, so no effect is created and
+			// null is returned.
 			string name = null;
 			switch (tribe)
 			{
@@ -188,11 +188,15 @@ namespace EvdeMex.App.ReversiD.Main.Utils
 		}
 
 		/// <summary>
-		/// Has no null check, so an unmapped name reaches Resources.Load with a trailing
-		/// "null"-less path and fails on gameObject.transform.
+		/// A null name returns null without loading anything, so an unmapped name gives no
+		/// effect.
 		/// </summary>
 		private static GameObject CreateParticleByName(string name, int layer, Vector3 position, GameObject container_go = null)
 		{
+			if (name == null)
+			{
+				return null;
+			}
 			GameObject gameObject = Resources.Load<GameObject>("Particles/PowerUpAndEvolution/" + name);
 			UnityUtils.SetLayer(gameObject.transform, layer);
 			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject, position, Quaternion.identity);
