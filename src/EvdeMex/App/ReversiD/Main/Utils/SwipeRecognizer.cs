@@ -201,9 +201,9 @@ namespace EvdeMex.App.ReversiD.Main.Utils
 		{
 			if (this.SwipeArea != null)
 			{
-				// The area's own x and y are passed through localToGlobal to get its screen
+				// The area's local origin is passed through localToGlobal to get its screen
 				// corner.
-				Vector2 vector = this.SwipeArea.localToGlobal(new Vector2(this.SwipeArea.x, this.SwipeArea.y));
+				Vector2 vector = this.SwipeArea.localToGlobal(Vector2.zero);
 				this.mRect.x = vector.x;
 				this.mRect.y = vector.y;
 				// The size is multiplied by the scale of every ancestor up to the root.
