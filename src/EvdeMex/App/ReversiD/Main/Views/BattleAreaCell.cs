@@ -467,7 +467,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             {
                 return;
             }
-            mAsset_mc.removeChild(mLock_mc);
+            removeChild(mLock_mc);
             mLock_mc.Destroy();
             mLock_mc = null;
         }
