@@ -31,6 +31,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
             // The frame listener runs only while there is special info to show; otherwise it is
             // detached and the badge removed.
             if (mInfo != null && mInfo.HasSpecial) {
+                mCurrentTypeIndex = CardThumbnailAnimationSync.Count % mInfo.TypeCount;
                 addEventListener(CEvent.ENTER_FRAME, OnUpdate);
                 AddInfo();
             } else {
