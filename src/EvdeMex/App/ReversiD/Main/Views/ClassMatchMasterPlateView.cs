@@ -105,7 +105,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
                 _mContainer_mc.visible = true;
             })
             .OnUpdate((v)=>{
-                _mContainer_mc.scaleX = _mContainer_mc.scaleY = v;
+                scaleX = scaleY = v;
             })
             .ToRoutine(),
 
