@@ -33,6 +33,10 @@ namespace EvdeMex.App.ReversiD.Main.Views {
         // destroy.
         //============================================================
         public override void Destroy() {
+            if (mBonusTag_mc != null) {
+                mBonusTag_mc.Destroy();
+                mBonusTag_mc = null;
+            }
             base.Destroy();
         }
 
