@@ -90,7 +90,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			if (mat != null) UniSWFUtils.DrawMaterial(mat, mBanner_mc);
 			// The clip rect crops rather than scales the banner, e.g. width 300 with a 600x200
 			// texture shows the left 300x200.
-			if (mWidth != 0 || mHeight != 0)
+			if (mat != null && (mWidth != 0 || mHeight != 0))
 			{
 				var w = mWidth != 0 ? mWidth : (float)mat.mainTexture.width;
 				var h = mHeight != 0 ? mHeight : (float)mat.mainTexture.height;
