@@ -89,6 +89,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
                 AppDisplayObjectContainer plate = CreateGachaPlate(gacha);
                 AddGachaPlate(plate);
             }
+			AddLawButton();
 
 			// Centres the scaled column. With a resized width of 1136 and scale 0.5, x = (1136 -
 			// 508.5) * 0.5 = 313.75.
