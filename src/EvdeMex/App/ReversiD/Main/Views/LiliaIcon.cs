@@ -25,6 +25,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		 */
 		public LiliaIcon()
 		{
+			AddChildren();
 		}
 
 		/*
