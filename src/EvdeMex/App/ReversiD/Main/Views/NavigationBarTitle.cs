@@ -102,10 +102,14 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
 		public void ChangeStyle(float size, Color labelColor, Color shadowColor, bool dropShadow)
 		{
-			mText_mc.Label.textFormat.color = labelColor;
-			mText_mc.Shadow.textFormat.color = shadowColor;
-			mText_mc.Label.textFormat.size = size;
-			mText_mc.Shadow.textFormat.size = size;
+			TextFormat labelFormat = mText_mc.Label.textFormat;
+			labelFormat.color = labelColor;
+			labelFormat.size = size;
+			mText_mc.Label.textFormat = labelFormat;
+			TextFormat shadowFormat = mText_mc.Shadow.textFormat;
+			shadowFormat.color = shadowColor;
+			shadowFormat.size = size;
+			mText_mc.Shadow.textFormat = shadowFormat;
 			mText_mc.Shadow.visible = dropShadow;
 		}
 
