@@ -188,6 +188,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 
     private void AddLevelUp(Action completeCallback)
     {
+      this.RemoveLevelUpSkillFailure();
       this.mLevelUp_mc = new PowerUpViewLevelUp(this.mPowerUpResult.Level, this.mPowerUpResult.EXPProgress, this.mPowerUpResult.NextLevelEXP, () =>
       {
         completeCallback();
@@ -211,6 +212,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
       // the primary one instead of stacking on it.
       this.RemoveLevelUp();
       this.RemoveLevelUpSkill();
+      this.RemoveLevelUpSkillFailure();
       this.mLevelUpSkill_mc = new PowerUpViewLevelUpSkill(skillLevel, isCombo, () =>
         {
           completeCallback();
