@@ -42,8 +42,11 @@ namespace EvdeMex.App.ReversiD.Main.Views {
         public void Update(ImmutableRewardModel reward, int nameFontSize = 36, float nameWidth = 430.0F) {
 
             Reward = reward;
-            // A new name field is created and added on every Update and the previous one is not
-            // removed, so calling Update twice on one cell stacks two names.
+            // A new name field is created and added on every Update; the previous one is
+            // removed first, so a cell never shows two names.
+            if (mName_txt != null) {
+                mAsset_mc.removeChild(mName_txt);
+            }
             mName_txt = CreateName(Reward.DetailName, nameFontSize, nameWidth);
             mName_txt.x = 200;
             mName_txt.y = 12;
