@@ -185,7 +185,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
         private void AddRewards() {
             var count = this.mLoginBonus.Rewards.Count;
             // The loop always covers seven slots, but thumb stays null when Rewards has fewer than
-            // seven items, and the layout below needs a thumbnail in every slot.
+            // seven items, and such slots are skipped.
             for (var i = 0; i < 7; i++) {
                 // Grid slot for days one to six: i=4 gives column 1, row 1.
                 var x = Mathf.FloorToInt(i % 3);
@@ -217,6 +217,8 @@ namespace EvdeMex.App.ReversiD.Main.Views {
                     }
                     thumb.Day_mc.scaleX = thumb.Day_mc.scaleY = 1.18f;
                 }
+
+                if (thumb == null) { continue; }
 
                 // The seventh day sits apart at a larger scale instead of in the three-column
                 // grid.
