@@ -88,7 +88,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mSkill = skill;
 			switch (mStyle) {
 			case Style.HELPER:
-				mEnabledMaxLevel = !mSkill.IsMaxLevel;
+				mEnabledMaxLevel = mSkill != null && !mSkill.IsMaxLevel;
 				break;
 			default:
 				break;
