@@ -197,8 +197,8 @@ namespace EvdeMex.App.ReversiD.Main.Views
             // Marks whether this track is the target track; only that track can take
             // mActiveThumb_mc.
             var isTargetBonus = model.LoginBonusType == this.mLoginBonusModelDTO.TargetLoginBonusModel.LoginBonusType;
-            // Always lays out five slots; thumb stays null when a track has fewer than five
-            // rewards, and the layout below needs a thumbnail in every slot.
+            // Always walks five slots; thumb stays null when a track has fewer than five
+            // rewards, and those slots are left empty.
             for (var i = 0; i < 5; ++i)
             {
                 var x = Mathf.FloorToInt(i % 5);
@@ -231,6 +231,11 @@ namespace EvdeMex.App.ReversiD.Main.Views
                     {
                         this.mActiveThumb_mc = itemview;
                     }
+                }
+
+                if (thumb == null)
+                {
+                    continue;
                 }
 
                 // Row base per track: morning 439, noon 767, and any other type 1095.
