@@ -154,9 +154,9 @@ namespace EvdeMex.App.ReversiD.Meta
             if (exp < 0) throw new Exception("invalid value");
 
             int maxExp = expTable[expTable.Length - 1];
-            // At or above the last threshold this returns the table length, not a rank offset from
-            // Rank_Before.
-            if (exp >= maxExp) return expTable.Length;
+            // At or above the last threshold this returns the rank one step past the top entry,
+            // offset from Rank_Before.
+            if (exp >= maxExp) return RankupInfo.Rank_Before + expTable.Length - 1;
 
             int index = 0;
             // Scans from index 1 for the first threshold at least equal to exp. The check above
