@@ -131,7 +131,7 @@ namespace EvdeMex.App.ReversiD.Services
                 var newbuffer = new byte[plain.Length + 1024];
                 Array.Copy(plain, newbuffer, plain.Length);
                 plain = newbuffer;
-                copyIndex += 1024;
+                copyIndex += buffer.Length;
 
                 while (buffer.Length > 0)
                 {
@@ -141,13 +141,14 @@ namespace EvdeMex.App.ReversiD.Services
                   newbuffer = new byte[plain.Length + 1024];
                   Array.Copy(plain, newbuffer, plain.Length);
                   plain = newbuffer;
-                  copyIndex += 1024;
+                  copyIndex += buffer.Length;
                 }
               }
             }
           }
         }
       }
+      Array.Resize(ref plain, copyIndex);
       return plain;
     }
 
