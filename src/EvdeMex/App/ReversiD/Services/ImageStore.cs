@@ -61,7 +61,9 @@ namespace EvdeMex.App.ReversiD.Services
         }
 
         private void OnDestroy() {
-            mIsQuit = true;
+            if(mInstance == this) {
+                mIsQuit = true;
+            }
         }
     
         public Material GetImage(string url) {
