@@ -43,8 +43,8 @@ namespace EvdeMex.App.ReversiD.Services
         }
 
         /// <summary>
-        /// Used when Json.NET rebuilds the connection; unlike the other constructor it starts no
-        /// queue watcher, so queued messages are not run for such an instance.
+        /// Used when Json.NET rebuilds the connection; like the other constructor it starts the
+        /// queue watcher, so queued messages are run for such an instance.
         /// </summary>
         [Newtonsoft.Json.JsonConstructor]
         public PvPPlayConnection(string name, string server, ulong userId, ulong opponentId, string session, string roomId) : base(name)
@@ -55,6 +55,9 @@ namespace EvdeMex.App.ReversiD.Services
             this.Session = session;
             this.RoomId = roomId;
             this.UnSubscribeAll();
+            var task = Routine2.FromEnumerator(this.WatchActionQueue());
+            tasks.Add(task);
+            UnityUtils.StartCoroutine(task);
         }
 
         [Newtonsoft.Json.JsonIgnore]
@@ -164,6 +167,18 @@ namespace EvdeMex.App.ReversiD.Services
             }
         }
 
+        private IEnumerator RunIf(Func<bool> condition, IEnumerator routine)
+        {
+            if (!condition())
+            {
+                yield break;
+            }
+            while (routine.MoveNext())
+            {
+                yield return routine.Current;
+            }
+        }
+
         private void StopReconnectTask(string error)
         {
             // finalize reconnect process.
@@ -197,37 +212,37 @@ namespace EvdeMex.App.ReversiD.Services
                     createSocketRetry++;
                     DisconnectForReconnect();
                 }),
-                createSocketRetry > 0 ? Routine2.Serial(
+                RunIf(() => createSocketRetry > 0, Routine2.Serial(
                     Routine2.Wait(1.0f),
                     CreateSocket(this.Server, this.Session, this.UserId, error =>
                     {
                         createSocketRetry++;
                         DisconnectForReconnect();
                     })
-                ) : Routine2.Empty(),
-                createSocketRetry > 1 ? Routine2.Serial(
+                )),
+                RunIf(() => createSocketRetry > 1, Routine2.Serial(
                     Routine2.Wait(2.0f),
                     CreateSocket(this.Server, this.Session, this.UserId, error =>
                     {
                         createSocketRetry++;
                         DisconnectForReconnect();
                     })
-                ) : Routine2.Empty(),
-                createSocketRetry > 2 ? Routine2.Serial(
+                )),
+                RunIf(() => createSocketRetry > 2, Routine2.Serial(
                     Routine2.Wait(2.0f),
                     CreateSocket(this.Server, this.Session, this.UserId, error =>
                     {
                         createSocketRetry++;
                         DisconnectForReconnect();
                     })
-                ) : Routine2.Empty(),
-                createSocketRetry > 3 ? Routine2.Serial(
+                )),
+                RunIf(() => createSocketRetry > 3, Routine2.Serial(
                     Routine2.Wait(3.0f),
                     CreateSocket(this.Server, this.Session, this.UserId, error =>
                     {
                         StopReconnectTask(error);
                     })
-                ) : Routine2.Empty(),
+                )),
                 Auth(this.Session, error =>
                 {
                     StopReconnectTask(error);
