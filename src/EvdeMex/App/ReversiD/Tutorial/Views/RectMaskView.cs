@@ -73,11 +73,16 @@ namespace EvdeMex.App.ReversiD.Tutorial.Views
 
             foreach (var d in vo.Dic)
             {
-                // Only the corner vertices are sent to the shader here.
+                // The corner vertices and the rounded corner vectors are sent to the shader here.
                 mat.SetVector(PropertyName(d.Key, d.Value.VertTL.PropertyName), d.Value.VertTL.Value);
                 mat.SetVector(PropertyName(d.Key, d.Value.VertTR.PropertyName), d.Value.VertTR.Value);
                 mat.SetVector(PropertyName(d.Key, d.Value.VertBL.PropertyName), d.Value.VertBL.Value);
                 mat.SetVector(PropertyName(d.Key, d.Value.VertBR.PropertyName), d.Value.VertBR.Value);
+                var v = (Verticle)d.Value;
+                mat.SetVector(PropertyName(d.Key, v.RoundTL.PropertyName), v.RoundTL.Value);
+                mat.SetVector(PropertyName(d.Key, v.RoundTR.PropertyName), v.RoundTR.Value);
+                mat.SetVector(PropertyName(d.Key, v.RoundBL.PropertyName), v.RoundBL.Value);
+                mat.SetVector(PropertyName(d.Key, v.RoundBR.PropertyName), v.RoundBR.Value);
             }
         }
 
