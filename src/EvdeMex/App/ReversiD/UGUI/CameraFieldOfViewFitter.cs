@@ -63,10 +63,10 @@ namespace EvdeMex.App.ReversiD.UGUI
 			// Assumes mesh vertices 0 and 1 differ in y and span the mesh height.
 			var h  = Mathf.Abs (v3[1].y - v3[0].y);
 			
-			// The height over the camera distance is treated as an angle, its tangent taken, and
-			// the result converted to degrees, then scaled by the ratio of screen height to canvas
+			// The arc-tangent of the height over the camera distance is taken and the result
+			// converted to degrees, then scaled by the ratio of screen height to canvas
 			// height.
-			var radian = Mathf.Tan (h / Mathf.Abs (m_CameraTf.localPosition.z));
+			var radian = Mathf.Atan (h / Mathf.Abs (m_CameraTf.localPosition.z));
 			var angle  = radian * 57.29578f;
 			var fov    = angle * ratio;
 			m_Camera.fieldOfView = fov;
