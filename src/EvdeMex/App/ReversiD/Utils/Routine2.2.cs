@@ -306,9 +306,9 @@ namespace EvdeMex.App.ReversiD.Utils
                     // Example: tweens of time 1 and 2, no delays: the first starts at 0, the
                     // second at 1, total 3. This mutates the tweens passed in.
                     t.delay += totalTime;
-                    // The running total already includes the delay just added, so a tween with its
-                    // own delay shifts every later one by more than once.
-                    totalTime += t.delay + t.time;
+                    // The delay just set already includes the running total, so this tween's end
+                    // becomes the new total.
+                    totalTime = t.delay + t.time;
                     l.Add(Routine.Tween(t));
                 }
             }
@@ -374,7 +374,7 @@ namespace EvdeMex.App.ReversiD.Utils
 
             var rslt = false;
             var done = new List<IEnumerator>();
-            foreach (var r in _currentTasks)
+            foreach (var r in _currentTasks.ToList())
             {
                 try
                 {
