@@ -1,5 +1,6 @@
 using SimpleJSON;
 using System;
+using System.Globalization;
 
 namespace EvdeMex.App.ReversiD.Utils
 {
@@ -28,7 +29,7 @@ namespace EvdeMex.App.ReversiD.Utils
 
             try
             {
-                return (T)Convert.ChangeType(s, t);
+                return (T)Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
             }
             catch
             {
