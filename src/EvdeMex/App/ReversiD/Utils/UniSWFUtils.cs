@@ -377,9 +377,8 @@ namespace EvdeMex.App.ReversiD.Utils
 
         public static Vector3 ScreenToWorld(Vector2 screenLoc)
         {
-            // Looks up the default camera name every call and ignores a custom name passed to
-            // Initialize.
-            Camera camera = GameObject.Find(CAMERA_FOR_UNISWF).GetComponent<Camera>();
+            // Looks up the overlay camera name set by Initialize on every call.
+            Camera camera = GameObject.Find(MovieClipOverlayCameraBehaviour.overlayCameraName).GetComponent<Camera>();
 
             return UnityUtils.ScreenToWorld(screenLoc, camera);
         }
