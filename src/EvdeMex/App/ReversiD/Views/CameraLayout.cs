@@ -40,7 +40,7 @@ namespace EvdeMex.App.ReversiD.Views {
 				float y = p.Value.y;
 				// The camera sits at the rest position only at the start of a zoom, so a one-unit
 				// forward nudge there samples how far p's screen y moves per unit of z.
-				if(vec == CameraWork.CAMERA_INTER_LOCATION) {
+				if(loc == CameraWork.CAMERA_INTER_LOCATION) {
 					cam.transform.localPosition = loc + Vector3.forward;
 					CameraWork.Instance.BroadcastOnMoveCameraEvent();
 
