@@ -194,9 +194,9 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
             nav.scaleY = scale;
             nav.scaleX = scale;
 
-            // Inserted at numChildren - 1 of Asset, not of header, so the bar sits just below the
-            // asset's top child. It is then centred horizontally on its own width.
-            header.addChildAt(nav, Asset.numChildren - 1);
+            // Inserted at numChildren - 1 of header, so the bar sits just below the
+            // header's top child. It is then centred horizontally on its own width.
+            header.addChildAt(nav, header.numChildren - 1);
             nav.x = nav.width / 2 * -1;
         }
 
