@@ -131,7 +131,10 @@ namespace EvdeMex.App.ReversiD.Views
                         ShowWinContainer(),
                         Result == BattleResult.WIN ? Routine2.Then(0.2f,
                             ShowContinuousWinContainer()
-                        ) : Routine2.Empty(),
+                        ) : Routine2.Func(() =>
+                        {
+                            UpdateEffectStatus(EffectEnum.CONTINUOUS_WIN, true);
+                        }),
                         Routine2.Then(0.4f,
                             ShowTotalBonusContainer()
                         )
