@@ -32,11 +32,12 @@ namespace EvdeMex.App.ReversiD.Views
         }
 
         /// <summary>
-        /// Replaces the base non-whitespace check; any non-empty digit string is accepted.
+        /// Replaces the base non-whitespace check; any non-empty digit string within int range is accepted.
         /// </summary>
         protected override bool Validate()
         {
-            return Text.Length > 0;
+            int number;
+            return Text.Length > 0 && int.TryParse(Text, out number);
         }
 
         protected override void SetTextField(string text)
