@@ -94,8 +94,11 @@ namespace EvdeMex.App.ReversiD.Views
 
             mInput_txt.removeEventListener(FocusEvent.FOCUS_OUT, OnFocusOut);
             removeEventListener(CEvent.ENTER_FRAME, OnChangedInTouchDevice);
-            // Clears focus unconditionally, then CloseKeyboard deactivates the keyboard.
-            stage.focus = null;
+            // Clears focus when this field holds it, then CloseKeyboard deactivates the keyboard.
+            if (stage != null && stage.focus == mInput_txt)
+            {
+                stage.focus = null;
+            }
             CloseKeyboard();
 
             if (mButton != null)
