@@ -26,10 +26,11 @@ namespace EvdeMex.App.ReversiD.Views
         {
             //ローカル座標からワールド座標のプロジェクトされたXY座標にする
             get {
-                // Rebuilt on every read; vertices that land on the same world point would hit the
-                // same key and ToDictionary would throw.
+                // Rebuilt on every read; vertices that land on the same world point share one
+                // key.
                 return mesh.vertices
                 .Select(v => gameObject.transform.TransformPoint(v))
+                .Distinct()
                 .ToDictionary(v =>v, v =>UnityUtils.WorldToScreen(v, null));
             }
         }
