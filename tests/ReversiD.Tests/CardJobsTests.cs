@@ -925,6 +925,21 @@ namespace ReversiD.Tests
             BackHome();
         }
 
+        // Job 9: the box expansion's price confirmation (a LawAlert) shows its legal-notice button beside 是 and 否.
+        [Fact]
+        public void CardBoxExpansionsConfirmationShowsItsLawButton()
+        {
+            Game.StartAtHome();
+            TapTab(TabContent.SHOP);
+            Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("maxBoxSlot_btn"), 20), "no shop top view:\n" + Game.Texts);
+            Game.Tap("maxBoxSlot_btn");
+            Assert.True(Game.RunUntil(() => Game.Shows("確定使用"), 10), "no confirmation:\n" + Game.Texts);
+            bool shown = Stage.VisibleNames().Contains("LawButton");
+            Game.Tap("否");
+            Assert.True(shown, "no law button: " + string.Join(", ", Stage.VisibleNames()));
+            BackHome();
+        }
+
         // Job 9: the shop tab shows the shop built from the server's shop status.
         [Fact]
         public void ShopTabShowsTheShop()
