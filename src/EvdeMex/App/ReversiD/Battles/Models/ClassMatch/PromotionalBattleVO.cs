@@ -63,8 +63,8 @@ namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
 			}
 			if (AppModel.ValidateJSONValue(node, "progress")) {
 				Progress = ((JSONNode)node["progress"].AsArray).Childs.Select(x => {
-					if (!string.IsNullOrEmpty(x) && Enum.IsDefined(typeof(PromotionalBattleResult), x.Value.ToUpper())) {
-						return (PromotionalBattleResult)Enum.Parse(typeof(PromotionalBattleResult), x.Value.ToUpper());
+					if (!string.IsNullOrEmpty(x) && Enum.IsDefined(typeof(PromotionalBattleResult), x.Value.ToUpperInvariant())) {
+						return (PromotionalBattleResult)Enum.Parse(typeof(PromotionalBattleResult), x.Value.ToUpperInvariant());
 					} else {
 						return PromotionalBattleResult.NONE;
 					}
