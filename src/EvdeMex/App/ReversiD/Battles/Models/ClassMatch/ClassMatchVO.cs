@@ -218,7 +218,7 @@ namespace EvdeMex.App.ReversiD.Battles.Models.ClassMatch
 				// "point" are skipped, and a repeated type keeps the last value.
 				foreach (JSONNode row in node["point_detail"].Childs) {
 					if (AppModel.ValidateJSONValue(row, "type")) {
-						string type = row["type"].Value.ToUpper();
+						string type = row["type"].Value.ToUpperInvariant();
 						if (AppModel.ValidateJSONValue(row, "point") && Enum.IsDefined(typeof(PointDetailEnum), type)) {
 							PointDetail[(PointDetailEnum)Enum.Parse(typeof(PointDetailEnum), type)] = row["point"].AsInt;
 						}
