@@ -52,8 +52,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
             {
                 // Enum names are matched upper-cased. A name that is not defined gives the
                 // fallback instead of a number.
-                if (Enum.IsDefined(t, textValue.ToUpper()))
-                    return (T)Enum.Parse(t, textValue.ToUpper());
+                if (Enum.IsDefined(t, textValue.ToUpperInvariant()))
+                    return (T)Enum.Parse(t, textValue.ToUpperInvariant());
                 
                 return fallThrow;
             }
