@@ -173,7 +173,7 @@ namespace EvdeMex.App.ReversiD.Common.Models
             {
                 return defaultValue;
             }
-            return (T)Convert.ChangeType(jsonNode[key].Value, typeof(T));
+            return (T)Convert.ChangeType(jsonNode[key].Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static string ParseJSONValue(JSONNode jsonNode, string key, string defaultValue)
