@@ -94,13 +94,15 @@ namespace EvdeMex.App.ReversiD.Battles.Views
             var confusion = _confuse.confusion;
             // The pooled object may already have the sync component from an earlier use, so it is
             // reused instead of added twice.
-            _locSync = confusion.GetComponent<ConfusionLocationSync>() ?? confusion.AddComponent<ConfusionLocationSync>();
+            _locSync = confusion.GetComponent<ConfusionLocationSync>();
+            if (_locSync == null) _locSync = confusion.AddComponent<ConfusionLocationSync>();
             _locSync.Target = _target;
             _locSync.Offset = _offset;
             allConfusions.Add(_locSync);
             
             var confusionTransition = _confuse.transition;
-            _locSync2 = confusionTransition.GetComponent<ConfusionLocationSync>() ?? confusionTransition.AddComponent<ConfusionLocationSync>();
+            _locSync2 = confusionTransition.GetComponent<ConfusionLocationSync>();
+            if (_locSync2 == null) _locSync2 = confusionTransition.AddComponent<ConfusionLocationSync>();
             _locSync2.Target = _target;
             // Only the main effect gets the offset; the transition follows the target with no
             // offset.
