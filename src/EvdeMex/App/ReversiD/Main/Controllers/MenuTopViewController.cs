@@ -531,7 +531,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         private void OpenContact()
         {
-            string url = "http://m.support-portal.example/member/site/login?rurl=//m.support-portal.example/kf/question/";
+            string url = "https://m.support-portal.example/member/site/login?rurl=//m.support-portal.example/kf/question/";
             Application.OpenURL(url);
         }
 
