@@ -107,6 +107,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
         private void StartAppearTask()
         {
+            mRankingList = null;
             MainScene.Instance.Lock(true);
             RunAppearTask(
                 LoadSwfBundles(LinkageSWF.CLASSMATCH_RANKING),
