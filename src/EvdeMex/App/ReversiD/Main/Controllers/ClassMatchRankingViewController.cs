@@ -107,6 +107,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 
     private void StartAppearTask()
     {
+      this.mRankingList = (ClassMatchRankingListModel) null;
       MainScene.Instance.Lock(true);
       this.RunAppearTask(this.LoadSwfBundles(LinkageSWF.CLASSMATCH_RANKING), this.RetrieveRanking("top"), Routine.Func((Action) (() =>
       {
