@@ -89,6 +89,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		public override void Disappear(bool animated)
 		{
 			base.Disappear(animated);
+			base.RemoveView();
 		}
 
 		/// <summary>
@@ -96,6 +97,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 		/// </summary>
 		public override void Destroy()
 		{
+			base.RemoveView();
 			base.Destroy();
 		}
 
