@@ -686,7 +686,10 @@ namespace EvdeMex.App.ReversiD.Main.Views
         // The particle is created lazily on the first update, once the card has a real position.
         this.mParticle_go = ParticleFactory.CreatePowerUpMaterialParticle(this.Card.Tribe, pos, CameraHelper.Back3DLayer);
       }
-      this.mParticle_go.transform.localPosition = pos;
+      if(this.mParticle_go != null)
+      {
+        this.mParticle_go.transform.localPosition = pos;
+      }
     }
   }
 
