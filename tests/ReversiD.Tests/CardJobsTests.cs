@@ -773,6 +773,27 @@ namespace ReversiD.Tests
             }
         }
 
+        // Job 8: the gacha top's law button, below its plates, opens the law page.
+        [Fact]
+        public void GachaTopsLawButtonOpensTheLawPage()
+        {
+            Game.StartAtHome();
+            try
+            {
+                TapTab(TabContent.GACHA);
+                Assert.True(Game.RunUntil(() => Stage.VisibleNames().Contains("GachaTopViewGold"), 20), "no gacha top view:\n" + Game.Texts);
+                Assert.Contains("GachaTopViewLawButton", Stage.VisibleNames());
+                Game.Tap("GachaTopViewLawButton");
+                Assert.True(Game.RunUntil(() => WebViewObject.Shown != null && Stage.VisibleNames().Contains("WebViewFooter"), 15), string.Join(", ", Stage.VisibleNames()));
+                WebViewObject.Shown.CallFromPage("hideIndicator"); // the page's "loaded", which ends the screen's lock
+                Assert.True(Game.RunUntil(() => { if (!Stage.VisibleNames().Contains("WebViewFooter")) { return true; } Stage.Tap("close_btn"); Game.RunFor(1); return false; }, 15), "the law page stays");
+            }
+            finally
+            {
+                BackHome();
+            }
+        }
+
         // Job 8: a premium draw (a login-free 10-draw, on a new device: another user, whose free draws and box no other test
         // counts) shows the bingo board with a cell not yet got, got; its reward (with a line's bingo reward) is added to the
         // kept gold, and the board is kept: the gacha top's bingo banner shows it, as a restarted server does.
