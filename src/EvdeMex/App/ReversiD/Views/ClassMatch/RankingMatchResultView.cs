@@ -197,7 +197,7 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
             // Cancels the fluid scale so the bar keeps its authored size, e.g. fluidScale 2 gives
             // scale 0.5.
             nav.scaleX = nav.scaleY = 1 / UniSWFUtils.fluidScale;
-            header.addChildAt(nav, Asset.numChildren - 1);
+            header.addChildAt(nav, header.numChildren - 1);
             // Shifts left by half its width, centring the bar on the header origin.
             nav.x = nav.width / 2 * -1;
         }
