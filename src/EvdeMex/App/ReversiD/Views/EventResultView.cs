@@ -30,7 +30,7 @@ namespace EvdeMex.App.ReversiD.Views {
 			// Dividing by the fluid scale keeps the bar at its authored size however the SWF stage
 			// is scaled.
 			nav.scaleY = nav.scaleX = 1f / UniSWFUtils.fluidScale;
-			header.addChildAt(nav, Asset.numChildren - 1);
+			header.addChildAt(nav, header.numChildren - 1);
 			// Shifts left by half its width so the bar is centred on the header's origin.
 			nav.x = nav.width / 2 * -1f;
 		}
