@@ -26,7 +26,7 @@ namespace EvdeMex.App.ReversiD.Views {
 		{
 			nav = MainBattleBridge.CreateNavigationBar("對戰結果", PvPType.COLOSSEUM);
 			nav.scaleY = nav.scaleX = 1f / UniSWFUtils.fluidScale;
-			header.addChildAt(nav, Asset.numChildren - 1);
+			header.addChildAt(nav, header.numChildren - 1);
 			nav.x = nav.width / 2 * -1f;
 		}
 
