@@ -55,9 +55,9 @@ namespace EvdeMex.App.ReversiD.Views
         {
             nav = MainBattleBridge.CreateNavigationBar("對戰結果", PvPType.CUP);
             nav.scaleX = nav.scaleY = 1 / UniSWFUtils.fluidScale;
-            // Inserted just below the asset's top child count index so the bar sits under the
+            // Inserted just below the header's top child so the bar sits under the
             // topmost layer.
-            header.addChildAt(nav, Asset.numChildren - 1);
+            header.addChildAt(nav, header.numChildren - 1);
             // Centers the bar horizontally about the header origin.
             nav.x = nav.width / 2f * -1;
         }
