@@ -49,7 +49,7 @@ namespace EvdeMex.App.ReversiD.Views
         {
             nav = MainBattleBridge.CreateNavigationBar("對戰結果", PvPType.CB);
             nav.scaleX = nav.scaleY = 1 / UniSWFUtils.fluidScale;
-            header.addChildAt(nav, Asset.numChildren - 1);
+            header.addChildAt(nav, header.numChildren - 1);
             nav.x = nav.width / 2f * -1;
         }
 
