@@ -214,9 +214,8 @@ namespace EvdeMex.App.ReversiD.Views.ClassMatch
         {
             nav = MainBattleBridge.CreateNavigationBar("對戰結果", PvPType.CLASS_MATCH);
             nav.scaleX = nav.scaleY = 1 / UniSWFUtils.fluidScale;
-            // Inserted just below the top child, using Asset's child count as the index into
-            // header.
-            header.addChildAt(nav, Asset.numChildren - 1);
+            // Inserted just below the header's top child.
+            header.addChildAt(nav, header.numChildren - 1);
             // Centres the bar horizontally around x = 0, so a width of 400 gives x = -200.
             nav.x = nav.width / 2 * -1;
         }
