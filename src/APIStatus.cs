@@ -11,7 +11,7 @@ public class APIStatusHelper {
 		// Server statuses use dots, enum names use underscores and upper case, so
 		// "errors.session.expired" becomes ERRORS_SESSION_EXPIRED. A null status throws here,
 		// before the try block.
-		string statusReplace = status.Replace(".", "_").ToUpper();
+		string statusReplace = status.Replace(".", "_").ToUpperInvariant();
 		APIStatus ret = APIStatus.UNREGISTER_ERROR;
 		// Any text with no matching enum name, such as a status added on the server later, falls
 		// back to UNREGISTER_ERROR instead of throwing.

@@ -28,7 +28,7 @@ public class BWMatchFriendAPI : AppAPI
     public void Send(string bwmatchid, BWMatchTeam team)
     {
         mRequestData["bwmatch_id"] = bwmatchid;
-        mRequestData["team"] = team.ToString().ToLower();
+        mRequestData["team"] = team.ToString().ToLowerInvariant();
 
         Send();
     }

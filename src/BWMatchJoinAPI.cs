@@ -31,7 +31,7 @@ public class BWMatchJoinAPI : AppAPI
     public void Send(string bwmatchid, BWMatchTeam team)
     {
         mRequestData["bwmatch_id"] = bwmatchid;
-        mRequestData["team"] = team.ToString().ToLower();
+        mRequestData["team"] = team.ToString().ToLowerInvariant();
 
         Send();
     }

@@ -27,7 +27,7 @@ public class BattleDeckAPI: AppAPI
 		// deck_type is sent only for non-normal decks, as the lowercased enum name.
 		if (mDeckType != DeckType.NORMAL)
 		{
-			mRequestData["deck_type"] = deckType.ToString().ToLower();
+			mRequestData["deck_type"] = deckType.ToString().ToLowerInvariant();
 		}
 		Send();
 	}

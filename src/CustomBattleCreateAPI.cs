@@ -38,7 +38,7 @@ public class CustomBattleCreateAPI : AppAPI {
         mRequestData["need_deck_type_deck"].AsBool = input.DeckMasterList.Contains(DeckMaster.DECK);
         // The tag is sent as the lowercase enum name; NONE leaves the key out.
         if (input.Tag != CustomBattleTagType.NONE)
-            mRequestData["tag"] = input.Tag.ToString().ToLower();
+            mRequestData["tag"] = input.Tag.ToString().ToLowerInvariant();
 
         // Boards keep the order of the input list, and an empty list sends an empty array.
         JSONArray jsonBoards = new JSONArray();

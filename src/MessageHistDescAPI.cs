@@ -27,7 +27,7 @@ public class MessageHistDescAPI : AppAPI {
         mRequestData["message_id"] = messageId;
         // Sent as the lower-case enum name, so renaming an AppMessageType member changes the
         // request.
-        mRequestData["type"]       = type.ToString().ToLower();
+        mRequestData["type"]       = type.ToString().ToLowerInvariant();
 
         this.Send();
     }

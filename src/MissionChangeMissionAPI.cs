@@ -25,7 +25,7 @@ public class MissionChangeMissionAPI : AppAPI {
         // needs.
         mTargetMission = mission;
         // The enum name is lowercased to form the type value the server expects.
-        mRequestData["type"] = mTargetMission.Type.ToString().ToLower();
+        mRequestData["type"] = mTargetMission.Type.ToString().ToLowerInvariant();
         mRequestData["id"] = mTargetMission.Id.ToString();
         base.Send();
     }

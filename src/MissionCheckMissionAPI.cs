@@ -20,7 +20,7 @@ public class MissionCheckMissionAPI : AppAPI {
 
     public void Send(MissionType type) {
         // The enum name is lowercased to form the type value the server expects.
-        mRequestData["type"] = type.ToString().ToLower();
+        mRequestData["type"] = type.ToString().ToLowerInvariant();
         base.Send();
     }
 

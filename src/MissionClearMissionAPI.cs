@@ -23,7 +23,7 @@ public class MissionClearMissionAPI : AppAPI {
     public void Send(IMission mission) {
         // Kept so the success handler can rebuild the model with the original type and group.
         mTargetMission = mission;
-        mRequestData["type"] = mission.Type.ToString().ToLower();
+        mRequestData["type"] = mission.Type.ToString().ToLowerInvariant();
         mRequestData["id"] = mission.Id.ToString();
         base.Send();
     }

@@ -24,7 +24,7 @@ public class MissionReceiveRewardAPI : AppAPI {
         // The mission is kept because the reward model is built from it together with the
         // response.
         mTargetMission = mission;
-        mRequestData["type"] = mission.Type.ToString().ToLower();
+        mRequestData["type"] = mission.Type.ToString().ToLowerInvariant();
         mRequestData["id"] = mission.Id.ToString();
         base.Send();
     }

@@ -224,7 +224,7 @@ public class PvPBattleDeckAPI : AppAPI {
 		// Only CUP and CLASS_MATCH add a deck_type field; every other type omits it and the server
 		// uses its default.
 		if(deckType == DeckType.CUP || deckType == DeckType.CLASS_MATCH) {
-			mRequestData["deck_type"] = deckType.ToString().ToLower();
+			mRequestData["deck_type"] = deckType.ToString().ToLowerInvariant();
 		}
 		// リクエストを送信
 		Send();
@@ -505,7 +505,7 @@ public class PvPBattleOpponentDeckAPI : AppAPI {
 		}
 		// As with the player's own deck, only CUP and CLASS_MATCH add deck_type.
 		if(deckType == DeckType.CUP || deckType == DeckType.CLASS_MATCH) {
-			mRequestData["deck_type"] = deckType.ToString().ToLower();
+			mRequestData["deck_type"] = deckType.ToString().ToLowerInvariant();
 		}
 		// リクエストを送信
 		Send();

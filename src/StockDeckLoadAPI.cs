@@ -31,7 +31,7 @@ public class StockDeckLoadAPI : AppAPI
 		// in lower case.
 		if (mTargetDeck.Type != EvdeMex.App.ReversiD.Common.Essentials.DeckType.NORMAL)
 		{
-			mRequestData["deck_type"] = mTargetDeck.Type.ToString().ToLower();
+			mRequestData["deck_type"] = mTargetDeck.Type.ToString().ToLowerInvariant();
 		}
 		mRequestData["deck_no"].AsInt = mTargetDeck.No;
 		mRequestData["deck_id"].AsInt = stockDeck.Id;

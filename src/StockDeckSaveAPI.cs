@@ -27,7 +27,7 @@ public class StockDeckSaveAPI : AppAPI
 		// in lower case.
 		if (deckType != DeckType.NORMAL)
 		{
-			mRequestData["deck_type"] = deckType.ToString().ToLower();
+			mRequestData["deck_type"] = deckType.ToString().ToLowerInvariant();
 		}
 		mRequestData["deck_no"].AsInt = deckNo;
 		mRequestData["name"] = deckName;

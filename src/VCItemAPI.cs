@@ -18,7 +18,7 @@ public class VCItemAPI : AppAPI
         mItemId = itemId;
         // The path is the lower-cased enum name, so renaming a VCItemId member changes the
         // endpoint it calls.
-        mPath = "/vc/" + itemId.ToString().ToLower();
+        mPath = "/vc/" + itemId.ToString().ToLowerInvariant();
         // Marks the call as a transaction, unlike the read-only calls here.
         UseTransaction = true;
     }

@@ -538,7 +538,7 @@ namespace EvdeMex.App.ReversiD.Assets
 		{
 			// Lower-cased before remapping, because the variant map keys come from manifest
 			// package names, which Unity stores in lower case.
-			assetBundleName = assetBundleName.ToLower();
+			assetBundleName = assetBundleName.ToLowerInvariant();
 			assetBundleName = RemapVariantName(assetBundleName);
 			if (collectDependencies)
 			{
@@ -554,7 +554,7 @@ namespace EvdeMex.App.ReversiD.Assets
 
 		public static AssetBundleSearchAssetOperation SearchAssetAsync(string assetBundleName, string assetName, bool autoUnload = false, bool collectDependencies = true)
 		{
-			assetBundleName = assetBundleName.ToLower();
+			assetBundleName = assetBundleName.ToLowerInvariant();
 			assetBundleName = RemapVariantName(assetBundleName);
 			if (collectDependencies)
 			{

@@ -112,7 +112,7 @@ namespace EvdeMex.App.ReversiD.Assets
 
         private static string CharaBundleName(string assetId, string type)
         {
-            return "chara/" + type.ToLower() + "/" + assetId.ToLower();
+            return "chara/" + type.ToLowerInvariant() + "/" + assetId.ToLowerInvariant();
         }
 
         public static AssetBundleSearchAssetsOperation PreloadCharas(IEnumerable<string> assetIds, string type, bool autoUnload)
@@ -175,7 +175,7 @@ namespace EvdeMex.App.ReversiD.Assets
 
         public static LoadMaterialOperation LoadEventCoinMaterial(string eventCoinId, string typeName)
         {
-            return MaterialManager.LoadMaterialAsync("eventcoin/" + typeName.ToLower(), eventCoinId);
+            return MaterialManager.LoadMaterialAsync("eventcoin/" + typeName.ToLowerInvariant(), eventCoinId);
         }
 
         public static LoadMaterialOperation LoadPackBannerMaterial(string bannerName)
@@ -214,14 +214,14 @@ namespace EvdeMex.App.ReversiD.Assets
 
         public static AssetBundleSearchAssetsOperation LoadUGUIBundles(string[] bundleNames)
         {
-            return new AssetBundleSearchAssetsOperation(bundleNames.Select(name => "ugui/" + name.ToLower()).ToList(), false, true);
+            return new AssetBundleSearchAssetsOperation(bundleNames.Select(name => "ugui/" + name.ToLowerInvariant()).ToList(), false, true);
         }
 
         public static void UnloadUGUIBundles(string[] bundleNames)
         {
             foreach (var name in bundleNames)
             {
-                AssetBundleManager.UnloadAssetBundle("ugui/" + name.ToLower());
+                AssetBundleManager.UnloadAssetBundle("ugui/" + name.ToLowerInvariant());
             }
         }
 
@@ -230,7 +230,7 @@ namespace EvdeMex.App.ReversiD.Assets
         /// </summary>
         public static AssetBundleLoadAssetOperation LoadUGUIAsset(string directory, string assetName)
         {
-            return AssetBundleManager.LoadAssetAsync("ugui/" + directory.ToLower(), assetName, typeof(GameObject), LoadAssetType.Asset, true, true);
+            return AssetBundleManager.LoadAssetAsync("ugui/" + directory.ToLowerInvariant(), assetName, typeof(GameObject), LoadAssetType.Asset, true, true);
         }
 
         public static AssetBundleLoadAssetOperation LoadBattleTopAsset<T>(string assetName) where T : UnityEngine.Object
@@ -253,7 +253,7 @@ namespace EvdeMex.App.ReversiD.Assets
         /// </summary>
         public static AssetBundleLoadAssetOperation LoadBattleParticle(string particleName, bool onlyOnce = false)
         {
-            var bundleName = BATTLE_PARTICLE + particleName.ToLower();
+            var bundleName = BATTLE_PARTICLE + particleName.ToLowerInvariant();
             if (!onlyOnce)
             {
                 mBattleParticleBundles.Add(bundleName);
@@ -300,17 +300,17 @@ namespace EvdeMex.App.ReversiD.Assets
 
         public static AssetBundleLoadAssetOperation LoadStageCylinder(string stageID)
         {
-            return AssetBundleManager.LoadAssetAsync("stage/" + stageID.ToLower(), "cylinder", typeof(Texture2D), LoadAssetType.Asset, true, false);
+            return AssetBundleManager.LoadAssetAsync("stage/" + stageID.ToLowerInvariant(), "cylinder", typeof(Texture2D), LoadAssetType.Asset, true, false);
         }
 
         public static AssetBundleLoadAssetOperation LoadStageCube(string stageID)
         {
-            return AssetBundleManager.LoadAssetAsync("stage/" + stageID.ToLower(), "cube", typeof(Texture2D), LoadAssetType.Asset, true, false);
+            return AssetBundleManager.LoadAssetAsync("stage/" + stageID.ToLowerInvariant(), "cube", typeof(Texture2D), LoadAssetType.Asset, true, false);
         }
 
         public static AssetBundleLoadAssetOperation LoadStageSetting(string stageID)
         {
-            return AssetBundleManager.LoadAssetAsync("stage/" + stageID.ToLower(), "setting", typeof(TextAsset), LoadAssetType.Asset, true, false);
+            return AssetBundleManager.LoadAssetAsync("stage/" + stageID.ToLowerInvariant(), "setting", typeof(TextAsset), LoadAssetType.Asset, true, false);
         }
     }
 }

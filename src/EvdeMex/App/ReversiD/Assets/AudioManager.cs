@@ -173,7 +173,7 @@ namespace EvdeMex.App.ReversiD.Assets
 		public static AudioLoadBankOperation LoadBankAsync(string bankName)
 		{
 			// Names are lowercased here and in UnloadBank so lookups in both match.
-			bankName = bankName.ToLower();
+			bankName = bankName.ToLowerInvariant();
 			var assetbundlename = GetAssetBundleNameFromBankName(bankName);
 
 			// An unknown bank still yields an operation, with reference count 0, and the counts
@@ -225,7 +225,7 @@ namespace EvdeMex.App.ReversiD.Assets
 		/// <param name="bankName"></param>
 		public static void UnloadBank(string bankName)
 		{
-			bankName = bankName.ToLower();
+			bankName = bankName.ToLowerInvariant();
 			AudioClipBundler bundler;
 			if(!m_LoadedAudioBank.TryGetValue(bankName, out bundler))
 				return;

@@ -34,7 +34,7 @@ namespace EvdeMex.App.ReversiD.Assets
             var bundleName = "swf/" + pathAndSwfName[0] + "/" + pathAndSwfName[1];
             // Lowering happens before the variant remap, so "BATTLE_PVP_START" resolves to
             // "swf/battle/pvpstart" no matter how the pair is cased.
-            bundleName = AssetBundleManager.RemapVariantName(bundleName.ToLower());
+            bundleName = AssetBundleManager.RemapVariantName(bundleName.ToLowerInvariant());
             return bundleName;
         }
 

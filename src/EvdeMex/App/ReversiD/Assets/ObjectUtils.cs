@@ -274,7 +274,7 @@ namespace EvdeMex.App.ReversiD.Assets
 		{
 			// Lower-cased to match the bank-to-package lookup. If no package is found, nothing is
 			// added.
-			bankName = bankName.ToLower();
+			bankName = bankName.ToLowerInvariant();
 			string version;
 			string assetBundleNameFromBankName = AudioManager.GetAssetBundleNameFromBankName(bankName);
 			if (string.IsNullOrEmpty(assetBundleNameFromBankName))

@@ -417,7 +417,7 @@ namespace EvdeMex.App.ReversiD.Bridge
             int point = 0;
             foreach (JSONNode row in node["point_detail"].Childs)
             {
-                if (row["type"] != null && row["type"].Value.ToUpper() == type.ToString() && row["point"] != null)
+                if (row["type"] != null && row["type"].Value.ToUpperInvariant() == type.ToString() && row["point"] != null)
                 {
                     point = row["point"].AsInt;
                 }

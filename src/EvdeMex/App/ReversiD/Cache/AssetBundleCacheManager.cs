@@ -41,7 +41,7 @@ namespace EvdeMex.App.ReversiD.Cache
             using (var md5 = MD5.Create())
             {
                 var hash = md5.ComputeHash(Encoding.UTF8.GetBytes(assetBundleName));
-                var name = BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
+                var name = BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant();
                 return (index == 0) ? name : name + "_" + index;
             }
         }

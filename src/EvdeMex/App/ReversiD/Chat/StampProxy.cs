@@ -145,9 +145,9 @@ namespace EvdeMex.App.ReversiD.Chat
         {
             // Both the check and the parse use the upper-cased value, so the enum names must be
             // upper-case. Unknown values leave Action at its default.
-            if (!string.IsNullOrEmpty(json["behaviour"]) && Enum.IsDefined(typeof(BattleUIAction), json["behaviour"].Value.ToUpper()))
+            if (!string.IsNullOrEmpty(json["behaviour"]) && Enum.IsDefined(typeof(BattleUIAction), json["behaviour"].Value.ToUpperInvariant()))
             {
-                Action = (BattleUIAction)Enum.Parse(typeof(BattleUIAction), json["behaviour"].Value.ToUpper());
+                Action = (BattleUIAction)Enum.Parse(typeof(BattleUIAction), json["behaviour"].Value.ToUpperInvariant());
             }
 
             if (!string.IsNullOrEmpty(json["stamp_id"]))

@@ -69,7 +69,7 @@ namespace EvdeMex.App.ReversiD.Main
             var icon_mc = LinkageSWF.CreateMovieClip(LinkageSWF.COMMON_SELECT_MENU, "Icon_" + name);
             if (frame != null)
             {
-                icon_mc.gotoAndStop(frame.ToLower());
+                icon_mc.gotoAndStop(frame.ToLowerInvariant());
             }
             return icon_mc;
         }

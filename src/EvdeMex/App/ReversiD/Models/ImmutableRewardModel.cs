@@ -278,9 +278,9 @@ namespace EvdeMex.App.ReversiD.Models
 
 			// Checks the name exists before Enum.Parse so an unknown value leaves the default
 			// instead of throwing. The upper-casing lets lower-case server values match.
-			if (ValidateJSONValue(node, "class_match_reward_type") && Enum.IsDefined(typeof(ClassMatchRewardType), node["class_match_reward_type"].Value.ToUpper()))
+			if (ValidateJSONValue(node, "class_match_reward_type") && Enum.IsDefined(typeof(ClassMatchRewardType), node["class_match_reward_type"].Value.ToUpperInvariant()))
 			{
-				ClassMatchRewardType = (ClassMatchRewardType)Enum.Parse(typeof(ClassMatchRewardType), node["class_match_reward_type"].Value.ToUpper());
+				ClassMatchRewardType = (ClassMatchRewardType)Enum.Parse(typeof(ClassMatchRewardType), node["class_match_reward_type"].Value.ToUpperInvariant());
 			}
 		}
 

@@ -21,8 +21,8 @@ namespace EvdeMex.App.ReversiD.Utils
             {
                 // Enum names are matched upper-cased, so the enum members must be declared in
                 // upper case.
-                if (Enum.IsDefined(t, s.ToUpper()))
-                    return (T)Enum.Parse(typeof(T), s.ToUpper());
+                if (Enum.IsDefined(t, s.ToUpperInvariant()))
+                    return (T)Enum.Parse(typeof(T), s.ToUpperInvariant());
                 else
                     return fallThrow;
             }

@@ -226,7 +226,7 @@ namespace EvdeMex.App.ReversiD.Views
         {
             foreach (NumberDisplayLabel label in System.Enum.GetValues(typeof(NumberDisplayLabel)))
             {
-                if (label != NumberDisplayLabel.UNKNOWN && value == label.ToString().ToLower())
+                if (label != NumberDisplayLabel.UNKNOWN && value == label.ToString().ToLowerInvariant())
                 {
                     yield return value;
                     yield break;

@@ -59,7 +59,7 @@ namespace EvdeMex.App.ReversiD.Views
             {
                 // The clip is built from the base style alone; the second style and key only
                 // select which pool it returns to.
-                mc = LinkageSWF.CreateMovieClip(pathAndSwfName, baseStyle.ToString().ToLower());
+                mc = LinkageSWF.CreateMovieClip(pathAndSwfName, baseStyle.ToString().ToLowerInvariant());
             }
             else
             {

@@ -59,7 +59,7 @@ namespace EvdeMex.App.ReversiD.Views
 			if (TargetChat != null) {
 				yield break;
 			}
-            TargetChat = _asset.getChildByName<MovieClip>(frameLabel.ToLower());
+            TargetChat = _asset.getChildByName<MovieClip>(frameLabel.ToLowerInvariant());
 			if (TargetChat == null) {
 				yield break;
 			}

@@ -151,7 +151,7 @@ namespace EvdeMex.App.ReversiD.Views
             container.String = value == 0 ? "-" : value.ToString();
 
             var label = BitmapFontDisplay.Create(LinkageSWF.MAIN_NUMBERS, NumberStyle.ORANGE100i, Align.LEFT);
-            label.String = NumberDisplayLabel.RANKING.ToString().ToLower();
+            label.String = NumberDisplayLabel.RANKING.ToString().ToLowerInvariant();
 
             container.AddLabel(label);
             label.x = 10;

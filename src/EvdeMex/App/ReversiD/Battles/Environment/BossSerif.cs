@@ -27,7 +27,7 @@ namespace EvdeMex.App.ReversiD.Battles.Environment
         public bool IsFor(BattleResult result)
         {
             if (string.IsNullOrEmpty(Result)) return true;
-            var r = Result.ToLower();
+            var r = Result.ToLowerInvariant();
             switch (result)
             {
                 case BattleResult.WIN: return r == "win" || r == "lose_as_enemy";
@@ -43,7 +43,7 @@ namespace EvdeMex.App.ReversiD.Battles.Environment
             var action = default(BattleUIAction);
             if (node["action"] != null && !string.IsNullOrEmpty(node["action"].Value))
             {
-                System.Enum.TryParse(node["action"].Value.ToUpper(), out action);
+                System.Enum.TryParse(node["action"].Value.ToUpperInvariant(), out action);
             }
             return new Serif(node["text"] != null ? node["text"].Value : node.Value, action,
                              node["result"] != null ? node["result"].Value : null);

@@ -548,7 +548,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         {
             // The display id is CELL_ followed by the tribe name in upper case. Tribe.ALL uses
             // CHARA_BUFF instead.
-            var newSkillDisplay = new SkillDisplay(cellView, "CELL_" + (tribe == Tribe.ALL ? "CHARA_BUFF" : tribe.ToString().ToUpper()),
+            var newSkillDisplay = new SkillDisplay(cellView, "CELL_" + (tribe == Tribe.ALL ? "CHARA_BUFF" : tribe.ToString().ToUpperInvariant()),
                                                                         0f,
                                                                         dest);
 

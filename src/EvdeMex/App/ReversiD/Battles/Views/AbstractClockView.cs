@@ -66,7 +66,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 				SkillType result = SkillType.UNKNOWN;
 
 				// 要素が存在するかを確認します
-				if (System.Enum.IsDefined(typeof(SkillType), this._currentColorIndex.ToUpper()))
+				if (System.Enum.IsDefined(typeof(SkillType), this._currentColorIndex.ToUpperInvariant()))
 				{
 					result = (SkillType)System.Enum.Parse(typeof(SkillType), this._currentColorIndex, true);
 				}
@@ -206,7 +206,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
 		public void ChangeColor(SkillType skillType)
 		{
-			this.ChangeColor(skillType.ToString().ToLower());
+			this.ChangeColor(skillType.ToString().ToLowerInvariant());
 		}
 
 		public virtual void ChangeColor(string frameLabel)

@@ -67,7 +67,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views {
         {
             InitFrame();
 
-            var env = this.Env.ToString().ToLower();
+            var env = this.Env.ToString().ToLowerInvariant();
             var targetColorTag = label + env;
             
             TargetEffect = FindTargetEffect(label, env);

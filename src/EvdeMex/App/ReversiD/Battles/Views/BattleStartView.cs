@@ -244,7 +244,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         private MovieClip SetAsset(MovieClip asset, string mcName, Env env)
         {
             MovieClip symbol = asset.getChildByName<MovieClip>(mcName);
-            symbol.gotoAndStop(env.ToString().ToLower());
+            symbol.gotoAndStop(env.ToString().ToLowerInvariant());
             return symbol;
         }
 

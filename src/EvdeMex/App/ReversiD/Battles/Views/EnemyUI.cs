@@ -261,7 +261,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 		}
 		public IEnumerator StartBlinkBS(Common.Essentials.BattleUIAction state)
 		{
-			string frameLabel = state.ToString().ToLower();
+			string frameLabel = state.ToString().ToLowerInvariant();
 			// A heavy-damage blink is skipped while an HP25 or HP50 backstage effect is playing,
 			// so the low-HP warning is not replaced.
 			if (state == Common.Essentials.BattleUIAction.DAMAGE_HEAVY

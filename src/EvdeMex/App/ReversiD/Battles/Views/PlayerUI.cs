@@ -484,13 +484,13 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         {
             // The background effect frame labels are the lower-case names of BattleUIAction
             // values.
-            string frameLabel = state.ToString().ToLower();
+            string frameLabel = state.ToString().ToLowerInvariant();
 
             if (state == BattleUIAction.DAMAGE_HEAVY)
             {
                 // A heavy-damage flash is skipped while the low-HP flash (HP25 or HP50) is
                 // playing, so it does not replace that warning.
-                if (blinkBg.PlayingName == BattleUIAction.HP25.ToString().ToLower() || blinkBg.PlayingName == BattleUIAction.HP50.ToString().ToLower())
+                if (blinkBg.PlayingName == BattleUIAction.HP25.ToString().ToLowerInvariant() || blinkBg.PlayingName == BattleUIAction.HP50.ToString().ToLowerInvariant())
                 {
                     return Routine2.Empty();
                 }

@@ -19,7 +19,7 @@ namespace EvdeMex.App.ReversiD.Battles.Views
         {
             // The match ignores case and hyphens and accepts a substring. A listed "AB-12" matches
             // a device model "xab12y".
-            get { return StaticData.Instance.PvPCutin2Layer.SystemInfoModelList.Any(x => SystemInfo.deviceModel.ToLower().Replace("-", string.Empty).IndexOf(x.DeviceModel.ToLower().Replace("-", string.Empty)) >= 0); }
+            get { return StaticData.Instance.PvPCutin2Layer.SystemInfoModelList.Any(x => SystemInfo.deviceModel.ToLowerInvariant().Replace("-", string.Empty).IndexOf(x.DeviceModel.ToLowerInvariant().Replace("-", string.Empty)) >= 0); }
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace EvdeMex.App.ReversiD.Chat.NPC
 				for(int i = 0; i < StaticData.Instance.NPCChat.Count; i++)
 				{
 					var valueObject = new SpeechCenterValueObject(
-						(SpeechCenterType)System.Enum.Parse(typeof(SpeechCenterType), StaticData.Instance.NPCChat[i]["type"].Value.ToUpper()),
+						(SpeechCenterType)System.Enum.Parse(typeof(SpeechCenterType), StaticData.Instance.NPCChat[i]["type"].Value.ToUpperInvariant()),
                         StaticData.Instance.NPCChat[i]["appearance_ratio"].AsFloat
 					);
 

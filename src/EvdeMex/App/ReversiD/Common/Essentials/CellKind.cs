@@ -17,7 +17,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
 
         public CellKind(string kind)
         {
-            _kind = (kind ?? string.Empty).Trim().ToLower();
+            _kind = (kind ?? string.Empty).Trim().ToLowerInvariant();
         }
 
         private bool Has(params string[] words)

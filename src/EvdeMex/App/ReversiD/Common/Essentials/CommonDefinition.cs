@@ -83,7 +83,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
         internal static HP_ModifierType SkillTypeToModifierType(SkillType type)
         {
             //列名ですべての増減ワードに対応している場合 (server_stringとenumができるだけ同じになるように気を付けること)
-            string str = type.ToString().ToUpper();
+            string str = type.ToString().ToUpperInvariant();
             switch (type)
             {
                 // PREDATOR has no same-named modifier and is shown as a heal.
@@ -119,7 +119,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials
                     // Falls back to the skill colour by name, the reverse of
                     // SkillTypeToModifierType, so a modifier with no same-named SkillType shows as
                     // UNKNOWN.
-                    string str = fxType.ToString().ToUpper();
+                    string str = fxType.ToString().ToUpperInvariant();
                     if (Enum.IsDefined(typeof(SkillType), str))
                     {
                         SkillType type = (SkillType)Enum.Parse(typeof(SkillType), str, true);

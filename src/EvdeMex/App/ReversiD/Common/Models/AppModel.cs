@@ -63,7 +63,7 @@ namespace EvdeMex.App.ReversiD.Common.Models
                     break;
 
                 case Essentials.AppMode.DEVELOPMENT:
-                    subDomain = ServerType.ToString().ToLower() + "-";
+                    subDomain = ServerType.ToString().ToLowerInvariant() + "-";
                     break;
 
                 case Essentials.AppMode.PRODUCT:
@@ -201,7 +201,7 @@ namespace EvdeMex.App.ReversiD.Common.Models
 
             try
             {
-                T result = (T)Enum.Parse(typeof(T), value.ToUpper());
+                T result = (T)Enum.Parse(typeof(T), value.ToUpperInvariant());
                 return result;
             }
             catch (Exception)

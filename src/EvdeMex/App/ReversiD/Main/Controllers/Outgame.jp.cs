@@ -141,7 +141,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers {
         case BattleSearchType.SEARCH:
           // Only EntryRemainMinutes[0] is sent, the first element of the chosen pair; the tag enum
           // name is sent lower-cased.
-          return RetrieveSearchDetail(mInput.BetType, mInput.Name, mInput.MinCapacity, mInput.MaxCapacity, mInput.MinDeckCost, mInput.MaxDeckCost, mInput.DeckMasterList, mInput.Tag.ToString().ToLower(), mInput.EntryRemainMinutes[0], mInput.IsBonus);
+          return RetrieveSearchDetail(mInput.BetType, mInput.Name, mInput.MinCapacity, mInput.MaxCapacity, mInput.MinDeckCost, mInput.MaxDeckCost, mInput.DeckMasterList, mInput.Tag.ToString().ToLowerInvariant(), mInput.EntryRemainMinutes[0], mInput.IsBonus);
         // Any other search type yields null; the appear task then receives a null step in its
         // list.
         default:

@@ -204,7 +204,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
             chat_mc.y = LayoutUtils.STAGE_H * 0.5f;
 
             // 指定スタンプ再生
-            MovieClip stamp_mc = chat_mc.getChildByName<MovieClip>(mStamp.Id.ToLower());
+            MovieClip stamp_mc = chat_mc.getChildByName<MovieClip>(mStamp.Id.ToLowerInvariant());
 
             // Stamp children are looked up by lower-cased Id; if none matches, no animation plays.
             if (stamp_mc != null)

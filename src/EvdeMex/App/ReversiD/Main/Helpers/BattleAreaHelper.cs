@@ -414,7 +414,7 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
             // TRUCE reuses the battle banner, so no separate truce bundle is needed.
             if (term == BattleScheduleTerm.TRUCE)
                 term = BattleScheduleTerm.BATTLE;
-            string postfix = term.ToString().ToLower();
+            string postfix = term.ToString().ToLowerInvariant();
             // The id is the area Id plus the lowercased term name, for example Id 5 in battle
             // gives "5_battle".
             return area.Id + "_" + postfix;

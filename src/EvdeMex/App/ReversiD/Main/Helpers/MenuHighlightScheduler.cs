@@ -133,7 +133,7 @@ namespace EvdeMex.App.ReversiD.Main.Helpers {
             // Walks enum values from POWER_UP while the integer value is below 18, using each
             // lowercased name as the JSON key; a null node still builds a list per target.
             for (var target = MenuHighlightTarget.POWER_UP; (int)target < 18; target++) {
-                var jsonKey = target.ToString().ToLower();
+                var jsonKey = target.ToString().ToLowerInvariant();
 
                 var list = new ImmutableBonusListModel(APIClock.Instance.Now, node == null ? null : node[jsonKey]); 
                 if (!list.IsAlwaysEmpty) mDic[target] = list;

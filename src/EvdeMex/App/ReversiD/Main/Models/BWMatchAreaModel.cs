@@ -40,7 +40,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 			if (Team != BWMatchTeam.UNKNOWN) {
 				// The team name picks the deck key; for example, a team whose name lowercases to
 				// "w" reads "w_deck_type".
-				var keyString = Team.ToString().ToLower() + "_deck_type";
+				var keyString = Team.ToString().ToLowerInvariant() + "_deck_type";
 				var deckType = ParseEnum<DeckMaster>(node, keyString, DeckMaster.UNKNOWN);
 				DeckRuleModel.SetTargetDecKMaster(deckType);
 			} else {

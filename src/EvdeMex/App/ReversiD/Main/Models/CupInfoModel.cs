@@ -61,7 +61,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 		{
 			// Writes into the caller's node so BattleAreaModel.Create builds it as a cup event
 			// area; the caller's JSON is changed.
-			node["event_type"] = BattleEventType.CP.ToString().ToLower();
+			node["event_type"] = BattleEventType.CP.ToString().ToLowerInvariant();
 
 			BattleArea = BattleAreaModel.Create(node);
 			ResultMessageList = new ResultMessageListModel(node);

@@ -68,7 +68,7 @@ namespace EvdeMex.App.ReversiD.Main.Models {
 		private void SetRecordCount(RecordType type, JSONNode node) {
 			// The JSON key is the enum name in lower case, so renaming a member changes the key it
 			// reads.
-			string key = type.ToString().ToLower();
+			string key = type.ToString().ToLowerInvariant();
 			if (!ValidateJSONValue(node, key)) {
 				return;
 			}

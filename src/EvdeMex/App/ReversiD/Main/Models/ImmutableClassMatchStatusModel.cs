@@ -347,7 +347,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
             // The first two lowercase letters of the enum name choose the category. For example,
             // DI_0 gives "di", which is DIAMOND. A name shorter than two characters makes
             // Substring throw.
-            switch (this.ClassId.ToString().ToLower().Substring(0, 2))
+            switch (this.ClassId.ToString().ToLowerInvariant().Substring(0, 2))
             {
                 case "br":
                     this.CurrentClassCategory = ClassCategory.BRONZE;

@@ -221,7 +221,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
 				for (int idx = 1; idx < missionGroupLevel; idx += 1)
 				{
 					MissionGroup missionGroup = (MissionGroup)idx;
-					string groupName = missionGroup.ToString().ToLower();
+					string groupName = missionGroup.ToString().ToLowerInvariant();
 					List<IMission> missions = this.ParseMissions(missionGroup, node[groupName]["mission"]);
 					this.mAllMissions.AddRange(missions);
 				}

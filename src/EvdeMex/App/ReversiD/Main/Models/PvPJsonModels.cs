@@ -288,7 +288,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
                 {
                     if (ValidateJSONValue(childNode, "type"))
                     {
-                        var type = childNode["type"].Value.ToUpper();
+                        var type = childNode["type"].Value.ToUpperInvariant();
                         if (ValidateJSONValue(childNode, "point") && Enum.IsDefined(typeof(PointDetailEnum), type))
                         {
                             // A repeated type overwrites the earlier value, so the last entry for
@@ -412,7 +412,7 @@ namespace EvdeMex.App.ReversiD.Main.Models
                 {
                     if (ValidateJSONValue(childNode, "type"))
                     {
-                        var type = childNode["type"].Value.ToUpper();
+                        var type = childNode["type"].Value.ToUpperInvariant();
                         if (ValidateJSONValue(childNode, "point") && Enum.IsDefined(typeof(PointDetailEnum), type))
                         {
                             PointDetail[(PointDetailEnum)Enum.Parse(typeof(PointDetailEnum), type)] = childNode["point"].AsInt;

@@ -187,7 +187,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
         public void ShowDeckTypeLabel(DeckType deckType)
         {
             mDeckType_mc.visible = deckType != DeckType.UNKNOWN;
-            mDeckType_mc.gotoAndStop(deckType.ToString().ToLower());
+            mDeckType_mc.gotoAndStop(deckType.ToString().ToLowerInvariant());
         }
 
         /// <summary>

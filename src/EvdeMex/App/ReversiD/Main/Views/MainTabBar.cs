@@ -257,7 +257,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
                 
                 // Clip linkage names follow the enum names in upper case, for example "TAB_SHOP"
                 // for SHOP.
-                string linkage = "TAB_" + tabContent.ToString().ToUpper();
+                string linkage = "TAB_" + tabContent.ToString().ToUpperInvariant();
                 var tab_mc = LinkageSWF.CreateMovieClip(LinkageSWF.TAB_BAR, linkage);
                 var tb = new TabButton(tabContent, tab_mc, (sender) => {
                     var newContent = sender.TabContent;

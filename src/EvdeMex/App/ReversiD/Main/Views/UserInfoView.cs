@@ -163,7 +163,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			foreach (var setting in SETTINGS)
 			{
 				var target = setting;
-				var switch_mc = AsMovieClip(mAsset_mc, setting.ToString().ToLower() + "_switch");
+				var switch_mc = AsMovieClip(mAsset_mc, setting.ToString().ToLowerInvariant() + "_switch");
 				mSwitches[setting] = switch_mc;
 				mSettingStates[setting] = false;
 				switch_mc.gotoAndStop(FRAME_OFF);

@@ -33,7 +33,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
             // be upper case.
             if (param[propName] != null)
             {
-                return (T)Enum.Parse(typeof(T), param[propName].Value.ToUpper());
+                return (T)Enum.Parse(typeof(T), param[propName].Value.ToUpperInvariant());
             }
             else
             {

@@ -18,7 +18,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
         {
             // The target name is upper-cased before parsing, so "self" works. An unknown name
             // throws. When it is absent, the target is UNKNOWN.
-            _target = (param["var"] != null && param["var"]["target"] != null) ? (SkillTarget)Enum.Parse(typeof(SkillTarget), param["var"]["target"].Value.ToUpper()) : SkillTarget.UNKNOWN;
+            _target = (param["var"] != null && param["var"]["target"] != null) ? (SkillTarget)Enum.Parse(typeof(SkillTarget), param["var"]["target"].Value.ToUpperInvariant()) : SkillTarget.UNKNOWN;
         }
 
         [Newtonsoft.Json.JsonConstructor]

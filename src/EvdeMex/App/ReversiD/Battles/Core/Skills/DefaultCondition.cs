@@ -26,7 +26,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills {
         /// names throw.
         /// </summary>
         protected static T ToEnum<T>(JSONNode param) {
-            return (T)Enum.Parse(typeof(T), param.Value.ToUpper());
+            return (T)Enum.Parse(typeof(T), param.Value.ToUpperInvariant());
         }
 
         public override int GetHashCode() {

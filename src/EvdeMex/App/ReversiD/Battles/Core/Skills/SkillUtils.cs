@@ -128,7 +128,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
         {
             var v = ParamString(def, "target") ?? ParamString(def, "protection");
             if (string.IsNullOrEmpty(v)) return ProtectionType.BOTH;
-            switch (v.ToLower())
+            switch (v.ToLowerInvariant())
             {
                 case "atk": return ProtectionType.ATK;
                 case "skill": return ProtectionType.SKILL;
@@ -141,7 +141,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
         {
             if (def == null || def.Type != SkillType.PENETRATE) return PenetrateType.UNKNOWN;
             var v = ParamString(def, "penetrate");
-            return v != null && v.ToLower() == "with_buff" ? PenetrateType.WITH_BUFF : PenetrateType.NO_BUFF;
+            return v != null && v.ToLowerInvariant() == "with_buff" ? PenetrateType.WITH_BUFF : PenetrateType.NO_BUFF;
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills
             if (def == null || def is AbstractClockSkillDef || def is NullSkillDef) return def;
             var type = ParamString(def, "clock.type");
             if (string.IsNullOrEmpty(type)) return def;
-            switch (type.ToLower())
+            switch (type.ToLowerInvariant())
             {
                 case "lifetime":
                 case "life_time":
