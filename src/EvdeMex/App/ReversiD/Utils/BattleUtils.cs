@@ -204,9 +204,9 @@ namespace EvdeMex.App.ReversiD.Utils
             }
             try
             {
-                // Parsing follows the current culture. Text that cannot be parsed, or null, gives
+                // Parsed with the invariant culture. Text that cannot be parsed, or null, gives
                 // 0.
-                return STMath.RoundToInt(float.Parse(floatStr));
+                return STMath.RoundToInt(float.Parse(floatStr, System.Globalization.CultureInfo.InvariantCulture));
             }
             catch (Exception)
             {

@@ -24,7 +24,7 @@ namespace EvdeMex.App.ReversiD.Chat.NPC
 					// The type text is upper-cased before parsing, so any case in the data maps to
 					// the enum; an unknown name throws in this static constructor.
 					reactionRateDic[(SpeechCenterType)(System.Enum.Parse(typeof(SpeechCenterType), StaticData.Instance.NPCChat[i]["type"].Value.ToUpperInvariant()))]
-						= StaticData.Instance.NPCChat[i]["invocation_rate"].Value.Split(',').Select(float.Parse).ToArray();
+						= StaticData.Instance.NPCChat[i]["invocation_rate"].Value.Split(',').Select(rate => float.Parse(rate, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
 				}
 			}
 			else

@@ -283,7 +283,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials {
             SpecialEXP = long.Parse(json["special_exp"] != null ? json["special_exp"].Value : "0");
             GetTime = json["get_time"] != null ? json["get_time"].AsDouble : 0;
             EXP = json["exp"] != null ? json["exp"].AsInt : 0;
-            EXPProgress = float.Parse(json["exp_progress"] != null ? json["exp_progress"].Value : "0");
+            EXPProgress = float.Parse(json["exp_progress"] != null ? json["exp_progress"].Value : "0", System.Globalization.CultureInfo.InvariantCulture);
             CurrentLevelEXP = long.Parse(json["curr_level_exp"] != null ? json["curr_level_exp"].Value : "0");
             NextLevelEXP = long.Parse(json["next_level_exp"] != null ? json["next_level_exp"].Value : "0");
             IsBusy = json["is_busy"] != null ? json["is_busy"].AsBool : false;
@@ -291,7 +291,7 @@ namespace EvdeMex.App.ReversiD.Common.Essentials {
             SaleReverseCoin = long.Parse(json["sale_reverse_coin"] != null ? json["sale_reverse_coin"].Value : "0");
             EvolutionCards = json["evolution_card"] != null ? ImmutableEvolutionTypeModel.Create(json["evolution_card"].AsArray) : null;
             // base_exp is parsed as a float so that a fractional value in the JSON is kept.
-            BaseEXP = float.Parse(json["base_exp"] != null ? json["base_exp"].Value : "0");
+            BaseEXP = float.Parse(json["base_exp"] != null ? json["base_exp"].Value : "0", System.Globalization.CultureInfo.InvariantCulture);
             // When the coefficient is absent it defaults to 1, not 0, so the value is never zeroed
             // just because the field is missing.
             CoefficientNeedPowerUpGold = json["coefficient_need_power_up_gold"] == null ? 1f : json["coefficient_need_power_up_gold"].AsFloat;
