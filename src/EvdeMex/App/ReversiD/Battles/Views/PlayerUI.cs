@@ -592,10 +592,10 @@ namespace EvdeMex.App.ReversiD.Battles.Views
                 float rangeMax = Math.Abs(auraName.width/2) + Math.Abs(bsDispObj.x) - Bg.width / 2;
                 // When it overflows, the label is moved back toward the centre by the overflow
                 // plus margin, in the opposite direction to the piece's side (sign of its x).
-                float xUkuURE = rangeMax > 0 ? (Mathf.Abs(auraName.x) - rangeMax - margin) * Math.Sign(bsDispObj.x) : 0;
+                float labelX = rangeMax > 0 ? (Mathf.Abs(auraName.x) - rangeMax - margin) * Math.Sign(bsDispObj.x) : 0;
                 // The label starts at zero scale so that ZoomUp below grows it in from nothing.
                 floating.scaleX = floating.scaleY = 0f;
-                floating.Location = new Vector2(xUkuURE, -180);
+                floating.Location = new Vector2(labelX, -180);
                 floating.WaveHeight = 10;
                 floating.addChild(auraName);
                 floating.StartFloating();
