@@ -264,12 +264,12 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Skills.Effects
             // The method value is the wanted total expansion, and the amount already gained is
             // subtracted. For example, a target of 30 with 20 already counted registers 10. The
             // result can be negative if the total already exceeds the target.
-            var expablds = method.Value(turnModel).RoundToInt() - (int)turnModel.DmgRegistry.Value(DmgType.SELF_INCLEASED_TOTAL_HP);
+            var expandAmount = method.Value(turnModel).RoundToInt() - (int)turnModel.DmgRegistry.Value(DmgType.SELF_INCLEASED_TOTAL_HP);
 
-            turnModel.SetHpExpand(skill, expablds);
+            turnModel.SetHpExpand(skill, expandAmount);
 
             if (!turnModel.IsInvokedCompositeChild(skill))
-                turnModel.AddKPILog(skill, expablds);
+                turnModel.AddKPILog(skill, expandAmount);
         }
 
         public override int GetHashCode() { return base.GetHashCode(); }
