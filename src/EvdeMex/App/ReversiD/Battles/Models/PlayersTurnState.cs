@@ -439,15 +439,15 @@ namespace EvdeMex.App.ReversiD.Battles.Models
 
             if (_gameMaster.ConfusionRegistry.IsConfusing(selectEntry))
             {
-                // The name is inverted: this flag is true when no roulette is running yet. In that
-                // case the roulette is started and the submit waits 1.5 seconds.
-                bool doingRoulette = !ConfusePresentation.IsDoingRoulette;
-                if (doingRoulette)
+                // True when no roulette is running yet. In that case the roulette is started and
+                // the submit waits 1.5 seconds.
+                bool startsRoulette = !ConfusePresentation.IsDoingRoulette;
+                if (startsRoulette)
                 {
                     ConfusePresentation.Update(selectEntry);
                 }
 
-                ConfusedSubmit(doingRoulette ? 1.5f : 0, location);
+                ConfusedSubmit(startsRoulette ? 1.5f : 0, location);
             }
             else
             {
