@@ -75,13 +75,13 @@ namespace EvdeMex.App.ReversiD.Battles.Models
 			mainCamrera.enabled = false;
 			// Read before Initialize: the stage is built only when this call is the one that first
 			// initializes the world scene.
-			bool hasStageCreated = !WorldScene.IsInitialized;
+			bool createsStage = !WorldScene.IsInitialized;
 			WorldScene.Initialize();
 			GameBoardFactory.CreateGameBoard(WorldScene.World.transform);
 			_boardCntrl = new GameBoardControler(_main.GameMaster, GameBoardView.Instance);
 			_boardCntrl.Initialize();
 			mainCamrera.enabled = true;
-			if (hasStageCreated)
+			if (createsStage)
 			{
 				int waveID = _main.GameMaster.Battle.WaveID;
 				int tryCount = _main.GameMaster.Battle.TryCount;
