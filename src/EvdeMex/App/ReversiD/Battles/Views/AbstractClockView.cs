@@ -291,9 +291,9 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 					// Maps the angle 4π..0 to π..0, so the sine swell peaks at mid-turn; for
 					// example, v = 2π gives rad = π/2 and a scale factor of 2.5.
 					float rad = v / (2 * Mathf.PI * 2) * Mathf.PI;
-					float hensatnso = Mathf.Sin(rad) * 1.5f + 1; // 半径
-					view.scaleX = cosV * initScale * hensatnso;
-					view.scaleY = initScale * hensatnso;
+					float swellScale = Mathf.Sin(rad) * 1.5f + 1; // 半径
+					view.scaleX = cosV * initScale * swellScale;
+					view.scaleY = initScale * swellScale;
 					// A target of 0 fades the badge out as the angle runs down, because alpha
 					// equals v / 4π.
 					if (targetCount == 0)
