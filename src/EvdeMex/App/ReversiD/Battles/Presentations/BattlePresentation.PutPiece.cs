@@ -303,10 +303,10 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
 			visitor.Chara.transform.localRotation = Quaternion.Euler(new Vector3(0, 0f, 0f));
 
 			// Board particles are moved to layer 17 during the skill zoom.
-			var oneful = GameObject.FindGameObjectsWithTag(Tags.BOARD_PARTICLE.ToString());
-			foreach (var item in oneful)
+			var boardParticles = GameObject.FindGameObjectsWithTag(Tags.BOARD_PARTICLE.ToString());
+			foreach (var particle in boardParticles)
 			{
-				UnityUtils.SetLayer(item, 17);
+				UnityUtils.SetLayer(particle, 17);
 			}
 		}
 
