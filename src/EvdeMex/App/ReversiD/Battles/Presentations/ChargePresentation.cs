@@ -56,8 +56,7 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
         {
             var skillUqId = skillDef.UqId;
             var bs = BackstagePresentation.PlayerBS.BattleUI.GetBackStagePieceByUqID(skillUqId);
-            var blank01 = bs as pumpkin.display.DisplayObjectContainer;
-            return blank01;
+            return bs as pumpkin.display.DisplayObjectContainer;
         }
 
         public static IEnumerator AddChargeEffect(List<IBattleCard> entry)
