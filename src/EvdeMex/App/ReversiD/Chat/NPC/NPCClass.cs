@@ -33,8 +33,7 @@ namespace EvdeMex.App.ReversiD.Chat.NPC
 
         public static INPC ChoiceNPC()
         {
-            INPC flagInNPC = new NPC.NPCClass();
-            return flagInNPC;
+            return new NPC.NPCClass();
         }
 
         /// <summary>
