@@ -51,12 +51,12 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			mWonCount_txt.Size = 35;
 			mAsset_mc.addChild(mWonCount_txt);
 			mWonCount_txt.String = mWonCount + string.Empty;
-			var odobleLabel = LinkageSWF.CreateMovieClip(LinkageSWF.MAIN_ASSETS, "ContinuosWonLabel");
-			mAsset_mc.addChild(odobleLabel);
+			var suffix_mc = LinkageSWF.CreateMovieClip(LinkageSWF.MAIN_ASSETS, "ContinuosWonLabel");
+			mAsset_mc.addChild(suffix_mc);
 			// The suffix sits 3 px right of the number, with its bottom 4 px below the number's
 			// bottom.
-			odobleLabel.x = mWonCount_txt.width + 3f;
-			odobleLabel.y = mWonCount_txt.height - odobleLabel.height + 4f;
+			suffix_mc.x = mWonCount_txt.width + 3f;
+			suffix_mc.y = mWonCount_txt.height - suffix_mc.height + 4f;
 		}
 
 		void AddMusou()
