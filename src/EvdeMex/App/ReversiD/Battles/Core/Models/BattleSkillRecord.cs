@@ -562,8 +562,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 
                 if (info.owner != Region.BOTH)
                 {
-                    var skillSteinRegion = skillRegion == info.owner ? "_self" : "_enemy";
-                    To += skillSteinRegion;
+                    var regionSuffix = skillRegion == info.owner ? "_self" : "_enemy";
+                    To += regionSuffix;
                 }
             }
         }
