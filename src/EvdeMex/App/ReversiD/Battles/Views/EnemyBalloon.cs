@@ -207,9 +207,9 @@ namespace EvdeMex.App.ReversiD.Battles.Views
 
         public static Balloon Create(List<string> serif, int index)
         {
-            var soucCount = serif.Count.ToString();
+            var lineCount = serif.Count.ToString();
             // Picks the asset by line count, e.g. three lines load "balloon3".
-            return new Balloon(LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_UI, "balloon" + soucCount), serif, index);
+            return new Balloon(LinkageSWF.CreateMovieClip(LinkageSWF.BATTLE_UI, "balloon" + lineCount), serif, index);
         }
 
         internal int Index { get; private set; }
