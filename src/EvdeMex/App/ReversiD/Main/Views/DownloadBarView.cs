@@ -26,7 +26,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 			// Progress only stores the target; the bar's scaleX catches up each frame in Update.
 			Progress = 0.001f;
 			if (onCompleteEnd != null) this.onCompleteEnd = onCompleteEnd;
-			fend = false;
+			_isCompleted = false;
 		}
 
 		public Action<IProgressView> onCompleteEnd { get; set; }
@@ -97,7 +97,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		private void ShowComplete()
 		{
 			// Set first so Update, still running this frame, does not start the completion twice.
-			fend = true;
+			_isCompleted = true;
 
 			mNowDownloadingMc_mc.removeAllEventListeners(CEvent.ENTER_FRAME);
 			mNowDownloadingMc_mc.visible = false;
@@ -158,7 +158,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 				// target and never overshoots it.
 				if (Progress < _progress) mProgressBar_mc.scaleX += ((_progress - Progress) * 0.1f);
 			}
-			else if (!fend)
+			else if (!_isCompleted)
 			{
 				ShowComplete();
 			}
@@ -170,7 +170,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		private MovieClip mNowDownloadingMc_mc;
 		private MovieClip mCompleteMc_mc;
 
-		private bool fend;
+		private bool _isCompleted;
 
 		private float _progress;
 	}
