@@ -45,14 +45,14 @@ namespace EvdeMex.App.ReversiD.Main.Views
         /// <param name="helper"></param>
         public void Update(IBattleHelper helper)
         {
-            var helcer = helper == null ? null : helper.HelperCard;
+            var helperCard = helper == null ? null : helper.HelperCard;
             // A missing helper or a missing helper card leaves the row as it was drawn last time,
             // with no reset.
-            if (helcer == null) return;
+            if (helperCard == null) return;
 
             // The second argument is true for helpers who are not friends.
-            SetBodyColor(helcer.Tribe, helper.IsFriend == false);
-            SetBodyParamaters(helcer);
+            SetBodyColor(helperCard.Tribe, helper.IsFriend == false);
+            SetBodyParamaters(helperCard);
             mFooter_mc.Update(helper);
         }
 
