@@ -8,19 +8,19 @@ using TouchScript.Layers;
 /// </summary>
 public class TrickTouchDetector : MonoBehaviour
 {
-    int temp = 0;
+    int downIdBits = 0;
     /// <summary>
     /// True only when ids 0 to 3 are all down and no other id is.
     /// </summary>
-    public bool IsTrickTouched => temp == (1 | 2 | 4 | 8);//同時タップで立つフラグ
+    public bool IsTrickTouched => downIdBits == (1 | 2 | 4 | 8);//同時タップで立つフラグ
 
     public void Down(int id = 0)
     {
         // Each touch id owns one bit, so ids must stay below 31.
-        temp |= 1 << id;
+        downIdBits |= 1 << id;
     }
     public void Up(int id = 0)
     {
-        temp &= ~(1 << id);
+        downIdBits &= ~(1 << id);
     }
 }
