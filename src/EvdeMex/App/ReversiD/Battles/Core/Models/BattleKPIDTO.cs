@@ -243,16 +243,16 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 		/// </summary>
 		public string CalcUniqueIDs(IEnumerable<CharaStats> trimmed)
 		{
-			int num = BattleKPIDTO.CalcLastTurnCount(trimmed) - 1;
-			int num2 = 4;
-			if (0 < num)
+			int turnsAfterFirst = BattleKPIDTO.CalcLastTurnCount(trimmed) - 1;
+			int keyCount = 4;
+			if (0 < turnsAfterFirst)
 			{
 				// Dividing by 2f and then flooring is the same as integer division here, because
-				// num is positive.
-				num2 += (int)Math.Floor((double)((float)num / 2f));
+				// turnsAfterFirst is positive.
+				keyCount += (int)Math.Floor((double)((float)turnsAfterFirst / 2f));
 			}
-			IEnumerable<KeyValuePair<string, CharaStats>> dictionary = this._kpi.AllCharaStats;
-			return string.Join(",", (from c in dictionary.Take(num2)
+			IEnumerable<KeyValuePair<string, CharaStats>> charaStats = this._kpi.AllCharaStats;
+			return string.Join(",", (from c in charaStats.Take(keyCount)
 			select c.Key).ToArray<string>());
 		}
 		/// <summary>
