@@ -249,7 +249,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 			{
 				// Dividing by 2f and then flooring is the same as integer division here, because
 				// turnsAfterFirst is positive.
-				keyCount += (int)Math.Floor((double)((float)turnsAfterFirst / 2f));
+				keyCount += (int)Math.Floor(turnsAfterFirst / 2f);
 			}
 			IEnumerable<KeyValuePair<string, CharaStats>> charaStats = this._kpi.AllCharaStats;
 			return string.Join(",", (from c in charaStats.Take(keyCount)
