@@ -54,7 +54,7 @@ namespace Player
 		{
 			Setup();
 
-			// The game's server stand-in (issue 5), on a free port, with the protocol's key shared
+			// The game's server stand-in, on a free port, with the protocol's key shared
 			// through the settings the game reads; both may be given from outside instead.
 			if (Environment.GetEnvironmentVariable("REVERSID_AES_KEY") == null)
 			{

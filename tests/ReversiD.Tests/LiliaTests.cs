@@ -12,7 +12,7 @@ using Xunit;
 
 namespace ReversiD.Tests
 {
-    // Issue 28: Lilia's navigation, which the server keeps for a new member, ends with its
+    // Lilia's navigation, which the server keeps for a new member, ends with its
     // device-change panel once its last step is done.
     public class LiliaTests
     {
