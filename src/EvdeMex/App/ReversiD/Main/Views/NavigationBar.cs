@@ -18,7 +18,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 	{
 		/// <summary>
 		/// Title x when the back button is not shown; TITLE_X_2 is used when it is. IsBackable and
-		/// AddTitle write the literals 10f and 120f rather than these constants.
+		/// AddTitle set the title's x from these constants.
 		/// </summary>
 		private const float TITLE_X_1 = 10f;
 
@@ -130,7 +130,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 				this.mBack_btn.visible = value;
 				// Moves the title right to leave room for the back button, or left to x 10 when it
 				// is absent.
-				this.mTitle_mc.x = (value ? 120f : 10f);
+				this.mTitle_mc.x = (value ? TITLE_X_2 : TITLE_X_1);
 			}
 		}
 
@@ -362,7 +362,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
 		private void AddTitle()
 		{
 			this.mTitle_mc = new NavigationBarTitle();
-			this.mTitle_mc.x = 10f;
+			this.mTitle_mc.x = TITLE_X_1;
 			this.mTitle_mc.y = 0f;
 			this.mLeft_mc.addChild(this.mTitle_mc);
 		}
