@@ -20,7 +20,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
   public class SaleCardBoxViewController : AbstractCardBoxViewController
   {
     /// <summary>
-    /// Unused here; the cap check in UpdateCardBoxView compares against the literal 16.
+    /// The cap on selected cards; UpdateCardBoxView shows the limit message at this count.
     /// </summary>
     private const float MAX_SALE_COUNT = 16f;
     private List<ImmutableCardModel> mSaleCards = new List<ImmutableCardModel>();
@@ -213,7 +213,7 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
         this.UpdateThumbnail(visibleThumbnails[index]);
       // At 16 or more selected, the box shows the limit message; below that, passing null clears
       // it.
-      this.mCardBoxView_mc.UpdateMessage(this.mSaleCards.Count >= 16 ? "ErrorsMaxSelected_16" : (string) null);
+      this.mCardBoxView_mc.UpdateMessage(this.mSaleCards.Count >= MAX_SALE_COUNT ? "ErrorsMaxSelected_16" : null);
     }
 
     protected override void UpdateThumbnail(CardThumbnail thumb)
