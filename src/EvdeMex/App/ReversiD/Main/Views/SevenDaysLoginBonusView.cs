@@ -165,7 +165,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
                 this.mSpecialBanner_mc.y = 77;
                 this.mAsset_mc.addChild(this.mSpecialBanner_mc);
                 // Centers the loading indicator inside the 908 x 203 banner area.
-                this.mSpecialBanner_mc.ShowIndicator(908 / 2f, 203 / 2f);
+                this.mSpecialBanner_mc.ShowIndicator(SPECIAL_BANNER_SIZE_W / 2f, SPECIAL_BANNER_SIZE_H / 2f);
                 // GetImage may return null while the image is still loading; then the subscription
                 // stays and OnImageStore applies it later.
                 SetSpecialBannerMaterial(ImageStore.Instance.GetImage(url));

@@ -165,7 +165,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             this.mSpecialBanner_mc.x = 50;
             this.mSpecialBanner_mc.y = 50;
             this.mAsset_mc.addChild(this.mSpecialBanner_mc);
-            this.mSpecialBanner_mc.ShowIndicator(908 / 2f, 203 / 2f);
+            this.mSpecialBanner_mc.ShowIndicator(SPECIAL_BANNER_SIZE_W / 2f, SPECIAL_BANNER_SIZE_H / 2f);
             // A null result leaves the subscription active until OnImageStore delivers the image.
             this.SetSpecialBannerMaterial(ImageStore.Instance.GetImage(url));
         }

@@ -161,7 +161,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             this.mSpecialBanner_mc.x = 59;
             this.mSpecialBanner_mc.y = 77;
             this.mAsset_mc.addChild(mSpecialBanner_mc);
-            this.mSpecialBanner_mc.ShowIndicator(908 / 2f, 203 / 2f);
+            this.mSpecialBanner_mc.ShowIndicator(SPECIAL_BANNER_SIZE_W / 2f, SPECIAL_BANNER_SIZE_H / 2f);
             // A null image keeps the subscription active until OnImageStore delivers it.
             this.SetSpecialBannerMaterial(ImageStore.Instance.GetImage(url));
         }
