@@ -434,7 +434,7 @@ namespace EvdeMex.App.ReversiD.Bridge {
                 }, null);
             }, (sender3, error) => {
                 if (error.Status == APIStatus.ERRORS_PVPBATTLE_NOTYETABSOLVE) {
-                    UnityUtils.StartCoroutine(CheckAgainAfter(15, ExpinatePenalty));
+                    UnityUtils.StartCoroutine(CheckAgainAfter(this.PollingInterval, ExpinatePenalty));
 
                 } else if (error.Status == APIStatus.ERRORS_PVPBATTLE_NOPENALTY) {
                     CheckPvPStatus();
@@ -443,7 +443,7 @@ namespace EvdeMex.App.ReversiD.Bridge {
                     CallPvPBack_NoGame();
 
                 } else {
-                    UnityUtils.StartCoroutine(CheckAgainAfter(15, ExpinatePenalty));
+                    UnityUtils.StartCoroutine(CheckAgainAfter(this.PollingInterval, ExpinatePenalty));
 
                 }
             });
