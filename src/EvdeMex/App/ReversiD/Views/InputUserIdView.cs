@@ -13,7 +13,7 @@ namespace EvdeMex.App.ReversiD.Views
         public const int VALID_USER_ID_COUNT = 12;
 
         public InputUserIdView(MovieClip asset)
-            : base(asset, false, 65, 12)
+            : base(asset, false, 65, VALID_USER_ID_COUNT)
         {
             // 12 digits plus two delimiters of 2 characters each gives maxChars 16.
             mInput_txt.maxChars = VALID_USER_ID_COUNT + DELIMITER.Length * 2;

@@ -24,7 +24,7 @@ namespace EvdeMex.App.ReversiD.Views
         /// <summary>
         /// ユーザーネーム入力テキストを初期化.
         /// </summary>
-        public InputUsernameView(MovieClip asset) : base(asset, false, 68, 8)
+        public InputUsernameView(MovieClip asset) : base(asset, false, 68, VALID_MAX_COUNT)
         {
         }
 
