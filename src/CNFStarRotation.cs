@@ -19,7 +19,7 @@ public class CNFStarRotation : MonoBehaviour {
     // Update is called once per frame
     void Update () {
         sumTime += Time.deltaTime;
-        float fps60delta = 60.0f / (float)Application.targetFrameRate;
+        float fps60delta = 60.0f / Application.targetFrameRate;
         // With length 3 and duration 1, X goes 0 to 3 degrees in 0.5 s and back by 1 s.
         this.transform.localRotation = Quaternion.Euler(Mathf.PingPong(sumTime * length / duration * 2, length), rotz, 0);
         // At targetFrameRate 30 each frame adds 2 * Val, so the speed in degrees per second

@@ -13,7 +13,7 @@ public class RotY : MonoBehaviour {
     
     // Update is called once per frame
     void Update () {
-        float fps60delta = 60.0f / (float)Application.targetFrameRate;
+        float fps60delta = 60.0f / Application.targetFrameRate;
         // Sets an absolute rotation each frame, replacing any other rotation on this transform.
         this.transform.localRotation = Quaternion.Euler(rotX, roty, 0);
         roty += Val * fps60delta; 

@@ -17,7 +17,7 @@ public class RotZ2 : MonoBehaviour {
     // Update is called once per frame
     void Update () {
         // At targetFrameRate 30 each frame adds 2 * Val.
-        float fps60delta = 60.0f / (float)Application.targetFrameRate;
+        float fps60delta = 60.0f / Application.targetFrameRate;
         this.transform.localRotation = Quaternion.Euler(0, 0, rotz);
         rotz += Val * fps60delta;
     }
