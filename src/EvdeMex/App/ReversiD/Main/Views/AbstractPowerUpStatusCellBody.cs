@@ -118,7 +118,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             }
             // The rate is a fraction: 0.255 shows as 26%, and anything above 1.0 is capped at
             // 100%.
-            int up = (int)Mathf.RoundToInt((float)skillLevelUpRate * 100);
+            int up = Mathf.RoundToInt((float)skillLevelUpRate * 100);
             mSkillLvUp_txt.String = Math.Min(up, 100) + "%";
 
             // コンボ発動率+1
@@ -126,7 +126,7 @@ namespace EvdeMex.App.ReversiD.Main.Views
             {
                 comboSkillLevelUpRate = 0;
             }
-            up = (int)Mathf.RoundToInt((float)comboSkillLevelUpRate * 100);
+            up = Mathf.RoundToInt((float)comboSkillLevelUpRate * 100);
             mComboSkillLvUp_txt.String = Math.Min(up, 100) + "%";
 
             // レベル
