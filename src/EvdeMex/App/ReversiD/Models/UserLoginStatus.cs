@@ -668,7 +668,7 @@ namespace EvdeMex.App.ReversiD.Main.Models {
             base.Parse(node);
             this.UserUqId = ParseJSONValue(node, "user_uqid", string.Empty);
             this.Gold = ParseJSONValue(node, "gold", (long)0);
-            this.MaxRank = ParseJSONValue(node, "max_rank", (int)0);
+            this.MaxRank = ParseJSONValue(node, "max_rank", 0);
             this.Exp = ParseJSONValue(node, "exp", (long)0);
             this.ExpProgress = ParseJSONValue(node, "exp_progress", (long)0);
             // The server may send -1 when the player has not ranked up; it is clamped to 0 so
@@ -678,17 +678,17 @@ namespace EvdeMex.App.ReversiD.Main.Models {
                 this.ExpProgress = 0;
             }
             this.NextRankExp = ParseJSONValue(node, "next_rank_exp", (long)0);
-            this.CurrentStamina = ParseJSONValue(node, "curr_stamina", (int)0);
-            this.MaxStamina = ParseJSONValue(node, "max_stamina", (int)0);
-            this.RecoverySpeed = ParseJSONValue(node, "recovery_speed", (int)0);
+            this.CurrentStamina = ParseJSONValue(node, "curr_stamina", 0);
+            this.MaxStamina = ParseJSONValue(node, "max_stamina", 0);
+            this.RecoverySpeed = ParseJSONValue(node, "recovery_speed", 0);
             this.FirstRecoveryTime = ParseJSONValue(node, "first_recovery_time", (double)0);
-            this.MaxBoxSlot = ParseJSONValue(node, "max_box_slot", (int)0);
-            this.MaxCost = ParseJSONValue(node, "max_cost", (int)0);
-            this.VC = ParseJSONValue(node, "vc", (int)0);
+            this.MaxBoxSlot = ParseJSONValue(node, "max_box_slot", 0);
+            this.MaxCost = ParseJSONValue(node, "max_cost", 0);
+            this.VC = ParseJSONValue(node, "vc", 0);
 
             this.Summary = CreateSummary(node["summary"]);
 
-            this.Strength = ParseJSONValue(node, "strength", (int)0);
+            this.Strength = ParseJSONValue(node, "strength", 0);
 
             this.ClassMatch = new ImmutableClassMatchStatusModel(node["class_match"]);
 
