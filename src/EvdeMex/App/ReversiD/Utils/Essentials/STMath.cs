@@ -88,7 +88,7 @@ namespace EvdeMex.App.ReversiD.Utils.Essentials
 
         public static float Pow(float f, float p)
         {
-            return (float)Math.Pow((double)f, (double)p);
+            return (float)Math.Pow(f, p);
         }
 
         public static float Clamp(float v, float min, float max) { return Clamp<Single>(v, min, max); }
