@@ -183,7 +183,7 @@ namespace EvdeMex.App.ReversiD.Utils
             if (SCALE_X > SCALE_Y)
             {
                 // 横幅が広すぎる端末では、縦横比2:3を基準に幅を決めて中央に寄せる。
-                rect.width = STAGE_H * ((float)4 / (float)6);
+                rect.width = STAGE_H * (4f / 6f);
                 rect.height = STAGE_H - top - bottom;
                 rect.x = (STAGE_W - rect.width) / 2;
             }

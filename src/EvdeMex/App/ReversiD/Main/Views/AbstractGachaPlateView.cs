@@ -89,7 +89,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
 		/// resized first and the footer is moved under it, because the footer's y depends on the
 		/// new height.
 		/// </summary>
-		protected void LoadSlideBanners(float width = (float)985, float height = (float)570) {
+		protected void LoadSlideBanners(float width = 985, float height = 570) {
 			if (mGacha.BannerURLs == null) {
 				return;
 			}

@@ -301,7 +301,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
 						}
 						else
 						{	thumb_mc.Day_mc.x = -2;
-							thumb_mc.Day_mc.y = (float)179;
+							thumb_mc.Day_mc.y = 179;
 						}
 					}
 					else
