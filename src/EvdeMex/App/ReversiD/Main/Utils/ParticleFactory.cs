@@ -35,14 +35,12 @@ namespace EvdeMex.App.ReversiD.Main.Utils
 
 		public static GameObject CreateTribeTest(int cameraLayer)
 		{
-			GameObject result = ParticleFactory.CreateParticleByName(ParticleFactory.Get.Get_A.ToString(), cameraLayer, null);
-			return result;
+			return ParticleFactory.CreateParticleByName(ParticleFactory.Get.Get_A.ToString(), cameraLayer, null);
 		}
 
 		public static GameObject CreatePowerUpBeforeBack(int cameraLayer)
 		{
-			GameObject result = ParticleFactory.CreateParticleByName("PowerUp_BackEffect", cameraLayer, null);
-			return result;
+			return ParticleFactory.CreateParticleByName("PowerUp_BackEffect", cameraLayer, null);
 		}
 
 		public static GameObject CreatePowerUpMaterialParticle(Tribe tribe, Vector3 position, int cameraLayer)
@@ -62,8 +60,7 @@ namespace EvdeMex.App.ReversiD.Main.Utils
 				name = "PowerUp_PeiceEffect_Dragon";
 				break;
 			}
-			GameObject result = ParticleFactory.CreateParticleByName(name, cameraLayer, position, null);
-			return result;
+			return ParticleFactory.CreateParticleByName(name, cameraLayer, position, null);
 		}
 
 		public static GameObject CreatePowerUpLevelUp(PowerUpDegree degree, int frontCameraLayer, int backCameraLayer)
@@ -78,8 +75,7 @@ namespace EvdeMex.App.ReversiD.Main.Utils
 
 		public static GameObject CreateEvolutionBefore(int cameraLayer)
 		{
-			GameObject result = ParticleFactory.CreateParticleByName("Evolution_FrontEffect", cameraLayer, null);
-			return result;
+			return ParticleFactory.CreateParticleByName("Evolution_FrontEffect", cameraLayer, null);
 		}
 
 		public static GameObject CreateEvolutionItem(EvolutionItemType type, Vector3 position, int cameraLayer)
@@ -151,8 +147,7 @@ namespace EvdeMex.App.ReversiD.Main.Utils
 
 		public static GameObject CreateClassUp(int cameraLayer)
 		{
-			GameObject result = ParticleFactory.CreateParticleByName("ClassUp_BackEffect", cameraLayer, null);
-			return result;
+			return ParticleFactory.CreateParticleByName("ClassUp_BackEffect", cameraLayer, null);
 		}
 
 		public static GameObject CreateSparksParticle(int cameraLayer)
