@@ -287,8 +287,7 @@ namespace EvdeMex.App.ReversiD.Assets
 			m_ResourceLoader = MovieClipPlayer.rootResourceLoader as BuiltinResourceLoader;
 			AssetOperationManager.AddFinishedEventListener<AssetBundleDownloadOperation>(OnDownloadOperationFinished);
 			string url = m_EmbedBaseURL + "embedsettings.txt";
-			AssetBundleLoadEmbedSettingsOperation assetBundleLoadEmbedSettingsOperation = new AssetBundleLoadEmbedSettingsOperation(url);
-			return assetBundleLoadEmbedSettingsOperation;
+			return new AssetBundleLoadEmbedSettingsOperation(url);
 		}
 
 		public static AssetBundleLoadManifestsOperation Initialize(string manifestVersion = null)
@@ -311,8 +310,7 @@ namespace EvdeMex.App.ReversiD.Assets
 			string assetBundleName = "expirationsettings";
 			// Starts the download first, so the settings operation can wait for it.
 			LoadAssetBundleInternal(assetBundleName);
-			AssetBundleLoadExpirationSettingsOperation assetBundleLoadExpirationSettingsOperation = new AssetBundleLoadExpirationSettingsOperation(assetBundleName);
-			return assetBundleLoadExpirationSettingsOperation;
+			return new AssetBundleLoadExpirationSettingsOperation(assetBundleName);
 		}
 
 		public static void SetExpirationDates(ExpirationSetting[] expirationSettings)
@@ -548,8 +546,7 @@ namespace EvdeMex.App.ReversiD.Assets
 			{
 				LoadAssetBundleInternal(assetBundleName);
 			}
-			AssetBundleLoadAssetOperation assetBundleLoadAssetOperation = new AssetBundleLoadAssetOperation(assetBundleName, assetName, type, loadType, autoUnload);
-			return assetBundleLoadAssetOperation;
+			return new AssetBundleLoadAssetOperation(assetBundleName, assetName, type, loadType, autoUnload);
 		}
 
 		public static AssetBundleSearchAssetOperation SearchAssetAsync(string assetBundleName, string assetName, bool autoUnload = false, bool collectDependencies = true)
@@ -564,8 +561,7 @@ namespace EvdeMex.App.ReversiD.Assets
 			{
 				LoadAssetBundleInternal(assetBundleName);
 			}
-			AssetBundleSearchAssetOperation assetBundleSearchAssetOperation = new AssetBundleSearchAssetOperation(assetBundleName, assetName, autoUnload);
-			return assetBundleSearchAssetOperation;
+			return new AssetBundleSearchAssetOperation(assetBundleName, assetName, autoUnload);
 		}
 	}
 }
