@@ -65,20 +65,15 @@ namespace EvdeMex.App.ReversiD.Common.Presentations
 			switch (type)
 			{
 				case SkillAssetType.INVOKE_EFFECT:
-					var invoke = map["invoke"];
-					return invoke;
+					return map["invoke"];
 				case SkillAssetType.ICON:
-					var icon = map["icon"];
-					return icon;
+					return map["icon"];
 				case SkillAssetType.STATUS_ICON:
-					var status_icon = map["sicon"];
-					return status_icon;
+					return map["sicon"];
 				case SkillAssetType.TEXT:
-					var text = map["text"];
-					return text;
+					return map["text"];
 				case SkillAssetType.BOARD_EFFECT:
-					var board = map["board"];
-					return board;
+					return map["board"];
 				default:
 					return null;
 			}
