@@ -79,17 +79,13 @@ namespace EvdeMex.App.ReversiD.Main.Utils
         public static BitmapFontDisplay CreateRanking(CupTitleId titleId, string ranking)
         {
             var style = GetRankingStyle(titleId);
-            var result = Create(style, ranking + "R");
-
-            return result;
+            return Create(style, ranking + "R");
         }
 
         public static BitmapFontDisplay CreatePoint(CupTitleId titleId, string point)
         {
             var style = GetRankingStyle(titleId);
-            var result = Create(style, point + "P");
-
-            return result;
+            return Create(style, point + "P");
         }
 
         /// <summary> クラスマッチランクによる </summary>
@@ -124,8 +120,7 @@ namespace EvdeMex.App.ReversiD.Main.Utils
                     break;
             }
 
-            var result = Create(style, winCount + "W");
-            return result;
+            return Create(style, winCount + "W");
         }
 
         // 連勝数表示
