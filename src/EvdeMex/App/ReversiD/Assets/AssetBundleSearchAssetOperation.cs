@@ -48,8 +48,8 @@ namespace EvdeMex.App.ReversiD.Assets
         /// </summary>
         protected override bool IsDone()
         {
-            // Finishes only when a loaded bundle is returned; an error alone does not end this
-            // operation.
+            // Done once a loaded bundle is returned; an error ends the operation through
+            // AssetAsyncOperation.Update.
             return m_AssetBundle != null;
         }
 
