@@ -27,9 +27,8 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations {
         static IEnumerator HealDisplayTask(ModelVisitor mVisitor, IEnumerable<ISkillDisplay> sv, TimeKeeper timeKeeper) {
             return Routine2.Lazy(delegate {
                 List<ISkillDisplay> displays = new List<ISkillDisplay>();
-                // The Parallel argument is built before anything runs, but the Select filling
-                // displays is lazy, so displays stays empty until the Show step enumerates it;
-                // every later step reads displays and must stay inside this Lazy and after Show.
+                // Routine2.Parallel enumerates its argument as it is built (ToArray), so the Select
+                // fills displays before the steps after it read it; they stay inside this Lazy.
                 return Routine2.Serial(
                     Routine2.Parallel(sv.Select(skillDisp => {
                         displays.Add(skillDisp);
