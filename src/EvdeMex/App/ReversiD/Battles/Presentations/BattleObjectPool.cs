@@ -79,9 +79,9 @@ namespace EvdeMex.App.ReversiD.Battles.Presentations
                     d => d.Reset(), null, d => d.Destroy());
                 ChargeViewPool = new ObjectPool<ChargeView>(8, "ChargeViewPool", i => new ChargeView(),
                     v => v.HideValue_Immediately(), null, null);
-                ConfusionPool = new ObjectPool<ConfusionParticle>(4, "ConfusionPool", i => new ConfusionParticle { confusion = NewObject("confusion" + i) },
+                ConfusionPool = new ObjectPool<ConfusionParticle>(4, "ConfusionPool", i => new ConfusionParticle { confusion = NewObject("confusion" + i), transition = NewObject("confusionTransition" + i) },
                     c => c.SetActive(false), null, c => c.Destroy());
-                ConfusionMiniPool = new ObjectPool<ConfusionParticle>(4, "ConfusionMiniPool", i => new ConfusionParticle { confusion = NewObject("confusionMini" + i) },
+                ConfusionMiniPool = new ObjectPool<ConfusionParticle>(4, "ConfusionMiniPool", i => new ConfusionParticle { confusion = NewObject("confusionMini" + i), transition = NewObject("confusionMiniTransition" + i) },
                     c => c.SetActive(false), null, c => c.Destroy());
                 CurseMiniPool = new ObjectPool<CurseDisplay>(4, "CurseMiniPool", i => new CurseDisplay(NewObject("curseMini" + i), true),
                     null, null, null);
