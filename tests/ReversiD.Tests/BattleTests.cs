@@ -140,6 +140,21 @@ namespace ReversiD.Tests
             Assert.Equal(flips, strongFlips);
             Assert.Equal(damage * 3, strongDamage);
         }
+
+        /// <summary>A deck's order sent after it took damage (ToJSON_simple) is taken by Replace.</summary>
+        [Fact]
+        public void ADamagedDecksExportedOrderIsTakenByReplace()
+        {
+            var damaged = Deck("p", 1, 500, 100);
+            damaged.InitializeBackStage();
+            damaged.CurrentHP -= 300;
+            var other = Deck("p", 1, 500, 100);
+            other.RestCards.Reverse();
+            other.InitializeBackStage();
+            other.Replace(damaged.ToJSON_simple());
+            Assert.Equal(damaged.RestCards.Select(c => c.UqId), other.RestCards.Select(c => c.UqId));
+            Assert.Equal(damaged.BackStage.AllEntries.Select(c => c.UqId), other.BackStage.AllEntries.Select(c => c.UqId));
+        }
     }
 
     /// <summary>

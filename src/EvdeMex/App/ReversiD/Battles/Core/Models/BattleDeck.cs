@@ -401,9 +401,8 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
 		{
 			var json = new JSONClass();
 
-			// The exported hp is CurrentHP, while Replace checks the incoming hp against TotalHP;
-			// those match only when current HP equals the total.
-			json["hp"].AsInt = CurrentHP;
+			// The exported hp is TotalHP, the value Replace checks the incoming hp against.
+			json["hp"].AsInt = TotalHP;
 
 			JSONArray rest = new JSONArray();
 			json["rest"] = rest;
