@@ -155,6 +155,19 @@ namespace ReversiD.Tests
             Assert.Equal(damaged.RestCards.Select(c => c.UqId), other.RestCards.Select(c => c.UqId));
             Assert.Equal(damaged.BackStage.AllEntries.Select(c => c.UqId), other.BackStage.AllEntries.Select(c => c.UqId));
         }
+
+        /// <summary>A wave's stored KPI (AddBattleKPI) keeps its damage when the live KPI adds more.</summary>
+        [Fact]
+        public void AStoredKPIKeepsItsDamageWhenTheLiveOneAddsMore()
+        {
+            var kpi = new BattleKPI(Deck("p", 1, 500, 100), new FlipCounter());
+            kpi.AddPhysicsDamage("pu1", 100);
+            BattleKPI.AddBattleKPI(-1, -1, kpi);
+            var stored = BattleKPI.AllBattleKPIs["-1_-1"];
+            BattleKPI.AllBattleKPIs.Remove("-1_-1");
+            kpi.AddPhysicsDamage("pu1", 50);
+            Assert.Equal(100f, stored.AllCharaStats["pu1"].PhysicDamage);
+        }
     }
 
     /// <summary>

@@ -127,7 +127,7 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
             // empty.
             return new BattleKPI(null, FlipCounter.Clone())
             {
-                AllCharaStats = AllCharaStats.ToDictionary(kvp => kvp.Key, kvp => kvp.Value),
+                AllCharaStats = AllCharaStats.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Clone()),
                 SpecialDamages = SpecialDamages.ToDictionary(kvp => kvp.Key, kvp => kvp.Value),
                 PlayerTurnCount = PlayerTurnCount,
                 AquiredCornerCount = AquiredCornerCount,

@@ -116,5 +116,11 @@ namespace EvdeMex.App.ReversiD.Battles.Core.Models
             // Only the most recently placed cell is kept.
             PlacedCell = cell;
         }
+
+        internal CharaStats Clone()
+        {
+            // Counts and damages are values, so the copy keeps them apart from this one.
+            return (CharaStats)MemberwiseClone();
+        }
     }
 }
