@@ -369,7 +369,10 @@ namespace EvdeMex.App.ReversiD.Battles.Models {
 				}
 
 				StartPresentation(presentation);
-			} catch (Exception) {
+			} catch (Exception e) {
+				// A move that cannot be placed ends the battle with its error rather than waiting for
+				// ever: receivedCmd is already set, so no later Update places anything.
+				Disconnect(e.Message);
 			}
 		}
 
