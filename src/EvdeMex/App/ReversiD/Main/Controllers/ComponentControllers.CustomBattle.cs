@@ -220,7 +220,8 @@ namespace EvdeMex.App.ReversiD.Main.Controllers
 				}
 				else
 				{
-					// バトルできないようだからソケット切断
+					// No battle: the live socket is opened again, as a stamina recovery or box slot
+					// purchase screen may have closed it (the other battle screens do the same)
 					ConnectPvP();
 				}
 			});
