@@ -143,6 +143,35 @@ namespace ReversiD.Tests
         }
 
         /// <summary>
+        /// A battle status poll whose callback starts another poll asked afresh: with a PvP battle number
+        /// on record (as a battle's start leaves it), each check asks the server (/pvpbattle/penaltycheck,
+        /// nothing unfinished: normal), and the second poll runs on to its own callback.
+        /// </summary>
+        [Fact]
+        public void ABattleStatusPollStartedByAPollsCallbackRunsToItsOwnCallback()
+        {
+            Game.StartAtHome();
+            var no = UserManager.Instance.User.PvPBattleNo;
+            var second = TransitionStatus.UNKNOWN;
+            try
+            {
+                UserManager.Instance.ChangePvPBattleNo("1");
+                BattleTransition.Instance.ResetStatus();
+                BattleStatusHelper.StartPollingUntilNewStatus(first => {
+                    BattleTransition.Instance.ResetStatus();
+                    BattleStatusHelper.StartPollingUntilNewStatus(status => second = status);
+                });
+                Assert.True(Game.RunUntil(() => second != TransitionStatus.UNKNOWN, 20), "the second poll stopped");
+                Assert.Equal(TransitionStatus.NORMAL, second);
+            }
+            finally
+            {
+                UserManager.Instance.ChangePvPBattleNo(no);
+                BattleTransition.Instance.ResetStatus();
+            }
+        }
+
+        /// <summary>
         /// The side whose turn it is puts the piece the game's AI would choose: this side by touching its
         /// bench card and the cell, the other device by the same touches sent to it.
         /// </summary>

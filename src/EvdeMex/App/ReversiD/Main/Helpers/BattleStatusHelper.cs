@@ -189,10 +189,11 @@ namespace EvdeMex.App.ReversiD.Main.Helpers
                     // so a failed request never stops it.
                     if (!StatusError)
                     {
-                        callback(Status);
                         // Stopping here halts the running coroutine, so the wait and the recursive
-                        // call never run after success.
+                        // call never run after success; it comes before the callback, so a polling
+                        // task the callback starts is kept.
                         StopPolling();
+                        callback(Status);
                     }
                     else
                     {
