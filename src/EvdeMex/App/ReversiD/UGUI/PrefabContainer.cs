@@ -27,7 +27,7 @@ namespace EvdeMex.App.ReversiD.UGUI
             var thisTransform = m_Instance.transform;
             thisTransform.SetParent(parent, false);
             thisTransform.localPosition = Vector3.zero;
-            var childlen = thisTransform.GetComponentsInChildren<Transform>();
+            var childlen = thisTransform.GetComponentsInChildren<Transform>(true);
             foreach (var child in childlen)
             {
                 child.gameObject.layer = gameObject.layer;
