@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using EvdeMex.App.ReversiD.Main.Models;
 using EvdeMex.App.ReversiD.Main.Views;
+using EvdeMex.App.ReversiD.Views;
 using pumpkin.display;
 using SimpleJSON;
 using TMPro;
@@ -172,6 +173,18 @@ namespace ReversiD.Tests
                 Game.Tap("TAB_PVP_BATTLE");
                 Game.ClosePopupsUntil("VSCPUButton");
             }
+        }
+
+        /// <summary>A view's fade in with no target (the view itself) that removes its earlier tweens ends shown, a slower fade out begun before it dropped.</summary>
+        [Fact]
+        public void AViewsOwnFadeInDropsItsEarlierFadeOut()
+        {
+            var view = new AppDisplayObjectContainer();
+            view.FadeOut(null, 2f);
+            view.FadeIn(null, 0.1f, 0f, true);
+            var end = UnityEngine.Time.time + 3f;
+            Game.RunUntil(() => UnityEngine.Time.time > end);
+            Assert.Equal(1f, view.alpha);
         }
 
         private static JSONNode Reply(List<Tuple<string, JSONNode>> replies, string path)

@@ -111,11 +111,9 @@ namespace EvdeMex.App.ReversiD.Views
         /// <param name="time">Time.</param>
         public TweenerObj FadeIn(DisplayObject target = null, float time = 0.3f, float delay = 0f, bool highPriority = false, string ease = "linear")
 		{
-            // Tweens are removed before the null target falls back to this, so with no target the
-            // removal is called with null rather than this.
             if (highPriority)
             {
-                Tweener.removeTweens(target);
+                Tweener.removeTweens(target == null ? this : target);
             }
 
 			if (target == null)
