@@ -187,6 +187,18 @@ namespace ReversiD.Tests
             Assert.Equal(1f, view.alpha);
         }
 
+        /// <summary>A view's fade out with no target (the view itself) that removes its earlier tweens ends hidden, a slower fade in begun before it dropped.</summary>
+        [Fact]
+        public void AViewsOwnFadeOutDropsItsEarlierFadeIn()
+        {
+            var view = new AppDisplayObjectContainer();
+            view.FadeIn(null, 2f);
+            view.FadeOut(null, 0.1f, 0f, true);
+            var end = UnityEngine.Time.time + 3f;
+            Game.RunUntil(() => UnityEngine.Time.time > end);
+            Assert.Equal(0f, view.alpha);
+        }
+
         private static JSONNode Reply(List<Tuple<string, JSONNode>> replies, string path)
         {
             lock (replies) { return replies.Where(r => r.Item1 == path).Select(r => r.Item2).LastOrDefault(); }

@@ -143,7 +143,7 @@ namespace EvdeMex.App.ReversiD.Views
 		{
             if (removedTweens)
             {
-                Tweener.removeTweens(target);
+                Tweener.removeTweens(target == null ? this : target);
             }
 
             if (target == null)
@@ -174,7 +174,7 @@ namespace EvdeMex.App.ReversiD.Views
         {
             if (clearVars)
             {
-                Tweener.removeTweens(target);
+                Tweener.removeTweens(target == null ? this : target);
             }
 
             if (target == null)
