@@ -148,10 +148,9 @@ namespace EvdeMex.App.ReversiD.Battles.Views
     {
         private void OnDestroy()
         {
-            // This removes a destroyed sync from the shared list so later loops over the list skip
-            // it.
-            if (ConfusionDisplay.allConfusions.Contains(this))
-                ConfusionDisplay.allConfusions.Remove(this);
+            // This removes every entry of a destroyed sync from the shared list so later loops over
+            // the list skip it.
+            ConfusionDisplay.allConfusions.RemoveAll(sync => sync == this);
         }
     }
 }
