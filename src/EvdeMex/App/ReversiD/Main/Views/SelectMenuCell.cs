@@ -22,11 +22,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
         public const float ICON_OFFSET = 2.0F;
         public const float ICON_MARGIN_TOP = 21.0F;
         public const float MARGIN_RIGHT_PER_ICON = 9.0F;
-        /// <summary>
-        /// This initialiser runs before the static constructor fills BORDER_TOP_HEIGHT, so
-        /// BORDER_TOP_HEIGHT is still 0 here and ICON_Y is 21 - 2 = 19.
-        /// </summary>
-        public static readonly float ICON_Y = ICON_MARGIN_TOP + BORDER_TOP_HEIGHT - 2.0F;
+        public static readonly float ICON_Y;
         public static readonly Rect CELL_RECT;
         public static readonly float DEFAULT_BASE_HEIGHT;
         public static readonly float BORDER_TOP_HEIGHT;
@@ -45,6 +41,7 @@ namespace EvdeMex.App.ReversiD.Main.Views {
             CELL_RECT = new Rect(0, 0, defaultCell.width, defaultCell.height);
             DEFAULT_BASE_HEIGHT = defaultCell.mBaseBody_mc.height;
             BORDER_TOP_HEIGHT = defaultCell.mBaseTop_mc.height;
+            ICON_Y = ICON_MARGIN_TOP + BORDER_TOP_HEIGHT - 2.0F;
             BORDER_BOTTOM_HEIGHT = defaultCell.mBaseBottom_mc.height;
             defaultCell.Destroy();
         }
