@@ -168,6 +168,20 @@ namespace ReversiD.Tests
             kpi.AddPhysicsDamage("pu1", 50);
             Assert.Equal(100f, stored.AllCharaStats["pu1"].PhysicDamage);
         }
+
+        /// <summary>
+        /// The battle's views run their steps side by side in a parallel routine: a step that throws
+        /// while another still runs, with no error handler, passes its exception on rather than
+        /// ending the routine as finished.
+        /// </summary>
+        [Fact]
+        public void AParallelRoutinesFailingStepIsThrownOnNotTakenForItsEnd()
+        {
+            var running = Enumerable.Repeat<object>(null, 10).GetEnumerator();
+            var failing = Enumerable.Range(0, 1).Select<int, object>(i => throw new InvalidOperationException("a step failed")).GetEnumerator();
+            var routine = EvdeMex.App.ReversiD.Utils.Routine.Parallel(running, failing);
+            Assert.Throws<InvalidOperationException>(() => routine.MoveNext());
+        }
     }
 
     /// <summary>

@@ -390,8 +390,7 @@ namespace EvdeMex.App.ReversiD.Utils
                 catch (Exception e)
                 {
                     // With a handler the failed child is dropped and the routine keeps going, even
-                    // if it was the last one; with none the result is reset to false for this
-                    // frame.
+                    // if it was the last one; with none the exception is thrown on to the caller.
                     if (ErrorHandler != null)
                     {
                         ErrorHandler(e);
@@ -399,7 +398,7 @@ namespace EvdeMex.App.ReversiD.Utils
                         rslt = true;
                     }
                     else
-                        rslt = false;
+                        throw;
                 }
             }
 
