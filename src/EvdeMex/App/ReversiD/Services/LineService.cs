@@ -127,6 +127,8 @@ namespace EvdeMex.App.ReversiD.Services
 		{
 			IsLoggedIn = false;
 			AccessToken = null;
+			// The logout's own report (a success with an empty token) is not the last login's result.
+			mLoginCallback = null;
 			#if UNITY_ANDROID
 			//LINEサービス生成時に作ったゲームオブジェクトからLineCallbackのインスタンスを取得
 			LineServiceProxy proxy = new LineServiceProxy(LineServiceProxy.REQ_TYPE.LOGOUT, mGameObject.GetComponent<LineServiceCallback>());
@@ -142,7 +144,8 @@ namespace EvdeMex.App.ReversiD.Services
 		/// <param name="errorMessage">エラーメッセージ.</param>
 		private void LoginComplete(string accessToken, string errorMessage)
 		{
-			IsLoggedIn = (errorMessage == null);
+			// A logout is reported as a success with an empty token, which leaves the user logged out.
+			IsLoggedIn = (errorMessage == null) && !string.IsNullOrEmpty(accessToken);
 			AccessToken = accessToken;
 			if(mLoginCallback != null){
 				mLoginCallback(errorMessage);
