@@ -175,28 +175,20 @@ namespace ReversiD.Tests
             }
         }
 
-        /// <summary>A view's fade in with no target (the view itself) that removes its earlier tweens ends shown, a slower fade out begun before it dropped.</summary>
+        /// <summary>A view's fade with no target (the view itself) that removes its earlier tweens wins over a slower fade the other way begun before it.</summary>
         [Fact]
-        public void AViewsOwnFadeInDropsItsEarlierFadeOut()
+        public void AViewsOwnFadeDropsItsEarlierOppositeFade()
         {
-            var view = new AppDisplayObjectContainer();
-            view.FadeOut(null, 2f);
-            view.FadeIn(null, 0.1f, 0f, true);
+            var shown = new AppDisplayObjectContainer();
+            shown.FadeOut(null, 2f);
+            shown.FadeIn(null, 0.1f, 0f, true);
+            var hidden = new AppDisplayObjectContainer();
+            hidden.FadeIn(null, 2f);
+            hidden.FadeOut(null, 0.1f, 0f, true);
             var end = UnityEngine.Time.time + 3f;
             Game.RunUntil(() => UnityEngine.Time.time > end);
-            Assert.Equal(1f, view.alpha);
-        }
-
-        /// <summary>A view's fade out with no target (the view itself) that removes its earlier tweens ends hidden, a slower fade in begun before it dropped.</summary>
-        [Fact]
-        public void AViewsOwnFadeOutDropsItsEarlierFadeIn()
-        {
-            var view = new AppDisplayObjectContainer();
-            view.FadeIn(null, 2f);
-            view.FadeOut(null, 0.1f, 0f, true);
-            var end = UnityEngine.Time.time + 3f;
-            Game.RunUntil(() => UnityEngine.Time.time > end);
-            Assert.Equal(0f, view.alpha);
+            Assert.Equal(1f, shown.alpha);
+            Assert.Equal(0f, hidden.alpha);
         }
 
         private static JSONNode Reply(List<Tuple<string, JSONNode>> replies, string path)
